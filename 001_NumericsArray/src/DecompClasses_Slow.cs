@@ -1,0 +1,777 @@
+using MatrixInterf;
+using SolraRa.MKLNativeMethods;
+using System;
+using System.Diagnostics;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+
+namespace Numerics.Array
+{
+	[Serializable]
+	internal partial class FloatCholeskyDecomposition : ICholesky<float>, IDisposable
+	{
+		/// <summary>
+		/// Holds the upper-triangular factor U, where A = U' * U; it is null until Decompose
+		/// succeeds.
+		/// </summary>
+		private DenseSingleArray m_U;
+
+		private int numrows;
+
+		public virtual INumArray<float> UpperTriangular
+		{
+			get
+			{
+				Debug.Assert(m_U != null);
+				return m_U as DenseSingleArray;
+			}
+		}
+
+		INumArray<float> ICholesky<float>.U => UpperTriangular;
+
+		public FloatCholeskyDecomposition()
+		{
+		}
+
+		private void m_Dispose()
+		{
+			IDisposable disposable = m_U;
+			disposable?.Dispose();
+		}
+
+		public virtual void Decompose(INumArray<float> A)
+		{
+			if (A == null)
+			{
+				throw new ArgumentNullException("A");
+			}
+
+			// A matrix with zero rows or zero columns is rejected as zero-size before the
+			// square-shape check runs.
+			if (((IArrayBase)A).size0 != 0 && ((IArrayBase)A).size1 != 0)
+			{
+				if (((IArrayBase)A).size0 != ((IArrayBase)A).size1)
+				{
+					throw new ArgumentException(ArrayExceptStrings.arrayNotSquare);
+				}
+
+				// Saved so Solve can check B's row count without touching the factor.
+				numrows = ((IArrayBase)A).size0;
+				if (ArrayInternalSettings.GetFastMathEnabled())
+				{
+					DecomposeMKL(A);
+				}
+				else
+				{
+					// The slow path factors a copy of A in place, so A itself is left unchanged.
+					var value = DenseSingleArray.bgt(A);
+					m_U = value;
+					value.Cholesky();
+				}
+			}
+			else
+			{
+				throw new ArgumentException(ArrayExceptStrings.zeroSize);
+			}
+		}
+		private void DecomposeSlow(INumArray<float> A)
+		{
+			var value = DenseSingleArray.bgt(A);
+			m_U = value;
+			value.Cholesky();
+		}
+
+		public virtual INumArray<float> Solve(INumArray<float> B)
+		{
+			if (B == null)
+			{
+				throw new ArgumentNullException("B");
+			}
+
+			// Solve must follow a successful Decompose; before that numrows is 0, so any non-empty
+			// B is rejected here.
+			if (((IArrayBase)B).size0 != numrows)
+			{
+				throw new ArgumentException(ArrayExceptStrings.rowSizeMismatch);
+			}
+
+			if (ArrayInternalSettings.GetFastMathEnabled())
+			{
+				return SolveMKL(B);
+			}
+
+			return SolveSlow(B);
+		}
+		private INumArray<float> SolveSlow(INumArray<float> B)
+		{
+			if (((StridedArray)m_U).size0 != ((IArrayBase)B).size0)
+			{
+				throw new ArgumentException(ArrayExceptStrings.rowSizeMismatch);
+			}
+
+			// Solving A*x = B runs forward substitution with U' and then back substitution with U,
+			// both on a copy of B.
+			var result = DenseSingleArray.bgt(B);
+			((DenseSingleArray)m_U.Transpose()).ForwardSub(result);
+			m_U.BackSub(result);
+			return result;
+		}
+
+		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+		{
+			if (disposing)
+			{
+				IDisposable disposable = m_U;
+				disposable?.Dispose();
+			}
+		}
+
+		public void Dispose()
+		{
+			Dispose(true);
+			GC.SuppressFinalize(this);
+		}
+	}
+	[Serializable]
+	internal partial class DoubleCholeskyDecomposition : ICholesky<double>, IDisposable
+	{
+		private DenseMatrix m_U;
+
+		private int numrows;
+
+		public virtual INumArray<double> UpperTriangular
+		{
+			get
+			{
+				Debug.Assert(m_U != null);
+				return m_U as DenseMatrix;
+			}
+		}
+
+		INumArray<double> ICholesky<double>.U => UpperTriangular;
+
+		public DoubleCholeskyDecomposition()
+		{
+		}
+
+		private void m_Dispose()
+		{
+			IDisposable disposable = m_U;
+			disposable?.Dispose();
+		}
+
+		public virtual void Decompose(INumArray<double> A)
+		{
+			if (A == null)
+			{
+				throw new ArgumentNullException("A");
+			}
+
+			if (((IArrayBase)A).size0 != 0 && ((IArrayBase)A).size1 != 0)
+			{
+				if (((IArrayBase)A).size0 != ((IArrayBase)A).size1)
+				{
+					throw new ArgumentException(ArrayExceptStrings.arrayNotSquare);
+				}
+
+				// Saved so Solve can check B's row count without touching the factor.
+				numrows = ((IArrayBase)A).size0;
+				if (ArrayInternalSettings.GetFastMathEnabled())
+				{
+					DecomposeMKL(A);
+				}
+				else
+				{
+					// The slow path factors a copy of A in place, so A itself is left unchanged.
+					var value = DenseMatrix.bbq(A);
+					m_U = value;
+					value.Cholesky();
+				}
+			}
+			else
+			{
+				throw new ArgumentException(ArrayExceptStrings.zeroSize);
+			}
+		}
+		private void DecomposeSlow(INumArray<double> A)
+		{
+			var value = DenseMatrix.bbq(A);
+			m_U = value;
+			value.Cholesky();
+		}
+
+		public virtual INumArray<double> Solve(INumArray<double> B)
+		{
+			if (B == null)
+			{
+				throw new ArgumentNullException("B");
+			}
+
+			if (((IArrayBase)B).size0 != numrows)
+			{
+				throw new ArgumentException(ArrayExceptStrings.rowSizeMismatch);
+			}
+
+			if (ArrayInternalSettings.GetFastMathEnabled())
+			{
+				return SolveMKL(B);
+			}
+
+			return SolveSlow(B);
+		}
+		private INumArray<double> SolveSlow(INumArray<double> B)
+		{
+			if (((MultiDimArray)m_U).size0 != ((IArrayBase)B).size0)
+			{
+				throw new ArgumentException(ArrayExceptStrings.rowSizeMismatch);
+			}
+
+			// Solving A*x = B runs forward substitution with U' and then back substitution with U,
+			// both on a copy of B.
+			var result = DenseMatrix.bbq(B);
+			((DenseMatrix)m_U.Transpose()).ForwardSub(result);
+			m_U.BackSub(result);
+			return result;
+		}
+
+		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+		{
+			if (disposing)
+			{
+				IDisposable disposable = m_U;
+				disposable?.Dispose();
+			}
+		}
+
+		public void Dispose()
+		{
+			Dispose(true);
+			GC.SuppressFinalize(this);
+		}
+	}
+	[Serializable]
+	internal partial class FloatLUDecomposition : FloatTolerances, ILU<float>, IDisposable
+	{
+		private INumArray<float> m_A;
+
+		private DenseSingleArray m_LU;
+
+		private DenseSingleArray m_L;
+
+		private DenseSingleArray m_U;
+
+		/// <summary>
+		/// Pivot record; the fast path stores 1-based row numbers and the slow path 0-based ones,
+		/// as PermMatrix reads them.
+		/// </summary>
+		private long[] pivv;
+
+		private int minDim;
+
+		private int maxDim;
+
+		private int numrows;
+
+		private int numcols;
+
+		private int iDet;
+
+		private float def_tolerance;
+
+		private int def_rank;
+
+		private float norm;
+
+		private float infnorm;
+
+		public virtual int Rank()
+		{
+			return def_rank;
+		}
+
+		public virtual INumArray<float> LU
+		{
+			get
+			{
+				Debug.Assert(m_LU != null);
+				return m_LU as DenseSingleArray;
+			}
+		}
+
+		/// <summary>
+		/// Builds the permutation matrix by applying each recorded row swap, in order, to an
+		/// identity matrix.
+		/// </summary>
+		public virtual INumArray<float> PermMatrix
+		{
+			get
+			{
+				var value = new DenseSingleArray(((StridedArray)m_LU).size0, ((StridedArray)m_LU).size0);
+				value.FillIdentity();
+				long[] array;
+				int num2;
+				int num3;
+				int num4;
+				int num5;
+				DenseSingleArray pivotRow;
+				DenseSingleArray currentRow;
+				if (ArrayInternalSettings.GetFastMathEnabled())
+				{
+					num3 = 0;
+					array = pivv;
+					if (0 < array.Length)
+					{
+						do
+						{
+							// Pivots from the fast path are 1-based, so 1 is subtracted to get the
+							// row index.
+							num5 = (int)array[num3] - 1;
+							DenseSingleArray m;
+							DenseSingleArray value2 = value.GetRow(num3);
+							m = value.GetRow(num5);
+							value.SetRow(num3, m);
+							value.SetRow(num5, value2);
+							num3++;
+							array = pivv;
+						}
+						while (num3 < array.Length);
+					}
+				}
+				else
+				{
+					num2 = 0;
+					array = pivv;
+					// The slow-path pivots are already 0-based, and the last entry is not applied.
+					if (0 < array.Length - 1)
+					{
+						do
+						{
+							num4 = (int)array[num2];
+							currentRow = value.GetRow(num2);
+							pivotRow = value.GetRow(num4);
+							value.SetRow(num2, pivotRow);
+							value.SetRow(num4, currentRow);
+							num2++;
+							array = pivv;
+						}
+						while (num2 < array.Length - 1);
+					}
+				}
+
+				return value;
+			}
+		}
+
+		/// <summary>
+		/// Counts the diagonal entries of the factor whose magnitude is at least the given
+		/// tolerance.
+		/// </summary>
+		public virtual int Rank(float tolerance)
+		{
+			// A negative tolerance, or one equal to the tolerance used during factoring, returns
+			// the cached rank instead of recounting.
+			if (!(tolerance < 0f) && (double)tolerance != (double)def_tolerance)
+			{
+				var num = 0;
+				var num2 = 0;
+				if (0 < minDim)
+				{
+					do
+					{
+						if (Math.Abs(((FloatArray)m_LU)[num2, num2]) >= tolerance)
+						{
+							num++;
+						}
+
+						num2++;
+					}
+					while (num2 < minDim);
+				}
+
+				return num;
+			}
+
+			return def_rank;
+		}
+
+		public virtual INumArray<float> Inv()
+		{
+			if (((StridedArray)m_LU).size0 != ((StridedArray)m_LU).size1)
+			{
+				throw new ArgumentException(ArrayExceptStrings.arrayNotSquare);
+			}
+
+			// The inverse is refused when the cached rank is below the row count, meaning the
+			// matrix is singular at the default tolerance.
+			if (def_rank < ((StridedArray)m_LU).size0)
+			{
+				throw new ArrayComputationFailedException(ArrayExceptStrings.arraySingular);
+			}
+
+			if (ArrayInternalSettings.GetFastMathEnabled())
+			{
+				return InvMKL();
+			}
+
+			return InvSlow();
+		}
+
+		public virtual INumArray<float> Solve(INumArray<float> B)
+		{
+			if (B == null)
+			{
+				throw new ArgumentNullException("B");
+			}
+
+			if (((StridedArray)m_LU).size0 != ((StridedArray)m_LU).size1)
+			{
+				throw new ArgumentException(ArrayExceptStrings.arrayNotSquare);
+			}
+
+			var num = numrows;
+			if (((IArrayBase)B).size0 != num)
+			{
+				throw new ArgumentException(ArrayExceptStrings.rowSizeMismatch);
+			}
+
+			// Rank is checked after the shape checks, so a shape error is reported before a
+			// singularity error.
+			if (def_rank < num)
+			{
+				throw new ArrayComputationFailedException("The system cannot be solved: the matrix is singular or close to singular.");
+			}
+
+			if (ArrayInternalSettings.GetFastMathEnabled())
+			{
+				return SolveMKL(B);
+			}
+
+			return SolveSlow(B);
+		}
+
+		public FloatLUDecomposition()
+		{
+		}
+		private void m_Dispose()
+		{
+			IDisposable disposable = m_LU;
+			disposable?.Dispose();
+			IDisposable disposable2 = m_L;
+			disposable2?.Dispose();
+			IDisposable disposable3 = m_U;
+			disposable3?.Dispose();
+		}
+
+
+		private void DecomposeSlow(INumArray<float> A)
+		{
+			if (((IArrayBase)A).size0 != ((IArrayBase)A).size1)
+			{
+				throw new ArgumentException(ArrayExceptStrings.arrayNotSquare);
+			}
+
+			var num = ((IArrayBase)A).size0;
+			var value = DenseSingleArray.bgt(A);
+			m_LU = value;
+			var value2 = value;
+			// Sized to the row count and filled by the in-place factoring; the value it returns is
+			// kept as iDet.
+			pivv = new long[num];
+			iDet = value2.LU(pivv, def_tolerance);
+		}
+		private INumArray<float> InvSlow()
+		{
+			var value = new DenseSingleArray(((StridedArray)m_LU).size0, ((StridedArray)m_LU).size1);
+			value.FillIdentity();
+			// The inverse is found by solving A*X = I, which also reruns Solve's shape and rank
+			// checks.
+			return Solve(value);
+		}
+		private INumArray<float> SolveSlow(INumArray<float> B)
+		{
+			var value = DenseSingleArray.bgt(B);
+			var lU = m_LU;
+			// Row swaps are applied during forward substitution with L, before back substitution
+			// with U.
+			lU.ForwardSub(value, pivv);
+			lU.BackSub(value);
+			return value;
+		}
+
+		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+		{
+			if (disposing)
+			{
+				m_Dispose();
+			}
+		}
+
+		public void Dispose()
+		{
+			Dispose(true);
+			GC.SuppressFinalize(this);
+		}
+	}
+	[Serializable]
+	internal partial class DoubleLUDecomposition : DoubleTolerances, ILU<double>, IDisposable
+	{
+		private INumArray<double> m_A;
+
+		private DenseMatrix m_LU;
+
+		private DenseMatrix m_L;
+
+		private DenseMatrix m_U;
+
+		/// <summary>
+		/// Pivot record; the fast path stores 1-based row numbers and the slow path 0-based ones,
+		/// as PermMatrix reads them.
+		/// </summary>
+		private long[] pivv;
+		private int minDim;
+
+		private int maxDim;
+
+		private int numrows;
+
+		private int numcols;
+
+		private int iDet;
+
+		private double def_tolerance;
+
+		private int def_rank;
+
+		private double norm;
+
+		private double infnorm;
+
+		public virtual int Rank()
+		{
+			return def_rank;
+		}
+
+		public virtual INumArray<double> LU
+		{
+			get
+			{
+				Debug.Assert(m_LU != null);
+				return m_LU as DenseMatrix;
+			}
+		}
+
+		/// <summary>
+		/// Builds the permutation matrix by applying each recorded row swap, in order, to an
+		/// identity matrix.
+		/// </summary>
+		public virtual INumArray<double> PermMatrix
+		{
+			get
+			{
+				var value = new DenseMatrix(((MultiDimArray)m_LU).size0, ((MultiDimArray)m_LU).size0);
+				value.FillIdentity();
+				long[] array;
+				int num2;
+				int num3;
+				int num4;
+				int num5;
+				DenseMatrix pivotRow;
+				DenseMatrix currentRow;
+				if (ArrayInternalSettings.GetFastMathEnabled())
+				{
+					num3 = 0;
+					array = pivv;
+					if (0 < array.Length)
+					{
+						do
+						{
+							// Pivots from the fast path are 1-based, so 1 is subtracted to get the
+							// row index.
+							num5 = (int)array[num3] - 1;
+							DenseMatrix m;
+							DenseMatrix value2 = value.GetRow(num3);
+							m = value.GetRow(num5);
+							value.SetRow(num3, m);
+							value.SetRow(num5, value2);
+							num3++;
+							array = pivv;
+						}
+						while (num3 < array.Length);
+					}
+				}
+				else
+				{
+					num2 = 0;
+					array = pivv;
+					// The slow-path pivots are already 0-based, and the last entry is not applied.
+					if (0 < array.Length - 1)
+					{
+						do
+						{
+							num4 = (int)array[num2];
+							currentRow = value.GetRow(num2);
+							pivotRow = value.GetRow(num4);
+							value.SetRow(num2, pivotRow);
+							value.SetRow(num4, currentRow);
+							num2++;
+							array = pivv;
+						}
+						while (num2 < array.Length - 1);
+					}
+				}
+
+				return value;
+			}
+		}
+
+		/// <summary>
+		/// Counts the diagonal entries of the factor whose magnitude is at least the given
+		/// tolerance.
+		/// </summary>
+		public virtual int Rank(double tolerance)
+		{
+			// A negative tolerance, or one equal to the tolerance used during factoring, returns
+			// the cached rank instead of recounting.
+			if (!(tolerance < 0.0) && tolerance != def_tolerance)
+			{
+				var num = 0;
+				var num2 = 0;
+				if (0 < minDim)
+				{
+					do
+					{
+						if (Math.Abs(((NativeDoubleArray)m_LU)[num2, num2]) >= tolerance)
+						{
+							num++;
+						}
+
+						num2++;
+					}
+					while (num2 < minDim);
+				}
+
+				return num;
+			}
+
+			return def_rank;
+		}
+
+		public virtual INumArray<double> Inv()
+		{
+			if (((MultiDimArray)m_LU).size0 != ((MultiDimArray)m_LU).size1)
+			{
+				throw new ArgumentException(ArrayExceptStrings.arrayNotSquare);
+			}
+
+			// The inverse is refused when the cached rank is below the row count, meaning the
+			// matrix is singular at the default tolerance.
+			if (def_rank < ((MultiDimArray)m_LU).size0)
+			{
+				throw new ArrayComputationFailedException(ArrayExceptStrings.arraySingular);
+			}
+
+			if (ArrayInternalSettings.GetFastMathEnabled())
+			{
+				return InvMKL();
+			}
+
+			return InvSlow();
+		}
+
+		public virtual INumArray<double> Solve(INumArray<double> B)
+		{
+			if (B == null)
+			{
+				throw new ArgumentNullException("B");
+			}
+
+			if (((MultiDimArray)m_LU).size0 != ((MultiDimArray)m_LU).size1)
+			{
+				throw new ArgumentException(ArrayExceptStrings.arrayNotSquare);
+			}
+
+			var num = numrows;
+			if (((IArrayBase)B).size0 != num)
+			{
+				throw new ArgumentException(ArrayExceptStrings.rowSizeMismatch);
+			}
+
+			// Rank is checked after the shape checks, so a shape error is reported before a
+			// singularity error.
+			if (def_rank < num)
+			{
+				throw new ArrayComputationFailedException("The system cannot be solved: the matrix is singular or close to singular.");
+			}
+
+			if (ArrayInternalSettings.GetFastMathEnabled())
+			{
+				return SolveMKL(B);
+			}
+
+			return SolveSlow(B);
+		}
+
+		public DoubleLUDecomposition()
+		{
+		}
+		private void m_Dispose()
+		{
+			IDisposable disposable = m_LU;
+			disposable?.Dispose();
+			IDisposable disposable2 = m_L;
+			disposable2?.Dispose();
+			IDisposable disposable3 = m_U;
+			disposable3?.Dispose();
+		}
+
+
+		private void DecomposeSlow(INumArray<double> A)
+		{
+			if (((IArrayBase)A).size0 != ((IArrayBase)A).size1)
+			{
+				throw new ArgumentException(ArrayExceptStrings.arrayNotSquare);
+			}
+
+			var num = ((IArrayBase)A).size0;
+			var value = DenseMatrix.bbq(A);
+			m_LU = value;
+			var value2 = value;
+			// Sized to the row count and filled by the in-place factoring; the value it returns is
+			// kept as iDet.
+			pivv = new long[num];
+			iDet = value2.LU(pivv, def_tolerance);
+		}
+		private INumArray<double> InvSlow()
+		{
+			var value = new DenseMatrix(((MultiDimArray)m_LU).size0, ((MultiDimArray)m_LU).size1);
+			value.FillIdentity();
+			// The inverse is found by solving A*X = I, which also reruns Solve's shape and rank
+			// checks.
+			return Solve(value);
+		}
+		private INumArray<double> SolveSlow(INumArray<double> B)
+		{
+			var value = DenseMatrix.bbq(B);
+			var lU = m_LU;
+			// Row swaps are applied during forward substitution with L, before back substitution
+			// with U.
+			lU.ForwardSub(value, pivv);
+			lU.BackSub(value);
+			return value;
+		}
+
+		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+		{
+			if (disposing)
+			{
+				m_Dispose();
+			}
+		}
+
+		public void Dispose()
+		{
+			Dispose(true);
+			GC.SuppressFinalize(this);
+		}
+	}
+}

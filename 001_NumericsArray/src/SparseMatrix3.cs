@@ -1,0 +1,3180 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Runtime.ExceptionServices;
+using System.Runtime.InteropServices;
+using System.Text;
+
+namespace Numerics.Array
+{
+  [Serializable]
+  public abstract class SparseMatrix3 : SparseArrayBase, IArray<int>, ISparseArray<int>, IArrayEnumerable<int>, IArrayAccessor<int>, IMelvaraInternalsComparer<int>
+  {
+    internal IndexBuffer colIndx;
+    internal int[] rowBegin;
+    /// <summary>
+    /// Appends cells to a matrix in row-major order while keeping rowBegin consistent. Every
+    /// rowBegin entry up to the target row is filled with the current cell count. Disposing fills
+    /// the remaining rows and the end sentinel. The insertor must therefore be disposed before the
+    /// matrix is read; otherwise rowBegin past the last inserted row stays unset.
+    /// </summary>
+    protected class SortedInsertor : IDisposable
+    {
+      private int curCol;
+      private int curRow;
+      private SparseMatrix3 curArray;
+      public SortedInsertor(SparseMatrix3 arr)
+      {
+        this.curArray = arr;
+        this.curCol = 0;
+        this.curRow = 0;
+        arr.rowBegin[0] = 0;
+      }
+      /// <summary>
+      /// Sets every row start after the current row, including the sentinel at index size0, to the
+      /// final cell count.
+      /// </summary>
+      private void FillRemainingRows()
+      {
+        int countCells = this.curArray.CountCells;
+        int num = this.curRow + 1;
+        while (num <= this.curArray.size0)
+        {
+          this.curArray.rowBegin[num] = countCells;
+          num++;
+        }
+      }
+      /// <summary>
+      /// Inserts into the current row without touching rowBegin. It is used for single-row targets,
+      /// where disposal writes rowBegin[1].
+      /// </summary>
+      public void Insert(int j, int v)
+      {
+        this.curArray.val.Add(v);
+        this.curArray.colIndx.Add(j);
+      }
+      /// <summary>
+      /// Rows must arrive in non-decreasing order, and columns ascending within a row. This
+      /// overload does not check either condition. A row index below the current one simply appends
+      /// to the current row.
+      /// </summary>
+      public void Insert(int i, int j, int v)
+      {
+        // Rows skipped between the previous row and i are empty. Their starts all equal the cell
+        // count before this insert.
+        if (i > this.curRow)
+        {
+          int countCells = this.curArray.CountCells;
+          for (int k = this.curRow + 1; k <= i; k++)
+          {
+            this.curArray.rowBegin[k] = countCells;
+          }
+          this.curRow = i;
+        }
+        this.curArray.val.Add(v);
+        this.curArray.colIndx.Add(j);
+      }
+      public void TestAndInsert(int j, int v)
+      {
+        if (j > this.curCol)
+        {
+          this.curCol = j;
+        }
+        else
+        {
+          if (j < this.curCol)
+          {
+            throw new ArgumentException(ArrayExceptStrings.unsortedIndexSparse);
+          }
+        }
+        this.curArray.val.Add(v);
+        this.curArray.colIndx.Add(j);
+      }
+      /// <summary>
+      /// Checked variant. It throws when the row or the column goes backwards. The column is reset
+      /// on a new row, so columns only need to ascend within a row. A repeated (row, col) is
+      /// accepted and stored a second time.
+      /// </summary>
+      public void TestAndInsert(int i, int j, int v)
+      {
+        if (i > this.curRow)
+        {
+          int countCells = this.curArray.CountCells;
+          for (int k = this.curRow + 1; k <= i; k++)
+          {
+            this.curArray.rowBegin[k] = countCells;
+          }
+          this.curRow = i;
+          this.curCol = 0;
+        }
+        else
+        {
+          if (i < this.curRow)
+          {
+            throw new ArgumentException(ArrayExceptStrings.unsortedIndexSparse);
+          }
+        }
+        if (j > this.curCol)
+        {
+          this.curCol = j;
+        }
+        else
+        {
+          if (j < this.curCol)
+          {
+            throw new ArgumentException(ArrayExceptStrings.unsortedIndexSparse);
+          }
+        }
+        this.curArray.val.Add(v);
+        this.curArray.colIndx.Add(j);
+      }
+      protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+      {
+        if (disposing)
+        {
+          this.FillRemainingRows();
+        }
+      }
+      public void Dispose()
+      {
+        this.Dispose(true);
+        GC.SuppressFinalize(this);
+      }
+    }
+    protected class SparseArrayColumnEnumerator : IEnumerator<ArrayEntry<int>>, IEnumerable<ArrayEntry<int>>
+    {
+      private SparseMatrix3 sparseArray;
+      private int row;
+      private int col;
+      private int indx;
+      object IEnumerator.Current
+      {
+        get
+        {
+          return this.Current;
+        }
+      }
+      public virtual ArrayEntry<int> Current
+      {
+        get
+        {
+          ArrayEntry<int> result = new ArrayEntry<int>(this.row, this.col, this.sparseArray.val[this.indx]);
+          return result;
+        }
+      }
+      public SparseArrayColumnEnumerator(int colIndex, SparseMatrix3 sa)
+      {
+        this.sparseArray = sa;
+        this.row = -1;
+        this.col = colIndex;
+      }
+      public virtual void Reset()
+      {
+        this.row = -1;
+      }
+      [return: MarshalAs(UnmanagedType.U1)]
+      public virtual bool MoveNext()
+      {
+        // Scans row by row, binary-searching each row for the fixed column, until a row containing
+        // it is found. The cost is one search per row even when the column is sparse.
+        this.indx = -1;
+        int num = this.row;
+        int found;
+        do
+        {
+          this.row = num + 1;
+          num = this.row;
+          if (num >= this.sparseArray.size0)
+          {
+            return false;
+          }
+          int[] rowBegin = this.sparseArray.rowBegin;
+          int start = rowBegin[num];
+          found = this.sparseArray.colIndx.BinarySearch(start, rowBegin[num + 1] - start, this.col, null);
+          this.indx = found;
+        }
+        while (this.indx < 0);
+        return found >= 0;
+      }
+      public virtual IEnumerator GetEnumeratorObject()
+      {
+        return this;
+      }
+      IEnumerator IEnumerable.GetEnumerator()
+      {
+        return this.GetEnumeratorObject();
+      }
+      public virtual IEnumerator<ArrayEntry<int>> GetEnumerator()
+      {
+        return this;
+      }
+      protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+      {
+      }
+      public void Dispose()
+      {
+        this.Dispose(true);
+        GC.SuppressFinalize(this);
+      }
+    }
+    protected class SparseArrayRowEnumerator : IEnumerator<ArrayEntry<int>>, IEnumerable<ArrayEntry<int>>
+    {
+      private SparseMatrix3 sparseArray;
+      private int row;
+      private int indx;
+      private ArrayEntry<int> GetCurrent()
+      {
+        ArrayEntry<int> result = new ArrayEntry<int>(this.row, this.sparseArray.colIndx[this.indx], this.sparseArray.val[this.indx]);
+        return result;
+      }
+      public SparseArrayRowEnumerator(int rowIndex, SparseMatrix3 sa)
+      {
+        this.sparseArray = sa;
+        this.row = rowIndex;
+        // The index starts one before the row's first cell, so the first MoveNext lands on it.
+        this.indx = sa.rowBegin[rowIndex] - 1;
+      }
+      object IEnumerator.Current
+      {
+        get
+        {
+          return this.GetCurrent();
+        }
+      }
+      public virtual ArrayEntry<int> Current
+      {
+        get
+        {
+          return this.GetCurrent();
+        }
+      }
+      public virtual void Reset()
+      {
+        this.indx = this.sparseArray.rowBegin[this.row] - 1;
+      }
+      [return: MarshalAs(UnmanagedType.U1)]
+      public virtual bool MoveNext()
+      {
+        int num = this.indx + 1;
+        this.indx = num;
+        return num < this.sparseArray.rowBegin[this.row + 1];
+      }
+      public virtual IEnumerator GetEnumeratorObj()
+      {
+        return this;
+      }
+      IEnumerator IEnumerable.GetEnumerator()
+      {
+        return this.GetEnumeratorObj();
+      }
+      public virtual IEnumerator<ArrayEntry<int>> GetEnumerator()
+      {
+        return this;
+      }
+      protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+      {
+      }
+      public void Dispose()
+      {
+        this.Dispose(true);
+        GC.SuppressFinalize(this);
+      }
+    }
+    protected class SparseArrayEnumerator : IEnumerator<int>
+    {
+      private int iCurRow;
+      private int iCurCol;
+      private SparseMatrix3 curArray;
+      private int GetCurrent()
+      {
+        return this.curArray.Get(this.iCurRow, this.iCurCol);
+      }
+      public SparseArrayEnumerator(SparseMatrix3 arr)
+      {
+        this.curArray = arr;
+        this.iCurRow = -1;
+        this.iCurCol = -1;
+      }
+      public virtual void Reset()
+      {
+        this.iCurRow = -1;
+        this.iCurCol = -1;
+      }
+      [return: MarshalAs(UnmanagedType.U1)]
+      public virtual bool MoveNext()
+      {
+        // The (-1, -1) state marks "before the first element". Any other state advances in
+        // row-major order over every position, zeros included.
+        if (this.iCurRow == -1 && this.iCurCol == -1)
+        {
+          this.iCurRow = 0;
+          this.iCurCol = 0;
+        }
+        else
+        {
+          int num = this.iCurCol;
+          if (num == this.curArray.size1 - 1)
+          {
+            this.iCurRow++;
+            this.iCurCol = 0;
+          }
+          else
+          {
+            this.iCurCol = num + 1;
+          }
+        }
+        return this.iCurRow < this.curArray.size0;
+      }
+      public virtual int Current
+      {
+        get
+        {
+          return this.curArray.Get(this.iCurRow, this.iCurCol);
+        }
+      }
+      object IEnumerator.Current
+      {
+        get
+        {
+          return this.curArray.Get(this.iCurRow, this.iCurCol);
+        }
+      }
+      protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+      {
+      }
+      public void Dispose()
+      {
+        this.Dispose(true);
+        GC.SuppressFinalize(this);
+      }
+    }
+    protected class RowEnumerator : IEnumerator<IArray<int>>, IEnumerable<IArray<int>>
+    {
+      private int maxCol;
+      private int iCurRow;
+      private IArray<int> curArray;
+      private IArray<int> GetCurrent()
+      {
+        int num = this.iCurRow;
+        return this.curArray.GetSliceDeep(num, num, 0, this.maxCol);
+      }
+      public RowEnumerator(IArray<int> arr)
+      {
+        this.curArray = arr;
+        this.maxCol = arr.size1 - 1;
+        this.iCurRow = -1;
+      }
+      public virtual void Reset()
+      {
+        this.iCurRow = -1;
+      }
+      [return: MarshalAs(UnmanagedType.U1)]
+      public virtual bool MoveNext()
+      {
+        this.iCurRow++;
+        return this.iCurRow < this.curArray.size0;
+      }
+      object IEnumerator.Current
+      {
+        get
+        {
+          int num = this.iCurRow;
+          return this.curArray.GetSliceDeep(num, num, 0, this.maxCol);
+        }
+      }
+      public virtual IArray<int> Current
+      {
+        get
+        {
+          int num = this.iCurRow;
+          return this.curArray.GetSliceDeep(num, num, 0, this.maxCol);
+        }
+      }
+      public virtual IEnumerator GetEnumeratorObj()
+      {
+        return this;
+      }
+      IEnumerator IEnumerable.GetEnumerator()
+      {
+        return this.GetEnumeratorObj();
+      }
+      public virtual IEnumerator<IArray<int>> GetEnumerator()
+      {
+        return this;
+      }
+      protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+      {
+      }
+      public void Dispose()
+      {
+        this.Dispose(true);
+        GC.SuppressFinalize(this);
+      }
+    }
+    protected class ColEnumerator : IEnumerator<IArray<int>>, IEnumerable<IArray<int>>
+    {
+      private int maxRow;
+      private int iCurCol;
+      private IArray<int> curArray;
+      private IArray<int> GetCurrent()
+      {
+        int num = this.iCurCol;
+        return this.curArray.GetSliceDeep(0, this.maxRow, num, num);
+      }
+      public ColEnumerator(IArray<int> arr)
+      {
+        this.curArray = arr;
+        this.maxRow = arr.size0 - 1;
+        this.iCurCol = -1;
+      }
+      public virtual void Reset()
+      {
+        this.iCurCol = -1;
+      }
+      [return: MarshalAs(UnmanagedType.U1)]
+      public virtual bool MoveNext()
+      {
+        this.iCurCol++;
+        return this.iCurCol < this.curArray.size1;
+      }
+      object IEnumerator.Current
+      {
+        get
+        {
+          int num = this.iCurCol;
+          return this.curArray.GetSliceDeep(0, this.maxRow, num, num);
+        }
+      }
+      public virtual IArray<int> Current
+      {
+        get
+        {
+          int num = this.iCurCol;
+          return this.curArray.GetSliceDeep(0, this.maxRow, num, num);
+        }
+      }
+      public virtual IEnumerator GetEnumeratorObj()
+      {
+        return this;
+      }
+      IEnumerator IEnumerable.GetEnumerator()
+      {
+        return this.GetEnumeratorObj();
+      }
+      public virtual IEnumerator<IArray<int>> GetEnumerator()
+      {
+        return this;
+      }
+      protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+      {
+      }
+      public void Dispose()
+      {
+        this.Dispose(true);
+        GC.SuppressFinalize(this);
+      }
+    }
+    protected class SparseArrayElementEnumerator : IEnumerator<ArrayEntry<int>>, IEnumerable<ArrayEntry<int>>
+    {
+      private SparseMatrix3 sparseArray;
+      private int row;
+      private int indx;
+      private ArrayEntry<int> GetCurrent()
+      {
+        ArrayEntry<int> result = new ArrayEntry<int>(this.row, this.sparseArray.colIndx[this.indx], this.sparseArray.val[this.indx]);
+        return result;
+      }
+      public SparseArrayElementEnumerator(SparseMatrix3 sa)
+      {
+        this.sparseArray = sa;
+        this.indx = -1;
+        this.row = 0;
+      }
+      object IEnumerator.Current
+      {
+        get
+        {
+          return this.GetCurrent();
+        }
+      }
+      public virtual ArrayEntry<int> Current
+      {
+        get
+        {
+          return this.GetCurrent();
+        }
+      }
+      public virtual void Reset()
+      {
+        this.indx = -1;
+        this.row = 0;
+      }
+      [return: MarshalAs(UnmanagedType.U1)]
+      public virtual bool MoveNext()
+      {
+        this.indx++;
+        int num = this.indx;
+        if (num >= this.sparseArray.CountCells)
+        {
+          return false;
+        }
+        int num2 = this.row;
+        SparseMatrix3 array = this.sparseArray;
+        // When the next cell lies past the end of the current row, the row advances, skipping any
+        // number of empty rows. The inner loop cannot run past the last row, because indx <
+        // CountCells and the rowBegin sentinel equals CountCells.
+        if (array.rowBegin[num2 + 1] <= num)
+        {
+          int i = num2;
+          do
+          {
+            i++;
+            this.row = i;
+          }
+          while (this.sparseArray.rowBegin[this.row + 1] <= this.indx);
+        }
+        return this.row < array.size0;
+      }
+      public virtual IEnumerator GetEnumeratorObj()
+      {
+        return this;
+      }
+      IEnumerator IEnumerable.GetEnumerator()
+      {
+        return this.GetEnumeratorObj();
+      }
+      public virtual IEnumerator<ArrayEntry<int>> GetEnumerator()
+      {
+        return this;
+      }
+      protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+      {
+      }
+      public void Dispose()
+      {
+        this.Dispose(true);
+        GC.SuppressFinalize(this);
+      }
+    }
+    /// <summary>
+    /// The value and column buffers are sized by rounding the input count up to a multiple of
+    /// 131072. Example: 5 entries give 131072, and 131073 give 262144. rowBegin gets one extra slot
+    /// for the end sentinel. If initialization throws, the finally block releases the base storage
+    /// before the exception leaves.
+    /// </summary>
+    public SparseMatrix3(IList index0List, IList index1List, IList valList, [MarshalAs(UnmanagedType.U1)] bool listIsSorted) : base(index0List, index1List, valList, SparseStorageFormat.CCS)
+    {
+      bool resetFieldsInConstructor = false;
+      try
+      {
+        // The rounding is done in long so that adding 131071 to a large count does not wrap before
+        // the mask.
+        this.colIndx = new IndexBuffer((ulong)((long)(index0List.Count + 131071) & -131072L));
+        // checked makes a row count of int.MaxValue throw instead of wrapping to a negative array
+        // size.
+        this.rowBegin = new int[checked(this.sizedim0 + 1)];
+        if (listIsSorted)
+        {
+          this.InitFromSortedList(index0List, index1List, valList, typeof(int) != typeof(object));
+          resetFieldsInConstructor = true;
+        }
+        else
+        {
+          this.InitFromUnsortedList(index0List, index1List, valList, typeof(int) != typeof(object));
+          resetFieldsInConstructor = true;
+        }
+      }
+      finally
+      {
+        if (!resetFieldsInConstructor)
+        {
+          base.Dispose(true);
+        }
+      }
+    }
+    public SparseMatrix3(int nRows, int nCols, IList index0List, IList index1List, IList valList, [MarshalAs(UnmanagedType.U1)] bool listIsSorted) : base(nRows, nCols, index0List.Count + 131071 & -131072, SparseStorageFormat.CCS)
+    {
+      bool resetFieldsInConstructor = false;
+      try
+      {
+        this.colIndx = new IndexBuffer((ulong)((long)(index0List.Count + 131071) & -131072L));
+        this.rowBegin = new int[checked(this.sizedim0 + 1)];
+        if (listIsSorted)
+        {
+          this.InitFromSortedList(index0List, index1List, valList, typeof(int) != typeof(object));
+          resetFieldsInConstructor = true;
+        }
+        else
+        {
+          this.InitFromUnsortedList(index0List, index1List, valList, typeof(int) != typeof(object));
+          resetFieldsInConstructor = true;
+        }
+      }
+      finally
+      {
+        if (!resetFieldsInConstructor)
+        {
+          base.Dispose(true);
+        }
+      }
+    }
+    public SparseMatrix3(IList index0List, IList valList, [MarshalAs(UnmanagedType.U1)] bool listIsSorted) : base(index0List, valList, SparseStorageFormat.CCS)
+    {
+      bool resetFieldsInConstructor = false;
+      try
+      {
+        this.colIndx = new IndexBuffer((ulong)((long)(index0List.Count + 131071) & -131072L));
+        this.rowBegin = new int[checked(this.sizedim0 + 1)];
+        if (listIsSorted)
+        {
+          this.InitFromSortedList(index0List, valList, typeof(int) != typeof(object));
+          resetFieldsInConstructor = true;
+        }
+        else
+        {
+          this.InitFromUnsortedList(index0List, valList, typeof(int) != typeof(object));
+          resetFieldsInConstructor = true;
+        }
+      }
+      finally
+      {
+        if (!resetFieldsInConstructor)
+        {
+          base.Dispose(true);
+        }
+      }
+    }
+    /// <summary>
+    /// The capacity is taken as the full element count of the dense input, which bounds the number
+    /// of non-zeros.
+    /// </summary>
+    public SparseMatrix3(IArray<int> da) : base(da, SparseStorageFormat.CCS)
+    {
+      bool resetFieldsInConstructor = false;
+      try
+      {
+        int num;
+        if (da.NumDim > 1)
+        {
+          num = da.size0 * da.size1;
+        }
+        else
+        {
+          num = da.Length;
+        }
+        this.colIndx = new IndexBuffer((ulong)((long)(num + 131071) & -131072L));
+        this.rowBegin = new int[checked(this.sizedim0 + 1)];
+        this.InitFromDenseMatrix(da);
+        resetFieldsInConstructor = true;
+      }
+      finally
+      {
+        if (!resetFieldsInConstructor)
+        {
+          base.Dispose(true);
+        }
+      }
+    }
+    /// <summary>
+    /// No cells are inserted, so rowBegin stays all zero. That is a valid empty matrix: every row
+    /// is empty.
+    /// </summary>
+    public SparseMatrix3(int nRows, int nCols, int capacity) : base(nRows, nCols, capacity, SparseStorageFormat.CCS)
+    {
+      bool resetFieldsInConstructor = false;
+      try
+      {
+        this.colIndx = new IndexBuffer((ulong)capacity);
+        this.rowBegin = new int[checked(this.sizedim0 + 1)];
+        resetFieldsInConstructor = true;
+      }
+      finally
+      {
+        if (!resetFieldsInConstructor)
+        {
+          base.Dispose(true);
+        }
+      }
+    }
+    private void ReleaseStorage()
+    {
+      IDisposable indices = this.colIndx;
+      if (indices != null)
+      {
+        indices.Dispose();
+      }
+      this.rowBegin = null;
+    }
+    /// <summary>
+    /// The local buffers are released first. The base release runs in the finally block, so it
+    /// happens even if releasing colIndx throws.
+    /// </summary>
+    [HandleProcessCorruptedStateExceptions]
+    protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+    {
+      if (disposing)
+      {
+        try
+        {
+          this.ReleaseStorage();
+        }
+        finally
+        {
+          base.Dispose(true);
+        }
+      }
+      else
+      {
+        base.Dispose(false);
+      }
+    }
+    protected virtual IArray<int> NewDenseArray(int size0, int size1)
+    {
+      return new DenseArray2(size0, size1);
+    }
+    /// <summary>
+    /// Only non-zero entries are stored. A one-dimensional input is stored as a single column, with
+    /// entry j in row j.
+    /// </summary>
+    private void InitFromDenseMatrix(IArray<int> da)
+    {
+      if (!this.SameSize(da))
+      {
+        throw new ArgumentException(ArrayExceptStrings.invalidSize);
+      }
+      int num = 0;
+      using (SparseMatrix3.SortedInsertor sortedInsertor = new SparseMatrix3.SortedInsertor(this))
+      {
+        int num3;
+        int index;
+        if (da.NumDim > 1)
+        {
+          int i = 0;
+          while (i < da.size0)
+          {
+            int num2 = 0;
+            while (num2 < da.size1)
+            {
+              index = da[i, num2];
+              if (index != num)
+              {
+                sortedInsertor.Insert(i, num2, index);
+              }
+              num2++;
+            }
+            i++;
+          }
+        }
+        else
+        {
+          int j = 0;
+          while (j < da.size0)
+          {
+            num3 = da[j];
+            if (num3 != num)
+            {
+              sortedInsertor.Insert(j, 0, num3);
+            }
+            j++;
+          }
+        }
+      }
+    }
+    /// <summary>
+    /// The input must be ordered by row, then by column. TestAndInsert throws on any step
+    /// backwards. A triple that repeats the previous (row, col) is merged into the last stored
+    /// value instead of being inserted. With sumDuplicates the values are added; otherwise the last
+    /// one wins. Only adjacent repeats are detected.
+    /// </summary>
+    private void InitFromSortedList(IList index0List, IList index1List, IList valList, [MarshalAs(UnmanagedType.U1)] bool sumDuplicates)
+    {
+      int count = index0List.Count;
+      int count2 = index1List.Count;
+      int count3 = valList.Count;
+      if (count != count2 || count != count3)
+      {
+        throw new ArgumentException(ArrayExceptStrings.inputObjMismatch);
+      }
+      using (SparseMatrix3.SortedInsertor sortedInsertor = new SparseMatrix3.SortedInsertor(this))
+      {
+        // -1 never matches a real index, so the first triple is always inserted.
+        int num = -1;
+        int num2 = -1;
+        int num3;
+        if (sumDuplicates)
+        {
+          int i = 0;
+          while (i < count)
+          {
+            num3 = (int)valList[i];
+            if (num == (int)index0List[i] && num2 == (int)index1List[i])
+            {
+              int num4 = Int32Ops.ConvertVal(this.val[this.val.Count - 1]);
+              this.val[this.val.Count - 1] = num4 + num3;
+            }
+            else
+            {
+              num = (int)index0List[i];
+              num2 = (int)index1List[i];
+              sortedInsertor.TestAndInsert(num, num2, num3);
+            }
+            i++;
+          }
+        }
+        else
+        {
+          int j = 0;
+          while (j < count)
+          {
+            num3 = (int)valList[j];
+            if (num == (int)index0List[j] && num2 == (int)index1List[j])
+            {
+              this.val[this.val.Count - 1] = num3;
+            }
+            else
+            {
+              num = (int)index0List[j];
+              num2 = (int)index1List[j];
+              sortedInsertor.TestAndInsert(num, num2, num3);
+            }
+            j++;
+          }
+        }
+      }
+    }
+    /// <summary>
+    /// One-index counterpart. Adjacent repeats of the same index are merged in the same way, and
+    /// the indices must be non-decreasing.
+    /// </summary>
+    private void InitFromSortedList(IList index0List, IList valList, [MarshalAs(UnmanagedType.U1)] bool sumDuplicates)
+    {
+      int count = index0List.Count;
+      int count2 = valList.Count;
+      if (count != count2)
+      {
+        throw new ArgumentException(ArrayExceptStrings.inputObjMismatch);
+      }
+      using (SparseMatrix3.SortedInsertor sortedInsertor = new SparseMatrix3.SortedInsertor(this))
+      {
+        int num = -1;
+        int num2;
+        if (sumDuplicates)
+        {
+          int i = 0;
+          while (i < count)
+          {
+            num2 = (int)valList[i];
+            if (num == (int)index0List[i])
+            {
+              int num3 = Int32Ops.ConvertVal(this.val[this.val.Count - 1]);
+              this.val[this.val.Count - 1] = num3 + num2;
+            }
+            else
+            {
+              num = (int)index0List[i];
+              sortedInsertor.TestAndInsert(num, num2);
+            }
+            i++;
+          }
+        }
+        else
+        {
+          int j = 0;
+          while (j < count)
+          {
+            num2 = (int)valList[j];
+            if (num == (int)index0List[j])
+            {
+              this.val[this.val.Count - 1] = num2;
+            }
+            else
+            {
+              num = (int)index0List[j];
+              sortedInsertor.TestAndInsert(num, num2);
+            }
+            j++;
+          }
+        }
+      }
+    }
+    /// <summary>
+    /// Three strategies are used. If rows * cols does not overflow int, each (row, col) is packed
+    /// into the single key cols * row + col in colIndx, processed together with the values, and
+    /// then decoded back into rows and columns. Otherwise the row indices are kept in a separate
+    /// buffer. Example of the packed key: with 10 columns, (3,4) becomes 34, and 34 / 10 = 3, 34 %
+    /// 10 = 4.
+    /// </summary>
+    private void InitFromUnsortedList(IList index0List, IList index1List, IList valList, [MarshalAs(UnmanagedType.U1)] bool sumDuplicates)
+    {
+      int count = index0List.Count;
+      int count2 = index1List.Count;
+      int count3 = valList.Count;
+      if (count != count2 || count != count3)
+      {
+        throw new ArgumentException(ArrayExceptStrings.inputObjMismatch);
+      }
+      int sizedim = this.sizedim1;
+      int sizedim2 = this.sizedim0;
+      // This overflow test multiplies unchecked and divides back. If the product wrapped, the
+      // quotient no longer equals the row count, and the packed key could not be stored in an int.
+      if (unchecked(sizedim2 * sizedim) / sizedim == sizedim2)
+      {
+        if (sumDuplicates)
+        {
+          for (int i = 0; i < count; i++)
+          {
+            int row = (int)index0List[i];
+            int col = (int)index1List[i];
+            // The product is formed in long so the multiplication itself cannot wrap before the
+            // narrowing cast.
+            this.colIndx.Add((int)((long)this.sizedim1 * row + col));
+            this.val.Add((int)valList[i]);
+          }
+          Module1.aly(this.colIndx, this.val, 0, this.CountCells - 1);
+          SparseArrayBase.bra(this.colIndx, this.val);
+        }
+        else
+        {
+          // When duplicates are not summed, the original input position of each entry travels with
+          // it, so the entries can be told apart by their input order.
+          IndexBuffer positions = new IndexBuffer((ulong)count);
+          for (int i = 0; i < count; i++)
+          {
+            int row = (int)index0List[i];
+            int col = (int)index1List[i];
+            positions.Add(i);
+            this.colIndx.Add((int)((long)this.sizedim1 * row + col));
+            this.val.Add((int)valList[i]);
+          }
+          Module1.aly(this.colIndx, positions, this.val, 0, this.CountCells - 1);
+          SparseArrayBase.brb(this.colIndx, this.val, positions);
+        }
+        // The count is re-read because merging duplicates can leave fewer cells than there were
+        // inputs.
+        count = this.CountCells;
+        int lastRow = 0;
+        // Walks the keys in buffer order. It records where each new row starts and overwrites each
+        // key with its column index only. Rows that are skipped (rows without cells) get the same
+        // start as the next non-empty row.
+        for (int k = 0; k < count; k++)
+        {
+          long hash = this.colIndx[k];
+          long width = this.sizedim1;
+          int row = (int)(hash / width);
+          int col = (int)(hash % width);
+          if (row > lastRow)
+          {
+            for (int r = lastRow + 1; r <= row; r++)
+            {
+              this.rowBegin[r] = k;
+            }
+            lastRow = row;
+          }
+          this.colIndx[k] = col;
+        }
+        // The rows after the last occupied one, and the sentinel rowBegin[sizedim0], all point at
+        // the end of the buffers.
+        for (int r = lastRow + 1; r <= this.sizedim0; r++)
+        {
+          this.rowBegin[r] = count;
+        }
+        return;
+      }
+      // The overflow path keeps separate row and column buffers.
+      IndexBuffer rowIndices = new IndexBuffer((ulong)((long)(count + 131071) & -131072L));
+      if (sumDuplicates)
+      {
+        for (int n = 0; n < count; n++)
+        {
+          rowIndices.Add((int)index0List[n]);
+          this.colIndx.Add((int)index1List[n]);
+          this.val.Add((int)valList[n]);
+        }
+        Module1.aly(rowIndices, this.colIndx, this.val, 0, this.CountCells - 1);
+        int currentRow = 0;
+        int segmentStart = 0;
+        // After the pass over the whole range, each run of equal row indices is passed again to
+        // Module1.aly over just that run. The tail run after the loop is handled separately,
+        // because the loop only closes a run when a larger row index appears.
+        for (int f = 0; f < count; f++)
+        {
+          if (rowIndices[f] > currentRow)
+          {
+            if (f > segmentStart + 1)
+            {
+              Module1.aly(this.colIndx, this.val, segmentStart, f - 1);
+            }
+            segmentStart = f;
+            currentRow = rowIndices[f];
+          }
+        }
+        if (count > segmentStart + 1)
+        {
+          Module1.aly(this.colIndx, this.val, segmentStart, count - 1);
+        }
+        SparseArrayBase.bra(rowIndices, this.colIndx, this.val);
+        count = this.CountCells;
+        int lastRow = 0;
+        for (int d = 0; d < count; d++)
+        {
+          if (rowIndices[d] > lastRow)
+          {
+            for (int r = lastRow + 1; r <= rowIndices[d]; r++)
+            {
+              this.rowBegin[r] = d;
+            }
+            lastRow = rowIndices[d];
+          }
+        }
+        for (int r = lastRow + 1; r <= this.sizedim0; r++)
+        {
+          this.rowBegin[r] = count;
+        }
+        return;
+      }
+      // Without summing, colIndx temporarily holds the row indices and rowIndices holds the input
+      // positions. The real column indices and values are gathered by those positions once
+      // rowBegin is built.
+      for (int q = 0; q < count; q++)
+      {
+        rowIndices.Add(q);
+        this.colIndx.Add((int)index0List[q]);
+      }
+      Module1.aly(this.colIndx, rowIndices, 0, count - 1);
+      int previousRow = 0;
+      for (int c = 0; c < count; c++)
+      {
+        if (this.colIndx[c] > previousRow)
+        {
+          for (int p = previousRow + 1; p <= this.colIndx[c]; p++)
+          {
+            this.rowBegin[p] = c;
+          }
+          previousRow = this.colIndx[c];
+        }
+      }
+      for (int o = previousRow + 1; o <= this.sizedim0; o++)
+      {
+        this.rowBegin[o] = count;
+      }
+      // colIndx is overwritten here with the real column index of each entry, taken from its
+      // original input position. Values are appended in the same order.
+      for (int m = 0; m < count; m++)
+      {
+        int source = rowIndices[m];
+        this.colIndx[m] = (int)index1List[source];
+        this.val.Add((int)valList[source]);
+      }
+      // Each row segment with more than one cell is passed to Module1.aly separately, with its
+      // input positions kept alongside.
+      for (int y = 0; y < this.sizedim0; y++)
+      {
+        int start = this.rowBegin[y];
+        int end = this.rowBegin[y + 1];
+        if (end - start > 1)
+        {
+          Module1.aly(this.colIndx, rowIndices, this.val, start, end - start - 1);
+        }
+      }
+      SparseArrayBase.brb(this.sizedim0, this.rowBegin, this.colIndx, this.val, rowIndices);
+    }
+    /// <summary>
+    /// Handles the one-index form, which fills a single row: rowBegin has only entries 0 and 1 set.
+    /// If fewer inputs arrive than there are 32-bit words in a bitmap of the columns, the buffers
+    /// are filled from the whole list. Otherwise a bitmap records which indices have been seen, so
+    /// that repeats can be set aside.
+    /// </summary>
+    private void InitFromUnsortedList(IList index0List, IList valList, [MarshalAs(UnmanagedType.U1)] bool sumDuplicates)
+    {
+      int count = index0List.Count;
+      int count2 = valList.Count;
+      if (count != count2)
+      {
+        throw new ArgumentException(ArrayExceptStrings.inputObjMismatch);
+      }
+      // num is 5, so index >> 5 selects a 32-bit word and the low 5 bits select a bit. Example:
+      // index 70 is word 2, bit 6.
+      int num = (int)Math.Log(32.0, 2.0);
+      if (this.sizedim1 >> num > count)
+      {
+        if (sumDuplicates)
+        {
+          for (int i = 0; i < count; i++)
+          {
+            this.colIndx.Add((int)index0List[i]);
+            this.val.Add((int)valList[i]);
+          }
+          Module1.aly(this.colIndx, this.val, 0, this.CountCells - 1);
+          SparseArrayBase.bra(this.colIndx, this.val);
+          this.rowBegin[0] = 0;
+          this.rowBegin[1] = this.CountCells;
+          return;
+        }
+        IndexBuffer positions = new IndexBuffer((ulong)count);
+        for (int j = 0; j < count; j++)
+        {
+          positions[j] = j;
+          this.colIndx.Add((int)index0List[j]);
+          this.val.Add((int)valList[j]);
+        }
+        Module1.aly(this.colIndx, positions, this.val, 0, this.CountCells - 1);
+        SparseArrayBase.brb(this.colIndx, this.val, positions);
+        this.rowBegin[0] = 0;
+        this.rowBegin[1] = this.CountCells;
+        return;
+      }
+      else
+      {
+        // duplicates collects the input positions of repeated indices. Only the first occurrence
+        // of each index is stored in the buffers.
+        IndexBuffer duplicates = new IndexBuffer((ulong)Math.Min(1024, count));
+        int[] array = new int[(this.sizedim1 >> num) + 1];
+        this.rowBegin[0] = 0;
+        for (int k = 0; k < count; k++)
+        {
+          int num2 = (int)index0List[k] >> num;
+          int num3 = (int)index0List[k] - (num2 << num);
+          int num4 = 1 << num3;
+          if ((array[num2] & num4) != 0)
+          {
+            duplicates.Add(k);
+          }
+          else
+          {
+            this.colIndx.Add((int)index0List[k]);
+            this.val.Add((int)valList[k]);
+            array[num2] |= num4;
+          }
+        }
+        // This is the only row of the one-index form, so its end is the number of distinct cells.
+        this.rowBegin[1] = this.CountCells;
+        Module1.aly(this.colIndx, this.val, 0, this.CountCells - 1);
+        int num5 = this.CountCells;
+        // Each repeat is found by binary search among the distinct cells. With summing, its value
+        // is added to the stored one. Otherwise, the later input overwrites the earlier one, and
+        // the last occurrence wins.
+        if (sumDuplicates)
+        {
+          for (int l = 0; l < duplicates.Count; l++)
+          {
+            int num6 = duplicates[l];
+            int index = this.colIndx.BinarySearch(0, num5, (int)index0List[num6], null);
+            int num7 = Int32Ops.ConvertVal(valList[num6]);
+            int num8 = this.val[index];
+            this.val[index] = num8 + num7;
+          }
+          return;
+        }
+        for (int m = 0; m < duplicates.Count; m++)
+        {
+          int num9 = duplicates[m];
+          int index2 = this.colIndx.BinarySearch(0, num5, (int)index0List[num9], null);
+          this.val[index2] = (int)valList[num9];
+        }
+      }
+    }
+    /// <summary>
+    /// If the existing capacity is at most the new count, the buffers are cleared and reused.
+    /// Otherwise new ones are allocated at the rounded-up size. rowBegin is zeroed before
+    /// rebuilding. Anything other than ByRow goes through the unsorted path.
+    /// </summary>
+    public virtual void ImportFromList(IList index0List, IList index1List, IList valList, SortOrder inputOrder)
+    {
+      int num = valList.Count;
+      IndexBuffer indices = this.colIndx;
+      if (indices.Capacity <= num)
+      {
+        indices.Clear();
+        this.val.Clear();
+      }
+      else
+      {
+        num = (num + 131071 & -131072);
+        ulong item = (ulong)num;
+        this.colIndx = new IndexBuffer(item);
+        this.val = new IndexBuffer(item);
+      }
+      System.Array.Clear(this.rowBegin, 0, this.sizedim0 + 1);
+      if (inputOrder == SortOrder.ByRow)
+      {
+        this.InitFromSortedList(index0List, index1List, valList, typeof(int) != typeof(object));
+        return;
+      }
+      this.InitFromUnsortedList(index0List, index1List, valList, typeof(int) != typeof(object));
+    }
+    public virtual void ImportFromList(IList index0List, IList valList, [MarshalAs(UnmanagedType.U1)] bool sortedInput)
+    {
+      int num = valList.Count;
+      IndexBuffer indices = this.colIndx;
+      if (indices.Capacity <= num)
+      {
+        indices.Clear();
+        this.val.Clear();
+      }
+      else
+      {
+        num = (num + 131071 & -131072);
+        ulong item = (ulong)num;
+        this.colIndx = new IndexBuffer(item);
+        this.val = new IndexBuffer(item);
+      }
+      System.Array.Clear(this.rowBegin, 0, this.sizedim0 + 1);
+      if (sortedInput)
+      {
+        this.InitFromSortedList(index0List, valList, typeof(int) != typeof(object));
+        return;
+      }
+      this.InitFromUnsortedList(index0List, valList, typeof(int) != typeof(object));
+    }
+    [Obsolete("ExportToList is going away, use ExportToLists instead", true)]
+    public virtual void ExportToList(out IList index0List, out IList index1List, out IList valList, SortOrder outputOrder)
+    {
+      // Same algorithm as ExportToLists, but into ArrayList. The lists are padded with nulls first
+      // so that slots can be assigned by position.
+      if (outputOrder == SortOrder.ByColumn)
+      {
+        int countCells = this.CountCells;
+        index0List = new ArrayList(countCells);
+        index1List = new ArrayList(countCells);
+        valList = new ArrayList(countCells);
+        int[] array = new int[this.sizedim1];
+        for (int i = 0; i < countCells; i++)
+        {
+          index0List.Add(null);
+          index1List.Add(null);
+          valList.Add(null);
+          array[this.colIndx[i]]++;
+        }
+        int num = array[0];
+        array[0] = 0;
+        for (int j = 1; j < this.sizedim1; j++)
+        {
+          int num2 = array[j - 1] + num;
+          num = array[j];
+          array[j] = num2;
+        }
+        for (int k = 0; k < this.sizedim0; k++)
+        {
+          for (int num3 = this.rowBegin[k]; num3 < this.rowBegin[k + 1]; num3++)
+          {
+            int position = array[this.colIndx[num3]]++;
+            index0List[position] = k;
+            index1List[position] = this.colIndx[num3];
+            valList[position] = this.val[num3];
+          }
+        }
+        return;
+      }
+      int countCells2 = this.CountCells;
+      index1List = new ArrayList(this.colIndx);
+      valList = new ArrayList(this.val);
+      index0List = new ArrayList(countCells2);
+      int l = 0;
+      while (l < this.sizedim0 && index0List.Count < countCells2)
+      {
+        for (int num6 = this.rowBegin[l]; num6 < this.rowBegin[l + 1]; num6++)
+        {
+          index0List.Add(l);
+        }
+        l++;
+      }
+    }
+    [Obsolete("ExportToList is going away, use ExportToLists instead", true)]
+    public virtual void ExportToList(out IList index0List, out IList valList)
+    {
+      if (this.sizedim1 == 1)
+      {
+        index0List = new ArrayList(this.rowBegin);
+      }
+      else
+      {
+        index0List = new ArrayList(this.colIndx);
+      }
+      valList = new ArrayList(this.val);
+    }
+    /// <summary>
+    /// In ByColumn order, the triples come out grouped by column through the same counting sort
+    /// that TransposeDeep uses. Within a column they stay in ascending row order. Any other order
+    /// returns the stored row-major sequence.
+    /// </summary>
+    public virtual void ExportToLists(out List<int> index0List, out List<int> index1List, out List<int> valList, SortOrder outputOrder)
+    {
+      if (outputOrder == SortOrder.ByColumn)
+      {
+        int countCells = this.CountCells;
+        index0List = new List<int>(countCells);
+        index1List = new List<int>(countCells);
+        valList = new List<int>(countCells);
+        int[] array = new int[this.sizedim1];
+        for (int i = 0; i < countCells; i++)
+        {
+          index0List.Add(-1);
+          index1List.Add(-1);
+          valList.Add(0);
+          array[this.colIndx[i]]++;
+        }
+        // This is an exclusive prefix sum done in place. num holds the count of the previous
+        // column before it is overwritten. Example: counts [2,0,3] become starts [0,2,2].
+        int num = array[0];
+        array[0] = 0;
+        for (int j = 1; j < this.sizedim1; j++)
+        {
+          int num2 = array[j - 1] + num;
+          num = array[j];
+          array[j] = num2;
+        }
+        for (int k = 0; k < this.sizedim0; k++)
+        {
+          for (int num3 = this.rowBegin[k]; num3 < this.rowBegin[k + 1]; num3++)
+          {
+            int position = array[this.colIndx[num3]]++;
+            index0List[position] = k;
+            index1List[position] = this.colIndx[num3];
+            valList[position] = this.val[num3];
+          }
+        }
+        return;
+      }
+      int countCells2 = this.CountCells;
+      index1List = new List<int>(this.colIndx);
+      index0List = new List<int>(countCells2);
+      valList = new List<int>(this.val);
+      int l = 0;
+      // The row loop stops early once every cell has a row index. This skips the trailing empty
+      // rows.
+      while (l < this.sizedim0 && index0List.Count < countCells2)
+      {
+        for (int num6 = this.rowBegin[l]; num6 < this.rowBegin[l + 1]; num6++)
+        {
+          index0List.Add(l);
+        }
+        l++;
+      }
+    }
+    public virtual void ExportToLists(out List<int> index0List, out List<int> valList)
+    {
+      // For a single-column matrix, the rowBegin array is returned as the index list rather than
+      // the column indices, which are all 0 there.
+      if (this.sizedim1 == 1)
+      {
+        index0List = new List<int>(this.rowBegin);
+      }
+      else
+      {
+        index0List = new List<int>(this.colIndx);
+      }
+      valList = new List<int>(this.val);
+    }
+    /// <summary>
+    /// Reads a MatrixMarket coordinate file (with or without its banner line) or a plain
+    /// triple-per-line file. Entries are collected as (row, col, value) and then rebuilt into
+    /// rowBegin. For symmetric and skew-symmetric banners, every off-diagonal entry is also stored
+    /// mirrored, with its value negated for skew. This is why the buffers are sized at 2 * nnz.
+    /// </summary>
+    public virtual void ImportFromFile(string fileName, SparseFileFormat sff, [MarshalAs(UnmanagedType.U1)] bool zeroIndexing)
+    {
+      using (StreamReader streamReader = new StreamReader(new FileStream(fileName, FileMode.Open, FileAccess.Read), true))
+      {
+        bool isPattern = false;
+        bool isSymmetric = false;
+        bool isSkewSymmetric = false;
+        int value = 1;
+        string text = null;
+        char[] separator = new char[]
+        {
+          ' ',
+          ','
+        };
+        string[] array = null;
+        int sizedim = 0;
+        int sizedim2 = 0;
+        int nnz = 0;
+        IndexBuffer rowIndices;
+        switch (sff)
+        {
+          case SparseFileFormat.MatrixMarket:
+          case SparseFileFormat.MatrixMarketNoHeader:
+            if (sff == SparseFileFormat.MatrixMarket)
+            {
+              text = streamReader.ReadLine();
+              if (text == null)
+              {
+                throw new FormatException("Error reading matrix data file");
+              }
+              array = text.Split(separator, 6, StringSplitOptions.RemoveEmptyEntries);
+              // Complex and hermitian data are rejected, since values are stored as int.
+              if (array[0] != "%%MatrixMarket" || array[1].ToLower() != "matrix" || array[2].ToLower() != "coordinate" || array[3].ToLower() == "complex" || array[4].ToLower() == "hermitian")
+              {
+                throw new FormatException("Error reading matrix data file");
+              }
+              if (array[3].ToLower() == "pattern")
+              {
+                isPattern = true;
+              }
+              if (array[4].ToLower() == "symmetric")
+              {
+                isSymmetric = true;
+              }
+              else if (array[4].ToLower() == "skew-symmetric")
+              {
+                isSkewSymmetric = true;
+              }
+            }
+            // Comment lines starting with '%' are skipped until the size line "rows cols nnz" is
+            // reached.
+            do
+            {
+              text = streamReader.ReadLine();
+              if (text == null)
+              {
+                throw new FormatException("Error reading matrix data file");
+              }
+            }
+            while (text[0] == '%');
+            array = text.Split(separator, 4, StringSplitOptions.RemoveEmptyEntries);
+            sizedim = int.Parse(array[0]);
+            sizedim2 = int.Parse(array[1]);
+            nnz = int.Parse(array[2]);
+            if (sizedim <= 0 || sizedim2 <= 0 || nnz <= 0)
+            {
+              throw new InvalidDataException();
+            }
+            if (!isSymmetric && !isSkewSymmetric)
+            {
+              if (this.val == null || nnz > this.val.Capacity)
+              {
+                ulong capacity = (ulong)nnz;
+                this.val = new IndexBuffer(capacity);
+                this.colIndx = new IndexBuffer(capacity);
+              }
+            }
+            else
+            {
+              if (this.val == null || nnz * 2 > this.val.Capacity)
+              {
+                ulong capacity2 = (ulong)(nnz * 2);
+                this.val = new IndexBuffer(capacity2);
+                this.colIndx = new IndexBuffer(capacity2);
+              }
+            }
+            if (sizedim != this.sizedim0)
+            {
+              this.rowBegin = new int[sizedim + 1];
+            }
+            this.sizedim0 = sizedim;
+            this.sizedim1 = sizedim2;
+            if (!isSymmetric && !isSkewSymmetric)
+            {
+              rowIndices = new IndexBuffer((ulong)nnz);
+            }
+            else
+            {
+              rowIndices = new IndexBuffer((ulong)(nnz * 2));
+            }
+            for (int n = 0; n < nnz; n++)
+            {
+              text = streamReader.ReadLine();
+              if (text == null)
+              {
+                if (n == 0)
+                {
+                  continue;
+                }
+                throw new InvalidDataException();
+              }
+              // The first data line decides the layout. Two fields mean pattern data with an
+              // implicit value of 1. Otherwise the third field is parsed as a double and truncated
+              // to int.
+              if (n == 0)
+              {
+                array = text.Split(separator, 4, StringSplitOptions.RemoveEmptyEntries);
+                if (array.Length == 2)
+                {
+                  isPattern = true;
+                }
+                else
+                {
+                  value = (int)double.Parse(array[2]);
+                }
+              }
+              else if (isPattern)
+              {
+                array = text.Split(separator, 3, StringSplitOptions.RemoveEmptyEntries);
+              }
+              else
+              {
+                array = text.Split(separator, 4, StringSplitOptions.RemoveEmptyEntries);
+                value = (int)double.Parse(array[2]);
+              }
+              int row = int.Parse(array[0]);
+              int col = int.Parse(array[1]);
+              // With one-based indexing (the MatrixMarket convention), indices are shifted down by
+              // one after the range check. Example: "1 1" becomes cell (0,0).
+              if (zeroIndexing)
+              {
+                if (row < 0 || col < 0 || row >= sizedim || col >= sizedim2)
+                {
+                  throw new ArgumentOutOfRangeException(ArrayExceptStrings.invalidIndex);
+                }
+              }
+              else
+              {
+                if (row <= 0 || col <= 0 || row > sizedim || col > sizedim2)
+                {
+                  throw new ArgumentOutOfRangeException(ArrayExceptStrings.invalidIndex);
+                }
+                row--;
+                col--;
+              }
+              rowIndices.Add(row);
+              this.colIndx.Add(col);
+              this.val.Add(value);
+              if (row != col)
+              {
+                if (isSymmetric)
+                {
+                  rowIndices.Add(col);
+                  this.colIndx.Add(row);
+                  this.val.Add(value);
+                }
+                else if (isSkewSymmetric)
+                {
+                  rowIndices.Add(col);
+                  this.colIndx.Add(row);
+                  this.val.Add(-value);
+                }
+              }
+            }
+            if (sizedim != this.sizedim0)
+            {
+              this.sizedim0 = sizedim;
+              this.rowBegin = new int[sizedim + 1];
+            }
+            this.sizedim1 = sizedim2;
+            break;
+          case SparseFileFormat.SsmlHb:
+          {
+            // This format has no size header. The file is read once to count lines for capacity,
+            // then rewound. DiscardBufferedData must come before the seek, or the reader would
+            // keep returning buffered text from the end. The dimensions grow to the largest row
+            // and column seen.
+            int lineCount = 0;
+            while (streamReader.ReadLine() != null)
+            {
+              lineCount++;
+            }
+            streamReader.DiscardBufferedData();
+            streamReader.BaseStream.Seek(0L, SeekOrigin.Begin);
+            if (this.val == null || lineCount > this.val.Capacity)
+            {
+              ulong capacity = (ulong)lineCount;
+              this.colIndx = new IndexBuffer(capacity);
+              this.val = new IndexBuffer(capacity);
+            }
+            rowIndices = new IndexBuffer((ulong)lineCount);
+            bool firstLine = true;
+            while ((text = streamReader.ReadLine()) != null)
+            {
+              if (firstLine)
+              {
+                array = text.Split(separator, 4, StringSplitOptions.RemoveEmptyEntries);
+                if (array.Length == 2)
+                {
+                  isPattern = true;
+                }
+                else
+                {
+                  value = (int)double.Parse(array[2]);
+                }
+              }
+              else if (isPattern)
+              {
+                array = text.Split(separator, 3, StringSplitOptions.RemoveEmptyEntries);
+              }
+              else
+              {
+                array = text.Split(separator, 4, StringSplitOptions.RemoveEmptyEntries);
+                value = (int)double.Parse(array[2]);
+              }
+              int row = int.Parse(array[0]);
+              int col = int.Parse(array[1]);
+              if (zeroIndexing)
+              {
+                if (row < 0 || col < 0)
+                {
+                  throw new ArgumentOutOfRangeException(ArrayExceptStrings.invalidIndex);
+                }
+              }
+              else
+              {
+                if (row <= 0 || col <= 0)
+                {
+                  throw new ArgumentOutOfRangeException(ArrayExceptStrings.invalidIndex);
+                }
+                row--;
+                col--;
+              }
+              rowIndices.Add(row);
+              this.colIndx.Add(col);
+              if (sizedim < row + 1)
+              {
+                sizedim = row + 1;
+              }
+              if (sizedim2 < col + 1)
+              {
+                sizedim2 = col + 1;
+              }
+              this.val.Add(value);
+              firstLine = false;
+            }
+            if (sizedim != this.sizedim0)
+            {
+              this.sizedim0 = sizedim;
+              this.rowBegin = new int[sizedim + 1];
+            }
+            this.sizedim1 = sizedim2;
+            break;
+          }
+          case SparseFileFormat.CustomSerialization:
+            throw new NotImplementedException(ArrayExceptStrings.notImplementedType);
+          default:
+            return;
+        }
+        // This rebuild is shared by both formats. Runs of equal row index are passed to
+        // Module1.aly individually, then rowBegin is filled by the same gap-filling walk as the
+        // list import.
+        int currentRow = 0;
+        int segmentStart = 0;
+        int count = this.val.Count;
+        Module1.aly(rowIndices, this.colIndx, this.val, 0, count - 1);
+        for (int q = 0; q < count; q++)
+        {
+          if (rowIndices[q] > currentRow)
+          {
+            if (q > segmentStart + 1)
+            {
+              Module1.aly(this.colIndx, this.val, segmentStart, q - 1);
+            }
+            segmentStart = q;
+            currentRow = rowIndices[q];
+          }
+        }
+        if (count > segmentStart + 1)
+        {
+          Module1.aly(this.colIndx, this.val, segmentStart, count - 1);
+        }
+        SparseArrayBase.bra(rowIndices, this.colIndx, this.val);
+        count = this.CountCells;
+        currentRow = 0;
+        for (int t = 0; t < count; t++)
+        {
+          if (rowIndices[t] > currentRow)
+          {
+            for (int r = currentRow + 1; r <= rowIndices[t]; r++)
+            {
+              this.rowBegin[r] = t;
+            }
+            currentRow = rowIndices[t];
+          }
+        }
+        for (int r = currentRow + 1; r <= this.sizedim0; r++)
+        {
+          this.rowBegin[r] = count;
+        }
+      }
+    }
+    /// <summary>
+    /// With truncation on, at most num columns are printed from each end, with a "...k cols..."
+    /// marker between them. The marker count is size1 - 2 * num. The tail starts at max(num, size1
+    /// - num), so columns are never printed twice when the row is short.
+    /// </summary>
+    private void BuildRowString(StringBuilder sb, int row)
+    {
+      int num = ArrayInternalSettings.GetMaxOutputLength();
+      if (!ArrayInternalSettings.GetTruncateMatrixOutput())
+      {
+        num = this.sizedim1;
+      }
+      if (row != 0)
+      {
+        sb.Append(" ");
+      }
+      int i = 0;
+      while (i < Math.Min(num, this.sizedim1))
+      {
+        string str = Int32Ops.FormatVal(this.Get(row, i));
+        sb.Append(str + " ");
+        i++;
+      }
+      int num2 = num * 2;
+      int num3 = this.sizedim1;
+      if (num3 > num2)
+      {
+        sb.Append(string.Format(" ...{0} cols... ", num3 - num2));
+      }
+      int num4 = Math.Max(num, this.sizedim1 - num);
+      while (num4 < this.sizedim1)
+      {
+        string str2 = Int32Ops.FormatVal(this.Get(row, num4));
+        sb.Append(str2 + " ");
+        num4++;
+      }
+      // The trailing space is replaced by ";\n" between rows. The last row only loses the space.
+      if (row != this.sizedim0 - 1)
+      {
+        sb.Remove(sb.Length - 1, 1);
+        sb.Append(";\n");
+        return;
+      }
+      sb.Remove(sb.Length - 1, 1);
+    }
+    /// <summary>
+    /// Rows are truncated the same way as columns in BuildRowString.
+    /// </summary>
+    public override string ToString()
+    {
+      int num = ArrayInternalSettings.GetMaxOutputLength();
+      if (!ArrayInternalSettings.GetTruncateMatrixOutput())
+      {
+        num = this.sizedim0;
+      }
+      StringBuilder stringBuilder = new StringBuilder();
+      stringBuilder.Append("[");
+      int i = 0;
+      while (i < Math.Min(num, this.sizedim0))
+      {
+        this.BuildRowString(stringBuilder, i);
+        i++;
+      }
+      int num2 = num * 2;
+      int num3 = this.sizedim0;
+      if (num3 > num2)
+      {
+        stringBuilder.Append(string.Format(" ...{0} rows...\n", num3 - num2));
+      }
+      int num4 = Math.Max(num, this.sizedim0 - num);
+      while (num4 < this.sizedim0)
+      {
+        this.BuildRowString(stringBuilder, num4);
+        num4++;
+      }
+      stringBuilder.Append("];");
+      return stringBuilder.ToString();
+    }
+    /// <summary>
+    /// Returns the buffer index of (i, j), or a negative value from BinarySearch when the cell is
+    /// absent. This relies on column indices being sorted within each row.
+    /// </summary>
+    internal int FindIndex(int i, int j)
+    {
+      int[] rowBegin = this.rowBegin;
+      int num = rowBegin[i];
+      return this.colIndx.BinarySearch(num, rowBegin[i + 1] - num, j, null);
+    }
+    internal int Get(int idx)
+    {
+      int result;
+      if (this.sizedim0 == 1)
+      {
+        result = this.Get(0, idx);
+      }
+      else
+      {
+        result = this.Get(idx, 0);
+      }
+      return result;
+    }
+    internal int Get(int i, int j)
+    {
+      int[] rowBegin = this.rowBegin;
+      int num = rowBegin[i];
+      int num2 = this.colIndx.BinarySearch(num, rowBegin[i + 1] - num, j, null);
+      int result;
+      if (num2 >= 0)
+      {
+        result = this.val[num2];
+      }
+      else
+      {
+        result = 0;
+      }
+      return result;
+    }
+    internal void Set(int idx, int val)
+    {
+      if (this.sizedim0 == 1)
+      {
+        this.Set(0, idx, val);
+        return;
+      }
+      this.Set(idx, 0, val);
+    }
+    /// <summary>
+    /// Writing to an existing cell overwrites it, even with 0. A missing cell is inserted only when
+    /// the value is non-zero, at the complement of the search result, which keeps the row sorted.
+    /// Every later row start then moves up by one. The cost is linear in the cells and rows after
+    /// i.
+    /// </summary>
+    internal void Set(int i, int j, int value)
+    {
+      int[] array = this.rowBegin;
+      int num = array[i];
+      int num2 = this.colIndx.BinarySearch(num, array[i + 1] - num, j, null);
+      if (num2 >= 0)
+      {
+        this.val[num2] = value;
+        return;
+      }
+      if (value != 0)
+      {
+        int num3 = ~num2;
+        this.val.Insert(num3, value);
+        this.colIndx.Insert(num3, j);
+        for (int num4 = i + 1; num4 <= this.sizedim0; num4++)
+        {
+          array = this.rowBegin;
+          array[num4] = array[num4] + 1;
+        }
+      }
+    }
+    private int GetLocationHash(int i, int j)
+    {
+      return this.sizedim1 * i + j;
+    }
+    private unsafe void DecodeLocationHash(int hash, int* i, int* j)
+    {
+      *i = hash / this.sizedim1;
+      *j = hash % this.sizedim1;
+    }
+    /// <summary>
+    /// The row's slice of the value and column buffers is wrapped directly, starting at its offset,
+    /// instead of being copied cell by cell.
+    /// </summary>
+    public virtual unsafe ISparseArray<int> GetRowSparse(int rowidx)
+    {
+      this.CheckRowIndex(rowidx);
+      int[] array = this.rowBegin;
+      int num = array[rowidx];
+      int num2 = array[rowidx + 1] - num;
+      IndexBuffer pm = this.val;
+      IndexBuffer value = new IndexBuffer(num, pm.pMem, num2);
+      pm = this.colIndx;
+      IndexBuffer cm = new IndexBuffer(num, pm.pMem, num2);
+      return new of(this.sizedim1, (IList)cm, (IList)value, true);
+    }
+    /// <summary>
+    /// Collects column colidx into a size0 x 1 result, one binary search per row. The loop stops at
+    /// the first empty row whose start equals CountCells, since no later row can hold cells.
+    /// </summary>
+    public virtual ISparseArray<int> GetColSparse(int colidx)
+    {
+      this.CheckColIndex(colidx);
+      of result = new of(this.sizedim0, 1);
+      using (SparseMatrix3.SortedInsertor sortedInsertor = new SparseMatrix3.SortedInsertor(result))
+      {
+        for (int i = 0; i < this.sizedim0; i++)
+        {
+          int start = this.rowBegin[i];
+          int length = this.rowBegin[i + 1] - start;
+          if (length > 0)
+          {
+            int num = this.colIndx.BinarySearch(start, length, colidx, null);
+            if (num >= 0)
+            {
+              sortedInsertor.Insert(i, 0, this.val[num]);
+            }
+          }
+          else
+          {
+            if (this.rowBegin[i] == this.CountCells)
+            {
+              break;
+            }
+          }
+        }
+      }
+      return result;
+    }
+    /// <summary>
+    /// Rows are concatenated in the requested order, so repeats and any order are allowed. After
+    /// each row, the result's rowBegin entry is set to the running cell count.
+    /// </summary>
+    public virtual unsafe ISparseArray<int> GetRowsSparse(IList<int> rowsToGet)
+    {
+      if (rowsToGet.Count <= this.sizedim0 && rowsToGet.Count != 0)
+      {
+        of result = new of(rowsToGet.Count, this.sizedim1);
+        result.rowBegin[0] = 0;
+        for (int i = 0; i < rowsToGet.Count; i++)
+        {
+          int num = rowsToGet[i];
+          this.CheckRowIndex(num);
+          int[] rowBegin = this.rowBegin;
+          int num2 = rowBegin[num];
+          int count = rowBegin[num + 1] - num2;
+          IndexBuffer pm = this.colIndx;
+          IndexBuffer cols = new IndexBuffer(num2, pm.pMem, count);
+          result.colIndx.AddRange(cols.pMem, cols.Count);
+          pm = this.val;
+          IndexBuffer values = new IndexBuffer(num2, pm.pMem, count);
+          result.val.AddRange(values.pMem, values.Count);
+          int num3 = i + 1;
+          result.rowBegin[num3] = result.CountCells;
+        }
+        return result;
+      }
+      throw new ArgumentException(ArrayExceptStrings.invalidSize);
+    }
+    /// <summary>
+    /// Output column j takes the values of source column colsToGet[j]. Cells are inserted per row
+    /// in j order, so the insertor needs no sorting. The break only leaves the inner loop, and only
+    /// when the row is empty and at the end of the buffers.
+    /// </summary>
+    public virtual ISparseArray<int> GetColsSparse(IList<int> colsToGet)
+    {
+      if (colsToGet.Count <= this.sizedim1 && colsToGet.Count != 0)
+      {
+        of result = new of(this.sizedim0, colsToGet.Count);
+        using (SparseMatrix3.SortedInsertor sortedInsertor = new SparseMatrix3.SortedInsertor(result))
+        {
+          for (int i = 0; i < this.sizedim0; i++)
+          {
+            for (int j = 0; j < colsToGet.Count; j++)
+            {
+              int num = colsToGet[j];
+              this.CheckColIndex(num);
+              int start = this.rowBegin[i];
+              int length = this.rowBegin[i + 1] - start;
+              if (length > 0)
+              {
+                int num4 = this.colIndx.BinarySearch(start, length, num, null);
+                if (num4 >= 0)
+                {
+                  sortedInsertor.Insert(i, j, this.val[num4]);
+                }
+              }
+              else
+              {
+                if (this.rowBegin[i] == this.CountCells)
+                {
+                  break;
+                }
+              }
+            }
+          }
+        }
+        return result;
+      }
+      throw new ArgumentException(ArrayExceptStrings.invalidSize);
+    }
+    /// <summary>
+    /// Indexes stored cells directly, not matrix positions. Out-of-range positions yield 0 rather
+    /// than throwing.
+    /// </summary>
+    public virtual int GetCellValue(int cellIndex)
+    {
+      int count = this.val.Count;
+      int result;
+      if (cellIndex >= 0 && cellIndex < count)
+      {
+        result = this.val[cellIndex];
+      }
+      else
+      {
+        result = 0;
+      }
+      return result;
+    }
+    public virtual int GetCellIndex(int i, int j)
+    {
+      this.CheckRowIndex(i);
+      this.CheckColIndex(j);
+      int[] rowBegin = this.rowBegin;
+      int num = rowBegin[i];
+      return this.colIndx.BinarySearch(num, rowBegin[i + 1] - num, j, null);
+    }
+    public virtual int RowLength(int row)
+    {
+      this.CheckRowIndex(row);
+      int[] array = this.rowBegin;
+      return array[row + 1] - array[row];
+    }
+    /// <summary>
+    /// Counts the stored cells in the column by scanning every stored cell, so the cost is linear
+    /// in the total cell count.
+    /// </summary>
+    public virtual int ColumnLength(int col)
+    {
+      this.CheckColIndex(col);
+      int num = 0;
+      for (int num2 = 0; num2 < this.colIndx.Count; num2++)
+      {
+        if (this.colIndx[num2] == col)
+        {
+          num++;
+        }
+      }
+      return num;
+    }
+    public virtual void SwapRows(int row1, int row2)
+    {
+      this.CheckRowIndex(row1);
+      this.CheckRowIndex(row2);
+      if (row1 != row2)
+      {
+        // Ordering the rows lets every later step assume row1 lies before row2 in the buffers.
+        if (row1 > row2)
+        {
+          int num = row1;
+          row1 = row2;
+          row2 = num;
+        }
+        int[] rowBegin = this.rowBegin;
+        int num2 = rowBegin[row1];
+        int num3 = rowBegin[row2];
+        int num4 = rowBegin[row1 + 1] - num2;
+        int num5 = rowBegin[row2 + 1] - num3;
+        int num6 = Math.Min(num4, num5);
+        for (int i = num6; i > 0; i--)
+        {
+          int num7 = this.val[num2];
+          this.val[num2] = this.val[num3];
+          this.val[num3] = num7;
+          int num8 = this.colIndx[num2];
+          this.colIndx[num2] = this.colIndx[num3];
+          this.colIndx[num3] = num8;
+          num2++;
+          num3++;
+        }
+        int num9 = Math.Abs(num5 - num4);
+        if (num9 > 0)
+        {
+          int[] array = new int[num9];
+          int[] array2 = new int[num9];
+          // The longer row was the first one. Its tail is cut out and reinserted at num3 - num9,
+          // because removing num9 cells earlier has already pulled row2's position back by that
+          // amount. The shift is then negated, so the rows in between move down.
+          if (num4 > num5)
+          {
+            long length = (long)num9;
+            long num10 = (long)num2;
+            this.val.CopyTo(num10, array, 0, length);
+            this.colIndx.CopyTo(num10, array2, 0, length);
+            this.val.RemoveRange(num2, num9);
+            this.colIndx.RemoveRange(num2, num9);
+            this.val.InsertRange(num3 - num9, array);
+            this.colIndx.InsertRange(num3 - num9, array2);
+            num9 = -num9;
+          }
+          else
+          {
+            // The longer row was the second one. Its tail is cut out and inserted at num2, right
+            // after the swapped prefix that now sits at row1. The rows in between move up by num9.
+            if (num5 > num4)
+            {
+              long length2 = (long)num9;
+              long num11 = (long)num3;
+              this.val.CopyTo(num11, array, 0, length2);
+              this.colIndx.CopyTo(num11, array2, 0, length2);
+              this.val.RemoveRange(num3, num9);
+              this.colIndx.RemoveRange(num3, num9);
+              this.val.InsertRange(num2, array);
+              this.colIndx.InsertRange(num2, array2);
+            }
+          }
+          // After the swap, rowBegin[row1] and rowBegin[row2 + 1] are unchanged, since the total
+          // cell count of the two rows is the same. Only the boundaries in between move.
+          for (int num12 = row1 + 1; num12 <= row2; num12++)
+          {
+            rowBegin = this.rowBegin;
+            rowBegin[num12] = rowBegin[num12] + num9;
+          }
+        }
+      }
+    }
+    /// <summary>
+    /// Compacts out stored cells whose value is zero in a single forward pass. num counts the zeros
+    /// seen so far. Each surviving cell moves back by num, and each row start moves back by the
+    /// zeros found in earlier rows. Example: values [5,0,7 | 0,2] with rowBegin [0,3,5] become
+    /// [5,7,2] with rowBegin [0,2,3].
+    /// </summary>
+    public virtual void RemoveZeros()
+    {
+      int num = 0;
+      int countCells = this.CountCells;
+      for (int i = 0; i < this.sizedim0; i++)
+      {
+        int[] rowBegin = this.rowBegin;
+        // The original row start is read before rowBegin[i] is lowered. The scan must walk the old
+        // positions, and the loop bound rowBegin[i + 1] is still unadjusted at this point.
+        int num2 = rowBegin[i];
+        rowBegin[i] = num2 - num;
+        int num4 = num2;
+        while (num4 < this.rowBegin[i + 1])
+        {
+          if (this.val[num4] != 0)
+          {
+            if (num > 0)
+            {
+              int index = num4 - num;
+              this.val[index] = this.val[num4];
+              this.colIndx[index] = this.colIndx[num4];
+            }
+          }
+          else
+          {
+            num++;
+          }
+          num4++;
+        }
+      }
+      // The end sentinel is not touched by the row loop, so it is lowered here by the total number
+      // of zeros removed.
+      int[] lastRowBegin = this.rowBegin;
+      int num5 = this.sizedim0;
+      lastRowBegin[num5] = lastRowBegin[num5] - num;
+      // Survivors were packed to the front, so the last num cells are stale copies and are dropped
+      // in one range.
+      int num6 = countCells - num;
+      this.val.RemoveRange(num6, num);
+      this.colIndx.RemoveRange(num6, num);
+    }
+    /// <summary>
+    /// Stages a write keyed by cols * i + j in a sorted dictionary. A later write to the same cell
+    /// replaces the earlier staged one. Nothing reaches the matrix until CommitValues is called.
+    /// </summary>
+    public virtual void AccumulateValue(int i, int j, int val)
+    {
+      if (this.accumVals == null)
+      {
+        this.accumVals = new SortedDictionary<int, int>();
+      }
+      this.CheckRowIndex(i);
+      this.CheckColIndex(j);
+      int num = this.sizedim1 * i + j;
+      if (this.accumVals.ContainsKey(num))
+      {
+        this.accumVals[num] = val;
+        return;
+      }
+      this.accumVals.Add(num, val);
+    }
+    public virtual void AccumulateValue(int idx, int val)
+    {
+      if (this.sizedim0 == 1)
+      {
+        this.AccumulateValue(0, idx, val);
+        return;
+      }
+      this.AccumulateValue(idx, 0, val);
+    }
+    /// <summary>
+    /// Merges the staged writes into the matrix. Existing cells are added to the dictionary only
+    /// where no staged value exists, so staged values win. The matrix is then cleared and rebuilt
+    /// from the dictionary. Its keys come out ascending, which equals row-major order, so the
+    /// unchecked insert suffices. Staged zeros are stored as explicit cells.
+    /// </summary>
+    public virtual void CommitValues()
+    {
+      if (this.accumVals != null)
+      {
+        int i = 1;
+        int j = 0;
+        while (j < this.CountCells)
+        {
+          // i is one past the row that owns cell j. It advances past empty rows until rowBegin[i]
+          // exceeds j, so the row is i - 1.
+          if (j >= this.rowBegin[i])
+          {
+            int num = this.sizedim0;
+            while (i <= num)
+            {
+              i++;
+              if (j < this.rowBegin[i])
+              {
+                break;
+              }
+            }
+          }
+          int num2 = this.colIndx[j];
+          int num3 = this.sizedim1 * (i - 1) + num2;
+          if (!this.accumVals.ContainsKey(num3))
+          {
+            this.accumVals.Add(num3, this.val[j]);
+          }
+          j++;
+        }
+        this.colIndx.Clear();
+        this.val.Clear();
+        System.Array.Clear(this.rowBegin, 0, this.sizedim0 + 1);
+        // The capacity is rounded up to a multiple of 131072, as in the constructors.
+        this.colIndx.Capacity = (this.accumVals.Count + 131071 & -131072);
+        this.val.Capacity = (this.accumVals.Count + 131071 & -131072);
+        using (SparseMatrix3.SortedInsertor sortedInsertor = new SparseMatrix3.SortedInsertor(this))
+        {
+          using (SortedDictionary<int, int>.KeyCollection.Enumerator enumerator = this.accumVals.Keys.GetEnumerator())
+          {
+            if (enumerator.MoveNext())
+            {
+              do
+              {
+                int current = enumerator.Current;
+                int num4 = this.sizedim1;
+                int i2 = current / num4;
+                int num5 = current % num4;
+                sortedInsertor.Insert(i2, num5, this.accumVals[current]);
+              }
+              while (enumerator.MoveNext());
+            }
+          }
+          this.accumVals = null;
+        }
+      }
+    }
+    public virtual IArray<int> GetEntries(IEnumerable<IArrayEntry> entries)
+    {
+      List<int> list = new List<int>();
+      foreach (IArrayEntry current in entries)
+      {
+        this.CheckRowIndex(current.Row);
+        this.CheckColIndex(current.Col);
+        list.Add(this.Get(current.Row, current.Col));
+      }
+      return new of((IEnumerable)list);
+    }
+    public virtual void SetEntries(int value, IEnumerable<IArrayEntry> entries)
+    {
+      foreach (IArrayEntry current in entries)
+      {
+        this.CheckRowIndex(current.Row);
+        this.CheckColIndex(current.Col);
+        this.Set(current.Row, current.Col, value);
+      }
+    }
+    public virtual IEnumerable<IArray<int>> Rows
+    {
+      get
+      {
+        return new SparseMatrix3.RowEnumerator(this);
+      }
+    }
+    public virtual IEnumerable<IArray<int>> Cols
+    {
+      get
+      {
+        return new SparseMatrix3.ColEnumerator(this);
+      }
+    }
+    public virtual IEnumerable<ArrayEntry<int>> Elements
+    {
+      get
+      {
+        return new SparseMatrix3.SparseArrayElementEnumerator(this);
+      }
+    }
+    public virtual IEnumerable<ArrayEntry<int>> ColumnElements(int colidx)
+    {
+      this.CheckColIndex(colidx);
+      return new SparseMatrix3.SparseArrayColumnEnumerator(colidx, this);
+    }
+    public virtual IEnumerable<ArrayEntry<int>> RowElements(int rowidx)
+    {
+      this.CheckRowIndex(rowidx);
+      return new SparseMatrix3.SparseArrayRowEnumerator(rowidx, this);
+    }
+    public virtual IEnumerable<IArray<int>> AlongDim(int dim)
+    {
+      throw new NotImplementedException();
+    }
+    public virtual IEnumerator<int> GetEnumerator()
+    {
+      return new SparseMatrix3.SparseArrayEnumerator(this);
+    }
+    public virtual IEnumerator GetEnumeratorObj()
+    {
+      return new SparseMatrix3.SparseArrayEnumerator(this);
+    }
+    IEnumerator IEnumerable.GetEnumerator()
+    {
+      return this.GetEnumeratorObj();
+    }
+    public virtual object SyncRoot
+    {
+      get
+      {
+        return this;
+      }
+    }
+    public virtual bool IsSynchronized
+    {
+      [return: MarshalAs(UnmanagedType.U1)]
+      get
+      {
+        return false;
+      }
+    }
+    void ICollection.CopyTo(System.Array arr, int startIndex)
+    {
+      throw new NotImplementedException(ArrayExceptStrings.supportedOnly1D);
+    }
+    public virtual int Add(object val)
+    {
+      throw new NotImplementedException(ArrayExceptStrings.notImpl);
+    }
+    public virtual void Clear()
+    {
+      throw new NotImplementedException(ArrayExceptStrings.notImpl);
+    }
+    [return: MarshalAs(UnmanagedType.U1)]
+    bool IList.Contains(object val)
+    {
+      throw new NotImplementedException(ArrayExceptStrings.supportedOnly1D);
+    }
+    object IList.this[int index]
+    {
+      get
+      {
+        throw new NotImplementedException(ArrayExceptStrings.supportedOnly1D);
+      }
+      set
+      {
+        throw new NotImplementedException(ArrayExceptStrings.supportedOnly1D);
+      }
+    }
+    public virtual int IndexOf(object val)
+    {
+      throw new NotImplementedException(ArrayExceptStrings.supportedOnly1D);
+    }
+    public virtual void Insert(int index, object val)
+    {
+      throw new NotImplementedException(ArrayExceptStrings.notImpl);
+    }
+    public virtual void Remove(object val)
+    {
+      throw new NotImplementedException(ArrayExceptStrings.notImpl);
+    }
+    public virtual void RemoveAt(int index)
+    {
+      throw new NotImplementedException(ArrayExceptStrings.notImpl);
+    }
+    /// <summary>
+    /// Reports every position, counting implicit zeros, not the number of stored cells.
+    /// </summary>
+    public virtual int Count
+    {
+      get
+      {
+        return this.size0 * this.size1;
+      }
+    }
+    public virtual bool IsReadOnly
+    {
+      [return: MarshalAs(UnmanagedType.U1)]
+      get
+      {
+        return false;
+      }
+    }
+    public virtual bool IsFixedSize
+    {
+      [return: MarshalAs(UnmanagedType.U1)]
+      get
+      {
+        return true;
+      }
+    }
+    void ICollection<int>.Add(int val)
+    {
+      throw new NotImplementedException(ArrayExceptStrings.notImpl);
+    }
+    void ICollection<int>.Clear()
+    {
+      throw new NotImplementedException(ArrayExceptStrings.notImpl);
+    }
+    [return: MarshalAs(UnmanagedType.U1)]
+    public virtual bool Contains(int val)
+    {
+      throw new NotImplementedException(ArrayExceptStrings.supportedOnly1D);
+    }
+    public virtual void CopyTo(int[] arr, int startIndex)
+    {
+      throw new NotImplementedException(ArrayExceptStrings.supportedOnly1D);
+    }
+    int IList<int>.IndexOf(int val)
+    {
+      throw new NotImplementedException(ArrayExceptStrings.supportedOnly1D);
+    }
+    void IList<int>.Insert(int index, int val)
+    {
+      throw new NotImplementedException(ArrayExceptStrings.notImpl);
+    }
+    [return: MarshalAs(UnmanagedType.U1)]
+    bool ICollection<int>.Remove(int val)
+    {
+      throw new NotImplementedException(ArrayExceptStrings.notImpl);
+    }
+    void IList<int>.RemoveAt(int index)
+    {
+      throw new NotImplementedException(ArrayExceptStrings.notImpl);
+    }
+    public virtual int this[IArrayEntry entry]
+    {
+      get
+      {
+        this.CheckRowIndex(entry.Row);
+        this.CheckColIndex(entry.Col);
+        return this.Get(entry.Row, entry.Col);
+      }
+      set
+      {
+        this.CheckRowIndex(entry.Row);
+        this.CheckColIndex(entry.Col);
+        this.Set(entry.Row, entry.Col, value);
+      }
+    }
+    /// <summary>
+    /// Vectors take a single index. Matrices need exactly two.
+    /// </summary>
+    public virtual int this[IList<int> indices]
+    {
+      get
+      {
+        if (this.sizedim0 == 1 || this.sizedim1 == 1)
+        {
+          if (indices.Count != 1)
+          {
+            throw new ArgumentException(ArrayExceptStrings.indexCountMismatch);
+          }
+          return this[indices[0]];
+        }
+        else
+        {
+          if (indices.Count == 2)
+          {
+            return this[indices[0], indices[1]];
+          }
+          throw new ArgumentException(ArrayExceptStrings.indexCountMismatch);
+        }
+      }
+      set
+      {
+        if (this.sizedim0 == 1 || this.sizedim1 == 1)
+        {
+          if (indices.Count != 1)
+          {
+            throw new ArgumentException(ArrayExceptStrings.indexCountMismatch);
+          }
+          this[indices[0]] = value;
+          return;
+        }
+        if (indices.Count == 2)
+        {
+          this[indices[0], indices[1]] = value;
+          return;
+        }
+        throw new ArgumentException(ArrayExceptStrings.indexCountMismatch);
+      }
+    }
+    /// <summary>
+    /// Linear indexing is allowed only when one dimension is 1. It maps to the row for a column
+    /// vector and to the column for a row vector.
+    /// </summary>
+    public virtual int this[int idx]
+    {
+      get
+      {
+        if (this.sizedim0 != 1 && this.sizedim1 != 1)
+        {
+          throw new NotImplementedException(ArrayExceptStrings.supportedOnly1D);
+        }
+        this.CheckIndex(idx);
+        int result;
+        if (this.sizedim0 == 1)
+        {
+          result = this.Get(0, idx);
+        }
+        else
+        {
+          result = this.Get(idx, 0);
+        }
+        return result;
+      }
+      set
+      {
+        if (this.sizedim0 != 1 && this.sizedim1 != 1)
+        {
+          throw new NotImplementedException(ArrayExceptStrings.supportedOnly1D);
+        }
+        this.CheckIndex(idx);
+        if (this.sizedim0 == 1)
+        {
+          this.Set(0, idx, value);
+          return;
+        }
+        this.Set(idx, 0, value);
+      }
+    }
+    public virtual int this[int idx0, int idx1]
+    {
+      get
+      {
+        this.CheckRowIndex(idx0);
+        this.CheckColIndex(idx1);
+        return this.Get(idx0, idx1);
+      }
+      set
+      {
+        this.CheckRowIndex(idx0);
+        this.CheckColIndex(idx1);
+        this.Set(idx0, idx1, value);
+      }
+    }
+    public virtual IArray<int> GetSliceDeep(IList<ISlice> slices)
+    {
+      if (this.sizedim0 == 1 || this.sizedim1 == 1)
+      {
+        if (slices.Count != 1)
+        {
+          throw new ArgumentException(ArrayExceptStrings.indexCountMismatch);
+        }
+        ISlice slice = slices[0];
+        if (this.sizedim0 == 1)
+        {
+          return this.GetSliceDeep(0, 0, 1, slice.Start(this.size1), slice.Stop(this.size1), slice.Step());
+        }
+        return this.GetSliceDeep(slice.Start(this.size0), slice.Stop(this.size0), slice.Step(), 0, 0, 1);
+      }
+      else
+      {
+        if (slices.Count == this.NumDim)
+        {
+          ISlice slice2 = slices[1];
+          ISlice slice = slices[0];
+          return this.GetSliceDeep(slice.Start(this.size0), slice.Stop(this.size0), slice.Step(), slice2.Start(this.size1), slice2.Stop(this.size1), slice2.Step());
+        }
+        throw new ArgumentException(ArrayExceptStrings.indexCountMismatch);
+      }
+    }
+    /// <summary>
+    /// Negative bounds count from the end: -1 means the last index. Module1.aex is passed the
+    /// resolved bounds. The output length per axis is (last - first) / step + 1. Example: rows 1..9
+    /// with step 2 give 5 rows. For a positive column step, each row is walked forward with a
+    /// cursor merged against the ascending target columns. For a negative step, it is walked
+    /// backward from the row end.
+    /// </summary>
+    public virtual IArray<int> GetSliceDeep(int firstRow, int lastRow, int stepRow, int firstCol, int lastCol, int stepCol)
+    {
+      int sizedim = this.sizedim0;
+      int num = firstRow;
+      if (firstRow < 0)
+      {
+        num = sizedim + firstRow;
+      }
+      int num3 = lastRow;
+      if (lastRow < 0)
+      {
+        num3 = sizedim + lastRow;
+      }
+      int sizedim3 = this.sizedim1;
+      int num4 = firstCol;
+      if (firstCol < 0)
+      {
+        num4 = sizedim3 + firstCol;
+      }
+      int num6 = lastCol;
+      if (lastCol < 0)
+      {
+        num6 = sizedim3 + lastCol;
+      }
+      Module1.aex(num, num3, stepRow, this.sizedim0, num4, num6, stepCol, this.sizedim1);
+      int num7 = (num3 - num) / stepRow + 1;
+      int num8 = (num6 - num4) / stepCol + 1;
+      of result = new of(num7, num8);
+      using (SparseMatrix3.SortedInsertor sortedInsertor = new SparseMatrix3.SortedInsertor(result))
+      {
+        int num9 = num;
+        if (stepCol > 0)
+        {
+          int i = 0;
+          while (i < num7)
+          {
+            int[] array = this.rowBegin;
+            int num10 = array[num9];
+            int num11 = array[num9 + 1];
+            if (num10 < num11)
+            {
+              int num12 = num4;
+              int j = 0;
+              while (j < num8)
+              {
+                // The cursor moves past stored columns smaller than the target. Once it runs off
+                // the row, no later target can match, so the row is done.
+                if (this.colIndx[num10] < num12)
+                {
+                  do
+                  {
+                    num10++;
+                    if (num10 >= num11)
+                    {
+                      break;
+                    }
+                  }
+                  while (this.colIndx[num10] < num12);
+                }
+                if (num10 >= num11)
+                {
+                  break;
+                }
+                // Only exact column hits are copied. Targets with no stored cell stay implicit
+                // zeros in the result.
+                if (this.colIndx[num10] == num12 && !IsNull(this.val[num10]))
+                {
+                  sortedInsertor.Insert(i, j, this.val[num10]);
+                }
+                num12 += stepCol;
+                j++;
+              }
+            }
+            num9 += stepRow;
+            i++;
+          }
+        }
+        else
+        {
+          int k = 0;
+          while (k < num7)
+          {
+            int[] array2 = this.rowBegin;
+            int num12 = array2[num9];
+            int num11 = array2[num9 + 1];
+            // For a descending column step, the cursor starts at the row's last cell and moves
+            // left while the stored column exceeds the target.
+            int num10 = num11 - 1;
+            if (num12 < num11)
+            {
+              int num13 = num4;
+              int l = 0;
+              while (l < num8)
+              {
+                if (this.colIndx[num10] > num13)
+                {
+                  do
+                  {
+                    num10--;
+                    if (num10 < num12)
+                    {
+                      break;
+                    }
+                  }
+                  while (this.colIndx[num10] > num13);
+                }
+                if (num10 < num12)
+                {
+                  break;
+                }
+                if (this.colIndx[num10] == num13 && !IsNull(this.val[num10]))
+                {
+                  sortedInsertor.Insert(k, l, this.val[num10]);
+                }
+                num13 += stepCol;
+                l++;
+              }
+            }
+            num9 += stepRow;
+            k++;
+          }
+        }
+      }
+      return result;
+    }
+    public virtual IArray<int> GetSliceDeep(int firstRow, int lastRow, int firstCol, int lastCol)
+    {
+      return this.GetSliceDeep(firstRow, lastRow, 1, firstCol, lastCol, 1);
+    }
+    public virtual IArray<int> GetSliceDeep(int firstIndex, int lastIndex)
+    {
+      return this.GetSliceDeep(firstIndex, lastIndex, 1);
+    }
+    /// <summary>
+    /// A one-dimensional slice becomes the explicit list of selected indices. A column vector is
+    /// sliced through GetRowsSparse and a row vector through GetColsSparse.
+    /// </summary>
+    public virtual IArray<int> GetSliceDeep(int firstIndex, int lastIndex, int step)
+    {
+      int sizedim = this.sizedim0;
+      if (sizedim != 1 && this.sizedim1 != 1)
+      {
+        throw new NotImplementedException(ArrayExceptStrings.supportedOnly1D);
+      }
+      int sizedim2 = this.sizedim1;
+      bool isColumn = sizedim2 == 1;
+      long length = isColumn ? sizedim : sizedim2;
+      int num3 = firstIndex;
+      if (firstIndex < 0)
+      {
+        num3 = (int)length + firstIndex;
+      }
+      int num4 = lastIndex;
+      if (lastIndex < 0)
+      {
+        num4 = (int)length + lastIndex;
+      }
+      Module1.aex(num3, num4, step, length);
+      int num5 = (num4 - num3) / step + 1;
+      List<int> list = new List<int>(num5);
+      int num6 = num3;
+      for (int num8 = 0; num8 < num5; num8++)
+      {
+        list.Add(num6);
+        num6 += step;
+      }
+      if (isColumn)
+      {
+        return this.GetRowsSparse(list);
+      }
+      return this.GetColsSparse(list);
+    }
+    public virtual IArray<int> GetSlice(IList<ISlice> slices)
+    {
+      throw new NotImplementedException(ArrayExceptStrings.supportedOnlyDense);
+    }
+    public virtual IArray<int> GetSlice(int firstRow, int lastRow, int stepRow, int firstCol, int lastCol, int stepCol)
+    {
+      throw new NotImplementedException(ArrayExceptStrings.supportedOnlyDense);
+    }
+    public virtual IArray<int> GetSlice(int firstRow, int lastRow, int firstCol, int lastCol)
+    {
+      throw new NotImplementedException(ArrayExceptStrings.supportedOnlyDense);
+    }
+    public virtual IArray<int> GetSlice(int firstIndex, int lastIndex, int step)
+    {
+      throw new NotImplementedException(ArrayExceptStrings.supportedOnlyDense);
+    }
+    public virtual IArray<int> GetSlice(int firstIndex, int lastIndex)
+    {
+      throw new NotImplementedException(ArrayExceptStrings.supportedOnlyDense);
+    }
+    /// <summary>
+    /// Writes go through AccumulateValue and a single CommitValues, so the matrix is rebuilt once
+    /// rather than shifting buffers on every cell.
+    /// </summary>
+    public virtual void SetSlice(int value, int firstRow, int lastRow, int stepRow, int firstCol, int lastCol, int stepCol)
+    {
+      int num = firstRow;
+      if (firstRow < 0)
+      {
+        num = this.sizedim0 + firstRow;
+      }
+      int num2 = lastRow;
+      if (lastRow < 0)
+      {
+        num2 = this.sizedim0 + lastRow;
+      }
+      int num3 = firstCol;
+      if (firstCol < 0)
+      {
+        num3 = this.sizedim1 + firstCol;
+      }
+      int num4 = lastCol;
+      if (lastCol < 0)
+      {
+        num4 = this.sizedim1 + lastCol;
+      }
+      Module1.aex(num, num2, stepRow, this.sizedim0, num3, num4, stepCol, this.sizedim1);
+      int num5 = (num2 - num) / stepRow + 1;
+      int num6 = (num4 - num3) / stepCol + 1;
+      int num7 = num;
+      for (int i = 0; i < num5; i++)
+      {
+        int num8 = num3;
+        for (int j = 0; j < num6; j++)
+        {
+          this.AccumulateValue(num7, num8, value);
+          num8 += stepCol;
+        }
+        num7 += stepRow;
+      }
+      this.CommitValues();
+    }
+    /// <summary>
+    /// The source must match the slice shape exactly: (last - first) / step + 1 along each axis.
+    /// </summary>
+    public virtual void SetSlice(IArray<int> arrayToCopy, int firstRow, int lastRow, int stepRow, int firstCol, int lastCol, int stepCol)
+    {
+      int sizedim = this.sizedim0;
+      int sizedim3 = this.sizedim1;
+      int num = firstRow;
+      if (firstRow < 0)
+      {
+        num = sizedim + firstRow;
+      }
+      int num3 = lastRow;
+      if (lastRow < 0)
+      {
+        num3 = sizedim + lastRow;
+      }
+      int num5 = firstCol;
+      if (firstCol < 0)
+      {
+        num5 = sizedim3 + firstCol;
+      }
+      int num7 = lastCol;
+      if (lastCol < 0)
+      {
+        num7 = sizedim3 + lastCol;
+      }
+      Module1.aex(num, num3, stepRow, sizedim, num5, num7, stepCol, sizedim3);
+      int size = (num3 - num) / stepRow + 1;
+      int size2 = (num7 - num5) / stepCol + 1;
+      if (arrayToCopy.size0 != size)
+      {
+        throw new ArgumentException(ArrayExceptStrings.rowSizeMismatch);
+      }
+      if (arrayToCopy.size1 != size2)
+      {
+        throw new ArgumentException(ArrayExceptStrings.colSizeMismatch);
+      }
+      int num8 = num;
+      for (int i = 0; i < size; i++)
+      {
+        int num9 = num5;
+        for (int j = 0; j < size2; j++)
+        {
+          int value = arrayToCopy[i, j];
+          this.AccumulateValue(num8, num9, value);
+          num9 += stepCol;
+        }
+        num8 += stepRow;
+      }
+      this.CommitValues();
+    }
+    public virtual void SetSlice(int value, IList<ISlice> slices)
+    {
+      if (this.sizedim0 == 1 || this.sizedim1 == 1)
+      {
+        if (slices.Count != 1)
+        {
+          throw new ArgumentException(ArrayExceptStrings.indexCountMismatch);
+        }
+        ISlice slice = slices[0];
+        if (this.sizedim0 == 1)
+        {
+          this.SetSlice(value, 0, 0, 1, slice.Start(this.size1), slice.Stop(this.size1), slice.Step());
+        }
+        else
+        {
+          this.SetSlice(value, slice.Start(this.size0), slice.Stop(this.size0), slice.Step(), 0, 0, 1);
+        }
+        return;
+      }
+      if (slices.Count == this.NumDim)
+      {
+        ISlice slice2 = slices[1];
+        ISlice slice = slices[0];
+        this.SetSlice(value, slice.Start(this.size0), slice.Stop(this.size0), slice.Step(), slice2.Start(this.size1), slice2.Stop(this.size1), slice2.Step());
+        return;
+      }
+      throw new ArgumentException(ArrayExceptStrings.indexCountMismatch);
+    }
+    public virtual void SetSlice(IArray<int> arr, IList<ISlice> slices)
+    {
+      if (this.sizedim0 == 1 || this.sizedim1 == 1)
+      {
+        if (slices.Count != 1)
+        {
+          throw new ArgumentException(ArrayExceptStrings.indexCountMismatch);
+        }
+        ISlice slice = slices[0];
+        if (this.sizedim0 == 1)
+        {
+          this.SetSlice(arr, 0, 0, 1, slice.Start(this.size1), slice.Stop(this.size1), slice.Step());
+        }
+        else
+        {
+          this.SetSlice(arr, slice.Start(this.size0), slice.Stop(this.size0), slice.Step(), 0, 0, 1);
+        }
+        return;
+      }
+      if (slices.Count == this.NumDim)
+      {
+        ISlice slice2 = slices[1];
+        ISlice slice = slices[0];
+        this.SetSlice(arr, slice.Start(this.size0), slice.Stop(this.size0), slice.Step(), slice2.Start(this.size1), slice2.Stop(this.size1), slice2.Step());
+        return;
+      }
+      throw new ArgumentException(ArrayExceptStrings.indexCountMismatch);
+    }
+    public virtual void SetSlice(int value, int firstRow, int lastRow, int firstCol, int lastCol)
+    {
+      this.SetSlice(value, firstRow, lastRow, 1, firstCol, lastCol, 1);
+    }
+    public virtual void SetSlice(IArray<int> arr, int firstRow, int lastRow, int firstCol, int lastCol)
+    {
+      this.SetSlice(arr, firstRow, lastRow, 1, firstCol, lastCol, 1);
+    }
+    public virtual void SetSlice(int value, int firstIndex, int lastIndex, int step)
+    {
+      if (this.sizedim0 != 1 && this.sizedim1 != 1)
+      {
+        throw new NotImplementedException(ArrayExceptStrings.supportedOnly1D);
+      }
+      if (this.sizedim1 == 1)
+      {
+        this.SetSlice(value, firstIndex, lastIndex, step, 0, 0, 1);
+        return;
+      }
+      this.SetSlice(value, 0, 0, 1, firstIndex, lastIndex, step);
+    }
+    public virtual void SetSlice(IArray<int> arr, int firstIndex, int lastIndex, int step)
+    {
+      if (this.sizedim0 != 1 && this.sizedim1 != 1)
+      {
+        throw new NotImplementedException(ArrayExceptStrings.supportedOnly1D);
+      }
+      if (this.sizedim1 == 1)
+      {
+        this.SetSlice(arr, firstIndex, lastIndex, step, 0, 0, 1);
+        return;
+      }
+      this.SetSlice(arr, 0, 0, 1, firstIndex, lastIndex, step);
+    }
+    public virtual void SetSlice(int value, int firstIndex, int lastIndex)
+    {
+      this.SetSlice(value, firstIndex, lastIndex, 1);
+    }
+    public virtual void SetSlice(IArray<int> arr, int firstIndex, int lastIndex)
+    {
+      this.SetSlice(arr, firstIndex, lastIndex, 1);
+    }
+    public virtual IArray<int> GetCol(int colidx)
+    {
+      return this.GetColSparse(colidx).Densify();
+    }
+    public virtual IArray<int> GetRow(int rowidx)
+    {
+      return this.GetRowSparse(rowidx).Densify();
+    }
+    public virtual IArray<int> GetCols(IList<int> colsToGet)
+    {
+      if (colsToGet.Count <= this.sizedim1 && colsToGet.Count != 0)
+      {
+        return this.GetColsSparse(colsToGet).Densify();
+      }
+      throw new ArgumentException(ArrayExceptStrings.invalidSize);
+    }
+    public virtual IArray<int> GetRows(IList<int> rowsToGet)
+    {
+      if (rowsToGet.Count <= this.sizedim0 && rowsToGet.Count != 0)
+      {
+        return this.GetRowsSparse(rowsToGet).Densify();
+      }
+      throw new ArgumentException(ArrayExceptStrings.invalidSize);
+    }
+    /// <summary>
+    /// Writes this matrix into arr as one row, with cell (i, j) at column cols * i + j. Scanning
+    /// rows in order keeps those positions ascending.
+    /// </summary>
+    internal void Flatten(SparseMatrix3 arr)
+    {
+      this.CheckDim();
+      using (SparseMatrix3.SortedInsertor sortedInsertor = new SparseMatrix3.SortedInsertor(arr))
+      {
+        for (int i = 0; i < this.sizedim0; i++)
+        {
+          for (int num = this.rowBegin[i]; num < this.rowBegin[i + 1]; num++)
+          {
+            int j = this.colIndx[num];
+            int num2 = this.sizedim1 * i + j;
+            sortedInsertor.Insert(num2, this.val[num]);
+          }
+        }
+      }
+    }
+    public virtual IArray<int> ToDenseArray()
+    {
+      return this.Densify();
+    }
+    /// <summary>
+    /// The new object shares the same buffers and rowBegin array, so changes through either one are
+    /// visible in both. Deepen separates them.
+    /// </summary>
+    public virtual IArray<int> CopyShallow()
+    {
+      return new of
+      {
+        sizedim0 = this.sizedim0,
+        sizedim1 = this.sizedim1,
+        val = this.val,
+        colIndx = this.colIndx,
+        rowBegin = this.rowBegin
+      };
+    }
+    public virtual IArray<int> CopyDeep()
+    {
+      return new of((ISparseArray<int>)this);
+    }
+    /// <summary>
+    /// Replaces the buffers and rowBegin with copies, so the object no longer shares storage with a
+    /// shallow copy.
+    /// </summary>
+    public virtual void Deepen()
+    {
+      IndexBuffer pm = new IndexBuffer(this.val);
+      IndexBuffer cm = new IndexBuffer(this.colIndx);
+      int[] array = this.rowBegin;
+      int[] array2 = new int[array.Length];
+      array.CopyTo(array2, 0);
+      this.val = pm;
+      this.colIndx = cm;
+      this.rowBegin = array2;
+    }
+    /// <summary>
+    /// Builds the transpose with a counting sort on column index. array first counts the cells in
+    /// each column. It then becomes the running start offset of each column, and it is advanced as
+    /// cells are placed. Example: column counts [2,0,3] give result.rowBegin [0,2,2,5]. Rows are
+    /// scanned in ascending order, so the row indices within each output row come out sorted.
+    /// </summary>
+    public virtual IArray<int> TransposeDeep()
+    {
+      int countCells = this.CountCells;
+      of result = new of(this.sizedim1, this.sizedim0, countCells);
+      int[] array = new int[this.sizedim1];
+      // The output buffers are padded to countCells first so that cells can be written by position
+      // rather than appended.
+      for (int i = 0; i < countCells; i++)
+      {
+        result.colIndx.Add(0);
+        result.val.Add(0);
+        array[this.colIndx[i]]++;
+      }
+      int num = 0;
+      for (int j = 0; j < this.sizedim1; j++)
+      {
+        result.rowBegin[j] = num;
+        num += array[j];
+        // array[j] is reset to the start offset of column j. It then serves as the write cursor
+        // for that column in the placement loop.
+        array[j] = result.rowBegin[j];
+      }
+      result.rowBegin[this.sizedim1] = num;
+      for (int k = 0; k < this.sizedim0; k++)
+      {
+        for (int num2 = this.rowBegin[k]; num2 < this.rowBegin[k + 1]; num2++)
+        {
+          int position = array[this.colIndx[num2]]++;
+          result.colIndx[position] = k;
+          result.val[position] = this.val[num2];
+        }
+      }
+      return result;
+    }
+    public virtual IArray<int> Transposed
+    {
+      get
+      {
+        return this.TransposeDeep();
+      }
+    }
+    public virtual IArray<int> Transpose()
+    {
+      throw new NotImplementedException(ArrayExceptStrings.supportedOnlyDense);
+    }
+    public virtual IArray<int> Diagonal
+    {
+      get
+      {
+        if (this.sizedim0 == 0 || this.sizedim1 == 0)
+        {
+          return new of(0, 0);
+        }
+        this.CheckDim();
+        int minSize = Math.Min(this.sizedim0, this.sizedim1);
+        of result = new of(minSize, 1);
+        using (SparseMatrix3.SortedInsertor sortedInsertor = new SparseMatrix3.SortedInsertor(result))
+        {
+          for (int i = 0; i < minSize; i++)
+          {
+            sortedInsertor.Insert(i, 0, this.Get(i, i));
+          }
+        }
+        return result;
+      }
+      // Uses the same insert-or-overwrite rule as Set on each diagonal cell: zeros overwrite
+      // existing cells but are never inserted.
+      set
+      {
+        this.CheckDim();
+        int minSize = Math.Min(this.sizedim0, this.sizedim1);
+        if ((value.size0 != 1 && value.size1 != 1) || value.Length != minSize)
+        {
+          throw new ArgumentException(ArrayExceptStrings.diagonalMismatch);
+        }
+        for (int i = 0; i < minSize; i++)
+        {
+          int num = value[i];
+          int[] array = this.rowBegin;
+          int num2 = array[i];
+          int num3 = this.colIndx.BinarySearch(num2, array[i + 1] - num2, i, null);
+          if (num3 >= 0)
+          {
+            this.val[num3] = num;
+          }
+          else
+          {
+            if (num != 0)
+            {
+              int num4 = ~num3;
+              this.val.Insert(num4, num);
+              this.colIndx.Insert(num4, i);
+              for (int num5 = i + 1; num5 <= this.sizedim0; num5++)
+              {
+                array = this.rowBegin;
+                array[num5] = array[num5] + 1;
+              }
+            }
+          }
+        }
+      }
+    }
+    /// <summary>
+    /// The dense array starts zeroed, so only stored cells need writing.
+    /// </summary>
+    public virtual int[,] ToSystemArray()
+    {
+      this.CheckDim();
+      int[,] array = new int[this.sizedim0, this.sizedim1];
+      for (int i = 0; i < this.sizedim0; i++)
+      {
+        for (int num = this.rowBegin[i]; num < this.rowBegin[i + 1]; num++)
+        {
+          int j = this.colIndx[num];
+          array[i, j] = this.val[num];
+        }
+      }
+      return array;
+    }
+    public virtual int[] ToFlatSystemArray()
+    {
+      this.CheckDim();
+      // Cell (i, j) lands at cols * i + j. Example: 4 columns, cell (2,1) goes to index 9.
+      int[] array = new int[this.sizedim1 * this.sizedim0];
+      for (int i = 0; i < this.sizedim0; i++)
+      {
+        int num = this.sizedim1 * i;
+        for (int num2 = this.rowBegin[i]; num2 < this.rowBegin[i + 1]; num2++)
+        {
+          int num3 = this.colIndx[num2] + num;
+          array[num3] = this.val[num2];
+        }
+      }
+      return array;
+    }
+    public virtual IArray<int> ToVector()
+    {
+      of result = new of(1, this.sizedim1 * this.sizedim0);
+      this.Flatten(result);
+      return result;
+    }
+  }
+}

@@ -1,0 +1,23 @@
+using System;
+
+namespace SolraRa.Array {
+    /// <summary>
+    /// Shape view of a SparseDoubleArray; it offers CountCells instead of Length, vector status or
+    /// dimension count.
+    /// </summary>
+    class SparseDoubleArrayView {
+        SparseDoubleArray sparr;
+        public SparseDoubleArrayView(SparseDoubleArray arr) {
+            this.sparr = arr;
+        }
+        public int size0 {
+            get { return sparr.size0; }
+        }
+        public int size1 {
+            get { return sparr.size1; }
+        }
+        public int CountCells {
+            get { return sparr.CountCells; }
+        }
+    }
+}
