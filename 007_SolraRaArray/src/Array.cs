@@ -74,14 +74,12 @@ namespace SolraRa.Array
             typeMap = new Dictionary<System.Type, System.Type>();
             // GetType returns null when the name is not found in the assembly, and Add still
             // stores that null, so a lookup can succeed and yield null rather than throwing.
-            typeMap.Add(typeof(int), ArrayLoad.ArrayAssembly.GetType("SolraRa.Array.Array<int>"));
-            typeMap.Add(typeof(float), ArrayLoad.ArrayAssembly.GetType("SolraRa.Array.Array<float>"));
-            typeMap.Add(typeof(double), ArrayLoad.ArrayAssembly.GetType("SolraRa.Array.Array<double>"));
-            typeMap.Add(typeof(bool), ArrayLoad.ArrayAssembly.GetType("SolraRa.Array.ObjArrayImpl<bool>"));
-            // The element type is named in C++/CLI syntax ("System::Object ^"), matching the name
-            // the native-backed assembly reports for its object instantiation.
-            typeMap.Add(typeof(object), ArrayLoad.ArrayAssembly.GetType(@"SolraRa.Array.ObjArrayImpl<System::Object ^>"));
-            typeMap.Add(typeof(System.Numerics.Complex), ArrayLoad.ArrayAssembly.GetType("SolraRa.Array.ComplexArrayImpl"));
+            typeMap.Add(typeof(int), ArrayLoad.ArrayAssembly.GetType("Numerics.Array.IndicatorMatrix"));
+            typeMap.Add(typeof(float), ArrayLoad.ArrayAssembly.GetType("Numerics.Array.DenseSingleArray"));
+            typeMap.Add(typeof(double), ArrayLoad.ArrayAssembly.GetType("Numerics.Array.DenseMatrix"));
+            typeMap.Add(typeof(bool), ArrayLoad.ArrayAssembly.GetType("Numerics.Array.DenseBoolMatrix"));
+            typeMap.Add(typeof(object), ArrayLoad.ArrayAssembly.GetType("Numerics.Array.DenseMatrix2"));
+            typeMap.Add(typeof(System.Numerics.Complex), ArrayLoad.ArrayAssembly.GetType("Numerics.Array.ComplexArrayImpl"));
         }
 
         /// <summary>
@@ -90,6 +88,37 @@ namespace SolraRa.Array
         public static System.Type ImplTypeFromDataType(System.Type dataType)
         {
             return typeMap[dataType];
+        }
+    }
+
+    /// <summary>
+    /// Maps a managed element type and a storage format to the concrete sparse array
+    /// implementation in ArrayLoad.ArrayAssembly, in the same form as TypeToImplMapDense.
+    /// </summary>
+    internal static class TypeToImplMapSparse
+    {
+        static Dictionary<System.Type, System.Type> rowMap;
+        static Dictionary<System.Type, System.Type> colMap;
+
+        static TypeToImplMapSparse()
+        {
+            rowMap = new Dictionary<System.Type, System.Type>();
+            rowMap.Add(typeof(int), ArrayLoad.ArrayAssembly.GetType("Numerics.Array.of"));
+            rowMap.Add(typeof(float), ArrayLoad.ArrayAssembly.GetType("Numerics.Array.CsrSingleGaussElimination"));
+            rowMap.Add(typeof(double), ArrayLoad.ArrayAssembly.GetType("Numerics.Array.CsrDoubleGaussElimination"));
+            rowMap.Add(typeof(bool), ArrayLoad.ArrayAssembly.GetType("Numerics.Array.ConcreteSparseBoolMatrix2"));
+            rowMap.Add(typeof(object), ArrayLoad.ArrayAssembly.GetType("Numerics.Array.SparseMatrix2"));
+            colMap = new Dictionary<System.Type, System.Type>();
+            colMap.Add(typeof(int), ArrayLoad.ArrayAssembly.GetType("Numerics.Array.ConcreteCompressedSparseArray"));
+            colMap.Add(typeof(float), ArrayLoad.ArrayAssembly.GetType("Numerics.Array.CscSingleGaussElimination"));
+            colMap.Add(typeof(double), ArrayLoad.ArrayAssembly.GetType("Numerics.Array.SparseMatrix4"));
+            colMap.Add(typeof(bool), ArrayLoad.ArrayAssembly.GetType("Numerics.Array.ConcreteSparseBoolMatrix"));
+            colMap.Add(typeof(object), ArrayLoad.ArrayAssembly.GetType("Numerics.Array.ConcreteSparseMatrix"));
+        }
+
+        public static System.Type ImplTypeFromDataType(System.Type dataType, SparseStorageFormat storageFormat)
+        {
+            return storageFormat == SparseStorageFormat.ColumnCompressed ? colMap[dataType] : rowMap[dataType];
         }
     }
 
@@ -106,26 +135,26 @@ namespace SolraRa.Array
         {
 
             typeMap = new Dictionary<System.Type, System.Type>();
-            typeMap.Add(typeof(ISVD<float>), ArrayLoad.ArrayAssembly.GetType("SolraRa.Array.SVDT<float>" ));
-            typeMap.Add(typeof(ISVD<double>), ArrayLoad.ArrayAssembly.GetType("SolraRa.Array.SVDT<double>"));
-            typeMap.Add(typeof(ILU<float>), ArrayLoad.ArrayAssembly.GetType("SolraRa.Array.LUT<float>"));
-            typeMap.Add(typeof(ILU<double>), ArrayLoad.ArrayAssembly.GetType("SolraRa.Array.LUT<double>"));
-            typeMap.Add(typeof(IQR<float>), ArrayLoad.ArrayAssembly.GetType("SolraRa.Array.QRT<float>"));
-            typeMap.Add(typeof(IQR<double>), ArrayLoad.ArrayAssembly.GetType("SolraRa.Array.QRT<double>"));
-            typeMap.Add(typeof(ICholesky<float>), ArrayLoad.ArrayAssembly.GetType("SolraRa.Array.CholeskyT<float>"));
-            typeMap.Add(typeof(ICholesky<double>), ArrayLoad.ArrayAssembly.GetType("SolraRa.Array.CholeskyT<double>"));
-            typeMap.Add(typeof(ISchur<float>), ArrayLoad.ArrayAssembly.GetType("SolraRa.Array.SchurT<float>"));
-            typeMap.Add(typeof(ISchur<double>), ArrayLoad.ArrayAssembly.GetType("SolraRa.Array.SchurT<double>"));
-            typeMap.Add(typeof(ISymEigen<float>), ArrayLoad.ArrayAssembly.GetType("SolraRa.Array.SymEigenT<float>"));
-            typeMap.Add(typeof(ISymEigen<double>), ArrayLoad.ArrayAssembly.GetType("SolraRa.Array.SymEigenT<double>"));
-            typeMap.Add(typeof(IAsymEigen<System.Numerics.Complex>), ArrayLoad.ArrayAssembly.GetType("SolraRa.Array.AsymEigen"));
-            typeMap.Add(typeof(ILeastSquares<float>), ArrayLoad.ArrayAssembly.GetType("SolraRa.Array.LeastSquaresT<float>"));
-            typeMap.Add(typeof(ILeastSquares<double>), ArrayLoad.ArrayAssembly.GetType("SolraRa.Array.LeastSquaresT<double>"));
-            typeMap.Add(typeof(IMatrixScaling<float>), ArrayLoad.ArrayAssembly.GetType("SolraRa.Array.MatrixScalingT<float>"));
-            typeMap.Add(typeof(IMatrixScaling<double>), ArrayLoad.ArrayAssembly.GetType("SolraRa.Array.MatrixScalingT<double>"));
-            typeMap.Add(typeof(ISparseCholesky<double>), ArrayLoad.ArrayAssembly.GetType("SolraRa.Array.SparseCholeskyT<double>"));
-            typeMap.Add(typeof(ISparseSVD<double>), ArrayLoad.ArrayAssembly.GetType("SolraRa.Array.SparseSVDT<double>"));
-            typeMap.Add(typeof(ISparseLU<double>), ArrayLoad.ArrayAssembly.GetType("SolraRa.Array.SparseLUT<double>"));
+            typeMap.Add(typeof(ISVD<float>), ArrayLoad.ArrayAssembly.GetType("Numerics.Array.SvdFloat"));
+            typeMap.Add(typeof(ISVD<double>), ArrayLoad.ArrayAssembly.GetType("Numerics.Array.SvdDecomposition"));
+            typeMap.Add(typeof(ILU<float>), ArrayLoad.ArrayAssembly.GetType("Numerics.Array.FloatLUDecomposition"));
+            typeMap.Add(typeof(ILU<double>), ArrayLoad.ArrayAssembly.GetType("Numerics.Array.DoubleLUDecomposition"));
+            typeMap.Add(typeof(IQR<float>), ArrayLoad.ArrayAssembly.GetType("Numerics.Array.SingleQRDecomposition"));
+            typeMap.Add(typeof(IQR<double>), ArrayLoad.ArrayAssembly.GetType("Numerics.Array.DoubleQRDecomposition"));
+            typeMap.Add(typeof(ICholesky<float>), ArrayLoad.ArrayAssembly.GetType("Numerics.Array.FloatCholeskyDecomposition"));
+            typeMap.Add(typeof(ICholesky<double>), ArrayLoad.ArrayAssembly.GetType("Numerics.Array.DoubleCholeskyDecomposition"));
+            typeMap.Add(typeof(ISchur<float>), ArrayLoad.ArrayAssembly.GetType("Numerics.Array.SingleSchurDecomposition"));
+            typeMap.Add(typeof(ISchur<double>), ArrayLoad.ArrayAssembly.GetType("Numerics.Array.DoubleSchurDecomposition"));
+            typeMap.Add(typeof(ISymEigen<float>), ArrayLoad.ArrayAssembly.GetType("Numerics.Array.SymEigenFloat"));
+            typeMap.Add(typeof(ISymEigen<double>), ArrayLoad.ArrayAssembly.GetType("Numerics.Array.SymEigenDouble"));
+            typeMap.Add(typeof(IAsymEigen<System.Numerics.Complex>), ArrayLoad.ArrayAssembly.GetType("Numerics.Array.AsymEigen"));
+            typeMap.Add(typeof(ILeastSquares<float>), ArrayLoad.ArrayAssembly.GetType("Numerics.Array.LeastSquaresFloat"));
+            typeMap.Add(typeof(ILeastSquares<double>), ArrayLoad.ArrayAssembly.GetType("Numerics.Array.LeastSquaresDouble"));
+            typeMap.Add(typeof(IMatrixScaling<float>), ArrayLoad.ArrayAssembly.GetType("Numerics.Array.MatrixScalingFloat"));
+            typeMap.Add(typeof(IMatrixScaling<double>), ArrayLoad.ArrayAssembly.GetType("Numerics.Array.MatrixScalingDouble"));
+            typeMap.Add(typeof(ISparseCholesky<double>), ArrayLoad.ArrayAssembly.GetType("Numerics.Array.MklPardisoCholesky"));
+            typeMap.Add(typeof(ISparseSVD<double>), ArrayLoad.ArrayAssembly.GetType("Numerics.Array.SparseLanczosSvd"));
+            typeMap.Add(typeof(ISparseLU<double>), ArrayLoad.ArrayAssembly.GetType("Numerics.Array.PardisoSolver"));
             
         }
 
@@ -151,13 +180,11 @@ namespace SolraRa.Array
         static TypeToImplArrayOps()
         {
             typeMap = new Dictionary<System.Type, System.Type>();
-            // The backslash escapes the comma inside the reflection type name, so GetType reads
-            // "int,double" as one name rather than splitting it at the comma. The int entry pairs
-            // with double, and float pairs with float.
-            typeMap.Add(typeof(int), ArrayLoad.ArrayAssembly.GetType(@"SolraRa.Array.ArrayOps<int\,double>"));
-            typeMap.Add(typeof(float), ArrayLoad.ArrayAssembly.GetType(@"SolraRa.Array.ArrayOps<float\,float>"));
-            typeMap.Add(typeof(double), ArrayLoad.ArrayAssembly.GetType(@"SolraRa.Array.ArrayOps<double\,double>"));
-            typeMap.Add(typeof(System.Numerics.Complex), ArrayLoad.ArrayAssembly.GetType("SolraRa.Array.ComplexArrayOps"));
+            // The int entry pairs with double, and float pairs with float.
+            typeMap.Add(typeof(int), ArrayLoad.ArrayAssembly.GetType("Numerics.Array.IntArrayOps"));
+            typeMap.Add(typeof(float), ArrayLoad.ArrayAssembly.GetType("Numerics.Array.FloatArrayOps"));
+            typeMap.Add(typeof(double), ArrayLoad.ArrayAssembly.GetType("Numerics.Array.DoubleArrayOps"));
+            typeMap.Add(typeof(System.Numerics.Complex), ArrayLoad.ArrayAssembly.GetType("Numerics.Array.ComplexArrayOps"));
         }
 
         public static System.Type ImplTypeFromDataType(System.Type dataType)
@@ -177,9 +204,9 @@ namespace SolraRa.Array
         static TypeToImplMatrixOps()
         {
             typeMap = new Dictionary<System.Type, System.Type>();
-            typeMap.Add(typeof(int), ArrayLoad.ArrayAssembly.GetType(@"SolraRa.Array.MatrixOps<int\,double>"));
-            typeMap.Add(typeof(float), ArrayLoad.ArrayAssembly.GetType(@"SolraRa.Array.MatrixOps<float\,float>"));
-            typeMap.Add(typeof(double), ArrayLoad.ArrayAssembly.GetType(@"SolraRa.Array.MatrixOps<double\,double>"));
+            typeMap.Add(typeof(int), ArrayLoad.ArrayAssembly.GetType("Numerics.Array.IntMatrixOps"));
+            typeMap.Add(typeof(float), ArrayLoad.ArrayAssembly.GetType("Numerics.Array.FloatMatrixOps"));
+            typeMap.Add(typeof(double), ArrayLoad.ArrayAssembly.GetType("Numerics.Array.DoubleMatrixOps"));
             typeMap.Add(typeof(System.Numerics.Complex), ArrayLoad.ArrayAssembly.GetType("SolraRa.Array.ComplexMatrixOps"));
         }
 
@@ -201,8 +228,8 @@ namespace SolraRa.Array
         {
             typeMap = new Dictionary<System.Type, System.Type>();
             typeMap.Add(typeof(int), ArrayLoad.ArrayAssembly.GetType(@"SolraRa.Array.SparseMatrixOps<int\,double>"));
-            typeMap.Add(typeof(float), ArrayLoad.ArrayAssembly.GetType(@"SolraRa.Array.SparseMatrixOps<float\,float>"));
-            typeMap.Add(typeof(double), ArrayLoad.ArrayAssembly.GetType(@"SolraRa.Array.SparseMatrixOps<double\,double>"));
+            typeMap.Add(typeof(float), ArrayLoad.ArrayAssembly.GetType("Numerics.Array.SparseSingleOps"));
+            typeMap.Add(typeof(double), ArrayLoad.ArrayAssembly.GetType("Numerics.Array.SparseDoubleOps"));
         }
 
         public static System.Type ImplTypeFromDataType(System.Type dataType)
@@ -222,8 +249,8 @@ namespace SolraRa.Array
         {
             typeMap = new Dictionary<System.Type, System.Type>();
             typeMap.Add(typeof(int), ArrayLoad.ArrayAssembly.GetType(@"SolraRa.Array.DenseElementwiseOps<int\,double>"));
-            typeMap.Add(typeof(float), ArrayLoad.ArrayAssembly.GetType(@"SolraRa.Array.DenseElementwiseOps<float\,float>"));
-            typeMap.Add(typeof(double), ArrayLoad.ArrayAssembly.GetType(@"SolraRa.Array.DenseElementwiseOps<double\,double>"));
+            typeMap.Add(typeof(float), ArrayLoad.ArrayAssembly.GetType("Numerics.Array.FloatElementwiseOps"));
+            typeMap.Add(typeof(double), ArrayLoad.ArrayAssembly.GetType("Numerics.Array.DoubleElementwiseOps"));
         }
 
         public static System.Type ImplTypeFromDataType(System.Type dataType)
@@ -242,9 +269,9 @@ namespace SolraRa.Array
         static TypeToImplDenseOps()
         {
             typeMap = new Dictionary<System.Type, System.Type>();
-            typeMap.Add(typeof(int), ArrayLoad.ArrayAssembly.GetType(@"SolraRa.Array.DenseOps<int\,double>"));
-            typeMap.Add(typeof(float), ArrayLoad.ArrayAssembly.GetType(@"SolraRa.Array.DenseOps<float\,float>"));
-            typeMap.Add(typeof(double), ArrayLoad.ArrayAssembly.GetType(@"SolraRa.Array.DenseOps<double\,double>"));
+            typeMap.Add(typeof(int), ArrayLoad.ArrayAssembly.GetType("Numerics.Array.IntStatisticsOps"));
+            typeMap.Add(typeof(float), ArrayLoad.ArrayAssembly.GetType("Numerics.Array.FloatStatisticsOps"));
+            typeMap.Add(typeof(double), ArrayLoad.ArrayAssembly.GetType("Numerics.Array.DoubleArrayOperations"));
             typeMap.Add(typeof(System.Numerics.Complex), ArrayLoad.ArrayAssembly.GetType("SolraRa.Array.ComplexOps"));
         }
 

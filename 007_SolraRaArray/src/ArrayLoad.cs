@@ -124,7 +124,7 @@ namespace SolraRa.Array
             }
 
             // Get ArrayInternalSettings type
-            m_arrInternalSettingsType = m_arrayAssembly.GetType("SolraRa.Array.ArrayInternalSettings");
+            m_arrInternalSettingsType = m_arrayAssembly.GetType("Numerics.Array.ArrayInternalSettings");
 
             // The backend library is initialised before fast math is switched on.
             InitLALib();

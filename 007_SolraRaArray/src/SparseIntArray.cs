@@ -1,0 +1,768 @@
+using System;
+using System.IO;
+using System.Collections;
+using System.Collections.Generic;
+using System.Diagnostics;
+namespace SolraRa.Array
+{
+    [Serializable]
+    [DebuggerTypeProxy(typeof(SparseIntArrayView))]
+    public class SparseIntArray : ArrayBase<int>, ISparseArray<int>
+    {
+        #region static constructors
+        // <summary>
+        // Create an instance of a 1D SparseArray with all its values zero
+        // </summary>
+        // <param name="length">Number of elements in this SparseIntArray</param>
+        // <returns>SparseArray instance</returns>
+        public static SparseIntArray Zeros(int length)
+        {
+            return new SparseIntArray(length);
+        }
+
+        // <summary>
+        // Create an instance of a 2D SparseArray with all its values zero
+        // </summary>
+        // <param name="size0">Number of rows</param>
+        // <param name="size1">Number of cols</param>
+        // <returns>SparseIntArray instance</returns>
+        public static SparseIntArray Zeros(int size0, int size1)
+        {
+            return new SparseIntArray(size0, size1);
+        }
+
+        // <summary>
+        // Create an instance of a SparseArray filled with the contents of a file with a given file name.
+        // </summary>
+        // <param name="fileName">Name of file which contains the SparseArray</param>
+        // <returns>SparseArray instance</returns>
+        public static SparseIntArray FromFile(string fileName)
+        {
+            return new SparseIntArray(fileName);
+        }
+
+        // <summary>
+        // Create an instance of a SparseArray filled with the contents of a file accessed via a given stream.
+        // </summary>
+        // <param name="stream">Stream of file which contains the SparseIntArray</param>
+        // <returns>SparseIntArray instance</returns>
+        public static SparseIntArray FromStream(Stream stream)
+        {
+            return new SparseIntArray(stream);
+        }
+
+        // <summary>
+        // Create an instance of a SparseArray which uses the same value storage as the given ArrayBase input array
+        // </summary>
+        // <param name="input">An ArrayBase instance, also of type SparseArray</param>
+        // <returns>SparseArray instance</returns>
+        public static SparseIntArray From(ArrayBase<int> input)
+        {
+            return new SparseIntArray(input);
+        }
+
+        // <summary>
+        // Create an instance of an SparseArray which contains the values in the IEnumerable input
+        // </summary>
+        // <param name="input">An instance of something implmenting IEnumerable</param>
+        // <returns>SparseArray instance</returns>
+        public static SparseIntArray From(IEnumerable input)
+        {
+            return new SparseIntArray(input);
+        }
+
+        #endregion
+
+        #region constructors
+
+        // <summary>
+        // This constructor takes an "interface pointer" from another object. It is intended as
+        // for internal use only, not for the user directly
+        // </summary>
+        // <param name="inputInterfPtr">interface of the implementation</param>
+        internal SparseIntArray(IArray<int> inputInterfPtr)
+            : base(inputInterfPtr)
+        { }
+
+        // <summary>
+        // Create an instance of a SparseArray filled with the contents of a file with a given file name.
+        // </summary>
+        // <param name="fileName">Name of file which contains the SparseArray</param>
+        private SparseIntArray(string fileName)
+            : base(fileName)
+        { }
+
+        // <summary>
+        // Create an instance of a SparseArray filled with the contents of a file accessed via a given stream.
+        // </summary>
+        // <param name="stream">Stream of file which contains the SparseIntArray</param>
+        private SparseIntArray(Stream stream)
+            : base(stream)
+        { }
+
+        // <summary>
+        // Create an instance of a SparseArray which uses the same value storage as the given ArrayBase input array
+        // </summary>
+        // <param name="inputArray">An ArrayBase, of type SparseArray</param>
+        private SparseIntArray(ArrayBase<int> inputArray)
+            : base(inputArray)
+        { }
+
+        // <summary>
+        // Create an instance of an ArrayBase which contains the values in the IEnumerable input
+        // </summary>
+        // <param name="input">An instance of something implmenting IEnumerable</param>
+        private SparseIntArray(IEnumerable input)
+            : base(input)
+        { } 
+
+        // <summary>
+        // Create an instance of a SparseArray with all its values zero
+        // </summary>
+        // <param name="length">Number of elements in this SparseIntArray</param>
+        public SparseIntArray(int length)
+            : base(length)
+        { }
+
+        // <summary>
+        // Create an instance of a SparseArray with all its values zero
+        // </summary>
+        // <param name="size0">Number of rows</param>
+        // <param name="size1">Number of columns</param>
+        public SparseIntArray(int size0, int size1)
+            : base(size0, size1)
+        { }
+
+        // <summary>
+        // Create an instance of an SparseArray by copying from a SparseArray instance.
+        // <param name="inputArray">Input SparseArray</param>
+        // </summary>
+        public SparseIntArray(SparseIntArray inputArray, SparseStorageFormat storageFormat)
+            : base(inputArray, storageFormat)
+        { }
+
+        // <summary>
+        // Create an instance of an SparseIntArray by converting a IntArray instance.
+        // <param name="inputArray">Input Array</param>
+        // </summary>
+        public SparseIntArray(IntArray inputArray, SparseStorageFormat storageFormat)
+            : base(inputArray, storageFormat)
+        { }
+
+        // <summary>
+        // Create an instance of an SparseArray with all its entries set to zero
+        // </summary>
+        // <param name="size">Number of elements in this SparseArray</param>
+        // <param name="storageFormat">Which internal storage format to use</param>
+        public SparseIntArray(int size, SparseStorageFormat storageFormat)
+            : base(size, storageFormat)
+        { }
+
+        // <summary>
+        // Create an instance of an SparseArray with all its entries set to zero
+        // </summary>
+        // <param name="size0">Number of rows</param>
+        // <param name="size1">Number of cols</param>
+        // <param name="storageFormat">Which internal storage format to use</param>
+        public SparseIntArray(int size0, int size1, SparseStorageFormat storageFormat)
+            : base(size0, size1, storageFormat)
+        { }
+
+        // <summary>
+        // Create an instance of an SparseArray with all its entries set to zero
+        // </summary>
+        // <param name="size0">Number of rows</param>
+        // <param name="size1">Number of cols</param>
+        // <param name="density">Guess at the final density of the array</param>
+        // <param name="storageFormat">Which internal storage format to use</param>
+        public SparseIntArray(int size0, int size1, float density, SparseStorageFormat storageFormat)
+            : base(size0, size1, density, storageFormat)
+        { }
+
+        // <summary>
+        // Create an instance of an ArrayBase which contains the values in the inputObject.
+        // </summary>
+        // <param name="inputObject">Input Object</param>
+        // <param name="storageFormat">the preferred storage format for the sparse array</param>
+        public SparseIntArray(object inputObject, SparseStorageFormat storageFormat)
+            : base(inputObject, storageFormat)
+        { }
+        #region fast import constructors
+
+        // <summary>
+        // Create an instance of a SparseIntArray using the input lists, assuming by default that
+        // they are already sorted. This is faster because the internal representations are 
+        // just copied in, instead of being inserted one by one.
+        // </summary>
+        // <param name="index0List">list of rows</param>
+        // <param name="valueList">list of values</param>
+        public SparseIntArray(IList index0List, IList valueList)
+            : base(index0List, valueList)
+        {
+        }
+
+        // <summary>
+        // Create an instance of a SparseIntArray using the input lists, assuming by default that
+        // they are already sorted. This is faster because the internal representations are 
+        // just copied in, instead of being inserted one by one.
+        // </summary>
+        // <param name="size0">the number of rows</param>
+        // <param name="index0List">list of rows</param>
+        // <param name="valueList">list of values</param>
+        public SparseIntArray(int size0, IList index0List, IList valueList)
+            : base(size0, index0List, valueList)
+        {
+        }
+
+        // <summary>
+        // Create an instance of a SparseIntArray using the input lists, not assuming that
+        // they are already sorted. This is slower because the internal representations are 
+        // created element by element, which also entails linked list management.
+        // </summary>
+        // <param name="index0List">list of rows</param>
+        // <param name="valueList">list of values</param>
+        // <param name="useFastInsert">whether to avoid deferred processing until its explicitly asked for</param>
+        public SparseIntArray(IList index0List, IList valueList, bool useFastInsert)
+            : base(index0List, valueList, useFastInsert)
+        {
+        }
+
+        // <summary>
+        // Create an instance of a SparseIntArray using the input lists, not assuming that
+        // they are already sorted. This is slower because the internal representations are 
+        // created element by element, which also entails linked list management.
+        // </summary>
+        // <param name="size0">the number of rows</param>
+        // <param name="index0List">list of rows</param>
+        // <param name="valueList">list of values</param>
+        // <param name="useFastInsert">whether to avoid deferred processing until its explicitly asked for</param>
+        public SparseIntArray(int size0, IList index0List, IList valueList, bool useFastInsert)
+            : base(size0, index0List, valueList, useFastInsert)
+        {
+        }
+
+        // <summary>
+        // Create an instance of a SparseIntArray using the input lists, assuming by default that
+        // they are already sorted. This is faster because the internal representations are 
+        // just copied in, instead of being inserted one by one.
+        // </summary>
+        // <param name="index0List">list of rows</param>
+        // <param name="index1List">list of columns</param>
+        // <param name="valueList">list of values</param>
+        public SparseIntArray(IList index0List, IList index1List, IList valueList)
+            : base(index0List, index1List, valueList)
+        {
+        }
+
+        // <summary>
+        // Create an instance of a SparseIntArray using the input lists, assuming by default that
+        // they are already sorted. This is faster because the internal representations are 
+        // just copied in, instead of being inserted one by one.
+        // </summary>
+        // <param name="size0">the number of rows</param>
+        // <param name="size1">the number of columns</param>
+        // <param name="index0List">list of rows</param>
+        // <param name="index1List">list of columns</param>
+        // <param name="valueList">list of values</param>
+        public SparseIntArray(int size0, int size1, IList index0List, IList index1List, IList valueList)
+            : base(size0, size1, index0List, index1List, valueList)
+        {
+        }
+
+        // <summary>
+        // Create an instance of a SparseIntArray using the input lists, not assuming that
+        // they are already sorted. This is slower because the internal representations are 
+        // created element by element, which also entails linked list management.
+        // </summary>
+        // <param name="index0List">list of rows</param>
+        // <param name="index1List">list of columns</param>
+        // <param name="valueList">list of values</param>
+        // <param name="useFastInsert">whether to avoid deferred processing until its explicitly asked for</param>
+        public SparseIntArray(IList index0List, IList index1List, IList valueList, bool useFastInsert)
+            : base(index0List, index1List, valueList, useFastInsert)
+        {
+        }
+
+        // <summary>
+        // Create an instance of a SparseIntArray using the input lists, not assuming that
+        // they are already sorted. This is slower because the internal representations are 
+        // created element by element, which also entails linked list management.
+        // </summary>
+        // <param name="size0">the number of rows</param>
+        // <param name="size1">the number of columns</param>
+        // <param name="index0List">list of rows</param>
+        // <param name="index1List">list of columns</param>
+        // <param name="valueList">list of values</param>
+        // <param name="useFastInsert">whether to avoid deferred processing until its explicitly asked for</param>
+        public SparseIntArray(int size0, int size1, IList index0List, IList index1List, IList valueList, bool useFastInsert)
+            : base(size0, size1, index0List, index1List, valueList, useFastInsert)
+        {
+        }
+        #endregion
+        // <summary>
+        // Create an instance of a SparseIntArray filled with the contents of a file with a given file name
+        // </summary>
+        // <param name="fileName">Name of file which contains the SparseIntArray</param>
+        // <param name="fileFormat">the format of the file data</param>
+        // <param name="zeroIndexing">whether or not row and column indexing is supposed to start at zero</param>
+        // <param name="storageFormat">the storage format to be used to represent the data</param>
+        public SparseIntArray(string fileName, SparseFileFormat fileFormat, bool zeroIndexing, SparseStorageFormat storageFormat)
+            : base(fileName, fileFormat, zeroIndexing, storageFormat)
+        { }
+        #endregion
+        #region ArrayBase additions
+        [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+        new public IEnumerable<SparseIntArray> Rows
+        {
+            get
+            {
+                foreach (IArray<int> priorRow in arrayAccInterf.Rows)
+                {
+                    yield return new SparseIntArray(priorRow);
+                }
+            }
+        }
+
+        [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+        new public IEnumerable<SparseIntArray> Cols
+        {
+            get
+            {
+                foreach (IArray<int> priorCol in arrayAccInterf.Cols)
+                {
+                    yield return new SparseIntArray(priorCol);
+                }
+            }
+        }
+
+        public new IEnumerable<SparseIntArray> AlongDim(int dim)
+        {
+            if (dim < 0 || dim >= this.NumDim)
+            {
+                throw new ArgumentOutOfRangeException();
+            }
+            if (dim == 0)
+            {
+                foreach (IArray<int> priorRow in arrayAccInterf.Rows)
+                {
+                    yield return new SparseIntArray(priorRow);
+                }
+            }
+            else
+            {
+                foreach (IArray<int> priorCol in arrayAccInterf.Cols)
+                {
+                    yield return new SparseIntArray(priorCol);
+                }
+            }
+        }
+
+        new public IEnumerable<ArrayEntry<int>> RowElements(int rowIndex)
+        {
+            return arrayAccInterf.RowElements(rowIndex);
+        }
+
+        new public IEnumerable<ArrayEntry<int>> ColumnElements(int colIndex)
+        {
+            return arrayAccInterf.ColumnElements(colIndex);
+        }
+
+        [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+        new public SparseIntArray T
+        {
+            get
+            {
+                return new SparseIntArray(arrayInterf.T);
+            }
+        }
+
+        new public SparseIntArray TransposeDeep()
+        {
+            return new SparseIntArray(arrayInterf.TransposeDeep());
+        }
+
+        new public SparseIntArray Transpose()
+        {
+            return new SparseIntArray(arrayInterf.Transpose());
+        }
+
+        new public SparseIntArray CopyDeep()
+        {
+            return new SparseIntArray(arrayInterf.CopyDeep());
+        }
+        new public SparseIntArray CopyShallow()
+        {
+            return new SparseIntArray(arrayInterf.CopyShallow());
+        }
+
+        [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+        new public SparseIntArray Diagonal
+        {
+            get
+            {
+                return new SparseIntArray(arrayInterf.Diagonal);
+            }
+            set
+            {
+                arrayInterf.Diagonal = value.Interf;
+            }
+        }
+
+        new public SparseIntArray ToVector()
+        {
+            return new SparseIntArray(arrayInterf.ToVector());
+        }
+
+        new public SparseIntArray GetSlice(int firstIndex, int lastIndex)
+        {
+            return new SparseIntArray(arrayInterf.GetSlice(firstIndex, lastIndex));
+        }
+
+        new public SparseIntArray GetSliceDeep(int firstIndex, int lastIndex)
+        {
+            return new SparseIntArray(arrayInterf.GetSliceDeep(firstIndex, lastIndex));
+        }
+
+        new public SparseIntArray GetSlice(int firstIndex, int lastIndex, int step)
+        {
+            return new SparseIntArray(arrayInterf.GetSlice(firstIndex, lastIndex, step));
+        }
+
+        new public SparseIntArray GetSliceDeep(int firstIndex, int lastIndex, int step)
+        {
+            return new SparseIntArray(arrayInterf.GetSliceDeep(firstIndex, lastIndex, step));
+        }
+
+        new public SparseIntArray GetSlice(int firstRow, int lastRow, int firstCol, int lastCol)
+        {
+            return new SparseIntArray(arrayInterf.GetSlice(firstRow, lastRow, firstCol, lastCol));
+        }
+
+        new public SparseIntArray GetSliceDeep(int firstRow, int lastRow, int firstCol, int lastCol)
+        {
+            return new SparseIntArray(arrayInterf.GetSliceDeep(firstRow, lastRow, firstCol, lastCol));
+        }
+
+        new public SparseIntArray GetSliceDeep(int firstRow, int lastRow, int stepRow, int firstCol, int lastCol, int stepCol)
+        {
+            return new SparseIntArray(arrayInterf.GetSliceDeep(firstRow, lastRow, stepRow, firstCol, lastCol, stepCol));
+        }
+
+        new public SparseIntArray GetSlice(int firstRow, int lastRow, int stepRow, int firstCol, int lastCol, int stepCol)
+        {
+            return new SparseIntArray(arrayInterf.GetSlice(firstRow, lastRow, stepRow, firstCol, lastCol, stepCol));
+        }
+
+        new public SparseIntArray GetSliceDeep(params Slice[] slices)
+        {
+            throw new NotImplementedException("not yet");
+        }
+
+        new public SparseIntArray GetSlice(params Slice[] slices)
+        {
+            throw new NotImplementedException("not yet");
+        }
+
+        new public SparseIntArray GetArrayEntries(IEnumerable<IArrayEntry> arrayEntries)
+        {
+            return new SparseIntArray(arrayAccInterf.GetEntries(arrayEntries));
+        }
+        #endregion
+        #region SparseArray additions
+        public new SparseIntArray GetColSparse(int colIndex)
+        {
+            return new SparseIntArray(sparseArrayInterf.GetColSparse(colIndex));
+        }
+        ISparseArray<int> ISparseArray<int>.GetColSparse(int colIndex)
+        {
+            return new SparseIntArray(sparseArrayInterf.GetColSparse(colIndex));
+        }
+        public new SparseIntArray GetColsSparse(IList<int> colsToGet)
+        {
+            return new SparseIntArray(sparseArrayInterf.GetColsSparse(colsToGet));
+        }
+        ISparseArray<int> ISparseArray<int>.GetColsSparse(IList<int> colsToGet)
+        {
+            return new SparseIntArray(sparseArrayInterf.GetColsSparse(colsToGet));
+        }
+        public new SparseIntArray GetRowSparse(int rowIndex)
+        {
+            return new SparseIntArray(sparseArrayInterf.GetRowSparse(rowIndex));
+        }
+        ISparseArray<int> ISparseArray<int>.GetRowSparse(int rowIndex)
+        {
+            return new SparseIntArray(sparseArrayInterf.GetRowSparse(rowIndex));
+        }
+        public new SparseIntArray GetRowsSparse(IList<int> rowsToGet)
+        {
+            return new SparseIntArray(sparseArrayInterf.GetRowsSparse(rowsToGet));
+        }
+        ISparseArray<int> ISparseArray<int>.GetRowsSparse(IList<int> rowsToGet)
+        {
+            return new SparseIntArray(sparseArrayInterf.GetRowsSparse(rowsToGet));
+        }
+        IArray<int> ISparseArray<int>.Densify()
+        {
+            return new IntArray(sparseArrayInterf.Densify());
+        }
+
+        // <summary>
+        // Add a numeric value to that found at a given location 
+        // in an multi-dimensional sparse array. This and the next function
+        // are the preferred method of accessing a sparse array, rather than
+        // the indexers because neither requires a search for the location
+        // of the value, rather they just call an underlying ManageSparseness3/4
+        // virtual function
+        // </summary>
+        // <param name="i">Row index</param>
+        // <param name="j">Column index</param>
+        // <param name="value">value the be added to the element at i, j</param>
+        public new void AccumulateValue(int i, int j, int value)
+        {
+            sparseArrayInterf.AccumulateValue(i, j, value);
+        }
+
+        // <summary>
+        // Add a numeric value to that found at a given index 
+        // in a 1D sparse array.
+        // </summary>
+        // <param name="index">array index (for 1d only)</param>
+        // <param name="value">value the be added to the element at index</param>
+        public new void AccumulateValue(int index, int value)
+        {
+            sparseArrayInterf.AccumulateValue(index, value);
+        }
+
+        // <summary>
+        // Return the number of non-zero values in the given column. 
+        // Only works in CSC mode and will throw an exception otherwise
+        // </summary>
+        // <param name="colIndex">Index of the column in question</param>
+        public new int ColumnLength(int colIndex)
+        {
+            return sparseArrayInterf.ColumnLength(colIndex);
+        }
+
+        public new void CommitValues() { sparseArrayInterf.CommitValues(); }
+
+        // <summary>
+        // Return the number of actual cells (in addition to zeros) in this array.
+        // A cell is actually a 1-D or 2-D subset of a possibly larger array. 
+        // Typical cells might be 8x8 in size.
+        // </summary>
+        public new int CountCells { get { return sparseArrayInterf.CountCells; } }
+
+        // <summary>
+        // Return the storage format being used for the Values array
+        // </summary>
+        public new SparseStorageFormat StorageFormat { get { return sparseArrayInterf.StorageFormat; } }
+
+        // <summary>
+        // Given zero-based indexes to a particular element of a sparse array, 
+        // try to find its place in the internal representation of the data.
+        // For proper behavior, you should probably be calling CommitValues
+        // beforehand.
+        // </summary>
+        // <param name="i"></param>
+        // <param name="j"></param>
+        // <returns></returns>
+        public new int GetCellIndex(int i, int j)
+        {
+            return sparseArrayInterf.GetCellIndex(i, j);
+        }
+
+        // <summary>
+        // Return the value of the element from a 2-d sparse array stored
+        // in the cell having the input index. This will differ from zero
+        // when the input cell index points to a region that is within the cell,
+        // but is itself zero, since cells are indivisible units in sparse arrays.
+        // </summary>
+        // <param name="CellIndex"></param>
+        // <returns></returns>
+        public new int GetCellValue(int cellIndex)
+        {
+            return sparseArrayInterf.GetCellValue(cellIndex);
+        }
+
+        // <summary>
+        // Return the null value  (typically zero) for this class.
+        // </summary>
+        [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+        public new int NullValue { get { return sparseArrayInterf.NullValue; } }
+
+        // <summary>
+        // Return the number of entries in a given row of the array.
+        // Only works when it's in CSR mode and will throw an exception otherwise
+        // </summary>
+        // <param name="rowIndex">Index of the row in question</param>
+        public new int RowLength(int rowIndex)
+        {
+            return sparseArrayInterf.RowLength(rowIndex);
+        }
+
+        // <summary>
+        // Swap two of the rows in a 2d sparse array.
+        // </summary>
+        // <param name="rowIndex1"></param>
+        // <param name="rowIndex2"></param>
+        public new void SwapRows(int rowIndex1, int rowIndex2)
+        {
+            sparseArrayInterf.SwapRows(rowIndex1, rowIndex2);
+        }
+
+        // <summary>
+        // Remove values listed as zero from the linked lists, so that
+        // the internal representation will be the size is nominally expected to be.
+        // This is an expensive operation
+        // </summary>
+        public new void RemoveZeros()
+        {
+            sparseArrayInterf.RemoveZeros();
+        }
+
+        // <summary>
+        // Import data from an IList object containing the indexes and a second corresponding List
+        // containing the values
+        // </summary>
+        // <param name="index0List">list of indices</param>
+        // <param name="valueList">list of values</param>
+        public new void ImportFromList(IList index0List, IList valueList)
+        {
+            sparseArrayInterf.ImportFromList(index0List, valueList, false);
+        }
+
+        // <summary>
+        // Import data from an IList object containing the indexes and a second corresponding List
+        // containing the values
+        // </summary>
+        // <param name="index0List">list of indices</param>
+        // <param name="valueList">list of values</param>
+        // <param name="sortedInput">data is sorted by index0</param>
+        public new void ImportFromList(IList index0List, IList valueList, bool sortedInput)
+        {
+            sparseArrayInterf.ImportFromList(index0List, valueList, sortedInput);
+        }
+
+        // <summary>
+        // Import data from an IList object containing the indexes and a second corresponding List
+        // containing the values
+        // </summary>
+        // <param name="index0List">list of rows</param>
+        // <param name="index1List">list of columns</param>
+        // <param name="valueList">list of values</param>
+        public new void ImportFromList(IList index0List, IList index1List, IList valueList)
+        {
+            sparseArrayInterf.ImportFromList(index0List, index1List, valueList, SortOrder.UnSorted);
+        }
+
+        // <summary>
+        // Import data from an IList object containing the indexes and a second corresponding List
+        // containing the values
+        // </summary>
+        // <param name="index0List">list of rows</param>
+        // <param name="index1List">list of columns</param>
+        // <param name="valueList">list of values</param>
+        // <param name="inputOrder">Data may come sorted in one of several ways or may not be sorted at all. This parameter indicates the kind of sorting, if any, in the input</param>
+        public new void ImportFromList(IList index0List, IList index1List, IList valueList, SortOrder inputOrder)
+        {
+            sparseArrayInterf.ImportFromList(index0List, index1List, valueList, inputOrder);
+        }
+
+        // <summary>
+        // Export data from the object to a pair of parallel IList objects containing the indexes and a the  
+        // corresponding values
+        // </summary>
+        // <param name="index0List">list of indices</param>
+        // <param name="valueList">list of values</param>
+        [Obsolete("ExportToList is going away, use ExportToLists instead", true)]
+        public new void ExportToList(out IList index0List, out IList valueList)
+        {
+            sparseArrayInterf.ExportToList(out index0List, out valueList);
+        }
+
+        // <summary>
+        // Export data from the object to a pair of parallel IList objects containing the indexes and a the  
+        // corresponding values
+        // </summary>
+        // <param name="index0List">list of rows</param>
+        // <param name="index1List">list of columns</param>
+        // <param name="valueList">list of values</param>
+        [Obsolete("ExportToList is going away, use ExportToLists instead", true)]
+        public new void ExportToList(out IList index0List, out IList index1List, out IList valueList)
+        {
+            sparseArrayInterf.ExportToList(out index0List, out index1List, out valueList, SortOrder.UnSorted);
+        }
+
+        // <summary>
+        // Export data from the object to a pair of parallel IList objects containing the indexes and a the  
+        // corresponding values
+        // </summary>
+        // <param name="index0List">list of rows</param>
+        // <param name="index1List">list of columns</param>
+        // <param name="valueList">list of values</param>
+        // <param name="outputOrder">output data sorted according to first index (when SortOrder.SortedBy0),
+        [Obsolete("ExportToList is going away, use ExportToLists instead", true)]
+        public new void ExportToList(out IList index0List, out IList index1List, out IList valueList, SortOrder outputOrder)
+        {
+            sparseArrayInterf.ExportToList(out index0List, out index1List, out valueList, outputOrder);
+        }
+        // <summary>
+        // Export data from the object to a pair of parallel List objects containing the indexes and the  
+        // corresponding values
+        // </summary>
+        // <param name="index0List">list of indices</param>
+        // <param name="valueList">list of values</param>
+        public new void ExportToLists(out List<int> index0List, out List<int> valueList)
+        {
+            sparseArrayInterf.ExportToLists(out index0List, out valueList);
+        }
+        // <summary>
+        // Export data from the object to a pair of parallel List objects containing the indexes and the  
+        // corresponding values
+        // </summary>
+        // <param name="index0List">list of rows</param>
+        // <param name="index1List">list of columns</param>
+        // <param name="valueList">list of values</param>
+        public new void ExportToLists(out List<int> index0List, out List<int> index1List, out List<int> valueList)
+        {
+            sparseArrayInterf.ExportToLists(out index0List, out index1List, out valueList, SortOrder.UnSorted);
+        }
+        // <summary>
+        // Export data from the object to a pair of parallel List objects containing the indexes and the  
+        // corresponding values
+        // </summary>
+        // <param name="index0List">list of rows</param>
+        // <param name="index1List">list of columns</param>
+        // <param name="valueList">list of values</param>
+        // <param name="outputOrder">output data sorted according to first index (when SortOrder.SortedBy0),
+        public new void ExportToLists(out List<int> index0List, out List<int> index1List, out List<int> valueList, SortOrder outputOrder)
+        {
+            sparseArrayInterf.ExportToLists(out index0List, out index1List, out valueList, outputOrder);
+        }
+
+        // <summary>
+        // Import the contents of a file into this 1-D or 2-D array. The file could
+        // be either MatrixMarket or matlab style.
+        // </summary>
+        // <param name="fileName">name of input file</param>
+        // <param name="fileFormat">format of the file</param>
+        // <param name="zeroIndexing">whether or not row and column indexing is supposed to start at zero</param>
+        public new void ImportFromFile(String fileName, SparseFileFormat fileFormat, bool zeroIndexing)
+        {
+            sparseArrayInterf.ImportFromFile(fileName, fileFormat, zeroIndexing);
+        }
+
+        // <summary>
+        // Export the contents of the sparse array to a file. The file could
+        // be either MatrixMarket or matlab style.
+        // </summary>
+        // <param name="fileName">name of output file</param>
+        // <param name="fileFormat">format of the file</param>
+        // <param name="zeroIndexing">whether or not row and column indexing is supposed to start at zero</param>
+        public new void ExportToFile(String fileName, SparseFileFormat fileFormat, bool zeroIndexing)
+        {
+            sparseArrayInterf.ExportToFile(fileName, fileFormat, zeroIndexing);
+        }
+        #endregion
+    } // class SparseIntArray
+} // namespace
