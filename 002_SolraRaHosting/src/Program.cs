@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Reflection;
 using IronPython.Hosting;
 using IronPython.Runtime;
@@ -26,6 +27,8 @@ namespace SolraRa.Hosting
             {
                 engine.Runtime.LoadAssembly(assembly);
             }
+            // the pickle helper maps saved types to the assemblies loaded here
+            SolraRa.Pickling.MelvaraPickleHelper.SetGetLoadedAssemDelegate(() => new ArrayList(LoadedAssemblies()));
 
             WriterStream stream = new WriterStream(console.Output);
             engine.Runtime.IO.SetOutput(stream, console.Output);
@@ -44,7 +47,7 @@ namespace SolraRa.Hosting
         /// </summary>
         static Assembly[] LoadedAssemblies()
         {
-            return new Assembly[] { typeof(SolraRa.Array.ArrayLoadFailedException).Assembly };
+            return new Assembly[] { typeof(SolraRa.Array.ArrayLoadFailedException).Assembly, typeof(SolraRa.Pickling.MelvaraPickleHelper).Assembly };
         }
     }
 }

@@ -3,7 +3,7 @@ using System.Runtime.Serialization;
 using IronPython.Runtime;
 using IronPython.Runtime.Types;
 using System.Collections;
-using Microsoft.Scripting.Math;
+using System.Numerics;
 
 namespace SolraRa.Pickling
 {
@@ -15,14 +15,13 @@ namespace SolraRa.Pickling
 
         public void GetObjectData(Object obj, SerializationInfo info, StreamingContext context)
         {
-            if (obj is IronPython.Runtime.List)
+            if (obj is IronPython.Runtime.PythonList)
             {
-                List o = obj as List;
+                PythonList o = obj as PythonList;
                 int len = o.__len__();
                 object[] ary = new object[len];
                 ((System.Collections.Generic.ICollection<object>)o).CopyTo(ary, 0);
-                info.AddValue("entries", ary, typeof(object[]));
-                Console.WriteLine("Adding 'entries' field of length {0}", ary.Length);
+                AddEntries(info, ary);
                 return;
             }
             else if (obj is IronPython.Runtime.PythonTuple)
@@ -34,25 +33,27 @@ namespace SolraRa.Pickling
                 {
                     items[i] = tuple[i];
                 }
-                info.AddValue("entries", items, typeof(object[]));
+                AddEntries(info, items);
                 return;
             }
-            else if (obj is IronPython.Runtime.XRange)
+            else if (obj is IronPython.Runtime.PythonRange)
             {
-                throw new NotImplementedException("Pickling of xrange objects currently does not work");
+                PythonRange o = obj as PythonRange;
+                info.AddValue("start", o.start);
+                info.AddValue("stop", o.stop);
+                info.AddValue("step", o.step);
             }
             else if (obj is IronPython.Runtime.PythonDictionary)
             {
                 PythonDictionary o = obj as IronPython.Runtime.PythonDictionary;
-                IEnumerator kvps = o.iteritems();
+                IEnumerator kvps = ((IEnumerable)o.items()).GetEnumerator();
                 ArrayList keyvalues = new ArrayList();
                 while (kvps.MoveNext())
                 {
                     PythonTuple kvp = kvps.Current as PythonTuple;
                     keyvalues.Add(kvp);
                 }
-                info.AddValue("kvp", keyvalues);
-                info.SetType(typeof(PythonDictRef));
+                AddEntries(info, keyvalues.ToArray());
             }
             else if (obj is IronPython.Runtime.SetCollection)
             {
@@ -62,49 +63,15 @@ namespace SolraRa.Pickling
                 {
                     keyvalues.Add(item);
                 }
-                info.AddValue("ent", keyvalues);
-                info.SetType(typeof(PythonSetRef));
-            }
-            else if (obj is IronPython.Runtime.Types.OldClass)
-            {
-            }
-            else if (obj is IronPython.Runtime.Types.OldInstance)
-            {
-                Hashtable r = MelvaraPickleHelper.CallOldObjPickleDelegate(obj);
-                if (r != null)
-                {
-                    info.AddValue("module", r["module"]);
-                    info.AddValue("classname", r["class"]);
-                    Hashtable cd = (Hashtable)r["cd"];
-                    ArrayList cdkeys = new ArrayList(cd.Count);
-                    ArrayList cdvals = new ArrayList(cd.Count);
-                    foreach (object k in cd.Keys)
-                    {
-                        cdkeys.Add(k);
-                        cdvals.Add(cd[k]);
-                    }
-                    Hashtable id = (Hashtable)r["id"];
-                    ArrayList idkeys = new ArrayList(id.Count);
-                    ArrayList idvals = new ArrayList(id.Count);
-                    foreach (object k in id.Keys)
-                    {
-                        idkeys.Add(k);
-                        idvals.Add(id[k]);
-                    }
-                    info.AddValue("cdkeys", cdkeys);
-                    info.AddValue("cdvals", cdvals);
-                    info.AddValue("idkeys", idkeys);
-                    info.AddValue("idvals", idvals);
-                }
-                info.SetType(typeof(PythonOldObjRef));
+                AddEntries(info, keyvalues.ToArray());
             }
             else
             {
-                if (obj is Complex64)
+                if (obj is Complex)
                 {
-                    Complex64 c = (Complex64)obj;
+                    Complex c = (Complex)obj;
                     info.AddValue("re", c.Real);
-                    info.AddValue("im", c.Imag);
+                    info.AddValue("im", c.Imaginary);
                 }
                 else if (obj is BigInteger)
                 {
@@ -118,10 +85,10 @@ namespace SolraRa.Pickling
         public object SetObjectData(Object obj, SerializationInfo info, StreamingContext context, ISurrogateSelector selector)
         {
             object source = obj;
-            if (obj is IronPython.Runtime.List)
+            if (obj is IronPython.Runtime.PythonList)
             {
-                object[] ary = (object[])info.GetValue("entries", typeof(object[]));
-                List ret = new IronPython.Runtime.List();
+                object[] ary = GetEntries(info);
+                PythonList ret = new IronPython.Runtime.PythonList();
                 foreach (object val in ary)
                 {
                     ret.append(val);
@@ -130,51 +97,73 @@ namespace SolraRa.Pickling
             }
             else if (obj is IronPython.Runtime.PythonTuple)
             {
-                object[] items = (object[])info.GetValue("entries", typeof(object[]));
+                object[] items = GetEntries(info);
                 PythonTuple tuple = new IronPython.Runtime.PythonTuple(items);
                 source = tuple;
             }
-            else if (obj is IronPython.Runtime.XRange)
+            else if (obj is IronPython.Runtime.PythonRange)
             {
                 int start = info.GetInt32("start");
                 int stop = info.GetInt32("stop");
                 int step = info.GetInt32("step");
 
-                IronPython.Runtime.XRange o = new XRange(start, stop, step);
+                IronPython.Runtime.PythonRange o = new PythonRange(start, stop, step);
                 source = o;
 
             }
             else if (obj is IronPython.Runtime.PythonDictionary)
             {
-                throw new Exception("not implemented...");
+                PythonDictionary o = new IronPython.Runtime.PythonDictionary();
+                foreach (PythonTuple kvp in GetEntries(info))
+                {
+                    o[kvp[0]] = kvp[1];
+                }
+                source = o;
             }
             else if (obj is IronPython.Runtime.SetCollection)
             {
-                throw new Exception("not implemented...");
+                SetCollection o = new IronPython.Runtime.SetCollection();
+                foreach (object item in GetEntries(info))
+                {
+                    o.add(item);
+                }
+                source = o;
             }
             else
             {
-                if (obj is Complex64)
+                if (obj is Complex)
                 {
-                    obj = new Complex64(info.GetDouble("re"), info.GetDouble("im"));
+                    obj = new Complex(info.GetDouble("re"), info.GetDouble("im"));
                     source = obj;
                 }
                 else if (obj is BigInteger)
                 {
-                    obj = BigInteger.Create((byte[])info.GetValue("bytes", typeof(byte[])));
+                    obj = new BigInteger((byte[])info.GetValue("bytes", typeof(byte[])));
                     source = obj;
-                }
-                else if (obj is IronPython.Runtime.Types.OldClass)
-                {
-                    source = obj;
-                }
-                else if (obj is IronPython.Runtime.Types.OldInstance)
-                {
-                    // old instances are now handled by the other PythonOldObjRef surrogate, and should never end up here;
-                    throw new Exception("not implemented...");
                 }
             }
             return source;
+        }
+
+        // Each item is its own member: the formatter fixes up members, not the items of an array
+        // member, before SetObjectData, so nested containers would come back as None.
+        static void AddEntries(SerializationInfo info, object[] items)
+        {
+            info.AddValue("n", items.Length);
+            for (int i = 0; i < items.Length; i++)
+            {
+                info.AddValue("i" + i, items[i]);
+            }
+        }
+
+        static object[] GetEntries(SerializationInfo info)
+        {
+            object[] items = new object[info.GetInt32("n")];
+            for (int i = 0; i < items.Length; i++)
+            {
+                items[i] = info.GetValue("i" + i, typeof(object));
+            }
+            return items;
         }
 
 

@@ -119,10 +119,12 @@ namespace SolraRa.Pickling
         /// <param name="selector"></param>
         private static void AddSurrogates(SurrogateSelector selector)
         {
-            AddPythonSurrogate(selector, typeof(IronPython.Runtime.XRange));
+            AddPythonSurrogate(selector, typeof(IronPython.Runtime.PythonRange));
             AddPythonSurrogate(selector, typeof(IronPython.Runtime.SetCollection));
-            AddPythonSurrogate(selector, typeof(IronPython.Runtime.Types.OldClass));
-            AddPythonSurrogate(selector, typeof(IronPython.Runtime.Types.OldInstance));
+            // not [Serializable] in IronPython 3
+            AddPythonSurrogate(selector, typeof(IronPython.Runtime.PythonList));
+            AddPythonSurrogate(selector, typeof(IronPython.Runtime.PythonTuple));
+            AddPythonSurrogate(selector, typeof(IronPython.Runtime.PythonDictionary));
 
         }
 
@@ -133,7 +135,7 @@ namespace SolraRa.Pickling
         /// <returns></returns>
         public static bool HasSerializationSurrogate(Type t)
         {
-            if (t == typeof(IronPython.Runtime.XRange))
+            if (t == typeof(IronPython.Runtime.PythonRange))
             {
                 return true;
             }
@@ -141,11 +143,7 @@ namespace SolraRa.Pickling
             {
                 return true;
             }
-            if (t == typeof(IronPython.Runtime.Types.OldClass))
-            {
-                return true;
-            }
-            if (t == typeof(IronPython.Runtime.Types.OldInstance))
+            if (t == typeof(IronPython.Runtime.PythonList) || t == typeof(IronPython.Runtime.PythonTuple) || t == typeof(IronPython.Runtime.PythonDictionary))
             {
                 return true;
             }
