@@ -714,7 +714,7 @@ namespace Numerics.Array
 						startIdx = colBegin[ c ];
 						if ( endIdx - startIdx > 1 ) 
 						{
-							Module1.Internals_creorder( rowIndx, colIndexCopy, val, startIdx, endIdx - startIdx - 1 );
+							Module1.Internals_creorder( rowIndx, colIndexCopy, val, startIdx, endIdx - 1 );
 						}
 					}
 

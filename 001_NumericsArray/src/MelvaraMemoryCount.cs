@@ -17,11 +17,10 @@ internal class MelvaraMemoryCount
     static long maxDelta = 16 * 1024 * 1024;
     static int lockState = 0;
 
-    [DllImport("msvcrt.dll", CallingConvention = CallingConvention.Cdecl)]
-    private static extern unsafe void* malloc(UIntPtr size);
+    // The C runtime's malloc and free, reached through NativeMemory (msvcrt.dll loads only on Windows).
+    private static unsafe void* malloc(UIntPtr size) => NativeMemory.Alloc((nuint)size);
 
-    [DllImport("msvcrt.dll", CallingConvention = CallingConvention.Cdecl)]
-    private static extern unsafe void free(void* ptr);
+    private static unsafe void free(void* ptr) => NativeMemory.Free(ptr);
 
     /// <summary>
     /// Returns null for zero bytes without touching the pressure count.

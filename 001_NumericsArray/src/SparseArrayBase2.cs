@@ -609,7 +609,7 @@ namespace Numerics.Array
                         int end = rowBegin[row + 1];
                         // Rows with zero or one entry are already ordered by column.
                         if (end - begin > 1)
-                            global::Module1.alv(colIndx, buffer, val, begin, end - begin - 1);
+                            global::Module1.alv(colIndx, buffer, val, begin, end - 1);
                     }
                     // rowBegin is passed in as well, since any merging of repeats inside a row
                     // shifts the starts of later rows.

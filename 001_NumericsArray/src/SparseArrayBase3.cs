@@ -630,7 +630,7 @@ namespace Numerics.Array {
                 max = indx[oIndx];
                 mindim0 = indx[i1];                              
                 if((max - mindim0) > 1) {
-                  Module1.SortByIndex(colIndx,indicesDn,val,mindim0, (max - mindim0) - 1);
+                  Module1.SortByIndex(colIndx,indicesDn,val,mindim0, max - 1);
                 }
                 i1 = oIndx;
               } while(i1 < sizedim0);

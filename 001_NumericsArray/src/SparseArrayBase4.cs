@@ -515,10 +515,9 @@ namespace Numerics.Array
                         int end = this.colBegin[c + 1];
                         if ((end - begin) > 1)
                         {
-                            // The last argument passed here is a length minus one, (end - begin) -
-                            // 1, not an end index like the other calls in this method. For
-                            // example, a column with begin 10 and end 13 passes 10 and 2.
-                            Module1.alv(this.rowIndx, cols, this.val, begin, (end - begin) - 1);
+                            // The last argument is the column's last entry, end - 1, as in the
+                            // other calls in this method.
+                            Module1.alv(this.rowIndx, cols, this.val, begin, end - 1);
                         }
                     }
                     SparseStorage.boj(this.sizedim1, this.colBegin, this.rowIndx, this.val, cols);

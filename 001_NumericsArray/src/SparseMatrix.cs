@@ -576,7 +576,7 @@ namespace Numerics.Array
 						// assignment in the condition records the column's end and start for the
 						// call.
 						if ((prevC = colBegin[j + 1]) - (prevIdx = colBegin[j]) > 1)
-							Module1.qsorti(rowIndx, index1, val, prevIdx, prevC - prevIdx - 1);
+							Module1.qsorti(rowIndx, index1, val, prevIdx, prevC - 1);
 					}
 
 					SparseObjectArray.CompactDuplicates(sizedim1, colBegin, rowIndx, val, index1);

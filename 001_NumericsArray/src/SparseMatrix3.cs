@@ -1074,7 +1074,7 @@ namespace Numerics.Array
         int end = this.rowBegin[y + 1];
         if (end - start > 1)
         {
-          Module1.aly(this.colIndx, rowIndices, this.val, start, end - start - 1);
+          Module1.aly(this.colIndx, rowIndices, this.val, start, end - 1);
         }
       }
       SparseArrayBase.brb(this.sizedim0, this.rowBegin, this.colIndx, this.val, rowIndices);

@@ -1,0 +1,169 @@
+using System;
+using System.Collections.Generic;
+using Numerics.Array;
+
+/// <summary>
+/// The slice-range check and the key sort that the array classes share. Callers name them in
+/// several ways (Module1, NativeHelpers, SliceChecks, ArrayFuncVirtual, AssertExtra); every name
+/// forwards here.
+/// </summary>
+internal static class ArrayHelpers
+{
+    /// <summary>
+    /// Checks a slice whose ends the caller has already made non-negative: first and last (both
+    /// inclusive) must lie in [0, len) and step must lead from first to last, so that at least one
+    /// element is selected.
+    /// </summary>
+    internal static void CheckSliceRange(long first, long last, int step, long len)
+    {
+        if (step == 0 || first < 0L || first >= len || last < 0L || last >= len
+            || (last > first && step < 0) || (last < first && step > 0))
+            throw new ArgumentOutOfRangeException(null, ArrayExceptStrings.sliceIndexeOutOfBounds);
+    }
+
+    /// <summary>
+    /// The same check for the rows and then the columns of a 2-D slice.
+    /// </summary>
+    internal static void CheckSliceRange(long firstRow, long lastRow, int stepRow, long rows, long firstCol, long lastCol, int stepCol, long cols)
+    {
+        CheckSliceRange(firstRow, lastRow, stepRow, rows);
+        CheckSliceRange(firstCol, lastCol, stepCol, cols);
+    }
+
+    /// <summary>
+    /// Sorts keys[lo..hi] (hi inclusive) ascending and moves vals[lo..hi] with them. Equal keys
+    /// keep their order.
+    /// </summary>
+    internal static void SortByKeys<T>(IList<int> keys, IList<T> vals, int lo, int hi)
+    {
+        int[] order = SortOrder(keys, lo, hi);
+        if (order != null)
+        {
+            Permute(keys, order, lo);
+            Permute(vals, order, lo);
+        }
+    }
+
+    /// <summary>
+    /// As the 4-argument form, moving a second companion (usually the entries' input positions)
+    /// along with the values.
+    /// </summary>
+    internal static void SortByKeys<T>(IList<int> keys, IList<int> perm, IList<T> vals, int lo, int hi)
+    {
+        int[] order = SortOrder(keys, lo, hi);
+        if (order != null)
+        {
+            Permute(keys, order, lo);
+            Permute(perm, order, lo);
+            Permute(vals, order, lo);
+        }
+    }
+
+    internal static void SortKeysWithPermutation(IList<int> keys, IList<int> perm, int lo, int hi)
+    {
+        SortByKeys(keys, perm, lo, hi);
+    }
+
+    /// <summary>
+    /// The source position (relative to lo) of each place of the sorted range, or null when the
+    /// range is already in order.
+    /// </summary>
+    private static int[] SortOrder(IList<int> keys, int lo, int hi)
+    {
+        int n = hi - lo + 1;
+        if (n < 2)
+            return null;
+        long[] pairs = new long[n];
+        bool sorted = true;
+        for (int i = 0; i < n; i++)
+        {
+            // The key goes in the high half and the position in the low half, so one sort of
+            // the pairs orders by key and keeps equal keys in their order.
+            pairs[i] = ((long)keys[lo + i] << 32) | (uint)i;
+            if (i > 0 && pairs[i] < pairs[i - 1])
+                sorted = false;
+        }
+        if (sorted)
+            return null;
+        System.Array.Sort(pairs);
+        int[] order = new int[n];
+        for (int i = 0; i < n; i++)
+            order[i] = (int)(uint)pairs[i];
+        return order;
+    }
+
+    private static void Permute<T>(IList<T> list, int[] order, int lo)
+    {
+        T[] moved = new T[order.Length];
+        for (int i = 0; i < order.Length; i++)
+            moved[i] = list[lo + order[i]];
+        for (int i = 0; i < order.Length; i++)
+            list[lo + i] = moved[i];
+    }
+}
+
+/// <summary>
+/// The project's own helpers under the names the array classes call them by. The linear-algebra
+/// entries (Determinant, Inverse, FastDet, FastInv, ...) belong to the native half and are not here.
+/// </summary>
+internal static class Module1
+{
+    internal static void aex(long first, long last, int step, long len) => ArrayHelpers.CheckSliceRange(first, last, step, len);
+    internal static void aex(long firstRow, long lastRow, int stepRow, long rows, long firstCol, long lastCol, int stepCol, long cols) => ArrayHelpers.CheckSliceRange(firstRow, lastRow, stepRow, rows, firstCol, lastCol, stepCol, cols);
+    internal static void CheckSliceArgs(long first, long last, int step, long len) => ArrayHelpers.CheckSliceRange(first, last, step, len);
+    internal static void CheckSliceArgs(long firstRow, long lastRow, int stepRow, long rows, long firstCol, long lastCol, int stepCol, long cols) => ArrayHelpers.CheckSliceRange(firstRow, lastRow, stepRow, rows, firstCol, lastCol, stepCol, cols);
+    internal static void CheckSliceBounds(long first, long last, int step, long len) => ArrayHelpers.CheckSliceRange(first, last, step, len);
+    internal static void CheckSliceBounds(long firstRow, long lastRow, int stepRow, long rows, long firstCol, long lastCol, int stepCol, long cols) => ArrayHelpers.CheckSliceRange(firstRow, lastRow, stepRow, rows, firstCol, lastCol, stepCol, cols);
+    internal static void CheckSliceParams(long first, long last, int step, long len) => ArrayHelpers.CheckSliceRange(first, last, step, len);
+    internal static void CheckSliceParams(long firstRow, long lastRow, int stepRow, long rows, long firstCol, long lastCol, int stepCol, long cols) => ArrayHelpers.CheckSliceRange(firstRow, lastRow, stepRow, rows, firstCol, lastCol, stepCol, cols);
+    internal static void FixEndIndices(long first, long last, int step, long len) => ArrayHelpers.CheckSliceRange(first, last, step, len);
+    internal static void FixEndIndices(long firstRow, long lastRow, int stepRow, long rows, long firstCol, long lastCol, int stepCol, long cols) => ArrayHelpers.CheckSliceRange(firstRow, lastRow, stepRow, rows, firstCol, lastCol, stepCol, cols);
+
+    internal static void alv<T>(IList<int> keys, IList<T> vals, int lo, int hi) => ArrayHelpers.SortByKeys(keys, vals, lo, hi);
+    internal static void alv<T>(IList<int> keys, IList<int> perm, IList<T> vals, int lo, int hi) => ArrayHelpers.SortByKeys(keys, perm, vals, lo, hi);
+    internal static void aly<T>(IList<int> keys, IList<T> vals, int lo, int hi) => ArrayHelpers.SortByKeys(keys, vals, lo, hi);
+    internal static void aly<T>(IList<int> keys, IList<int> perm, IList<T> vals, int lo, int hi) => ArrayHelpers.SortByKeys(keys, perm, vals, lo, hi);
+    internal static void Internals_creorder<T>(IList<int> keys, IList<T> vals, int lo, int hi) => ArrayHelpers.SortByKeys(keys, vals, lo, hi);
+    internal static void Internals_creorder<T>(IList<int> keys, IList<int> perm, IList<T> vals, int lo, int hi) => ArrayHelpers.SortByKeys(keys, perm, vals, lo, hi);
+    internal static void Introsort<T>(IList<int> keys, IList<T> vals, int lo, int hi) => ArrayHelpers.SortByKeys(keys, vals, lo, hi);
+    internal static void Introsort<T>(IList<int> keys, IList<int> perm, IList<T> vals, int lo, int hi) => ArrayHelpers.SortByKeys(keys, perm, vals, lo, hi);
+    internal static void SortByIndex<T>(IList<int> keys, IList<T> vals, int lo, int hi) => ArrayHelpers.SortByKeys(keys, vals, lo, hi);
+    internal static void SortByIndex<T>(IList<int> keys, IList<int> perm, IList<T> vals, int lo, int hi) => ArrayHelpers.SortByKeys(keys, perm, vals, lo, hi);
+    internal static void qsorti<T>(IList<int> keys, IList<T> vals, int lo, int hi) => ArrayHelpers.SortByKeys(keys, vals, lo, hi);
+    internal static void qsorti<T>(IList<int> keys, IList<int> perm, IList<T> vals, int lo, int hi) => ArrayHelpers.SortByKeys(keys, perm, vals, lo, hi);
+    internal static void SortIndexPairs(IList<int> keys, IList<int> perm, int lo, int hi) => ArrayHelpers.SortByKeys(keys, perm, lo, hi);
+    internal static void SortIndices(IList<int> keys, IList<int> perm, int lo, int hi) => ArrayHelpers.SortByKeys(keys, perm, lo, hi);
+    internal static void qsortiIndexed(IList<int> keys, IList<int> perm, int lo, int hi) => ArrayHelpers.SortByKeys(keys, perm, lo, hi);
+}
+
+internal static class NativeHelpers
+{
+    internal static void CheckSliceBounds(long first, long last, int step, long len) => ArrayHelpers.CheckSliceRange(first, last, step, len);
+    internal static void CheckSliceBounds(long firstRow, long lastRow, int stepRow, long rows, long firstCol, long lastCol, int stepCol, long cols) => ArrayHelpers.CheckSliceRange(firstRow, lastRow, stepRow, rows, firstCol, lastCol, stepCol, cols);
+    internal static void SortByKey<T>(IList<int> keys, IList<T> vals, int lo, int hi) => ArrayHelpers.SortByKeys(keys, vals, lo, hi);
+    internal static void SortByKey<T>(IList<int> keys, IList<int> perm, IList<T> vals, int lo, int hi) => ArrayHelpers.SortByKeys(keys, perm, vals, lo, hi);
+    internal static void SortIndicesByKey(IList<int> keys, IList<int> perm, int lo, int hi) => ArrayHelpers.SortByKeys(keys, perm, lo, hi);
+}
+
+internal static class SliceChecks
+{
+    internal static void CheckSliceRange(long first, long last, int step, long len) => ArrayHelpers.CheckSliceRange(first, last, step, len);
+    internal static void CheckSliceRange(long firstRow, long lastRow, int stepRow, long rows, long firstCol, long lastCol, int stepCol, long cols) => ArrayHelpers.CheckSliceRange(firstRow, lastRow, stepRow, rows, firstCol, lastCol, stepCol, cols);
+}
+
+internal static class ArrayFuncVirtual
+{
+    internal static void CheckRange(long first, long last, int step, long len) => ArrayHelpers.CheckSliceRange(first, last, step, len);
+    internal static void CheckRange(long firstRow, long lastRow, int stepRow, long rows, long firstCol, long lastCol, int stepCol, long cols) => ArrayHelpers.CheckSliceRange(firstRow, lastRow, stepRow, rows, firstCol, lastCol, stepCol, cols);
+}
+
+internal static class AssertExtra
+{
+    internal static class ExtendedAssert
+    {
+        /// <summary>
+        /// The slice check for one dimension; what names the dimension in the caller.
+        /// </summary>
+        internal static void IsInRange(long first, long last, int step, string what, long len) => ArrayHelpers.CheckSliceRange(first, last, step, len);
+    }
+}
