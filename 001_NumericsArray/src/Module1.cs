@@ -106,7 +106,7 @@ internal static class ArrayHelpers
 /// The project's own helpers under the names the array classes call them by. The linear-algebra
 /// entries (Determinant, Inverse, FastDet, FastInv, ...) belong to the native half and are not here.
 /// </summary>
-internal static class Module1
+internal static partial class Module1
 {
     internal static void aex(long first, long last, int step, long len) => ArrayHelpers.CheckSliceRange(first, last, step, len);
     internal static void aex(long firstRow, long lastRow, int stepRow, long rows, long firstCol, long lastCol, int stepCol, long cols) => ArrayHelpers.CheckSliceRange(firstRow, lastRow, stepRow, rows, firstCol, lastCol, stepCol, cols);
