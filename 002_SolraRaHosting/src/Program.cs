@@ -47,7 +47,8 @@ namespace SolraRa.Hosting
         /// </summary>
         static Assembly[] LoadedAssemblies()
         {
-            return new Assembly[] { typeof(SolraRa.Array.ArrayLoadFailedException).Assembly, typeof(SolraRa.Pickling.MelvaraPickleHelper).Assembly };
+            return new Assembly[] { typeof(SolraRa.Array.ArrayLoadFailedException).Assembly, typeof(SolraRa.Pickling.MelvaraPickleHelper).Assembly,
+                typeof(SolraRa.PythonExtensions.PySlice).Assembly };
         }
     }
 }

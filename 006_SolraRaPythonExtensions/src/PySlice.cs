@@ -54,8 +54,8 @@ namespace SolraRa.PythonExtensions
             if (start.HasValue)
             {
                 // A single index becomes the one-element range start to start + 1. Stop later
-                // turns this into the inclusive bound start.
-                this.stop = start.Value + 1;
+                // turns this into the inclusive bound start. For -1 that bound is the end.
+                this.stop = start.Value == -1 ? (int?)null : start.Value + 1;
             }
             else
             {
