@@ -227,12 +227,12 @@ namespace Numerics.Array {
         #endregion
 
         public MultiDimEnumerator(IArray<object> arrayToEnumerate, MultiDimIndex md) {
-            DebugCode.Assert(arrayToEnumerate != null);
+            System.Diagnostics.Debug.Assert(arrayToEnumerate != null);
 
-            // The array must be an ArrayImpl, because its Ops provides the index enumerator; any
+            // The array must be a DenseMatrix2, because its Ops provides the index enumerator; any
             // other type gives null here and fails on the next use.
             IArrayOps<object> ops = (arrayToEnumerate as
-                    ArrayImpl<object>).Ops; 
+                    DenseMatrix2).Ops; 
 
             this.arrayToEnumerate = arrayToEnumerate;
             this.indexEnumer = ops.MultiDimIndexEnumerator(md);

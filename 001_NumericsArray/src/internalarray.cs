@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 
-using SolraRa.MatrixInterf;
+using MatrixInterf;
 
 namespace Numerics.Array
 {
