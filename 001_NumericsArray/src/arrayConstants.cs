@@ -353,6 +353,15 @@ namespace Numerics.Array
       return result;
     }
 
+    // converts the object to a complex number; any other number becomes the real part.  This can
+    // be useful for exchange data
+    public static Complex ConvertVal(Object o)
+    {
+      if (o is Complex)
+        return (Complex)o;
+      return new Complex(Convert.ToDouble(o, CultureInfo.CurrentCulture), 0.0);
+    }
+
     /// <summary>
     /// Real and imaginary parts are checked separately, each with its own tolerance components
     /// taken from relToler and absToler.

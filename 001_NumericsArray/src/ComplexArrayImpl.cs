@@ -1,0 +1,769 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Numerics;
+using System.Runtime.InteropServices;
+using System.Runtime.Serialization;
+using MatrixInterf;
+
+namespace Numerics.Array
+{
+    /// <summary>
+    /// The dense array of complex numbers (the front end's ComplexArray): its memory block and the
+    /// array interfaces over the complex storage ArrayStorage2. Slices, transposes and shallow
+    /// copies share the block; the deep forms copy it.
+    /// </summary>
+    [Serializable]
+    internal class ComplexArrayImpl : ArrayStorage2, IArray<Complex>, IArrayEnumerable<Complex>, IArrayAccessor<Complex>, ISerializable, IDisposable
+    {
+        internal MemoryBlock<Complex> shomem;
+
+        internal unsafe Complex* memPtr;
+
+        #region constructors
+
+        /// <summary>
+        /// An array without memory; the caller gives it a block and a layout (views).
+        /// </summary>
+        internal ComplexArrayImpl() { }
+
+        public ComplexArrayImpl(int length)
+        {
+            SetMemory(SizeInit1D(length));
+        }
+
+        public ComplexArrayImpl(int size0, int size1)
+        {
+            SetMemory(SizeInit2D(size0, size1));
+        }
+
+        /// <summary>
+        /// One or two sizes give the 1D or 2D layout; more give the N-dimensional one.
+        /// </summary>
+        public ComplexArrayImpl(IList<int> sizes)
+        {
+            if (sizes.Count == 1)
+                SetMemory(SizeInit1D(sizes[0]));
+            else if (sizes.Count == 2)
+                SetMemory(SizeInit2D(sizes[0], sizes[1]));
+            else
+                SetMemory(SizeInitND(sizes));
+        }
+
+        /// <summary>
+        /// Converts an array of any element type.
+        /// </summary>
+        public ComplexArrayImpl(IArrayBase input)
+        {
+            CreateFromArray(input);
+        }
+
+        /// <summary>
+        /// Copies a complex array; up to two dimensions the source's number of dimensions is kept.
+        /// </summary>
+        public unsafe ComplexArrayImpl(IArray<Complex> input)
+        {
+            if (input.NumDim <= 2)
+            {
+                SetMemory(SizeInit2D(input.size0, input.size1));
+                if (!hasZeroSize)
+                    SetArrayValsSameType(memPtr, input, sizedim0, sizedim1);
+                numdim = input.NumDim;
+            }
+            else
+            {
+                CreateFromArray(input);
+            }
+        }
+
+        public ComplexArrayImpl(Complex[] input)
+            : this((IEnumerable<Complex>)input)
+        {
+        }
+
+        public unsafe ComplexArrayImpl(IEnumerable<Complex> input)
+        {
+            List<Complex> values = new List<Complex>(input);
+            SetMemory(SizeInit1D(values.Count));
+            for (int i = 0; i < values.Count; i++)
+                Set(i, values[i], memPtr);
+        }
+
+        /// <summary>
+        /// Nested lists (Python lists of complex numbers or lists of such lists, one level per
+        /// dimension) and .NET arrays of any rank; the values are converted to complex.
+        /// </summary>
+        public unsafe ComplexArrayImpl(IEnumerable input)
+        {
+            IArrayBase arrayBase = input as IArrayBase;
+            if (arrayBase != null)
+            {
+                CreateFromArray(arrayBase);
+                return;
+            }
+            List<int> dims = new List<int>();
+            List<Complex> values = new List<Complex>();
+            System.Array systemArray = input as System.Array;
+            if (systemArray != null && systemArray.Rank > 1)
+            {
+                for (int dim = 0; dim < systemArray.Rank; dim++)
+                    dims.Add(systemArray.GetLength(dim));
+                foreach (object item in systemArray)
+                    values.Add(ComplexOps.ConvertVal(item));
+            }
+            else
+            {
+                GatherNested(input, 0, dims, values);
+            }
+            SetMemory(dims.Count == 1 ? SizeInit1D(dims[0]) : dims.Count == 2 ? SizeInit2D(dims[0], dims[1]) : SizeInitND(dims));
+            if (values.Count != len)
+                throw new ArgumentException(ArrayExceptStrings.invalidSize);
+            // A fresh array is laid out row-major from position 0, as the values were gathered.
+            for (int i = 0; i < values.Count; i++)
+                memPtr[i] = values[i];
+        }
+
+        public unsafe ComplexArrayImpl(SerializationInfo info, StreamingContext context)
+            : base(info, context)
+        {
+            shomem = (MemoryBlock<Complex>)info.GetValue("shomem", typeof(MemoryBlock<Complex>));
+            memPtr = shomem.MemoryPtr();
+        }
+
+        public override void GetObjectData(SerializationInfo info, StreamingContext context)
+        {
+            base.GetObjectData(info, context);
+            info.AddValue("shomem", shomem, typeof(MemoryBlock<Complex>));
+        }
+
+        private unsafe void CreateFromArray(IArrayBase input)
+        {
+            if (input.NumDim == 2)
+            {
+                int n1 = input.size0, n2 = input.size1;
+                SetMemory(SizeInit2D(n1, n2));
+                if (!hasZeroSize && !SetFromArray(memPtr, input, n1, n2))
+                    throw new ArgumentException(ArrayExceptStrings.notImplementedType);
+            }
+            else
+            {
+                IList<int> sizes = input.Size;
+                SetMemory(SizeInitND(sizes));
+                if (!hasZeroSize && !SetFromArray(memPtr, input, sizes))
+                    throw new ArgumentException(ArrayExceptStrings.notImplementedType);
+            }
+        }
+
+        private unsafe void SetMemory(long count)
+        {
+            shomem = new MemoryBlock<Complex>(count);
+            memPtr = shomem.MemoryPtr();
+        }
+
+        /// <summary>
+        /// Collects the values of nested enumerables in row-major order and the size of each
+        /// level in dims; lists of one level must all have the same length.
+        /// </summary>
+        private static void GatherNested(IEnumerable items, int depth, List<int> dims, List<Complex> values)
+        {
+            int count = 0;
+            foreach (object item in items)
+            {
+                IEnumerable inner = item as IEnumerable;
+                if (inner != null && !(item is string))
+                    GatherNested(inner, depth + 1, dims, values);
+                else
+                    values.Add(ComplexOps.ConvertVal(item));
+                count++;
+            }
+            while (dims.Count <= depth)
+                dims.Add(-1);
+            if (dims[depth] == -1)
+                dims[depth] = count;
+            else if (dims[depth] != count)
+                throw new ArgumentException(ArrayExceptStrings.invalidSize);
+        }
+
+        /// <summary>
+        /// An array sharing this one's memory block, for views.
+        /// </summary>
+        private unsafe ComplexArrayImpl NewView()
+        {
+            ComplexArrayImpl ret = new ComplexArrayImpl();
+            ret.shomem = shomem;
+            ret.memPtr = memPtr;
+            return ret;
+        }
+
+        /// <summary>
+        /// Gives a view its own compact copy of its elements.
+        /// </summary>
+        private static void DeepenStorage(ComplexArrayImpl array)
+        {
+            ComplexArrayImpl copy = (ComplexArrayImpl)array.CopyDeep();
+            unsafe
+            {
+                array.shomem = copy.shomem;
+                array.memPtr = copy.memPtr;
+            }
+            copy.CopyShallow(array);
+        }
+        #endregion
+
+        #region element access
+        public virtual unsafe Complex this[int index]
+        {
+            get { return GetCheck(index, memPtr); }
+            set { SetCheck(index, value, memPtr); }
+        }
+
+        public virtual unsafe Complex this[int index0, int index1]
+        {
+            get { return GetCheck(index0, index1, memPtr); }
+            set { SetCheck(index0, index1, value, memPtr); }
+        }
+
+        public virtual unsafe Complex this[IList<int> indices]
+        {
+            get { return GetCheck(indices, memPtr); }
+            set { SetCheck(indices, value, memPtr); }
+        }
+
+        public virtual unsafe Complex this[IArrayEntry entry]
+        {
+            get
+            {
+                CheckZeroSize();
+                return GetEntry(entry, memPtr);
+            }
+            set
+            {
+                CheckZeroSize();
+                SetEntry(entry, value, memPtr);
+            }
+        }
+
+        unsafe object IList.this[int index]
+        {
+            get { return GetCheck(index, memPtr); }
+            set { SetCheck(index, ComplexOps.ConvertVal(value), memPtr); }
+        }
+
+        public virtual unsafe IArray<Complex> GetEntries(IEnumerable<IArrayEntry> entries)
+        {
+            CheckZeroSize();
+            return new ComplexArrayImpl(GetEntries(entries, memPtr));
+        }
+
+        public virtual unsafe void SetEntries(Complex value, IEnumerable<IArrayEntry> entries)
+        {
+            CheckZeroSize();
+            SetEntries(entries, value, memPtr);
+        }
+
+        public virtual unsafe Complex[,] ToSystemArray()
+        {
+            CheckDim();
+            Complex[,] ret = new Complex[sizedim0, sizedim1];
+            for (int i = 0; i < sizedim0; i++)
+                for (int j = 0; j < sizedim1; j++)
+                    ret[i, j] = Get(i, j, memPtr);
+            return ret;
+        }
+
+        /// <summary>
+        /// The elements in row-major order.
+        /// </summary>
+        public virtual Complex[] ToFlatSystemArray()
+        {
+            Complex[] ret = new Complex[len];
+            int i = 0;
+            foreach (Complex value in this)
+                ret[i++] = value;
+            return ret;
+        }
+
+        public override unsafe string ToString()
+        {
+            return CreateString(memPtr);
+        }
+        #endregion
+
+        #region copies, transposes and slices
+        public virtual IArray<Complex> T
+        {
+            get { return Transpose(); }
+        }
+
+        public virtual IArray<Complex> Transpose()
+        {
+            ComplexArrayImpl ret = NewView();
+            Transpose(ret);
+            return ret;
+        }
+
+        public virtual IArray<Complex> TransposeDeep()
+        {
+            ComplexArrayImpl ret = (ComplexArrayImpl)Transpose();
+            DeepenStorage(ret);
+            return ret;
+        }
+
+        /// <summary>
+        /// A compact copy with its own memory, whatever the layout of this view.
+        /// </summary>
+        public virtual unsafe IArray<Complex> CopyDeep()
+        {
+            ComplexArrayImpl ret = numdim <= 2 ? new ComplexArrayImpl(sizedim0, sizedim1) : new ComplexArrayImpl(Size);
+            CopyDeep(memPtr, ret, ret.memPtr);
+            ret.numdim = numdim;
+            return ret;
+        }
+
+        public virtual IArray<Complex> CopyShallow()
+        {
+            ComplexArrayImpl ret = NewView();
+            CopyShallow(ret);
+            return ret;
+        }
+
+        public virtual void Deepen()
+        {
+            DeepenStorage(this);
+        }
+
+        public virtual IArray<Complex> ToVector()
+        {
+            return new ComplexArrayImpl(ToFlatSystemArray());
+        }
+
+        public virtual unsafe IArray<Complex> Diagonal
+        {
+            get
+            {
+                CheckDim();
+                ComplexArrayImpl ret = new ComplexArrayImpl(MinDim());
+                for (int i = 0; i < ret.len; i++)
+                    ret.Set(i, Get(i, i, memPtr), ret.memPtr);
+                return ret;
+            }
+            set
+            {
+                CheckDim();
+                CheckDiagonal(MinDim(), value.NumDim <= 2 && (value.size0 == 1 || value.size1 == 1), value.NumElements);
+                for (int i = 0; i < MinDim(); i++)
+                    Set(i, i, value[i], memPtr);
+            }
+        }
+
+        public virtual IArray<Complex> GetSlice(int firstIndex, int lastIndex)
+        {
+            return GetSlice(firstIndex, lastIndex, 1);
+        }
+
+        public virtual IArray<Complex> GetSlice(int firstIndex, int lastIndex, int step)
+        {
+            CheckVector();
+            ComplexArrayImpl ret = NewView();
+            GetSlice(ret, firstIndex, lastIndex, step);
+            return ret;
+        }
+
+        public virtual IArray<Complex> GetSlice(int firstRow, int lastRow, int firstCol, int lastCol)
+        {
+            return GetSlice(firstRow, lastRow, 1, firstCol, lastCol, 1);
+        }
+
+        public virtual IArray<Complex> GetSlice(int firstRow, int lastRow, int stepRow, int firstCol, int lastCol, int stepCol)
+        {
+            Check2D();
+            ComplexArrayImpl ret = NewView();
+            GetSlice(ret, firstRow, lastRow, stepRow, firstCol, lastCol, stepCol);
+            return ret;
+        }
+
+        /// <summary>
+        /// A view sharing this array's memory; index lists are refused (use GetSliceDeep).
+        /// </summary>
+        public virtual IArray<Complex> GetSlice(IList<ISlice> slices)
+        {
+            bool containsEnumer = false, hasNewAxis = false;
+            GetSliceState(slices, true, ref containsEnumer, ref hasNewAxis);
+            ComplexArrayImpl ret = NewView();
+            if (hasNewAxis)
+                GetSliceNewAxis(ret, slices);
+            else
+                GetSlice(ret, slices);
+            return ret;
+        }
+
+        public virtual IArray<Complex> GetSliceDeep(int firstIndex, int lastIndex)
+        {
+            return Deep(GetSlice(firstIndex, lastIndex, 1));
+        }
+
+        public virtual IArray<Complex> GetSliceDeep(int firstIndex, int lastIndex, int step)
+        {
+            return Deep(GetSlice(firstIndex, lastIndex, step));
+        }
+
+        public virtual IArray<Complex> GetSliceDeep(int firstRow, int lastRow, int firstCol, int lastCol)
+        {
+            return Deep(GetSlice(firstRow, lastRow, 1, firstCol, lastCol, 1));
+        }
+
+        public virtual IArray<Complex> GetSliceDeep(int firstRow, int lastRow, int stepRow, int firstCol, int lastCol, int stepCol)
+        {
+            return Deep(GetSlice(firstRow, lastRow, stepRow, firstCol, lastCol, stepCol));
+        }
+
+        /// <summary>
+        /// A copy of the slice; index lists are gathered position by position.
+        /// </summary>
+        public virtual unsafe IArray<Complex> GetSliceDeep(IList<ISlice> slices)
+        {
+            bool containsEnumer = false, hasNewAxis = false;
+            GetSliceState(slices, false, ref containsEnumer, ref hasNewAxis);
+            if (!containsEnumer)
+                return Deep(GetSlice(slices));
+            List<IList<int>> indices = SliceIndexLists(slices);
+            List<int> sizes = new List<int>();
+            foreach (IList<int> dimIndices in indices)
+                sizes.Add(dimIndices.Count);
+            ComplexArrayImpl ret = new ComplexArrayImpl(sizes);
+            FillArray(indices, Strides(), memPtr, ret.memPtr);
+            return ret;
+        }
+
+        private static IArray<Complex> Deep(IArray<Complex> view)
+        {
+            DeepenStorage((ComplexArrayImpl)view);
+            return view;
+        }
+
+        /// <summary>
+        /// Memory stride of each dimension.
+        /// </summary>
+        private long[] Strides()
+        {
+            return numdim <= 2 ? new long[] { stride0, stride1 } : MultiDim.strides;
+        }
+
+        /// <summary>
+        /// The positions each slice selects, one list per dimension: its index list or its range
+        /// (negative positions count from the end). A vector takes a single slice along its
+        /// length. New axes select nothing and are skipped.
+        /// </summary>
+        private List<IList<int>> SliceIndexLists(IList<ISlice> slices)
+        {
+            List<ISlice> dimSlices = new List<ISlice>();
+            foreach (ISlice slice in slices)
+                if (null == slice || !slice.IsNewAxis)
+                    dimSlices.Add(slice);
+            if (isVector && dimSlices.Count == 1)
+                dimSlices.Insert(sizedim0 == 1 ? 0 : 1, new SimpleSlice(0, 0));
+            if (dimSlices.Count != numdim)
+                throw new ArgumentException(ArrayExceptStrings.sliceMismatch);
+            int[] sizes = Size;
+            List<IList<int>> indices = new List<IList<int>>();
+            for (int dim = 0; dim < numdim; dim++)
+            {
+                ISlice slice = dimSlices[dim];
+                int n = sizes[dim];
+                List<int> dimIndices = new List<int>();
+                if (null != slice && null != slice.Indices)
+                {
+                    foreach (int index in slice.Indices)
+                    {
+                        int position = index < 0 ? index + n : index;
+                        if (position < 0 || position >= n)
+                            throw new ArgumentOutOfRangeException(ArrayExceptStrings.invalidIndex);
+                        dimIndices.Add(position);
+                    }
+                }
+                else
+                {
+                    int first = null != slice ? slice.Start(n) : 0;
+                    int last = null != slice ? slice.Stop(n) : n - 1;
+                    int step = null != slice ? slice.Step() : 1;
+                    if (first < 0)
+                        first += n;
+                    if (last < 0)
+                        last += n;
+                    Module1.aex(first, last, step, n);
+                    for (int position = first; step > 0 ? position <= last : position >= last; position += step)
+                        dimIndices.Add(position);
+                }
+                indices.Add(dimIndices);
+            }
+            return indices;
+        }
+
+        public virtual void SetSlice(IArray<Complex> arrayToCopy, int firstIndex, int lastIndex)
+        {
+            SetSlice(arrayToCopy, firstIndex, lastIndex, 1);
+        }
+
+        public virtual void SetSlice(Complex value, int firstIndex, int lastIndex)
+        {
+            SetSlice(value, firstIndex, lastIndex, 1);
+        }
+
+        public virtual unsafe void SetSlice(IArray<Complex> arrayToCopy, int firstIndex, int lastIndex, int step)
+        {
+            CheckVector();
+            ComplexArrayImpl source = arrayToCopy as ComplexArrayImpl;
+            if (source != null)
+                SetSliceFast(firstIndex, lastIndex, step, memPtr, source, source.memPtr);
+            else
+                SetSliceSlow(firstIndex, lastIndex, step, memPtr, arrayToCopy);
+        }
+
+        public virtual unsafe void SetSlice(Complex value, int firstIndex, int lastIndex, int step)
+        {
+            CheckVector();
+            // A single-row vector is addressed along its columns, any other along its rows.
+            if (sizedim0 == 1)
+                SetSliceValue(0, 0, 1, firstIndex, lastIndex, step, memPtr, value);
+            else
+                SetSliceValue(firstIndex, lastIndex, step, 0, 0, 1, memPtr, value);
+        }
+
+        public virtual void SetSlice(IArray<Complex> arrayToCopy, int firstRow, int lastRowInclusive, int firstCol, int lastColInclusive)
+        {
+            SetSlice(arrayToCopy, firstRow, lastRowInclusive, 1, firstCol, lastColInclusive, 1);
+        }
+
+        public virtual void SetSlice(Complex value, int firstRow, int lastRowInclusive, int firstCol, int lastColInclusive)
+        {
+            SetSlice(value, firstRow, lastRowInclusive, 1, firstCol, lastColInclusive, 1);
+        }
+
+        public virtual unsafe void SetSlice(IArray<Complex> arrayToCopy, int firstRow, int lastRowInclusive, int stepRow, int firstCol, int lastColInclusive, int stepCol)
+        {
+            Check2D();
+            ComplexArrayImpl source = arrayToCopy as ComplexArrayImpl;
+            if (source != null)
+                SetSliceFast(firstRow, lastRowInclusive, stepRow, firstCol, lastColInclusive, stepCol, memPtr, source, source.memPtr);
+            else
+                SetSliceSlow(firstRow, lastRowInclusive, stepRow, firstCol, lastColInclusive, stepCol, memPtr, arrayToCopy);
+        }
+
+        public virtual unsafe void SetSlice(Complex value, int firstRow, int lastRowInclusive, int stepRow, int firstCol, int lastColInclusive, int stepCol)
+        {
+            Check2D();
+            SetSliceValue(firstRow, lastRowInclusive, stepRow, firstCol, lastColInclusive, stepCol, memPtr, value);
+        }
+
+        /// <summary>
+        /// The source is read at the places within the selected positions, so it has the shape of
+        /// the slice.
+        /// </summary>
+        public virtual unsafe void SetSlice(IArray<Complex> arrayToCopy, IList<ISlice> slices)
+        {
+            List<IList<int>> indices = SliceIndexLists(slices);
+            ComplexArrayImpl source = arrayToCopy as ComplexArrayImpl;
+            if (source != null)
+                FillSliceFromArray(indices, Strides(), source, source.memPtr, memPtr);
+            else
+                FillSliceFromArray(indices, Strides(), arrayToCopy, memPtr);
+        }
+
+        public virtual unsafe void SetSlice(Complex value, IList<ISlice> slices)
+        {
+            FillSliceWithValue(SliceIndexLists(slices), Strides(), value, memPtr);
+        }
+        #endregion
+
+        #region enumeration
+        public virtual IEnumerator<Complex> GetEnumerator()
+        {
+            foreach (ArrayEntry<Complex> entry in Elements)
+                yield return entry.Value;
+        }
+
+        IEnumerator IEnumerable.GetEnumerator()
+        {
+            return GetEnumerator();
+        }
+
+        /// <summary>
+        /// Every element with its position, in row-major order.
+        /// </summary>
+        public virtual IEnumerable<ArrayEntry<Complex>> Elements
+        {
+            get
+            {
+                if (numdim <= 2)
+                {
+                    for (int i = 0; i < sizedim0; i++)
+                        for (int j = 0; j < sizedim1; j++)
+                            yield return new ArrayEntry<Complex>(i, j, this[i, j]);
+                }
+                else
+                {
+                    MultiDimIndexEnumerator indices = new MultiDimIndexEnumerator(Size, len);
+                    while (indices.MoveNext())
+                        yield return new ArrayEntry<Complex>(indices.Current, this[indices.Current]);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Views of the parts at each index of dimension dim (for a 2D array: rows or columns).
+        /// </summary>
+        public virtual IEnumerable<IArray<Complex>> AlongDim(int dim)
+        {
+            int[] sizes = Size;
+            for (int index = 0; index < sizes[dim]; index++)
+            {
+                List<ISlice> slices = new List<ISlice>();
+                for (int d = 0; d < sizes.Length; d++)
+                    slices.Add(d == dim ? new SimpleSlice(index, index) : new SimpleSlice(0, sizes[d] - 1));
+                yield return GetSlice(slices);
+            }
+        }
+
+        public virtual IEnumerable<IArray<Complex>> Rows
+        {
+            get
+            {
+                CheckDim();
+                for (int i = 0; i < sizedim0; i++)
+                    yield return GetSlice(i, i, 0, sizedim1 - 1);
+            }
+        }
+
+        public virtual IEnumerable<IArray<Complex>> Cols
+        {
+            get
+            {
+                CheckDim();
+                for (int j = 0; j < sizedim1; j++)
+                    yield return GetSlice(0, sizedim0 - 1, j, j);
+            }
+        }
+
+        public virtual IEnumerable<ArrayEntry<Complex>> RowElements(int rowIndex)
+        {
+            Check2D();
+            for (int j = 0; j < sizedim1; j++)
+                yield return new ArrayEntry<Complex>(rowIndex, j, this[rowIndex, j]);
+        }
+
+        public virtual IEnumerable<ArrayEntry<Complex>> ColumnElements(int colIndex)
+        {
+            Check2D();
+            for (int i = 0; i < sizedim0; i++)
+                yield return new ArrayEntry<Complex>(i, colIndex, this[i, colIndex]);
+        }
+        #endregion
+
+        #region IList members
+        public virtual object SyncRoot
+        {
+            get { return this; }
+        }
+
+        [return: MarshalAs(UnmanagedType.U1)]
+        public virtual bool Contains(Complex value)
+        {
+            foreach (Complex element in this)
+                if (element == value)
+                    return true;
+            return false;
+        }
+
+        [return: MarshalAs(UnmanagedType.U1)]
+        public virtual bool Contains(object value)
+        {
+            return Contains(ComplexOps.ConvertVal(value));
+        }
+
+        /// <summary>
+        /// Position of the first element equal to value in a vector, or -1.
+        /// </summary>
+        public virtual unsafe int IndexOf(Complex value)
+        {
+            if (hasZeroSize)
+                return -1;
+            CheckVector();
+            for (int i = 0; i < len; i++)
+                if (Get(i, memPtr) == value)
+                    return i;
+            return -1;
+        }
+
+        public virtual int IndexOf(object value)
+        {
+            return IndexOf(ComplexOps.ConvertVal(value));
+        }
+
+        public virtual unsafe void CopyTo(Complex[] arrayCopy, int startIndex)
+        {
+            CopyTo(arrayCopy, startIndex, memPtr);
+        }
+
+        public virtual unsafe void CopyTo(System.Array arrayCopy, int startIndex)
+        {
+            CopyTo(arrayCopy, startIndex, memPtr);
+        }
+
+        // Fixed-size array: every operation that would change the element count throws.
+        int IList.Add(object value)
+        {
+            throw new NotImplementedException(ArrayExceptStrings.notImpl);
+        }
+
+        void ICollection<Complex>.Add(Complex value)
+        {
+            throw new NotImplementedException(ArrayExceptStrings.notImpl);
+        }
+
+        public virtual void Clear()
+        {
+            throw new NotImplementedException(ArrayExceptStrings.notImpl);
+        }
+
+        public virtual void Insert(int index, object value)
+        {
+            throw new NotImplementedException(ArrayExceptStrings.notImpl);
+        }
+
+        void IList<Complex>.Insert(int index, Complex value)
+        {
+            throw new NotImplementedException(ArrayExceptStrings.notImpl);
+        }
+
+        public virtual void Remove(object value)
+        {
+            throw new NotImplementedException(ArrayExceptStrings.notImpl);
+        }
+
+        bool ICollection<Complex>.Remove(Complex value)
+        {
+            throw new NotImplementedException(ArrayExceptStrings.notImpl);
+        }
+
+        public virtual void RemoveAt(int index)
+        {
+            throw new NotImplementedException(ArrayExceptStrings.notImpl);
+        }
+        #endregion
+
+        /// <summary>
+        /// Frees the memory block, which views of this array share.
+        /// </summary>
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+        {
+            if (disposing && shomem != null)
+                shomem.Dispose();
+        }
+
+        public void Dispose()
+        {
+            Dispose(true);
+            GC.SuppressFinalize(this);
+        }
+    }
+}
