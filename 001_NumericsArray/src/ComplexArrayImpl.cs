@@ -101,20 +101,10 @@ namespace Numerics.Array
                 CreateFromArray(arrayBase);
                 return;
             }
-            List<int> dims = new List<int>();
-            List<Complex> values = new List<Complex>();
-            System.Array systemArray = input as System.Array;
-            if (systemArray != null && systemArray.Rank > 1)
-            {
-                for (int dim = 0; dim < systemArray.Rank; dim++)
-                    dims.Add(systemArray.GetLength(dim));
-                foreach (object item in systemArray)
-                    values.Add(ComplexOps.ConvertVal(item));
-            }
-            else
-            {
-                GatherNested(input, 0, dims, values);
-            }
+            List<int> dims = null;
+            IList<Complex> values = Module1.FlattenNested(input, ref dims, ComplexOps.ConvertVal);
+            if (values == null)
+                throw new ArgumentException(ArrayExceptStrings.invalidSize);
             SetMemory(dims.Count == 1 ? SizeInit1D(dims[0]) : dims.Count == 2 ? SizeInit2D(dims[0], dims[1]) : SizeInitND(dims));
             if (values.Count != len)
                 throw new ArgumentException(ArrayExceptStrings.invalidSize);
@@ -158,30 +148,6 @@ namespace Numerics.Array
         {
             shomem = new MemoryBlock<Complex>(count);
             memPtr = shomem.MemoryPtr();
-        }
-
-        /// <summary>
-        /// Collects the values of nested enumerables in row-major order and the size of each
-        /// level in dims; lists of one level must all have the same length.
-        /// </summary>
-        private static void GatherNested(IEnumerable items, int depth, List<int> dims, List<Complex> values)
-        {
-            int count = 0;
-            foreach (object item in items)
-            {
-                IEnumerable inner = item as IEnumerable;
-                if (inner != null && !(item is string))
-                    GatherNested(inner, depth + 1, dims, values);
-                else
-                    values.Add(ComplexOps.ConvertVal(item));
-                count++;
-            }
-            while (dims.Count <= depth)
-                dims.Add(-1);
-            if (dims[depth] == -1)
-                dims[depth] = count;
-            else if (dims[depth] != count)
-                throw new ArgumentException(ArrayExceptStrings.invalidSize);
         }
 
         /// <summary>

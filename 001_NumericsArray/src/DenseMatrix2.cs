@@ -177,53 +177,18 @@ namespace Numerics.Array
 			}
 			// Nested lists: the first elements give the dimensions, every list at one depth must
 			// have the same length, and whatever is not a list at the last depth is an element.
-			IList top = enumer as IList;
-			if (top == null)
+			List<int> dims = null;
+			IList<object> values = Module1.FlattenNested(enumer, ref dims, item => item);
+			if (values == null)
 			{
-				List<object> items = new List<object>();
-				foreach (object item in enumer)
-				{
-					items.Add(item);
-				}
-				top = items;
+				throw new ArgumentException(ArrayExceptStrings.invalidSize);
 			}
-			List<int> dims = new List<int>();
-			for (IList probe = top; probe != null; probe = probe.Count > 0 ? probe[0] as IList : null)
-			{
-				dims.Add(probe.Count);
-			}
-			List<object> values = new List<object>();
-			FlattenNested(top, 0, dims, values);
 			this.Init(dims);
 			fixed (object* p = this.Memory)
 			{
 				for (int i = 0; i < values.Count; i++)
 				{
 					this.Set(i, values[i], p);
-				}
-			}
-		}
-
-		private static void FlattenNested(IList list, int depth, List<int> dims, List<object> values)
-		{
-			if (list.Count != dims[depth])
-			{
-				throw new ArgumentException(ArrayExceptStrings.invalidSize);
-			}
-			foreach (object item in list)
-			{
-				if (depth + 1 < dims.Count)
-				{
-					IList sub = item as IList;
-					if (sub == null)
-					{
-						throw new ArgumentException(ArrayExceptStrings.invalidSize);
-					}
-					FlattenNested(sub, depth + 1, dims, values);
-				}
-				else
-				{
-					values.Add(item);
 				}
 			}
 		}
