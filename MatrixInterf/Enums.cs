@@ -12,10 +12,10 @@ namespace MatrixInterf
         RowMaj = CompressedRow,
         UnstructuredSparse = CompressedRow,
         CCS = CompressedRow,
+        ColumnSparse = CompressedRow,
         CompressedSparseColumn = ColumnCompressed,
         CompressCol = ColumnCompressed,
         CompressedCol = ColumnCompressed,
-        ColumnSparse = ColumnCompressed,
     }
 
     /// <summary>
