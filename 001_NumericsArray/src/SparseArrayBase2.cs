@@ -121,6 +121,33 @@ namespace Numerics.Array
             }
         }
 
+        /// <summary>
+        /// Row vector of the given length, so sizedim0 is 1 and rowBegin has two slots.
+        /// </summary>
+        public SparseArrayBase2(int size, System.Collections.IList index0List, System.Collections.IList valList,
+                  bool listIsSorted) : base(1, size, index0List.Count + 131071 & -131072, SparseStorageFormat.CompressedRow)
+        {
+            try
+            {
+                colIndx = new IndexBuffer((ulong)(index0List.Count + 131071) & ~131071UL);
+                rowBegin = new int[sizedim0 + 1];
+
+                if (listIsSorted)
+                    InitFromSortedList(index0List, valList, typeof(double) != typeof(object));
+                else
+                    InitFromUnsortedList(index0List, valList, typeof(double) != typeof(object));
+            }
+            catch
+            {
+                base.Dispose(true); // clean up any arrays that were created, but not all of them yet.
+                throw;
+            }
+        }
+
+        public SparseArrayBase2(int size, int capacity) : this(1, size, capacity)
+        {
+        }
+
         public SparseArrayBase2(IArray<Tfloat> da) : base(da, SparseStorageFormat.CompressedRow)
         {
             try
@@ -209,7 +236,7 @@ namespace Numerics.Array
         /// </summary>
         protected virtual IArray<Tfloat> NewDenseArray(int size0, int size1)
         {
-            return new DoubleArray(size0, size1);
+            return new DenseMatrix(size0, size1);
         }
 
         private void InitFromDenseMatrix(IArray<Tfloat> da)
@@ -2219,6 +2246,14 @@ namespace Numerics.Array
             get { return new ColEnumerator(this); }
         }
 
+        /// <summary>
+        /// The rows (dim 0) or the columns (dim 1), as the front end's AlongDim takes them.
+        /// </summary>
+        public virtual IEnumerable<IArray<Tfloat>> AlongDim(int dim)
+        {
+            return dim == 0 ? Rows : Cols;
+        }
+
         public virtual IEnumerable<ArrayEntry<Tfloat>> Elements
         {
             get { return new SparseArrayElementEnumerator(this); }
@@ -2872,6 +2907,18 @@ namespace Numerics.Array
         }
 
         /// <summary>
+        /// The dense array of the same shape (NewDenseArray), with the stored cells written in.
+        /// </summary>
+        public virtual IArray<Tfloat> Densify()
+        {
+            IArray<Tfloat> dense = NewDenseArray(sizedim0, sizedim1);
+            for (int row = 0; row < sizedim0; row++)
+                for (int n = rowBegin[row]; n < rowBegin[row + 1]; n++)
+                    dense[row, colIndx[n]] = val[n];
+            return dense;
+        }
+
+        /// <summary>
         /// The copy shares val, colIndx and rowBegin with this array, so changes through either are
         /// seen by both.
         /// </summary>
@@ -2949,7 +2996,7 @@ namespace Numerics.Array
             return result;
         }
 
-        public virtual IArray<Tfloat> Transposed
+        public virtual IArray<Tfloat> T
         {
             get { return TransposeDeep(); }
         }

@@ -1,4 +1,3 @@
-using Microsoft.VisualC;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -112,6 +111,37 @@ namespace Numerics.Array
             }
         }
 
+        /// <summary>
+        /// Column vector of the given length, so sizedim1 is 1 and colBegin has two slots.
+        /// </summary>
+        public SparseArrayBase4(int size, IList index0List, IList valList, [MarshalAs(UnmanagedType.U1)] bool listIsSorted)
+            : base(size, 1, (index0List.Count + 0x1ffff) & -131072, SparseStorageFormat.ColumnCompressed)
+        {
+            bool flag = false;
+            try
+            {
+                this.rowIndx = new IndexBuffer((ulong)(index0List.Count + 0x1ffff) & 0xfffffffffffe0000L);
+                this.colBegin = new int[this.sizedim1 + 1];
+                if (listIsSorted)
+                    this.InitFromSortedList(index0List, valList, typeof(double) != typeof(object));
+                else
+                    this.InitFromUnsortedList(index0List, valList, typeof(double) != typeof(object));
+                flag = true;
+            }
+            finally
+            {
+                if (!flag)
+                {
+                    base.Dispose(true);
+                }
+            }
+        }
+
+        public SparseArrayBase4(int size, int capacity)
+            : this(size, 1, capacity)
+        {
+        }
+
         public SparseArrayBase4(IArray<double> da)
             : base(da, SparseStorageFormat.ColumnCompressed)
         {
@@ -169,7 +199,7 @@ namespace Numerics.Array
 
         protected virtual IArray<double> NewDenseArray(int size0, int size1)
         {
-            return new DoubleArray(size0, size1);
+            return new DenseMatrix(size0, size1);
         }
 
         private void InitFromDenseMatrix(IArray<double> da)
@@ -2555,6 +2585,18 @@ namespace Numerics.Array
             return this.Densify();
         }
 
+        /// <summary>
+        /// The dense array of the same shape (NewDenseArray), with the stored cells written in.
+        /// </summary>
+        public virtual IArray<double> Densify()
+        {
+            IArray<double> dense = this.NewDenseArray(this.sizedim0, this.sizedim1);
+            for (int col = 0; col < this.sizedim1; col++)
+                for (int k = this.colBegin[col]; k < this.colBegin[col + 1]; k++)
+                    dense[this.rowIndx[k], col] = this.val[k];
+            return dense;
+        }
+
         public virtual IArray<double> CopyShallow()
         {
             SparseMatrix4 result = new SparseMatrix4();
@@ -2622,7 +2664,7 @@ namespace Numerics.Array
             return result;
         }
 
-        public virtual IArray<double> Transposed
+        public virtual IArray<double> T
         {
             get
             {

@@ -49,7 +49,7 @@ namespace Numerics.Array
         {
         }
 
-        public override IArray<double> NewDenseArray(int size0, int size1)
+        protected override IArray<double> NewDenseArray(int size0, int size1)
         {
             return new DenseMatrix(size0, size1);
         }

@@ -25,7 +25,7 @@ namespace Numerics.Array
 		public SparseNumArray2(int size, int capacity) : base(size, capacity) { }
 		#endregion
 
-		public override IArray<double> NewDenseArray(int size0, int size1) {
+		protected override IArray<double> NewDenseArray(int size0, int size1) {
 			return (IArray<double>)new DenseMatrix(size0, size1);
 		}
 

@@ -1,0 +1,467 @@
+using System;
+using System.Collections.Generic;
+using System.Collections;
+using System.Runtime.InteropServices;
+using System.Runtime.ExceptionServices;
+using System.IO;
+using MatrixInterf;
+
+namespace Numerics.Array
+{
+    #region de
+
+    /// <summary>
+    /// Base for a two-dimensional sparse array of doubles, where 0.0 is the implicit value of
+    /// every cell not held in val. Modelled on SparseObjectArray; the values sit in unmanaged
+    /// memory.
+    /// </summary>
+    [Serializable]
+    public abstract class SparseStorage : IDisposable
+    {
+        internal SparseStorageFormat storageFormat;
+        internal int sizedim0, sizedim1;                     // dimension lengths are here 
+        /// <summary>
+        /// Holds only the explicitly stored cells, so CountCells is val.Count and not the number of
+        /// positions.
+        /// </summary>
+        internal UnmanagedDoubleList val;                  // values we store explicitly, not including implicit null (zero) values
+        internal SortedDictionary<int, double> accumVals;    // This is a temporary for efficiency, only initialized in the constructor when needed.
+#region disp
+        private void DisposeManaged()
+        {
+            // val holds unmanaged memory; SortedDictionary is not IDisposable.
+            if (val != null) val.Dispose();
+        }
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+        {
+            // val has its own finalizer, so only an explicit Dispose releases it here.
+            if (disposing) DisposeManaged();
+        }
+
+        public void Dispose()
+        {
+            Dispose(true);
+            // Dispose(true) has already released everything, so a finalizer has nothing left to
+            // do.
+            GC.SuppressFinalize(this);
+        }
+#endregion
+#region countnum
+        internal void CheckDim() { return; }
+        public virtual int GetLength(int dim) {
+            switch (dim) {
+            case 0: return size0;
+            case 1: return size1;
+            }
+            throw new ArgumentOutOfRangeException("dim");
+        }
+
+        /// <summary>
+        /// Only defined for vectors. A 1x5 or 5x1 array gives 5, any array with a zero dimension
+        /// gives 0, and 3x4 throws.
+        /// </summary>
+        internal int GetLength()
+        {
+            int d = sizedim0;
+            // A 1x1 array returns here with 1.
+            if (d == 1) return sizedim1; // shortcut for speed
+            int d1 = sizedim1;
+            if (d1 == 1) return d;
+            if (d != 0 && d1 != 0) throw new System.Exception("Can only take length of a vector");
+            return 0;
+        }
+        #endregion
+
+        #region shoarraybase
+        public virtual double NullValue { get { return 0.0; } }
+        public virtual int CountCells { get { return val.Count; } }
+        /// <summary>
+        /// The product is taken in long because two int sizes can exceed int range, for example
+        /// 70000 x 70000.
+        /// </summary>
+        public virtual long NumElements { get { return (long)sizedim1 * (long)sizedim0; } }
+        public virtual SparseStorageFormat StorageFormat { get { return storageFormat; } }
+        [return: MarshalAs(UnmanagedType.U1)]
+        public virtual bool SameSize(IArrayBase aIn) { return aIn.size0 == size0 && aIn.size1 == size1; }
+        #endregion
+        #region shoarray
+
+
+        public virtual int Length { get { return GetLength(); } }
+        public virtual int size0 { get { return sizedim0; } }
+        public virtual int size1 { get { return sizedim1; } }
+        public virtual int NumDim { get { return 2; } }
+        public virtual bool Square { [return: MarshalAs(UnmanagedType.U1)] get { return sizedim0 == sizedim1; } }
+        public virtual int[] Size { get { return new int[2] { sizedim0, sizedim1 }; } }
+        #endregion
+
+        #region constructors
+
+        /// <summary>
+        /// Sizes the array from the largest index in each list plus one. Indices {0, 3} give a
+        /// length of 4, and an empty list gives 0x0. valList is not read here.
+        /// </summary>
+        internal SparseStorage(System.Collections.IList index0List, System.Collections.IList index1List, System.Collections.IList valList,
+                SparseStorageFormat ssf)
+        {
+            storageFormat = ssf;
+            int nRowMax = 0, nColMax = 0, nCells = index0List.Count;
+            for (int i = 0; i < nCells; ++i) {
+                int i0 = ((int)index0List[i]) + 1, i1 = ((int)index1List[i]) + 1;
+                // The negative check sits in the else branch, so it only runs when the index does
+                // not raise the current maximum.
+                if (nRowMax < i0)
+                    nRowMax = i0;
+                else if (i0 < 0)
+                    throw new ArgumentException(ArrayExceptStrings.negIndexSparse);
+                if (nColMax < i1)
+                    nColMax = i1;
+                else if (i1 < 0)
+                    throw new ArgumentException(ArrayExceptStrings.negIndexSparse);
+            }
+            sizedim0 = nRowMax; sizedim1 = nColMax;
+            // Rounds the capacity up to a multiple of 0x20000 (131072). Five cells reserve 131072
+            // slots, and zero cells reserve none.
+            val = new UnmanagedDoubleList((ulong)((0x1ffff + nCells) & ~0x1ffff)); // More or less chunk up to 128K
+            accumVals = null;
+        }
+
+        /// <summary>
+        /// Builds a vector. Its length is the largest index plus one.
+        /// </summary>
+        internal SparseStorage(System.Collections.IList index0List, System.Collections.IList valList, SparseStorageFormat ssf)
+        {
+            int nRowMax = 0;
+            storageFormat = ssf;
+            int nCells = index0List.Count;
+            for (int i = 0; i < nCells; ++i)
+            {
+                int i0 = ((int)index0List[i]) + 1;
+                if (nRowMax < i0)
+                    nRowMax = i0;
+                else if (i0 < 0)
+                    throw new ArgumentException(ArrayExceptStrings.negIndexSparse);
+            }
+
+            // Row compressed storage holds a vector as one row, column compressed storage as one
+            // column (rowBegin or colBegin then has two slots).
+            if (storageFormat == SparseStorageFormat.CompressedRow)
+            {
+                sizedim0 = 1; sizedim1 = nRowMax;
+            }
+            else
+            {
+                sizedim0 = nRowMax; sizedim1 = 1;
+            }
+            val = new UnmanagedDoubleList((ulong)((0x1ffff + nCells) & ~0x1ffff)); // More or less chunk up to 128K
+            accumVals = null;
+        }
+        /// <summary>
+        /// Copies only the shape. A source with fewer than two dimensions is treated as one column,
+        /// and the capacity follows its full element count.
+        /// </summary>
+        internal SparseStorage(IArray<double> da, SparseStorageFormat ssf)
+        {
+            storageFormat = ssf;
+            sizedim0 = da.size0;
+            int nCols = (da.NumDim < 2) ? 1 : da.size1;
+            sizedim1 = nCols;
+            val = new UnmanagedDoubleList((ulong)((0x1ffff + sizedim0 * nCols) & ~0x1ffff)); // More or less chunk up to 128K
+            accumVals = null;
+        }
+        /// <summary>
+        /// If either dimension is zero, both become zero, so an empty array is always 0x0.
+        /// </summary>
+        internal SparseStorage(int nRows, int nCols, int capacity, SparseStorageFormat ssf)
+        {
+            storageFormat = ssf;
+            if (nRows == 0 || nCols == 0) nRows = nCols = 0;
+            sizedim0 = nRows; sizedim1 = nCols;
+            val = new UnmanagedDoubleList((ulong)capacity);
+            accumVals = null;
+        }
+
+        #endregion
+
+        #region helper
+
+        [return: MarshalAs(UnmanagedType.U1)]
+        internal bool IsNull(double val) {
+            return val == 0.0;
+        }
+
+        /// <summary>
+        /// Valid rows are 0 to size0 - 1. Columns below follow the same rule against size1.
+        /// </summary>
+        internal void CheckRowIndex(int rowidx) {
+            if (rowidx < 0 || rowidx >= sizedim0) throw new ArgumentOutOfRangeException(ArrayExceptStrings.rowIndex);
+        }
+
+        internal void CheckColIndex(int colidx) {
+            if (colidx < 0 || colidx >= sizedim1) throw new ArgumentOutOfRangeException(ArrayExceptStrings.colIndex);
+        }
+
+        /// <summary>
+        /// Goes through Length, so a non-vector array throws from GetLength before any range check.
+        /// </summary>
+        internal void CheckIndex(int idx) {
+            if (idx <  0 || idx >= Length) throw new ArgumentOutOfRangeException(ArrayExceptStrings.invalidIndex);
+        }
+
+        internal void CheckZeroSize() {
+            if (sizedim0 == 0 || sizedim1 == 0) throw new ArgumentException(ArrayExceptStrings.zeroSize);
+        }
+
+        [return: MarshalAs(UnmanagedType.U1)]
+        internal bool IsVector() { return sizedim0 == 1 || sizedim1 == 1; }
+        #endregion
+
+        #region shared by the two formats and their numeric layers
+        /// <summary>
+        /// True when other has this shape and the same value in every cell.
+        /// </summary>
+        [return: MarshalAs(UnmanagedType.U1)]
+        public virtual bool SameValues(IArray<double> other)
+        {
+            if (other == null || other.size0 != sizedim0 || other.size1 != sizedim1) return false;
+            IArray<double> a = (IArray<double>)this;
+            for (int i = 0; i < sizedim0; i++)
+                for (int j = 0; j < sizedim1; j++)
+                    if (a[i, j] != other[i, j]) return false;
+            return true;
+        }
+
+        /// <summary>
+        /// Writes the stored cells in the formats ImportFromFile reads: MatrixMarket (header line,
+        /// size line, one "row col value" line per cell), MatrixMarketNoHeader (size line and
+        /// cells) and Coordinate (cells only). Indices start at 0 with zeroIndexing, else at 1.
+        /// </summary>
+        public virtual void ExportToFile(string fileName, SparseFileFormat fileFormat, [MarshalAs(UnmanagedType.U1)] bool zeroIndexing)
+        {
+            if (fileFormat == SparseFileFormat.Harwell_Boeing)
+                throw new NotImplementedException(ArrayExceptStrings.notImplementedType);
+            List<int> i0, i1;
+            List<double> v;
+            ((ISparseArray<double>)this).ExportToLists(out i0, out i1, out v, SortOrder.SortedBy0);
+            int first = zeroIndexing ? 0 : 1;
+            using (StreamWriter sw = new StreamWriter(fileName))
+            {
+                if (fileFormat == SparseFileFormat.MatrixMarket)
+                    sw.WriteLine("%%MatrixMarket matrix coordinate real general");
+                if (fileFormat != SparseFileFormat.Coordinate)
+                    sw.WriteLine("{0} {1} {2}", sizedim0, sizedim1, v.Count);
+                for (int n = 0; n < v.Count; n++)
+                    sw.WriteLine("{0} {1} {2}", i0[n] + first, i1[n] + first, v[n].ToString("R"));
+            }
+        }
+
+        /// <summary>
+        /// A new sparse array in this array's storage format, built from (row, col, value) lists;
+        /// repeated positions are summed.
+        /// </summary>
+        internal ISparseNumArray<double> NewSparse(int nRows, int nCols, IList i0, IList i1, IList v)
+        {
+            if (storageFormat == SparseStorageFormat.CompressedRow)
+                return new CsrDoubleGaussElimination(nRows, nCols, i0, i1, v);
+            return new SparseMatrix4(nRows, nCols, i0, i1, v);
+        }
+
+        /// <summary>
+        /// Sparse product this * b, in this array's storage format. Each stored a(i,k) meets the
+        /// stored cells of row k of b; the products for one (i, j) are summed by NewSparse.
+        /// </summary>
+        internal INumArray<double> MultSparse(ISparseNumArray<double> b)
+        {
+            if (sizedim1 != b.size0)
+                throw new ArgumentException(ArrayExceptStrings.arrMultMismatch);
+            List<int> ai, ak, bk, bj;
+            List<double> av, bv;
+            ((ISparseArray<double>)this).ExportToLists(out ai, out ak, out av, SortOrder.SortedBy0);
+            b.ExportToLists(out bk, out bj, out bv, SortOrder.SortedBy0);
+            // b's cells come sorted by row: row k holds bBegin[k] .. bBegin[k + 1] - 1.
+            int[] bBegin = new int[b.size0 + 1];
+            foreach (int k in bk) bBegin[k + 1]++;
+            for (int k = 0; k < b.size0; k++) bBegin[k + 1] += bBegin[k];
+            List<int> ri = new List<int>(), rj = new List<int>();
+            List<double> rv = new List<double>();
+            for (int n = 0; n < av.Count; n++)
+                for (int m = bBegin[ak[n]]; m < bBegin[ak[n] + 1]; m++)
+                {
+                    ri.Add(ai[n]); rj.Add(bj[m]); rv.Add(av[n] * bv[m]);
+                }
+            return NewSparse(sizedim0, b.size1, ri, rj, rv);
+        }
+
+        /// <summary>
+        /// a' * a when transFirst, else a * a'.
+        /// </summary>
+        internal INumArray<double> MultSparseTrans(ISparseNumArray<double> a, [MarshalAs(UnmanagedType.U1)] bool transFirst)
+        {
+            ISparseNumArray<double> at = (ISparseNumArray<double>)a.T;
+            return transFirst ? ((SparseStorage)at).MultSparse(a) : ((SparseStorage)a).MultSparse(at);
+        }
+
+        /// <summary>
+        /// this += alpha * s, cell by cell; the new values are committed at once.
+        /// </summary>
+        internal void MultAccumSparse(double alpha, ISparseNumArray<double> s)
+        {
+            if (!SameSize(s))
+                throw new ArgumentException(ArrayExceptStrings.arrayMismatch);
+            ISparseArray<double> a = (ISparseArray<double>)this;
+            List<int> i0, i1;
+            List<double> v;
+            s.ExportToLists(out i0, out i1, out v, SortOrder.SortedBy0);
+            for (int n = 0; n < v.Count; n++)
+                a.AccumulateValue(i0[n], i1[n], a[i0[n], i1[n]] + alpha * v[n]);
+            a.CommitValues();
+        }
+
+        internal static readonly Func<double, double, bool> LT = DoubleOps.LessThan, LE = DoubleOps.LessThanEq,
+            GT = DoubleOps.GreaterThan, GE = DoubleOps.GreaterThanEq, EQ = DoubleOps.SameValue,
+            NE = (x, y) => !DoubleOps.SameValue(x, y);
+
+        /// <summary>
+        /// Element-wise comparison with an array of this shape: result[i, j] is 1 where
+        /// op(this[i, j], other[i, j]) holds, else 0; other's elements are taken as double.
+        /// </summary>
+        internal void CompareInto<TOther>(INumArray<TOther> other, IndicatorMatrix result, Func<double, double, bool> op)
+        {
+            IArray<double> a = (IArray<double>)this;
+            IArray<int> r = result;
+            for (int i = 0; i < sizedim0; i++)
+                for (int j = 0; j < sizedim1; j++)
+                    r[i, j] = op(a[i, j], Convert.ToDouble(other[i, j])) ? 1 : 0;
+        }
+
+        /// <summary>
+        /// The same comparison against one value.
+        /// </summary>
+        internal IArray<int> CompareValue(double value, Func<double, double, bool> op)
+        {
+            IArray<double> a = (IArray<double>)this;
+            IArray<int> r = new IndicatorMatrix(sizedim0, sizedim1, true);
+            for (int i = 0; i < sizedim0; i++)
+                for (int j = 0; j < sizedim1; j++)
+                    r[i, j] = op(a[i, j], value) ? 1 : 0;
+            return r;
+        }
+        #endregion
+
+        #region accum
+        /// <summary>
+        /// boi: entries must already be sorted so that equal keys are adjacent. Each run of equal
+        /// keys becomes one entry holding the sum of its values, and K and V are compacted, so
+        /// CountCells shrinks. For K {2,2,5} and V {a,b,c}, the result is K {2,5} and V {a+b,c}.
+        /// </summary>
+        public static void boi(IndexBuffer K, UnmanagedDoubleList V)
+        {
+            int count = K.Count, i, j, nDup;
+            j = nDup = 0;
+            for (i = 1; i < count; ++i)
+            {
+                if (K[j] == K[i])
+                {
+                    V[j] += V[i];       // duplicates are summed
+                    ++nDup;
+                }
+                else
+                {
+                    j = i - nDup;       // We are removing nDup values from the array here.
+                    K[j] = K[i]; V[j] = V[i];
+                }
+            }
+            int nM1 = count - nDup;
+            K.RemoveRange(nM1, nDup);
+            V.RemoveRange(nM1, nDup);
+        }
+        /// <summary>
+        /// Two-key form of boi: entries merge only where both K (the outer index) and KSub are
+        /// equal.
+        /// </summary>
+        public static void boi(IndexBuffer K, IndexBuffer KSub, UnmanagedDoubleList V)
+        {
+            int count = KSub.Count, i, j, nDup;
+            j = nDup = 0;
+            for (i = 1; i < count; ++i)
+            {
+                if (K[j] == K[i] && KSub[j] == KSub[i])
+                {
+                    V[j] += V[i];
+                    ++nDup;
+                }
+                else
+                {
+                    j = i - nDup;
+                    K[j] = K[i]; KSub[j] = KSub[i]; V[j] = V[i];
+                }
+            }
+            int nM1 = count - nDup;
+            K.RemoveRange(nM1, nDup);
+            KSub.RemoveRange(nM1, nDup);
+            V.RemoveRange(nM1, nDup);
+        }
+        /// <summary>
+        /// boj: among adjacent equal keys, the value with the largest P (its original position in
+        /// the input) stays, so the last one written wins.
+        /// </summary>
+        public static void boj(IndexBuffer K, UnmanagedDoubleList V, IndexBuffer P)
+        {
+            int count = K.Count, i, j, cDups, p;
+            if (count == 0) return;
+            j = cDups = 0;
+            p = P[0];
+            for (i = 1; i < count; ++i)
+            {
+                if (K[j] == K[i])
+                {
+                    if (p < P[i]) { V[j] = V[i]; p = P[i]; }
+                    ++cDups;
+                }
+                else
+                {
+                    j = i - cDups;
+                    K[j] = K[i]; V[j] = V[i]; p = P[i];
+                }
+            }
+            int nM1 = count - cDups;
+            K.RemoveRange(nM1, cDups);
+            V.RemoveRange(nM1, cDups);
+        }
+        /// <summary>
+        /// Segmented form of boj: K holds dim+1 start offsets into KSub and V, one per outer index.
+        /// Within each segment, entries with equal KSub merge, the one with the largest P is kept,
+        /// and the offsets in K are lowered by the entries removed before them.
+        /// </summary>
+        public static void boj(int dim, int[] K, IndexBuffer KSub, UnmanagedDoubleList V, IndexBuffer P)
+        {
+            int count = KSub.Count, i, j, kinc, cDups, p;
+            if (count == 0) return;
+            j = cDups = 0;
+            p = P[0];
+            // kinc is the first segment whose end lies beyond entry 0.
+            kinc = 1; while (K[kinc] == 0) kinc++;
+            for (i = 1; i < count; ++i)
+            {
+                if (K[kinc] > i && KSub[j] == KSub[i])
+                {
+                    if (p < P[i]) { V[j] = V[i]; p = P[i]; }
+                    ++cDups;
+                }
+                else
+                {
+                    // Every segment end passed at i is lowered by the duplicates removed so far.
+                    while (K[kinc] == i) { K[kinc] -= cDups; kinc++; }
+                    j = i - cDups;
+                    KSub[j] = KSub[i]; V[j] = V[i]; p = P[i];
+                }
+            }
+            for (int k = kinc; k <= dim; k++) K[k] -= cDups;
+            int nM1 = count - cDups;
+            KSub.RemoveRange(nM1, cDups);
+            V.RemoveRange(nM1, cDups);
+        }
+        #endregion
+    }
+    #endregion
+}
