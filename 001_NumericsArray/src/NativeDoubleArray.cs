@@ -7,12 +7,11 @@ using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.Runtime.Serialization;
 using System.Security.Permissions;
-using SolraRa.LinAlgWrapNS;
 
 namespace Numerics.Array
 {
     [Serializable]
-    internal class NativeDoubleArray : MultiDimArray, ISerializable, IDisposable
+    internal partial class NativeDoubleArray : MultiDimArray, ISerializable, IDisposable
     {
         unsafe internal double* memPtr;
 
@@ -228,7 +227,7 @@ namespace Numerics.Array
             if (this.numdim > 2)
                 throw new NotImplementedException(ArrayExceptStrings.notSupportedMultiDim);
 
-            if (!this.SameSize(destArray))
+            if (!this.SameSize((IArrayBase)destArray))
                 throw new ArgumentException(ArrayExceptStrings.arrayMismatch);
 
             // The bulk copy is used only when the destination is dense row-major (unit column

@@ -1,0 +1,20 @@
+// Stands in for Intel MKL's LAPACKE entry points (row-major LU factorization and inverse):
+// hands them to Debian's LAPACKE (liblapacke.so.3, over OpenBLAS), whose LAPACKE_* take 32-bit
+// ints.
+using System.Runtime.InteropServices;
+
+namespace SolraRa.Array
+{
+    public static unsafe partial class Module1
+    {
+        public const int LAPACK_ROW_MAJOR = 101;
+
+        private const string Lapacke = "liblapacke.so.3";
+
+        [DllImport(Lapacke)]
+        public static extern int LAPACKE_dgetrf(int matrix_layout, int m, int n, double* a, int lda, int* ipiv);
+
+        [DllImport(Lapacke)]
+        public static extern int LAPACKE_dgetri(int matrix_layout, int n, double* a, int lda, int* ipiv);
+    }
+}
