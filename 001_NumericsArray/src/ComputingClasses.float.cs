@@ -1,6 +1,5 @@
 using System;
 using MatrixInterf;
-using SolraRa.MKLNativeMethods;
 using System.Runtime.CompilerServices;
 
 namespace Numerics.Array

@@ -1803,7 +1803,10 @@ namespace Numerics.Array
                 }
                 return new DenseSingleArray(0, 0);
             }
-
+            set
+            {
+                base.Diagonal = value;
+            }
         }
 
         #endregion

@@ -1,0 +1,626 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Runtime.Serialization;
+using System.Text;
+
+namespace Numerics.Array
+{
+	/// <summary>
+	/// Rest of <see cref="ArrayStorage"/>: element access through the layout fields, the walks
+	/// behind index-list slices, row printing, and the copies into and out of the int memory.
+	/// </summary>
+	internal partial class ArrayStorage {
+		/// <summary>
+		/// Reads the layout written by GetObjectData. len, isVector and hasZeroSize are not
+		/// written, so they are rebuilt from the sizes.
+		/// </summary>
+		protected ArrayStorage(SerializationInfo info, StreamingContext context) {
+			sizedim0 = info.GetInt32("sd0");
+			sizedim1 = info.GetInt32("sd1");
+			stride0 = IntTSerializer.Get(info, "str0");
+			stride1 = IntTSerializer.Get(info, "str1");
+			step0 = info.GetInt32("st0");
+			step1 = info.GetInt32("st1");
+			minidx0 = info.GetInt32("mi0");
+			minidx1 = info.GetInt32("mi1");
+			offset = IntTSerializer.Get(info, "of");
+			numdim = info.GetInt32("numdim");
+			MultiIndex = (MultiDimIndex) info.GetValue("multidim", typeof(MultiDimIndex));
+			len = MultiIndex != null ? MultiIndex.numElements : (long) sizedim0 * (long) sizedim1;
+			isVector = MultiIndex == null && (sizedim0 == 1 || sizedim1 == 1);
+			hasZeroSize = len == 0;
+		}
+
+		#region element access
+
+		/// <summary>
+		/// Position in memory of the element at a flat index: along a vector, row by row in a 2D
+		/// array, and with the last index changing fastest in an N-D array.
+		/// </summary>
+		protected long GetIndex1D(int index) {
+			if (MultiIndex == null || numdim <= 2) {
+				if (sizedim1 == 0) {
+					return offset;
+				}
+				return GetIndex(index / sizedim1, index % sizedim1);
+			}
+			long pos = offset;
+			int[] sizes = MultiIndex.sizes;
+			for (int dim = numdim - 1; dim >= 0; dim--) {
+				pos += (index % sizes[dim]) * MultiIndex.strides[dim];
+				index /= sizes[dim];
+			}
+			return pos;
+		}
+
+		unsafe internal int Get(int index, int* memPtr) {
+			return memPtr[GetIndex1D(index)];
+		}
+
+		unsafe internal int Get(int index0, int index1, int* memPtr) {
+			return memPtr[GetIndex(index0, index1)];
+		}
+
+		unsafe internal int Get(IList<int> indices, int* memPtr) {
+			return memPtr[GetIndexMultiDim(indices)];
+		}
+
+		unsafe internal void Set(int index, int value, int* memPtr) {
+			memPtr[GetIndex1D(index)] = value;
+		}
+
+		unsafe internal void Set(int index0, int index1, int value, int* memPtr) {
+			memPtr[GetIndex(index0, index1)] = value;
+		}
+
+		unsafe internal void Set(IList<int> indices, int value, int* memPtr) {
+			memPtr[GetIndexMultiDim(indices)] = value;
+		}
+
+		/// <summary>
+		/// A flat index must lie in [0, number of elements).
+		/// </summary>
+		protected void CheckIndex(int index) {
+			if (index < 0 || index >= len) {
+				throw new ArgumentOutOfRangeException(ArrayExceptStrings.invalidIndex);
+			}
+		}
+
+		/// <summary>
+		/// Row and column must lie inside a 2D array; arrays of more dimensions need all their
+		/// indices.
+		/// </summary>
+		protected void CheckIndex(int index0, int index1) {
+			if (MultiIndex != null && numdim > 2) {
+				throw new ArgumentException(ArrayExceptStrings.indexCountMismatch);
+			}
+			if (index0 < 0 || index0 >= sizedim0) {
+				throw new ArgumentOutOfRangeException(ArrayExceptStrings.rowIndex);
+			}
+			if (index1 < 0 || index1 >= sizedim1) {
+				throw new ArgumentOutOfRangeException(ArrayExceptStrings.colIndex);
+			}
+		}
+
+		unsafe internal int GetCheck(int index, int* memPtr) {
+			CheckIndex(index);
+			return Get(index, memPtr);
+		}
+
+		unsafe internal int GetCheck(int index0, int index1, int* memPtr) {
+			CheckIndex(index0, index1);
+			return Get(index0, index1, memPtr);
+		}
+
+		/// <summary>
+		/// One index is a flat index and two are row and column of a 2D array; otherwise there
+		/// must be one index per dimension.
+		/// </summary>
+		unsafe internal int GetCheck(IList<int> indices, int* memPtr) {
+			if (indices.Count == 1) {
+				return GetCheck(indices[0], memPtr);
+			}
+			if (indices.Count == 2 && (MultiIndex == null || numdim <= 2)) {
+				return GetCheck(indices[0], indices[1], memPtr);
+			}
+			CheckIndices(indices);
+			return Get(indices, memPtr);
+		}
+
+		unsafe internal void SetCheck(int index, int value, int* memPtr) {
+			CheckIndex(index);
+			Set(index, value, memPtr);
+		}
+
+		unsafe internal void SetCheck(int index0, int index1, int value, int* memPtr) {
+			CheckIndex(index0, index1);
+			Set(index0, index1, value, memPtr);
+		}
+
+		unsafe internal void SetCheck(IList<int> indices, int value, int* memPtr) {
+			if (indices.Count == 1) {
+				SetCheck(indices[0], value, memPtr);
+			} else if (indices.Count == 2 && (MultiIndex == null || numdim <= 2)) {
+				SetCheck(indices[0], indices[1], value, memPtr);
+			} else {
+				CheckIndices(indices);
+				Set(indices, value, memPtr);
+			}
+		}
+		#endregion
+
+		/// <summary>
+		/// Appends one row: half of the maximum output length of values from each end, with the
+		/// count of the columns left out between them, and ";" and a newline after every row but
+		/// the last.
+		/// </summary>
+		unsafe protected void BuildRowString(StringBuilder sb, int row, int* memPtr) {
+			int maxCols = ArrayInternalSettings.GetMaxOutputLength() / 2;
+			if (!ArrayInternalSettings.GetTruncateMatrixOutput()) {
+				maxCols = sizedim1;
+			}
+			if (row != 0) {
+				sb.Append(" ");
+			}
+			for (int j = 0; j < Math.Min(maxCols, sizedim1); j++) {
+				sb.Append(Int32Ops.FormatVal(Get(row, j, memPtr)) + " ");
+			}
+			if (sizedim1 > maxCols * 2) {
+				sb.Append(String.Format(" ...{0} cols... ", sizedim1 - maxCols * 2));
+			}
+			for (int j = Math.Max(maxCols, sizedim1 - maxCols); j < sizedim1; j++) {
+				sb.Append(Int32Ops.FormatVal(Get(row, j, memPtr)) + " ");
+			}
+			if (sb.Length > 0 && sb[sb.Length - 1] == ' ') {
+				sb.Remove(sb.Length - 1, 1);
+			}
+			if (row != sizedim0 - 1) {
+				sb.Append(";\n");
+			}
+		}
+
+		#region walks over index-list slices
+
+		/// <summary>
+		/// The memory strides of the dimensions, whatever the number of dimensions.
+		/// </summary>
+		protected long[] GetStrides() {
+			if (MultiIndex != null && numdim > 2) {
+				return MultiIndex.strides;
+			}
+			return new long[] { stride0, stride1 };
+		}
+
+		/// <summary>
+		/// The sizes of the dimensions, whatever the number of dimensions.
+		/// </summary>
+		protected int[] GetSizes() {
+			if (MultiIndex != null && numdim > 2) {
+				return MultiIndex.sizes;
+			}
+			return new int[] { sizedim0, sizedim1 };
+		}
+
+		/// <summary>
+		/// Position in memory of the element whose index in each dimension is in locs.
+		/// </summary>
+		long GetIndexStrided(int[] locs, long[] strides) {
+			long pos = offset;
+			for (int dim = 0; dim < locs.Length; dim++) {
+				pos += locs[dim] * strides[dim];
+			}
+			return pos;
+		}
+
+		/// <summary>
+		/// Number of elements an index-list slice selects after dimension dim, so that the
+		/// positions in the selection (srcLocs) give a flat index into the array copied in.
+		/// </summary>
+		static int GetFlatSelection(int[] srcLocs, List<IList<int>> indices) {
+			int flat = 0;
+			for (int dim = 0; dim < srcLocs.Length; dim++) {
+				flat = flat * indices[dim].Count + srcLocs[dim];
+			}
+			return flat;
+		}
+
+		/// <summary>
+		/// Visits, dimension by dimension, every combination of the indices in the lists (index is
+		/// the first index of dimension dim) and copies each element, read through strides from
+		/// srcMemPtr, to destMemPtr, which moves on by one element each time.
+		/// </summary>
+		unsafe protected void EnumerateIndex(int dim, int index, List<IList<int>> indices, long[] strides, int* srcMemPtr, ref int* destMemPtr, int[] locs) {
+			IList<int> dimIndices = indices[dim];
+			for (int i = 0; i < dimIndices.Count; i++) {
+				locs[dim] = dimIndices[i];
+				if (dim + 1 < indices.Count) {
+					EnumerateIndex(dim + 1, indices[dim + 1][0], indices, strides, srcMemPtr, ref destMemPtr, locs);
+				} else {
+					*destMemPtr = srcMemPtr[GetIndexStrided(locs, strides)];
+					destMemPtr++;
+				}
+			}
+		}
+
+		/// <summary>
+		/// The same walk, writing value at every element it visits.
+		/// </summary>
+		unsafe protected void EnumerateToSetValue(int dim, int index, List<IList<int>> indices, long[] strides, int value, int* destMemPtr, int[] locs) {
+			IList<int> dimIndices = indices[dim];
+			for (int i = 0; i < dimIndices.Count; i++) {
+				locs[dim] = dimIndices[i];
+				if (dim + 1 < indices.Count) {
+					EnumerateToSetValue(dim + 1, indices[dim + 1][0], indices, strides, value, destMemPtr, locs);
+				} else {
+					destMemPtr[GetIndexStrided(locs, strides)] = value;
+				}
+			}
+		}
+
+		/// <summary>
+		/// The same walk, writing the elements of arrayToCopy in order (srcLocs holds the position
+		/// in the selection).
+		/// </summary>
+		unsafe protected void EnumerateToSetSlice(int dim, int index, List<IList<int>> indices, long[] strides, IArray<int> arrayToCopy, int* destMemPtr, int[] locs, int[] srcLocs) {
+			IList<int> dimIndices = indices[dim];
+			for (int i = 0; i < dimIndices.Count; i++) {
+				locs[dim] = dimIndices[i];
+				srcLocs[dim] = i;
+				if (dim + 1 < indices.Count) {
+					EnumerateToSetSlice(dim + 1, indices[dim + 1][0], indices, strides, arrayToCopy, destMemPtr, locs, srcLocs);
+				} else {
+					destMemPtr[GetIndexStrided(locs, strides)] = arrayToCopy[GetFlatSelection(srcLocs, indices)];
+				}
+			}
+		}
+
+		unsafe protected void EnumerateToSetSlice(int dim, int index, List<IList<int>> indices, long[] strides, ArrayStorage arrayToCopy, int* arrMemPtr, int* destMemPtr, int[] locs, int[] srcLocs) {
+			IList<int> dimIndices = indices[dim];
+			for (int i = 0; i < dimIndices.Count; i++) {
+				locs[dim] = dimIndices[i];
+				srcLocs[dim] = i;
+				if (dim + 1 < indices.Count) {
+					EnumerateToSetSlice(dim + 1, indices[dim + 1][0], indices, strides, arrayToCopy, arrMemPtr, destMemPtr, locs, srcLocs);
+				} else {
+					destMemPtr[GetIndexStrided(locs, strides)] = arrayToCopy.Get(GetFlatSelection(srcLocs, indices), arrMemPtr);
+				}
+			}
+		}
+		#endregion
+
+		#region slices given as ISlice lists
+
+		/// <summary>
+		/// Resolves one slice against a dimension of the given size into its start, stop
+		/// (inclusive) and step, counting negative ends from the end, and checks the range.
+		/// </summary>
+		static void ResolveSlice(ISlice slice, int size, out int start, out int stop, out int step) {
+			start = slice.Start(size);
+			stop = slice.Stop(size);
+			step = slice.Step();
+			if (start < 0) {
+				start += size;
+			}
+			if (stop < 0) {
+				stop += size;
+			}
+			global::Module1.aex(start, stop, step, size);
+		}
+
+		/// <summary>
+		/// Sizes of the dimensions the slices of an index-list slice address: the length of a
+		/// vector addressed by one slice, or the size of each dimension.
+		/// </summary>
+		int[] GetSliceSizes(IList<ISlice> slices) {
+			if (isVector && slices.Count == 1) {
+				return new int[] { (int) len };
+			}
+			if (slices.Count != numdim) {
+				throw new ArgumentException(ArrayExceptStrings.sliceMismatch);
+			}
+			return GetSizes();
+		}
+
+		/// <summary>
+		/// The indices each slice selects (its own index list, negative indices counted from the
+		/// end, or its range), one list per dimension, with the memory strides of those
+		/// dimensions. A vector addressed by one slice gets the fixed index 0 for its other
+		/// dimension. New axes select nothing and are left out.
+		/// </summary>
+		protected List<IList<int>> GetSliceIndices(IList<ISlice> slices, out long[] strides) {
+			List<ISlice> real = new List<ISlice>();
+			foreach (ISlice slice in slices) {
+				if (!slice.IsNewAxis) {
+					real.Add(slice);
+				}
+			}
+			int[] sizes = GetSliceSizes(real);
+			List<IList<int>> indices = new List<IList<int>>();
+			for (int dim = 0; dim < real.Count; dim++) {
+				List<int> dimIndices = new List<int>();
+				IList<int> list = real[dim].Indices;
+				if (list != null) {
+					if (list.Count == 0) {
+						throw new ArgumentException("The index list cannot be empty.");
+					}
+					foreach (int i in list) {
+						int j = i < 0 ? i + sizes[dim] : i;
+						if (j < 0 || j >= sizes[dim]) {
+							throw new ArgumentOutOfRangeException(ArrayExceptStrings.invalidIndex);
+						}
+						dimIndices.Add(j);
+					}
+				} else {
+					int start, stop, step;
+					ResolveSlice(real[dim], sizes[dim], out start, out stop, out step);
+					for (int i = start; step > 0 ? i <= stop : i >= stop; i += step) {
+						dimIndices.Add(i);
+					}
+				}
+				indices.Add(dimIndices);
+			}
+			strides = GetStrides();
+			if (sizes.Length == 1) {
+				List<int> zero = new List<int>();
+				zero.Add(0);
+				if (sizedim0 == 1) {
+					indices.Insert(0, zero);
+				} else {
+					indices.Add(zero);
+				}
+			}
+			return indices;
+		}
+
+		/// <summary>
+		/// Shallow slice by one ISlice per dimension (one for a vector); slices holding index
+		/// lists or new axes are handled by the callers.
+		/// </summary>
+		protected void GetSlice(ArrayStorage slicedArray, IList<ISlice> slices) {
+			if (isVector && slices.Count == 1) {
+				int length = (int) len;
+				GetSlice(slicedArray, slices[0].Start(length), slices[0].Stop(length), slices[0].Step());
+			} else if (slices.Count != numdim) {
+				throw new ArgumentException(ArrayExceptStrings.sliceMismatch);
+			} else if (MultiIndex == null || numdim <= 2) {
+				GetSlice(slicedArray, slices[0].Start(sizedim0), slices[0].Stop(sizedim0), slices[0].Step(),
+					slices[1].Start(sizedim1), slices[1].Stop(sizedim1), slices[1].Step());
+			} else {
+				// Each dimension keeps its own start, size and step; the offset moves to the first
+				// element selected.
+				int[] sizes = new int[numdim];
+				long[] strides = new long[numdim];
+				int[] steps = new int[numdim];
+				int[] minidxs = new int[numdim];
+				long newOffset = offset;
+				for (int dim = 0; dim < numdim; dim++) {
+					int start, stop, step;
+					ResolveSlice(slices[dim], MultiIndex.sizes[dim], out start, out stop, out step);
+					sizes[dim] = (stop - start) / step + 1;
+					strides[dim] = MultiIndex.strides[dim] * step;
+					steps[dim] = MultiIndex.steps[dim] * step;
+					minidxs[dim] = MultiIndex.steps[dim] * start + MultiIndex.minidxs[dim];
+					newOffset += start * MultiIndex.strides[dim];
+				}
+				MultiDimIndex md = new MultiDimIndex(sizes, strides, steps, minidxs, false);
+				slicedArray.MultiIndex = md;
+				slicedArray.numdim = numdim;
+				slicedArray.len = md.numElements;
+				slicedArray.offset = newOffset;
+				slicedArray.sizedim0 = sizes[0];
+				slicedArray.sizedim1 = sizes[1];
+				slicedArray.stride0 = strides[0];
+				slicedArray.stride1 = strides[1];
+				slicedArray.step0 = steps[0];
+				slicedArray.step1 = steps[1];
+				slicedArray.minidx0 = minidxs[0];
+				slicedArray.minidx1 = minidxs[1];
+			}
+		}
+
+		unsafe protected void SetSliceValue(IList<ISlice> slices, int* thisMemPtr, int value) {
+			long[] strides;
+			List<IList<int>> indices = GetSliceIndices(slices, out strides);
+			FillSliceWithValue(indices, strides, value, thisMemPtr);
+		}
+
+		/// <summary>
+		/// The array copied in must have as many elements as the slices select; they are taken in
+		/// order.
+		/// </summary>
+		unsafe protected void SetSliceSlow(IList<ISlice> slices, int* thisMemPtr, IArray<int> arrayToCopy) {
+			long[] strides;
+			List<IList<int>> indices = GetSliceIndices(slices, out strides);
+			CheckSelectionCount(indices, arrayToCopy.NumElements);
+			FillSliceFromArray(indices, strides, arrayToCopy, thisMemPtr);
+		}
+
+		unsafe protected void SetSliceFast(IList<ISlice> slices, int* thisMemPtr, ArrayStorage arrayToCopy, int* arrayToCopyMemPtr) {
+			long[] strides;
+			List<IList<int>> indices = GetSliceIndices(slices, out strides);
+			CheckSelectionCount(indices, arrayToCopy.len);
+			FillSliceFromArray(indices, strides, arrayToCopy, arrayToCopyMemPtr, thisMemPtr);
+		}
+
+		static void CheckSelectionCount(List<IList<int>> indices, long count) {
+			long selected = 1;
+			foreach (IList<int> dimIndices in indices) {
+				selected *= dimIndices.Count;
+			}
+			if (selected != count) {
+				throw new ArgumentException(ArrayExceptStrings.arraySetSizeMismatch);
+			}
+		}
+		#endregion
+
+		#region copies
+
+		/// <summary>
+		/// Copies every element, in order, into arrayCopy (of the same number of elements),
+		/// whatever the layout of either array.
+		/// </summary>
+		unsafe protected void CopyTo(int* thisMemPtr, ArrayStorage arrayCopy, int* arrayCopyMemPtr) {
+			int count = (int) len;
+			for (int i = 0; i < count; i++) {
+				arrayCopyMemPtr[arrayCopy.GetIndex1D(i)] = thisMemPtr[GetIndex1D(i)];
+			}
+		}
+
+		/// <summary>
+		/// Copies into arrayCopy, a new packed array of the same size: one block copy when this
+		/// array is packed too, else element by element.
+		/// </summary>
+		unsafe protected void CopyDeep(int* thisMemPtr, ArrayStorage arrayCopy, int* arrayCopyMemPtr) {
+			bool packed = (MultiIndex == null || numdim <= 2) ? (stride1 == 1 && stride0 == sizedim1) || len == 0 : MultiIndex.contiguous;
+			if (packed) {
+				long bytes = len * sizeof(int);
+				Buffer.MemoryCopy(thisMemPtr + offset, arrayCopyMemPtr + arrayCopy.offset, bytes, bytes);
+			} else {
+				CopyTo(thisMemPtr, arrayCopy, arrayCopyMemPtr);
+			}
+		}
+
+		/// <summary>
+		/// Copies every element into vector in "Fortran order", the first index changing fastest.
+		/// </summary>
+		unsafe protected void Flatten(int* memPtr, ArrayStorage vector, int* vectorMemPtr) {
+			int[] sizes = GetSizes();
+			long[] strides = GetStrides();
+			for (int i = 0; i < len; i++) {
+				long pos = offset;
+				int rest = i;
+				for (int dim = 0; dim < sizes.Length; dim++) {
+					pos += (rest % sizes[dim]) * strides[dim];
+					rest /= sizes[dim];
+				}
+				vector.Set(i, memPtr[pos], vectorMemPtr);
+			}
+		}
+
+		unsafe protected int[,] ToSystemArray(int* memPtr) {
+			int[,] result = new int[sizedim0, sizedim1];
+			for (int i = 0; i < sizedim0; i++) {
+				for (int j = 0; j < sizedim1; j++) {
+					result[i, j] = Get(i, j, memPtr);
+				}
+			}
+			return result;
+		}
+
+		unsafe protected int[] ToFlatSystemArray(int* memPtr) {
+			int[] result = new int[len];
+			for (int i = 0; i < result.Length; i++) {
+				result[i] = Get(i, memPtr);
+			}
+			return result;
+		}
+
+		unsafe protected int IndexOf(int value, int* memPtr) {
+			for (int i = 0; i < len; i++) {
+				if (Get(i, memPtr) == value) {
+					return i;
+				}
+			}
+			return -1;
+		}
+
+		unsafe protected bool Contains(int value, int* memPtr) {
+			return IndexOf(value, memPtr) >= 0;
+		}
+
+		/// <summary>
+		/// Fills this array, in order, from a .NET array of any rank and element type.
+		/// </summary>
+		unsafe protected void SetFromSystemArray(int* memPtr, System.Array inputArray) {
+			int i = 0;
+			foreach (object value in inputArray) {
+				Set(i++, Int32Ops.ConvertVal(value), memPtr);
+			}
+		}
+
+		unsafe protected void SetFromList(int* memPtr, IList<int> values) {
+			for (int i = 0; i < values.Count; i++) {
+				Set(i, values[i], memPtr);
+			}
+		}
+
+		unsafe protected void SetArrayValsSameType(int* memPtr, IArray<int> inputArray, int numRows, int numCols) {
+			for (int i = 0; i < numRows; i++) {
+				for (int j = 0; j < numCols; j++) {
+					Set(i, j, inputArray[i, j], memPtr);
+				}
+			}
+		}
+
+		/// <summary>
+		/// Copies the diagonal into diagArray, a vector of MinDim() elements.
+		/// </summary>
+		unsafe protected void GetDiagonal(int* memPtr, ArrayStorage diagArray, int* diagMemPtr) {
+			int count = MinDim();
+			for (int i = 0; i < count; i++) {
+				diagArray.Set(i, Get(i, i, memPtr), diagMemPtr);
+			}
+		}
+
+		unsafe protected void SetDiagonalSlow(int* memPtr, IArray<int> diagArray) {
+			int count = MinDim();
+			CheckDiagonal(count, ((IArrayBase) diagArray).NumDim <= 2 && (diagArray.size0 == 1 || diagArray.size1 == 1), diagArray.NumElements);
+			for (int i = 0; i < count; i++) {
+				Set(i, i, diagArray[i], memPtr);
+			}
+		}
+		#endregion
+
+		#region copies from arrays of other element types
+
+		/// <summary>
+		/// Copies a 2D array of element type T, converted to int, when inputArray is one;
+		/// otherwise returns false so that the caller tries the next type.
+		/// </summary>
+		unsafe bool SetFromType<T>(int* memPtr, IArrayBase inputArray, int numRows, int numCols, Func<T, int> convert) {
+			IArray<T> typed = inputArray as IArray<T>;
+			if (typed == null) {
+				return false;
+			}
+			for (int i = 0; i < numRows; i++) {
+				for (int j = 0; j < numCols; j++) {
+					Set(i, j, convert(typed[i, j]), memPtr);
+				}
+			}
+			return true;
+		}
+
+		/// <summary>
+		/// The same for an array of any number of dimensions.
+		/// </summary>
+		unsafe bool SetFromType<T>(int* memPtr, IArrayBase inputArray, IList<int> sizes, Func<T, int> convert) {
+			IArray<T> typed = inputArray as IArray<T>;
+			if (typed == null) {
+				return false;
+			}
+			// The indices come in row-major order, so this array is filled by flat index.
+			MultiDimIndexEnumerator indices = new MultiDimIndexEnumerator(sizes, len);
+			int i = 0;
+			while (indices.MoveNext()) {
+				Set(i++, convert(typed[indices.Current]), memPtr);
+			}
+			return true;
+		}
+
+		// One source element type each, in the order SetFromArray tries them.
+		unsafe bool apq(int* memPtr, IArrayBase inputArray, int numRows, int numCols) { return SetFromType<double>(memPtr, inputArray, numRows, numCols, v => (int) v); }
+		unsafe bool apr(int* memPtr, IArrayBase inputArray, int numRows, int numCols) { return SetFromType<float>(memPtr, inputArray, numRows, numCols, v => (int) v); }
+		unsafe bool aps(int* memPtr, IArrayBase inputArray, int numRows, int numCols) { return SetFromType<long>(memPtr, inputArray, numRows, numCols, v => (int) v); }
+		unsafe bool apt(int* memPtr, IArrayBase inputArray, int numRows, int numCols) { return SetFromType<short>(memPtr, inputArray, numRows, numCols, v => v); }
+		unsafe bool apu(int* memPtr, IArrayBase inputArray, int numRows, int numCols) { return SetFromType<bool>(memPtr, inputArray, numRows, numCols, v => v ? 1 : 0); }
+		unsafe bool apv(int* memPtr, IArrayBase inputArray, int numRows, int numCols) { return SetFromType<object>(memPtr, inputArray, numRows, numCols, Int32Ops.ConvertVal); }
+		unsafe bool apw(int* memPtr, IArrayBase inputArray, IList<int> sizes) { return SetFromType<int>(memPtr, inputArray, sizes, v => v); }
+		unsafe bool apx(int* memPtr, IArrayBase inputArray, IList<int> sizes) { return SetFromType<double>(memPtr, inputArray, sizes, v => (int) v); }
+		unsafe bool apy(int* memPtr, IArrayBase inputArray, IList<int> sizes) { return SetFromType<float>(memPtr, inputArray, sizes, v => (int) v); }
+		unsafe bool apz(int* memPtr, IArrayBase inputArray, IList<int> sizes) { return SetFromType<long>(memPtr, inputArray, sizes, v => (int) v); }
+		unsafe bool aqa(int* memPtr, IArrayBase inputArray, IList<int> sizes) { return SetFromType<bool>(memPtr, inputArray, sizes, v => v ? 1 : 0); }
+		unsafe bool aqb(int* memPtr, IArrayBase inputArray, IList<int> sizes) { return SetFromType<object>(memPtr, inputArray, sizes, Int32Ops.ConvertVal); }
+		#endregion
+	}
+}
