@@ -13,7 +13,7 @@ namespace Numerics.Array
     /// members the decompositions and sparse classes call.
     /// </summary>
     [Serializable]
-    internal partial class DenseMatrix : NativeDoubleArray, INumArray<double>, IArrayEnumerable<double>, IMelvaraInternals<double>, IMelvaraInternalsDenseNumeric<double>, IMelvaraInternalsComparer<double>, IMelvaraInternalsDense<double>, IArrayAccessor<double>
+    internal partial class DenseMatrix : NativeDoubleArray, INumArray<double>, IElementCompare<double>, IArrayEnumerable<double>, IMelvaraInternals<double>, IMelvaraInternalsDenseNumeric<double>, IMelvaraInternalsComparer<double>, IMelvaraInternalsDense<double>, IArrayAccessor<double>
     {
         #region constructors
 
@@ -692,6 +692,101 @@ namespace Numerics.Array
 
         #endregion
 
+        #region element-wise ordering
+
+        // Each comparison gives an int array of this array's shape holding 1 where it holds and 0
+        // elsewhere; the other array has this shape and double, float or int elements.
+        public virtual IArray<int> ElementLT(IArrayBase inputArray)
+        {
+            return CompareImpl(inputArray, (x, y) => x < y);
+        }
+
+        public virtual IArray<int> ElementLT(double value)
+        {
+            return CompareImpl(value, (x, y) => x < y);
+        }
+
+        public virtual IArray<int> ElementLE(IArrayBase inputArray)
+        {
+            return CompareImpl(inputArray, (x, y) => x <= y);
+        }
+
+        public virtual IArray<int> ElementLE(double value)
+        {
+            return CompareImpl(value, (x, y) => x <= y);
+        }
+
+        public virtual IArray<int> ElementGT(IArrayBase inputArray)
+        {
+            return CompareImpl(inputArray, (x, y) => x > y);
+        }
+
+        public virtual IArray<int> ElementGT(double value)
+        {
+            return CompareImpl(value, (x, y) => x > y);
+        }
+
+        public virtual IArray<int> ElementGE(IArrayBase inputArray)
+        {
+            return CompareImpl(inputArray, (x, y) => x >= y);
+        }
+
+        public virtual IArray<int> ElementGE(double value)
+        {
+            return CompareImpl(value, (x, y) => x >= y);
+        }
+
+        public virtual IArray<int> ElementEQ(IArrayBase inputArray)
+        {
+            return CompareImpl(inputArray, (x, y) => x == y);
+        }
+
+        public virtual IArray<int> ElementEQ(double value)
+        {
+            return CompareImpl(value, (x, y) => x == y);
+        }
+
+        public virtual IArray<int> ElementNE(IArrayBase inputArray)
+        {
+            return CompareImpl(inputArray, (x, y) => x != y);
+        }
+
+        public virtual IArray<int> ElementNE(double value)
+        {
+            return CompareImpl(value, (x, y) => x != y);
+        }
+
+        private unsafe IArray<int> CompareImpl(IArrayBase other, Func<double, double, bool> test)
+        {
+            if (!(other is INumArray<double> || other is INumArray<float> || other is INumArray<int>))
+            {
+                throw new NotImplementedException(ArrayExceptStrings.notImplementedType);
+            }
+            if (numdim <= 2 ? (sizedim0 != other.size0 || sizedim1 != other.size1) : !SameSize(other))
+            {
+                throw new ArgumentException(ArrayExceptStrings.arrayMismatch);
+            }
+            DenseMatrix values = (other as DenseMatrix) ?? new DenseMatrix(other);
+            IndicatorMatrix result = (numdim <= 2) ? new IndicatorMatrix(sizedim0, sizedim1) : new IndicatorMatrix(Size);
+            for (int i = 0; i < len; i++)
+            {
+                result.Set(i, test(Get(i, memPtr), values.Get(i, values.memPtr)) ? 1 : 0, result.memPtr);
+            }
+            return result;
+        }
+
+        private unsafe IArray<int> CompareImpl(double value, Func<double, double, bool> test)
+        {
+            IndicatorMatrix result = (numdim <= 2) ? new IndicatorMatrix(sizedim0, sizedim1) : new IndicatorMatrix(Size);
+            for (int i = 0; i < len; i++)
+            {
+                result.Set(i, test(Get(i, memPtr), value) ? 1 : 0, result.memPtr);
+            }
+            return result;
+        }
+
+        #endregion
+
         #region Enumeration
 
         /// <summary>
@@ -743,19 +838,13 @@ namespace Numerics.Array
         public virtual IEnumerable<ArrayEntry<double>> RowElements(int rowIndex)
         {
             Check2D();
-            for (int j = 0; j < sizedim1; j++)
-            {
-                yield return new ArrayEntry<double>(rowIndex, j, this[rowIndex, j]);
-            }
+            return Module1.afz(this, rowIndex);
         }
 
         public virtual IEnumerable<ArrayEntry<double>> ColumnElements(int colIndex)
         {
             Check2D();
-            for (int i = 0; i < sizedim0; i++)
-            {
-                yield return new ArrayEntry<double>(i, colIndex, this[i, colIndex]);
-            }
+            return Module1.aga(this, colIndex);
         }
 
         /// <summary>

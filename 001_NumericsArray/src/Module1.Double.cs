@@ -71,97 +71,18 @@ internal static partial class Module1
 
 /// <summary>
 /// Reads nested lists (Python lists, jagged arrays) as a rectangular array: NativeDoubleArray
-/// asks whether a System.Array is jagged and, if so or for any other sequence, flattens it.
+/// asks whether a System.Array is jagged and, if so or for any other sequence, flattens it. Both
+/// are the float helpers (Module1.aiy, Module1.FlattenNested) for double values.
 /// </summary>
 internal static class ArrayIListExtension
 {
-    /// <summary>
-    /// True when the array's elements are themselves sequences (a jagged array), which are then
-    /// read as nested lists rather than as a rank-N array.
-    /// </summary>
     internal static bool AIsIList(System.Array array)
     {
-        return array.Rank == 1 && array.Length > 0 && IsSequence(array.GetValue(0));
+        return Module1.aiy(array);
     }
 
-    /// <summary>
-    /// The values of a rectangular nest of sequences in row-major order, with one size per
-    /// nesting level in dims; null when the nest is ragged or a value is not a number.
-    /// </summary>
     internal static IList<double> AIsIList(IEnumerable enumer, ref List<int> dims)
     {
-        return Flatten(enumer, ref dims, DoubleOps.ConvertVal);
-    }
-
-    /// <summary>
-    /// The same for any element type, with the conversion of one value.
-    /// </summary>
-    internal static IList<T> Flatten<T>(IEnumerable enumer, ref List<int> dims, Func<object, T> convert)
-    {
-        List<int> sizes = new List<int>();
-        List<T> values = new List<T>();
-        int leafLevel = -1;
-        try
-        {
-            if (!Flatten(enumer, 0, sizes, values, ref leafLevel, convert))
-            {
-                return null;
-            }
-        }
-        catch (Exception e) when (e is InvalidCastException || e is FormatException || e is OverflowException)
-        {
-            return null;
-        }
-        dims = sizes;
-        return values;
-    }
-
-    private static bool Flatten<T>(IEnumerable enumer, int level, List<int> sizes, List<T> values, ref int leafLevel, Func<object, T> convert)
-    {
-        int count = 0;
-        foreach (object item in enumer)
-        {
-            if (IsSequence(item))
-            {
-                // Every value sits at one depth, so a sequence below that depth is ragged.
-                if (leafLevel >= 0 && level >= leafLevel)
-                {
-                    return false;
-                }
-                if (!Flatten((IEnumerable)item, level + 1, sizes, values, ref leafLevel, convert))
-                {
-                    return false;
-                }
-            }
-            else
-            {
-                if (leafLevel < 0)
-                {
-                    leafLevel = level;
-                }
-                else if (leafLevel != level)
-                {
-                    return false;
-                }
-                values.Add(convert(item));
-            }
-            count++;
-        }
-        // The first sequence finished at a level fixes its size (inner levels finish first);
-        // every later one must match.
-        while (sizes.Count <= level)
-        {
-            sizes.Add(-1);
-        }
-        if (sizes[level] < 0)
-        {
-            sizes[level] = count;
-        }
-        return sizes[level] == count;
-    }
-
-    private static bool IsSequence(object item)
-    {
-        return item is IEnumerable && !(item is string);
+        return Module1.FlattenNested<double>(enumer, ref dims, DoubleOps.ConvertVal);
     }
 }
