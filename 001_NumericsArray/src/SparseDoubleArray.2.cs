@@ -34,7 +34,7 @@ namespace Numerics.Array
                     double v = val[k];
                     for (int j = 0; j < arr.size1; j++)
                     {
-                        ((NativeDoubleArray)result).SetPlus(col, j, arr[row, j] * v);
+                        result.SetPlus(col, j, arr[row, j] * v);
                     }
                 }
             }

@@ -250,7 +250,7 @@ namespace Numerics.Array
                     double factor = values[col, 0];
                     for (int k = colBegin[col]; k < colBegin[col + 1]; k++)
                     {
-                        ((NativeDoubleArray)result).SetPlus(rowIndx[k], 0, val[k] * factor);
+                        result.SetPlus(rowIndx[k], 0, val[k] * factor);
                     }
                 }
             }
@@ -264,7 +264,7 @@ namespace Numerics.Array
                         double v = val[k];
                         for (int j = 0; j < shape.size1; j++)
                         {
-                            ((NativeDoubleArray)result).SetPlus(row, j, values[col, j] * v);
+                            result.SetPlus(row, j, values[col, j] * v);
                         }
                     }
                 }
