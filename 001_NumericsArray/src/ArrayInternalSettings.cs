@@ -27,13 +27,13 @@ namespace Numerics.Array
         public static void EnableFastMath()
         {
             fastMathEnabled = true;
-            // DenseSingleArray.EnableFastMath(true) goes here once that class is built.
+            DenseSingleArray.EnableFastMath(true);
         }
 
         public static void DisableFastMath()
         {
             fastMathEnabled = false;
-            // DenseSingleArray.EnableFastMath(false) goes here once that class is built.
+            DenseSingleArray.EnableFastMath(false);
         }
 
         public static bool GetFastMathEnabled()

@@ -457,6 +457,17 @@ namespace Numerics.Array
 		#region copies
 
 		/// <summary>
+		/// True when the elements lie one after the other from offset, row by row (a vector's
+		/// stride along its single row or column does not matter).
+		/// </summary>
+		internal bool IsPacked() {
+			if (MultiIndex != null && numdim > 2) {
+				return MultiIndex.contiguous;
+			}
+			return (stride1 == 1 || sizedim1 <= 1) && (stride0 == sizedim1 || sizedim0 <= 1);
+		}
+
+		/// <summary>
 		/// Copies every element, in order, into arrayCopy (of the same number of elements),
 		/// whatever the layout of either array.
 		/// </summary>
@@ -472,8 +483,7 @@ namespace Numerics.Array
 		/// array is packed too, else element by element.
 		/// </summary>
 		unsafe protected void CopyDeep(int* thisMemPtr, ArrayStorage arrayCopy, int* arrayCopyMemPtr) {
-			bool packed = (MultiIndex == null || numdim <= 2) ? (stride1 == 1 && stride0 == sizedim1) || len == 0 : MultiIndex.contiguous;
-			if (packed) {
+			if (IsPacked()) {
 				long bytes = len * sizeof(int);
 				Buffer.MemoryCopy(thisMemPtr + offset, arrayCopyMemPtr + arrayCopy.offset, bytes, bytes);
 			} else {

@@ -186,7 +186,7 @@ namespace Numerics.Array
 		}
 
 		public virtual unsafe IArray<int> CopyDeep() {
-			IndicatorMatrix ret = numdim <= 2 ? new IndicatorMatrix(sizedim0, sizedim1, false) : new IndicatorMatrix(Size);
+			IndicatorMatrix ret = numdim <= 2 ? new IndicatorMatrix(sizedim0, sizedim1, false) : new IndicatorMatrix((IList<int>) Size);
 			CopyDeep(memPtr, ret, ret.memPtr);
 			ret.numdim = numdim;
 			return ret;
@@ -393,7 +393,7 @@ namespace Numerics.Array
 			for (int dim = 0; dim < sizes.Length; dim++) {
 				sizes[dim] = indices[dim].Count;
 			}
-			IndicatorMatrix ret = new IndicatorMatrix(sizes);
+			IndicatorMatrix ret = new IndicatorMatrix((IList<int>) sizes);
 			FillArray(indices, strides, memPtr, ret.memPtr);
 			return ret;
 		}

@@ -32,65 +32,6 @@ internal static partial class Module1
     }
 
     /// <summary>
-    /// The element type free form of ajm: the shape is read down the first elements, then
-    /// every list is checked against it while its values are converted and gathered.
-    /// </summary>
-    internal static IList<T> FlattenNested<T>(IEnumerable input, ref List<int> dims, Func<object, T> convert)
-    {
-        List<int> shape = new List<int>();
-        object level = input;
-        while (level is IEnumerable && !(level is string))
-        {
-            List<object> items = new List<object>();
-            foreach (object item in (IEnumerable)level)
-            {
-                items.Add(item);
-            }
-            shape.Add(items.Count);
-            if (items.Count == 0)
-            {
-                break;
-            }
-            level = items[0];
-        }
-        List<T> values = new List<T>();
-        if (!FlattenLevel(input, 0, shape, values, convert))
-        {
-            return null;
-        }
-        dims = shape;
-        return values;
-    }
-
-    private static bool FlattenLevel<T>(object level, int depth, List<int> shape, List<T> values, Func<object, T> convert)
-    {
-        bool nested = level is IEnumerable && !(level is string);
-        if (depth == shape.Count)
-        {
-            if (nested)
-            {
-                return false;
-            }
-            values.Add(convert(level));
-            return true;
-        }
-        if (!nested)
-        {
-            return false;
-        }
-        int count = 0;
-        foreach (object item in (IEnumerable)level)
-        {
-            if (!FlattenLevel(item, depth + 1, shape, values, convert))
-            {
-                return false;
-            }
-            count++;
-        }
-        return count == shape[depth];
-    }
-
-    /// <summary>
     /// The entries of one row (RowElements), produced as they are asked for.
     /// </summary>
     internal static IEnumerable<ArrayEntry<T>> afz<T>(IArray<T> array, int rowIndex)
@@ -110,5 +51,126 @@ internal static partial class Module1
         {
             yield return new ArrayEntry<T>(i, colIndex, array[i, colIndex]);
         }
+    }
+
+    /// <summary>
+    /// Sorts a float vector (or a row or column view) in place, ascending; equal values keep
+    /// their order.
+    /// </summary>
+    internal static unsafe void afx(DenseSingleArray array, float* memPtr)
+    {
+        SortVector(array, memPtr, null, null, false);
+    }
+
+    /// <summary>
+    /// As afx, and writes into index (a vector of as many elements) the position each sorted
+    /// value had.
+    /// </summary>
+    internal static unsafe void afx(DenseSingleArray array, float* memPtr, IndicatorMatrix index, int* indexMemPtr)
+    {
+        SortVector(array, memPtr, index, indexMemPtr, false);
+    }
+
+    /// <summary>
+    /// As afx, descending.
+    /// </summary>
+    internal static unsafe void afy(DenseSingleArray array, float* memPtr)
+    {
+        SortVector(array, memPtr, null, null, true);
+    }
+
+    internal static unsafe void afy(DenseSingleArray array, float* memPtr, IndicatorMatrix index, int* indexMemPtr)
+    {
+        SortVector(array, memPtr, index, indexMemPtr, true);
+    }
+
+    private static unsafe void SortVector(DenseSingleArray array, float* memPtr, IndicatorMatrix index, int* indexMemPtr, bool descending)
+    {
+        int count = (int)array.NumElements;
+        float[] values = new float[count];
+        int[] order = new int[count];
+        for (int i = 0; i < count; i++)
+        {
+            values[i] = array.Get(i, memPtr);
+            order[i] = i;
+        }
+        System.Array.Sort(order, (x, y) =>
+        {
+            int c = descending ? values[y].CompareTo(values[x]) : values[x].CompareTo(values[y]);
+            return c != 0 ? c : x.CompareTo(y);
+        });
+        for (int i = 0; i < count; i++)
+        {
+            array.Set(i, values[order[i]], memPtr);
+            if (index != null)
+            {
+                index.Set(i, order[i], indexMemPtr);
+            }
+        }
+    }
+
+    /// <summary>
+    /// N-D broadcasting r = a op b (ahx add, ahy subtract, ahz multiply, aia divide): r has
+    /// the broadcast size rsize, and the sizes of a and b line up with it from the last
+    /// dimension, a dimension of size 1 being repeated.
+    /// </summary>
+    private static unsafe void BroadcastOp(DenseSingleArray a, float* ap, int[] asize, DenseSingleArray b, float* bp, int[] bsize, DenseSingleArray r, float* rp, int[] rsize, Func<float, float, float> op)
+    {
+        long[] astrides = a.GetStrides();
+        long[] bstrides = b.GetStrides();
+        MultiDimIndexEnumerator indices = new MultiDimIndexEnumerator(rsize, r.NumElements);
+        int i = 0;
+        while (indices.MoveNext())
+        {
+            float x = ap[a.GetIndexStrided(StridedArray.GetBroadcastIndex(indices.Current, asize), astrides)];
+            float y = bp[b.GetIndexStrided(StridedArray.GetBroadcastIndex(indices.Current, bsize), bstrides)];
+            r.Set(i++, op(x, y), rp);
+        }
+    }
+
+    internal static unsafe void ahx(DenseSingleArray a, float* ap, int[] asize, DenseSingleArray b, float* bp, int[] bsize, DenseSingleArray r, float* rp, int[] rsize)
+    {
+        BroadcastOp(a, ap, asize, b, bp, bsize, r, rp, rsize, (x, y) => x + y);
+    }
+
+    internal static unsafe void ahy(DenseSingleArray a, float* ap, int[] asize, DenseSingleArray b, float* bp, int[] bsize, DenseSingleArray r, float* rp, int[] rsize)
+    {
+        BroadcastOp(a, ap, asize, b, bp, bsize, r, rp, rsize, (x, y) => x - y);
+    }
+
+    internal static unsafe void ahz(DenseSingleArray a, float* ap, int[] asize, DenseSingleArray b, float* bp, int[] bsize, DenseSingleArray r, float* rp, int[] rsize)
+    {
+        BroadcastOp(a, ap, asize, b, bp, bsize, r, rp, rsize, (x, y) => x * y);
+    }
+
+    internal static unsafe void aia(DenseSingleArray a, float* ap, int[] asize, DenseSingleArray b, float* bp, int[] bsize, DenseSingleArray r, float* rp, int[] rsize)
+    {
+        BroadcastOp(a, ap, asize, b, bp, bsize, r, rp, rsize, (x, y) => x / y);
+    }
+
+    /// <summary>
+    /// For stacking arrays one below the other: the array must have size columns; returns the
+    /// rows it adds.
+    /// </summary>
+    internal static int ajf(IArray<float> array, int size)
+    {
+        if (array.NumDim != 2 || array.size1 != size)
+        {
+            throw new ArgumentException(ArrayExceptStrings.invalidSize);
+        }
+        return array.size0;
+    }
+
+    /// <summary>
+    /// For stacking arrays side by side: the array must have size rows; returns the columns it
+    /// adds.
+    /// </summary>
+    internal static int ajg(IArray<float> array, int size)
+    {
+        if (array.NumDim != 2 || array.size0 != size)
+        {
+            throw new ArgumentException(ArrayExceptStrings.invalidSize);
+        }
+        return array.size1;
     }
 }
