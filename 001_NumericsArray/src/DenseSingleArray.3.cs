@@ -136,6 +136,19 @@ namespace Numerics.Array
         }
 
         /// <summary>
+        /// The sum of all the elements (FloatStatisticsOps' mean).
+        /// </summary>
+        public virtual unsafe float Sum()
+        {
+            float sum = 0.0f;
+            for( int i = 0; i < len; ++i )
+            {
+                sum += Get( i, memPtr );
+            }
+            return sum;
+        }
+
+        /// <summary>
         /// Gives a view its own packed copy of its elements.
         /// </summary>
         private static unsafe void DeepenStorage( DenseSingleArray arr )

@@ -498,6 +498,25 @@ namespace Numerics.Array
 			}
 			return ret;
 		}
+
+		/// <summary>
+		/// All the elements in ascending order, as a vector (IntStatisticsOps' median).
+		/// </summary>
+		public virtual unsafe INumArray<int> Sort() {
+			IndicatorMatrix ret = isVector ? (IndicatorMatrix) CopyDeep() : (IndicatorMatrix) ToVector();
+			int[] values = ret.ToFlatSystemArray();
+			System.Array.Sort(values);
+			ret.SetFromList(ret.memPtr, values);
+			return ret;
+		}
+
+		public virtual unsafe int Sum() {
+			int sum = 0;
+			for (int i = 0; i < len; i++) {
+				sum += Get(i, memPtr);
+			}
+			return sum;
+		}
 		#endregion
 
 		#region enumeration
