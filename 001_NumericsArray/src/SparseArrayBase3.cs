@@ -3243,6 +3243,21 @@ namespace Numerics.Array {
     }
 
     /// <summary>
+    /// The dense array of the same shape (NewDenseArray), with the stored cells written in.
+    /// </summary>
+    public virtual IArray<object> Densify() {
+      IArray<object> dense = NewDenseArray(sizedim0, sizedim1);
+      for(int row = 0; row < sizedim0; row++)
+        for(int n = rowBegin[row]; n < rowBegin[row+1]; n++)
+          dense[row, colIndx[n]] = val[n];
+      return dense;
+    }
+
+    public virtual void ExportToFile(string fileName, SparseFileFormat sff, [ MarshalAs(UnmanagedType.U1)] bool zeroIndexing) {
+      SparseFileExport.ExportToFile<object>(this, fileName, sff, zeroIndexing);
+    }
+
+    /// <summary>
     /// Make a light copy of array, which copies the fields.
     /// </summary>
     /// <returns></returns>

@@ -1010,9 +1010,9 @@ namespace Numerics.Array
 
 					switch(sff)
 					{
-						case SparseFileFormat.CoordinateExt:
 						case SparseFileFormat.MatrixMarket:
-							if (sff == SparseFileFormat.CoordinateExt)
+						case SparseFileFormat.MatrixMarketNoHeader:
+							if (sff == SparseFileFormat.MatrixMarket)
 							{
 								nextLine = sr.ReadLine();
 								if (nextLine == null)
@@ -3001,6 +3001,23 @@ namespace Numerics.Array
 		{
 			return this.Densify();
 		}
+
+		/// <summary>
+		/// The dense array of the same shape (NewDenseArray), with the stored cells written in.
+		/// </summary>
+		virtual public IArray<object> Densify()
+		{
+			IArray<object> dense = this.NewDenseArray(this.sizedim0, this.sizedim1);
+			for (int col = 0; col < this.sizedim1; col++)
+				for (int k = this.colBegin[col]; k < this.colBegin[col + 1]; k++)
+					dense[this.rowIndx[k], col] = this.val[k];
+			return dense;
+		}
+
+		virtual public void ExportToFile(string fileName, SparseFileFormat sff, bool zeroIndexing)
+		{
+			SparseFileExport.ExportToFile<object>(this, fileName, sff, zeroIndexing);
+		}
 		#endregion //ADDITIONS
 
 		/// <summary>
@@ -3107,7 +3124,7 @@ namespace Numerics.Array
             return retVal;
         }
 
-        public virtual IArray<object> Transposed
+        public virtual IArray<object> T
         {
             get { return this.TransposeDeep(); }
         }

@@ -22,6 +22,14 @@ namespace Numerics.Array
         }
 
         /// <summary>
+        /// An empty 0x0 matrix; CopyShallow then hands it the source's buffers.
+        /// </summary>
+        public SparseMatrix2()
+            : base(0, 0, 0)
+        {
+        }
+
+        /// <summary>
         /// The lists are treated as unsorted, since these overloads pass false for listIsSorted.
         /// </summary>
         public SparseMatrix2(IList index0List, IList index1List, IList valList)

@@ -139,8 +139,9 @@ namespace Numerics.Array
         }
 
         /// <summary>
-        /// Builds a vector. Column sparse storage makes it a single row, and any other format makes
-        /// it a single column. Its length is the largest index plus one.
+        /// Builds a vector. Row compressed storage makes it a single row, and column compressed
+        /// storage a single column, the shapes their vector initializers fill. Its length is the
+        /// largest index plus one.
         /// </summary>
         internal SparseObjectArray(System.Collections.IList index0List, System.Collections.IList valList, SparseStorageFormat ssf)
         {
@@ -156,7 +157,7 @@ namespace Numerics.Array
                     throw new ArgumentException(ArrayExceptStrings.negIndexSparse);
             }
 
-            if (storageFormat == SparseStorageFormat.ColumnSparse)
+            if (storageFormat == SparseStorageFormat.CompressedRow)
             {
                 sizedim0 = 1; sizedim1 = nRowMax;
             }
@@ -241,6 +242,21 @@ namespace Numerics.Array
 
         [return: MarshalAs(UnmanagedType.U1)]
         internal bool IsVector() { return sizedim0 == 1 || sizedim1 == 1; }
+
+        /// <summary>
+        /// True when other has this shape and an equal value (object.Equals) in every cell. Both
+        /// format classes take it from here.
+        /// </summary>
+        [return: MarshalAs(UnmanagedType.U1)]
+        public virtual bool SameValues(IArray<Object> other)
+        {
+            if (other == null || other.size0 != sizedim0 || other.size1 != sizedim1) return false;
+            IArray<Object> a = (IArray<Object>)this;
+            for (int i = 0; i < sizedim0; i++)
+                for (int j = 0; j < sizedim1; j++)
+                    if (!object.Equals(a[i, j], other[i, j])) return false;
+            return true;
+        }
         #endregion
 
         #region accum

@@ -48,7 +48,7 @@ namespace SolraRa.Hosting
         static Assembly[] LoadedAssemblies()
         {
             return new Assembly[] { typeof(SolraRa.Array.ArrayLoadFailedException).Assembly, typeof(SolraRa.Pickling.MelvaraPickleHelper).Assembly,
-                typeof(SolraRa.PythonExtensions.PySlice).Assembly };
+                typeof(SolraRa.PythonExtensions.PySlice).Assembly, typeof(MatrixInterf.SparseStorageFormat).Assembly };
         }
     }
 }
