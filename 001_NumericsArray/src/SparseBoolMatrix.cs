@@ -1168,7 +1168,7 @@ namespace Numerics.Array
             out IList valList) 
         {
 			if (sizedim0 == 1)
-				index0List = new ArrayList(colBegin);
+				index0List = new ArrayList(RowVectorColumns());
 			else
 				index0List = new ArrayList((ICollection)rowIndx);
 			valList = new ArrayList(val);
@@ -1266,13 +1266,31 @@ namespace Numerics.Array
             out List<bool> valList) 
         {
 			if (sizedim0 == 1)
-				index0List = new List<int>(colBegin);
+				index0List = RowVectorColumns();
 			else
 				index0List = new List<int>((IEnumerable<int>)rowIndx);
 			// Values are copied into a new list.
 			valList = new List<bool>(val);
 		}
 
+
+        public virtual void ExportToFile(string fileName, SparseFileFormat fileFormat, bool zeroIndexing)
+        {
+            SparseFileExport.ExportToFile<bool>(this, fileName, fileFormat, zeroIndexing);
+        }
+
+        /// <summary>
+        /// The column of each stored cell of a row vector, in storage order (colBegin itself holds
+        /// offsets, one more than there are columns).
+        /// </summary>
+        private List<int> RowVectorColumns()
+        {
+            List<int> cols = new List<int>(val.Count);
+            for (int c = 0; c < sizedim1; c++)
+                for (int k = colBegin[c]; k < colBegin[c + 1]; k++)
+                    cols.Add(c);
+            return cols;
+        }
 
 		/// <summary>
 		/// Reads a coordinate file into this matrix and replaces the size and contents. Text infers
@@ -2027,7 +2045,7 @@ namespace Numerics.Array
             int colRange = colBegin[colidx + 1] - colStart;
             var rowindices = new IndexBuffer(colStart, rowIndx.pMem, colRange);
             // listIsSorted is true because the rows within one column are already ascending.
-            return new ConcreteSparseMatrix(sizedim0, (IList)rowindices, (IList)val.GetRange(colStart, colRange), true);
+            return new ConcreteSparseBoolMatrix(sizedim0, (IList)rowindices, (IList)val.GetRange(colStart, colRange), true);
         }
 
         /// <summary>
@@ -2038,7 +2056,7 @@ namespace Numerics.Array
             int i;
             SparseBoolMatrix.SortedInsertor spIns = null;
             CheckRowIndex(rowidx);
-			ConcreteSparseMatrix denseRowVector = new ConcreteSparseMatrix(1, sizedim1);
+			ConcreteSparseBoolMatrix denseRowVector = new ConcreteSparseBoolMatrix(1, sizedim1);
             // Columns are visited in ascending order, which satisfies Insert's column-major
             // requirement.
             SparseBoolMatrix.SortedInsertor tempVar = new SparseBoolMatrix.SortedInsertor(denseRowVector);
@@ -2086,7 +2104,7 @@ namespace Numerics.Array
             // An empty list, or more columns than exist, throws ArgumentException.
             if (colsToGet.Count <= sizedim1 && colsToGet.Count != 0)
             {
-                ConcreteSparseMatrix retobj = new ConcreteSparseMatrix(sizedim0, colsToGet.Count);
+                ConcreteSparseBoolMatrix retobj = new ConcreteSparseBoolMatrix(sizedim0, colsToGet.Count);
                 // Output column i gets source column colsToGet[i], and its end offset is the
                 // running count.
                 retobj.colBegin[0] = 0;
@@ -2137,7 +2155,7 @@ namespace Numerics.Array
                 int colStart;
                 int colRange;
                 int[] colStartArray;
-                ConcreteSparseMatrix retobj = new ConcreteSparseMatrix(rowsToGet.Count, sizedim1);
+                ConcreteSparseBoolMatrix retobj = new ConcreteSparseBoolMatrix(rowsToGet.Count, sizedim1);
                 SparseBoolMatrix.SortedInsertor tempVar = new SparseBoolMatrix.SortedInsertor(retobj);
                 bool fSuccess = false;
                 try
@@ -2507,7 +2525,7 @@ namespace Numerics.Array
 				CheckColIndex(entry.Col);
 				retvalEntries.Add(Get(entry.Row, entry.Col));
 			}
-			return new ConcreteSparseMatrix((IEnumerable)retvalEntries);
+			return new ConcreteSparseBoolMatrix((IEnumerable)retvalEntries);
 		}
 
 
@@ -2540,6 +2558,14 @@ namespace Numerics.Array
 			}
 		}
 
+
+        /// <summary>
+        /// Not supported for sparse arrays.
+        /// </summary>
+        public virtual IEnumerable<IArray<bool>> AlongDim(int dim)
+        {
+            throw new NotImplementedException();
+        }
 
 		/// <summary>
 		/// Each column is produced as a one-column deep slice while enumerating.
@@ -3054,7 +3080,7 @@ namespace Numerics.Array
             // and 7.
             sizeRow = (l - k) / stepRow + 1;
             sizeCol = (m - n) / stepCol + 1;
-            ConcreteSparseMatrix retobj = new ConcreteSparseMatrix(sizeRow, sizeCol);
+            ConcreteSparseBoolMatrix retobj = new ConcreteSparseBoolMatrix(sizeRow, sizeCol);
             SparseBoolMatrix.SortedInsertor tempVar = new SparseBoolMatrix.SortedInsertor(retobj);
             bool fSuccess = false;
             try
@@ -3591,8 +3617,25 @@ namespace Numerics.Array
         /// <returns></returns>
         public virtual IArray<bool> ToDenseArray()
         {
-            // Produced by the base class's Densify.
             return Densify();
+        }
+
+        /// <summary>
+        /// The dense copy of the array: stored cells are written into a new dense array of the
+        /// same shape, every other cell stays false.
+        /// </summary>
+        public virtual IArray<bool> Densify()
+        {
+            IArray<bool> ret = NewDenseArray(sizedim0, sizedim1);
+            for (int j = 0; j < sizedim1; j++)
+                for (int k = colBegin[j]; k < colBegin[j + 1]; k++)
+                    ret[rowIndx[k], j] = val[k];
+            return ret;
+        }
+
+        public virtual bool SameValues(IArray<bool> other)
+        {
+            return SameValues(this, other);
         }
 
 
@@ -3605,7 +3648,7 @@ namespace Numerics.Array
         {
 			// The copy shares val, rowIndx and colBegin with this matrix, so changes through
 			// either one are seen by both. Call Deepen to separate them.
-			ConcreteSparseMatrix retobj = new ConcreteSparseMatrix();
+			ConcreteSparseBoolMatrix retobj = new ConcreteSparseBoolMatrix();
             retobj.sizedim0 = sizedim0;
             retobj.sizedim1 = sizedim1;
             retobj.val = val;
@@ -3623,7 +3666,7 @@ namespace Numerics.Array
         public virtual IArray<bool> CopyDeep()
         {
 			// A separate copy built through the sparse-array constructor.
-			return new ConcreteSparseMatrix((ISparseArray<bool>)this);
+			return new ConcreteSparseBoolMatrix((ISparseArray<bool>)this);
 		}
 
 
@@ -3658,7 +3701,7 @@ namespace Numerics.Array
             // rows come out ascending within each new column because the source columns are
             // visited in order.
             int nMemSize = CountCells;
-			ConcreteSparseMatrix retobj = new ConcreteSparseMatrix(sizedim1,
+			ConcreteSparseBoolMatrix retobj = new ConcreteSparseBoolMatrix(sizedim1,
                 sizedim0, ((nMemSize + BlockSize - 1) & ~(BlockSize - 1)));
             int i;
             int[] colBeginArray;
@@ -3704,7 +3747,7 @@ namespace Numerics.Array
         /// Returns a transposed copy of this array immediately,
         /// without lazy evaluation.
         /// </summary>
-        public virtual IArray<bool> Transposed
+        public virtual IArray<bool> T
         {
             get
             {
@@ -3740,7 +3783,7 @@ namespace Numerics.Array
                     // The diagonal length is the smaller dimension: a 3 by 5 matrix has 3 diagonal
                     // cells.
                     int diagsize = (sizedim0 < sizedim1) ? sizedim0 : sizedim1;
-                    ConcreteSparseMatrix retval = new ConcreteSparseMatrix(diagsize, 1);
+                    ConcreteSparseBoolMatrix retval = new ConcreteSparseBoolMatrix(diagsize, 1);
                     SparseBoolMatrix.SortedInsertor spIns = null;
                     SparseBoolMatrix.SortedInsertor tempVar = new SparseBoolMatrix.SortedInsertor(retval);
                     bool fSuccess = false;
@@ -3764,7 +3807,7 @@ namespace Numerics.Array
                     return retval;
                 }
                 else
-					return new ConcreteSparseMatrix(0, 0);
+					return new ConcreteSparseBoolMatrix(0, 0);
             }
             set
             {
@@ -3882,7 +3925,7 @@ namespace Numerics.Array
         public virtual IArray<bool> ToVector()
         {
 			// The target is rows times columns long, with one column.
-			ConcreteSparseMatrix retval = new ConcreteSparseMatrix(sizedim1 * sizedim0, 1);
+			ConcreteSparseBoolMatrix retval = new ConcreteSparseBoolMatrix(sizedim1 * sizedim0, 1);
             Flatten(retval);
             return retval;
         }

@@ -875,10 +875,10 @@ namespace Numerics.Array
         [Obsolete("ExportToList is going away, use ExportToLists instead", true)]
         public virtual void ExportToList(out System.Collections.IList index0List, out System.Collections.IList valList)
         {
-            // For a column vector, rowBegin is returned as the index list.
+            // For a column vector, the index list holds the row of each stored cell.
             if (this.sizedim1 == 1)
             {
-                index0List = new System.Collections.ArrayList(rowBegin);
+                index0List = new System.Collections.ArrayList(ColumnVectorRows());
             }
             else // must sizedim0 == 1, length > 1, or it's a scalar
             {
@@ -971,17 +971,34 @@ namespace Numerics.Array
         /// <param name="valList">Values of non-zero elements.</param>
         public virtual void ExportToLists(out System.Collections.Generic.List<int> index0List, out System.Collections.Generic.List<bool> valList)
         {
-            // For a column vector (one column), the list returned is rowBegin, which has one entry
-            // per row plus one.
+            // For a column vector (one column), the list holds the row of each stored cell.
             if (this.sizedim1 == 1)
             {
-                index0List = new System.Collections.Generic.List<int>(rowBegin);
+                index0List = ColumnVectorRows();
             }
             else // must sizedim0 == 1, length > 1, or it's a scalar
             {
                 index0List = new System.Collections.Generic.List<int>(colIndx);
             }
             valList = new System.Collections.Generic.List<bool>(val);
+        }
+
+        public virtual void ExportToFile(string fileName, SparseFileFormat fileFormat, bool zeroIndexing)
+        {
+            SparseFileExport.ExportToFile<bool>(this, fileName, fileFormat, zeroIndexing);
+        }
+
+        /// <summary>
+        /// The row of each stored cell of a column vector, in storage order (rowBegin itself holds
+        /// offsets, one more than there are rows).
+        /// </summary>
+        private System.Collections.Generic.List<int> ColumnVectorRows()
+        {
+            System.Collections.Generic.List<int> rows = new System.Collections.Generic.List<int>(val.Count);
+            for (int r = 0; r < sizedim0; r++)
+                for (int k = rowBegin[r]; k < rowBegin[r + 1]; k++)
+                    rows.Add(r);
+            return rows;
         }
 
         /// <summary>
@@ -1694,7 +1711,7 @@ namespace Numerics.Array
             // The buffer is built over the existing storage at offset start, and the constructor's
             // sorted path copies it into the new vector.
             tmpColIndx = new IndexBuffer(start, curColIndx.pMem, runLength);
-            return new SparseBoolMatrix((int)sizedim1,
+            return new ConcreteSparseBoolMatrix2((int)sizedim1,
                                           (System.Collections.IList)tmpColIndx,
                                           (System.Collections.IList)val.GetRange(start, runLength), true);
         }
@@ -1708,7 +1725,7 @@ namespace Numerics.Array
         {
             int cellIndex;
             CheckColIndex(colidx);
-            SparseBoolMatrix arr = new SparseBoolMatrix((int)sizedim0, 1);
+            ConcreteSparseBoolMatrix2 arr = new ConcreteSparseBoolMatrix2((int)sizedim0, 1);
             using (SortedInsertor tmp = new SortedInsertor(arr))
             {
                 for (int rowidx = 0; rowidx < (int)(sizedim0); rowidx++) // this could be really slow if sizedim0 is large and the number of non-zeros in each row is small
@@ -1744,7 +1761,7 @@ namespace Numerics.Array
             // copied in the order given.
             if (rowsToGet.Count > sizedim0 || rowsToGet.Count == 0)
                 throw new ArgumentException(ArrayExceptStrings.invalidSize);
-            SparseBoolMatrix arr = new SparseBoolMatrix(rowsToGet.Count, (int)sizedim1);
+            ConcreteSparseBoolMatrix2 arr = new ConcreteSparseBoolMatrix2(rowsToGet.Count, (int)sizedim1);
             (arr).rowBegin[0] = 0;
             for (int i = 0; i < rowsToGet.Count; i++)
             {
@@ -1773,7 +1790,7 @@ namespace Numerics.Array
             int i, j, cellIndex;
             if (colsToGet.Count > sizedim1 || colsToGet.Count == 0)
                 throw new ArgumentException(ArrayExceptStrings.invalidSize);
-            SparseBoolMatrix arr = new SparseBoolMatrix((int)sizedim0, colsToGet.Count);
+            ConcreteSparseBoolMatrix2 arr = new ConcreteSparseBoolMatrix2((int)sizedim0, colsToGet.Count);
             using (SortedInsertor tmp = new SortedInsertor(arr))
             {
                 // The result's columns follow the order of colsToGet. SortedInsertor needs j to
@@ -2127,7 +2144,7 @@ namespace Numerics.Array
                 tmp.Dispose();
             }
             // The results come back in the order the entries were enumerated.
-            return new SparseBoolMatrix((System.Collections.IEnumerable)curResult);
+            return new ConcreteSparseBoolMatrix2((System.Collections.IEnumerable)curResult);
         }
 
         /// <summary>
@@ -2666,7 +2683,7 @@ namespace Numerics.Array
             // rows: 1, 4 and 7.
             int numRepeatsRow = (stop0 - firstRow) / stepRow + 1;
             int numRepeatsCol = (stop1 - firstCol) / stepCol + 1;
-            SparseBoolMatrix ret = new SparseBoolMatrix(numRepeatsRow, numRepeatsCol);
+            ConcreteSparseBoolMatrix2 ret = new ConcreteSparseBoolMatrix2(numRepeatsRow, numRepeatsCol);
             using (SortedInsertor tmp = new SortedInsertor(ret))
             {
                 curVal = firstRow;
@@ -3182,11 +3199,29 @@ namespace Numerics.Array
         }
 
         /// <summary>
+        /// The dense copy of the array: stored cells are written into a new dense array of the
+        /// same shape, every other cell stays false.
+        /// </summary>
+        public virtual IArray<bool> Densify()
+        {
+            IArray<bool> ret = NewDenseArray(sizedim0, sizedim1);
+            for (int i = 0; i < sizedim0; i++)
+                for (int k = rowBegin[i]; k < rowBegin[i + 1]; k++)
+                    ret[i, colIndx[k]] = val[k];
+            return ret;
+        }
+
+        public virtual bool SameValues(IArray<bool> other)
+        {
+            return SameValues(this, other);
+        }
+
+        /// <summary>
         /// Returns a shallow copy of an array.
         /// </summary>
         public virtual IArray<bool> CopyShallow()
         {
-            SparseBoolMatrix ret = new SparseBoolMatrix();
+            ConcreteSparseBoolMatrix2 ret = new ConcreteSparseBoolMatrix2();
             ret.sizedim0 = this.sizedim0;
             ret.sizedim1 = this.sizedim1;
             // The new object shares the buffers with this one, so a change through either shows in
@@ -3201,7 +3236,7 @@ namespace Numerics.Array
         /// </summary>
         public virtual IArray<bool> CopyDeep()
         {
-            return new SparseBoolMatrix((ISparseArray<bool>)this);
+            return new ConcreteSparseBoolMatrix2((ISparseArray<bool>)this);
         }
         /// <summary>
         /// Converts a shallow BOOL Array into a deep BOOL Array instance.
@@ -3224,13 +3259,13 @@ namespace Numerics.Array
         /// </summary>
         public virtual IArray<bool> TransposeDeep()
         {
-            SparseBoolMatrix ret;
+            ConcreteSparseBoolMatrix2 ret;
             int outCellIdx, inCellIdx, outputMajor;
             int[] inputMinor, outputMinorTemp;
             int elemIdx, inputMajor;
             outputMinorTemp = new int[sizedim1];
             int cellCount = CountCells;
-            ret = new SparseBoolMatrix((int)sizedim1, (int)sizedim0, cellCount);
+            ret = new ConcreteSparseBoolMatrix2((int)sizedim1, (int)sizedim0, cellCount);
 
             for (elemIdx = 0; elemIdx < cellCount; elemIdx++)
             {
@@ -3271,7 +3306,7 @@ namespace Numerics.Array
         /// <summary>
         /// Transpose of the cell array, returned as a new copy.
         /// </summary>
-        public virtual IArray<bool> DeepTranspose
+        public virtual IArray<bool> T
         {
             get
             {
@@ -3300,7 +3335,7 @@ namespace Numerics.Array
                 {
                     CheckDim();
                     int i; int len;
-                    SparseBoolMatrix outArr = new SparseBoolMatrix((int)(len = (sizedim0 < sizedim1 ? sizedim0 : sizedim1)), 1);
+                    ConcreteSparseBoolMatrix2 outArr = new ConcreteSparseBoolMatrix2((int)(len = (sizedim0 < sizedim1 ? sizedim0 : sizedim1)), 1);
                     try
                     {
                         tmp = new SortedInsertor(outArr);
@@ -3315,7 +3350,7 @@ namespace Numerics.Array
                     }
                     return outArr;
                 }
-                return new SparseBoolMatrix(0, 0);
+                return new ConcreteSparseBoolMatrix2(0, 0);
             }
             set
             {
@@ -3405,7 +3440,7 @@ namespace Numerics.Array
         /// </summary>
         public virtual IArray<bool> ToVector()
         {
-            SparseBoolMatrix arr = new SparseBoolMatrix(1, (int)(sizedim1 * sizedim0));
+            ConcreteSparseBoolMatrix2 arr = new ConcreteSparseBoolMatrix2(1, (int)(sizedim1 * sizedim0));
             this.Flatten(arr);
             return arr;
         }
