@@ -11,6 +11,19 @@ using Numerics.Array;
 internal static class ArrayHelpers
 {
     /// <summary>
+    /// True when b has a's shape and an equal value at every position, whatever the storage of
+    /// either (sparse of either format, or dense).
+    /// </summary>
+    internal static bool SameValues<T>(IArray<T> a, IArray<T> b)
+    {
+        if (b == null || a.size0 != b.size0 || a.size1 != b.size1) return false;
+        for (int i = 0; i < a.size0; i++)
+            for (int j = 0; j < a.size1; j++)
+                if (!EqualityComparer<T>.Default.Equals(a[i, j], b[i, j])) return false;
+        return true;
+    }
+
+    /// <summary>
     /// Checks a slice whose ends the caller has already made non-negative: first and last (both
     /// inclusive) must lie in [0, len) and step must lead from first to last, so that at least one
     /// element is selected.

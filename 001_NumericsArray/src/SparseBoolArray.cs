@@ -222,19 +222,6 @@ namespace Numerics.Array
 
         [return: MarshalAs(UnmanagedType.U1)]
         internal bool IsVector() { return sizedim0 == 1 || sizedim1 == 1; }
-
-        /// <summary>
-        /// True when b has a's shape and the same flag at every position, whatever the storage of
-        /// either (sparse of either format or dense).
-        /// </summary>
-        internal static bool SameValues(IArray<bool> a, IArray<bool> b)
-        {
-            if (b == null || a.size0 != b.size0 || a.size1 != b.size1) return false;
-            for (int i = 0; i < a.size0; i++)
-                for (int j = 0; j < a.size1; j++)
-                    if (a[i, j] != b[i, j]) return false;
-            return true;
-        }
         #endregion
 
         #region accum

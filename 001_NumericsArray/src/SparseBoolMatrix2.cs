@@ -3213,7 +3213,7 @@ namespace Numerics.Array
 
         public virtual bool SameValues(IArray<bool> other)
         {
-            return SameValues(this, other);
+            return ArrayHelpers.SameValues((IArray<bool>)this, other);
         }
 
         /// <summary>

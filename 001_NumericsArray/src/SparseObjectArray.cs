@@ -249,12 +249,7 @@ namespace Numerics.Array
         [return: MarshalAs(UnmanagedType.U1)]
         public virtual bool SameValues(IArray<Object> other)
         {
-            if (other == null || other.size0 != sizedim0 || other.size1 != sizedim1) return false;
-            IArray<Object> a = (IArray<Object>)this;
-            for (int i = 0; i < sizedim0; i++)
-                for (int j = 0; j < sizedim1; j++)
-                    if (!object.Equals(a[i, j], other[i, j])) return false;
-            return true;
+            return ArrayHelpers.SameValues((IArray<Object>)this, other);
         }
         #endregion
 

@@ -223,36 +223,12 @@ namespace Numerics.Array
         [return: MarshalAs(UnmanagedType.U1)]
         public virtual bool SameValues(IArray<double> other)
         {
-            if (other == null || other.size0 != sizedim0 || other.size1 != sizedim1) return false;
-            IArray<double> a = (IArray<double>)this;
-            for (int i = 0; i < sizedim0; i++)
-                for (int j = 0; j < sizedim1; j++)
-                    if (a[i, j] != other[i, j]) return false;
-            return true;
+            return ArrayHelpers.SameValues((IArray<double>)this, other);
         }
 
-        /// <summary>
-        /// Writes the stored cells in the formats ImportFromFile reads: MatrixMarket (header line,
-        /// size line, one "row col value" line per cell), MatrixMarketNoHeader (size line and
-        /// cells) and Coordinate (cells only). Indices start at 0 with zeroIndexing, else at 1.
-        /// </summary>
         public virtual void ExportToFile(string fileName, SparseFileFormat fileFormat, [MarshalAs(UnmanagedType.U1)] bool zeroIndexing)
         {
-            if (fileFormat == SparseFileFormat.Harwell_Boeing)
-                throw new NotImplementedException(ArrayExceptStrings.notImplementedType);
-            List<int> i0, i1;
-            List<double> v;
-            ((ISparseArray<double>)this).ExportToLists(out i0, out i1, out v, SortOrder.SortedBy0);
-            int first = zeroIndexing ? 0 : 1;
-            using (StreamWriter sw = new StreamWriter(fileName))
-            {
-                if (fileFormat == SparseFileFormat.MatrixMarket)
-                    sw.WriteLine("%%MatrixMarket matrix coordinate real general");
-                if (fileFormat != SparseFileFormat.Coordinate)
-                    sw.WriteLine("{0} {1} {2}", sizedim0, sizedim1, v.Count);
-                for (int n = 0; n < v.Count; n++)
-                    sw.WriteLine("{0} {1} {2}", i0[n] + first, i1[n] + first, v[n].ToString("R"));
-            }
+            SparseFileExport.ExportToFile((ISparseArray<double>)this, fileName, fileFormat, zeroIndexing);
         }
 
         /// <summary>
