@@ -1,6 +1,4 @@
 using MatrixInterf;
-using MKLFunc;
-using Microsoft.VisualC;
 using System;
 using System.Numerics;
 using System.Runtime.CompilerServices;
