@@ -16,7 +16,7 @@ namespace Numerics.Array
 	///	are stored along with the nonzero entries of each column.
 	/// </summary>
 	[Serializable]
-	public abstract partial class CompressedSparseArray : SparseArrayBase, IArray<Int32>, ISparseArray<Int32>, IArrayEnumerable<Int32>, IArrayAccessor<Int32>, IMelvaraInternalsComparer<Int32>
+	public abstract partial class CompressedSparseArray : SparseStorageInt, IArray<Int32>, ISparseArray<Int32>, IArrayEnumerable<Int32>, IArrayAccessor<Int32>, IMelvaraInternalsComparer<Int32>
 	{
 
 		#region Constructor and Destructor
@@ -139,6 +139,44 @@ namespace Numerics.Array
 
 
 		/// <summary>
+		/// Column vector of the given length, so sizedim1 is 1 and colBegin has two slots.
+		/// </summary>
+		public CompressedSparseArray( Int32 size, IList index0List, IList valList, [MarshalAs(UnmanagedType.U1)]bool listIsSorted ) : base( size, 1, ( index0List.Count + 131071 ) & ~131071, SparseStorageFormat.CompressedCol )
+		{
+			bool lok = false;
+
+			try
+			{
+				rowIndx = new IndexBuffer( (UInt64)( index0List.Count + 131071 ) & ~131071UL );
+				colBegin = new Int32[ sizedim1 + 1 ];
+
+				if ( listIsSorted )
+				{
+					InitFromSortedList( index0List, valList, typeof(Int32) != typeof(Object) );
+				}
+				else
+				{
+					InitFromUnsortedList( index0List, valList, typeof(Int32) != typeof(Object) );
+				}
+
+				lok = true;
+			}
+			finally
+			{
+				if ( !lok )
+				{
+					base.Dispose( true );
+				}
+			}
+		}
+
+
+		public CompressedSparseArray( Int32 size, Int32 capacity ) : this( size, 1, capacity )
+		{
+		}
+
+
+		/// <summary>
 		/// Convert from a dense array.
 		/// </summary>
 		public CompressedSparseArray( IArray<Int32> da ) : base( da, SparseStorageFormat.CompressedCol )
@@ -236,7 +274,7 @@ namespace Numerics.Array
 		/// </summary>
 		protected virtual IArray<Int32> NewDenseArray( Int32 size0, Int32 size1 )
 		{
-			return new DenseArray2( size0, size1 );
+			return new IndicatorMatrix( size0, size1 );
 		}
 
 
@@ -524,7 +562,7 @@ namespace Numerics.Array
 					}
 
 					Module1.Internals_creorder( rowIndx, val, 0, CountCells - 1 );				/* See Module1.cs for method*/
-					SparseArrayBase.SortColumnFunc( rowIndx, val );
+					SparseStorageInt.SortColumnFunc( rowIndx, val );
 				}
 				else
 				{
@@ -544,7 +582,7 @@ namespace Numerics.Array
 
 
 					Module1.Internals_creorder( rowIndx, valCopy, val, 0, CountCells - 1 );				/* See Module1.cs for method*/
-					SparseArrayBase.SortColumnFuncByOrder( rowIndx, val, valCopy );
+					SparseStorageInt.SortColumnFuncByOrder( rowIndx, val, valCopy );
 				}
 
 
@@ -636,7 +674,7 @@ namespace Numerics.Array
 
 					// This is run after the per-column row sort, so that duplicates are adjacent
 					// when it runs.
-					SparseArrayBase.SortColumnFunc( colIndexCopy, rowIndx, val );
+					SparseStorageInt.SortColumnFunc( colIndexCopy, rowIndx, val );
 
 
 					len = CountCells;
@@ -718,7 +756,7 @@ namespace Numerics.Array
 						}
 					}
 
-					SparseArrayBase.SortColumnFuncByOrder( sizedim1, colBegin, rowIndx, val, colIndexCopy );
+					SparseStorageInt.SortColumnFuncByOrder( sizedim1, colBegin, rowIndx, val, colIndexCopy );
 				}
 			}
 
@@ -764,7 +802,7 @@ namespace Numerics.Array
 					}
 
 					Module1.Internals_creorder( rowIndx, val, 0, CountCells - 1 );				/* See Module1.cs for method*/
-					SparseArrayBase.SortColumnFunc( rowIndx, val );
+					SparseStorageInt.SortColumnFunc( rowIndx, val );
 
 					this.colBegin[ 0 ] = 0;
 					this.colBegin[ 1 ] = CountCells;
@@ -781,7 +819,7 @@ namespace Numerics.Array
 					}
 
 					Module1.Internals_creorder( rowIndx, keys, val, 0, CountCells - 1 );				/* See Module1.cs for method*/
-					SparseArrayBase.SortColumnFuncByOrder( rowIndx, val, keys );
+					SparseStorageInt.SortColumnFuncByOrder( rowIndx, val, keys );
 
 					this.colBegin[ 0 ] = 0;
 					this.colBegin[ 1 ] = CountCells;

@@ -7,7 +7,7 @@ namespace Numerics.Array
 	///	stored according to the compressed column storage scheme. Column indices
 	///	are stored along with the nonzero entries of each column.
 	/// </summary>
-	public partial class CompressedSparseArray : SparseArrayBase, IArray<Int32>
+	public partial class CompressedSparseArray : SparseStorageInt, IArray<Int32>
 	{
 
 
@@ -74,6 +74,19 @@ namespace Numerics.Array
 		public virtual IArray<Int32> ToDenseArray()
 		{
 			return this.Densify();
+		}
+
+
+		/// <summary>
+		/// The dense array of the same shape (NewDenseArray), with the stored cells written in.
+		/// </summary>
+		public virtual IArray<Int32> Densify()
+		{
+			IArray<Int32> dense = NewDenseArray( sizedim0, sizedim1 );
+			for ( Int32 col = 0 ; col < sizedim1 ; col++ )
+				for ( Int32 k = colBegin[ col ] ; k < colBegin[ col + 1 ] ; k++ )
+					dense[ rowIndx[ k ], col ] = val[ k ];
+			return dense;
 		}
 
 

@@ -10,7 +10,7 @@ namespace Numerics.Array
 	///	stored according to the compressed column storage scheme. Column indices
 	///	are stored along with the nonzero entries of each column.
 	/// </summary>
-	public partial class CompressedSparseArray : SparseArrayBase, IArray<Int32>
+	public partial class CompressedSparseArray : SparseStorageInt, IArray<Int32>
 	{
 
 		#region Enumerator helper classes
@@ -68,7 +68,7 @@ namespace Numerics.Array
 			/// </summary>
 			public void Insert( Int32 i, Int32 v )
 			{
-				( (SparseArrayBase)curArray ).val.Add( v );
+				( (SparseStorageInt)curArray ).val.Add( v );
 				curArray.rowIndx.Add( i );
 			}
 
@@ -99,7 +99,7 @@ namespace Numerics.Array
 				}
 
 
-				( (SparseArrayBase)curArray ).val.Add( v );
+				( (SparseStorageInt)curArray ).val.Add( v );
 				curArray.rowIndx.Add( i );
 			}
 
@@ -121,7 +121,7 @@ namespace Numerics.Array
 
 
 
-				( (SparseArrayBase)curArray ).val.Add( v );
+				( (SparseStorageInt)curArray ).val.Add( v );
 				curArray.rowIndx.Add( i );
 			}
 
@@ -172,7 +172,7 @@ namespace Numerics.Array
 					throw new ArgumentException( ArrayExceptStrings.unsortedIndexSparse );
 				}
 
-				( (SparseArrayBase)curArray ).val.Add( v );
+				( (SparseStorageInt)curArray ).val.Add( v );
 				curArray.rowIndx.Add( i );
 			}
 
@@ -210,7 +210,7 @@ namespace Numerics.Array
 
 			private ArrayEntry<Int32> GetCurrent()
 			{
-				var ae = new ArrayEntry<Int32>( sparseArray.rowIndx[ indx ], col, ( (SparseArrayBase)sparseArray ).val[ indx ] );
+				var ae = new ArrayEntry<Int32>( sparseArray.rowIndx[ indx ], col, ( (SparseStorageInt)sparseArray ).val[ indx ] );
 				return ae;
 			}
 
@@ -349,7 +349,7 @@ namespace Numerics.Array
 				[return: MarshalAs (UnmanagedType.Struct)]
 				get
 				{
-					var ae = new ArrayEntry<Int32>( row, col, ( (SparseArrayBase)sparseArray ).val[ indx ] );
+					var ae = new ArrayEntry<Int32>( row, col, ( (SparseStorageInt)sparseArray ).val[ indx ] );
 					return ae;
 				}
 			}
@@ -759,7 +759,7 @@ namespace Numerics.Array
 
 			private ArrayEntry<Int32> GetCurrent()
 			{
-				var ae = new ArrayEntry<Int32>( sparseArray.rowIndx[ indx ], col, ( (SparseArrayBase)sparseArray ).val[ indx ] );
+				var ae = new ArrayEntry<Int32>( sparseArray.rowIndx[ indx ], col, ( (SparseStorageInt)sparseArray ).val[ indx ] );
 				return ae;
 			}
 

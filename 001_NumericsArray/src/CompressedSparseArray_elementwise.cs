@@ -10,7 +10,7 @@ namespace Numerics.Array
 	///	stored according to the compressed column storage scheme. Column indices
 	///	are stored along with the nonzero entries of each column.
 	/// </summary>
-	public partial class CompressedSparseArray : SparseArrayBase, IArray<Int32>
+	public partial class CompressedSparseArray : SparseStorageInt, IArray<Int32>
 	{
 		#region Element-wise and row-wise functions
 

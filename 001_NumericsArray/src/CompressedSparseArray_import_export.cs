@@ -11,7 +11,7 @@ namespace Numerics.Array
 	///	stored according to the compressed column storage scheme. Column indices
 	///	are stored along with the nonzero entries of each column.
 	/// </summary>
-	public partial class CompressedSparseArray : SparseArrayBase, IArray<Int32>
+	public partial class CompressedSparseArray : SparseStorageInt, IArray<Int32>
 	{
 
 
@@ -746,7 +746,7 @@ namespace Numerics.Array
 
 					// Called only after the per-column row sort, so that duplicate coordinates lie
 					// next to each other.
-					SparseArrayBase.SortColumnFunc( colIndIndx, rowIndx, val );
+					SparseStorageInt.SortColumnFunc( colIndIndx, rowIndx, val );
 
 
 					cellcount = CountCells;

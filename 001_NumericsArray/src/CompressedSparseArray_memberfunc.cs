@@ -10,7 +10,7 @@ namespace Numerics.Array
 	///	stored according to the compressed column storage scheme. Column indices
 	///	are stored along with the nonzero entries of each column.
 	/// </summary>
-	public partial class CompressedSparseArray : SparseArrayBase, IArray<Int32>
+	public partial class CompressedSparseArray : SparseStorageInt, IArray<Int32>
 	{
 		#region Misc methods
 
@@ -21,7 +21,7 @@ namespace Numerics.Array
 		{
 			// The copy shares the value, row and column buffers, so changes made through either
 			// array are seen by both.
-			SparseMatrix2 retMat = new SparseMatrix2();
+			ConcreteCompressedSparseArray retMat = new ConcreteCompressedSparseArray();
 			retMat.sizedim0 = sizedim0;
 			retMat.sizedim1 = sizedim1;
 			retMat.val = val;
@@ -39,7 +39,7 @@ namespace Numerics.Array
 		public virtual IArray<Int32> CopyDeep()
 		{
 
-			CompressedSparseArray retMat = new SparseMatrix2( (ISparseArray<Int32>)this );
+			CompressedSparseArray retMat = new ConcreteCompressedSparseArray( (ISparseArray<Int32>)this );
 
 			return retMat;
 		}
@@ -71,7 +71,7 @@ namespace Numerics.Array
 		{
 
 			// This is a counting-sort transpose: each source row becomes a column of the result.
-			SparseMatrix2 retMat = new SparseMatrix2( sizedim1, sizedim0, CountCells + 131071 & ~131071 );
+			ConcreteCompressedSparseArray retMat = new ConcreteCompressedSparseArray( sizedim1, sizedim0, CountCells + 131071 & ~131071 );
 
 			Int32 indx;
 			Int32 i, j;
@@ -88,7 +88,7 @@ namespace Numerics.Array
 			for ( j = 0 ; j < numCells ; j++ )
 			{ 
 				( (CompressedSparseArray)retMat ).rowIndx.Add( 0 );
-				( (SparseArrayBase)retMat ).val.Add( 0 );
+				( (SparseStorageInt)retMat ).val.Add( 0 );
 				buf[ rowIndx[ j ] ]++;
 			}
 
@@ -119,7 +119,7 @@ namespace Numerics.Array
 						buf[ rowIndx[ indx ] ]++;
 
 						( (CompressedSparseArray)retMat ).rowIndx[ tmp_row ] = i;
-						( (SparseArrayBase)retMat ).val[ tmp_row ] = val[ indx ];
+						( (SparseStorageInt)retMat ).val[ tmp_row ] = val[ indx ];
 
 						indx++; 
 						colb = colBegin;
@@ -164,14 +164,14 @@ namespace Numerics.Array
 				// An array with no rows or no columns returns an empty 0 by 0 matrix.
 				if ( sizedim0 == 0 || sizedim1 == 0 )
 				{
-					return new SparseMatrix2( 0, 0 );
+					return new ConcreteCompressedSparseArray( 0, 0 );
 				}
 
 				CheckDim();
 
 				Int32 newdimension = ( ( sizedim0 < sizedim1 ) ? sizedim0 : sizedim1 );
 
-				var resDiag = new SparseMatrix2( newdimension, 1 );
+				var resDiag = new ConcreteCompressedSparseArray( newdimension, 1 );
 
 				bool lok = false;
 
@@ -347,7 +347,7 @@ namespace Numerics.Array
 		/// </summary>
 		public virtual IArray<Int32> ToVector()
 		{
-			IArray<Int32> retVector = new SparseMatrix2( sizedim1 * sizedim0, 1 );
+			IArray<Int32> retVector = new ConcreteCompressedSparseArray( sizedim1 * sizedim0, 1 );
 
 			Flatten( (CompressedSparseArray)retVector );
 

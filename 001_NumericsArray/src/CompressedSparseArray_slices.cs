@@ -8,7 +8,7 @@ namespace Numerics.Array
 	///	stored according to the compressed column storage scheme. Column indices
 	///	are stored along with the nonzero entries of each column.
 	/// </summary>
-	public partial class CompressedSparseArray : SparseArrayBase, IArray<Int32>
+	public partial class CompressedSparseArray : SparseStorageInt, IArray<Int32>
 	{
 
 		#region Slice functions
@@ -61,7 +61,7 @@ namespace Numerics.Array
 		/// </summary>
 		public virtual IArray<Int32> GetSliceDeep( Int32 firstRow, Int32 lastRow, Int32 stepRow, Int32 firstCol, Int32 lastCol, Int32 stepCol )
 		{
-			SparseMatrix2 retArr;
+			ConcreteCompressedSparseArray retArr;
 			SortedInsertor insertor = null;
 
 
@@ -99,7 +99,7 @@ namespace Numerics.Array
 			ncol = ( ( ( lastCol - firstCol ) / stepCol ) + 1 );
 
 
-			retArr = new SparseMatrix2( nrow, ncol );
+			retArr = new ConcreteCompressedSparseArray( nrow, ncol );
 
 
 			bool lok = false;

@@ -11,7 +11,7 @@ namespace Numerics.Array
 	///	stored according to the compressed column storage scheme. Column indices
 	///	are stored along with the nonzero entries of each column.
 	/// </summary>
-	public partial class CompressedSparseArray : SparseArrayBase, IArray<Int32>
+	public partial class CompressedSparseArray : SparseStorageInt, IArray<Int32>
 	{
 		#region Sparseness related functions
 
@@ -41,7 +41,7 @@ namespace Numerics.Array
 			retRI = new IndexBuffer( strt, pIndx.pMem, len );
 			
 
-			return new SparseMatrix2( sizedim0, (IList)retRI, (IList)retv,  true );
+			return new ConcreteCompressedSparseArray( sizedim0, (IList)retRI, (IList)retv,  true );
 		}
 
 		/// <summary>
@@ -54,7 +54,7 @@ namespace Numerics.Array
 			Int32 j;
 			Int32 len, strt;
 			Int32[] col;
-			var retv = new SparseMatrix2( (Int32)1, sizedim1 );
+			var retv = new ConcreteCompressedSparseArray( (Int32)1, sizedim1 );
 			SortedInsertor insertor = null;
 			Int32 internalIndx;
 
@@ -121,7 +121,7 @@ namespace Numerics.Array
 			Int32 strt;
 			Int32 j, lngth;
 
-			SparseMatrix2 retv = new SparseMatrix2( sizedim0, colsToGet.Count );
+			ConcreteCompressedSparseArray retv = new ConcreteCompressedSparseArray( sizedim0, colsToGet.Count );
 
 			( (CompressedSparseArray)retv ).colBegin[ 0 ] = 0;
 
@@ -142,12 +142,12 @@ namespace Numerics.Array
 
 				temp = this.val;
 				IndexBuffer sp2 = new IndexBuffer( strt, temp.pMem, lngth );
-				( (SparseArrayBase)retv ).val.AddRange( sp2.pMem, sp2.Count );
+				( (SparseStorageInt)retv ).val.AddRange( sp2.pMem, sp2.Count );
 
 				Int32 tmp = j + 1;
 				Int32[] p = ( (CompressedSparseArray)retv ).colBegin;
 				// Each copied column closes its own range in the result's colBegin.
-				p[ tmp ] = ( (SparseArrayBase)retv ).CountCells;
+				p[ tmp ] = ( (SparseStorageInt)retv ).CountCells;
 			}
 
 			return retv;
@@ -172,7 +172,7 @@ namespace Numerics.Array
 			Int32[] col;
 
 
-			var retv = new SparseMatrix2( rowsToGet.Count, sizedim1 );
+			var retv = new ConcreteCompressedSparseArray( rowsToGet.Count, sizedim1 );
 			SortedInsertor insertor = null;
 
 			Int32 internalLocation;
@@ -658,7 +658,7 @@ namespace Numerics.Array
 
 			// The result is built from the extracted values in the order the entries were
 			// enumerated.
-			return new SparseMatrix2( (IEnumerable)extractedPlane );
+			return new ConcreteCompressedSparseArray( (IEnumerable)extractedPlane );
 		}
 
 

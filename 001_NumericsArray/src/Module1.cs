@@ -1,12 +1,13 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Numerics;
 using Numerics.Array;
 
 /// <summary>
-/// The slice-range check and the key sort that the array classes share. Callers name them in
-/// several ways (Module1, NativeHelpers, SliceChecks, ArrayFuncVirtual, AssertExtra); every name
-/// forwards here.
+/// The slice-range check, the key sort and the duplicate merges that the array classes share.
+/// Callers name them in several ways (Module1, NativeHelpers, SliceChecks, ArrayFuncVirtual,
+/// AssertExtra, the storage bases' boi/boj and bra/brb); every name forwards here.
 /// </summary>
 internal static class ArrayHelpers
 {
@@ -113,6 +114,128 @@ internal static class ArrayHelpers
             moved[i] = list[lo + order[i]];
         for (int i = 0; i < order.Length; i++)
             list[lo + i] = moved[i];
+    }
+
+    /// <summary>
+    /// The duplicate merge of the sparse storage bases (boi, bra, SortColumnFunc). Entries must
+    /// already be sorted so that equal keys are adjacent. Each run of equal keys becomes one entry
+    /// holding the sum of its values, and K and V are compacted, so CountCells shrinks. For K
+    /// {2,2,5} and V {a,b,c}, the result is K {2,5} and V {a+b,c}.
+    /// </summary>
+    internal static void SumDuplicates<T>(IList<int> K, IList<T> V) where T : IAdditionOperators<T, T, T>
+    {
+        int count = K.Count, i, j, nDup;
+        j = nDup = 0;
+        for (i = 1; i < count; ++i)
+        {
+            if (K[j] == K[i])
+            {
+                V[j] = V[j] + V[i];     // duplicates are summed
+                ++nDup;
+            }
+            else
+            {
+                j = i - nDup;           // We are removing nDup values from the array here.
+                K[j] = K[i]; V[j] = V[i];
+            }
+        }
+        RemoveTail(K, nDup);
+        RemoveTail(V, nDup);
+    }
+
+    /// <summary>
+    /// Two-key form: entries merge only where both K (the outer index) and KSub are equal.
+    /// </summary>
+    internal static void SumDuplicates<T>(IList<int> K, IList<int> KSub, IList<T> V) where T : IAdditionOperators<T, T, T>
+    {
+        int count = KSub.Count, i, j, nDup;
+        j = nDup = 0;
+        for (i = 1; i < count; ++i)
+        {
+            if (K[j] == K[i] && KSub[j] == KSub[i])
+            {
+                V[j] = V[j] + V[i];
+                ++nDup;
+            }
+            else
+            {
+                j = i - nDup;
+                K[j] = K[i]; KSub[j] = KSub[i]; V[j] = V[i];
+            }
+        }
+        RemoveTail(K, nDup);
+        RemoveTail(KSub, nDup);
+        RemoveTail(V, nDup);
+    }
+
+    /// <summary>
+    /// The other merge of the storage bases (boj, brb, SortColumnFuncByOrder): among adjacent equal
+    /// keys, the value with the largest P (its original position in the input) stays, so the last
+    /// one written wins.
+    /// </summary>
+    internal static void KeepLastDuplicates<T>(IList<int> K, IList<T> V, IList<int> P)
+    {
+        int count = K.Count, i, j, cDups, p;
+        if (count == 0) return;
+        j = cDups = 0;
+        p = P[0];
+        for (i = 1; i < count; ++i)
+        {
+            if (K[j] == K[i])
+            {
+                if (p < P[i]) { V[j] = V[i]; p = P[i]; }
+                ++cDups;
+            }
+            else
+            {
+                j = i - cDups;
+                K[j] = K[i]; V[j] = V[i]; p = P[i];
+            }
+        }
+        RemoveTail(K, cDups);
+        RemoveTail(V, cDups);
+    }
+
+    /// <summary>
+    /// Segmented form: K holds dim+1 start offsets into KSub and V, one per outer index. Within
+    /// each segment, entries with equal KSub merge, the one with the largest P is kept, and the
+    /// offsets in K are lowered by the entries removed before them.
+    /// </summary>
+    internal static void KeepLastDuplicates<T>(int dim, int[] K, IList<int> KSub, IList<T> V, IList<int> P)
+    {
+        int count = KSub.Count, i, j, kinc, cDups, p;
+        if (count == 0) return;
+        j = cDups = 0;
+        p = P[0];
+        // kinc is the first segment whose end lies beyond entry 0.
+        kinc = 1; while (K[kinc] == 0) kinc++;
+        for (i = 1; i < count; ++i)
+        {
+            if (K[kinc] > i && KSub[j] == KSub[i])
+            {
+                if (p < P[i]) { V[j] = V[i]; p = P[i]; }
+                ++cDups;
+            }
+            else
+            {
+                // Every segment end passed at i is lowered by the duplicates removed so far.
+                while (K[kinc] == i) { K[kinc] -= cDups; kinc++; }
+                j = i - cDups;
+                KSub[j] = KSub[i]; V[j] = V[i]; p = P[i];
+            }
+        }
+        for (int k = kinc; k <= dim; k++) K[k] -= cDups;
+        RemoveTail(KSub, cDups);
+        RemoveTail(V, cDups);
+    }
+
+    /// <summary>
+    /// Drops the last n items; taken from the end, no item is moved.
+    /// </summary>
+    private static void RemoveTail<T>(IList<T> list, int n)
+    {
+        for (int k = list.Count - 1; n > 0; k--, n--)
+            list.RemoveAt(k);
     }
 }
 

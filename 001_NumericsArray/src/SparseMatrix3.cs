@@ -9,7 +9,7 @@ using System.Text;
 namespace Numerics.Array
 {
   [Serializable]
-  public abstract class SparseMatrix3 : SparseArrayBase, IArray<int>, ISparseArray<int>, IArrayEnumerable<int>, IArrayAccessor<int>, IMelvaraInternalsComparer<int>
+  public abstract class SparseMatrix3 : SparseStorageInt, IArray<int>, ISparseArray<int>, IArrayEnumerable<int>, IArrayAccessor<int>, IMelvaraInternalsComparer<int>
   {
     internal IndexBuffer colIndx;
     internal int[] rowBegin;
@@ -646,6 +646,33 @@ namespace Numerics.Array
       }
     }
     /// <summary>
+    /// Row vector of the given length, so sizedim0 is 1 and rowBegin has two slots.
+    /// </summary>
+    public SparseMatrix3(int size, IList index0List, IList valList, [MarshalAs(UnmanagedType.U1)] bool listIsSorted) : base(1, size, index0List.Count + 131071 & -131072, SparseStorageFormat.CCS)
+    {
+      bool resetFieldsInConstructor = false;
+      try
+      {
+        this.colIndx = new IndexBuffer((ulong)((long)(index0List.Count + 131071) & -131072L));
+        this.rowBegin = new int[checked(this.sizedim0 + 1)];
+        if (listIsSorted)
+          this.InitFromSortedList(index0List, valList, typeof(int) != typeof(object));
+        else
+          this.InitFromUnsortedList(index0List, valList, typeof(int) != typeof(object));
+        resetFieldsInConstructor = true;
+      }
+      finally
+      {
+        if (!resetFieldsInConstructor)
+        {
+          base.Dispose(true);
+        }
+      }
+    }
+    public SparseMatrix3(int size, int capacity) : this(1, size, capacity)
+    {
+    }
+    /// <summary>
     /// The capacity is taken as the full element count of the dense input, which bounds the number
     /// of non-zeros.
     /// </summary>
@@ -731,7 +758,7 @@ namespace Numerics.Array
     }
     protected virtual IArray<int> NewDenseArray(int size0, int size1)
     {
-      return new DenseArray2(size0, size1);
+      return new IndicatorMatrix(size0, size1);
     }
     /// <summary>
     /// Only non-zero entries are stored. A one-dimensional input is stored as a single column, with
@@ -932,7 +959,7 @@ namespace Numerics.Array
             this.val.Add((int)valList[i]);
           }
           Module1.aly(this.colIndx, this.val, 0, this.CountCells - 1);
-          SparseArrayBase.bra(this.colIndx, this.val);
+          SparseStorageInt.bra(this.colIndx, this.val);
         }
         else
         {
@@ -948,7 +975,7 @@ namespace Numerics.Array
             this.val.Add((int)valList[i]);
           }
           Module1.aly(this.colIndx, positions, this.val, 0, this.CountCells - 1);
-          SparseArrayBase.brb(this.colIndx, this.val, positions);
+          SparseStorageInt.brb(this.colIndx, this.val, positions);
         }
         // The count is re-read because merging duplicates can leave fewer cells than there were
         // inputs.
@@ -1013,7 +1040,7 @@ namespace Numerics.Array
         {
           Module1.aly(this.colIndx, this.val, segmentStart, count - 1);
         }
-        SparseArrayBase.bra(rowIndices, this.colIndx, this.val);
+        SparseStorageInt.bra(rowIndices, this.colIndx, this.val);
         count = this.CountCells;
         int lastRow = 0;
         for (int d = 0; d < count; d++)
@@ -1077,7 +1104,7 @@ namespace Numerics.Array
           Module1.aly(this.colIndx, rowIndices, this.val, start, end - 1);
         }
       }
-      SparseArrayBase.brb(this.sizedim0, this.rowBegin, this.colIndx, this.val, rowIndices);
+      SparseStorageInt.brb(this.sizedim0, this.rowBegin, this.colIndx, this.val, rowIndices);
     }
     /// <summary>
     /// Handles the one-index form, which fills a single row: rowBegin has only entries 0 and 1 set.
@@ -1106,7 +1133,7 @@ namespace Numerics.Array
             this.val.Add((int)valList[i]);
           }
           Module1.aly(this.colIndx, this.val, 0, this.CountCells - 1);
-          SparseArrayBase.bra(this.colIndx, this.val);
+          SparseStorageInt.bra(this.colIndx, this.val);
           this.rowBegin[0] = 0;
           this.rowBegin[1] = this.CountCells;
           return;
@@ -1119,7 +1146,7 @@ namespace Numerics.Array
           this.val.Add((int)valList[j]);
         }
         Module1.aly(this.colIndx, positions, this.val, 0, this.CountCells - 1);
-        SparseArrayBase.brb(this.colIndx, this.val, positions);
+        SparseStorageInt.brb(this.colIndx, this.val, positions);
         this.rowBegin[0] = 0;
         this.rowBegin[1] = this.CountCells;
         return;
@@ -1664,7 +1691,7 @@ namespace Numerics.Array
         {
           Module1.aly(this.colIndx, this.val, segmentStart, count - 1);
         }
-        SparseArrayBase.bra(rowIndices, this.colIndx, this.val);
+        SparseStorageInt.bra(rowIndices, this.colIndx, this.val);
         count = this.CountCells;
         currentRow = 0;
         for (int t = 0; t < count; t++)
@@ -2996,6 +3023,17 @@ namespace Numerics.Array
       return this.Densify();
     }
     /// <summary>
+    /// The dense array of the same shape (NewDenseArray), with the stored cells written in.
+    /// </summary>
+    public virtual IArray<int> Densify()
+    {
+      IArray<int> dense = this.NewDenseArray(this.sizedim0, this.sizedim1);
+      for (int row = 0; row < this.sizedim0; row++)
+        for (int n = this.rowBegin[row]; n < this.rowBegin[row + 1]; n++)
+          dense[row, this.colIndx[n]] = this.val[n];
+      return dense;
+    }
+    /// <summary>
     /// The new object shares the same buffers and rowBegin array, so changes through either one are
     /// visible in both. Deepen separates them.
     /// </summary>
@@ -3069,7 +3107,7 @@ namespace Numerics.Array
       }
       return result;
     }
-    public virtual IArray<int> Transposed
+    public virtual IArray<int> T
     {
       get
       {

@@ -325,118 +325,23 @@ namespace Numerics.Array
         #endregion
 
         #region accum
+        // The duplicate merges after a key sort; ArrayHelpers holds them for every element type.
         /// <summary>
-        /// boi: entries must already be sorted so that equal keys are adjacent. Each run of equal
-        /// keys becomes one entry holding the sum of its values, and K and V are compacted, so
-        /// CountCells shrinks. For K {2,2,5} and V {a,b,c}, the result is K {2,5} and V {a+b,c}.
+        /// boi: each run of adjacent equal keys becomes one entry holding the sum of its values.
         /// </summary>
-        public static void boi(IndexBuffer K, UnmanagedDoubleList V)
-        {
-            int count = K.Count, i, j, nDup;
-            j = nDup = 0;
-            for (i = 1; i < count; ++i)
-            {
-                if (K[j] == K[i])
-                {
-                    V[j] += V[i];       // duplicates are summed
-                    ++nDup;
-                }
-                else
-                {
-                    j = i - nDup;       // We are removing nDup values from the array here.
-                    K[j] = K[i]; V[j] = V[i];
-                }
-            }
-            int nM1 = count - nDup;
-            K.RemoveRange(nM1, nDup);
-            V.RemoveRange(nM1, nDup);
-        }
+        public static void boi(IndexBuffer K, UnmanagedDoubleList V) { ArrayHelpers.SumDuplicates(K, V); }
         /// <summary>
-        /// Two-key form of boi: entries merge only where both K (the outer index) and KSub are
-        /// equal.
+        /// Two-key form of boi: entries merge only where both K and KSub are equal.
         /// </summary>
-        public static void boi(IndexBuffer K, IndexBuffer KSub, UnmanagedDoubleList V)
-        {
-            int count = KSub.Count, i, j, nDup;
-            j = nDup = 0;
-            for (i = 1; i < count; ++i)
-            {
-                if (K[j] == K[i] && KSub[j] == KSub[i])
-                {
-                    V[j] += V[i];
-                    ++nDup;
-                }
-                else
-                {
-                    j = i - nDup;
-                    K[j] = K[i]; KSub[j] = KSub[i]; V[j] = V[i];
-                }
-            }
-            int nM1 = count - nDup;
-            K.RemoveRange(nM1, nDup);
-            KSub.RemoveRange(nM1, nDup);
-            V.RemoveRange(nM1, nDup);
-        }
+        public static void boi(IndexBuffer K, IndexBuffer KSub, UnmanagedDoubleList V) { ArrayHelpers.SumDuplicates(K, KSub, V); }
         /// <summary>
-        /// boj: among adjacent equal keys, the value with the largest P (its original position in
-        /// the input) stays, so the last one written wins.
+        /// boj: among adjacent equal keys, the value with the largest P (its input position) stays.
         /// </summary>
-        public static void boj(IndexBuffer K, UnmanagedDoubleList V, IndexBuffer P)
-        {
-            int count = K.Count, i, j, cDups, p;
-            if (count == 0) return;
-            j = cDups = 0;
-            p = P[0];
-            for (i = 1; i < count; ++i)
-            {
-                if (K[j] == K[i])
-                {
-                    if (p < P[i]) { V[j] = V[i]; p = P[i]; }
-                    ++cDups;
-                }
-                else
-                {
-                    j = i - cDups;
-                    K[j] = K[i]; V[j] = V[i]; p = P[i];
-                }
-            }
-            int nM1 = count - cDups;
-            K.RemoveRange(nM1, cDups);
-            V.RemoveRange(nM1, cDups);
-        }
+        public static void boj(IndexBuffer K, UnmanagedDoubleList V, IndexBuffer P) { ArrayHelpers.KeepLastDuplicates(K, V, P); }
         /// <summary>
-        /// Segmented form of boj: K holds dim+1 start offsets into KSub and V, one per outer index.
-        /// Within each segment, entries with equal KSub merge, the one with the largest P is kept,
-        /// and the offsets in K are lowered by the entries removed before them.
+        /// Segmented form of boj: K holds dim+1 start offsets into KSub and V.
         /// </summary>
-        public static void boj(int dim, int[] K, IndexBuffer KSub, UnmanagedDoubleList V, IndexBuffer P)
-        {
-            int count = KSub.Count, i, j, kinc, cDups, p;
-            if (count == 0) return;
-            j = cDups = 0;
-            p = P[0];
-            // kinc is the first segment whose end lies beyond entry 0.
-            kinc = 1; while (K[kinc] == 0) kinc++;
-            for (i = 1; i < count; ++i)
-            {
-                if (K[kinc] > i && KSub[j] == KSub[i])
-                {
-                    if (p < P[i]) { V[j] = V[i]; p = P[i]; }
-                    ++cDups;
-                }
-                else
-                {
-                    // Every segment end passed at i is lowered by the duplicates removed so far.
-                    while (K[kinc] == i) { K[kinc] -= cDups; kinc++; }
-                    j = i - cDups;
-                    KSub[j] = KSub[i]; V[j] = V[i]; p = P[i];
-                }
-            }
-            for (int k = kinc; k <= dim; k++) K[k] -= cDups;
-            int nM1 = count - cDups;
-            KSub.RemoveRange(nM1, cDups);
-            V.RemoveRange(nM1, cDups);
-        }
+        public static void boj(int dim, int[] K, IndexBuffer KSub, UnmanagedDoubleList V, IndexBuffer P) { ArrayHelpers.KeepLastDuplicates(dim, K, KSub, V, P); }
         #endregion
     }
     #endregion
