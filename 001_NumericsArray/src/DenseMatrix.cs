@@ -767,7 +767,7 @@ namespace Numerics.Array
                 throw new ArgumentException(ArrayExceptStrings.arrayMismatch);
             }
             DenseMatrix values = (other as DenseMatrix) ?? new DenseMatrix(other);
-            IndicatorMatrix result = (numdim <= 2) ? new IndicatorMatrix(sizedim0, sizedim1) : new IndicatorMatrix(Size);
+            IndicatorMatrix result = (numdim <= 2) ? new IndicatorMatrix(sizedim0, sizedim1) : new IndicatorMatrix((IList<int>)Size);
             for (int i = 0; i < len; i++)
             {
                 result.Set(i, test(Get(i, memPtr), values.Get(i, values.memPtr)) ? 1 : 0, result.memPtr);
@@ -777,7 +777,7 @@ namespace Numerics.Array
 
         private unsafe IArray<int> CompareImpl(double value, Func<double, double, bool> test)
         {
-            IndicatorMatrix result = (numdim <= 2) ? new IndicatorMatrix(sizedim0, sizedim1) : new IndicatorMatrix(Size);
+            IndicatorMatrix result = (numdim <= 2) ? new IndicatorMatrix(sizedim0, sizedim1) : new IndicatorMatrix((IList<int>)Size);
             for (int i = 0; i < len; i++)
             {
                 result.Set(i, test(Get(i, memPtr), value) ? 1 : 0, result.memPtr);

@@ -54,7 +54,7 @@ namespace Numerics.Array
         /// <summary>
         /// The sum of squared deviations from the mean, divided by normTerm (n - 1 or n).
         /// </summary>
-        private static unsafe double VarWrapper(DenseMatrix arrayImpl, double normTerm)
+        internal static unsafe double VarWrapper(DenseMatrix arrayImpl, double normTerm)
         {
             double mean = arrayImpl.Sum() / arrayImpl.len;
             double sum = 0.0;
