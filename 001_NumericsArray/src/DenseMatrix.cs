@@ -827,7 +827,7 @@ namespace Numerics.Array
         {
             get
             {
-                if (numdim == 2)
+                if (numdim <= 2)
                 {
                     return Enumerate(() => new DoubleElementEnumerator(this));
                 }
