@@ -186,7 +186,7 @@ namespace Numerics.Array
 		}
 
 		public virtual unsafe IArray<int> CopyDeep() {
-			IndicatorMatrix ret = numdim <= 2 ? new IndicatorMatrix(sizedim0, sizedim1, false) : new IndicatorMatrix(Size);
+			IndicatorMatrix ret = numdim <= 2 ? new IndicatorMatrix(sizedim0, sizedim1, false) : new IndicatorMatrix((IList<int>) Size);
 			CopyDeep(memPtr, ret, ret.memPtr);
 			ret.numdim = numdim;
 			return ret;
@@ -393,7 +393,7 @@ namespace Numerics.Array
 			for (int dim = 0; dim < sizes.Length; dim++) {
 				sizes[dim] = indices[dim].Count;
 			}
-			IndicatorMatrix ret = new IndicatorMatrix(sizes);
+			IndicatorMatrix ret = new IndicatorMatrix((IList<int>) sizes);
 			FillArray(indices, strides, memPtr, ret.memPtr);
 			return ret;
 		}
@@ -497,6 +497,25 @@ namespace Numerics.Array
 				}
 			}
 			return ret;
+		}
+
+		/// <summary>
+		/// All the elements in ascending order, as a vector (IntStatisticsOps' median).
+		/// </summary>
+		public virtual unsafe INumArray<int> Sort() {
+			IndicatorMatrix ret = isVector ? (IndicatorMatrix) CopyDeep() : (IndicatorMatrix) ToVector();
+			int[] values = ret.ToFlatSystemArray();
+			System.Array.Sort(values);
+			ret.SetFromList(ret.memPtr, values);
+			return ret;
+		}
+
+		public virtual unsafe int Sum() {
+			int sum = 0;
+			for (int i = 0; i < len; i++) {
+				sum += Get(i, memPtr);
+			}
+			return sum;
 		}
 		#endregion
 
