@@ -29,6 +29,16 @@ namespace SolraRa.Tests
         }
 
         [Fact]
+        public void FromAFloatArrayHoldsItsValuesAsDoubles()
+        {
+            string output = PythonConsole.Run(Import +
+                "f = FloatArray.From([[1.5, 2.25], [-3, 0.1]])\n" +
+                "d = DoubleArray.From(f)\n" +
+                "print('from %dx%d %s %s' % (d.size0, d.size1, [x for x in d], [float(x) for x in f] == [x for x in d]))\n");
+            Assert.Contains("from 2x2 [1.5, 2.25, -3.0, 0.10000000149011612] True", output);
+        }
+
+        [Fact]
         public void GetAndSetAnElement()
         {
             string output = PythonConsole.Run(Import +
