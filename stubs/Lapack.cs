@@ -1,6 +1,6 @@
-// Stands in for Intel MKL's LAPACKE entry points (row-major LU factorization and inverse):
-// hands them to Debian's LAPACKE (liblapacke.so.3, over OpenBLAS), whose LAPACKE_* take 32-bit
-// ints.
+// Stands in for Intel MKL's LAPACKE entry points (LU factorization, inverse and solve; Cholesky
+// factorization and solve): hands them to Debian's LAPACKE (liblapacke.so.3, over OpenBLAS),
+// whose LAPACKE_* take 32-bit ints.
 using System.Runtime.InteropServices;
 
 namespace SolraRa.Array
@@ -16,5 +16,16 @@ namespace SolraRa.Array
 
         [DllImport(Lapacke)]
         public static extern int LAPACKE_dgetri(int matrix_layout, int n, double* a, int lda, int* ipiv);
+
+        public const int LAPACK_COL_MAJOR = 102;
+
+        [DllImport(Lapacke)]
+        public static extern int LAPACKE_dgetrs(int matrix_layout, byte trans, int n, int nrhs, double* a, int lda, int* ipiv, double* b, int ldb);
+
+        [DllImport(Lapacke)]
+        public static extern int LAPACKE_dpotrf(int matrix_layout, byte uplo, int n, double* a, int lda);
+
+        [DllImport(Lapacke)]
+        public static extern int LAPACKE_dpotrs(int matrix_layout, byte uplo, int n, int nrhs, double* a, int lda, double* b, int ldb);
     }
 }

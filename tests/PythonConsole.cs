@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 
@@ -9,7 +10,11 @@ namespace SolraRa.Tests
     /// </summary>
     static class PythonConsole
     {
-        public static string Run(string script)
+        /// <summary>
+        /// environment: variables to set on the console's process (the console reads some, such as
+        /// MKL_NUM_THREADS).
+        /// </summary>
+        public static string Run(string script, IDictionary<string, string> environment = null)
         {
             string dll = Path.Combine(AppContext.BaseDirectory, "SolraRa.Hosting.dll");
             ProcessStartInfo start = new ProcessStartInfo("dotnet", "\"" + dll + "\"")
@@ -20,6 +25,9 @@ namespace SolraRa.Tests
                 UseShellExecute = false,
                 WorkingDirectory = Path.GetTempPath(),
             };
+            if (environment != null)
+                foreach (KeyValuePair<string, string> variable in environment)
+                    start.Environment[variable.Key] = variable.Value;
             using (Process process = Process.Start(start))
             {
                 process.StandardInput.Write(script.Replace("\r\n", "\n"));

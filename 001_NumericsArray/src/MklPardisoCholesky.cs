@@ -6,7 +6,7 @@ namespace Numerics.Array
     /// ISparseCholesky implementation holding a native Pardiso solver object
     /// </summary>
     [Serializable]
-    unsafe class MklPardisoCholesky : ISparseCholesky<double>, IDisposable
+    unsafe partial class MklPardisoCholesky : ISparseCholesky<double>, IDisposable
     {
         private long numberOfMKLThreads;
         private long n;
@@ -88,6 +88,8 @@ namespace Numerics.Array
                     NativeMethods.free((void*)ia);
                 if (ja != null)
                     NativeMethods.free((void*)ja);
+                // PARDISO's memory for the factors goes first (release phase), then the handle.
+                PardisoCalls.Release(umppt, mtype, n, iparm);
                 // Unlike a, ia and ja, the solver object is deleted without a null check and uses
                 // delete rather than free, matching its @new allocation.
                 NativeMethods.delete((void*)umppt);

@@ -50,6 +50,7 @@ namespace Numerics.Array
             if (ia != null) { Module1.aoi(ia); ia = null; }
             if (ja != null) { Module1.aoi(ja); ja = null; }
 
+            PardisoCalls.Release(umppt, mtype, n, iparm);
             Module1.delete(umppt);
             umppt = null;
         }
