@@ -149,6 +149,24 @@ namespace Numerics.Array
         }
 
         /// <summary>
+        /// The sum of the elementwise products with an array of as many elements (the decompositions'
+        /// inner product of two vectors).
+        /// </summary>
+        public virtual unsafe float Dot( INumArray<float> other )
+        {
+            if( other.NumElements != len )
+            {
+                throw new ArgumentException( ArrayExceptStrings.vectorLengthMismatch );
+            }
+            float sum = 0.0f;
+            for( int i = 0; i < len; ++i )
+            {
+                sum += Get( i, memPtr ) * other[i];
+            }
+            return sum;
+        }
+
+        /// <summary>
         /// Gives a view its own packed copy of its elements.
         /// </summary>
         private static unsafe void DeepenStorage( DenseSingleArray arr )
