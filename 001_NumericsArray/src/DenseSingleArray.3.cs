@@ -149,6 +149,14 @@ namespace Numerics.Array
         }
 
         /// <summary>
+        /// Adds value to the element at (index0, index1) (the sparse-times-dense products).
+        /// </summary>
+        internal unsafe void SetPlus( int index0, int index1, float value )
+        {
+            Set( index0, index1, Get( index0, index1, memPtr ) + value, memPtr );
+        }
+
+        /// <summary>
         /// Gives a view its own packed copy of its elements.
         /// </summary>
         private static unsafe void DeepenStorage( DenseSingleArray arr )

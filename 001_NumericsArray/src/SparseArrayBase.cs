@@ -105,6 +105,32 @@ namespace Numerics.Array
             }
         }
 
+        /// <summary>
+        /// Row vector of the given length, so sizedim0 is 1 and rowBegin has two slots.
+        /// </summary>
+        public SparseArrayBase(int size, IList index0List, IList valList, [MarshalAs(UnmanagedType.U1)] bool listIsSorted) : base(1, size, index0List.Count + 131071 & -131072, SparseStorageFormat.UnstructuredSparse)
+        {
+            bool initialized = false;
+            try
+            {
+                colIndx = new IndexBuffer((((ulong)index0List.Count) + 131071UL) & 0xfffffffffffe0000uL);
+                rowBegin = new int[sizedim0 + 1];
+                if (listIsSorted)
+                    InitFromSortedList(index0List, valList, typeof(float) != typeof(object));
+                else
+                    InitFromUnsortedList(index0List, valList, typeof(float) != typeof(object));
+                initialized = true;
+            }
+            finally
+            {
+                if (!initialized) base.Dispose(true);
+            }
+        }
+
+        public SparseArrayBase(int size, int capacity) : this(1, size, capacity)
+        {
+        }
+
         public SparseArrayBase(IArray<float> da) : base(da, SparseStorageFormat.UnstructuredSparse)
         {
             bool initialized = false;
@@ -156,7 +182,7 @@ namespace Numerics.Array
 		
 		protected virtual IArray<float> NewDenseArray(int size0, int size1)
 		{
-			return new DenseMatrix2(size0, size1);
+			return new DenseSingleArray(size0, size1);
 		}
 		
 		/// <summary>
@@ -233,7 +259,7 @@ namespace Numerics.Array
 				{
 					for (int i = 0; i < count; i++)
 					{
-						float value = (float)valList[i];
+						float value = SingleOps.ConvertVal(valList[i]);
 						if (lastRow == (int)index0List[i] && lastCol == (int)index1List[i])
 						{
 							// The sum is done in double and narrowed back to float, e.g. 0.1f +
@@ -254,7 +280,7 @@ namespace Numerics.Array
 				{
 					for (int i = 0; i < count; i++)
 					{
-						float value = (float)valList[i];
+						float value = SingleOps.ConvertVal(valList[i]);
 						if (lastRow == (int)index0List[i] && lastCol == (int)index1List[i])
 						{
 							// Without summing, the last value given for a repeated coordinate
@@ -300,7 +326,7 @@ namespace Numerics.Array
 				{
 					for (int i = 0; i < count; i++)
 					{
-						float value = (float)valList[i];
+						float value = SingleOps.ConvertVal(valList[i]);
 						if (lastIndex == (int)index0List[i])
 						{
 							float previous = SingleOps.ConvertVal((object)val[val.Count - 1]);
@@ -318,7 +344,7 @@ namespace Numerics.Array
 				{
 					for (int i = 0; i < count; i++)
 					{
-						float value = (float)valList[i];
+						float value = SingleOps.ConvertVal(valList[i]);
 						if (lastIndex == (int)index0List[i])
 						{
 							val[val.Count - 1] = value;
@@ -368,7 +394,7 @@ namespace Numerics.Array
 						// The packed key is row*cols + col, widened to long while computing. With
 						// 3 columns, (2,1) becomes 7.
 						colIndx.Add((int)((long)sizedim1 * (long)row + col));
-						val.Add((float)valList[i]);
+						val.Add(SingleOps.ConvertVal(valList[i]));
 					}
 					// Sorting by the packed key yields row-major order, so equal keys become
 					// adjacent and can be merged.
@@ -386,7 +412,7 @@ namespace Numerics.Array
 						int col = (int)index1List[i];
 						order.Add(i);
 						colIndx.Add((int)((long)sizedim1 * (long)row + col));
-						val.Add((float)valList[i]);
+						val.Add(SingleOps.ConvertVal(valList[i]));
 					}
 					global::ArrayHelpers.SortByKeys(colIndx, order, val, 0, CountCells - 1);
 					SparseArrayBaseSingle.KeepLastDuplicates(colIndx, val, order);
@@ -431,7 +457,7 @@ namespace Numerics.Array
 					{
 						rowIndices.Add((int)index0List[i]);
 						colIndx.Add((int)index1List[i]);
-						val.Add((float)valList[i]);
+						val.Add(SingleOps.ConvertVal(valList[i]));
 					}
 					// The first sort orders by row. Columns within each row are then sorted
 					// separately in the loop below.
@@ -511,7 +537,7 @@ namespace Numerics.Array
 					{
 						int source = rowIndices[k];
 						colIndx[k] = (int)index1List[source];
-						val.Add((float)valList[source]);
+						val.Add(SingleOps.ConvertVal(valList[source]));
 					}
 					for (int r = 0; r < sizedim0; r++)
 					{
@@ -551,7 +577,7 @@ namespace Numerics.Array
 					for (int i = 0; i < count; i++)
 					{
 						colIndx.Add((int)index0List[i]);
-						val.Add((float)valList[i]);
+						val.Add(SingleOps.ConvertVal(valList[i]));
 					}
 					global::ArrayHelpers.SortByKeys(colIndx, val, 0, CountCells - 1);
 					SparseArrayBaseSingle.SumDuplicates(colIndx, val);
@@ -567,7 +593,7 @@ namespace Numerics.Array
 						// paths.
 						order[i] = i;
 						colIndx.Add((int)index0List[i]);
-						val.Add((float)valList[i]);
+						val.Add(SingleOps.ConvertVal(valList[i]));
 					}
 					global::ArrayHelpers.SortByKeys(colIndx, order, val, 0, CountCells - 1);
 					SparseArrayBaseSingle.KeepLastDuplicates(colIndx, val, order);
@@ -595,7 +621,7 @@ namespace Numerics.Array
 					else
 					{
 						colIndx.Add((int)index0List[i]);
-						val.Add((float)valList[i]);
+						val.Add(SingleOps.ConvertVal(valList[i]));
 						seen[word] = seen[word] | bit;
 					}
 				}
@@ -622,7 +648,7 @@ namespace Numerics.Array
 					{
 						int source = duplicates[j];
 						int position = colIndx.BinarySearch(0, count, (int)index0List[source], null);
-						val[position] = (float)valList[source];
+						val[position] = SingleOps.ConvertVal(valList[source]);
 					}
 				}
 			}
@@ -1384,13 +1410,13 @@ namespace Numerics.Array
 			int length = rowBegin[rowidx + 1] - start;
 			UnmanagedSingleList values = new UnmanagedSingleList(start, val.memoryPointer, length);
 			IndexBuffer columns = new IndexBuffer(start, colIndx.pMem, length);
-			return new SparseMatrix(sizedim1, (IList)columns, (IList)values, true);
+			return new CsrSingleGaussElimination(sizedim1, (IList)columns, (IList)values, true);
 		}
 		
 		public virtual ISparseArray<float> GetColSparse(int colidx)
 		{
 			CheckColIndex(colidx);
-			SparseMatrix result = new SparseMatrix(sizedim0, 1);
+			CsrSingleGaussElimination result = new CsrSingleGaussElimination(sizedim0, 1);
 			SortedInsertor insertor = new SortedInsertor(result);
 			bool completed = false;
 			try
@@ -1433,7 +1459,7 @@ namespace Numerics.Array
 		{
 			if (rowsToGet.Count <= sizedim0 && rowsToGet.Count != 0)
 			{
-				SparseMatrix result = new SparseMatrix(rowsToGet.Count, sizedim1);
+				CsrSingleGaussElimination result = new CsrSingleGaussElimination(rowsToGet.Count, sizedim1);
 				result.rowBegin[0] = 0;
 				for (int i = 0; i < rowsToGet.Count; i++)
 				{
@@ -1462,7 +1488,7 @@ namespace Numerics.Array
 		{
 			if (colsToGet.Count <= sizedim1 && colsToGet.Count != 0)
 			{
-				SparseMatrix result = new SparseMatrix(sizedim0, colsToGet.Count);
+				CsrSingleGaussElimination result = new CsrSingleGaussElimination(sizedim0, colsToGet.Count);
 				SortedInsertor insertor = new SortedInsertor(result);
 				bool completed = false;
 				try
@@ -1785,7 +1811,7 @@ namespace Numerics.Array
 				}
 			}
 			// The result holds the values in the order the entries were given.
-			return new SparseMatrix((IEnumerable)list);
+			return new CsrSingleGaussElimination((IEnumerable)list);
 		}
 		
 		public virtual void SetEntries(float value, IEnumerable<IArrayEntry> entries)
@@ -2168,7 +2194,7 @@ namespace Numerics.Array
 			global::ArrayHelpers.CheckSliceRange(rowFirst, rowLast, stepRow, rowCount, colFirst, colLast, stepCol, colCount);
 			int resultRows = (rowLast - rowFirst) / stepRow + 1;
 			int resultCols = (colLast - colFirst) / stepCol + 1;
-			SparseMatrix result = new SparseMatrix(resultRows, resultCols);
+			CsrSingleGaussElimination result = new CsrSingleGaussElimination(resultRows, resultCols);
 			SortedInsertor insertor = new SortedInsertor(result);
 			bool completed = false;
 			try
@@ -2598,6 +2624,18 @@ namespace Numerics.Array
 		{
 			return Densify();
 		}
+
+		/// <summary>
+		/// The dense array of the same shape (NewDenseArray), with the stored cells written in.
+		/// </summary>
+		public virtual IArray<float> Densify()
+		{
+			IArray<float> dense = NewDenseArray(sizedim0, sizedim1);
+			for (int row = 0; row < sizedim0; row++)
+				for (int n = rowBegin[row]; n < rowBegin[row + 1]; n++)
+					dense[row, colIndx[n]] = val[n];
+			return dense;
+		}
 		
 		/// <summary>
 		/// The copy shares all three buffers with this instance, so changes through either one show
@@ -2605,7 +2643,7 @@ namespace Numerics.Array
 		/// </summary>
 		public virtual IArray<float> CopyShallow()
 		{
-			SparseMatrix copy = new SparseMatrix();
+			CsrSingleGaussElimination copy = new CsrSingleGaussElimination();
 			copy.sizedim0 = sizedim0;
 			copy.sizedim1 = sizedim1;
 			copy.val = val;
@@ -2616,7 +2654,7 @@ namespace Numerics.Array
 		
 		public virtual IArray<float> CopyDeep()
 		{
-			return new SparseMatrix((ISparseArray<float>)this);
+			return new CsrSingleGaussElimination((ISparseArray<float>)this);
 		}
 		
 		/// <summary>
@@ -2641,7 +2679,7 @@ namespace Numerics.Array
 		{
 			int[] colOffsets = new int[sizedim1];
 			int cellCount = CountCells;
-			SparseMatrix result = new SparseMatrix(sizedim1, sizedim0, cellCount);
+			CsrSingleGaussElimination result = new CsrSingleGaussElimination(sizedim1, sizedim0, cellCount);
 			for (int i = 0; i < cellCount; i++)
 			{
 				// Zero placeholders let the scatter assign by index.
@@ -2671,7 +2709,7 @@ namespace Numerics.Array
 			return result;
 		}
 		
-		public virtual IArray<float> Transposed => TransposeDeep();
+		public virtual IArray<float> T => TransposeDeep();
 		
 		public virtual IArray<float> Transpose()
 		{
@@ -2685,11 +2723,11 @@ namespace Numerics.Array
 				// An empty matrix has an empty 0 x 0 diagonal.
 				if (sizedim0 == 0 || sizedim1 == 0)
 				{
-					return new SparseMatrix(0, 0);
+					return new CsrSingleGaussElimination(0, 0);
 				}
 				CheckDim();
 				int length = Math.Min(sizedim0, sizedim1);
-				SparseMatrix result = new SparseMatrix(length, 1);
+				CsrSingleGaussElimination result = new CsrSingleGaussElimination(length, 1);
 				SortedInsertor insertor = new SortedInsertor(result);
 				bool completed = false;
 				try
@@ -2780,7 +2818,7 @@ namespace Numerics.Array
 		public virtual IArray<float> ToVector()
 		{
 			// The result is a 1 x (rows*cols) row vector in row-major order.
-			SparseMatrix result = new SparseMatrix(1, sizedim1 * sizedim0);
+			CsrSingleGaussElimination result = new CsrSingleGaussElimination(1, sizedim1 * sizedim0);
 			Flatten(result);
 			return result;
 		}

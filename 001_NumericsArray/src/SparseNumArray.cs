@@ -39,7 +39,7 @@ namespace Numerics.Array
 
     #endregion Constructors
 
-    public override IArray<float> NewDenseArray(int size0, int size1)
+    protected override IArray<float> NewDenseArray(int size0, int size1)
     {
       return new DenseSingleArray(size0, size1);
     }
@@ -68,8 +68,8 @@ namespace Numerics.Array
     /// </summary>
     internal SparseNumArray MultiplyScalar(float val)
     {
-			if (val == 0) { return new SparseMatrix(this.size0, this.size1); }
-			SparseMatrix retval = new SparseMatrix(this);
+			if (val == 0) { return new CsrSingleGaussElimination(this.size0, this.size1); }
+			CsrSingleGaussElimination retval = new CsrSingleGaussElimination(this);
       retval.MultVal(val);
       return retval;
     }
@@ -80,7 +80,7 @@ namespace Numerics.Array
     /// </summary>
     internal SparseNumArray DivideScalar(float val)
     {
-      SparseMatrix retval = new SparseMatrix(this);
+      CsrSingleGaussElimination retval = new CsrSingleGaussElimination(this);
       retval.DivVal(val);
       return retval;
     }
@@ -301,8 +301,8 @@ namespace Numerics.Array
 			/// <returns></returns>
 		public virtual INumArray<float> Multiply(float val) 
 		{ 
-			if (val == 0) { return new SparseMatrix(this.size0, this.size1); }
-			SparseMatrix retval = new SparseMatrix(this);
+			if (val == 0) { return new CsrSingleGaussElimination(this.size0, this.size1); }
+			CsrSingleGaussElimination retval = new CsrSingleGaussElimination(this);
 			retval.MultVal(val);
 			return retval;
 		}
@@ -337,7 +337,7 @@ namespace Numerics.Array
 
 		public virtual INumArray<float> Divide(float val) 
 		{
-			SparseMatrix retval = new SparseMatrix(this);
+			CsrSingleGaussElimination retval = new CsrSingleGaussElimination(this);
 			retval.DivVal(val);
 			return retval;
 		}
@@ -353,7 +353,7 @@ namespace Numerics.Array
 
 		public virtual INumArray<float> RDivide(float val) 
 		{
-			SparseMatrix retval = new SparseMatrix(this);
+			CsrSingleGaussElimination retval = new CsrSingleGaussElimination(this);
 			retval.RDivVal(val);
 			return retval;
 		}
@@ -678,7 +678,7 @@ namespace Numerics.Array
 
 		public virtual INumArray<float> Negate() 
 		{
-			SparseMatrix retval = new SparseMatrix(this);
+			CsrSingleGaussElimination retval = new CsrSingleGaussElimination(this);
 			retval.NegateVals();
 			return retval;
 		}

@@ -4,6 +4,7 @@ using System.Collections;
 using System.Runtime.InteropServices;
 using System.Runtime.ExceptionServices;
 using System.IO;
+using System.Numerics;
 using MatrixInterf;
 
 namespace Numerics.Array
@@ -11,12 +12,14 @@ namespace Numerics.Array
     #region de
 
     /// <summary>
-    /// Base for a two-dimensional sparse array of doubles, where 0.0 is the implicit value of
-    /// every cell not held in val. Modelled on SparseObjectArray; the values sit in unmanaged
-    /// memory.
+    /// Base for a two-dimensional sparse array of numbers (double or float), where zero is the
+    /// implicit value of every cell not held in val. Modelled on SparseObjectArray; the values sit
+    /// in unmanaged memory (TList: UnmanagedDoubleList or UnmanagedSingleList). The double base
+    /// (SparseStorage) and the float one (SparseArrayBaseSingle) only add their list type.
     /// </summary>
     [Serializable]
-    public abstract class SparseStorage : IDisposable
+    public abstract class SparseStorage<T, TList> : IDisposable
+        where T : INumber<T> where TList : class, IList<T>, IDisposable
     {
         internal SparseStorageFormat storageFormat;
         internal int sizedim0, sizedim1;                     // dimension lengths are here 
@@ -24,8 +27,19 @@ namespace Numerics.Array
         /// Holds only the explicitly stored cells, so CountCells is val.Count and not the number of
         /// positions.
         /// </summary>
-        internal UnmanagedDoubleList val;                  // values we store explicitly, not including implicit null (zero) values
-        internal SortedDictionary<int, double> accumVals;    // This is a temporary for efficiency, only initialized in the constructor when needed.
+        internal TList val;                  // values we store explicitly, not including implicit null (zero) values
+        internal SortedDictionary<int, T> accumVals;    // This is a temporary for efficiency, only initialized in the constructor when needed.
+
+        /// <summary>
+        /// An empty value list with room for capacity values.
+        /// </summary>
+        internal abstract TList NewList(ulong capacity);
+
+        /// <summary>
+        /// A new sparse array in this array's storage format, built from (row, col, value) lists;
+        /// repeated positions are summed.
+        /// </summary>
+        internal abstract ISparseNumArray<T> NewSparse(int nRows, int nCols, IList i0, IList i1, IList v);
 #region disp
         private void DisposeManaged()
         {
@@ -73,7 +87,7 @@ namespace Numerics.Array
         #endregion
 
         #region shoarraybase
-        public virtual double NullValue { get { return 0.0; } }
+        public virtual T NullValue { get { return T.Zero; } }
         public virtual int CountCells { get { return val.Count; } }
         /// <summary>
         /// The product is taken in long because two int sizes can exceed int range, for example
@@ -122,7 +136,7 @@ namespace Numerics.Array
             sizedim0 = nRowMax; sizedim1 = nColMax;
             // Rounds the capacity up to a multiple of 0x20000 (131072). Five cells reserve 131072
             // slots, and zero cells reserve none.
-            val = new UnmanagedDoubleList((ulong)((0x1ffff + nCells) & ~0x1ffff)); // More or less chunk up to 128K
+            val = NewList((ulong)((0x1ffff + nCells) & ~0x1ffff)); // More or less chunk up to 128K
             accumVals = null;
         }
 
@@ -153,20 +167,20 @@ namespace Numerics.Array
             {
                 sizedim0 = nRowMax; sizedim1 = 1;
             }
-            val = new UnmanagedDoubleList((ulong)((0x1ffff + nCells) & ~0x1ffff)); // More or less chunk up to 128K
+            val = NewList((ulong)((0x1ffff + nCells) & ~0x1ffff)); // More or less chunk up to 128K
             accumVals = null;
         }
         /// <summary>
         /// Copies only the shape. A source with fewer than two dimensions is treated as one column,
         /// and the capacity follows its full element count.
         /// </summary>
-        internal SparseStorage(IArray<double> da, SparseStorageFormat ssf)
+        internal SparseStorage(IArray<T> da, SparseStorageFormat ssf)
         {
             storageFormat = ssf;
             sizedim0 = da.size0;
             int nCols = (da.NumDim < 2) ? 1 : da.size1;
             sizedim1 = nCols;
-            val = new UnmanagedDoubleList((ulong)((0x1ffff + sizedim0 * nCols) & ~0x1ffff)); // More or less chunk up to 128K
+            val = NewList((ulong)((0x1ffff + sizedim0 * nCols) & ~0x1ffff)); // More or less chunk up to 128K
             accumVals = null;
         }
         /// <summary>
@@ -177,7 +191,7 @@ namespace Numerics.Array
             storageFormat = ssf;
             if (nRows == 0 || nCols == 0) nRows = nCols = 0;
             sizedim0 = nRows; sizedim1 = nCols;
-            val = new UnmanagedDoubleList((ulong)capacity);
+            val = NewList((ulong)capacity);
             accumVals = null;
         }
 
@@ -186,8 +200,8 @@ namespace Numerics.Array
         #region helper
 
         [return: MarshalAs(UnmanagedType.U1)]
-        internal bool IsNull(double val) {
-            return val == 0.0;
+        internal bool IsNull(T val) {
+            return T.IsZero(val);
         }
 
         /// <summary>
@@ -221,45 +235,34 @@ namespace Numerics.Array
         /// True when other has this shape and the same value in every cell.
         /// </summary>
         [return: MarshalAs(UnmanagedType.U1)]
-        public virtual bool SameValues(IArray<double> other)
+        public virtual bool SameValues(IArray<T> other)
         {
-            return ArrayHelpers.SameValues((IArray<double>)this, other);
+            return ArrayHelpers.SameValues((IArray<T>)this, other);
         }
 
         public virtual void ExportToFile(string fileName, SparseFileFormat fileFormat, [MarshalAs(UnmanagedType.U1)] bool zeroIndexing)
         {
-            SparseFileExport.ExportToFile((ISparseArray<double>)this, fileName, fileFormat, zeroIndexing);
-        }
-
-        /// <summary>
-        /// A new sparse array in this array's storage format, built from (row, col, value) lists;
-        /// repeated positions are summed.
-        /// </summary>
-        internal ISparseNumArray<double> NewSparse(int nRows, int nCols, IList i0, IList i1, IList v)
-        {
-            if (storageFormat == SparseStorageFormat.CompressedRow)
-                return new CsrDoubleGaussElimination(nRows, nCols, i0, i1, v);
-            return new SparseMatrix4(nRows, nCols, i0, i1, v);
+            SparseFileExport.ExportToFile((ISparseArray<T>)this, fileName, fileFormat, zeroIndexing);
         }
 
         /// <summary>
         /// Sparse product this * b, in this array's storage format. Each stored a(i,k) meets the
         /// stored cells of row k of b; the products for one (i, j) are summed by NewSparse.
         /// </summary>
-        internal INumArray<double> MultSparse(ISparseNumArray<double> b)
+        internal ISparseNumArray<T> MultSparse(ISparseNumArray<T> b)
         {
             if (sizedim1 != b.size0)
                 throw new ArgumentException(ArrayExceptStrings.arrMultMismatch);
             List<int> ai, ak, bk, bj;
-            List<double> av, bv;
-            ((ISparseArray<double>)this).ExportToLists(out ai, out ak, out av, SortOrder.SortedBy0);
+            List<T> av, bv;
+            ((ISparseArray<T>)this).ExportToLists(out ai, out ak, out av, SortOrder.SortedBy0);
             b.ExportToLists(out bk, out bj, out bv, SortOrder.SortedBy0);
             // b's cells come sorted by row: row k holds bBegin[k] .. bBegin[k + 1] - 1.
             int[] bBegin = new int[b.size0 + 1];
             foreach (int k in bk) bBegin[k + 1]++;
             for (int k = 0; k < b.size0; k++) bBegin[k + 1] += bBegin[k];
             List<int> ri = new List<int>(), rj = new List<int>();
-            List<double> rv = new List<double>();
+            List<T> rv = new List<T>();
             for (int n = 0; n < av.Count; n++)
                 for (int m = bBegin[ak[n]]; m < bBegin[ak[n] + 1]; m++)
                 {
@@ -271,22 +274,22 @@ namespace Numerics.Array
         /// <summary>
         /// a' * a when transFirst, else a * a'.
         /// </summary>
-        internal INumArray<double> MultSparseTrans(ISparseNumArray<double> a, [MarshalAs(UnmanagedType.U1)] bool transFirst)
+        internal ISparseNumArray<T> MultSparseTrans(ISparseNumArray<T> a, [MarshalAs(UnmanagedType.U1)] bool transFirst)
         {
-            ISparseNumArray<double> at = (ISparseNumArray<double>)a.T;
-            return transFirst ? ((SparseStorage)at).MultSparse(a) : ((SparseStorage)a).MultSparse(at);
+            ISparseNumArray<T> at = (ISparseNumArray<T>)a.T;
+            return transFirst ? ((SparseStorage<T, TList>)at).MultSparse(a) : ((SparseStorage<T, TList>)a).MultSparse(at);
         }
 
         /// <summary>
         /// this += alpha * s, cell by cell; the new values are committed at once.
         /// </summary>
-        internal void MultAccumSparse(double alpha, ISparseNumArray<double> s)
+        internal void MultAccumSparse(T alpha, ISparseNumArray<T> s)
         {
             if (!SameSize(s))
                 throw new ArgumentException(ArrayExceptStrings.arrayMismatch);
-            ISparseArray<double> a = (ISparseArray<double>)this;
+            ISparseArray<T> a = (ISparseArray<T>)this;
             List<int> i0, i1;
-            List<double> v;
+            List<T> v;
             s.ExportToLists(out i0, out i1, out v, SortOrder.SortedBy0);
             for (int n = 0; n < v.Count; n++)
                 a.AccumulateValue(i0[n], i1[n], a[i0[n], i1[n]] + alpha * v[n]);
@@ -299,38 +302,47 @@ namespace Numerics.Array
 
         /// <summary>
         /// Element-wise comparison with an array of this shape: result[i, j] is 1 where
-        /// op(this[i, j], other[i, j]) holds, else 0; other's elements are taken as double.
+        /// op(this[i, j], other[i, j]) holds, else 0; both elements are taken as double.
         /// </summary>
         internal void CompareInto<TOther>(INumArray<TOther> other, IndicatorMatrix result, Func<double, double, bool> op)
         {
-            IArray<double> a = (IArray<double>)this;
+            IArray<T> a = (IArray<T>)this;
             IArray<int> r = result;
             for (int i = 0; i < sizedim0; i++)
                 for (int j = 0; j < sizedim1; j++)
-                    r[i, j] = op(a[i, j], Convert.ToDouble(other[i, j])) ? 1 : 0;
+                    r[i, j] = op(double.CreateTruncating(a[i, j]), Convert.ToDouble(other[i, j])) ? 1 : 0;
         }
 
         /// <summary>
         /// The same comparison against one value.
         /// </summary>
-        internal IArray<int> CompareValue(double value, Func<double, double, bool> op)
+        internal IArray<int> CompareValue(T value, Func<double, double, bool> op)
         {
-            IArray<double> a = (IArray<double>)this;
+            IArray<T> a = (IArray<T>)this;
             IArray<int> r = new IndicatorMatrix(sizedim0, sizedim1, true);
             for (int i = 0; i < sizedim0; i++)
                 for (int j = 0; j < sizedim1; j++)
-                    r[i, j] = op(a[i, j], value) ? 1 : 0;
+                    r[i, j] = op(double.CreateTruncating(a[i, j]), double.CreateTruncating(value)) ? 1 : 0;
             return r;
         }
         #endregion
 
         #region accum
         /// <summary>
-        /// boi: entries must already be sorted so that equal keys are adjacent. Each run of equal
-        /// keys becomes one entry holding the sum of its values, and K and V are compacted, so
-        /// CountCells shrinks. For K {2,2,5} and V {a,b,c}, the result is K {2,5} and V {a+b,c}.
+        /// Drops the last count entries of a buffer.
         /// </summary>
-        public static void boi(IndexBuffer K, UnmanagedDoubleList V)
+        private static void Truncate<TItem>(IList<TItem> list, int count)
+        {
+            for (int n = 0; n < count; n++) list.RemoveAt(list.Count - 1);
+        }
+
+        /// <summary>
+        /// SumDuplicates (boi for double): entries must already be sorted so that equal keys are
+        /// adjacent. Each run of equal keys becomes one entry holding the sum of its values, and K
+        /// and V are compacted, so CountCells shrinks. For K {2,2,5} and V {a,b,c}, the result is
+        /// K {2,5} and V {a+b,c}.
+        /// </summary>
+        public static void SumDuplicates(IndexBuffer K, TList V)
         {
             int count = K.Count, i, j, nDup;
             j = nDup = 0;
@@ -347,15 +359,14 @@ namespace Numerics.Array
                     K[j] = K[i]; V[j] = V[i];
                 }
             }
-            int nM1 = count - nDup;
-            K.RemoveRange(nM1, nDup);
-            V.RemoveRange(nM1, nDup);
+            Truncate(K, nDup);
+            Truncate(V, nDup);
         }
         /// <summary>
-        /// Two-key form of boi: entries merge only where both K (the outer index) and KSub are
-        /// equal.
+        /// Two-key form of SumDuplicates: entries merge only where both K (the outer index) and
+        /// KSub are equal.
         /// </summary>
-        public static void boi(IndexBuffer K, IndexBuffer KSub, UnmanagedDoubleList V)
+        public static void SumDuplicates(IndexBuffer K, IndexBuffer KSub, TList V)
         {
             int count = KSub.Count, i, j, nDup;
             j = nDup = 0;
@@ -372,16 +383,15 @@ namespace Numerics.Array
                     K[j] = K[i]; KSub[j] = KSub[i]; V[j] = V[i];
                 }
             }
-            int nM1 = count - nDup;
-            K.RemoveRange(nM1, nDup);
-            KSub.RemoveRange(nM1, nDup);
-            V.RemoveRange(nM1, nDup);
+            Truncate(K, nDup);
+            Truncate(KSub, nDup);
+            Truncate(V, nDup);
         }
         /// <summary>
-        /// boj: among adjacent equal keys, the value with the largest P (its original position in
-        /// the input) stays, so the last one written wins.
+        /// KeepLastDuplicates (boj for double): among adjacent equal keys, the value with the
+        /// largest P (its original position in the input) stays, so the last one written wins.
         /// </summary>
-        public static void boj(IndexBuffer K, UnmanagedDoubleList V, IndexBuffer P)
+        public static void KeepLastDuplicates(IndexBuffer K, TList V, IndexBuffer P)
         {
             int count = K.Count, i, j, cDups, p;
             if (count == 0) return;
@@ -400,16 +410,15 @@ namespace Numerics.Array
                     K[j] = K[i]; V[j] = V[i]; p = P[i];
                 }
             }
-            int nM1 = count - cDups;
-            K.RemoveRange(nM1, cDups);
-            V.RemoveRange(nM1, cDups);
+            Truncate(K, cDups);
+            Truncate(V, cDups);
         }
         /// <summary>
-        /// Segmented form of boj: K holds dim+1 start offsets into KSub and V, one per outer index.
-        /// Within each segment, entries with equal KSub merge, the one with the largest P is kept,
-        /// and the offsets in K are lowered by the entries removed before them.
+        /// Segmented form of KeepLastDuplicates: K holds dim+1 start offsets into KSub and V, one
+        /// per outer index. Within each segment, entries with equal KSub merge, the one with the
+        /// largest P is kept, and the offsets in K are lowered by the entries removed before them.
         /// </summary>
-        public static void boj(int dim, int[] K, IndexBuffer KSub, UnmanagedDoubleList V, IndexBuffer P)
+        public static void KeepLastDuplicates(int dim, int[] K, IndexBuffer KSub, TList V, IndexBuffer P)
         {
             int count = KSub.Count, i, j, kinc, cDups, p;
             if (count == 0) return;
@@ -433,11 +442,37 @@ namespace Numerics.Array
                 }
             }
             for (int k = kinc; k <= dim; k++) K[k] -= cDups;
-            int nM1 = count - cDups;
-            KSub.RemoveRange(nM1, cDups);
-            V.RemoveRange(nM1, cDups);
+            Truncate(KSub, cDups);
+            Truncate(V, cDups);
         }
         #endregion
+    }
+
+    /// <summary>
+    /// Base for a two-dimensional sparse array of doubles (SparseArrayBase2, SparseArrayBase4).
+    /// </summary>
+    [Serializable]
+    public abstract class SparseStorage : SparseStorage<double, UnmanagedDoubleList>
+    {
+        internal SparseStorage(IList index0List, IList index1List, IList valList, SparseStorageFormat ssf) : base(index0List, index1List, valList, ssf) { }
+        internal SparseStorage(IList index0List, IList valList, SparseStorageFormat ssf) : base(index0List, valList, ssf) { }
+        internal SparseStorage(IArray<double> da, SparseStorageFormat ssf) : base(da, ssf) { }
+        internal SparseStorage(int nRows, int nCols, int capacity, SparseStorageFormat ssf) : base(nRows, nCols, capacity, ssf) { }
+
+        internal override UnmanagedDoubleList NewList(ulong capacity) { return new UnmanagedDoubleList(capacity); }
+
+        internal override ISparseNumArray<double> NewSparse(int nRows, int nCols, IList i0, IList i1, IList v)
+        {
+            if (storageFormat == SparseStorageFormat.CompressedRow)
+                return new CsrDoubleGaussElimination(nRows, nCols, i0, i1, v);
+            return new SparseMatrix4(nRows, nCols, i0, i1, v);
+        }
+
+        // The names the double format classes call the duplicate helpers by.
+        public static void boi(IndexBuffer K, UnmanagedDoubleList V) { SumDuplicates(K, V); }
+        public static void boi(IndexBuffer K, IndexBuffer KSub, UnmanagedDoubleList V) { SumDuplicates(K, KSub, V); }
+        public static void boj(IndexBuffer K, UnmanagedDoubleList V, IndexBuffer P) { KeepLastDuplicates(K, V, P); }
+        public static void boj(int dim, int[] K, IndexBuffer KSub, UnmanagedDoubleList V, IndexBuffer P) { KeepLastDuplicates(dim, K, KSub, V, P); }
     }
     #endregion
 }
