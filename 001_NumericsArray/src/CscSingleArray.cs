@@ -61,7 +61,7 @@ namespace Numerics.Array
 
         public CscSingleArray(int nRows, int nCols, int capacity) : this(new CsrSingleGaussElimination(nCols, nRows, capacity)) { }
 
-        public CscSingleArray(int size, int capacity) : this(new CsrSingleGaussElimination(size, capacity)) { }
+        public CscSingleArray(int size, int capacity) : this(new CsrSingleGaussElimination(1, size, capacity)) { }
 
         private static SparseNumArray TransposedCells(IArray<float> da)
         {
@@ -275,12 +275,7 @@ namespace Numerics.Array
 
         public virtual IArray<float> Densify()
         {
-            DenseSingleArray dense = new DenseSingleArray(sizedim0, sizedim1);
-            IndexBuffer rowIndx = rows.colIndx;
-            for (int col = 0; col < sizedim1; col++)
-                for (int k = rows.rowBegin[col]; k < rows.rowBegin[col + 1]; k++)
-                    dense[rowIndx[k], col] = val[k];
-            return dense;
+            return Densify(new DenseSingleArray(sizedim0, sizedim1), rows.rowBegin, rows.colIndx, false);
         }
 
         public virtual IArray<float> T { get { return Columns(rows.T); } }

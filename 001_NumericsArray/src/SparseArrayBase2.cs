@@ -2911,11 +2911,7 @@ namespace Numerics.Array
         /// </summary>
         public virtual IArray<Tfloat> Densify()
         {
-            IArray<Tfloat> dense = NewDenseArray(sizedim0, sizedim1);
-            for (int row = 0; row < sizedim0; row++)
-                for (int n = rowBegin[row]; n < rowBegin[row + 1]; n++)
-                    dense[row, colIndx[n]] = val[n];
-            return dense;
+            return Densify(NewDenseArray(sizedim0, sizedim1), rowBegin, colIndx, true);
         }
 
         /// <summary>

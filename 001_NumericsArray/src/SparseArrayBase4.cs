@@ -2590,11 +2590,7 @@ namespace Numerics.Array
         /// </summary>
         public virtual IArray<double> Densify()
         {
-            IArray<double> dense = this.NewDenseArray(this.sizedim0, this.sizedim1);
-            for (int col = 0; col < this.sizedim1; col++)
-                for (int k = this.colBegin[col]; k < this.colBegin[col + 1]; k++)
-                    dense[this.rowIndx[k], col] = this.val[k];
-            return dense;
+            return this.Densify(this.NewDenseArray(this.sizedim0, this.sizedim1), this.colBegin, this.rowIndx, false);
         }
 
         public virtual IArray<double> CopyShallow()
