@@ -4,6 +4,7 @@ namespace MatrixInterf
 
     public interface ILU<TYPE>
     {
+        void Decompose(INumArray<TYPE> A);
         int Rank();
         int Rank(TYPE tolerance);
         INumArray<TYPE> LU { get; }

@@ -1,5 +1,6 @@
 // Stands in for Intel MKL's LAPACKE entry points (LU factorization, inverse and solve; Cholesky
-// factorization and solve): hands them to Debian's LAPACKE (liblapacke.so.3, over OpenBLAS),
+// factorization and solve; pivoted QR, its Q applied and triangular solve; real Schur form), in
+// double and float: hands them to Debian's LAPACKE (liblapacke.so.3, over OpenBLAS),
 // whose LAPACKE_* take 32-bit ints.
 using System.Runtime.InteropServices;
 
@@ -27,5 +28,45 @@ namespace SolraRa.Array
 
         [DllImport(Lapacke)]
         public static extern int LAPACKE_dpotrs(int matrix_layout, byte uplo, int n, int nrhs, double* a, int lda, double* b, int ldb);
+
+        [DllImport(Lapacke)]
+        public static extern int LAPACKE_sgetrf(int matrix_layout, int m, int n, float* a, int lda, int* ipiv);
+
+        [DllImport(Lapacke)]
+        public static extern int LAPACKE_sgetri(int matrix_layout, int n, float* a, int lda, int* ipiv);
+
+        [DllImport(Lapacke)]
+        public static extern int LAPACKE_sgetrs(int matrix_layout, byte trans, int n, int nrhs, float* a, int lda, int* ipiv, float* b, int ldb);
+
+        [DllImport(Lapacke)]
+        public static extern int LAPACKE_spotrf(int matrix_layout, byte uplo, int n, float* a, int lda);
+
+        [DllImport(Lapacke)]
+        public static extern int LAPACKE_spotrs(int matrix_layout, byte uplo, int n, int nrhs, float* a, int lda, float* b, int ldb);
+
+        [DllImport(Lapacke)]
+        public static extern int LAPACKE_dgeqp3(int matrix_layout, int m, int n, double* a, int lda, int* jpvt, double* tau);
+
+        [DllImport(Lapacke)]
+        public static extern int LAPACKE_sgeqp3(int matrix_layout, int m, int n, float* a, int lda, int* jpvt, float* tau);
+
+        [DllImport(Lapacke)]
+        public static extern int LAPACKE_dormqr(int matrix_layout, byte side, byte trans, int m, int n, int k, double* a, int lda, double* tau, double* c, int ldc);
+
+        [DllImport(Lapacke)]
+        public static extern int LAPACKE_sormqr(int matrix_layout, byte side, byte trans, int m, int n, int k, float* a, int lda, float* tau, float* c, int ldc);
+
+        [DllImport(Lapacke)]
+        public static extern int LAPACKE_dtrtrs(int matrix_layout, byte uplo, byte trans, byte diag, int n, int nrhs, double* a, int lda, double* b, int ldb);
+
+        [DllImport(Lapacke)]
+        public static extern int LAPACKE_strtrs(int matrix_layout, byte uplo, byte trans, byte diag, int n, int nrhs, float* a, int lda, float* b, int ldb);
+
+        // select is unused (null) when sort is 'N'.
+        [DllImport(Lapacke)]
+        public static extern int LAPACKE_dgees(int matrix_layout, byte jobvs, byte sort, void* select, int n, double* a, int lda, int* sdim, double* wr, double* wi, double* vs, int ldvs);
+
+        [DllImport(Lapacke)]
+        public static extern int LAPACKE_sgees(int matrix_layout, byte jobvs, byte sort, void* select, int n, float* a, int lda, int* sdim, float* wr, float* wi, float* vs, int ldvs);
     }
 }

@@ -1,5 +1,4 @@
 using MatrixInterf;
-using SolraRa.MKLNativeMethods;
 using System;
 using System.Diagnostics;
 using System.Runtime.CompilerServices;

@@ -402,7 +402,7 @@ namespace Numerics.Array
                 // column permutation.
                 int p = this.m_p[n];
                 for (i = 0; i < o; i++)
-                    myret.Set(p, i, xg.Get(n, i));
+                    myret[p, i] = xg[n, i];
             }
             return myret;
         }

@@ -42,7 +42,7 @@ namespace Numerics.Array
             return new DenseMatrix((IArrayBase)arrayImpl);
         }
 
-        private static float OneNorm(DenseSingleArray arrayImpl)
+        internal static float OneNorm(DenseSingleArray arrayImpl)
         {
             return (float)DoubleArrayOperations.OneNorm(AsDouble(arrayImpl));
         }

@@ -1,0 +1,111 @@
+using System;
+using System.Collections.Generic;
+
+namespace Numerics.Array
+{
+    /// <summary>
+    /// The rest of the Schur decomposition: its fast half, LAPACK's real Schur form (sgees), and
+    /// the steps of the managed path: Hessenberg reduction, the shifted QR iteration on the
+    /// Hessenberg matrix, and the zeroing of negligible subdiagonal entries.
+    /// </summary>
+    internal partial class SingleSchurDecomposition
+    {
+        /// <summary>
+        /// A = U*R*U' with R in real Schur form (LAPACK sgees, no eigenvalue ordering).
+        /// </summary>
+        private unsafe void DecomposeMKL(INumArray<float> A)
+        {
+            int n = A.size0;
+            m_R = DenseSingleArray.bgt(A);
+            m_U = new DenseSingleArray(n, n);
+            float[] wr = new float[n], wi = new float[n];
+            int sdim, info;
+            fixed (float* pwr = wr, pwi = wi)
+            {
+                info = SolraRa.Array.Module1.LAPACKE_sgees(SolraRa.Array.Module1.LAPACK_ROW_MAJOR, (byte)'V', (byte)'N', null, n, m_R.memPtr, n, &sdim, pwr, pwi, m_U.memPtr, n);
+            }
+            if (info != 0)
+                throw new ArrayComputationFailedException("The Schur decomposition did not converge.");
+        }
+
+        /// <summary>
+        /// Brings R to upper Hessenberg form by Householder reflectors, each applied through Rotate
+        /// so that U follows. A column that is already zero below its subdiagonal is left alone,
+        /// so after a QR step only the bulge it made is chased out.
+        /// </summary>
+        private void Hessenberg()
+        {
+            int n = m_R.size0;
+            for (int j = 0; j < n - 2; j++)
+            {
+                int last = n - 1;
+                while (last > j + 1 && m_R[last, j] == 0)
+                    last--;
+                if (last == j + 1)
+                    continue;
+
+                // The reflector for rows j+1..last, formed as in QRIterationOne.
+                int len = last - j;
+                DenseSingleArray Q = new DenseSingleArray(1, len);
+                for (int k = 0; k < len; k++)
+                    Q[k] = m_R[j + 1 + k, j];
+                float norm = FloatStatisticsOps.VectorTwoNorm(Q);
+                if (Q[0] >= 0)
+                    Q[0] = Q[0] + norm;
+                else
+                    Q[0] = Q[0] - norm;
+                Q = Q.op_Division(FloatStatisticsOps.VectorTwoNorm(Q));
+
+                DenseSingleArray QQ = new DenseSingleArray(len, len);
+                QQ.FillIdentity();
+                QQ = QQ.op_Subtraction((INumArray<float>)((DenseSingleArray)Q.Transpose()).op_Multiply((INumArray<float>)Q).op_Multiply(2.0f));
+
+                List<int> vecrange = new List<int>();
+                for (int k = 0; k < len; k++)
+                    vecrange.Add(j + 1 + k);
+                Rotate(QQ, vecrange);
+
+                // What the reflector leaves below the subdiagonal is rounding residue.
+                for (int k = j + 2; k <= last; k++)
+                    m_R[k, j] = 0;
+            }
+        }
+
+        /// <summary>
+        /// Double-shift QR steps on rows and columns lo..hi until R is quasi-triangular: each step
+        /// works on the unreduced block at the bottom, and a 1x1 or 2x2 block split off there is
+        /// left as converged.
+        /// </summary>
+        private void QRIteration(int lo, int hi)
+        {
+            int iter = 0;
+            while (hi - lo >= 2)
+            {
+                int l = hi;
+                while (l > lo && m_R[l, l - 1] != 0)
+                    l--;
+                if (hi - l < 2)
+                {
+                    hi = l - 1;
+                    iter = 0;
+                    continue;
+                }
+                if (++iter > 30 * (hi - l + 1))
+                    throw new ArrayComputationFailedException("The Schur decomposition did not converge.");
+                QRIterationOne(l, hi);
+                Truncate(l, hi);
+            }
+        }
+
+        /// <summary>
+        /// Sets to zero the subdiagonal entries of rows lo+1..hi that are negligible next to their
+        /// diagonal neighbours, which splits R into independent blocks.
+        /// </summary>
+        private void Truncate(int lo, int hi)
+        {
+            for (int i = lo + 1; i <= hi; i++)
+                if (Math.Abs(m_R[i, i - 1]) <= eps * (Math.Abs(m_R[i - 1, i - 1]) + Math.Abs(m_R[i, i])))
+                    m_R[i, i - 1] = 0;
+        }
+    }
+}
