@@ -11,6 +11,32 @@ namespace SolraRa.Array
 
         private const string Lapacke = "liblapacke.so.3";
 
+        // Eigenvalues and singular values (the eigen and SVD classes): symmetric (syevr), symmetric
+        // definite generalized (sygvd), general (geev), general generalized (ggev), SVD (gesdd).
+        [DllImport(Lapacke)]
+        public static extern int LAPACKE_dsyevr(int matrix_layout, byte jobz, byte range, byte uplo, int n, double* a, int lda, double vl, double vu, int il, int iu, double abstol, int* m, double* w, double* z, int ldz, int* isuppz);
+
+        [DllImport(Lapacke)]
+        public static extern int LAPACKE_ssyevr(int matrix_layout, byte jobz, byte range, byte uplo, int n, float* a, int lda, float vl, float vu, int il, int iu, float abstol, int* m, float* w, float* z, int ldz, int* isuppz);
+
+        [DllImport(Lapacke)]
+        public static extern int LAPACKE_dsygvd(int matrix_layout, int itype, byte jobz, byte uplo, int n, double* a, int lda, double* b, int ldb, double* w);
+
+        [DllImport(Lapacke)]
+        public static extern int LAPACKE_ssygvd(int matrix_layout, int itype, byte jobz, byte uplo, int n, float* a, int lda, float* b, int ldb, float* w);
+
+        [DllImport(Lapacke)]
+        public static extern int LAPACKE_dgeev(int matrix_layout, byte jobvl, byte jobvr, int n, double* a, int lda, double* wr, double* wi, double* vl, int ldvl, double* vr, int ldvr);
+
+        [DllImport(Lapacke)]
+        public static extern int LAPACKE_dggev(int matrix_layout, byte jobvl, byte jobvr, int n, double* a, int lda, double* b, int ldb, double* alphar, double* alphai, double* beta, double* vl, int ldvl, double* vr, int ldvr);
+
+        [DllImport(Lapacke)]
+        public static extern int LAPACKE_dgesdd(int matrix_layout, byte jobz, int m, int n, double* a, int lda, double* s, double* u, int ldu, double* vt, int ldvt);
+
+        [DllImport(Lapacke)]
+        public static extern int LAPACKE_sgesdd(int matrix_layout, byte jobz, int m, int n, float* a, int lda, float* s, float* u, int ldu, float* vt, int ldvt);
+
         [DllImport(Lapacke)]
         public static extern int LAPACKE_dgetrf(int matrix_layout, int m, int n, double* a, int lda, int* ipiv);
 

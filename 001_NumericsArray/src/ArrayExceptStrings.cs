@@ -52,6 +52,7 @@ namespace Numerics.Array
         public static System.String invalidType = "Invalid type for this operation.";
         public static System.String negIndex = "Negative index or size.";
         public static System.String negIndexSparse = "Negative index into sparse array.";
+        public static System.String noConvergence = "The computation did not converge.";
         public static System.String notImpl = "Not implemented.";
         public static System.String notImplForSparse = "Not implemented for sparse arrays.";
         public static System.String notImplInt = "Not implemented for integer values.";

@@ -31,7 +31,7 @@ namespace Numerics.Array {
         /// Checks run before any work: A must be non-null, non-empty and square, and B, when given,
         /// must have exactly A's shape.
         /// </summary>
-        public virtual void Decompose(INumArray<float> A, INumArray<float> B, int k, [MarshalAs(UnmanagedType.U1)] bool full) {
+        public virtual void Decompose(IArray<float> A, IArray<float> B, int k, [MarshalAs(UnmanagedType.U1)] bool full) {
             if ((null) == (A)) {
                 throw new ArgumentNullException("A");
             }
@@ -64,7 +64,7 @@ namespace Numerics.Array {
         /// <summary>
         /// Returns the stored array itself, not a copy, so changes made by the caller show up here.
         /// </summary>
-        public virtual INumArray<float> EigenVectors {
+        public virtual INumArray<float> V {
             get {
                 // DEBUG is defined at the top of the file, so this assert is active in every
                 // build. Without the assert the getter would return null.
@@ -80,7 +80,7 @@ namespace Numerics.Array {
             }
         }
 
-        public virtual INumArray<float> EigenValues {
+        public virtual INumArray<float> D {
             get {
                 Debug.Assert(this.m_D != null);
                 DenseSingleArray values = this.m_D;
@@ -162,7 +162,7 @@ namespace Numerics.Array {
             this.m_V = (DenseSingleArray)basis.Multiply((INumArray<float>)this.m_V);
         }
 
-        private void DecomposeSlow(INumArray<float> A, INumArray<float> B, int k, [MarshalAs(UnmanagedType.U1)] bool full) {
+        private void DecomposeSlow(IArray<float> A, IArray<float> B, int k, [MarshalAs(UnmanagedType.U1)] bool full) {
             // The fallback handles only k == 0 or k == n and no B. Any other request throws
             // NotImplementedException rather than returning a partial result.
             if (k != 0 && (k != ((IArrayBase)A).size0)) {

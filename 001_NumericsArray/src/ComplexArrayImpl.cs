@@ -14,7 +14,7 @@ namespace Numerics.Array
     /// copies share the block; the deep forms copy it.
     /// </summary>
     [Serializable]
-    internal class ComplexArrayImpl : ArrayStorage2, IArray<Complex>, IArrayEnumerable<Complex>, IArrayAccessor<Complex>, ISerializable, IDisposable
+    internal class ComplexArrayImpl : ArrayStorage2, IArray<Complex>, INumArray<Complex>, IArrayEnumerable<Complex>, IArrayAccessor<Complex>, ISerializable, IDisposable
     {
         internal MemoryBlock<Complex> shomem;
 
@@ -252,6 +252,54 @@ namespace Numerics.Array
         public override unsafe string ToString()
         {
             return CreateString(memPtr);
+        }
+        #endregion
+
+        #region arithmetic (the eigen solvers' results are INumArray<Complex>)
+        /// <summary>
+        /// The real parts, as a double array of the same shape (the symmetric eigen solvers keep
+        /// these of the complex solver's results).
+        /// </summary>
+        internal unsafe DenseMatrix Real()
+        {
+            DenseMatrix ret = new DenseMatrix(Size);
+            int i = 0;
+            foreach (Complex value in this)
+                ret.memPtr[i++] = value.Real;
+            return ret;
+        }
+
+        /// <summary>
+        /// Multiplies all elements by a constant value.
+        /// </summary>
+        public virtual unsafe INumArray<Complex> Multiply(Complex value)
+        {
+            ComplexArrayImpl ret = (ComplexArrayImpl)CopyDeep();
+            for (long i = 0; i < ret.len; i++)
+                ret.memPtr[i] *= value;
+            return ret;
+        }
+
+        /// <summary>
+        /// The matrix product of this array and other.
+        /// </summary>
+        public virtual unsafe INumArray<Complex> Multiply(INumArray<Complex> other)
+        {
+            CheckDim();
+            if (other.NumDim > 2)
+                throw new NotImplementedException(ArrayExceptStrings.notSupportedMultiDim);
+            if (sizedim1 != other.size0)
+                throw new ArgumentException(ArrayExceptStrings.arrMultMismatch);
+            ComplexArrayImpl ret = new ComplexArrayImpl(sizedim0, other.size1);
+            for (int i = 0; i < sizedim0; i++)
+                for (int j = 0; j < other.size1; j++)
+                {
+                    Complex sum = Complex.Zero;
+                    for (int k = 0; k < sizedim1; k++)
+                        sum += Get(i, k, memPtr) * other[k, j];
+                    ret.memPtr[i * other.size1 + j] = sum;
+                }
+            return ret;
         }
         #endregion
 

@@ -461,7 +461,7 @@ namespace SolraRa.Array
             if (TestSymmetric.IsSymmetric(A))
                 sym = new EigenSymFloat(A, B);
             else
-                asym = new EigenAsymFloat(A);
+                asym = new EigenAsymFloat(A, B);
         }
 
 
@@ -658,7 +658,7 @@ namespace SolraRa.Array
 
 
     /// <summary>
-    /// The only public constructor takes a single matrix, so B reaching Init is always null here.
+    /// The single-precision counterpart of EigenAsym, for A or the pair (A, B).
     /// </summary>
     [Serializable]
     public class EigenAsymFloat
@@ -669,6 +669,11 @@ namespace SolraRa.Array
         {
             if (inputMatrix == null) throw new ArgumentNullException("inputMatrix");
             Init(inputMatrix, null);
+        }
+        public EigenAsymFloat(FloatArray A, FloatArray B)
+        {
+            if (A == null) throw new ArgumentNullException("A");
+            Init(A, B);
         }
 
 
