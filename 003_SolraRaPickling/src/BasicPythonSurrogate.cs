@@ -53,7 +53,8 @@ namespace SolraRa.Pickling
                     PythonTuple kvp = kvps.Current as PythonTuple;
                     keyvalues.Add(kvp);
                 }
-                AddEntries(info, keyvalues.ToArray());
+                info.AddValue("kvp", keyvalues);
+                info.SetType(typeof(PythonDictRef));
             }
             else if (obj is IronPython.Runtime.SetCollection)
             {
@@ -63,7 +64,8 @@ namespace SolraRa.Pickling
                 {
                     keyvalues.Add(item);
                 }
-                AddEntries(info, keyvalues.ToArray());
+                info.AddValue("ent", keyvalues);
+                info.SetType(typeof(PythonSetRef));
             }
             else
             {
@@ -113,21 +115,11 @@ namespace SolraRa.Pickling
             }
             else if (obj is IronPython.Runtime.PythonDictionary)
             {
-                PythonDictionary o = new IronPython.Runtime.PythonDictionary();
-                foreach (PythonTuple kvp in GetEntries(info))
-                {
-                    o[kvp[0]] = kvp[1];
-                }
-                source = o;
+                throw new Exception("not implemented...");
             }
             else if (obj is IronPython.Runtime.SetCollection)
             {
-                SetCollection o = new IronPython.Runtime.SetCollection();
-                foreach (object item in GetEntries(info))
-                {
-                    o.add(item);
-                }
-                source = o;
+                throw new Exception("not implemented...");
             }
             else
             {
