@@ -73,19 +73,21 @@ namespace Numerics.Array
 
         /// <summary>
         /// Double-shift QR steps on rows and columns lo..hi until R is quasi-triangular: each step
-        /// works on the unreduced block at the bottom, and a 1x1 or 2x2 block split off there is
-        /// left as converged.
+        /// works on the unreduced block at the bottom; a 1x1 block split off there is converged,
+        /// and a 2x2 one is split by SplitRealPair unless its eigenvalues are a complex pair.
         /// </summary>
         private void QRIteration(int lo, int hi)
         {
             int iter = 0;
-            while (hi - lo >= 2)
+            while (hi > lo)
             {
                 int l = hi;
                 while (l > lo && m_R[l, l - 1] != 0)
                     l--;
                 if (hi - l < 2)
                 {
+                    if (hi - l == 1)
+                        SplitRealPair(l);
                     hi = l - 1;
                     iter = 0;
                     continue;
@@ -95,6 +97,26 @@ namespace Numerics.Array
                 QRIterationOne(l, hi);
                 Truncate(l, hi);
             }
+        }
+
+        /// <summary>
+        /// Splits the 2x2 block at rows k, k+1 when its eigenvalues are real: the rotation whose
+        /// first column is the eigenvector (p + sign(p) sqrt(disc), c) of the eigenvalue farther
+        /// from d makes R[k+1, k] zero. A complex pair (disc &lt; 0) keeps its block.
+        /// </summary>
+        private void SplitRealPair(int k)
+        {
+            float a = m_R[k, k], b = m_R[k, k + 1], c = m_R[k + 1, k], d = m_R[k + 1, k + 1];
+            float p = (a - d) / 2, disc = p * p + b * c;
+            if (disc < 0)
+                return;
+            float v0 = p + MathF.CopySign(MathF.Sqrt(disc), p), norm = MathF.Sqrt(v0 * v0 + c * c);
+            DenseSingleArray G = new DenseSingleArray(2, 2);
+            G[0, 0] = G[1, 1] = v0 / norm;
+            G[1, 0] = c / norm;
+            G[0, 1] = -c / norm;
+            Rotate(G, new List<int> { k, k + 1 });
+            m_R[k + 1, k] = 0;
         }
 
         /// <summary>
