@@ -154,14 +154,10 @@ namespace Numerics.Array
 			}
 
 			pivv = new long[num];
-			iDet = 1;
+			iDet = Module1.PivotSign(pivots);
 			for (var i = 0; i < num; i++)
 			{
 				pivv[i] = pivots[i];
-				if (pivots[i] != i + 1)
-				{
-					iDet = -iDet;
-				}
 			}
 		}
 
@@ -239,7 +235,7 @@ namespace Numerics.Array
 		/// iDet gets the sign of the row permutation as in the managed path. An exactly singular
 		/// U is no error here: the rank shows it.
 		/// </summary>
-		private unsafe void DecomposeMKL(INumArray<double> A)
+		private void DecomposeMKL(INumArray<double> A)
 		{
 			if (((IArrayBase)A).size0 != ((IArrayBase)A).size1)
 			{
@@ -249,21 +245,12 @@ namespace Numerics.Array
 			var num = ((IArrayBase)A).size0;
 			var value = DenseMatrix.bbq(A);
 			m_LU = value;
-			var pivots = new int[num];
-			fixed (int* ipiv = pivots)
-			{
-				SolraRa.Array.Module1.LAPACKE_dgetrf(SolraRa.Array.Module1.LAPACK_ROW_MAJOR, num, num, value.memPtr, num, ipiv);
-			}
-
+			var pivots = Module1.LUFactor(value, out _);
 			pivv = new long[num];
-			iDet = 1;
+			iDet = Module1.PivotSign(pivots);
 			for (var i = 0; i < num; i++)
 			{
 				pivv[i] = pivots[i];
-				if (pivots[i] != i + 1)
-				{
-					iDet = -iDet;
-				}
 			}
 		}
 

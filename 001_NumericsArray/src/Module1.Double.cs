@@ -5,36 +5,58 @@ using Numerics.Array;
 
 /// <summary>
 /// The double helpers: the LAPACK determinant and inverse that DoubleArrayOperations calls above
-/// its crossover sizes.
+/// its crossover sizes, and the LU factorization and pivot sign they share with the LU classes.
 /// </summary>
 internal static partial class Module1
 {
     /// <summary>
-    /// LU-factors a packed copy of a (LAPACK dgetrf); the determinant is the product of U's
-    /// diagonal, its sign flipped for each row interchange.
+    /// LU-factors the square matrix lu in place (LAPACK dgetrf) and returns its 1-based pivots;
+    /// Determinant, Inverse and DoubleLUDecomposition's fast half call it.
     /// </summary>
-    internal static unsafe double Determinant(DenseMatrix a)
+    internal static unsafe int[] LUFactor(DenseMatrix lu, out int info)
     {
-        DenseMatrix lu = DenseMatrix.bbq(a);
         int n = lu.size0;
         int[] pivots = new int[n];
-        int info;
         fixed (int* ipiv = pivots)
         {
             info = SolraRa.Array.Module1.LAPACKE_dgetrf(SolraRa.Array.Module1.LAPACK_ROW_MAJOR, n, n, lu.memPtr, n, ipiv);
         }
+        return pivots;
+    }
+
+    /// <summary>
+    /// The sign of the row permutation given by LAPACK's 1-based pivots: flipped for each row
+    /// interchange.
+    /// </summary>
+    internal static int PivotSign(int[] pivots)
+    {
+        int sign = 1;
+        for (int i = 0; i < pivots.Length; i++)
+        {
+            if (pivots[i] != i + 1)
+            {
+                sign = -sign;
+            }
+        }
+        return sign;
+    }
+
+    /// <summary>
+    /// LU-factors a packed copy of a; the determinant is the product of U's diagonal times the
+    /// sign of the row permutation.
+    /// </summary>
+    internal static double Determinant(DenseMatrix a)
+    {
+        DenseMatrix lu = DenseMatrix.bbq(a);
+        int[] pivots = LUFactor(lu, out int info);
         if (info < 0)
         {
             throw new ArrayComputationFailedException(ArrayExceptStrings.invalidType);
         }
-        double det = 1.0;
-        for (int i = 0; i < n; i++)
+        double det = PivotSign(pivots);
+        for (int i = 0; i < lu.size0; i++)
         {
             det *= lu.Get(i, i);
-            if (pivots[i] != i + 1)
-            {
-                det = -det;
-            }
         }
         return det;
     }
@@ -51,12 +73,10 @@ internal static partial class Module1
         }
         DenseMatrix inv = DenseMatrix.bbq(a);
         int n = inv.size0;
-        int[] pivots = new int[n];
-        int info;
-        fixed (int* ipiv = pivots)
+        int[] pivots = LUFactor(inv, out int info);
+        if (info == 0)
         {
-            info = SolraRa.Array.Module1.LAPACKE_dgetrf(SolraRa.Array.Module1.LAPACK_ROW_MAJOR, n, n, inv.memPtr, n, ipiv);
-            if (info == 0)
+            fixed (int* ipiv = pivots)
             {
                 info = SolraRa.Array.Module1.LAPACKE_dgetri(SolraRa.Array.Module1.LAPACK_ROW_MAJOR, n, inv.memPtr, n, ipiv);
             }
