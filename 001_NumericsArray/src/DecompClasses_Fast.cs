@@ -1,22 +1,5 @@
 using System;
 
-/// <summary>
-/// LAPACK wants the LU row interchanges as 32-bit ints; the LU classes keep them as long.
-/// </summary>
-internal static partial class Module1
-{
-	internal static int[] LapackPivots(long[] pivv)
-	{
-		var pivots = new int[pivv.Length];
-		for (var i = 0; i < pivv.Length; i++)
-		{
-			pivots[i] = (int)pivv[i];
-		}
-
-		return pivots;
-	}
-}
-
 namespace Numerics.Array
 {
 	// The fast halves of the classes in DecompClasses_Slow.cs: LAPACK (potrf/potrs, getrf/getrs/
@@ -90,6 +73,12 @@ namespace Numerics.Array
 	internal partial class FloatLUDecomposition
 	{
 		/// <summary>
+		/// LAPACK's 1-based pivots from DecomposeMKL, as getrs and getri take them; pivv keeps them
+		/// as long for PermMatrix.
+		/// </summary>
+		private int[] lapackPivots;
+
+		/// <summary>
 		/// Factors a copy of the square matrix A with partial pivoting. The tolerance is maxDim
 		/// times the one-norm times float epsilon, as in the QR classes; the default rank counts
 		/// the diagonal entries of U that reach it.
@@ -147,25 +136,21 @@ namespace Numerics.Array
 			var num = ((IArrayBase)A).size0;
 			var value = DenseSingleArray.bgt(A);
 			m_LU = value;
-			var pivots = new int[num];
-			fixed (int* ipiv = pivots)
+			lapackPivots = new int[num];
+			fixed (int* ipiv = lapackPivots)
 			{
 				SolraRa.Array.Module1.LAPACKE_sgetrf(SolraRa.Array.Module1.LAPACK_ROW_MAJOR, num, num, value.memPtr, num, ipiv);
 			}
 
-			pivv = new long[num];
-			iDet = Module1.PivotSign(pivots);
-			for (var i = 0; i < num; i++)
-			{
-				pivv[i] = pivots[i];
-			}
+			pivv = System.Array.ConvertAll(lapackPivots, p => (long)p);
+			iDet = Module1.PivotSign(lapackPivots);
 		}
 
 		private unsafe INumArray<float> InvMKL()
 		{
 			var value = DenseSingleArray.bgt(m_LU);
 			var n = value.size0;
-			fixed (int* ipiv = Module1.LapackPivots(pivv))
+			fixed (int* ipiv = lapackPivots)
 			{
 				SolraRa.Array.Module1.LAPACKE_sgetri(SolraRa.Array.Module1.LAPACK_ROW_MAJOR, n, value.memPtr, n, ipiv);
 			}
@@ -176,7 +161,7 @@ namespace Numerics.Array
 		private unsafe INumArray<float> SolveMKL(INumArray<float> B)
 		{
 			var value = DenseSingleArray.bgt(B);
-			fixed (int* ipiv = Module1.LapackPivots(pivv))
+			fixed (int* ipiv = lapackPivots)
 			{
 				SolraRa.Array.Module1.LAPACKE_sgetrs(SolraRa.Array.Module1.LAPACK_ROW_MAJOR, (byte)'N', numrows, value.size1, m_LU.memPtr, numrows, ipiv, value.memPtr, value.size1);
 			}
@@ -187,6 +172,12 @@ namespace Numerics.Array
 
 	internal partial class DoubleLUDecomposition
 	{
+		/// <summary>
+		/// LAPACK's 1-based pivots from DecomposeMKL, as getrs and getri take them; pivv keeps them
+		/// as long for PermMatrix.
+		/// </summary>
+		private int[] lapackPivots;
+
 		/// <summary>
 		/// Factors a copy of the square matrix A with partial pivoting. The tolerance is maxDim
 		/// times the one-norm times double epsilon, as in the QR classes; the default rank counts
@@ -245,20 +236,16 @@ namespace Numerics.Array
 			var num = ((IArrayBase)A).size0;
 			var value = DenseMatrix.bbq(A);
 			m_LU = value;
-			var pivots = Module1.LUFactor(value, out _);
-			pivv = new long[num];
-			iDet = Module1.PivotSign(pivots);
-			for (var i = 0; i < num; i++)
-			{
-				pivv[i] = pivots[i];
-			}
+			lapackPivots = Module1.LUFactor(value, out _);
+			pivv = System.Array.ConvertAll(lapackPivots, p => (long)p);
+			iDet = Module1.PivotSign(lapackPivots);
 		}
 
 		private unsafe INumArray<double> InvMKL()
 		{
 			var value = DenseMatrix.bbq(m_LU);
 			var n = value.size0;
-			fixed (int* ipiv = Module1.LapackPivots(pivv))
+			fixed (int* ipiv = lapackPivots)
 			{
 				SolraRa.Array.Module1.LAPACKE_dgetri(SolraRa.Array.Module1.LAPACK_ROW_MAJOR, n, value.memPtr, n, ipiv);
 			}
@@ -269,7 +256,7 @@ namespace Numerics.Array
 		private unsafe INumArray<double> SolveMKL(INumArray<double> B)
 		{
 			var value = DenseMatrix.bbq(B);
-			fixed (int* ipiv = Module1.LapackPivots(pivv))
+			fixed (int* ipiv = lapackPivots)
 			{
 				SolraRa.Array.Module1.LAPACKE_dgetrs(SolraRa.Array.Module1.LAPACK_ROW_MAJOR, (byte)'N', numrows, value.size1, m_LU.memPtr, numrows, ipiv, value.memPtr, value.size1);
 			}
