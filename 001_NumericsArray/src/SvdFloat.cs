@@ -4,13 +4,12 @@ namespace Numerics.Array {
 
     /// <summary>
     /// The float twin of SvdDecomposition (LAPACK sgesdd), with the members LeastSquaresFloat
-    /// calls: the singular values and the rank; with full it also keeps U and V.
+    /// calls: the singular values and the rank. Nothing reads singular vectors here, so none are
+    /// computed, whatever full says.
     /// </summary>
     [Serializable]
     internal class SvdFloat : FloatTolerances, ISVD<float>, IDisposable {
-        private DenseSingleArray m_U;
         private DenseSingleArray m_S;
-        private DenseSingleArray m_V;
         private int maxDim;
 
         public SvdFloat() {}
@@ -26,14 +25,10 @@ namespace Numerics.Array {
             int n = ((IArrayBase)A).size1;
             DenseSingleArray a = new DenseSingleArray((IArray<float>)A);
             DenseSingleArray s = new DenseSingleArray(Math.Min(m, n));
-            DenseSingleArray u = full ? new DenseSingleArray(m, m) : null;
-            DenseSingleArray vt = full ? new DenseSingleArray(n, n) : null;
-            int info = SolraRa.Array.Module1.LAPACKE_sgesdd(SolraRa.Array.Module1.LAPACK_ROW_MAJOR, full ? (byte)'A' : (byte)'N', m, n, a.memPtr, n, s.memPtr, full ? u.memPtr : null, m, full ? vt.memPtr : null, n);
+            int info = SolraRa.Array.Module1.LAPACKE_sgesdd(SolraRa.Array.Module1.LAPACK_ROW_MAJOR, (byte)'N', m, n, a.memPtr, n, s.memPtr, null, m, null, n);
             Module1.CheckInfo(info);
             this.m_S = s;
             this.maxDim = Math.Max(m, n);
-            this.m_U = u;
-            this.m_V = full ? (DenseSingleArray)vt.TransposeDeep() : null;
         }
 
         /// <summary>
@@ -53,12 +48,8 @@ namespace Numerics.Array {
         }
 
         protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing) {
-            if (disposing) {
-                foreach (IDisposable array in new IDisposable[] { this.m_U, this.m_S, this.m_V }) {
-                    if (array != null) {
-                        array.Dispose();
-                    }
-                }
+            if (disposing && this.m_S != null) {
+                this.m_S.Dispose();
             }
         }
 
