@@ -15,12 +15,7 @@ namespace Numerics.Array
 
         public void Initialize(ISparseNumArray<double> A)
         {
-            csrA = A as SparseNumArray2 ?? new CsrDoubleGaussElimination((ISparseArray<double>)A);
-            PardisoCalls.Release(umppt, mtype, n, iparm);
-            if (a != null) { NativeMethods.free((void*)a); a = null; }
-            if (ia != null) { NativeMethods.free((void*)ia); ia = null; }
-            if (ja != null) { NativeMethods.free((void*)ja); ja = null; }
-            iparm = PardisoCalls.Iparm(numberOfMKLThreads);
+            csrA = PardisoCalls.Reset(A, umppt, mtype, n, ref iparm, numberOfMKLThreads, ref a, ref ia, ref ja);
             n = csrA.size0;
             long nnz = CountUpperTriangle(csrA) + n;
             a = (double*)NativeMemory.Alloc((nuint)nnz, sizeof(double));

@@ -40,17 +40,26 @@ namespace Numerics.Array
     internal static unsafe class PardisoCalls
     {
         /// <summary>
-        /// Own parameters (iparm[0] = 1): nested dissection ordering, the number of threads,
-        /// zero-based ia and ja.
+        /// The start of Initialize: returns A in CSR, releases the factors of the previous matrix,
+        /// frees its CSR copy (a, ia, ja) and sets own parameters (iparm[0] = 1): nested dissection
+        /// ordering, the number of threads, zero-based ia and ja.
         /// </summary>
-        internal static long[] Iparm(long numberOfMKLThreads)
+        internal static SparseNumArray2 Reset(ISparseNumArray<double> A, UMPardisoPT* pt, long mtype, long n, ref long[] iparm, long numberOfMKLThreads, ref double* a, ref long* ia, ref long* ja)
         {
-            long[] iparm = new long[64];
+            SparseNumArray2 csrA = A as SparseNumArray2 ?? new CsrDoubleGaussElimination((ISparseArray<double>)A);
+            Release(pt, mtype, n, iparm);
+            NativeMethods.free(a);
+            NativeMethods.free(ia);
+            NativeMethods.free(ja);
+            a = null;
+            ia = null;
+            ja = null;
+            iparm = new long[64];
             iparm[0] = 1;
             iparm[1] = 2;
             iparm[2] = numberOfMKLThreads;
             iparm[34] = 1;
-            return iparm;
+            return csrA;
         }
 
         internal static long Phase(UMPardisoPT* pt, long mtype, long phase, long n, double* a, long* ia, long* ja, long[] iparm, long nrhs, double* b, double* x)

@@ -14,12 +14,7 @@ namespace Numerics.Array
 
         public unsafe void Initialize(ISparseNumArray<double> A)
         {
-            csrA = A as SparseNumArray2 ?? new CsrDoubleGaussElimination((ISparseArray<double>)A);
-            PardisoCalls.Release(umppt, mtype, n, iparm);
-            if (a != null) { Module1.aoi(a); a = null; }
-            if (ia != null) { Module1.aoi(ia); ia = null; }
-            if (ja != null) { Module1.aoi(ja); ja = null; }
-            iparm = PardisoCalls.Iparm(numberOfMKLThreads);
+            csrA = PardisoCalls.Reset(A, umppt, mtype, n, ref iparm, numberOfMKLThreads, ref a, ref ia, ref ja);
             n = csrA.size0;
             long nnz = csrA.rowBegin[n];
             a = (double*)NativeMemory.Alloc((nuint)nnz, sizeof(double));
