@@ -82,11 +82,7 @@ namespace Numerics.Array
 		/// </summary>
 		public virtual IArray<Int32> Densify()
 		{
-			IArray<Int32> dense = NewDenseArray( sizedim0, sizedim1 );
-			for ( Int32 col = 0 ; col < sizedim1 ; col++ )
-				for ( Int32 k = colBegin[ col ] ; k < colBegin[ col + 1 ] ; k++ )
-					dense[ rowIndx[ k ], col ] = val[ k ];
-			return dense;
+			return Densify( NewDenseArray( sizedim0, sizedim1 ), colBegin, rowIndx, false );
 		}
 
 

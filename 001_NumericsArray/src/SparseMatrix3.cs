@@ -3027,11 +3027,7 @@ namespace Numerics.Array
     /// </summary>
     public virtual IArray<int> Densify()
     {
-      IArray<int> dense = this.NewDenseArray(this.sizedim0, this.sizedim1);
-      for (int row = 0; row < this.sizedim0; row++)
-        for (int n = this.rowBegin[row]; n < this.rowBegin[row + 1]; n++)
-          dense[row, this.colIndx[n]] = this.val[n];
-      return dense;
+      return this.Densify(this.NewDenseArray(this.sizedim0, this.sizedim1), this.rowBegin, this.colIndx, true);
     }
     /// <summary>
     /// The new object shares the same buffers and rowBegin array, so changes through either one are
