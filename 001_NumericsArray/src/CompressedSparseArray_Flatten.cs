@@ -82,7 +82,7 @@ namespace Numerics.Array
 		/// </summary>
 		public virtual IArray<Int32> Densify()
 		{
-			return Densify( NewDenseArray( sizedim0, sizedim1 ), colBegin, rowIndx, false );
+			return ArrayHelpers.Densify( NewDenseArray( sizedim0, sizedim1 ), sizedim1, colBegin, rowIndx, val, false );
 		}
 
 

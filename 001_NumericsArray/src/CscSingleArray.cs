@@ -275,7 +275,7 @@ namespace Numerics.Array
 
         public virtual IArray<float> Densify()
         {
-            return Densify(new DenseSingleArray(sizedim0, sizedim1), rows.rowBegin, rows.colIndx, false);
+            return ArrayHelpers.Densify(new DenseSingleArray(sizedim0, sizedim1), sizedim1, rows.rowBegin, rows.colIndx, val, false);
         }
 
         public virtual IArray<float> T { get { return Columns(rows.T); } }

@@ -25,6 +25,20 @@ internal static class ArrayHelpers
     }
 
     /// <summary>
+    /// Writes the stored cells of a compressed sparse array into dense (of its shape) and returns
+    /// it. begin and index are the compressed structure: the start of each of the outer rows and
+    /// the column of each cell, or with byRow false the start of each column and the row of each
+    /// cell.
+    /// </summary>
+    internal static IArray<T> Densify<T>(IArray<T> dense, int outer, int[] begin, IList<int> index, IList<T> val, bool byRow)
+    {
+        for (int o = 0; o < outer; o++)
+            for (int n = begin[o]; n < begin[o + 1]; n++)
+                if (byRow) dense[o, index[n]] = val[n]; else dense[index[n], o] = val[n];
+        return dense;
+    }
+
+    /// <summary>
     /// Checks a slice whose ends the caller has already made non-negative: first and last (both
     /// inclusive) must lie in [0, len) and step must lead from first to last, so that at least one
     /// element is selected.

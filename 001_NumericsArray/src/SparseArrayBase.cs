@@ -2630,7 +2630,7 @@ namespace Numerics.Array
 		/// </summary>
 		public virtual IArray<float> Densify()
 		{
-			return Densify(NewDenseArray(sizedim0, sizedim1), rowBegin, colIndx, true);
+			return ArrayHelpers.Densify(NewDenseArray(sizedim0, sizedim1), sizedim0, rowBegin, colIndx, val, true);
 		}
 		
 		/// <summary>

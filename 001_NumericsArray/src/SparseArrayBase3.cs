@@ -3246,11 +3246,7 @@ namespace Numerics.Array {
     /// The dense array of the same shape (NewDenseArray), with the stored cells written in.
     /// </summary>
     public virtual IArray<object> Densify() {
-      IArray<object> dense = NewDenseArray(sizedim0, sizedim1);
-      for(int row = 0; row < sizedim0; row++)
-        for(int n = rowBegin[row]; n < rowBegin[row+1]; n++)
-          dense[row, colIndx[n]] = val[n];
-      return dense;
+      return ArrayHelpers.Densify(NewDenseArray(sizedim0, sizedim1), sizedim0, rowBegin, colIndx, val, true);
     }
 
     public virtual void ExportToFile(string fileName, SparseFileFormat sff, [ MarshalAs(UnmanagedType.U1)] bool zeroIndexing) {

@@ -2590,7 +2590,7 @@ namespace Numerics.Array
         /// </summary>
         public virtual IArray<double> Densify()
         {
-            return this.Densify(this.NewDenseArray(this.sizedim0, this.sizedim1), this.colBegin, this.rowIndx, false);
+            return ArrayHelpers.Densify(this.NewDenseArray(this.sizedim0, this.sizedim1), this.sizedim1, this.colBegin, this.rowIndx, this.val, false);
         }
 
         public virtual IArray<double> CopyShallow()

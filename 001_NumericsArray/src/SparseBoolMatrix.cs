@@ -3626,11 +3626,7 @@ namespace Numerics.Array
         /// </summary>
         public virtual IArray<bool> Densify()
         {
-            IArray<bool> ret = NewDenseArray(sizedim0, sizedim1);
-            for (int j = 0; j < sizedim1; j++)
-                for (int k = colBegin[j]; k < colBegin[j + 1]; k++)
-                    ret[rowIndx[k], j] = val[k];
-            return ret;
+            return ArrayHelpers.Densify(NewDenseArray(sizedim0, sizedim1), sizedim1, colBegin, rowIndx, val, false);
         }
 
         public virtual bool SameValues(IArray<bool> other)

@@ -3204,11 +3204,7 @@ namespace Numerics.Array
         /// </summary>
         public virtual IArray<bool> Densify()
         {
-            IArray<bool> ret = NewDenseArray(sizedim0, sizedim1);
-            for (int i = 0; i < sizedim0; i++)
-                for (int k = rowBegin[i]; k < rowBegin[i + 1]; k++)
-                    ret[i, colIndx[k]] = val[k];
-            return ret;
+            return ArrayHelpers.Densify(NewDenseArray(sizedim0, sizedim1), sizedim0, rowBegin, colIndx, val, true);
         }
 
         public virtual bool SameValues(IArray<bool> other)

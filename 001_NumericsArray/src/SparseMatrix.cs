@@ -3007,11 +3007,7 @@ namespace Numerics.Array
 		/// </summary>
 		virtual public IArray<object> Densify()
 		{
-			IArray<object> dense = this.NewDenseArray(this.sizedim0, this.sizedim1);
-			for (int col = 0; col < this.sizedim1; col++)
-				for (int k = this.colBegin[col]; k < this.colBegin[col + 1]; k++)
-					dense[this.rowIndx[k], col] = this.val[k];
-			return dense;
+			return ArrayHelpers.Densify(this.NewDenseArray(this.sizedim0, this.sizedim1), this.sizedim1, this.colBegin, this.rowIndx, this.val, false);
 		}
 
 		virtual public void ExportToFile(string fileName, SparseFileFormat sff, bool zeroIndexing)

@@ -3027,7 +3027,7 @@ namespace Numerics.Array
     /// </summary>
     public virtual IArray<int> Densify()
     {
-      return this.Densify(this.NewDenseArray(this.sizedim0, this.sizedim1), this.rowBegin, this.colIndx, true);
+      return ArrayHelpers.Densify(this.NewDenseArray(this.sizedim0, this.sizedim1), this.sizedim0, this.rowBegin, this.colIndx, this.val, true);
     }
     /// <summary>
     /// The new object shares the same buffers and rowBegin array, so changes through either one are

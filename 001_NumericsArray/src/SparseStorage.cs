@@ -246,19 +246,6 @@ namespace Numerics.Array
         }
 
         /// <summary>
-        /// Writes the stored cells into dense (of this shape) and returns it. begin and index are
-        /// the compressed structure: the start of each row and the column of each cell, or with
-        /// byRow false the start of each column and the row of each cell.
-        /// </summary>
-        internal IArray<T> Densify(IArray<T> dense, int[] begin, IndexBuffer index, [MarshalAs(UnmanagedType.U1)] bool byRow)
-        {
-            for (int outer = 0; outer < (byRow ? sizedim0 : sizedim1); outer++)
-                for (int n = begin[outer]; n < begin[outer + 1]; n++)
-                    if (byRow) dense[outer, index[n]] = val[n]; else dense[index[n], outer] = val[n];
-            return dense;
-        }
-
-        /// <summary>
         /// Sparse product this * b, in this array's storage format. Each stored a(i,k) meets the
         /// stored cells of row k of b; the products for one (i, j) are summed by NewSparse.
         /// </summary>
