@@ -86,6 +86,21 @@ namespace SolraRa.Tests
             Assert.Contains("un [(0, 0, 2.0), (1, 2, 4.0), (2, 1, 7.0), (3, 4, -1.25)]", output);
         }
 
+        // The vector shape a format does not store natively (w.T) exports cell indices, not offsets.
+        [Theory]
+        [InlineData("SparseDoubleArray")]
+        [InlineData("SparseFloatArray")]
+        [InlineData("SparseIntArray")]
+        [InlineData("SparseObjArray")]
+        public void TransposedVectorExportsCellIndices(string cls)
+        {
+            string output = PythonConsole.Run(Header +
+                "for f in (SparseStorageFormat.CompressedRow, SparseStorageFormat.ColumnCompressed):\n" +
+                "    w = " + cls + "(5, f)\n    w[1] = 1\n    w[3] = 1\n" +
+                "    print('vector %s %s' % (list(w.ExportToLists()[0]), list(w.T.ExportToLists()[0])))\n\n");
+            Assert.Equal(2, output.Split("vector [1, 3] [1, 3]").Length - 1);
+        }
+
         [Theory]
         [InlineData("CompressedRow", "MatrixMarket", "True")]
         [InlineData("CompressedRow", "MatrixMarketNoHeader", "False")]

@@ -337,11 +337,11 @@ namespace Numerics.Array
 
 		public virtual void ExportToLists( out List<Int32> index0List, out List<Int32> valList )
 		{
-			// For a single-row array, each column holds at most one entry, so its colBegin is
-			// returned as the index list.
+			// For a single-row array, the column of each stored cell (from colBegin) is returned as
+			// the index list.
 			if ( sizedim0 == 1 )
 			{
-				index0List = new List<Int32>( colBegin );
+				index0List = ArrayHelpers.OffsetsToIndices( colBegin, sizedim1 );
 			}
 			else
 			{

@@ -39,6 +39,20 @@ internal static class ArrayHelpers
     }
 
     /// <summary>
+    /// The outer index of each stored cell, in storage order, from the n + 1 offsets begin: for a
+    /// column vector in row compressed storage its rows, for a row vector in column compressed
+    /// storage its columns.
+    /// </summary>
+    internal static List<int> OffsetsToIndices(int[] begin, int n)
+    {
+        List<int> indices = new List<int>(begin[n]);
+        for (int o = 0; o < n; o++)
+            for (int k = begin[o]; k < begin[o + 1]; k++)
+                indices.Add(o);
+        return indices;
+    }
+
+    /// <summary>
     /// Checks a slice whose ends the caller has already made non-negative: first and last (both
     /// inclusive) must lie in [0, len) and step must lead from first to last, so that at least one
     /// element is selected.

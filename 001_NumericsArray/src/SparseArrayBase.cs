@@ -866,11 +866,11 @@ namespace Numerics.Array
 		
 		public virtual void ExportToLists(out List<int> index0List, out List<float> valList)
 		{
-			// For a single-column matrix the index list is rowBegin itself, whose length is rows +
-			// 1.
+			// For a single-column matrix the index list holds the row of each stored cell, read
+			// from rowBegin.
 			if (sizedim1 == 1)
 			{
-				index0List = new List<int>(rowBegin);
+				index0List = ArrayHelpers.OffsetsToIndices(rowBegin, sizedim0);
 			}
 			else
 			{

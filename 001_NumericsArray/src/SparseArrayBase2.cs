@@ -1028,9 +1028,9 @@ namespace Numerics.Array
         ExportToLists(out List<int> index0List,
                      out List<Tfloat> valList)
         {
-            // For a single column, the returned index list is rowBegin, with sizedim0 + 1 entries.
+            // For a single column, the returned index list holds the row of each stored cell.
             if (sizedim1 == 1)
-                index0List = new List<int>(rowBegin);
+                index0List = ArrayHelpers.OffsetsToIndices(rowBegin, sizedim0);
             else
                 index0List = new List<int>(colIndx);
 

@@ -1047,9 +1047,9 @@ namespace Numerics.Array {
 
     // Generic version of the (linear index, val) export
     public virtual void ExportToLists(out List<int> index0List, out List<object> valList) {
-      // Single-column arrays export rowBegin, other shapes export colIndx.
+      // Single-column arrays export the rows of their cells, other shapes export colIndx.
       if(sizedim1 == 1) {
-        index0List = new List<int>(rowBegin);
+        index0List = ArrayHelpers.OffsetsToIndices(rowBegin, sizedim0);
       }
       else {
         index0List = new List<int>(colIndx);

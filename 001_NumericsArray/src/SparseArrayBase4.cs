@@ -880,11 +880,11 @@ namespace Numerics.Array
 
         public virtual void ExportToLists(out List<int> index0List, out List<double> valList)
         {
-            // A single-row array exports colBegin, which has one more entry than there are
-            // columns, instead of rowIndx.
+            // A single-row array exports the column of each stored cell, read from colBegin,
+            // instead of rowIndx.
             if (this.sizedim0 == 1)
             {
-                index0List = new List<int>(this.colBegin);
+                index0List = ArrayHelpers.OffsetsToIndices(this.colBegin, this.sizedim1);
             }
             else
             {

@@ -1168,7 +1168,7 @@ namespace Numerics.Array
             out IList valList) 
         {
 			if (sizedim0 == 1)
-				index0List = new ArrayList(RowVectorColumns());
+				index0List = new ArrayList(colBegin);
 			else
 				index0List = new ArrayList((ICollection)rowIndx);
 			valList = new ArrayList(val);
@@ -1266,7 +1266,7 @@ namespace Numerics.Array
             out List<bool> valList) 
         {
 			if (sizedim0 == 1)
-				index0List = RowVectorColumns();
+				index0List = ArrayHelpers.OffsetsToIndices(colBegin, sizedim1);
 			else
 				index0List = new List<int>((IEnumerable<int>)rowIndx);
 			// Values are copied into a new list.
@@ -1277,19 +1277,6 @@ namespace Numerics.Array
         public virtual void ExportToFile(string fileName, SparseFileFormat fileFormat, bool zeroIndexing)
         {
             SparseFileExport.ExportToFile<bool>(this, fileName, fileFormat, zeroIndexing);
-        }
-
-        /// <summary>
-        /// The column of each stored cell of a row vector, in storage order (colBegin itself holds
-        /// offsets, one more than there are columns).
-        /// </summary>
-        private List<int> RowVectorColumns()
-        {
-            List<int> cols = new List<int>(val.Count);
-            for (int c = 0; c < sizedim1; c++)
-                for (int k = colBegin[c]; k < colBegin[c + 1]; k++)
-                    cols.Add(c);
-            return cols;
         }
 
 		/// <summary>

@@ -875,10 +875,10 @@ namespace Numerics.Array
         [Obsolete("ExportToList is going away, use ExportToLists instead", true)]
         public virtual void ExportToList(out System.Collections.IList index0List, out System.Collections.IList valList)
         {
-            // For a column vector, the index list holds the row of each stored cell.
+            // For a column vector, rowBegin is returned as the index list.
             if (this.sizedim1 == 1)
             {
-                index0List = new System.Collections.ArrayList(ColumnVectorRows());
+                index0List = new System.Collections.ArrayList(rowBegin);
             }
             else // must sizedim0 == 1, length > 1, or it's a scalar
             {
@@ -974,7 +974,7 @@ namespace Numerics.Array
             // For a column vector (one column), the list holds the row of each stored cell.
             if (this.sizedim1 == 1)
             {
-                index0List = ColumnVectorRows();
+                index0List = ArrayHelpers.OffsetsToIndices(rowBegin, sizedim0);
             }
             else // must sizedim0 == 1, length > 1, or it's a scalar
             {
@@ -986,19 +986,6 @@ namespace Numerics.Array
         public virtual void ExportToFile(string fileName, SparseFileFormat fileFormat, bool zeroIndexing)
         {
             SparseFileExport.ExportToFile<bool>(this, fileName, fileFormat, zeroIndexing);
-        }
-
-        /// <summary>
-        /// The row of each stored cell of a column vector, in storage order (rowBegin itself holds
-        /// offsets, one more than there are rows).
-        /// </summary>
-        private System.Collections.Generic.List<int> ColumnVectorRows()
-        {
-            System.Collections.Generic.List<int> rows = new System.Collections.Generic.List<int>(val.Count);
-            for (int r = 0; r < sizedim0; r++)
-                for (int k = rowBegin[r]; k < rowBegin[r + 1]; k++)
-                    rows.Add(r);
-            return rows;
         }
 
         /// <summary>

@@ -961,7 +961,7 @@ namespace Numerics.Array
         public virtual void ExportToLists(out List<int> index0List, out List<object> valList)
         {
             if (this.sizedim0 == 1) // row vector
-                index0List = new List<int>(colBegin);
+                index0List = ArrayHelpers.OffsetsToIndices(colBegin, sizedim1);
             else
                 index0List = new List<int>(rowIndx);
             valList = new List<object>(this.val);

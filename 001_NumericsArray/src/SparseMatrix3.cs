@@ -1381,11 +1381,11 @@ namespace Numerics.Array
     }
     public virtual void ExportToLists(out List<int> index0List, out List<int> valList)
     {
-      // For a single-column matrix, the rowBegin array is returned as the index list rather than
-      // the column indices, which are all 0 there.
+      // For a single-column matrix, the rows of the cells (from rowBegin) are returned as the index
+      // list rather than the column indices, which are all 0 there.
       if (this.sizedim1 == 1)
       {
-        index0List = new List<int>(this.rowBegin);
+        index0List = ArrayHelpers.OffsetsToIndices(this.rowBegin, this.sizedim0);
       }
       else
       {
