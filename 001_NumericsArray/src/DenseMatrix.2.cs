@@ -95,11 +95,6 @@ namespace Numerics.Array
             }
         }
 
-        internal unsafe void SetPlus(int index0, int index1, double value)
-        {
-            Set(index0, index1, Get(index0, index1, memPtr) + value, memPtr);
-        }
-
         /// <summary>
         /// All the elements, sorted ascending, in a new vector.
         /// </summary>

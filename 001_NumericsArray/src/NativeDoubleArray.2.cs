@@ -63,6 +63,11 @@ namespace Numerics.Array
         {
             base.Set(index0, index1, value, memPtr);
         }
+
+        unsafe internal void SetPlus(int index0, int index1, double value)
+        {
+            base.Set(index0, index1, base.Get(index0, index1, memPtr) + value, memPtr);
+        }
         #endregion
 
         #region Copies

@@ -250,7 +250,7 @@ namespace Numerics.Array
                     double factor = values[col, 0];
                     for (int k = colBegin[col]; k < colBegin[col + 1]; k++)
                     {
-                        result.SetPlus(rowIndx[k], 0, val[k] * factor);
+                        ((NativeDoubleArray)result).SetPlus(rowIndx[k], 0, val[k] * factor);
                     }
                 }
             }
@@ -264,7 +264,7 @@ namespace Numerics.Array
                         double v = val[k];
                         for (int j = 0; j < shape.size1; j++)
                         {
-                            result.SetPlus(row, j, values[col, j] * v);
+                            ((NativeDoubleArray)result).SetPlus(row, j, values[col, j] * v);
                         }
                     }
                 }
