@@ -259,11 +259,10 @@ namespace Numerics.Array
         {
             throw new System.NotImplementedException(ArrayExceptStrings.notImplForSparse);
         }
-        // The statistics of each row (DimNum, DimOne) or each column (DimTwo), in a dense vector.
-        public virtual INumArray<double> Mean(INumArray<double> inputArray, DimOp dim) { return SparseStatistics.AlongDim(inputArray, dim, Mean, (n0, n1) => new DenseMatrix(n0, n1)); }
-        public virtual INumArray<double> Var(INumArray<double> inputArray, DimOp dim) { return SparseStatistics.AlongDim(inputArray, dim, Var, (n0, n1) => new DenseMatrix(n0, n1)); }
-        public virtual INumArray<double> VarN(INumArray<double> inputArray, DimOp dim) { return SparseStatistics.AlongDim(inputArray, dim, VarN, (n0, n1) => new DenseMatrix(n0, n1)); }
-        public virtual INumArray<double> Std(INumArray<double> inputArray, DimOp dim) { return SparseStatistics.AlongDim(inputArray, dim, Std, (n0, n1) => new DenseMatrix(n0, n1)); }
+        public virtual INumArray<double> Mean(INumArray<double> inputArray, DimOp dim) { throw new System.NotImplementedException(ArrayExceptStrings.notImplForSparse); }
+        public virtual INumArray<double> Var(INumArray<double> inputArray, DimOp dim) { throw new System.NotImplementedException(ArrayExceptStrings.notImplForSparse); }
+        public virtual INumArray<double> VarN(INumArray<double> inputArray, DimOp dim) { throw new System.NotImplementedException(ArrayExceptStrings.notImplForSparse); }
+        public virtual INumArray<double> Std(INumArray<double> inputArray, DimOp dim) { throw new System.NotImplementedException(ArrayExceptStrings.notImplForSparse); }
         public virtual INumArray<double> Median(INumArray<double> inputArray, DimOp dim)
         {
             throw new System.NotImplementedException(ArrayExceptStrings.notImplForSparse);
@@ -550,11 +549,10 @@ namespace Numerics.Array
         {
             throw new System.NotImplementedException(ArrayExceptStrings.notImplForSparse);
         }
-        // The statistics of each row (DimNum, DimOne) or each column (DimTwo), in a dense vector.
-        public virtual INumArray<float> Mean(INumArray<float> inputArray, DimOp dim) { return SparseStatistics.AlongDim(inputArray, dim, Mean, (n0, n1) => new DenseSingleArray(n0, n1)); }
-        public virtual INumArray<float> Var(INumArray<float> inputArray, DimOp dim) { return SparseStatistics.AlongDim(inputArray, dim, Var, (n0, n1) => new DenseSingleArray(n0, n1)); }
-        public virtual INumArray<float> VarN(INumArray<float> inputArray, DimOp dim) { return SparseStatistics.AlongDim(inputArray, dim, VarN, (n0, n1) => new DenseSingleArray(n0, n1)); }
-        public virtual INumArray<float> Std(INumArray<float> inputArray, DimOp dim) { return SparseStatistics.AlongDim(inputArray, dim, Std, (n0, n1) => new DenseSingleArray(n0, n1)); }
+        public virtual INumArray<float> Mean(INumArray<float> inputArray, DimOp dim) { throw new System.NotImplementedException(ArrayExceptStrings.notImplForSparse); }
+        public virtual INumArray<float> Var(INumArray<float> inputArray, DimOp dim) { throw new System.NotImplementedException(ArrayExceptStrings.notImplForSparse); }
+        public virtual INumArray<float> VarN(INumArray<float> inputArray, DimOp dim) { throw new System.NotImplementedException(ArrayExceptStrings.notImplForSparse); }
+        public virtual INumArray<float> Std(INumArray<float> inputArray, DimOp dim) { throw new System.NotImplementedException(ArrayExceptStrings.notImplForSparse); }
         public virtual INumArray<float> Median(INumArray<float> inputArray, DimOp dim)
         {
             throw new System.NotImplementedException(ArrayExceptStrings.notImplForSparse);
@@ -604,23 +602,4 @@ namespace Numerics.Array
     }
     #endregion
 
-    /// <summary>
-    /// The statistics along one dimension for SparseDoubleOps and SparseSingleOps.
-    /// </summary>
-    internal static class SparseStatistics
-    {
-        /// <summary>
-        /// stat of each row (DimNum, DimOne: a column of size0 values) or of each column (DimTwo:
-        /// a row of size1 values).
-        /// </summary>
-        internal static INumArray<T> AlongDim<T>(INumArray<T> inputArray, DimOp dim, Func<INumArray<T>, T> stat, Func<int, int, INumArray<T>> newDense)
-        {
-            ISparseArray<T> sparse = (ISparseArray<T>)inputArray;
-            bool byRow = dim != DimOp.DimTwo;
-            INumArray<T> result = byRow ? newDense(sparse.size0, 1) : newDense(1, sparse.size1);
-            for (int i = 0; i < result.Length; i++)
-                result[i] = stat((INumArray<T>)(byRow ? sparse.GetRowSparse(i) : sparse.GetColSparse(i)));
-            return result;
-        }
-    }
 }
