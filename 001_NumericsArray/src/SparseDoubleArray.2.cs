@@ -25,20 +25,7 @@ namespace Numerics.Array
         /// </summary>
         internal INumArray<double> TransposedMultiplyDenseInterface(INumArray<double> arr)
         {
-            var result = new DenseMatrix(sizedim1, arr.size1);
-            for (int col = 0; col < sizedim1; col++)
-            {
-                for (int k = colBegin[col]; k < colBegin[col + 1]; k++)
-                {
-                    int row = rowIndx[k];
-                    double v = val[k];
-                    for (int j = 0; j < arr.size1; j++)
-                    {
-                        result.SetPlus(col, j, arr[row, j] * v);
-                    }
-                }
-            }
-            return result;
+            return MultDense(sizedim1, colBegin, rowIndx, arr, new DenseMatrix(sizedim1, arr.size1));
         }
 
         // Element-wise comparisons with an array of any element type, and with one value; the

@@ -21,12 +21,7 @@ namespace Numerics.Array
 				throw new NotImplementedException(ArrayExceptStrings.notSupportedMultiDim);
 			if (sizedim1 != arr.size0)
 				throw new ArgumentException(ArrayExceptStrings.arrMultMismatch);
-			DenseSingleArray r = new DenseSingleArray(sizedim0, arr.size1);
-			for (int row = 0; row < sizedim0; row++)
-				for (int n1 = rowBegin[row]; n1 < rowBegin[row + 1]; n1++)
-					for (int i = 0; i < arr.size1; i++)
-						r.SetPlus(row, i, val[n1] * arr[colIndx[n1], i]);
-			return r;
+			return MultDense(sizedim0, rowBegin, colIndx, arr, new DenseSingleArray(sizedim0, arr.size1));
 		}
 
 		internal INumArray<float> TransposedMultiplyDenseArr(DenseSingleArray arr) {

@@ -272,6 +272,20 @@ namespace Numerics.Array
         }
 
         /// <summary>
+        /// Product with a dense operand: result[o, j] += val[n] * arr[index[n], j] for each of the
+        /// outer rows of the compressed structure begin/index (read column by column, the product
+        /// of the transpose); returns result.
+        /// </summary>
+        internal INumArray<T> MultDense(int outer, int[] begin, IndexBuffer index, INumArray<T> arr, INumArray<T> result)
+        {
+            for (int o = 0; o < outer; o++)
+                for (int n = begin[o]; n < begin[o + 1]; n++)
+                    for (int j = 0; j < arr.size1; j++)
+                        result[o, j] += val[n] * arr[index[n], j];
+            return result;
+        }
+
+        /// <summary>
         /// a' * a when transFirst, else a * a'.
         /// </summary>
         internal ISparseNumArray<T> MultSparseTrans(ISparseNumArray<T> a, [MarshalAs(UnmanagedType.U1)] bool transFirst)
