@@ -3249,10 +3249,6 @@ namespace Numerics.Array {
       return ArrayHelpers.Densify(NewDenseArray(sizedim0, sizedim1), sizedim0, rowBegin, colIndx, val, true);
     }
 
-    public virtual void ExportToFile(string fileName, SparseFileFormat sff, [ MarshalAs(UnmanagedType.U1)] bool zeroIndexing) {
-      SparseFileExport.ExportToFile<object>(this, fileName, sff, zeroIndexing);
-    }
-
     /// <summary>
     /// Make a light copy of array, which copies the fields.
     /// </summary>

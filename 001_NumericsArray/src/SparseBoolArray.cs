@@ -222,6 +222,21 @@ namespace Numerics.Array
 
         [return: MarshalAs(UnmanagedType.U1)]
         internal bool IsVector() { return sizedim0 == 1 || sizedim1 == 1; }
+
+        /// <summary>
+        /// True when other has this shape and the same flag in every cell. Both format classes
+        /// take it from here.
+        /// </summary>
+        [return: MarshalAs(UnmanagedType.U1)]
+        public virtual bool SameValues(IArray<bool> other)
+        {
+            return ArrayHelpers.SameValues((IArray<bool>)this, other);
+        }
+
+        public virtual void ExportToFile(string fileName, SparseFileFormat fileFormat, [MarshalAs(UnmanagedType.U1)] bool zeroIndexing)
+        {
+            SparseFileExport.ExportToFile((ISparseArray<bool>)this, fileName, fileFormat, zeroIndexing);
+        }
         #endregion
 
         #region accum

@@ -1274,11 +1274,6 @@ namespace Numerics.Array
 		}
 
 
-        public virtual void ExportToFile(string fileName, SparseFileFormat fileFormat, bool zeroIndexing)
-        {
-            SparseFileExport.ExportToFile<bool>(this, fileName, fileFormat, zeroIndexing);
-        }
-
 		/// <summary>
 		/// Reads a coordinate file into this matrix and replaces the size and contents. Text infers
 		/// the size from the largest index; MatrixMarket reads it from the size line.
@@ -3614,11 +3609,6 @@ namespace Numerics.Array
         public virtual IArray<bool> Densify()
         {
             return ArrayHelpers.Densify(NewDenseArray(sizedim0, sizedim1), sizedim1, colBegin, rowIndx, val, false);
-        }
-
-        public virtual bool SameValues(IArray<bool> other)
-        {
-            return ArrayHelpers.SameValues((IArray<bool>)this, other);
         }
 
 

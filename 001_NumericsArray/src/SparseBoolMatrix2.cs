@@ -983,11 +983,6 @@ namespace Numerics.Array
             valList = new System.Collections.Generic.List<bool>(val);
         }
 
-        public virtual void ExportToFile(string fileName, SparseFileFormat fileFormat, bool zeroIndexing)
-        {
-            SparseFileExport.ExportToFile<bool>(this, fileName, fileFormat, zeroIndexing);
-        }
-
         /// <summary>
         /// A function to read a sparse matrix from file.  Not built for security.
         /// Subsequent calls to this function will overwrite any existing data that was previously in the array for efficiency.
@@ -3192,11 +3187,6 @@ namespace Numerics.Array
         public virtual IArray<bool> Densify()
         {
             return ArrayHelpers.Densify(NewDenseArray(sizedim0, sizedim1), sizedim0, rowBegin, colIndx, val, true);
-        }
-
-        public virtual bool SameValues(IArray<bool> other)
-        {
-            return ArrayHelpers.SameValues((IArray<bool>)this, other);
         }
 
         /// <summary>

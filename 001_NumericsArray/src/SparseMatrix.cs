@@ -3009,11 +3009,6 @@ namespace Numerics.Array
 		{
 			return ArrayHelpers.Densify(this.NewDenseArray(this.sizedim0, this.sizedim1), this.sizedim1, this.colBegin, this.rowIndx, this.val, false);
 		}
-
-		virtual public void ExportToFile(string fileName, SparseFileFormat sff, bool zeroIndexing)
-		{
-			SparseFileExport.ExportToFile<object>(this, fileName, sff, zeroIndexing);
-		}
 		#endregion //ADDITIONS
 
 		/// <summary>

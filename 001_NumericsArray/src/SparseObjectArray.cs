@@ -251,6 +251,11 @@ namespace Numerics.Array
         {
             return ArrayHelpers.SameValues((IArray<Object>)this, other);
         }
+
+        public virtual void ExportToFile(string fileName, SparseFileFormat fileFormat, [MarshalAs(UnmanagedType.U1)] bool zeroIndexing)
+        {
+            SparseFileExport.ExportToFile((ISparseArray<Object>)this, fileName, fileFormat, zeroIndexing);
+        }
         #endregion
 
         #region accum
