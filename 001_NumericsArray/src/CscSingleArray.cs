@@ -342,7 +342,7 @@ namespace Numerics.Array
         public virtual IEnumerable<ArrayEntry<float>> ColumnElements(int colIndex) { return Exchange(rows.RowElements(colIndex)); }
         public virtual IEnumerable<IArray<float>> Rows { get { return rows.Cols.Select(x => Columns(x)); } }
         public virtual IEnumerable<IArray<float>> Cols { get { return rows.Rows.Select(x => Columns(x)); } }
-        public virtual IEnumerable<IArray<float>> AlongDim(int dim) { return dim == 0 ? Rows : Cols; }
+        public virtual IEnumerable<IArray<float>> AlongDim(int dim) { throw new NotImplementedException(); }
         public virtual IArray<float> GetEntries(IEnumerable<IArrayEntry> entries) { return rows.GetEntries(Exchange(entries)); }
         public virtual void SetEntries(float value, IEnumerable<IArrayEntry> entries) { rows.SetEntries(value, Exchange(entries)); }
 

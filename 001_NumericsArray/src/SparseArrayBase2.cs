@@ -2246,12 +2246,9 @@ namespace Numerics.Array
             get { return new ColEnumerator(this); }
         }
 
-        /// <summary>
-        /// The rows (dim 0) or the columns (dim 1), as the front end's AlongDim takes them.
-        /// </summary>
         public virtual IEnumerable<IArray<Tfloat>> AlongDim(int dim)
         {
-            return dim == 0 ? Rows : Cols;
+            throw new NotImplementedException();
         }
 
         public virtual IEnumerable<ArrayEntry<Tfloat>> Elements
