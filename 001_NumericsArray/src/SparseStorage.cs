@@ -334,9 +334,10 @@ namespace Numerics.Array
         {
             IArray<T> a = (IArray<T>)this;
             IArray<int> r = new IndicatorMatrix(sizedim0, sizedim1, true);
+            double v = double.CreateTruncating(value);
             for (int i = 0; i < sizedim0; i++)
                 for (int j = 0; j < sizedim1; j++)
-                    r[i, j] = op(double.CreateTruncating(a[i, j]), double.CreateTruncating(value)) ? 1 : 0;
+                    r[i, j] = op(double.CreateTruncating(a[i, j]), v) ? 1 : 0;
             return r;
         }
         #endregion
@@ -380,10 +381,10 @@ namespace Numerics.Array
         }
 
         // The names the double format classes call the duplicate helpers by.
-        public static void boi(IndexBuffer K, UnmanagedDoubleList V) { SumDuplicates(K, V); }
-        public static void boi(IndexBuffer K, IndexBuffer KSub, UnmanagedDoubleList V) { SumDuplicates(K, KSub, V); }
-        public static void boj(IndexBuffer K, UnmanagedDoubleList V, IndexBuffer P) { KeepLastDuplicates(K, V, P); }
-        public static void boj(int dim, int[] K, IndexBuffer KSub, UnmanagedDoubleList V, IndexBuffer P) { KeepLastDuplicates(dim, K, KSub, V, P); }
+        public static void boi(IndexBuffer K, UnmanagedDoubleList V) { ArrayHelpers.SumDuplicates(K, V); }
+        public static void boi(IndexBuffer K, IndexBuffer KSub, UnmanagedDoubleList V) { ArrayHelpers.SumDuplicates(K, KSub, V); }
+        public static void boj(IndexBuffer K, UnmanagedDoubleList V, IndexBuffer P) { ArrayHelpers.KeepLastDuplicates(K, V, P); }
+        public static void boj(int dim, int[] K, IndexBuffer KSub, UnmanagedDoubleList V, IndexBuffer P) { ArrayHelpers.KeepLastDuplicates(dim, K, KSub, V, P); }
     }
     #endregion
 }
