@@ -1028,9 +1028,9 @@ namespace Numerics.Array
         ExportToLists(out List<int> index0List,
                      out List<Tfloat> valList)
         {
-            // For a single column, the returned index list is rowBegin, with sizedim0 + 1 entries.
+            // For a single column, the returned index list holds the row of each stored cell.
             if (sizedim1 == 1)
-                index0List = new List<int>(rowBegin);
+                index0List = ArrayHelpers.OffsetsToIndices(rowBegin, sizedim0);
             else
                 index0List = new List<int>(colIndx);
 
@@ -2246,12 +2246,9 @@ namespace Numerics.Array
             get { return new ColEnumerator(this); }
         }
 
-        /// <summary>
-        /// The rows (dim 0) or the columns (dim 1), as the front end's AlongDim takes them.
-        /// </summary>
         public virtual IEnumerable<IArray<Tfloat>> AlongDim(int dim)
         {
-            return dim == 0 ? Rows : Cols;
+            throw new NotImplementedException();
         }
 
         public virtual IEnumerable<ArrayEntry<Tfloat>> Elements
@@ -2911,7 +2908,7 @@ namespace Numerics.Array
         /// </summary>
         public virtual IArray<Tfloat> Densify()
         {
-            return Densify(NewDenseArray(sizedim0, sizedim1), rowBegin, colIndx, true);
+            return ArrayHelpers.Densify(NewDenseArray(sizedim0, sizedim1), sizedim0, rowBegin, colIndx, val, true);
         }
 
         /// <summary>

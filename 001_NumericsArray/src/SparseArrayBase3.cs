@@ -1047,9 +1047,9 @@ namespace Numerics.Array {
 
     // Generic version of the (linear index, val) export
     public virtual void ExportToLists(out List<int> index0List, out List<object> valList) {
-      // Single-column arrays export rowBegin, other shapes export colIndx.
+      // Single-column arrays export the rows of their cells, other shapes export colIndx.
       if(sizedim1 == 1) {
-        index0List = new List<int>(rowBegin);
+        index0List = ArrayHelpers.OffsetsToIndices(rowBegin, sizedim0);
       }
       else {
         index0List = new List<int>(colIndx);
@@ -3246,15 +3246,7 @@ namespace Numerics.Array {
     /// The dense array of the same shape (NewDenseArray), with the stored cells written in.
     /// </summary>
     public virtual IArray<object> Densify() {
-      IArray<object> dense = NewDenseArray(sizedim0, sizedim1);
-      for(int row = 0; row < sizedim0; row++)
-        for(int n = rowBegin[row]; n < rowBegin[row+1]; n++)
-          dense[row, colIndx[n]] = val[n];
-      return dense;
-    }
-
-    public virtual void ExportToFile(string fileName, SparseFileFormat sff, [ MarshalAs(UnmanagedType.U1)] bool zeroIndexing) {
-      SparseFileExport.ExportToFile<object>(this, fileName, sff, zeroIndexing);
+      return ArrayHelpers.Densify(NewDenseArray(sizedim0, sizedim1), sizedim0, rowBegin, colIndx, val, true);
     }
 
     /// <summary>

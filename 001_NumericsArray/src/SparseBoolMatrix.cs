@@ -1168,7 +1168,7 @@ namespace Numerics.Array
             out IList valList) 
         {
 			if (sizedim0 == 1)
-				index0List = new ArrayList(RowVectorColumns());
+				index0List = new ArrayList(colBegin);
 			else
 				index0List = new ArrayList((ICollection)rowIndx);
 			valList = new ArrayList(val);
@@ -1266,31 +1266,13 @@ namespace Numerics.Array
             out List<bool> valList) 
         {
 			if (sizedim0 == 1)
-				index0List = RowVectorColumns();
+				index0List = ArrayHelpers.OffsetsToIndices(colBegin, sizedim1);
 			else
 				index0List = new List<int>((IEnumerable<int>)rowIndx);
 			// Values are copied into a new list.
 			valList = new List<bool>(val);
 		}
 
-
-        public virtual void ExportToFile(string fileName, SparseFileFormat fileFormat, bool zeroIndexing)
-        {
-            SparseFileExport.ExportToFile<bool>(this, fileName, fileFormat, zeroIndexing);
-        }
-
-        /// <summary>
-        /// The column of each stored cell of a row vector, in storage order (colBegin itself holds
-        /// offsets, one more than there are columns).
-        /// </summary>
-        private List<int> RowVectorColumns()
-        {
-            List<int> cols = new List<int>(val.Count);
-            for (int c = 0; c < sizedim1; c++)
-                for (int k = colBegin[c]; k < colBegin[c + 1]; k++)
-                    cols.Add(c);
-            return cols;
-        }
 
 		/// <summary>
 		/// Reads a coordinate file into this matrix and replaces the size and contents. Text infers
@@ -3626,16 +3608,7 @@ namespace Numerics.Array
         /// </summary>
         public virtual IArray<bool> Densify()
         {
-            IArray<bool> ret = NewDenseArray(sizedim0, sizedim1);
-            for (int j = 0; j < sizedim1; j++)
-                for (int k = colBegin[j]; k < colBegin[j + 1]; k++)
-                    ret[rowIndx[k], j] = val[k];
-            return ret;
-        }
-
-        public virtual bool SameValues(IArray<bool> other)
-        {
-            return ArrayHelpers.SameValues((IArray<bool>)this, other);
+            return ArrayHelpers.Densify(NewDenseArray(sizedim0, sizedim1), sizedim1, colBegin, rowIndx, val, false);
         }
 
 

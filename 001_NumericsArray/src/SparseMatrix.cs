@@ -961,7 +961,7 @@ namespace Numerics.Array
         public virtual void ExportToLists(out List<int> index0List, out List<object> valList)
         {
             if (this.sizedim0 == 1) // row vector
-                index0List = new List<int>(colBegin);
+                index0List = ArrayHelpers.OffsetsToIndices(colBegin, sizedim1);
             else
                 index0List = new List<int>(rowIndx);
             valList = new List<object>(this.val);
@@ -3007,16 +3007,7 @@ namespace Numerics.Array
 		/// </summary>
 		virtual public IArray<object> Densify()
 		{
-			IArray<object> dense = this.NewDenseArray(this.sizedim0, this.sizedim1);
-			for (int col = 0; col < this.sizedim1; col++)
-				for (int k = this.colBegin[col]; k < this.colBegin[col + 1]; k++)
-					dense[this.rowIndx[k], col] = this.val[k];
-			return dense;
-		}
-
-		virtual public void ExportToFile(string fileName, SparseFileFormat sff, bool zeroIndexing)
-		{
-			SparseFileExport.ExportToFile<object>(this, fileName, sff, zeroIndexing);
+			return ArrayHelpers.Densify(this.NewDenseArray(this.sizedim0, this.sizedim1), this.sizedim1, this.colBegin, this.rowIndx, this.val, false);
 		}
 		#endregion //ADDITIONS
 

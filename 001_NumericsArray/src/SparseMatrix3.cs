@@ -1381,11 +1381,11 @@ namespace Numerics.Array
     }
     public virtual void ExportToLists(out List<int> index0List, out List<int> valList)
     {
-      // For a single-column matrix, the rowBegin array is returned as the index list rather than
-      // the column indices, which are all 0 there.
+      // For a single-column matrix, the rows of the cells (from rowBegin) are returned as the index
+      // list rather than the column indices, which are all 0 there.
       if (this.sizedim1 == 1)
       {
-        index0List = new List<int>(this.rowBegin);
+        index0List = ArrayHelpers.OffsetsToIndices(this.rowBegin, this.sizedim0);
       }
       else
       {
@@ -3027,11 +3027,7 @@ namespace Numerics.Array
     /// </summary>
     public virtual IArray<int> Densify()
     {
-      IArray<int> dense = this.NewDenseArray(this.sizedim0, this.sizedim1);
-      for (int row = 0; row < this.sizedim0; row++)
-        for (int n = this.rowBegin[row]; n < this.rowBegin[row + 1]; n++)
-          dense[row, this.colIndx[n]] = this.val[n];
-      return dense;
+      return ArrayHelpers.Densify(this.NewDenseArray(this.sizedim0, this.sizedim1), this.sizedim0, this.rowBegin, this.colIndx, this.val, true);
     }
     /// <summary>
     /// The new object shares the same buffers and rowBegin array, so changes through either one are

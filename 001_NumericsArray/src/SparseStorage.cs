@@ -246,19 +246,6 @@ namespace Numerics.Array
         }
 
         /// <summary>
-        /// Writes the stored cells into dense (of this shape) and returns it. begin and index are
-        /// the compressed structure: the start of each row and the column of each cell, or with
-        /// byRow false the start of each column and the row of each cell.
-        /// </summary>
-        internal IArray<T> Densify(IArray<T> dense, int[] begin, IndexBuffer index, [MarshalAs(UnmanagedType.U1)] bool byRow)
-        {
-            for (int outer = 0; outer < (byRow ? sizedim0 : sizedim1); outer++)
-                for (int n = begin[outer]; n < begin[outer + 1]; n++)
-                    if (byRow) dense[outer, index[n]] = val[n]; else dense[index[n], outer] = val[n];
-            return dense;
-        }
-
-        /// <summary>
         /// Sparse product this * b, in this array's storage format. Each stored a(i,k) meets the
         /// stored cells of row k of b; the products for one (i, j) are summed by NewSparse.
         /// </summary>
@@ -282,6 +269,20 @@ namespace Numerics.Array
                     ri.Add(ai[n]); rj.Add(bj[m]); rv.Add(av[n] * bv[m]);
                 }
             return NewSparse(sizedim0, b.size1, ri, rj, rv);
+        }
+
+        /// <summary>
+        /// Product with a dense operand: result[o, j] += val[n] * arr[index[n], j] for each of the
+        /// outer rows of the compressed structure begin/index (read column by column, the product
+        /// of the transpose); returns result.
+        /// </summary>
+        internal INumArray<T> MultDense(int outer, int[] begin, IndexBuffer index, INumArray<T> arr, INumArray<T> result)
+        {
+            for (int o = 0; o < outer; o++)
+                for (int n = begin[o]; n < begin[o + 1]; n++)
+                    for (int j = 0; j < arr.size1; j++)
+                        result[o, j] += val[n] * arr[index[n], j];
+            return result;
         }
 
         /// <summary>
@@ -333,9 +334,10 @@ namespace Numerics.Array
         {
             IArray<T> a = (IArray<T>)this;
             IArray<int> r = new IndicatorMatrix(sizedim0, sizedim1, true);
+            double v = double.CreateTruncating(value);
             for (int i = 0; i < sizedim0; i++)
                 for (int j = 0; j < sizedim1; j++)
-                    r[i, j] = op(double.CreateTruncating(a[i, j]), double.CreateTruncating(value)) ? 1 : 0;
+                    r[i, j] = op(double.CreateTruncating(a[i, j]), v) ? 1 : 0;
             return r;
         }
         #endregion
@@ -379,10 +381,10 @@ namespace Numerics.Array
         }
 
         // The names the double format classes call the duplicate helpers by.
-        public static void boi(IndexBuffer K, UnmanagedDoubleList V) { SumDuplicates(K, V); }
-        public static void boi(IndexBuffer K, IndexBuffer KSub, UnmanagedDoubleList V) { SumDuplicates(K, KSub, V); }
-        public static void boj(IndexBuffer K, UnmanagedDoubleList V, IndexBuffer P) { KeepLastDuplicates(K, V, P); }
-        public static void boj(int dim, int[] K, IndexBuffer KSub, UnmanagedDoubleList V, IndexBuffer P) { KeepLastDuplicates(dim, K, KSub, V, P); }
+        public static void boi(IndexBuffer K, UnmanagedDoubleList V) { ArrayHelpers.SumDuplicates(K, V); }
+        public static void boi(IndexBuffer K, IndexBuffer KSub, UnmanagedDoubleList V) { ArrayHelpers.SumDuplicates(K, KSub, V); }
+        public static void boj(IndexBuffer K, UnmanagedDoubleList V, IndexBuffer P) { ArrayHelpers.KeepLastDuplicates(K, V, P); }
+        public static void boj(int dim, int[] K, IndexBuffer KSub, UnmanagedDoubleList V, IndexBuffer P) { ArrayHelpers.KeepLastDuplicates(dim, K, KSub, V, P); }
     }
     #endregion
 }
