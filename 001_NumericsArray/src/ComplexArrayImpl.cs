@@ -346,9 +346,14 @@ namespace Numerics.Array
             DeepenStorage(this);
         }
 
+        /// <summary>
+        /// All the elements in one vector, in "Fortran order" (the first index changing fastest).
+        /// </summary>
         public virtual IArray<Complex> ToVector()
         {
-            return new ComplexArrayImpl(ToFlatSystemArray());
+            ComplexArrayImpl ret = new ComplexArrayImpl((int)len);
+            ArrayHelpers.FlattenFortran(this, ret);
+            return ret;
         }
 
         public virtual unsafe IArray<Complex> Diagonal

@@ -492,19 +492,7 @@ namespace Numerics.Array
             if (len > int.MaxValue)
                 throw new Exception("Array too long to convert to vector in 32-bit");
             DenseBoolMatrix ret = new DenseBoolMatrix((int)len);
-            int[] sizes = Size;
-            MultiDimIndexEnumerator indexEnumer = new MultiDimIndexEnumerator(sizes, len);
-            while (indexEnumer.MoveNext())
-            {
-                IList<int> indices = indexEnumer.Current;
-                long pos = 0, dimProduct = 1;
-                for (int d = 0; d < sizes.Length; d++)
-                {
-                    pos += indices[d] * dimProduct;
-                    dimProduct *= sizes[d];
-                }
-                ret.Set((int)pos, Get(indices, memPtr), ret.memPtr);
-            }
+            ArrayHelpers.FlattenFortran(this, ret);
             return ret;
         }
 

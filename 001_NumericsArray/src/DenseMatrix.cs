@@ -215,7 +215,7 @@ namespace Numerics.Array
         }
 
         /// <summary>
-        /// All the elements, in row-major order, as a 1-d array.
+        /// All the elements as a 1-d array, in "Fortran order" (the first index changing fastest).
         /// </summary>
         public virtual IArray<double> ToVector()
         {
@@ -224,18 +224,21 @@ namespace Numerics.Array
                 throw new Exception("Array too long to convert to vector in 32-bit");
             }
             DenseMatrix ret = new DenseMatrix((int)len);
-            CopyDeep(ret);
+            ArrayHelpers.FlattenFortran(this, ret);
             return ret;
         }
 
-        public virtual double[] ToFlatSystemArray()
+        /// <summary>
+        /// All the elements in row-major order.
+        /// </summary>
+        public virtual unsafe double[] ToFlatSystemArray()
         {
-            return ((DenseMatrix)ToVector()).ToSystemArray1D();
-        }
-
-        private unsafe double[] ToSystemArray1D()
-        {
-            return new Span<double>(memPtr, (int)len).ToArray();
+            double[] ret = new double[len];
+            fixed (double* p = ret)
+            {
+                CopyPacked(memPtr, p);
+            }
+            return ret;
         }
 
         [return: MarshalAs(UnmanagedType.U1)]

@@ -583,18 +583,7 @@ namespace Numerics.Array
 				throw new Exception("Array too long to convert to vector in 32-bit");
 			}
 			DenseMatrix2 ret = new DenseMatrix2((int)this.len);
-			int[] sizes = this.Size;
-			MultiDimIndexEnumerator indexEnumer = new MultiDimIndexEnumerator(sizes, this.len);
-			while (indexEnumer.MoveNext())
-			{
-				IList<int> indices = indexEnumer.Current;
-				int pos = 0;
-				for (int d = sizes.Length - 1; d >= 0; d--)
-				{
-					pos = pos * sizes[d] + indices[d];
-				}
-				ret[pos] = this[indices];
-			}
+			ArrayHelpers.FlattenFortran(this, ret);
 			return ret;
 		}
 

@@ -24,6 +24,25 @@ internal static class ArrayHelpers
         return true;
     }
 
+    // The steps the six dense arrays share (one copy each, whatever the element type).
+
+    /// <summary>
+    /// Copies every element of array into vector (of as many elements) in "Fortran order", the
+    /// first index changing fastest: [[1, 2, 3], [4, 5, 6]] gives 1, 4, 2, 5, 3, 6.
+    /// </summary>
+    internal static void FlattenFortran<T>(IArray<T> array, IArray<T> vector)
+    {
+        int[] sizes = array.Size;
+        MultiDimIndexEnumerator indices = new MultiDimIndexEnumerator(sizes, array.NumElements);
+        while (indices.MoveNext())
+        {
+            int pos = 0;
+            for (int d = sizes.Length - 1; d >= 0; d--)
+                pos = pos * sizes[d] + indices.Current[d];
+            vector[pos] = array[indices.Current];
+        }
+    }
+
     /// <summary>
     /// Checks a slice whose ends the caller has already made non-negative: first and last (both
     /// inclusive) must lie in [0, len) and step must lead from first to last, so that at least one
