@@ -530,7 +530,7 @@ namespace Numerics.Array
         }
 
         /// <summary>
-        /// Column-major, like the sparse bool arrays: the cell (r, c) goes to r + rows * c.
+        /// Row-major, like the other dense arrays: the cell (r, c) goes to r * cols + c.
         /// </summary>
         public virtual unsafe bool[] ToFlatSystemArray()
         {
@@ -538,7 +538,7 @@ namespace Numerics.Array
             bool[] ret = new bool[len];
             for (int i = 0; i < sizedim0; i++)
                 for (int j = 0; j < sizedim1; j++)
-                    ret[i + sizedim0 * j] = Get(i, j, memPtr);
+                    ret[i * sizedim1 + j] = Get(i, j, memPtr);
             return ret;
         }
 
