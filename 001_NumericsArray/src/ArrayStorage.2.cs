@@ -292,85 +292,12 @@ namespace Numerics.Array
 		#region slices given as ISlice lists
 
 		/// <summary>
-		/// Resolves one slice against a dimension of the given size into its start, stop
-		/// (inclusive) and step, counting negative ends from the end, and checks the range.
-		/// </summary>
-		static void ResolveSlice(ISlice slice, int size, out int start, out int stop, out int step) {
-			start = slice.Start(size);
-			stop = slice.Stop(size);
-			step = slice.Step();
-			if (start < 0) {
-				start += size;
-			}
-			if (stop < 0) {
-				stop += size;
-			}
-			global::Module1.aex(start, stop, step, size);
-		}
-
-		/// <summary>
-		/// Sizes of the dimensions the slices of an index-list slice address: the length of a
-		/// vector addressed by one slice, or the size of each dimension.
-		/// </summary>
-		int[] GetSliceSizes(IList<ISlice> slices) {
-			if (isVector && slices.Count == 1) {
-				return new int[] { (int) len };
-			}
-			if (slices.Count != numdim) {
-				throw new ArgumentException(ArrayExceptStrings.sliceMismatch);
-			}
-			return GetSizes();
-		}
-
-		/// <summary>
-		/// The indices each slice selects (its own index list, negative indices counted from the
-		/// end, or its range), one list per dimension, with the memory strides of those
-		/// dimensions. A vector addressed by one slice gets the fixed index 0 for its other
-		/// dimension. New axes select nothing and are left out.
+		/// The indices each slice selects, one list per dimension (ArrayHelpers.SliceIndexLists),
+		/// with the memory strides of those dimensions.
 		/// </summary>
 		protected List<IList<int>> GetSliceIndices(IList<ISlice> slices, out long[] strides) {
-			List<ISlice> real = new List<ISlice>();
-			foreach (ISlice slice in slices) {
-				if (!slice.IsNewAxis) {
-					real.Add(slice);
-				}
-			}
-			int[] sizes = GetSliceSizes(real);
-			List<IList<int>> indices = new List<IList<int>>();
-			for (int dim = 0; dim < real.Count; dim++) {
-				List<int> dimIndices = new List<int>();
-				IList<int> list = real[dim].Indices;
-				if (list != null) {
-					if (list.Count == 0) {
-						throw new ArgumentException("The index list cannot be empty.");
-					}
-					foreach (int i in list) {
-						int j = i < 0 ? i + sizes[dim] : i;
-						if (j < 0 || j >= sizes[dim]) {
-							throw new ArgumentOutOfRangeException(ArrayExceptStrings.invalidIndex);
-						}
-						dimIndices.Add(j);
-					}
-				} else {
-					int start, stop, step;
-					ResolveSlice(real[dim], sizes[dim], out start, out stop, out step);
-					for (int i = start; step > 0 ? i <= stop : i >= stop; i += step) {
-						dimIndices.Add(i);
-					}
-				}
-				indices.Add(dimIndices);
-			}
 			strides = GetStrides();
-			if (sizes.Length == 1) {
-				List<int> zero = new List<int>();
-				zero.Add(0);
-				if (sizedim0 == 1) {
-					indices.Insert(0, zero);
-				} else {
-					indices.Add(zero);
-				}
-			}
-			return indices;
+			return ArrayHelpers.SliceIndexLists(slices, GetSizes(), isVector, sizedim0 == 1);
 		}
 
 		/// <summary>
@@ -396,7 +323,7 @@ namespace Numerics.Array
 				long newOffset = offset;
 				for (int dim = 0; dim < numdim; dim++) {
 					int start, stop, step;
-					ResolveSlice(slices[dim], MultiIndex.sizes[dim], out start, out stop, out step);
+					ArrayHelpers.ResolveSlice(slices[dim], MultiIndex.sizes[dim], out start, out stop, out step);
 					sizes[dim] = (stop - start) / step + 1;
 					strides[dim] = MultiIndex.strides[dim] * step;
 					steps[dim] = MultiIndex.steps[dim] * step;

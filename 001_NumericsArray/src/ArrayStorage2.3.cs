@@ -328,16 +328,7 @@ namespace Numerics.Array
                 Int64 newOffset = offset;
                 for (Int32 d = 0; d < nd; d++)
                 {
-                    Int32 n = MultiDim.sizes[d];
-                    ISlice slice = slices[d];
-                    first = null != slice ? slice.Start(n) : 0;
-                    last = null != slice ? slice.Stop(n) : n - 1;
-                    step = null != slice ? slice.Step() : 1;
-                    if (first < 0)
-                        first += n;
-                    if (last < 0)
-                        last += n;
-                    Module1.aex(first, last, step, n);
+                    ArrayHelpers.ResolveSlice(slices[d], MultiDim.sizes[d], out first, out last, out step);
                     sizes[d] = (last - first) / step + 1;
                     strides[d] = MultiDim.strides[d] * step;
                     steps[d] = MultiDim.steps[d] * step;

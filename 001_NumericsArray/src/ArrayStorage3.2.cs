@@ -251,14 +251,7 @@ namespace Numerics.Array
 			long off = this.offset;
 			for (int d = 0; d < n; d++)
 			{
-				int size = md.sizes[d];
-				start = slices[d].Start(size);
-				stop = slices[d].Stop(size);
-				step = slices[d].Step();
-				// A negative bound counts from the end, as in the 2-D slices.
-				if (start < 0) start += size;
-				if (stop < 0) stop += size;
-				Module1.aex(start, stop, step, size);
+				ArrayHelpers.ResolveSlice(slices[d], md.sizes[d], out start, out stop, out step);
 				sizes[d] = ((stop - start) / step) + 1;
 				strides[d] = md.strides[d] * step;
 				steps[d] = md.steps[d] * step;

@@ -469,53 +469,11 @@ namespace Numerics.Array
         }
 
         /// <summary>
-        /// The positions each slice selects, one list per dimension: its index list or its range
-        /// (negative positions count from the end). A vector takes a single slice along its
-        /// length. New axes select nothing and are skipped.
+        /// The positions each slice selects, one list per dimension (ArrayHelpers.SliceIndexLists).
         /// </summary>
         private List<IList<int>> SliceIndexLists(IList<ISlice> slices)
         {
-            List<ISlice> dimSlices = new List<ISlice>();
-            foreach (ISlice slice in slices)
-                if (null == slice || !slice.IsNewAxis)
-                    dimSlices.Add(slice);
-            if (isVector && dimSlices.Count == 1)
-                dimSlices.Insert(sizedim0 == 1 ? 0 : 1, new SimpleSlice(0, 0));
-            if (dimSlices.Count != numdim)
-                throw new ArgumentException(ArrayExceptStrings.sliceMismatch);
-            int[] sizes = Size;
-            List<IList<int>> indices = new List<IList<int>>();
-            for (int dim = 0; dim < numdim; dim++)
-            {
-                ISlice slice = dimSlices[dim];
-                int n = sizes[dim];
-                List<int> dimIndices = new List<int>();
-                if (null != slice && null != slice.Indices)
-                {
-                    foreach (int index in slice.Indices)
-                    {
-                        int position = index < 0 ? index + n : index;
-                        if (position < 0 || position >= n)
-                            throw new ArgumentOutOfRangeException(ArrayExceptStrings.invalidIndex);
-                        dimIndices.Add(position);
-                    }
-                }
-                else
-                {
-                    int first = null != slice ? slice.Start(n) : 0;
-                    int last = null != slice ? slice.Stop(n) : n - 1;
-                    int step = null != slice ? slice.Step() : 1;
-                    if (first < 0)
-                        first += n;
-                    if (last < 0)
-                        last += n;
-                    Module1.aex(first, last, step, n);
-                    for (int position = first; step > 0 ? position <= last : position >= last; position += step)
-                        dimIndices.Add(position);
-                }
-                indices.Add(dimIndices);
-            }
-            return indices;
+            return ArrayHelpers.SliceIndexLists(slices, Size, isVector, sizedim0 == 1);
         }
 
         public virtual void SetSlice(IArray<Complex> arrayToCopy, int firstIndex, int lastIndex)

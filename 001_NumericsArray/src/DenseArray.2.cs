@@ -225,11 +225,7 @@
       int[] minidxs = new int[numdim];
       long newOffset = 0;
       for (int d = 0; d < numdim; d++) {
-        int size = DimInfo.sizes[d];
-        start = slices[d].Start(size);
-        stop = slices[d].Stop(size);
-        step = slices[d].Step();
-        SliceChecks.CheckSliceRange(start, stop, step, size);
+        ArrayHelpers.ResolveSlice(slices[d], DimInfo.sizes[d], out start, out stop, out step);
         sizes[d] = (stop - start) / step + 1;
         strides[d] = DimInfo.strides[d] * step;
         steps[d] = DimInfo.steps[d] * step;

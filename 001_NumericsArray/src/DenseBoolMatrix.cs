@@ -382,55 +382,13 @@ namespace Numerics.Array
         }
 
         /// <summary>
-        /// The indices each slice selects, one list per dimension, for the index-list walks; a
-        /// vector's single slice is set against its long side. New axes select nothing and are
-        /// skipped. strides gets this array's strides.
+        /// The indices each slice selects, one list per dimension (ArrayHelpers.SliceIndexLists);
+        /// strides gets this array's strides.
         /// </summary>
         private List<IList<int>> SliceIndexLists(IList<ISlice> slices, out long[] strides)
         {
-            List<ISlice> given = new List<ISlice>();
-            foreach (ISlice slice in slices)
-                if (!slice.IsNewAxis)
-                    given.Add(slice);
-            int[] sizes = Size;
-            if (numdim == 2 && isVector && given.Count == 1)
-            {
-                if (sizedim0 == 1)
-                    given.Insert(0, new SimpleSlice(0, 0));
-                else
-                    given.Add(new SimpleSlice(0, 0));
-            }
-            if (given.Count != sizes.Length)
-                throw new ArgumentException(ArrayExceptStrings.sliceMismatch);
             strides = (numdim == 2) ? new long[] { stride0, stride1 } : DimInfo.strides;
-            List<IList<int>> indices = new List<IList<int>>();
-            for (int d = 0; d < sizes.Length; d++)
-            {
-                List<int> list = new List<int>();
-                ISlice slice = given[d];
-                if (slice.Indices != null)
-                {
-                    // A negative index counts from the end.
-                    foreach (int index in slice.Indices)
-                    {
-                        int i = (index < 0) ? index + sizes[d] : index;
-                        if (i < 0 || i >= sizes[d])
-                            throw new ArgumentOutOfRangeException(ArrayExceptStrings.invalidIndex);
-                        list.Add(i);
-                    }
-                }
-                else
-                {
-                    int start = slice.Start(sizes[d]), stop = slice.Stop(sizes[d]), step = slice.Step();
-                    SliceChecks.CheckSliceRange(start, stop, step, sizes[d]);
-                    for (int i = start; (step > 0) ? i <= stop : i >= stop; i += step)
-                        list.Add(i);
-                }
-                if (list.Count == 0)
-                    throw new ArgumentException("The index list cannot be empty.");
-                indices.Add(list);
-            }
-            return indices;
+            return ArrayHelpers.SliceIndexLists(slices, Size, isVector, sizedim0 == 1);
         }
         #endregion
 

@@ -350,57 +350,11 @@ namespace Numerics.Array
 		}
 
 		/// <summary>
-		/// The chosen indices of every dimension: a range is spelled out, a negative index counts
-		/// from the end, and one slice of a vector chooses along its long side.
+		/// The chosen indices of every dimension (ArrayHelpers.SliceIndexLists).
 		/// </summary>
 		private List<IList<int>> GetSliceIndices(IList<ISlice> slices)
 		{
-			if (this.isVector && this.numdim == 2 && slices.Count == 1)
-			{
-				ISlice whole = new SimpleSlice(0, 0);
-				slices = this.sizedim0 == 1 ? new ISlice[] { whole, slices[0] } : new ISlice[] { slices[0], whole };
-			}
-			if (slices.Count != this.numdim)
-			{
-				throw new ArgumentException(ArrayExceptStrings.sliceMismatch);
-			}
-			int[] sizes = this.Size;
-			List<IList<int>> indices = new List<IList<int>>();
-			for (int d = 0; d < sizes.Length; d++)
-			{
-				ISlice slice = slices[d];
-				List<int> dimIndices = new List<int>();
-				if (slice.Indices != null)
-				{
-					dimIndices.AddRange(slice.Indices);
-				}
-				else
-				{
-					int start = slice.Start(sizes[d]), stop = slice.Stop(sizes[d]), step = slice.Step();
-					if (start < 0) start += sizes[d];
-					if (stop < 0) stop += sizes[d];
-					Module1.aex(start, stop, step, sizes[d]);
-					for (int k = 0, count = ((stop - start) / step) + 1; k < count; k++)
-					{
-						dimIndices.Add(start + k * step);
-					}
-				}
-				if (dimIndices.Count == 0)
-				{
-					throw new ArgumentException("The index list cannot be empty.");
-				}
-				for (int k = 0; k < dimIndices.Count; k++)
-				{
-					int j = dimIndices[k] < 0 ? dimIndices[k] + sizes[d] : dimIndices[k];
-					if (j < 0 || j >= sizes[d])
-					{
-						throw new ArgumentOutOfRangeException(ArrayExceptStrings.invalidIndex);
-					}
-					dimIndices[k] = j;
-				}
-				indices.Add(dimIndices);
-			}
-			return indices;
+			return ArrayHelpers.SliceIndexLists(slices, this.Size, this.isVector, this.sizedim0 == 1);
 		}
 
 		public virtual unsafe void SetSlice(object value, IList<ISlice> slices)

@@ -44,6 +44,70 @@ internal static class ArrayHelpers
     }
 
     /// <summary>
+    /// Resolves one slice against a dimension of the given size into its start, stop (inclusive)
+    /// and step, counting negative ends from the end, and checks the range. A null slice takes
+    /// the whole dimension.
+    /// </summary>
+    internal static void ResolveSlice(ISlice slice, int size, out int start, out int stop, out int step)
+    {
+        start = slice != null ? slice.Start(size) : 0;
+        stop = slice != null ? slice.Stop(size) : size - 1;
+        step = slice != null ? slice.Step() : 1;
+        if (start < 0)
+            start += size;
+        if (stop < 0)
+            stop += size;
+        CheckSliceRange(start, stop, step, size);
+    }
+
+    /// <summary>
+    /// The indices each slice selects (its own index list, negative indices counted from the end,
+    /// or its range), one list per dimension of an array of the given sizes, for the index-list
+    /// walks. New axes select nothing and are left out. A vector may be addressed by one slice
+    /// along its length; its other dimension then gets the fixed index 0.
+    /// </summary>
+    internal static List<IList<int>> SliceIndexLists(IList<ISlice> slices, IList<int> sizes, bool isVector, bool isRowVector)
+    {
+        List<ISlice> real = new List<ISlice>();
+        foreach (ISlice slice in slices)
+            if (slice == null || !slice.IsNewAxis)
+                real.Add(slice);
+        bool alongVector = isVector && sizes.Count == 2 && real.Count == 1;
+        if (!alongVector && real.Count != sizes.Count)
+            throw new ArgumentException(ArrayExceptStrings.sliceMismatch);
+        List<IList<int>> indices = new List<IList<int>>();
+        for (int dim = 0; dim < real.Count; dim++)
+        {
+            int size = alongVector ? sizes[0] * sizes[1] : sizes[dim];
+            List<int> dimIndices = new List<int>();
+            IList<int> list = real[dim] != null ? real[dim].Indices : null;
+            if (list != null)
+            {
+                if (list.Count == 0)
+                    throw new ArgumentException("The index list cannot be empty.");
+                foreach (int i in list)
+                {
+                    int j = i < 0 ? i + size : i;
+                    if (j < 0 || j >= size)
+                        throw new ArgumentOutOfRangeException(ArrayExceptStrings.invalidIndex);
+                    dimIndices.Add(j);
+                }
+            }
+            else
+            {
+                int start, stop, step;
+                ResolveSlice(real[dim], size, out start, out stop, out step);
+                for (int i = start; step > 0 ? i <= stop : i >= stop; i += step)
+                    dimIndices.Add(i);
+            }
+            indices.Add(dimIndices);
+        }
+        if (alongVector)
+            indices.Insert(isRowVector ? 0 : 1, new List<int> { 0 });
+        return indices;
+    }
+
+    /// <summary>
     /// Checks a slice whose ends the caller has already made non-negative: first and last (both
     /// inclusive) must lie in [0, len) and step must lead from first to last, so that at least one
     /// element is selected.

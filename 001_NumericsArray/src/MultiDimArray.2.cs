@@ -364,66 +364,12 @@ namespace Numerics.Array
         }
 
         /// <summary>
-        /// One index list per dimension for a slice list: an explicit list (negative entries count
-        /// from the end) or the range the slice describes. A vector takes a single slice along its
-        /// length.
+        /// One index list per dimension for a slice list (ArrayHelpers.SliceIndexLists).
         /// </summary>
         [CLSCompliant(false)]
         protected List<IList<int>> GetSliceIndexLists(IList<ISlice> slices)
         {
-            int[] sizes = Size;
-            int nd = Math.Max(numdim, 2);
-            List<IList<int>> result = new List<IList<int>>();
-            if (isVector && slices.Count == 1)
-            {
-                IList<int> along = GetSliceIndexList(slices[0], (int)len);
-                IList<int> single = new List<int> { 0 };
-                result.Add(sizedim0 == 1 ? single : along);
-                result.Add(sizedim0 == 1 ? along : single);
-                return result;
-            }
-            if (slices.Count != nd)
-            {
-                throw new ArgumentException(ArrayExceptStrings.sliceMismatch);
-            }
-            for (int d = 0; d < nd; d++)
-            {
-                result.Add(GetSliceIndexList(slices[d], nd == 2 ? (d == 0 ? sizedim0 : sizedim1) : sizes[d]));
-            }
-            return result;
-        }
-
-        private static IList<int> GetSliceIndexList(ISlice slice, int length)
-        {
-            List<int> list = new List<int>();
-            if (slice.Indices != null)
-            {
-                foreach (int i in slice.Indices)
-                {
-                    int i2 = (i < 0) ? length + i : i;
-                    if (i2 < 0 || i2 >= length)
-                    {
-                        throw new ArgumentOutOfRangeException(ArrayExceptStrings.invalidIndex);
-                    }
-                    list.Add(i2);
-                }
-                if (list.Count == 0)
-                {
-                    throw new ArgumentException(ArrayExceptStrings.sliceMismatch);
-                }
-                return list;
-            }
-            int first = slice.Start(length);
-            int last = slice.Stop(length);
-            int step = slice.Step();
-            first = (first < 0) ? length + first : first;
-            last = (last < 0) ? length + last : last;
-            ArrayFuncVirtual.CheckRange(first, last, step, length);
-            for (int i = first; step > 0 ? i <= last : i >= last; i += step)
-            {
-                list.Add(i);
-            }
-            return list;
+            return ArrayHelpers.SliceIndexLists(slices, numdim <= 2 ? new int[] { sizedim0, sizedim1 } : Size, isVector, sizedim0 == 1);
         }
 
         #endregion
@@ -467,13 +413,8 @@ namespace Numerics.Array
             long newLen = 1;
             for (int d = 0; d < numdim; d++)
             {
-                int size = MultiDim.sizes[d];
-                int first = slices[d].Start(size);
-                int last = slices[d].Stop(size);
-                int step = slices[d].Step();
-                first = (first < 0) ? size + first : first;
-                last = (last < 0) ? size + last : last;
-                ArrayFuncVirtual.CheckRange(first, last, step, size);
+                int first, last, step;
+                ArrayHelpers.ResolveSlice(slices[d], MultiDim.sizes[d], out first, out last, out step);
                 sizes[d] = (last - first) / step + 1;
                 strides[d] = MultiDim.strides[d] * step;
                 steps[d] = MultiDim.steps[d] * step;
