@@ -261,8 +261,8 @@ namespace Numerics.Array
         }
 
         /// <summary>
-        /// Writes arrayToCopy at the listed positions of destMemPtr; the source is read at the
-        /// places within the lists.
+        /// Writes arrayToCopy at the listed positions of destMemPtr; the source is read in flat
+        /// order, whatever its shape (arrayIdx holds the place within the lists).
         /// </summary>
         unsafe protected void EnumerateToSetSlice(Int32 dim, Int32 first, List<IList<Int32>> indices, Int64[] strides,
                                                   IArray<System.Numerics.Complex> arrayToCopy, System.Numerics.Complex* destMemPtr,
@@ -274,8 +274,7 @@ namespace Numerics.Array
                 abundleIdx[dim] = dimIndices[i];
                 arrayIdx[dim] = i;
                 if (dim == indices.Count - 1)
-                    destMemPtr[GetIndexFromStrides(abundleIdx, strides)] =
-                        arrayIdx.Length == 2 ? arrayToCopy[arrayIdx[0], arrayIdx[1]] : arrayToCopy[arrayIdx];
+                    destMemPtr[GetIndexFromStrides(abundleIdx, strides)] = ArrayHelpers.SelectionSource(arrayToCopy, arrayIdx, indices);
                 else
                     EnumerateToSetSlice(dim + 1, indices[dim + 1][0], indices, strides, arrayToCopy, destMemPtr, abundleIdx, arrayIdx);
             }
@@ -294,7 +293,7 @@ namespace Numerics.Array
                 abundleIdx[dim] = dimIndices[i];
                 arrayIdx[dim] = i;
                 if (dim == indices.Count - 1)
-                    destMemPtr[GetIndexFromStrides(abundleIdx, strides)] = arrayToCopy.GetCheck(arrayIdx, arrMemPtr);
+                    destMemPtr[GetIndexFromStrides(abundleIdx, strides)] = arrayToCopy.Get(ArrayHelpers.FlatToIndices(ArrayHelpers.FlatSelection(arrayIdx, indices), arrayToCopy.Size), arrMemPtr);
                 else
                     EnumerateToSetSlice(dim + 1, indices[dim + 1][0], indices, strides, arrayToCopy, arrMemPtr, destMemPtr, abundleIdx, arrayIdx);
             }

@@ -332,23 +332,8 @@ namespace Numerics.Array
 		}
 
 		/// <summary>
-		/// Row-major position in the copied array of the element that index2 names, the copied
-		/// array having one entry per selected index; so a vector of the right length fits any
-		/// selection.
-		/// </summary>
-		private static int GetCopyIndex(List<IList<int>> indices, int[] index2)
-		{
-			int pos = 0;
-			for (int d = 0; d < index2.Length; d++)
-			{
-				pos = pos * indices[d].Count + index2[d];
-			}
-			return pos;
-		}
-
-		/// <summary>
-		/// The same walk, writing the elements of arrayToCopy in turn; index2 is the position in
-		/// arrayToCopy along every dimension.
+		/// The same walk, writing the elements of arrayToCopy in flat order; index2 is the position
+		/// in the selection along every dimension.
 		/// </summary>
 		protected unsafe void EnumerateToSetSlice(int dim, int index, List<IList<int>> indices, long[] strides, IArray<object> arrayToCopy, object* destMemPtr, int[] index2, int[] basei)
 		{
@@ -363,7 +348,7 @@ namespace Numerics.Array
 				}
 				else
 				{
-					destMemPtr[this.GetIndexFromBase(basei, strides)] = arrayToCopy[GetCopyIndex(indices, index2)];
+					destMemPtr[this.GetIndexFromBase(basei, strides)] = ArrayHelpers.SelectionSource(arrayToCopy, index2, indices);
 				}
 			}
 		}
@@ -381,7 +366,7 @@ namespace Numerics.Array
 				}
 				else
 				{
-					destMemPtr[this.GetIndexFromBase(basei, strides)] = arrayToCopy.Get(GetCopyIndex(indices, index2), arrMemPtr);
+					destMemPtr[this.GetIndexFromBase(basei, strides)] = arrayToCopy.Get(ArrayHelpers.FlatSelection(index2, indices), arrMemPtr);
 				}
 			}
 		}

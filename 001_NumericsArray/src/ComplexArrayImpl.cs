@@ -533,12 +533,12 @@ namespace Numerics.Array
         }
 
         /// <summary>
-        /// The source is read at the places within the selected positions, so it has the shape of
-        /// the slice.
+        /// The source has as many elements as the slices select and is read in flat order.
         /// </summary>
         public virtual unsafe void SetSlice(IArray<Complex> arrayToCopy, IList<ISlice> slices)
         {
             List<IList<int>> indices = SliceIndexLists(slices);
+            ArrayHelpers.CheckSelectionCount(indices, arrayToCopy.NumElements);
             ComplexArrayImpl source = arrayToCopy as ComplexArrayImpl;
             if (source != null)
                 FillSliceFromArray(indices, Strides(), source, source.memPtr, memPtr);

@@ -157,8 +157,8 @@
     }
 
     /// <summary>
-    /// The source has the shape of the selection: the k-th index of a list reads position k of
-    /// the source in that dimension.
+    /// The source is read in flat order, whatever its shape (curArrayIndexes holds the position
+    /// in the selection).
     /// </summary>
     protected unsafe void EnumerateToSetSlice(int dim, int index, List<IList<int>> indices, long[] strides, IArray<bool> arrayToCopy, bool* destMemPtr, int[] curIndexes, int[] curArrayIndexes) {
       bool last = (dim == indices.Count - 1);
@@ -167,7 +167,7 @@
         curIndexes[dim] = list[k];
         curArrayIndexes[dim] = k;
         if (last)
-          destMemPtr[WalkPosition(curIndexes, strides)] = arrayToCopy[curArrayIndexes];
+          destMemPtr[WalkPosition(curIndexes, strides)] = ArrayHelpers.SelectionSource(arrayToCopy, curArrayIndexes, indices);
         else
           EnumerateToSetSlice(dim + 1, indices[dim + 1][0], indices, strides, arrayToCopy, destMemPtr, curIndexes, curArrayIndexes);
       }
@@ -180,7 +180,7 @@
         curIndexes[dim] = list[k];
         curArrayIndexes[dim] = k;
         if (last)
-          destMemPtr[WalkPosition(curIndexes, strides)] = arrayToCopy.GetCheck(curArrayIndexes, arrMemPtr);
+          destMemPtr[WalkPosition(curIndexes, strides)] = arrayToCopy.Get(ArrayHelpers.FlatToIndices(ArrayHelpers.FlatSelection(curArrayIndexes, indices), arrayToCopy.Size), arrMemPtr);
         else
           EnumerateToSetSlice(dim + 1, indices[dim + 1][0], indices, strides, arrayToCopy, arrMemPtr, destMemPtr, curIndexes, curArrayIndexes);
       }

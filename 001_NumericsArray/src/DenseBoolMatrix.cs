@@ -318,6 +318,7 @@ namespace Numerics.Array
         {
             long[] strides;
             List<IList<int>> indices = SliceIndexLists(slices, out strides);
+            ArrayHelpers.CheckSelectionCount(indices, arrayToCopy.NumElements);
             DenseBoolMatrix source = arrayToCopy as DenseBoolMatrix;
             if (source != null)
                 FillSliceFromArray(indices, strides, source, source.memPtr, memPtr);

@@ -369,15 +369,7 @@ namespace Numerics.Array
 		public virtual unsafe void SetSlice(IArray<object> arrayToCopy, IList<ISlice> slices)
 		{
 			List<IList<int>> indices = this.GetSliceIndices(slices);
-			long count = 1;
-			foreach (IList<int> dimIndices in indices)
-			{
-				count *= dimIndices.Count;
-			}
-			if (((IArrayBase)arrayToCopy).NumElements != count)
-			{
-				throw new ArgumentException(ArrayExceptStrings.arraySetSizeMismatch);
-			}
+			ArrayHelpers.CheckSelectionCount(indices, ((IArrayBase)arrayToCopy).NumElements);
 			DenseMatrix2 source = arrayToCopy as DenseMatrix2;
 			fixed (object* p = this.Memory)
 			{

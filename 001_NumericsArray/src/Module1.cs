@@ -108,6 +108,55 @@ internal static class ArrayHelpers
     }
 
     /// <summary>
+    /// SetSlice's rule for an array copied into a selection of index lists, as in the first
+    /// commit's SetSliceSlow: only the element count is compared, and both are read in flat
+    /// (row-major) order. This checks the count.
+    /// </summary>
+    internal static void CheckSelectionCount(List<IList<int>> indices, long count)
+    {
+        long selected = 1;
+        foreach (IList<int> dimIndices in indices)
+            selected *= dimIndices.Count;
+        if (selected != count)
+            throw new ArgumentException(ArrayExceptStrings.arraySetSizeMismatch);
+    }
+
+    /// <summary>
+    /// The flat (row-major) position in a selection of index lists of the element whose place in
+    /// each list is in srcLocs.
+    /// </summary>
+    internal static int FlatSelection(int[] srcLocs, List<IList<int>> indices)
+    {
+        int flat = 0;
+        for (int dim = 0; dim < srcLocs.Length; dim++)
+            flat = flat * indices[dim].Count + srcLocs[dim];
+        return flat;
+    }
+
+    /// <summary>
+    /// The indices, in an array of the given sizes, of the element at a flat (row-major) position.
+    /// </summary>
+    internal static int[] FlatToIndices(int flat, int[] sizes)
+    {
+        int[] at = new int[sizes.Length];
+        for (int d = sizes.Length - 1; d >= 0; d--)
+        {
+            at[d] = flat % sizes[d];
+            flat /= sizes[d];
+        }
+        return at;
+    }
+
+    /// <summary>
+    /// The element of source that goes to the place srcLocs of a selection: the one at the same
+    /// flat position, whatever the shape of source.
+    /// </summary>
+    internal static T SelectionSource<T>(IArray<T> source, int[] srcLocs, List<IList<int>> indices)
+    {
+        return source[FlatToIndices(FlatSelection(srcLocs, indices), source.Size)];
+    }
+
+    /// <summary>
     /// Checks a slice whose ends the caller has already made non-negative: first and last (both
     /// inclusive) must lie in [0, len) and step must lead from first to last, so that at least one
     /// element is selected.

@@ -301,8 +301,8 @@ namespace Numerics.Array
         }
 
         /// <summary>
-        /// The same walk, writing the element of arrayToCopy at the walk's position in the lists
-        /// (arrayIndices), so arrayToCopy has the shape the lists select.
+        /// The same walk, writing the elements of arrayToCopy in flat order (arrayIndices holds the
+        /// walk's position in the lists).
         /// </summary>
         [CLSCompliant(false)]
         protected unsafe void EnumerateToSetSlice(int dim, int index, List<IList<int>> indices, long[] strides, IArray<double> arrayToCopy, double* destMemPtr, int[] currentIndices, int[] arrayIndices)
@@ -315,7 +315,7 @@ namespace Numerics.Array
                 arrayIndices[dim] = k - start;
                 if (dim == indices.Count - 1)
                 {
-                    destMemPtr[GetIndexListPosition(currentIndices, strides)] = arrayToCopy[(IList<int>)arrayIndices];
+                    destMemPtr[GetIndexListPosition(currentIndices, strides)] = ArrayHelpers.SelectionSource(arrayToCopy, arrayIndices, indices);
                 }
                 else
                 {
@@ -335,7 +335,7 @@ namespace Numerics.Array
                 arrayIndices[dim] = k - start;
                 if (dim == indices.Count - 1)
                 {
-                    destMemPtr[GetIndexListPosition(currentIndices, strides)] = arrayToCopy.Get(arrayIndices, arrMemPtr);
+                    destMemPtr[GetIndexListPosition(currentIndices, strides)] = arrayToCopy.Get(ArrayHelpers.FlatSelection(arrayIndices, indices), arrMemPtr);
                 }
                 else
                 {
@@ -444,14 +444,14 @@ namespace Numerics.Array
         }
 
         /// <summary>
-        /// The source must have the shape the slices select.
+        /// The source must have as many elements as the slices select (ArrayHelpers.CheckSelectionCount).
         /// </summary>
         [CLSCompliant(false)]
         [SecurityPermission(SecurityAction.LinkDemand)]
         protected unsafe void SetSliceFast(IList<ISlice> slices, double* thisMemPtr, MultiDimArray arrayToCopy, double* arrayToCopyMemPtr)
         {
             List<IList<int>> indices = GetSliceIndexLists(slices);
-            CheckSliceSource(indices, arrayToCopy.Size);
+            ArrayHelpers.CheckSelectionCount(indices, arrayToCopy.len);
             FillSliceFromArray(indices, GetStrides(), arrayToCopy, arrayToCopyMemPtr, thisMemPtr);
         }
 
@@ -460,21 +460,8 @@ namespace Numerics.Array
         protected unsafe void SetSliceSlow(IList<ISlice> slices, double* thisMemPtr, IArray<double> arrayToCopy)
         {
             List<IList<int>> indices = GetSliceIndexLists(slices);
-            CheckSliceSource(indices, arrayToCopy.Size);
+            ArrayHelpers.CheckSelectionCount(indices, arrayToCopy.NumElements);
             FillSliceFromArray(indices, GetStrides(), arrayToCopy, thisMemPtr);
-        }
-
-        private static void CheckSliceSource(List<IList<int>> indices, int[] sourceSizes)
-        {
-            bool same = sourceSizes.Length == indices.Count;
-            for (int d = 0; same && d < indices.Count; d++)
-            {
-                same = sourceSizes[d] == indices[d].Count;
-            }
-            if (!same)
-            {
-                throw new ArgumentException(ArrayExceptStrings.arrayMismatch);
-            }
         }
 
         #endregion

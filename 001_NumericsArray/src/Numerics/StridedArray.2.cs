@@ -214,18 +214,6 @@ namespace Numerics.Array
 		}
 
 		/// <summary>
-		/// Number of elements an index-list slice selects after dimension dim, so that the
-		/// positions in the selection (srcLocs) give a flat index into the array copied in.
-		/// </summary>
-		static int GetFlatSelection(int[] srcLocs, List<IList<int>> indices) {
-			int flat = 0;
-			for (int dim = 0; dim < srcLocs.Length; dim++) {
-				flat = flat * indices[dim].Count + srcLocs[dim];
-			}
-			return flat;
-		}
-
-		/// <summary>
 		/// Visits, dimension by dimension, every combination of the indices in the lists (index is
 		/// the first index of dimension dim) and copies each element, read through strides from
 		/// srcMemPtr, to destMemPtr, which moves on by one element each time.
@@ -259,8 +247,8 @@ namespace Numerics.Array
 		}
 
 		/// <summary>
-		/// The same walk, writing the elements of arrayToCopy in order (srcLocs holds the position
-		/// in the selection).
+		/// The same walk, writing the elements of arrayToCopy in flat order (srcLocs holds the
+		/// position in the selection).
 		/// </summary>
 		unsafe protected void EnumerateToSetSlice(int dim, int index, List<IList<int>> indices, long[] strides, IArray<float> arrayToCopy, float* destMemPtr, int[] locs, int[] srcLocs) {
 			IList<int> dimIndices = indices[dim];
@@ -270,7 +258,7 @@ namespace Numerics.Array
 				if (dim + 1 < indices.Count) {
 					EnumerateToSetSlice(dim + 1, indices[dim + 1][0], indices, strides, arrayToCopy, destMemPtr, locs, srcLocs);
 				} else {
-					destMemPtr[GetIndexStrided(locs, strides)] = arrayToCopy[GetFlatSelection(srcLocs, indices)];
+					destMemPtr[GetIndexStrided(locs, strides)] = ArrayHelpers.SelectionSource(arrayToCopy, srcLocs, indices);
 				}
 			}
 		}
@@ -283,7 +271,7 @@ namespace Numerics.Array
 				if (dim + 1 < indices.Count) {
 					EnumerateToSetSlice(dim + 1, indices[dim + 1][0], indices, strides, arrayToCopy, arrMemPtr, destMemPtr, locs, srcLocs);
 				} else {
-					destMemPtr[GetIndexStrided(locs, strides)] = arrayToCopy.Get(GetFlatSelection(srcLocs, indices), arrMemPtr);
+					destMemPtr[GetIndexStrided(locs, strides)] = arrayToCopy.Get(ArrayHelpers.FlatSelection(srcLocs, indices), arrMemPtr);
 				}
 			}
 		}
@@ -359,25 +347,15 @@ namespace Numerics.Array
 		unsafe protected void SetSliceSlow(IList<ISlice> slices, float* thisMemPtr, IArray<float> arrayToCopy) {
 			long[] strides;
 			List<IList<int>> indices = GetSliceIndices(slices, out strides);
-			CheckSelectionCount(indices, arrayToCopy.NumElements);
+			ArrayHelpers.CheckSelectionCount(indices, arrayToCopy.NumElements);
 			FillSliceFromArray(indices, strides, arrayToCopy, thisMemPtr);
 		}
 
 		unsafe protected void SetSliceFast(IList<ISlice> slices, float* thisMemPtr, StridedArray arrayToCopy, float* arrayToCopyMemPtr) {
 			long[] strides;
 			List<IList<int>> indices = GetSliceIndices(slices, out strides);
-			CheckSelectionCount(indices, arrayToCopy.len);
+			ArrayHelpers.CheckSelectionCount(indices, arrayToCopy.len);
 			FillSliceFromArray(indices, strides, arrayToCopy, arrayToCopyMemPtr, thisMemPtr);
-		}
-
-		static void CheckSelectionCount(List<IList<int>> indices, long count) {
-			long selected = 1;
-			foreach (IList<int> dimIndices in indices) {
-				selected *= dimIndices.Count;
-			}
-			if (selected != count) {
-				throw new ArgumentException(ArrayExceptStrings.arraySetSizeMismatch);
-			}
 		}
 		#endregion
 
