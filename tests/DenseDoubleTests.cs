@@ -127,7 +127,7 @@ namespace SolraRa.Tests
                 "x = ArraySettings.SetMaxOutputLength(5)\n" +
                 "print(DoubleArray(20, 30))\n");
             Assert.Contains("[ 1.0000 -2.5000;\n  3.0000  4.0000]", output);
-            Assert.Contains("...26 cols...", output);
+            Assert.Contains("...20 cols...", output);
             Assert.Contains("...16 rows...", output);
         }
 

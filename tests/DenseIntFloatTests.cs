@@ -73,11 +73,11 @@ namespace SolraRa.Tests
                 "from SolraRa.Array import *\n" +
                 "rows = [[i * 10 + j for j in range(10)] for i in range(10)]\n" +
                 "x = ArraySettings.SetTruncateMatrixOutput(True)\n" +
-                "x = ArraySettings.SetMaxOutputLength(5)\n" +
+                "x = ArraySettings.SetMaxOutputLength(4)\n" +
                 "print('int ' + str(IntArray.From(rows)))\n" +
                 "print('float ' + str(FloatArray.From(rows)))\n");
-            Assert.Contains("int [ 0  1  ...6 cols...  8  9;\n  10  11  ...6 cols...  18  19;\n ...6 rows...\n  80  81", output);
-            Assert.Contains("float [ 0.0000  1.0000  ...6 cols...  8.0000  9.0000;", output);
+            Assert.Contains("int [ 0  1  2  3  ...2 cols...  6  7  8  9;\n  10  11  12  13  ...2 cols...  16  17  18  19;\n ...6 rows...\n  80  81", output);
+            Assert.Contains("float [ 0.0000  1.0000  2.0000  3.0000  ...2 cols...  6.0000  7.0000  8.0000  9.0000;", output);
             Assert.Contains(" ...6 rows...\n  80.0000  81.0000", output);
             Assert.DoesNotContain(" 55", output);
         }

@@ -213,14 +213,14 @@ namespace Numerics.Array
         #region Printing
 
         /// <summary>
-        /// One row of CreateString: as with the rows, half the output budget goes to the first
-        /// columns and half to the last, with a count of the columns left out between them. Rows
-        /// but the last end with ";" and a newline.
+        /// One row of CreateString: as in the sparse arrays' rows, the first and the last output
+        /// length of columns, with a count of the columns left out between them. Rows but the
+        /// last end with ";" and a newline.
         /// </summary>
         [CLSCompliant(false)]
         protected unsafe void BuildRowString(StringBuilder sb, int row, double* memPtr)
         {
-            int numToOutput = ArrayInternalSettings.GetMaxOutputLength() / 2;
+            int numToOutput = ArrayInternalSettings.GetMaxOutputLength();
             if (!ArrayInternalSettings.GetTruncateMatrixOutput())
             {
                 numToOutput = sizedim1;

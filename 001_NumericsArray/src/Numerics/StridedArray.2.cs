@@ -151,12 +151,12 @@ namespace Numerics.Array
 		#endregion
 
 		/// <summary>
-		/// Appends one row: half of the maximum output length of values from each end, with the
-		/// count of the columns left out between them, and ";" and a newline after every row but
-		/// the last.
+		/// Appends one row: as in the sparse arrays' rows, the maximum output length of values
+		/// from each end, with the count of the columns left out between them, and ";" and a
+		/// newline after every row but the last.
 		/// </summary>
 		unsafe protected void BuildRowString(StringBuilder sb, int row, int size0, int size1, float* memPtr) {
-			int maxCols = ArrayInternalSettings.GetMaxOutputLength() / 2;
+			int maxCols = ArrayInternalSettings.GetMaxOutputLength();
 			if (!ArrayInternalSettings.GetTruncateMatrixOutput()) {
 				maxCols = size1;
 			}
