@@ -513,21 +513,21 @@ namespace Numerics.Array
             get
             {
                 if (numdim <= 2)
-                    return Enumerate(() => new BoolElementEnumerator(this));
-                return Enumerate(() => new BoolIndexedEntryEnumerator(this, DimInfo));
+                    return ArrayHelpers.Enumerate(() => new BoolElementEnumerator(this));
+                return ArrayHelpers.Enumerate(() => new BoolIndexedEntryEnumerator(this, DimInfo));
             }
         }
 
         public virtual IEnumerable<ArrayEntry<bool>> RowElements(int rowIndex)
         {
             Check2D();
-            return Enumerate(() => new BoolElementEnumerator(this, rowIndex * sizedim1, (rowIndex + 1) * sizedim1, 1));
+            return ArrayHelpers.Enumerate(() => new BoolElementEnumerator(this, rowIndex * sizedim1, (rowIndex + 1) * sizedim1, 1));
         }
 
         public virtual IEnumerable<ArrayEntry<bool>> ColumnElements(int colIndex)
         {
             Check2D();
-            return Enumerate(() => new BoolElementEnumerator(this, colIndex, sizedim0 * sizedim1, sizedim1));
+            return ArrayHelpers.Enumerate(() => new BoolElementEnumerator(this, colIndex, sizedim0 * sizedim1, sizedim1));
         }
 
         public virtual IEnumerable<IArray<bool>> Rows
@@ -535,7 +535,7 @@ namespace Numerics.Array
             get
             {
                 CheckDim();
-                return Enumerate(() => new BoolRowEnumerator(this));
+                return ArrayHelpers.Enumerate(() => new BoolRowEnumerator(this));
             }
         }
 
@@ -544,7 +544,7 @@ namespace Numerics.Array
             get
             {
                 CheckDim();
-                return Enumerate(() => new BoolColumnEnumerator(this));
+                return ArrayHelpers.Enumerate(() => new BoolColumnEnumerator(this));
             }
         }
 
@@ -558,19 +558,7 @@ namespace Numerics.Array
                 throw new ArgumentException(ArrayExceptStrings.supportedMultiDim);
             if (dim < 0 || dim >= numdim)
                 throw new ArgumentOutOfRangeException("dim");
-            return Enumerate(() => new BoolSliceEnumerator(this, DimInfo, dim));
-        }
-
-        /// <summary>
-        /// Each enumeration of the result starts a new enumerator from create.
-        /// </summary>
-        private static IEnumerable<T> Enumerate<T>(Func<IEnumerator<T>> create)
-        {
-            using (IEnumerator<T> enumerator = create())
-            {
-                while (enumerator.MoveNext())
-                    yield return enumerator.Current;
-            }
+            return ArrayHelpers.Enumerate(() => new BoolSliceEnumerator(this, DimInfo, dim));
         }
 
         /// <summary>

@@ -813,7 +813,7 @@ namespace Numerics.Array
             get
             {
                 CheckDim();
-                return Enumerate(() => new DoubleRowEnumerator(this));
+                return ArrayHelpers.Enumerate(() => new DoubleRowEnumerator(this));
             }
         }
 
@@ -822,7 +822,7 @@ namespace Numerics.Array
             get
             {
                 CheckDim();
-                return Enumerate(() => new DoubleColumnEnumerator(this));
+                return ArrayHelpers.Enumerate(() => new DoubleColumnEnumerator(this));
             }
         }
 
@@ -832,9 +832,9 @@ namespace Numerics.Array
             {
                 if (numdim <= 2)
                 {
-                    return Enumerate(() => new DoubleElementEnumerator(this));
+                    return ArrayHelpers.Enumerate(() => new DoubleElementEnumerator(this));
                 }
-                return Enumerate(() => new DoubleIndexedEntryEnumerator(this, MultiDim));
+                return ArrayHelpers.Enumerate(() => new DoubleIndexedEntryEnumerator(this, MultiDim));
             }
         }
 
@@ -860,21 +860,7 @@ namespace Numerics.Array
             {
                 return dim == 0 ? Rows : Cols;
             }
-            return Enumerate(() => new DoubleSliceEnumerator(this, MultiDim, dim));
-        }
-
-        /// <summary>
-        /// Each enumeration of the result walks a fresh enumerator.
-        /// </summary>
-        private static IEnumerable<T> Enumerate<T>(Func<IEnumerator<T>> create)
-        {
-            using (IEnumerator<T> enumerator = create())
-            {
-                while (enumerator.MoveNext())
-                {
-                    yield return enumerator.Current;
-                }
-            }
+            return ArrayHelpers.Enumerate(() => new DoubleSliceEnumerator(this, MultiDim, dim));
         }
 
         #endregion

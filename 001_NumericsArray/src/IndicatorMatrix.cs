@@ -521,14 +521,6 @@ namespace Numerics.Array
 
 		#region enumeration
 
-		static IEnumerable<T> Enumerate<T>(Func<IEnumerator<T>> create) {
-			using (IEnumerator<T> enumerator = create()) {
-				while (enumerator.MoveNext()) {
-					yield return enumerator.Current;
-				}
-			}
-		}
-
 		public virtual IEnumerator<int> GetEnumerator() {
 			for (int i = 0; i < len; i++) {
 				yield return this[i];
@@ -542,27 +534,27 @@ namespace Numerics.Array
 		public virtual IEnumerable<ArrayEntry<int>> Elements {
 			get {
 				if (numdim <= 2) {
-					return Enumerate(() => new IntElementEnumerator(this));
+					return ArrayHelpers.Enumerate(() => new IntElementEnumerator(this));
 				}
-				return Enumerate(() => new IntIndexedEntryEnumerator(this, MultiIndex));
+				return ArrayHelpers.Enumerate(() => new IntIndexedEntryEnumerator(this, MultiIndex));
 			}
 		}
 
 		public virtual IEnumerable<IArray<int>> AlongDim(int dim) {
-			return Enumerate(() => new IntSliceEnumerator(this, MultiIndex, dim));
+			return ArrayHelpers.Enumerate(() => new IntSliceEnumerator(this, MultiIndex, dim));
 		}
 
 		public virtual IEnumerable<IArray<int>> Rows {
 			get {
 				CheckDim();
-				return Enumerate(() => new IntRowEnumerator(this));
+				return ArrayHelpers.Enumerate(() => new IntRowEnumerator(this));
 			}
 		}
 
 		public virtual IEnumerable<IArray<int>> Cols {
 			get {
 				CheckDim();
-				return Enumerate(() => new IntColumnEnumerator(this));
+				return ArrayHelpers.Enumerate(() => new IntColumnEnumerator(this));
 			}
 		}
 

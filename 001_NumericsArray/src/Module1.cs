@@ -157,6 +157,18 @@ internal static class ArrayHelpers
     }
 
     /// <summary>
+    /// The items of the enumerator create makes; each enumeration of the result starts a new one.
+    /// </summary>
+    internal static IEnumerable<T> Enumerate<T>(Func<IEnumerator<T>> create)
+    {
+        using (IEnumerator<T> enumerator = create())
+        {
+            while (enumerator.MoveNext())
+                yield return enumerator.Current;
+        }
+    }
+
+    /// <summary>
     /// Checks a slice whose ends the caller has already made non-negative: first and last (both
     /// inclusive) must lie in [0, len) and step must lead from first to last, so that at least one
     /// element is selected.
