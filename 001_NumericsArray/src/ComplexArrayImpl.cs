@@ -624,15 +624,13 @@ namespace Numerics.Array
         public virtual IEnumerable<ArrayEntry<Complex>> RowElements(int rowIndex)
         {
             Check2D();
-            for (int j = 0; j < sizedim1; j++)
-                yield return new ArrayEntry<Complex>(rowIndex, j, this[rowIndex, j]);
+            return Module1.afz(this, rowIndex);
         }
 
         public virtual IEnumerable<ArrayEntry<Complex>> ColumnElements(int colIndex)
         {
             Check2D();
-            for (int i = 0; i < sizedim0; i++)
-                yield return new ArrayEntry<Complex>(i, colIndex, this[i, colIndex]);
+            return Module1.aga(this, colIndex);
         }
         #endregion
 
