@@ -119,20 +119,7 @@ namespace Numerics.Array
         /// </summary>
         public virtual bool SameValues( IArray<float> other )
         {
-            if( !SameSize( other ) )
-            {
-                return false;
-            }
-            IEnumerator<float> mine = GetEnumerator();
-            foreach( float value in other )
-            {
-                mine.MoveNext();
-                if( !SingleOps.SameValue( mine.Current, value ) )
-                {
-                    return false;
-                }
-            }
-            return true;
+            return ArrayHelpers.SameValues( this, other );
         }
 
         /// <summary>

@@ -13,11 +13,20 @@ internal static class ArrayHelpers
 {
     /// <summary>
     /// True when b has a's shape and an equal value at every position, whatever the storage of
-    /// either (sparse of either format, or dense).
+    /// either (sparse of either format, or dense). Arrays of more than two dimensions (dense
+    /// ones) are compared in the order of their enumerators.
     /// </summary>
     internal static bool SameValues<T>(IArray<T> a, IArray<T> b)
     {
         if (b == null || a.size0 != b.size0 || a.size1 != b.size1) return false;
+        if (a.NumDim > 2 || b.NumDim > 2)
+        {
+            if (!a.SameSize(b)) return false;
+            using (IEnumerator<T> x = a.GetEnumerator(), y = b.GetEnumerator())
+                while (x.MoveNext() && y.MoveNext())
+                    if (!EqualityComparer<T>.Default.Equals(x.Current, y.Current)) return false;
+            return true;
+        }
         for (int i = 0; i < a.size0; i++)
             for (int j = 0; j < a.size1; j++)
                 if (!EqualityComparer<T>.Default.Equals(a[i, j], b[i, j])) return false;
