@@ -154,29 +154,9 @@ namespace Numerics.Array
 				this.CreateFromArray(arrayBase);
 				return;
 			}
-			System.Array systemArray = enumer as System.Array;
-			if (systemArray != null && systemArray.Rank > 1)
-			{
-				int[] lengths = new int[systemArray.Rank];
-				for (int d = 0; d < lengths.Length; d++)
-				{
-					lengths[d] = systemArray.GetLength(d);
-				}
-				this.Init(lengths);
-				MultiDimIndexEnumerator indexEnumer = new MultiDimIndexEnumerator(lengths, this.len);
-				int[] indices = new int[lengths.Length];
-				fixed (object* p = this.Memory)
-				{
-					while (indexEnumer.MoveNext())
-					{
-						indexEnumer.Current.CopyTo(indices, 0);
-						this.SetCheck(indices, systemArray.GetValue(indices), p);
-					}
-				}
-				return;
-			}
-			// Nested lists: the first elements give the dimensions, every list at one depth must
-			// have the same length, and whatever is not a list at the last depth is an element.
+			// Nested lists (the first elements give the dimensions, every list at one depth must
+			// have the same length, and whatever is not a list at the last depth is an element) or
+			// a .NET array of any rank.
 			List<int> dims = null;
 			IList<object> values = Module1.FlattenNested(enumer, ref dims, item => item);
 			if (values == null)
