@@ -289,7 +289,7 @@ namespace Numerics.Array
         private static DenseSingleArray Packed( INumArray<float> x )
         {
             DenseSingleArray dense = x as DenseSingleArray;
-            if( null != dense && dense.IsPacked() )
+            if( null != dense && dense.IsContiguous() )
             {
                 return dense;
             }
@@ -304,7 +304,7 @@ namespace Numerics.Array
         {
             DenseSingleArray pa = Packed( a );
             DenseSingleArray pb = Packed( b );
-            DenseSingleArray pc = c.IsPacked() ? c : (DenseSingleArray)c.CopyDeep();
+            DenseSingleArray pc = c.IsContiguous() ? c : (DenseSingleArray)c.CopyDeep();
             MKLFunc.MKLFunc_gemm_rm_t( m, n, k, alpha, pa.memPtr + pa.offset, Math.Max( 1, pa.sizedim1 ), transa,
                 pb.memPtr + pb.offset, Math.Max( 1, pb.sizedim1 ), transb, beta, pc.memPtr + pc.offset, Math.Max( 1, pc.sizedim1 ) );
             if( pc != c )
@@ -322,7 +322,7 @@ namespace Numerics.Array
         /// </summary>
         private unsafe void ApplyDense( float* a, DenseSingleArray b, float* bp, DenseSingleArray r, float* rp, Func<float, float, float> op, VectorOp fast )
         {
-            if( ArrayInternalSettings.GetFastMathEnabled() && IsPacked() && b.IsPacked() && r.IsPacked() )
+            if( ArrayInternalSettings.GetFastMathEnabled() && IsContiguous() && b.IsContiguous() && r.IsContiguous() )
             {
                 fast( len, a + offset, bp + b.offset, rp + r.offset );
                 return;
