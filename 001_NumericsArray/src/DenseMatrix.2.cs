@@ -122,11 +122,6 @@ namespace Numerics.Array
             }
         }
 
-        public virtual void PlusEquals(INumArray<double> otherArray)
-        {
-            UpdateElementwise(otherArray, 1.0);
-        }
-
         public virtual void MinusEquals(INumArray<double> otherArray)
         {
             UpdateElementwise(otherArray, -1.0);

@@ -13,7 +13,7 @@ namespace Numerics.Array
     /// members the decompositions and sparse classes call.
     /// </summary>
     [Serializable]
-    internal partial class DenseMatrix : NativeDoubleArray, INumArray<double>, IElementCompare<double>, IArrayEnumerable<double>, IMelvaraInternals<double>, IMelvaraInternalsDenseNumeric<double>, IMelvaraInternalsComparer<double>, IMelvaraInternalsDense<double>, IArrayAccessor<double>
+    internal partial class DenseMatrix : NativeDoubleArray, INumArray<double>, IArrayEnumerable<double>, IMelvaraInternals<double>, IMelvaraInternalsDenseNumeric<double>, IMelvaraInternalsDense<double>, IArrayAccessor<double>
     {
         #region constructors
 
@@ -31,11 +31,6 @@ namespace Numerics.Array
 
         public DenseMatrix(int size0, int size1)
             : base(size0, size1)
-        {
-        }
-
-        public DenseMatrix(int size0, int size1, [MarshalAs(UnmanagedType.U1)] bool zero)
-            : base(size0, size1, zero)
         {
         }
 
@@ -316,7 +311,7 @@ namespace Numerics.Array
         [System.Runtime.CompilerServices.SpecialName]
         internal DenseMatrix op_Subtraction(INumArray<double> otherArray)
         {
-            return ElementwiseImpl(otherArray, '-');
+            return SubtractImpl(otherArray);
         }
 
         /// <summary>
@@ -377,14 +372,6 @@ namespace Numerics.Array
                 throw new ArgumentException(ArrayExceptStrings.arrMultMismatch);
             }
             MultIntoImpl(alpha, a, transa, b, transb, beta, m, n, k);
-        }
-
-        /// <summary>
-        /// Computes the product of a and b into <c>this</c>.
-        /// </summary>
-        public virtual void MultiplyInto(INumArray<double> a, INumArray<double> b)
-        {
-            MultiplyInto(1.0, a, false, b, false, 0.0);
         }
 
         /// <summary>
@@ -452,31 +439,23 @@ namespace Numerics.Array
         }
 
         /// <summary>
-        /// Elementwise this (op) otherArray for two arrays of one shape; with fast math on, two
+        /// Elementwise this - otherArray for two arrays of one shape; with fast math on, two
         /// packed double arrays go to the vector math library.
         /// </summary>
-        private unsafe DenseMatrix ElementwiseImpl(INumArray<double> otherArray, char op)
+        private unsafe DenseMatrix SubtractImpl(INumArray<double> otherArray)
         {
             CheckSameSize(otherArray);
             DenseMatrix result = (numdim <= 2) ? new DenseMatrix(sizedim0, sizedim1) : new DenseMatrix(Size);
             DenseMatrix ot = otherArray as DenseMatrix;
             if (ot != null && ArrayInternalSettings.GetFastMathEnabled() && IsContiguous() && ot.IsContiguous())
             {
-                double* a = memPtr + offset;
-                double* b = ot.memPtr + ot.offset;
-                switch (op)
-                {
-                    case '+': VMLFunc.VMLFunc_add(len, a, b, result.memPtr); break;
-                    case '-': VMLFunc.VMLFunc_sub(len, a, b, result.memPtr); break;
-                    case '*': VMLFunc.VMLFunc_mul(len, a, b, result.memPtr); break;
-                    default: VMLFunc.VMLFunc_div(len, a, b, result.memPtr); break;
-                }
+                VMLFunc.VMLFunc_sub(len, memPtr + offset, ot.memPtr + ot.offset, result.memPtr);
             }
             else if (ot != null)
             {
                 for (int i = 0; i < len; i++)
                 {
-                    result.Set(i, Apply(op, Get(i, memPtr), ot.Get(i, ot.memPtr)), result.memPtr);
+                    result.Set(i, Get(i, memPtr) - ot.Get(i, ot.memPtr), result.memPtr);
                 }
             }
             else if (numdim <= 2)
@@ -485,7 +464,7 @@ namespace Numerics.Array
                 {
                     for (int j = 0; j < sizedim1; j++)
                     {
-                        result.Set(i, j, Apply(op, Get(i, j, memPtr), otherArray[i, j]), result.memPtr);
+                        result.Set(i, j, Get(i, j, memPtr) - otherArray[i, j], result.memPtr);
                     }
                 }
             }
@@ -666,126 +645,9 @@ namespace Numerics.Array
             }
         }
 
-        /// <summary>
-        /// Same shape and the same values, element by element.
-        /// </summary>
-        [return: MarshalAs(UnmanagedType.U1)]
-        public virtual bool SameValues(IArray<double> other)
-        {
-            if (other == null || !SameSize(other))
-            {
-                return false;
-            }
-            IEnumerator<double> others = other.GetEnumerator();
-            foreach (double value in this)
-            {
-                others.MoveNext();
-                if (value != others.Current)
-                {
-                    return false;
-                }
-            }
-            return true;
-        }
-
         public override unsafe string ToString()
         {
             return CreateString(memPtr);
-        }
-
-        #endregion
-
-        #region element-wise ordering
-
-        // Each comparison gives an int array of this array's shape holding 1 where it holds and 0
-        // elsewhere; the other array has this shape and double, float or int elements.
-        public virtual IArray<int> ElementLT(IArrayBase inputArray)
-        {
-            return CompareImpl(inputArray, (x, y) => x < y);
-        }
-
-        public virtual IArray<int> ElementLT(double value)
-        {
-            return CompareImpl(value, (x, y) => x < y);
-        }
-
-        public virtual IArray<int> ElementLE(IArrayBase inputArray)
-        {
-            return CompareImpl(inputArray, (x, y) => x <= y);
-        }
-
-        public virtual IArray<int> ElementLE(double value)
-        {
-            return CompareImpl(value, (x, y) => x <= y);
-        }
-
-        public virtual IArray<int> ElementGT(IArrayBase inputArray)
-        {
-            return CompareImpl(inputArray, (x, y) => x > y);
-        }
-
-        public virtual IArray<int> ElementGT(double value)
-        {
-            return CompareImpl(value, (x, y) => x > y);
-        }
-
-        public virtual IArray<int> ElementGE(IArrayBase inputArray)
-        {
-            return CompareImpl(inputArray, (x, y) => x >= y);
-        }
-
-        public virtual IArray<int> ElementGE(double value)
-        {
-            return CompareImpl(value, (x, y) => x >= y);
-        }
-
-        public virtual IArray<int> ElementEQ(IArrayBase inputArray)
-        {
-            return CompareImpl(inputArray, (x, y) => x == y);
-        }
-
-        public virtual IArray<int> ElementEQ(double value)
-        {
-            return CompareImpl(value, (x, y) => x == y);
-        }
-
-        public virtual IArray<int> ElementNE(IArrayBase inputArray)
-        {
-            return CompareImpl(inputArray, (x, y) => x != y);
-        }
-
-        public virtual IArray<int> ElementNE(double value)
-        {
-            return CompareImpl(value, (x, y) => x != y);
-        }
-
-        private unsafe IArray<int> CompareImpl(IArrayBase other, Func<double, double, bool> test)
-        {
-            if (!(other is INumArray<double> || other is INumArray<float> || other is INumArray<int>))
-            {
-                throw new NotImplementedException(ArrayExceptStrings.notImplementedType);
-            }
-            if (numdim <= 2 ? (sizedim0 != other.size0 || sizedim1 != other.size1) : !SameSize(other))
-            {
-                throw new ArgumentException(ArrayExceptStrings.arrayMismatch);
-            }
-            DenseMatrix values = (other as DenseMatrix) ?? new DenseMatrix(other);
-            IndicatorMatrix result = (numdim <= 2) ? new IndicatorMatrix(sizedim0, sizedim1) : new IndicatorMatrix((IList<int>)Size);
-            for (int i = 0; i < len; i++)
-            {
-                result.Set(i, test(Get(i, memPtr), values.Get(i, values.memPtr)) ? 1 : 0, result.memPtr);
-            }
-            return result;
-        }
-
-        private unsafe IArray<int> CompareImpl(double value, Func<double, double, bool> test)
-        {
-            IndicatorMatrix result = (numdim <= 2) ? new IndicatorMatrix(sizedim0, sizedim1) : new IndicatorMatrix((IList<int>)Size);
-            for (int i = 0; i < len; i++)
-            {
-                result.Set(i, test(Get(i, memPtr), value) ? 1 : 0, result.memPtr);
-            }
-            return result;
         }
 
         #endregion

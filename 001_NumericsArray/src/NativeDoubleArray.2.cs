@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Runtime.InteropServices;
 
 namespace Numerics.Array
 {
@@ -26,17 +25,6 @@ namespace Numerics.Array
         protected NativeDoubleArray(int size0, int size1)
         {
             Init2D(size0, size1);
-        }
-
-        /// <summary>
-        /// With zero false the elements are left as allocated and must all be written.
-        /// </summary>
-        protected NativeDoubleArray(int size0, int size1, [MarshalAs(UnmanagedType.U1)] bool zero)
-        {
-            if (zero)
-                Init2D(size0, size1);
-            else
-                Init2DNoZero(size0, size1);
         }
 
         /// <summary>
