@@ -555,8 +555,7 @@ namespace Numerics.Array
         #region enumeration
         public virtual IEnumerator<Complex> GetEnumerator()
         {
-            foreach (ArrayEntry<Complex> entry in Elements)
-                yield return entry.Value;
+            return ArrayHelpers.RowMajorValues(this);
         }
 
         IEnumerator IEnumerable.GetEnumerator()

@@ -566,8 +566,7 @@ namespace Numerics.Array
         /// </summary>
         public virtual IEnumerator<bool> GetEnumerator()
         {
-            foreach (ArrayEntry<bool> entry in Elements)
-                yield return entry.Value;
+            return ArrayHelpers.RowMajorValues(this);
         }
 
         IEnumerator IEnumerable.GetEnumerator()

@@ -178,6 +178,25 @@ internal static class ArrayHelpers
     }
 
     /// <summary>
+    /// The values of a dense array in row-major order, read through its indexers.
+    /// </summary>
+    internal static IEnumerator<T> RowMajorValues<T>(IArray<T> array)
+    {
+        if (array.NumDim <= 2)
+        {
+            for (int i = 0; i < array.size0; i++)
+                for (int j = 0; j < array.size1; j++)
+                    yield return array[i, j];
+        }
+        else
+        {
+            MultiDimIndexEnumerator indices = new MultiDimIndexEnumerator(array.Size, array.NumElements);
+            while (indices.MoveNext())
+                yield return array[indices.Current];
+        }
+    }
+
+    /// <summary>
     /// Checks a slice whose ends the caller has already made non-negative: first and last (both
     /// inclusive) must lie in [0, len) and step must lead from first to last, so that at least one
     /// element is selected.
