@@ -261,8 +261,8 @@ namespace Numerics.Array
         }
 
         /// <summary>
-        /// Writes arrayToCopy at the listed positions of destMemPtr; the source is read at the
-        /// places within the lists.
+        /// Writes arrayToCopy at the listed positions of destMemPtr; the source is read in flat
+        /// order, whatever its shape (arrayIdx holds the place within the lists).
         /// </summary>
         unsafe protected void EnumerateToSetSlice(Int32 dim, Int32 first, List<IList<Int32>> indices, Int64[] strides,
                                                   IArray<System.Numerics.Complex> arrayToCopy, System.Numerics.Complex* destMemPtr,
@@ -274,8 +274,7 @@ namespace Numerics.Array
                 abundleIdx[dim] = dimIndices[i];
                 arrayIdx[dim] = i;
                 if (dim == indices.Count - 1)
-                    destMemPtr[GetIndexFromStrides(abundleIdx, strides)] =
-                        arrayIdx.Length == 2 ? arrayToCopy[arrayIdx[0], arrayIdx[1]] : arrayToCopy[arrayIdx];
+                    destMemPtr[GetIndexFromStrides(abundleIdx, strides)] = ArrayHelpers.SelectionSource(arrayToCopy, arrayIdx, indices);
                 else
                     EnumerateToSetSlice(dim + 1, indices[dim + 1][0], indices, strides, arrayToCopy, destMemPtr, abundleIdx, arrayIdx);
             }
@@ -294,7 +293,7 @@ namespace Numerics.Array
                 abundleIdx[dim] = dimIndices[i];
                 arrayIdx[dim] = i;
                 if (dim == indices.Count - 1)
-                    destMemPtr[GetIndexFromStrides(abundleIdx, strides)] = arrayToCopy.GetCheck(arrayIdx, arrMemPtr);
+                    destMemPtr[GetIndexFromStrides(abundleIdx, strides)] = arrayToCopy.Get(ArrayHelpers.FlatToIndices(ArrayHelpers.FlatSelection(arrayIdx, indices), arrayToCopy.Size), arrMemPtr);
                 else
                     EnumerateToSetSlice(dim + 1, indices[dim + 1][0], indices, strides, arrayToCopy, arrMemPtr, destMemPtr, abundleIdx, arrayIdx);
             }
@@ -328,16 +327,7 @@ namespace Numerics.Array
                 Int64 newOffset = offset;
                 for (Int32 d = 0; d < nd; d++)
                 {
-                    Int32 n = MultiDim.sizes[d];
-                    ISlice slice = slices[d];
-                    first = null != slice ? slice.Start(n) : 0;
-                    last = null != slice ? slice.Stop(n) : n - 1;
-                    step = null != slice ? slice.Step() : 1;
-                    if (first < 0)
-                        first += n;
-                    if (last < 0)
-                        last += n;
-                    Module1.aex(first, last, step, n);
+                    ArrayHelpers.ResolveSlice(slices[d], MultiDim.sizes[d], out first, out last, out step);
                     sizes[d] = (last - first) / step + 1;
                     strides[d] = MultiDim.strides[d] * step;
                     steps[d] = MultiDim.steps[d] * step;

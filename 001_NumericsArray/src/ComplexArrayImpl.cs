@@ -346,9 +346,14 @@ namespace Numerics.Array
             DeepenStorage(this);
         }
 
+        /// <summary>
+        /// All the elements in one vector, in "Fortran order" (the first index changing fastest).
+        /// </summary>
         public virtual IArray<Complex> ToVector()
         {
-            return new ComplexArrayImpl(ToFlatSystemArray());
+            ComplexArrayImpl ret = new ComplexArrayImpl((int)len);
+            ArrayHelpers.FlattenFortran(this, ret);
+            return ret;
         }
 
         public virtual unsafe IArray<Complex> Diagonal
@@ -464,53 +469,11 @@ namespace Numerics.Array
         }
 
         /// <summary>
-        /// The positions each slice selects, one list per dimension: its index list or its range
-        /// (negative positions count from the end). A vector takes a single slice along its
-        /// length. New axes select nothing and are skipped.
+        /// The positions each slice selects, one list per dimension (ArrayHelpers.SliceIndexLists).
         /// </summary>
         private List<IList<int>> SliceIndexLists(IList<ISlice> slices)
         {
-            List<ISlice> dimSlices = new List<ISlice>();
-            foreach (ISlice slice in slices)
-                if (null == slice || !slice.IsNewAxis)
-                    dimSlices.Add(slice);
-            if (isVector && dimSlices.Count == 1)
-                dimSlices.Insert(sizedim0 == 1 ? 0 : 1, new SimpleSlice(0, 0));
-            if (dimSlices.Count != numdim)
-                throw new ArgumentException(ArrayExceptStrings.sliceMismatch);
-            int[] sizes = Size;
-            List<IList<int>> indices = new List<IList<int>>();
-            for (int dim = 0; dim < numdim; dim++)
-            {
-                ISlice slice = dimSlices[dim];
-                int n = sizes[dim];
-                List<int> dimIndices = new List<int>();
-                if (null != slice && null != slice.Indices)
-                {
-                    foreach (int index in slice.Indices)
-                    {
-                        int position = index < 0 ? index + n : index;
-                        if (position < 0 || position >= n)
-                            throw new ArgumentOutOfRangeException(ArrayExceptStrings.invalidIndex);
-                        dimIndices.Add(position);
-                    }
-                }
-                else
-                {
-                    int first = null != slice ? slice.Start(n) : 0;
-                    int last = null != slice ? slice.Stop(n) : n - 1;
-                    int step = null != slice ? slice.Step() : 1;
-                    if (first < 0)
-                        first += n;
-                    if (last < 0)
-                        last += n;
-                    Module1.aex(first, last, step, n);
-                    for (int position = first; step > 0 ? position <= last : position >= last; position += step)
-                        dimIndices.Add(position);
-                }
-                indices.Add(dimIndices);
-            }
-            return indices;
+            return ArrayHelpers.SliceIndexLists(slices, Size, isVector, sizedim0 == 1);
         }
 
         public virtual void SetSlice(IArray<Complex> arrayToCopy, int firstIndex, int lastIndex)
@@ -570,12 +533,12 @@ namespace Numerics.Array
         }
 
         /// <summary>
-        /// The source is read at the places within the selected positions, so it has the shape of
-        /// the slice.
+        /// The source has as many elements as the slices select and is read in flat order.
         /// </summary>
         public virtual unsafe void SetSlice(IArray<Complex> arrayToCopy, IList<ISlice> slices)
         {
             List<IList<int>> indices = SliceIndexLists(slices);
+            ArrayHelpers.CheckSelectionCount(indices, arrayToCopy.NumElements);
             ComplexArrayImpl source = arrayToCopy as ComplexArrayImpl;
             if (source != null)
                 FillSliceFromArray(indices, Strides(), source, source.memPtr, memPtr);
@@ -592,8 +555,7 @@ namespace Numerics.Array
         #region enumeration
         public virtual IEnumerator<Complex> GetEnumerator()
         {
-            foreach (ArrayEntry<Complex> entry in Elements)
-                yield return entry.Value;
+            return ArrayHelpers.RowMajorValues(this);
         }
 
         IEnumerator IEnumerable.GetEnumerator()
@@ -661,15 +623,13 @@ namespace Numerics.Array
         public virtual IEnumerable<ArrayEntry<Complex>> RowElements(int rowIndex)
         {
             Check2D();
-            for (int j = 0; j < sizedim1; j++)
-                yield return new ArrayEntry<Complex>(rowIndex, j, this[rowIndex, j]);
+            return Module1.afz(this, rowIndex);
         }
 
         public virtual IEnumerable<ArrayEntry<Complex>> ColumnElements(int colIndex)
         {
             Check2D();
-            for (int i = 0; i < sizedim0; i++)
-                yield return new ArrayEntry<Complex>(i, colIndex, this[i, colIndex]);
+            return Module1.aga(this, colIndex);
         }
         #endregion
 

@@ -318,6 +318,7 @@ namespace Numerics.Array
         {
             long[] strides;
             List<IList<int>> indices = SliceIndexLists(slices, out strides);
+            ArrayHelpers.CheckSelectionCount(indices, arrayToCopy.NumElements);
             DenseBoolMatrix source = arrayToCopy as DenseBoolMatrix;
             if (source != null)
                 FillSliceFromArray(indices, strides, source, source.memPtr, memPtr);
@@ -382,55 +383,13 @@ namespace Numerics.Array
         }
 
         /// <summary>
-        /// The indices each slice selects, one list per dimension, for the index-list walks; a
-        /// vector's single slice is set against its long side. New axes select nothing and are
-        /// skipped. strides gets this array's strides.
+        /// The indices each slice selects, one list per dimension (ArrayHelpers.SliceIndexLists);
+        /// strides gets this array's strides.
         /// </summary>
         private List<IList<int>> SliceIndexLists(IList<ISlice> slices, out long[] strides)
         {
-            List<ISlice> given = new List<ISlice>();
-            foreach (ISlice slice in slices)
-                if (!slice.IsNewAxis)
-                    given.Add(slice);
-            int[] sizes = Size;
-            if (numdim == 2 && isVector && given.Count == 1)
-            {
-                if (sizedim0 == 1)
-                    given.Insert(0, new SimpleSlice(0, 0));
-                else
-                    given.Add(new SimpleSlice(0, 0));
-            }
-            if (given.Count != sizes.Length)
-                throw new ArgumentException(ArrayExceptStrings.sliceMismatch);
             strides = (numdim == 2) ? new long[] { stride0, stride1 } : DimInfo.strides;
-            List<IList<int>> indices = new List<IList<int>>();
-            for (int d = 0; d < sizes.Length; d++)
-            {
-                List<int> list = new List<int>();
-                ISlice slice = given[d];
-                if (slice.Indices != null)
-                {
-                    // A negative index counts from the end.
-                    foreach (int index in slice.Indices)
-                    {
-                        int i = (index < 0) ? index + sizes[d] : index;
-                        if (i < 0 || i >= sizes[d])
-                            throw new ArgumentOutOfRangeException(ArrayExceptStrings.invalidIndex);
-                        list.Add(i);
-                    }
-                }
-                else
-                {
-                    int start = slice.Start(sizes[d]), stop = slice.Stop(sizes[d]), step = slice.Step();
-                    SliceChecks.CheckSliceRange(start, stop, step, sizes[d]);
-                    for (int i = start; (step > 0) ? i <= stop : i >= stop; i += step)
-                        list.Add(i);
-                }
-                if (list.Count == 0)
-                    throw new ArgumentException("The index list cannot be empty.");
-                indices.Add(list);
-            }
-            return indices;
+            return ArrayHelpers.SliceIndexLists(slices, Size, isVector, sizedim0 == 1);
         }
         #endregion
 
@@ -492,19 +451,7 @@ namespace Numerics.Array
             if (len > int.MaxValue)
                 throw new Exception("Array too long to convert to vector in 32-bit");
             DenseBoolMatrix ret = new DenseBoolMatrix((int)len);
-            int[] sizes = Size;
-            MultiDimIndexEnumerator indexEnumer = new MultiDimIndexEnumerator(sizes, len);
-            while (indexEnumer.MoveNext())
-            {
-                IList<int> indices = indexEnumer.Current;
-                long pos = 0, dimProduct = 1;
-                for (int d = 0; d < sizes.Length; d++)
-                {
-                    pos += indices[d] * dimProduct;
-                    dimProduct *= sizes[d];
-                }
-                ret.Set((int)pos, Get(indices, memPtr), ret.memPtr);
-            }
+            ArrayHelpers.FlattenFortran(this, ret);
             return ret;
         }
 
@@ -542,7 +489,7 @@ namespace Numerics.Array
         }
 
         /// <summary>
-        /// Column-major, like the sparse bool arrays: the cell (r, c) goes to r + rows * c.
+        /// Row-major, like the other dense arrays: the cell (r, c) goes to r * cols + c.
         /// </summary>
         public virtual unsafe bool[] ToFlatSystemArray()
         {
@@ -550,7 +497,7 @@ namespace Numerics.Array
             bool[] ret = new bool[len];
             for (int i = 0; i < sizedim0; i++)
                 for (int j = 0; j < sizedim1; j++)
-                    ret[i + sizedim0 * j] = Get(i, j, memPtr);
+                    ret[i * sizedim1 + j] = Get(i, j, memPtr);
             return ret;
         }
 
@@ -566,21 +513,21 @@ namespace Numerics.Array
             get
             {
                 if (numdim <= 2)
-                    return Enumerate(() => new BoolElementEnumerator(this));
-                return Enumerate(() => new BoolIndexedEntryEnumerator(this, DimInfo));
+                    return ArrayHelpers.Enumerate(() => new BoolElementEnumerator(this));
+                return ArrayHelpers.Enumerate(() => new BoolIndexedEntryEnumerator(this, DimInfo));
             }
         }
 
         public virtual IEnumerable<ArrayEntry<bool>> RowElements(int rowIndex)
         {
             Check2D();
-            return Enumerate(() => new BoolElementEnumerator(this, rowIndex * sizedim1, (rowIndex + 1) * sizedim1, 1));
+            return ArrayHelpers.Enumerate(() => new BoolElementEnumerator(this, rowIndex * sizedim1, (rowIndex + 1) * sizedim1, 1));
         }
 
         public virtual IEnumerable<ArrayEntry<bool>> ColumnElements(int colIndex)
         {
             Check2D();
-            return Enumerate(() => new BoolElementEnumerator(this, colIndex, sizedim0 * sizedim1, sizedim1));
+            return ArrayHelpers.Enumerate(() => new BoolElementEnumerator(this, colIndex, sizedim0 * sizedim1, sizedim1));
         }
 
         public virtual IEnumerable<IArray<bool>> Rows
@@ -588,7 +535,7 @@ namespace Numerics.Array
             get
             {
                 CheckDim();
-                return Enumerate(() => new BoolRowEnumerator(this));
+                return ArrayHelpers.Enumerate(() => new BoolRowEnumerator(this));
             }
         }
 
@@ -597,7 +544,7 @@ namespace Numerics.Array
             get
             {
                 CheckDim();
-                return Enumerate(() => new BoolColumnEnumerator(this));
+                return ArrayHelpers.Enumerate(() => new BoolColumnEnumerator(this));
             }
         }
 
@@ -611,19 +558,7 @@ namespace Numerics.Array
                 throw new ArgumentException(ArrayExceptStrings.supportedMultiDim);
             if (dim < 0 || dim >= numdim)
                 throw new ArgumentOutOfRangeException("dim");
-            return Enumerate(() => new BoolSliceEnumerator(this, DimInfo, dim));
-        }
-
-        /// <summary>
-        /// Each enumeration of the result starts a new enumerator from create.
-        /// </summary>
-        private static IEnumerable<T> Enumerate<T>(Func<IEnumerator<T>> create)
-        {
-            using (IEnumerator<T> enumerator = create())
-            {
-                while (enumerator.MoveNext())
-                    yield return enumerator.Current;
-            }
+            return ArrayHelpers.Enumerate(() => new BoolSliceEnumerator(this, DimInfo, dim));
         }
 
         /// <summary>
@@ -631,8 +566,7 @@ namespace Numerics.Array
         /// </summary>
         public virtual IEnumerator<bool> GetEnumerator()
         {
-            foreach (ArrayEntry<bool> entry in Elements)
-                yield return entry.Value;
+            return ArrayHelpers.RowMajorValues(this);
         }
 
         IEnumerator IEnumerable.GetEnumerator()

@@ -154,29 +154,9 @@ namespace Numerics.Array
 				this.CreateFromArray(arrayBase);
 				return;
 			}
-			System.Array systemArray = enumer as System.Array;
-			if (systemArray != null && systemArray.Rank > 1)
-			{
-				int[] lengths = new int[systemArray.Rank];
-				for (int d = 0; d < lengths.Length; d++)
-				{
-					lengths[d] = systemArray.GetLength(d);
-				}
-				this.Init(lengths);
-				MultiDimIndexEnumerator indexEnumer = new MultiDimIndexEnumerator(lengths, this.len);
-				int[] indices = new int[lengths.Length];
-				fixed (object* p = this.Memory)
-				{
-					while (indexEnumer.MoveNext())
-					{
-						indexEnumer.Current.CopyTo(indices, 0);
-						this.SetCheck(indices, systemArray.GetValue(indices), p);
-					}
-				}
-				return;
-			}
-			// Nested lists: the first elements give the dimensions, every list at one depth must
-			// have the same length, and whatever is not a list at the last depth is an element.
+			// Nested lists (the first elements give the dimensions, every list at one depth must
+			// have the same length, and whatever is not a list at the last depth is an element) or
+			// a .NET array of any rank.
 			List<int> dims = null;
 			IList<object> values = Module1.FlattenNested(enumer, ref dims, item => item);
 			if (values == null)
@@ -350,57 +330,11 @@ namespace Numerics.Array
 		}
 
 		/// <summary>
-		/// The chosen indices of every dimension: a range is spelled out, a negative index counts
-		/// from the end, and one slice of a vector chooses along its long side.
+		/// The chosen indices of every dimension (ArrayHelpers.SliceIndexLists).
 		/// </summary>
 		private List<IList<int>> GetSliceIndices(IList<ISlice> slices)
 		{
-			if (this.isVector && this.numdim == 2 && slices.Count == 1)
-			{
-				ISlice whole = new SimpleSlice(0, 0);
-				slices = this.sizedim0 == 1 ? new ISlice[] { whole, slices[0] } : new ISlice[] { slices[0], whole };
-			}
-			if (slices.Count != this.numdim)
-			{
-				throw new ArgumentException(ArrayExceptStrings.sliceMismatch);
-			}
-			int[] sizes = this.Size;
-			List<IList<int>> indices = new List<IList<int>>();
-			for (int d = 0; d < sizes.Length; d++)
-			{
-				ISlice slice = slices[d];
-				List<int> dimIndices = new List<int>();
-				if (slice.Indices != null)
-				{
-					dimIndices.AddRange(slice.Indices);
-				}
-				else
-				{
-					int start = slice.Start(sizes[d]), stop = slice.Stop(sizes[d]), step = slice.Step();
-					if (start < 0) start += sizes[d];
-					if (stop < 0) stop += sizes[d];
-					Module1.aex(start, stop, step, sizes[d]);
-					for (int k = 0, count = ((stop - start) / step) + 1; k < count; k++)
-					{
-						dimIndices.Add(start + k * step);
-					}
-				}
-				if (dimIndices.Count == 0)
-				{
-					throw new ArgumentException("The index list cannot be empty.");
-				}
-				for (int k = 0; k < dimIndices.Count; k++)
-				{
-					int j = dimIndices[k] < 0 ? dimIndices[k] + sizes[d] : dimIndices[k];
-					if (j < 0 || j >= sizes[d])
-					{
-						throw new ArgumentOutOfRangeException(ArrayExceptStrings.invalidIndex);
-					}
-					dimIndices[k] = j;
-				}
-				indices.Add(dimIndices);
-			}
-			return indices;
+			return ArrayHelpers.SliceIndexLists(slices, this.Size, this.isVector, this.sizedim0 == 1);
 		}
 
 		public virtual unsafe void SetSlice(object value, IList<ISlice> slices)
@@ -415,15 +349,7 @@ namespace Numerics.Array
 		public virtual unsafe void SetSlice(IArray<object> arrayToCopy, IList<ISlice> slices)
 		{
 			List<IList<int>> indices = this.GetSliceIndices(slices);
-			long count = 1;
-			foreach (IList<int> dimIndices in indices)
-			{
-				count *= dimIndices.Count;
-			}
-			if (((IArrayBase)arrayToCopy).NumElements != count)
-			{
-				throw new ArgumentException(ArrayExceptStrings.arraySetSizeMismatch);
-			}
+			ArrayHelpers.CheckSelectionCount(indices, ((IArrayBase)arrayToCopy).NumElements);
 			DenseMatrix2 source = arrayToCopy as DenseMatrix2;
 			fixed (object* p = this.Memory)
 			{
@@ -583,18 +509,7 @@ namespace Numerics.Array
 				throw new Exception("Array too long to convert to vector in 32-bit");
 			}
 			DenseMatrix2 ret = new DenseMatrix2((int)this.len);
-			int[] sizes = this.Size;
-			MultiDimIndexEnumerator indexEnumer = new MultiDimIndexEnumerator(sizes, this.len);
-			while (indexEnumer.MoveNext())
-			{
-				IList<int> indices = indexEnumer.Current;
-				int pos = 0;
-				for (int d = sizes.Length - 1; d >= 0; d--)
-				{
-					pos = pos * sizes[d] + indices[d];
-				}
-				ret[pos] = this[indices];
-			}
+			ArrayHelpers.FlattenFortran(this, ret);
 			return ret;
 		}
 

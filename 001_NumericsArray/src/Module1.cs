@@ -13,15 +13,187 @@ internal static class ArrayHelpers
 {
     /// <summary>
     /// True when b has a's shape and an equal value at every position, whatever the storage of
-    /// either (sparse of either format, or dense).
+    /// either (sparse of either format, or dense). Arrays of more than two dimensions (dense
+    /// ones) are compared in the order of their enumerators.
     /// </summary>
     internal static bool SameValues<T>(IArray<T> a, IArray<T> b)
     {
         if (b == null || a.size0 != b.size0 || a.size1 != b.size1) return false;
+        if (a.NumDim > 2 || b.NumDim > 2)
+        {
+            if (!a.SameSize(b)) return false;
+            using (IEnumerator<T> x = a.GetEnumerator(), y = b.GetEnumerator())
+                while (x.MoveNext() && y.MoveNext())
+                    if (!EqualityComparer<T>.Default.Equals(x.Current, y.Current)) return false;
+            return true;
+        }
         for (int i = 0; i < a.size0; i++)
             for (int j = 0; j < a.size1; j++)
                 if (!EqualityComparer<T>.Default.Equals(a[i, j], b[i, j])) return false;
         return true;
+    }
+
+    // The steps the six dense arrays share (one copy each, whatever the element type).
+
+    /// <summary>
+    /// Copies every element of array into vector (of as many elements) in "Fortran order", the
+    /// first index changing fastest: [[1, 2, 3], [4, 5, 6]] gives 1, 4, 2, 5, 3, 6.
+    /// </summary>
+    internal static void FlattenFortran<T>(IArray<T> array, IArray<T> vector)
+    {
+        int[] sizes = array.Size;
+        MultiDimIndexEnumerator indices = new MultiDimIndexEnumerator(sizes, array.NumElements);
+        while (indices.MoveNext())
+        {
+            int pos = 0;
+            for (int d = sizes.Length - 1; d >= 0; d--)
+                pos = pos * sizes[d] + indices.Current[d];
+            vector[pos] = array[indices.Current];
+        }
+    }
+
+    /// <summary>
+    /// Resolves one slice against a dimension of the given size into its start, stop (inclusive)
+    /// and step, counting negative ends from the end, and checks the range. A null slice takes
+    /// the whole dimension.
+    /// </summary>
+    internal static void ResolveSlice(ISlice slice, int size, out int start, out int stop, out int step)
+    {
+        start = slice != null ? slice.Start(size) : 0;
+        stop = slice != null ? slice.Stop(size) : size - 1;
+        step = slice != null ? slice.Step() : 1;
+        if (start < 0)
+            start += size;
+        if (stop < 0)
+            stop += size;
+        CheckSliceRange(start, stop, step, size);
+    }
+
+    /// <summary>
+    /// The indices each slice selects (its own index list, negative indices counted from the end,
+    /// or its range), one list per dimension of an array of the given sizes, for the index-list
+    /// walks. New axes select nothing and are left out. A vector may be addressed by one slice
+    /// along its length; its other dimension then gets the fixed index 0.
+    /// </summary>
+    internal static List<IList<int>> SliceIndexLists(IList<ISlice> slices, IList<int> sizes, bool isVector, bool isRowVector)
+    {
+        List<ISlice> real = new List<ISlice>();
+        foreach (ISlice slice in slices)
+            if (slice == null || !slice.IsNewAxis)
+                real.Add(slice);
+        bool alongVector = isVector && sizes.Count == 2 && real.Count == 1;
+        if (!alongVector && real.Count != sizes.Count)
+            throw new ArgumentException(ArrayExceptStrings.sliceMismatch);
+        List<IList<int>> indices = new List<IList<int>>();
+        for (int dim = 0; dim < real.Count; dim++)
+        {
+            int size = alongVector ? sizes[0] * sizes[1] : sizes[dim];
+            List<int> dimIndices = new List<int>();
+            IList<int> list = real[dim] != null ? real[dim].Indices : null;
+            if (list != null)
+            {
+                if (list.Count == 0)
+                    throw new ArgumentException("The index list cannot be empty.");
+                foreach (int i in list)
+                {
+                    int j = i < 0 ? i + size : i;
+                    if (j < 0 || j >= size)
+                        throw new ArgumentOutOfRangeException(ArrayExceptStrings.invalidIndex);
+                    dimIndices.Add(j);
+                }
+            }
+            else
+            {
+                int start, stop, step;
+                ResolveSlice(real[dim], size, out start, out stop, out step);
+                for (int i = start; step > 0 ? i <= stop : i >= stop; i += step)
+                    dimIndices.Add(i);
+            }
+            indices.Add(dimIndices);
+        }
+        if (alongVector)
+            indices.Insert(isRowVector ? 0 : 1, new List<int> { 0 });
+        return indices;
+    }
+
+    /// <summary>
+    /// SetSlice's rule for an array copied into a selection of index lists, as in the first
+    /// commit's SetSliceSlow: only the element count is compared, and both are read in flat
+    /// (row-major) order. This checks the count.
+    /// </summary>
+    internal static void CheckSelectionCount(List<IList<int>> indices, long count)
+    {
+        long selected = 1;
+        foreach (IList<int> dimIndices in indices)
+            selected *= dimIndices.Count;
+        if (selected != count)
+            throw new ArgumentException(ArrayExceptStrings.arraySetSizeMismatch);
+    }
+
+    /// <summary>
+    /// The flat (row-major) position in a selection of index lists of the element whose place in
+    /// each list is in srcLocs.
+    /// </summary>
+    internal static int FlatSelection(int[] srcLocs, List<IList<int>> indices)
+    {
+        int flat = 0;
+        for (int dim = 0; dim < srcLocs.Length; dim++)
+            flat = flat * indices[dim].Count + srcLocs[dim];
+        return flat;
+    }
+
+    /// <summary>
+    /// The indices, in an array of the given sizes, of the element at a flat (row-major) position.
+    /// </summary>
+    internal static int[] FlatToIndices(int flat, int[] sizes)
+    {
+        int[] at = new int[sizes.Length];
+        for (int d = sizes.Length - 1; d >= 0; d--)
+        {
+            at[d] = flat % sizes[d];
+            flat /= sizes[d];
+        }
+        return at;
+    }
+
+    /// <summary>
+    /// The element of source that goes to the place srcLocs of a selection: the one at the same
+    /// flat position, whatever the shape of source.
+    /// </summary>
+    internal static T SelectionSource<T>(IArray<T> source, int[] srcLocs, List<IList<int>> indices)
+    {
+        return source[FlatToIndices(FlatSelection(srcLocs, indices), source.Size)];
+    }
+
+    /// <summary>
+    /// The items of the enumerator create makes; each enumeration of the result starts a new one.
+    /// </summary>
+    internal static IEnumerable<T> Enumerate<T>(Func<IEnumerator<T>> create)
+    {
+        using (IEnumerator<T> enumerator = create())
+        {
+            while (enumerator.MoveNext())
+                yield return enumerator.Current;
+        }
+    }
+
+    /// <summary>
+    /// The values of a dense array in row-major order, read through its indexers.
+    /// </summary>
+    internal static IEnumerator<T> RowMajorValues<T>(IArray<T> array)
+    {
+        if (array.NumDim <= 2)
+        {
+            for (int i = 0; i < array.size0; i++)
+                for (int j = 0; j < array.size1; j++)
+                    yield return array[i, j];
+        }
+        else
+        {
+            MultiDimIndexEnumerator indices = new MultiDimIndexEnumerator(array.Size, array.NumElements);
+            while (indices.MoveNext())
+                yield return array[indices.Current];
+        }
     }
 
     /// <summary>

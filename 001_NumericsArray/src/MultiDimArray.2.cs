@@ -213,14 +213,14 @@ namespace Numerics.Array
         #region Printing
 
         /// <summary>
-        /// One row of CreateString: as with the rows, half the output budget goes to the first
-        /// columns and half to the last, with a count of the columns left out between them. Rows
-        /// but the last end with ";" and a newline.
+        /// One row of CreateString: as in the sparse arrays' rows, the first and the last output
+        /// length of columns, with a count of the columns left out between them. Rows but the
+        /// last end with ";" and a newline.
         /// </summary>
         [CLSCompliant(false)]
         protected unsafe void BuildRowString(StringBuilder sb, int row, double* memPtr)
         {
-            int numToOutput = ArrayInternalSettings.GetMaxOutputLength() / 2;
+            int numToOutput = ArrayInternalSettings.GetMaxOutputLength();
             if (!ArrayInternalSettings.GetTruncateMatrixOutput())
             {
                 numToOutput = sizedim1;
@@ -301,8 +301,8 @@ namespace Numerics.Array
         }
 
         /// <summary>
-        /// The same walk, writing the element of arrayToCopy at the walk's position in the lists
-        /// (arrayIndices), so arrayToCopy has the shape the lists select.
+        /// The same walk, writing the elements of arrayToCopy in flat order (arrayIndices holds the
+        /// walk's position in the lists).
         /// </summary>
         [CLSCompliant(false)]
         protected unsafe void EnumerateToSetSlice(int dim, int index, List<IList<int>> indices, long[] strides, IArray<double> arrayToCopy, double* destMemPtr, int[] currentIndices, int[] arrayIndices)
@@ -315,7 +315,7 @@ namespace Numerics.Array
                 arrayIndices[dim] = k - start;
                 if (dim == indices.Count - 1)
                 {
-                    destMemPtr[GetIndexListPosition(currentIndices, strides)] = arrayToCopy[(IList<int>)arrayIndices];
+                    destMemPtr[GetIndexListPosition(currentIndices, strides)] = ArrayHelpers.SelectionSource(arrayToCopy, arrayIndices, indices);
                 }
                 else
                 {
@@ -335,7 +335,7 @@ namespace Numerics.Array
                 arrayIndices[dim] = k - start;
                 if (dim == indices.Count - 1)
                 {
-                    destMemPtr[GetIndexListPosition(currentIndices, strides)] = arrayToCopy.Get(arrayIndices, arrMemPtr);
+                    destMemPtr[GetIndexListPosition(currentIndices, strides)] = arrayToCopy.Get(ArrayHelpers.FlatSelection(arrayIndices, indices), arrMemPtr);
                 }
                 else
                 {
@@ -364,66 +364,12 @@ namespace Numerics.Array
         }
 
         /// <summary>
-        /// One index list per dimension for a slice list: an explicit list (negative entries count
-        /// from the end) or the range the slice describes. A vector takes a single slice along its
-        /// length.
+        /// One index list per dimension for a slice list (ArrayHelpers.SliceIndexLists).
         /// </summary>
         [CLSCompliant(false)]
         protected List<IList<int>> GetSliceIndexLists(IList<ISlice> slices)
         {
-            int[] sizes = Size;
-            int nd = Math.Max(numdim, 2);
-            List<IList<int>> result = new List<IList<int>>();
-            if (isVector && slices.Count == 1)
-            {
-                IList<int> along = GetSliceIndexList(slices[0], (int)len);
-                IList<int> single = new List<int> { 0 };
-                result.Add(sizedim0 == 1 ? single : along);
-                result.Add(sizedim0 == 1 ? along : single);
-                return result;
-            }
-            if (slices.Count != nd)
-            {
-                throw new ArgumentException(ArrayExceptStrings.sliceMismatch);
-            }
-            for (int d = 0; d < nd; d++)
-            {
-                result.Add(GetSliceIndexList(slices[d], nd == 2 ? (d == 0 ? sizedim0 : sizedim1) : sizes[d]));
-            }
-            return result;
-        }
-
-        private static IList<int> GetSliceIndexList(ISlice slice, int length)
-        {
-            List<int> list = new List<int>();
-            if (slice.Indices != null)
-            {
-                foreach (int i in slice.Indices)
-                {
-                    int i2 = (i < 0) ? length + i : i;
-                    if (i2 < 0 || i2 >= length)
-                    {
-                        throw new ArgumentOutOfRangeException(ArrayExceptStrings.invalidIndex);
-                    }
-                    list.Add(i2);
-                }
-                if (list.Count == 0)
-                {
-                    throw new ArgumentException(ArrayExceptStrings.sliceMismatch);
-                }
-                return list;
-            }
-            int first = slice.Start(length);
-            int last = slice.Stop(length);
-            int step = slice.Step();
-            first = (first < 0) ? length + first : first;
-            last = (last < 0) ? length + last : last;
-            ArrayFuncVirtual.CheckRange(first, last, step, length);
-            for (int i = first; step > 0 ? i <= last : i >= last; i += step)
-            {
-                list.Add(i);
-            }
-            return list;
+            return ArrayHelpers.SliceIndexLists(slices, numdim <= 2 ? new int[] { sizedim0, sizedim1 } : Size, isVector, sizedim0 == 1);
         }
 
         #endregion
@@ -467,13 +413,8 @@ namespace Numerics.Array
             long newLen = 1;
             for (int d = 0; d < numdim; d++)
             {
-                int size = MultiDim.sizes[d];
-                int first = slices[d].Start(size);
-                int last = slices[d].Stop(size);
-                int step = slices[d].Step();
-                first = (first < 0) ? size + first : first;
-                last = (last < 0) ? size + last : last;
-                ArrayFuncVirtual.CheckRange(first, last, step, size);
+                int first, last, step;
+                ArrayHelpers.ResolveSlice(slices[d], MultiDim.sizes[d], out first, out last, out step);
                 sizes[d] = (last - first) / step + 1;
                 strides[d] = MultiDim.strides[d] * step;
                 steps[d] = MultiDim.steps[d] * step;
@@ -503,14 +444,14 @@ namespace Numerics.Array
         }
 
         /// <summary>
-        /// The source must have the shape the slices select.
+        /// The source must have as many elements as the slices select (ArrayHelpers.CheckSelectionCount).
         /// </summary>
         [CLSCompliant(false)]
         [SecurityPermission(SecurityAction.LinkDemand)]
         protected unsafe void SetSliceFast(IList<ISlice> slices, double* thisMemPtr, MultiDimArray arrayToCopy, double* arrayToCopyMemPtr)
         {
             List<IList<int>> indices = GetSliceIndexLists(slices);
-            CheckSliceSource(indices, arrayToCopy.Size);
+            ArrayHelpers.CheckSelectionCount(indices, arrayToCopy.len);
             FillSliceFromArray(indices, GetStrides(), arrayToCopy, arrayToCopyMemPtr, thisMemPtr);
         }
 
@@ -519,21 +460,8 @@ namespace Numerics.Array
         protected unsafe void SetSliceSlow(IList<ISlice> slices, double* thisMemPtr, IArray<double> arrayToCopy)
         {
             List<IList<int>> indices = GetSliceIndexLists(slices);
-            CheckSliceSource(indices, arrayToCopy.Size);
+            ArrayHelpers.CheckSelectionCount(indices, arrayToCopy.NumElements);
             FillSliceFromArray(indices, GetStrides(), arrayToCopy, thisMemPtr);
-        }
-
-        private static void CheckSliceSource(List<IList<int>> indices, int[] sourceSizes)
-        {
-            bool same = sourceSizes.Length == indices.Count;
-            for (int d = 0; same && d < indices.Count; d++)
-            {
-                same = sourceSizes[d] == indices[d].Count;
-            }
-            if (!same)
-            {
-                throw new ArgumentException(ArrayExceptStrings.arrayMismatch);
-            }
         }
 
         #endregion

@@ -151,12 +151,12 @@ namespace Numerics.Array
 		#endregion
 
 		/// <summary>
-		/// Appends one row: half of the maximum output length of values from each end, with the
-		/// count of the columns left out between them, and ";" and a newline after every row but
-		/// the last.
+		/// Appends one row: as in the sparse arrays' rows, the maximum output length of values
+		/// from each end, with the count of the columns left out between them, and ";" and a
+		/// newline after every row but the last.
 		/// </summary>
 		unsafe protected void BuildRowString(StringBuilder sb, int row, int size0, int size1, float* memPtr) {
-			int maxCols = ArrayInternalSettings.GetMaxOutputLength() / 2;
+			int maxCols = ArrayInternalSettings.GetMaxOutputLength();
 			if (!ArrayInternalSettings.GetTruncateMatrixOutput()) {
 				maxCols = size1;
 			}
@@ -214,18 +214,6 @@ namespace Numerics.Array
 		}
 
 		/// <summary>
-		/// Number of elements an index-list slice selects after dimension dim, so that the
-		/// positions in the selection (srcLocs) give a flat index into the array copied in.
-		/// </summary>
-		static int GetFlatSelection(int[] srcLocs, List<IList<int>> indices) {
-			int flat = 0;
-			for (int dim = 0; dim < srcLocs.Length; dim++) {
-				flat = flat * indices[dim].Count + srcLocs[dim];
-			}
-			return flat;
-		}
-
-		/// <summary>
 		/// Visits, dimension by dimension, every combination of the indices in the lists (index is
 		/// the first index of dimension dim) and copies each element, read through strides from
 		/// srcMemPtr, to destMemPtr, which moves on by one element each time.
@@ -259,8 +247,8 @@ namespace Numerics.Array
 		}
 
 		/// <summary>
-		/// The same walk, writing the elements of arrayToCopy in order (srcLocs holds the position
-		/// in the selection).
+		/// The same walk, writing the elements of arrayToCopy in flat order (srcLocs holds the
+		/// position in the selection).
 		/// </summary>
 		unsafe protected void EnumerateToSetSlice(int dim, int index, List<IList<int>> indices, long[] strides, IArray<float> arrayToCopy, float* destMemPtr, int[] locs, int[] srcLocs) {
 			IList<int> dimIndices = indices[dim];
@@ -270,7 +258,7 @@ namespace Numerics.Array
 				if (dim + 1 < indices.Count) {
 					EnumerateToSetSlice(dim + 1, indices[dim + 1][0], indices, strides, arrayToCopy, destMemPtr, locs, srcLocs);
 				} else {
-					destMemPtr[GetIndexStrided(locs, strides)] = arrayToCopy[GetFlatSelection(srcLocs, indices)];
+					destMemPtr[GetIndexStrided(locs, strides)] = ArrayHelpers.SelectionSource(arrayToCopy, srcLocs, indices);
 				}
 			}
 		}
@@ -283,7 +271,7 @@ namespace Numerics.Array
 				if (dim + 1 < indices.Count) {
 					EnumerateToSetSlice(dim + 1, indices[dim + 1][0], indices, strides, arrayToCopy, arrMemPtr, destMemPtr, locs, srcLocs);
 				} else {
-					destMemPtr[GetIndexStrided(locs, strides)] = arrayToCopy.Get(GetFlatSelection(srcLocs, indices), arrMemPtr);
+					destMemPtr[GetIndexStrided(locs, strides)] = arrayToCopy.Get(ArrayHelpers.FlatSelection(srcLocs, indices), arrMemPtr);
 				}
 			}
 		}
@@ -292,85 +280,12 @@ namespace Numerics.Array
 		#region slices given as ISlice lists
 
 		/// <summary>
-		/// Resolves one slice against a dimension of the given size into its start, stop
-		/// (inclusive) and step, counting negative ends from the end, and checks the range.
-		/// </summary>
-		static void ResolveSlice(ISlice slice, int size, out int start, out int stop, out int step) {
-			start = slice.Start(size);
-			stop = slice.Stop(size);
-			step = slice.Step();
-			if (start < 0) {
-				start += size;
-			}
-			if (stop < 0) {
-				stop += size;
-			}
-			global::Module1.aex(start, stop, step, size);
-		}
-
-		/// <summary>
-		/// Sizes of the dimensions the slices of an index-list slice address: the length of a
-		/// vector addressed by one slice, or the size of each dimension.
-		/// </summary>
-		int[] GetSliceSizes(IList<ISlice> slices) {
-			if (isVector && slices.Count == 1) {
-				return new int[] { (int) len };
-			}
-			if (slices.Count != numdim) {
-				throw new ArgumentException(ArrayExceptStrings.sliceMismatch);
-			}
-			return GetSizes();
-		}
-
-		/// <summary>
-		/// The indices each slice selects (its own index list, negative indices counted from the
-		/// end, or its range), one list per dimension, with the memory strides of those
-		/// dimensions. A vector addressed by one slice gets the fixed index 0 for its other
-		/// dimension. New axes select nothing and are left out.
+		/// The indices each slice selects, one list per dimension (ArrayHelpers.SliceIndexLists),
+		/// with the memory strides of those dimensions.
 		/// </summary>
 		protected List<IList<int>> GetSliceIndices(IList<ISlice> slices, out long[] strides) {
-			List<ISlice> real = new List<ISlice>();
-			foreach (ISlice slice in slices) {
-				if (!slice.IsNewAxis) {
-					real.Add(slice);
-				}
-			}
-			int[] sizes = GetSliceSizes(real);
-			List<IList<int>> indices = new List<IList<int>>();
-			for (int dim = 0; dim < real.Count; dim++) {
-				List<int> dimIndices = new List<int>();
-				IList<int> list = real[dim].Indices;
-				if (list != null) {
-					if (list.Count == 0) {
-						throw new ArgumentException("The index list cannot be empty.");
-					}
-					foreach (int i in list) {
-						int j = i < 0 ? i + sizes[dim] : i;
-						if (j < 0 || j >= sizes[dim]) {
-							throw new ArgumentOutOfRangeException(ArrayExceptStrings.invalidIndex);
-						}
-						dimIndices.Add(j);
-					}
-				} else {
-					int start, stop, step;
-					ResolveSlice(real[dim], sizes[dim], out start, out stop, out step);
-					for (int i = start; step > 0 ? i <= stop : i >= stop; i += step) {
-						dimIndices.Add(i);
-					}
-				}
-				indices.Add(dimIndices);
-			}
 			strides = GetStrides();
-			if (sizes.Length == 1) {
-				List<int> zero = new List<int>();
-				zero.Add(0);
-				if (sizedim0 == 1) {
-					indices.Insert(0, zero);
-				} else {
-					indices.Add(zero);
-				}
-			}
-			return indices;
+			return ArrayHelpers.SliceIndexLists(slices, GetSizes(), isVector, sizedim0 == 1);
 		}
 
 		/// <summary>
@@ -396,7 +311,7 @@ namespace Numerics.Array
 				long newOffset = offset;
 				for (int dim = 0; dim < numdim; dim++) {
 					int start, stop, step;
-					ResolveSlice(slices[dim], MultiDimData.sizes[dim], out start, out stop, out step);
+					ArrayHelpers.ResolveSlice(slices[dim], MultiDimData.sizes[dim], out start, out stop, out step);
 					sizes[dim] = (stop - start) / step + 1;
 					strides[dim] = MultiDimData.strides[dim] * step;
 					steps[dim] = MultiDimData.steps[dim] * step;
@@ -432,25 +347,15 @@ namespace Numerics.Array
 		unsafe protected void SetSliceSlow(IList<ISlice> slices, float* thisMemPtr, IArray<float> arrayToCopy) {
 			long[] strides;
 			List<IList<int>> indices = GetSliceIndices(slices, out strides);
-			CheckSelectionCount(indices, arrayToCopy.NumElements);
+			ArrayHelpers.CheckSelectionCount(indices, arrayToCopy.NumElements);
 			FillSliceFromArray(indices, strides, arrayToCopy, thisMemPtr);
 		}
 
 		unsafe protected void SetSliceFast(IList<ISlice> slices, float* thisMemPtr, StridedArray arrayToCopy, float* arrayToCopyMemPtr) {
 			long[] strides;
 			List<IList<int>> indices = GetSliceIndices(slices, out strides);
-			CheckSelectionCount(indices, arrayToCopy.len);
+			ArrayHelpers.CheckSelectionCount(indices, arrayToCopy.len);
 			FillSliceFromArray(indices, strides, arrayToCopy, arrayToCopyMemPtr, thisMemPtr);
-		}
-
-		static void CheckSelectionCount(List<IList<int>> indices, long count) {
-			long selected = 1;
-			foreach (IList<int> dimIndices in indices) {
-				selected *= dimIndices.Count;
-			}
-			if (selected != count) {
-				throw new ArgumentException(ArrayExceptStrings.arraySetSizeMismatch);
-			}
 		}
 		#endregion
 
