@@ -71,15 +71,15 @@ namespace SolraRa.Tests
         {
             string output = PythonConsole.Run(
                 "from SolraRa.Array import *\n" +
-                "rows = [[i * 10 + j for j in range(10)] for i in range(10)]\n" +
+                "rows = [[i * 12 + j for j in range(12)] for i in range(12)]\n" +
                 "x = ArraySettings.SetTruncateMatrixOutput(True)\n" +
-                "x = ArraySettings.SetMaxOutputLength(4)\n" +
+                "x = ArraySettings.SetMaxOutputLength(5)\n" +
                 "print('int ' + str(IntArray.From(rows)))\n" +
                 "print('float ' + str(FloatArray.From(rows)))\n");
-            Assert.Contains("int [ 0  1  2  3  ...2 cols...  6  7  8  9;\n  10  11  12  13  ...2 cols...  16  17  18  19;\n ...6 rows...\n  80  81", output);
-            Assert.Contains("float [ 0.0000  1.0000  2.0000  3.0000  ...2 cols...  6.0000  7.0000  8.0000  9.0000;", output);
-            Assert.Contains(" ...6 rows...\n  80.0000  81.0000", output);
-            Assert.DoesNotContain(" 55", output);
+            Assert.Contains("int [ 0  1  2  3  4  ...2 cols...  7  8  9  10  11;\n  12  13  14  15  16  ...2 cols...  19  20  21  22  23;\n ...8 rows...\n  120  121", output);
+            Assert.Contains("float [ 0.0000  1.0000  2.0000  3.0000  4.0000  ...2 cols...  7.0000  8.0000  9.0000  10.0000  11.0000;", output);
+            Assert.Contains(" ...8 rows...\n  120.0000  121.0000", output);
+            Assert.DoesNotContain(" 66", output);
         }
 
         [Fact]
