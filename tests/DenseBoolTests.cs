@@ -29,5 +29,24 @@ namespace SolraRa.Tests
             Assert.Contains("deep=True,False", output);
             Assert.Contains("file=[True False True;\n True False True]", output);
         }
+
+        [Fact]
+        public void BoolAndComplexIndexAsTheOtherDenseTypesDo()
+        {
+            string output = PythonConsole.Run(
+                "from SolraRa.Array import *\n" +
+                "def tryit(f):\n" +
+                "    try: return f()\n" +
+                "    except ValueError: return 'refused'\n" +
+                "\n" +
+                "for T, z, one in ((IntArray, 0, 1), (BoolArray, False, True), (ComplexArray, 0j, 1j)):\n" +
+                "    a = T.From([[[z] * 2] * 3] * 2); w = T.From([[z] * 3] * 2)\n" +
+                "    a[1, 0, 1] = one; w[4] = one\n" +
+                "    print('%s: %s %s %s %s %s %s' % (T.__name__, tryit(lambda: a[0, 1]), tryit(lambda: a.__setitem__((1, 2), one)), list(a.ToFlatSystemArray()).index(one), w[4], w.IndexOf(one), T.From([[[z, z]], [[z, z]]]).IsVector()))\n" +
+                "\n");
+            Assert.Contains("IntArray: refused refused 7 1 4 False", output);
+            Assert.Contains("BoolArray: refused refused 7 True 4 False", output);
+            Assert.Contains("ComplexArray: refused refused 7 1j 4 False", output);
+        }
     }
 }

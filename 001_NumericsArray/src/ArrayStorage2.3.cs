@@ -101,9 +101,12 @@ namespace Numerics.Array
         #region Element access
         // Get and Set check nothing; GetCheck and SetCheck check the indices first.
 
+        /// <summary>
+        /// A flat index runs along a vector, and row by row, the last index fastest, otherwise.
+        /// </summary>
         unsafe protected System.Numerics.Complex Get(Int32 index, System.Numerics.Complex* memPtr)
         {
-            return memPtr[GetIndex1D(index)];
+            return isVector ? memPtr[GetIndex1D(index)] : Get(ArrayHelpers.FlatToIndices(index, Size), memPtr);
         }
 
         unsafe protected System.Numerics.Complex Get(Int32 index0, Int32 index1, System.Numerics.Complex* memPtr)
@@ -120,7 +123,10 @@ namespace Numerics.Array
 
         unsafe protected void Set(Int32 index, System.Numerics.Complex value, System.Numerics.Complex* memPtr)
         {
-            memPtr[GetIndex1D(index)] = value;
+            if (isVector)
+                memPtr[GetIndex1D(index)] = value;
+            else
+                Set(ArrayHelpers.FlatToIndices(index, Size), value, memPtr);
         }
 
         unsafe protected void Set(Int32 index0, Int32 index1, System.Numerics.Complex value, System.Numerics.Complex* memPtr)
@@ -136,18 +142,16 @@ namespace Numerics.Array
                 memPtr[GetIndexMultiDim(indices)] = value;
         }
 
-        /// <summary>
-        /// A single index addresses vectors only.
-        /// </summary>
         private void CheckIndex(Int32 index)
         {
-            CheckVector();
             if (index < 0 || index >= len)
                 throw new ArgumentOutOfRangeException(ArrayExceptStrings.invalidIndex);
         }
 
         private void CheckIndex(Int32 index0, Int32 index1)
         {
+            if (numdim > 2)
+                throw new ArgumentException(ArrayExceptStrings.indexCountMismatch);
             if (index0 < 0 || index0 >= sizedim0)
                 throw new ArgumentOutOfRangeException(ArrayExceptStrings.rowIndex);
             if (index1 < 0 || index1 >= sizedim1)
@@ -155,7 +159,7 @@ namespace Numerics.Array
         }
 
         /// <summary>
-        /// A 2D array takes two indices (a vector also one); other ranks take numdim indices.
+        /// A 2D array takes two indices; other ranks take numdim indices. One index is a flat index.
         /// </summary>
         private void CheckIndex(IList<Int32> indices)
         {
@@ -181,7 +185,7 @@ namespace Numerics.Array
 
         unsafe protected System.Numerics.Complex GetCheck(IList<Int32> indices, System.Numerics.Complex* memPtr)
         {
-            if (isVector && indices.Count == 1)
+            if (indices.Count == 1)
                 return GetCheck(indices[0], memPtr);
             CheckIndex(indices);
             return Get(indices, memPtr);
@@ -201,7 +205,7 @@ namespace Numerics.Array
 
         unsafe protected void SetCheck(IList<Int32> indices, System.Numerics.Complex value, System.Numerics.Complex* memPtr)
         {
-            if (isVector && indices.Count == 1)
+            if (indices.Count == 1)
                 SetCheck(indices[0], value, memPtr);
             else
             {

@@ -655,13 +655,12 @@ namespace Numerics.Array
         }
 
         /// <summary>
-        /// Position of the first element equal to value in a vector, or -1.
+        /// Flat position of the first element equal to value, or -1.
         /// </summary>
         public virtual unsafe int IndexOf(Complex value)
         {
             if (hasZeroSize)
                 return -1;
-            CheckVector();
             for (int i = 0; i < len; i++)
                 if (Get(i, memPtr) == value)
                     return i;

@@ -42,9 +42,12 @@
 
     #region element access
     /// <summary>
-    /// Vector indexing: a row vector is indexed along its columns, anything else along its rows.
+    /// Vector indexing: a row vector is indexed along its columns, a column vector along its
+    /// rows; any other array takes a flat index, row by row, the last index fastest.
     /// </summary>
     internal unsafe bool Get(int index, bool* memPtr) {
+      if (!isVector)
+        return Get(ArrayHelpers.FlatToIndices(index, Size), memPtr);
       return (sizedim0 == 1) ? Get(0, index, memPtr) : Get(index, 0, memPtr);
     }
 
@@ -59,7 +62,9 @@
     }
 
     internal unsafe void Set(int index, bool value, bool* memPtr) {
-      if (sizedim0 == 1)
+      if (!isVector)
+        Set(ArrayHelpers.FlatToIndices(index, Size), value, memPtr);
+      else if (sizedim0 == 1)
         Set(0, index, value, memPtr);
       else
         Set(index, 0, value, memPtr);
@@ -76,11 +81,8 @@
         memPtr[GetIndexMultiDim(indices)] = value;
     }
 
-    /// <summary>
-    /// Goes through Length, so a non-vector array throws before the range check.
-    /// </summary>
     internal unsafe bool GetCheck(int index, bool* memPtr) {
-      if (index < 0 || index >= Length)
+      if (index < 0 || index >= len)
         throw new ArgumentOutOfRangeException(ArrayExceptStrings.invalidIndex);
       return Get(index, memPtr);
     }
@@ -91,6 +93,8 @@
     }
 
     internal unsafe bool GetCheck(IList<int> indices, bool* memPtr) {
+      if (indices.Count == 1)
+        return GetCheck(indices[0], memPtr);
       if (numdim == 2 && indices.Count == 2)
         return GetCheck(indices[0], indices[1], memPtr);
       CheckIndices(indices);
@@ -98,7 +102,7 @@
     }
 
     internal unsafe void SetCheck(int index, bool value, bool* memPtr) {
-      if (index < 0 || index >= Length)
+      if (index < 0 || index >= len)
         throw new ArgumentOutOfRangeException(ArrayExceptStrings.invalidIndex);
       Set(index, value, memPtr);
     }
@@ -109,6 +113,10 @@
     }
 
     internal unsafe void SetCheck(IList<int> indices, bool value, bool* memPtr) {
+      if (indices.Count == 1) {
+        SetCheck(indices[0], value, memPtr);
+        return;
+      }
       if (numdim == 2 && indices.Count == 2) {
         SetCheck(indices[0], indices[1], value, memPtr);
         return;
@@ -118,6 +126,8 @@
     }
 
     private void CheckIndices2D(int index0, int index1) {
+      if (numdim > 2)
+        throw new ArgumentException(ArrayExceptStrings.indexCountMismatch);
       if (index0 < 0 || index0 >= sizedim0 || index1 < 0 || index1 >= sizedim1)
         throw new ArgumentOutOfRangeException(ArrayExceptStrings.invalidIndex);
     }

@@ -493,11 +493,10 @@ namespace Numerics.Array
         /// </summary>
         public virtual unsafe bool[] ToFlatSystemArray()
         {
-            CheckDim();
             bool[] ret = new bool[len];
-            for (int i = 0; i < sizedim0; i++)
-                for (int j = 0; j < sizedim1; j++)
-                    ret[i * sizedim1 + j] = Get(i, j, memPtr);
+            int i = 0;
+            foreach (bool value in this)
+                ret[i++] = value;
             return ret;
         }
 

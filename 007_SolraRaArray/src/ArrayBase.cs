@@ -538,7 +538,7 @@ namespace SolraRa.Array
 
         public bool IsVector()
         {
-            return NumDim == 2 && size0 == 1 || size1 == 1;
+            return NumDim == 2 && (size0 == 1 || size1 == 1);
         }
 
         #region element access
