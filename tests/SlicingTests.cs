@@ -85,6 +85,26 @@ namespace SolraRa.Tests
         }
 
         [Fact]
+        public void EmptySlicesSelectNothing()
+        {
+            string output = PythonConsole.Run(Vector +
+                "def tryit(code):\n" +
+                "    try: exec(code, globals())\n" +
+                "    except ValueError as e: return str(e)\n" +
+                "\n" +
+                "m = SparseDoubleArray.From([[1.0, 2.0], [3.0, 4.0]]); b = SparseBoolArray(2, 2)\n" +
+                "print('empty', tryit('list(v[:0])'), tryit('v[:0] = 9'), tryit('v[:-6] = 9'), tryit('m[:0, 1] = 9'), tryit('b[0, :0] = True'))\n" +
+                "print('kept', list(v), list(m[:, 1]), list(b[0, :]))\n");
+            Assert.Contains("empty" + string.Concat(System.Linq.Enumerable.Repeat(" Indexing outside of slice.", 5)), output);
+            Assert.Contains("kept [0.0, 10.0, 20.0, 30.0, 40.0, 50.0] [2.0, 4.0] [False, False]", output);
+
+            ObjArray o = new ObjArray(2, 3);
+            Assert.Throws<System.ArgumentOutOfRangeException>(() => o.SetSlicePythonic(new PySlice(null, 0), PySlice.All, "x"));
+            o.SetIndexPythonic(new int[] { -1, -3 }, "n");
+            Assert.Equal(new object[,] { { null, null, null }, { "n", null, null } }, o.ToSystemArray());
+        }
+
+        [Fact]
         public void ObjArrayAssignsAsPythonWould()
         {
             ObjArray a = new ObjArray(5);

@@ -54,18 +54,15 @@ internal static class ArrayHelpers
 
     /// <summary>
     /// Resolves one slice against a dimension of the given size into its start, stop (inclusive)
-    /// and step, counting negative ends from the end, and checks the range. A null slice takes
-    /// the whole dimension.
+    /// and step, and checks the range. The slice has counted negative ends from the end already,
+    /// so a negative end left over (a Python slice's -1 for "before index 0") selects nothing and
+    /// is refused. A null slice takes the whole dimension.
     /// </summary>
     internal static void ResolveSlice(ISlice slice, int size, out int start, out int stop, out int step)
     {
         start = slice != null ? slice.Start(size) : 0;
         stop = slice != null ? slice.Stop(size) : size - 1;
         step = slice != null ? slice.Step() : 1;
-        if (start < 0)
-            start += size;
-        if (stop < 0)
-            stop += size;
         CheckSliceRange(start, stop, step, size);
     }
 

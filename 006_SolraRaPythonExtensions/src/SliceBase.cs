@@ -115,6 +115,10 @@ namespace SolraRa.PythonExtensions
             start = pySlice.Start(length);
             stop = pySlice.Stop(length);
             step = pySlice.Step();
+            // An empty slice such as a[:0] ends before index 0 (-1), which the arrays would count
+            // from the end; it is refused, as the arrays refuse the other empty slices.
+            if (start < 0 || stop < 0)
+                throw new ArgumentOutOfRangeException(null, ArrayExceptStrings.sliceIndexeOutOfBounds);
         }
     }
 }

@@ -5,7 +5,7 @@ namespace SolraRa.Array
 {
     /// <summary>
     /// A range of indices along one dimension, first to last inclusive, with a step, for the
-    /// GetSlice and SetSlice overloads that take slices.
+    /// GetSlice and SetSlice overloads that take slices. A negative end counts from the end.
     /// </summary>
     [Serializable]
     public class Slice : ISlice
@@ -27,8 +27,8 @@ namespace SolraRa.Array
 
         public IList<int> Indices { get { return null; } }
         public bool IsNewAxis { get { return false; } }
-        public int Start(int length) { return first; }
-        public int Stop(int length) { return last; }
+        public int Start(int length) { return first < 0 ? first + length : first; }
+        public int Stop(int length) { return last < 0 ? last + length : last; }
         public int Step() { return step; }
     }
 }
