@@ -18,6 +18,19 @@ namespace SolraRa.Tests
         }
 
         [Fact]
+        public void RangePastInt32IsRefusedWhenSaved()
+        {
+            string output = PythonConsole.Run(Import +
+                "try: MelvaraPickleHelper.SerializeObj(range(0, 2**40))\n" +
+                "except OverflowError: print('refused')\n" +
+                "\n" +
+                "m = MelvaraPickleHelper.SerializeObj(range(10, 0, -2)); m.Position = 0\n" +
+                "print('back', MelvaraPickleHelper.DeserializeObj(m))\n");
+            Assert.Contains("refused", output);
+            Assert.Contains("back range(10, 0, -2)", output);
+        }
+
+        [Fact]
         public void EmptyOrJunkFileGivesAnErrorAndConsoleGoesOn()
         {
             string output = PythonConsole.Run(Import +

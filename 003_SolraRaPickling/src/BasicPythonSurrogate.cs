@@ -38,10 +38,11 @@ namespace SolraRa.Pickling
             }
             else if (obj is IronPython.Runtime.PythonRange)
             {
+                // Stored as SetObjectData reads them, as Int32: bounds past Int32 are refused here.
                 PythonRange o = obj as PythonRange;
-                info.AddValue("start", o.start);
-                info.AddValue("stop", o.stop);
-                info.AddValue("step", o.step);
+                info.AddValue("start", Converter.ConvertToInt32(o.start));
+                info.AddValue("stop", Converter.ConvertToInt32(o.stop));
+                info.AddValue("step", Converter.ConvertToInt32(o.step));
             }
             else if (obj is IronPython.Runtime.PythonDictionary)
             {
