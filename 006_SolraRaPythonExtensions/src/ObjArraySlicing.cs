@@ -50,14 +50,12 @@ namespace SolraRa.PythonExtensions
             {
                 indexList.Add(Convert.ToInt32(index));
             }
-            // Negative indices count from the end of their axis, as in SliceBase.SetItem.
-            int[] sizes = indexList.Count == 1 ? new int[] { inputArray.Length } : inputArray.Size;
+            // Negative indices count from the end of their axis; one (flat) index from the end of
+            // all the elements.
+            int[] sizes = indexList.Count == 1 ? new int[] { (int)inputArray.NumElements } : inputArray.Size;
             for (int dim = 0; dim < indexList.Count && dim < sizes.Length; dim++)
             {
-                if (indexList[dim] < 0)
-                {
-                    indexList[dim] += sizes[dim];
-                }
+                indexList[dim] = SliceBase<object>.FromEnd(indexList[dim], sizes[dim]);
             }
             IArray<object> array = inputArray;
             array[indexList] = value;

@@ -10,7 +10,7 @@ namespace SolraRa.PythonExtensions
     /// </summary>
     public static class SliceBase<T> where T : new()
     {
-        static int FromEnd(int index, int length)
+        internal static int FromEnd(int index, int length)
         {
             return index < 0 ? index + length : index;
         }
