@@ -1543,6 +1543,8 @@ namespace Numerics.Array
 				slicedArray.step1 = steps[1];
 				slicedArray.minidx0 = minidxs[0];
 				slicedArray.minidx1 = minidxs[1];
+				slicedArray.len = subarray.len;
+				slicedArray.hasZeroSize = subarray.len == 0;
 			} else {
 				// if newDims[0] is 0, the array is transposed
 				if (newAxisDims[0] == 0) {
