@@ -787,6 +787,7 @@ namespace Numerics.Array
                 md2 = new MultiDimIndex(siz, strarr, stepsarr, mnarr, false);
 
                 slicedArray.MultiDim = md2; // belongs to new array
+                slicedArray.len = shallow_array.len;
 
                 slicedArray.offset = shallow_array.offset;
                 // The first two entries are mirrored into the 2D fields, as for every array with
