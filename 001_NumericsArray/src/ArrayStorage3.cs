@@ -1047,6 +1047,7 @@ namespace Numerics.Array
 					}
 				}
 				slicedArray.MultiIndex = new MultiDimIndex(newSizes, newStrides, newSteps, newMinIdxs, false);
+				slicedArray.len = clonedArray.len;
 				slicedArray.offset = clonedArray.offset;
 				slicedArray.sizedim0 = newSizes[0];
 				slicedArray.sizedim1 = newSizes[1];
