@@ -159,7 +159,9 @@ namespace Numerics.Array {
                 this.m_D = new DenseSingleArray((IArrayBase)values.Real());
             }
             // Eigenvectors of T are mapped back to the original space as V = Q * Y.
-            this.m_V = (DenseSingleArray)basis.Multiply((INumArray<float>)this.m_V);
+            if (null != (this.m_V)) {
+                this.m_V = (DenseSingleArray)basis.Multiply((INumArray<float>)this.m_V);
+            }
         }
 
         private void DecomposeSlow(IArray<float> A, IArray<float> B, int k, [MarshalAs(UnmanagedType.U1)] bool full) {
