@@ -93,6 +93,10 @@ namespace Numerics.Array
                 // Unlike a, ia and ja, the solver object is deleted without a null check and uses
                 // delete rather than free, matching its @new allocation.
                 NativeMethods.delete((void*)umppt);
+                a = null;
+                ia = null;
+                ja = null;
+                umppt = null;
             }
         }
 
