@@ -1419,6 +1419,7 @@ namespace Numerics.Array
 
                 slicedArray.MultiDim = new MultiDimIndex(newSizes, newStrides, newSteps, newMinidxs, false);
                 slicedArray.offset = subsetArray.offset;
+                slicedArray.len = subsetArray.len;
 
 
                 slicedArray.sizedim0 = newSizes[0];
