@@ -106,9 +106,8 @@ namespace Numerics.Array
 
     public void StartIndex(IterFunc1 f, List<List<int>> indices, Object data)
     {
-      // Requires indices to have at least one list holding at least one value; otherwise this
-      // throws.
-      this.EnumerateIndex(0, indices[0][0], indices, f, data);
+      // Requires indices to have one list of positions for each dimension.
+      this.EnumerateIndex(0, 0, indices, f, data);
     } // StartIndex
 
     private void EnumerateIndex(int dim, int index, List<List<int>> indices, IterFunc1 f, Object data)
@@ -119,12 +118,12 @@ namespace Numerics.Array
       else
       {
         int i = index;
-        // The first recursion uses the incoming index, then each later one uses the value read
-        // from indices[dim].
+        // Each recursion adds the offset of one position read from indices[dim] to the incoming
+        // index.
         for (int j = 0; j < indices[dim].Count; j++)
         {
+          i = index + (int)(indices[dim][j] * strides1[dim]);
           EnumerateIndex(dim + 1, i, indices, f, data);
-          i = indices[dim][j];
         }
       }
     } // EnumerateIndex
