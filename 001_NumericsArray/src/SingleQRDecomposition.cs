@@ -266,11 +266,12 @@ namespace Numerics.Array
                 else
                     DecomposeSlow(A);
 
+                def_rank = 0;
                 for (int i = 0; i < minDim; ++i)
                     if (Math.Abs(m_R[i, i]) >= def_tolerance)
                     {
-                        // def_rank is never reset, so calling Decompose again on the same instance
-                        // adds to the earlier count.
+                        // def_rank is reset before this loop, so each call to Decompose counts
+                        // only the current matrix.
                         def_rank = def_rank + 1;
                     }
             }
