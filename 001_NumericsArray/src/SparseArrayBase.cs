@@ -961,6 +961,11 @@ namespace Numerics.Array
 								val = new UnmanagedSingleList(capacity);
 								colIndx = new IndexBuffer(capacity);
 							}
+							else
+							{
+								val.Clear();
+								colIndx.Clear();
+							}
 						}
 						else
 						{
@@ -972,6 +977,11 @@ namespace Numerics.Array
 								ulong capacity = (ulong)(nEntries * 2);
 								val = new UnmanagedSingleList(capacity);
 								colIndx = new IndexBuffer(capacity);
+							}
+							else
+							{
+								val.Clear();
+								colIndx.Clear();
 							}
 						}
 						if (nRows != sizedim0)
@@ -1042,6 +1052,11 @@ namespace Numerics.Array
 							ulong capacity = (ulong)lineCount;
 							colIndx = new IndexBuffer(capacity);
 							val = new UnmanagedSingleList(capacity);
+						}
+						else
+						{
+							colIndx.Clear();
+							val.Clear();
 						}
 						rowIndices = new IndexBuffer((ulong)lineCount);
 						if ((text = streamReader.ReadLine()) != null)
