@@ -923,12 +923,17 @@ namespace Numerics.Array
                     reader.BaseStream.Seek(0L, SeekOrigin.Begin);
                     UnmanagedDoubleList values = this.val;
                     // New buffers are made only when the current value buffer is missing or too
-                    // small. Otherwise the existing ones are appended to.
+                    // small. Otherwise the existing ones are cleared and reused.
                     if ((values == null) || (lineCount > values.Capacity))
                     {
                         ulong capacity = (ulong)lineCount;
                         this.rowIndx = new IndexBuffer(capacity);
                         this.val = new UnmanagedDoubleList(capacity);
+                    }
+                    else
+                    {
+                        this.rowIndx.Clear();
+                        this.val.Clear();
                     }
                     colIndx = new IndexBuffer((ulong)lineCount);
                     bool firstLine = true;
@@ -1059,6 +1064,11 @@ namespace Numerics.Array
                             this.val = new UnmanagedDoubleList(capacity);
                             this.rowIndx = new IndexBuffer(capacity);
                         }
+                        else
+                        {
+                            this.rowIndx.Clear();
+                            this.val.Clear();
+                        }
                     }
                     else
                     {
@@ -1071,6 +1081,11 @@ namespace Numerics.Array
                             ulong capacity = (ulong)(nEntries * 2);
                             this.val = new UnmanagedDoubleList(capacity);
                             this.rowIndx = new IndexBuffer(capacity);
+                        }
+                        else
+                        {
+                            this.rowIndx.Clear();
+                            this.val.Clear();
                         }
                     }
                     if (nCols != this.sizedim1)
