@@ -259,6 +259,7 @@ namespace Numerics.Array
                 }
             }
             int nM1    = count - nZero;
+            K.RemoveRange(nM1, nZero);
             KSub.RemoveRange(nM1, nZero);
             V.RemoveRange(nM1, nZero);
         }
