@@ -1485,6 +1485,8 @@ namespace Numerics.Array
                 this.colIndx = new IndexBuffer(capacity2);
               }
             }
+            this.val.Clear();
+            this.colIndx.Clear();
             if (sizedim != this.sizedim0)
             {
               this.rowBegin = new int[sizedim + 1];
@@ -1599,6 +1601,8 @@ namespace Numerics.Array
               this.colIndx = new IndexBuffer(capacity);
               this.val = new IndexBuffer(capacity);
             }
+            this.val.Clear();
+            this.colIndx.Clear();
             rowIndices = new IndexBuffer((ulong)lineCount);
             bool firstLine = true;
             while ((text = streamReader.ReadLine()) != null)
