@@ -670,9 +670,11 @@ namespace Numerics.Array
 		internal void AddScaled(int row1, float f, int row2)
 		{
 			int i;
-			for (i = this.rowBegin[row1]; i < this.rowBegin[row1 + 1]; i++)
+			for (i = 0; i < this.rowBegin[row1 + 1] - this.rowBegin[row1]; i++)
 			{
-				this.Set(row2, this.colIndx[i], (float)((double)this.val[i] * f + this.Get(row2, this.colIndx[i])));
+				// Offset is taken from the current row start, since a Set into an earlier row shifts storage.
+				int k = this.rowBegin[row1] + i;
+				this.Set(row2, this.colIndx[k], (float)((double)this.val[k] * f + this.Get(row2, this.colIndx[k])));
 			}
 		}
 
