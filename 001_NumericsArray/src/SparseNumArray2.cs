@@ -587,10 +587,12 @@ namespace Numerics.Array
 		{
 			int[] rb = rowBegin;
 			int xb = rb[row1];
-			// The loop bound is reread from rowBegin on each pass, because Set on row2 may insert
+			int cnt = rb[row1 + 1] - xb;
+			// The row start is reread from rowBegin on each pass, because Set on row2 may insert
 			// cells and shift the storage.
-			for (int x = xb; x < rowBegin[row1 + 1]; x++)
+			for (int k = 0; k < cnt; k++)
 			{
+				int x = rowBegin[row1] + k;
 				double tmp = Get(row2, colIndx[x]) + val[x] * f;
 				Set(row2, colIndx[x], tmp);
 			}
