@@ -281,6 +281,7 @@ namespace Numerics.Array
             }
             // The tail of nZero slots now holds stale copies and is cut off.
             int nM1    = count - nZero;
+            K.RemoveRange(nM1, nZero);
             KSub.RemoveRange(nM1, nZero);
             V.RemoveRange(nM1, nZero);
         }
