@@ -277,9 +277,9 @@ namespace Numerics.Array {
             double    result;
             if(    (    count    %    2    )    ==    0)    {
                 int    half    =    (    count    /    2    );
-                // The two middle ints are added in int before the multiply by 0.5, so a pair near
-                // int.MaxValue wraps before it is widened.
-                result    =    (    (    inumArray    [    (    half    -    1    )    ]    +    inumArray    [    half    ]    )    *    0.5    );
+                // The two middle ints are widened to double before adding, so a pair near
+                // int.MaxValue does not wrap before the multiply by 0.5.
+                result    =    (    (    (    (double)    inumArray    [    (    half    -    1    )    ]    )    +    (    (double)    inumArray    [    half    ]    )    )    *    0.5    );
             }
             else    {
                 result    =    inumArray    [    (    count    /    2    )    ];
