@@ -126,7 +126,7 @@ namespace Numerics.Array {
             {
                 int iCurColCopy = this.iCurCol;
                 // At the last column the position wraps to column 0 of the next row. When size1 is
-                // 0 this branch never matches, and the walk ends only through the row test.
+                // 0 this branch never matches, and the column-count test below ends the walk.
                 if (iCurColCopy == (this.size1 - 1))
                 {
                     this.iCurRow = iCurRowCopy + 1;
@@ -136,8 +136,9 @@ namespace Numerics.Array {
                     this.iCurCol = iCurColCopy + 1;
                 }
             }
-            // Only the row bound ends the walk; columns are kept in range by the wrap above.
-            return    (    this.iCurRow < this.size0    );
+            // The row bound ends the walk; columns are kept in range by the wrap above, and a
+            // matrix with no columns yields no elements.
+            return    (    this.iCurRow < this.size0    &&    this.size1 > 0    );
         }
         public virtual object Current
         {
