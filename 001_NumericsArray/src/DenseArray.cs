@@ -825,6 +825,7 @@
         // Inserting unit axes does not move the first element, so the offset of the plain slice
         // carries over.
         slicedArray.offset = tmpArray.offset;
+        slicedArray.len = tmpArray.len;
         slicedArray.sizedim0 = combSizes[0];
         slicedArray.sizedim1 = combSizes[1];
         slicedArray.stride0 = combStrides[0];

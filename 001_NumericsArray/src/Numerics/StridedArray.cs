@@ -1614,6 +1614,7 @@ namespace Numerics
 
                     // initialize sliced array with new axis with remaining fields from array sliced without new axis
                     slicedArray.offset = slicedArrayNoNewAxis.offset;
+                    slicedArray.len = slicedArrayNoNewAxis.len;
                     slicedArray.numdim = slicedNumdim;
                     slicedArray.sizedim0 = slicedSizes[0];
                     slicedArray.sizedim1 = slicedSizes[1];
