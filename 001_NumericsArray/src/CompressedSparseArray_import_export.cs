@@ -431,6 +431,9 @@ namespace Numerics.Array
 						}
 
 
+						val.Clear();
+						rowIndx.Clear();
+
 						// column index of each entry
 						colIndIndx = new IndexBuffer( (UInt64)totalFileLines );
 
@@ -607,6 +610,9 @@ namespace Numerics.Array
 							}
 						}
 
+
+						val.Clear();
+						rowIndx.Clear();
 
 						// build col_begin array
 						if ( j != this.sizedim1 )

@@ -1145,6 +1145,9 @@ namespace Numerics.Array
                                 }
                             }
 
+                            val.Clear();
+                            colIndx.Clear();
+
                             // The file's dimensions replace this array's. rowBegin is reallocated
                             // only when the row count changes.
                             if (nRows != sizedim0)
@@ -1390,6 +1393,8 @@ namespace Numerics.Array
                                 colIndx = new IndexBuffer((ulong)lineCount);
                                 val = new UnmanagedDoubleList((ulong)lineCount);
                             }
+                            val.Clear();
+                            colIndx.Clear();
                             rowIndices = new IndexBuffer((ulong)lineCount);
 
                             textLine = sr.ReadLine();

@@ -1144,6 +1144,9 @@ namespace Numerics.Array {
                 }
               }
 
+              val.Clear();
+              colIndx.Clear();
+
               if(nRows != sizedim0) {
                 rowBegin = new int[nRows+1];
               }
@@ -1357,6 +1360,8 @@ namespace Numerics.Array {
                 colIndx = new IndexBuffer((ulong)nSize);
                 val = new List<object>(nSize);
               }
+              val.Clear();
+              colIndx.Clear();
               newIndx = new IndexBuffer((ulong)nSize);
 
               nRows = 0;

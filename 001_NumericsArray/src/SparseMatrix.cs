@@ -1074,6 +1074,9 @@ namespace Numerics.Array
 									}
 								}
 
+								this.val.Clear();
+								rowIndx.Clear();
+
 								if (maxIndex1 != sizedim1)
 									colBegin = new int[maxIndex1 + 1];
 
@@ -1322,6 +1325,8 @@ namespace Numerics.Array
 								rowIndx = new IndexBuffer((ulong)maxCount);
 								this.val = new List<object>(maxCount);
 							}
+							this.val.Clear();
+							rowIndx.Clear();
 
 							I = new IndexBuffer((ulong)maxCount);
 
