@@ -27,7 +27,8 @@ namespace SolraRa.Tests
                 "m.SaveToFile(p)\n" +
                 "r = ObjArray.FromFile(p)\n" +
                 "System.IO.File.Delete(p)\n" +
-                "print('file=%s|%d' % (r, r[0, 1] + 1))\n");
+                "print('file=%s|%d' % (r, r[0, 1] + 1))\n" +
+                "print('empty=%s' % list(ObjArray(2, 0)))\n");
             Assert.Contains("size=x|5|None", output);
             Assert.Contains("list=[s 2 null]", output);
             Assert.Contains("get=q", output);
@@ -35,6 +36,7 @@ namespace SolraRa.Tests
             Assert.Contains("T=[a null;\n 1 q]", output);
             Assert.Contains("deep=a|z", output);
             Assert.Contains("file=[a 1;\n null q]|2", output);
+            Assert.Contains("empty=[]", output);
         }
     }
 }

@@ -115,8 +115,11 @@ namespace SolraRa.Tests
                 "a.ExportToFile('" + file + "', SparseFileFormat." + fileFormat + ", " + zeroIndexing + ")\n" +
                 "c = SparseDoubleArray('" + file + "', SparseFileFormat." + fileFormat + ", " + zeroIndexing +
                 ", SparseStorageFormat." + format + ")\n" +
-                "print('read %d %d %d %s %s %s %s' % (c.size0, c.size1, c.CountCells, c[0,0], c[1,2], c[2,1], c[3,4]))\n");
+                "print('read %d %d %d %s %s %s %s' % (c.size0, c.size1, c.CountCells, c[0,0], c[1,2], c[2,1], c[3,4]))\n" +
+                "a.ImportFromFile('" + file + "', SparseFileFormat." + fileFormat + ", " + zeroIndexing + ")\n" +
+                "print('again %d %s' % (a.CountCells, a[3,4]))\n");
             Assert.Contains("read 4 5 4 2.0 4.0 7.0 -1.25", output);
+            Assert.Contains("again 4 -1.25", output);
         }
 
         [Theory]

@@ -71,13 +71,16 @@ namespace SolraRa.Tests
                 string name = "sparse_float_" + format + "_" + f[0] + ".txt";
                 script += "a.ExportToFile('" + name + "', SparseFileFormat." + f[0] + ", " + f[1] + ")\n" +
                     "c = SparseFloatArray('" + name + "', SparseFileFormat." + f[0] + ", " + f[1] + ", SparseStorageFormat." + format + ")\n" +
-                    "print('read %d %d %d %s %s %s %s' % (c.size0, c.size1, c.CountCells, c[0,0], c[1,2], c[2,1], c[3,4]))\n";
+                    "print('read %d %d %d %s %s %s %s' % (c.size0, c.size1, c.CountCells, c[0,0], c[1,2], c[2,1], c[3,4]))\n" +
+                    "a.ImportFromFile('" + name + "', SparseFileFormat." + f[0] + ", " + f[1] + ")\n" +
+                    "print('again %d %s' % (a.CountCells, a[3,4]))\n";
             }
             string bin = "sparse_float_" + format + ".bin";
             string output = Run(format, script +
                 "a.SaveToFile('" + bin + "')\nf = SparseFloatArray.FromFile('" + bin + "')\n" +
                 "print('loaded %d %d %d %s %s %s' % (f.size0, f.size1, f.CountCells, f[2,1], f[3,4], f.StorageFormat))\n");
             Assert.Equal(3, output.Split("read 4 5 4 2.0 4.0 7.0 -1.25").Length - 1);
+            Assert.Equal(3, output.Split("again 4 -1.25").Length - 1);
             Assert.Contains("loaded 4 5 4 7.0 -1.25 " + format, output);
         }
 

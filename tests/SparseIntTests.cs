@@ -72,8 +72,11 @@ namespace SolraRa.Tests
                 "    f = 'sparse_int_" + format + "_%s.txt' % ff\n" +
                 "    a.ExportToFile(f, ff, zi)\n" +
                 "    c = SparseIntArray(f, ff, zi, SparseStorageFormat." + format + ")\n" +
-                "    print('read %d %d %d %d %d %d %d' % (c.size0, c.size1, c.CountCells, c[0,0], c[1,2], c[2,1], c[3,4]))\n\n");
+                "    print('read %d %d %d %d %d %d %d' % (c.size0, c.size1, c.CountCells, c[0,0], c[1,2], c[2,1], c[3,4]))\n" +
+                "    a.ImportFromFile(f, ff, zi)\n" +
+                "    print('again %d %d' % (a.CountCells, a[3,4]))\n\n");
             Assert.Equal(3, output.Split("read 4 5 4 2 4 7 -3").Length - 1);
+            Assert.Equal(3, output.Split("again 4 -3").Length - 1);
         }
     }
 }

@@ -64,5 +64,18 @@ namespace SolraRa.Tests
             Assert.Contains("by0 [0, 1, 2] [3, 2, 1] ['q', 7, 'r']", output);
             Assert.Contains("vec 5 2 b c None", output);
         }
+
+        [Theory]
+        [InlineData("CompressedRow")]
+        [InlineData("ColumnCompressed")]
+        public void ImportFromFileReplacesTheCells(string format)
+        {
+            string file = "sparse_obj_" + format + ".mtx";
+            string output = Run(format,
+                "import System\nSystem.IO.File.WriteAllText('" + file + "', '%%MatrixMarket matrix coordinate real general\\n3 4 2\\n1 1 5\\n3 2 7\\n')\n" +
+                "a.ImportFromFile('" + file + "', SparseFileFormat.MatrixMarket, False)\n" +
+                "print('file %d %s %s %s' % (a.CountCells, a[0,0], a[2,1], a[0,1]))\n");
+            Assert.Contains("file 2 5.0 7.0 None", output);
+        }
     }
 }
