@@ -24,7 +24,7 @@ namespace Numerics.Array
 		/// <summary>
 		/// Copy-initialize from prepopulated lists with two indices.
 		/// </summary>
-		public CompressedSparseArray( IList index0List, IList index1List, IList valList, [MarshalAs(UnmanagedType.U1)]bool listIsSorted ) : base( index0List, index1List, valList, SparseStorageFormat.CompressedCol )
+		public CompressedSparseArray( IList index0List, IList index1List, IList valList, [MarshalAs(UnmanagedType.U1)]bool listIsSorted ) : base( index0List, index1List, valList, SparseStorageFormat.ColumnCompressed )
 		{
 			bool lok = false;
 
@@ -68,7 +68,7 @@ namespace Numerics.Array
 		/// <summary>
 		/// Copy-initialize with known dimensions from prepopulated lists with two indices.
 		/// </summary>
-		public CompressedSparseArray( Int32 nRows, Int32 nCols, IList index0List, IList index1List, IList valList, [MarshalAs(UnmanagedType.U1)]bool listIsSorted ) : base( nRows, nCols, ( index0List.Count + 131071 ) & ~131071, SparseStorageFormat.CompressedCol )
+		public CompressedSparseArray( Int32 nRows, Int32 nCols, IList index0List, IList index1List, IList valList, [MarshalAs(UnmanagedType.U1)]bool listIsSorted ) : base( nRows, nCols, ( index0List.Count + 131071 ) & ~131071, SparseStorageFormat.ColumnCompressed )
 		{
 			bool lok = false;
 
@@ -104,7 +104,7 @@ namespace Numerics.Array
 		/// <summary>
 		/// Copy-initialize from prepopulated lists with single index.
 		/// </summary>
-		public CompressedSparseArray( IList index0List, IList valList, [MarshalAs(UnmanagedType.U1)]bool listIsSorted ) : base( index0List, valList, SparseStorageFormat.CompressedCol )
+		public CompressedSparseArray( IList index0List, IList valList, [MarshalAs(UnmanagedType.U1)]bool listIsSorted ) : base( index0List, valList, SparseStorageFormat.ColumnCompressed )
 		{
 			bool lok = false;
 
@@ -141,7 +141,7 @@ namespace Numerics.Array
 		/// <summary>
 		/// Column vector of the given length, so sizedim1 is 1 and colBegin has two slots.
 		/// </summary>
-		public CompressedSparseArray( Int32 size, IList index0List, IList valList, [MarshalAs(UnmanagedType.U1)]bool listIsSorted ) : base( size, 1, ( index0List.Count + 131071 ) & ~131071, SparseStorageFormat.CompressedCol )
+		public CompressedSparseArray( Int32 size, IList index0List, IList valList, [MarshalAs(UnmanagedType.U1)]bool listIsSorted ) : base( size, 1, ( index0List.Count + 131071 ) & ~131071, SparseStorageFormat.ColumnCompressed )
 		{
 			bool lok = false;
 
@@ -179,7 +179,7 @@ namespace Numerics.Array
 		/// <summary>
 		/// Convert from a dense array.
 		/// </summary>
-		public CompressedSparseArray( IArray<Int32> da ) : base( da, SparseStorageFormat.CompressedCol )
+		public CompressedSparseArray( IArray<Int32> da ) : base( da, SparseStorageFormat.ColumnCompressed )
 		{
 			bool lok = false;
 
@@ -213,7 +213,7 @@ namespace Numerics.Array
 		/// <summary>
 		/// Default empty matrix.
 		/// </summary>
-		public CompressedSparseArray( Int32 nRows, Int32 nCols, Int32 capacity ) : base( nRows, nCols, capacity, SparseStorageFormat.CompressedCol )
+		public CompressedSparseArray( Int32 nRows, Int32 nCols, Int32 capacity ) : base( nRows, nCols, capacity, SparseStorageFormat.ColumnCompressed )
 		{
 			bool lok = false;
 

@@ -51,9 +51,9 @@ namespace Numerics.Array
 			// only some of them.
 			System.Array.Clear( this.colBegin, 0, this.sizedim1 + 1 );
 
-			// Only FullyOrdered input takes the sorted path, which checks the order of entries as
+			// Only SortedBy1 input takes the sorted path, which checks the order of entries as
 			// it inserts them.
-			if ( inputOrder == SortOrder.FullyOrdered )
+			if ( inputOrder == SortOrder.SortedBy1 )
 			{
 				InitFromSortedList( index0List, index1List, valList, typeof(Int32) != typeof(Object) );
 			}
@@ -118,7 +118,7 @@ namespace Numerics.Array
 
 			// Unordered output is in fact grouped by row, and this is done with a counting sort
 			// over the row indices.
-			if ( outputOrder == SortOrder.Unordered )
+			if ( outputOrder == SortOrder.SortedBy0 )
 			{
 
 
@@ -247,7 +247,7 @@ namespace Numerics.Array
 
 			// Same as the obsolete ExportToList, but writes into typed lists; the -1 and 0
 			// placeholders are overwritten while filling.
-			if ( outputOrder == SortOrder.Unordered )
+			if ( outputOrder == SortOrder.SortedBy0 )
 			{
 				num_cells = CountCells;
 
@@ -406,7 +406,7 @@ namespace Numerics.Array
 
 					switch ( sff )
 					{
-					case SparseFileFormat.TripletText :
+					case SparseFileFormat.Coordinate :
 
 						// The file is read twice: first to count lines so the buffers can be
 						// sized, then again to parse them.
@@ -713,7 +713,7 @@ namespace Numerics.Array
 
 						break;
 
-					case SparseFileFormat.Binary :
+					case SparseFileFormat.Harwell_Boeing :
 						throw new NotImplementedException( ArrayExceptStrings.notImplementedType );
 
 					default:

@@ -16,7 +16,7 @@ namespace Numerics.Array
         internal IndexBuffer colIndx;
         internal int[] rowBegin;
 
-        public SparseArrayBase(IList index0List, IList index1List, IList valList, [MarshalAs(UnmanagedType.U1)] bool listIsSorted) : base(index0List, index1List, valList, SparseStorageFormat.UnstructuredSparse)
+        public SparseArrayBase(IList index0List, IList index1List, IList valList, [MarshalAs(UnmanagedType.U1)] bool listIsSorted) : base(index0List, index1List, valList, SparseStorageFormat.CompressedRow)
         {
             bool initialized = false;
             try
@@ -53,7 +53,7 @@ namespace Numerics.Array
         /// The base receives the rounded capacity directly, because the explicit row and column
         /// counts make inferring the shape from the lists unnecessary.
         /// </summary>
-        public SparseArrayBase(int nRows, int nCols, IList index0List, IList index1List, IList valList, [MarshalAs(UnmanagedType.U1)] bool listIsSorted) : base(nRows, nCols, index0List.Count + 131071 & -131072, SparseStorageFormat.UnstructuredSparse)
+        public SparseArrayBase(int nRows, int nCols, IList index0List, IList index1List, IList valList, [MarshalAs(UnmanagedType.U1)] bool listIsSorted) : base(nRows, nCols, index0List.Count + 131071 & -131072, SparseStorageFormat.CompressedRow)
         {
             bool initialized = false;
             try
@@ -81,7 +81,7 @@ namespace Numerics.Array
         /// Builds from a single index list, which InitFromSortedList/InitFromUnsortedList treat as
         /// column positions in one row.
         /// </summary>
-        public SparseArrayBase(IList index0List, IList valList, [MarshalAs(UnmanagedType.U1)] bool listIsSorted) : base(index0List, valList, SparseStorageFormat.UnstructuredSparse)
+        public SparseArrayBase(IList index0List, IList valList, [MarshalAs(UnmanagedType.U1)] bool listIsSorted) : base(index0List, valList, SparseStorageFormat.CompressedRow)
         {
             bool initialized = false;
             try
@@ -108,7 +108,7 @@ namespace Numerics.Array
         /// <summary>
         /// Row vector of the given length, so sizedim0 is 1 and rowBegin has two slots.
         /// </summary>
-        public SparseArrayBase(int size, IList index0List, IList valList, [MarshalAs(UnmanagedType.U1)] bool listIsSorted) : base(1, size, index0List.Count + 131071 & -131072, SparseStorageFormat.UnstructuredSparse)
+        public SparseArrayBase(int size, IList index0List, IList valList, [MarshalAs(UnmanagedType.U1)] bool listIsSorted) : base(1, size, index0List.Count + 131071 & -131072, SparseStorageFormat.CompressedRow)
         {
             bool initialized = false;
             try
@@ -131,7 +131,7 @@ namespace Numerics.Array
         {
         }
 
-        public SparseArrayBase(IArray<float> da) : base(da, SparseStorageFormat.UnstructuredSparse)
+        public SparseArrayBase(IArray<float> da) : base(da, SparseStorageFormat.CompressedRow)
         {
             bool initialized = false;
             try
@@ -150,7 +150,7 @@ namespace Numerics.Array
             }
         }
 
-        public SparseArrayBase(int nRows, int nCols, int capacity) : base(nRows, nCols, capacity, SparseStorageFormat.UnstructuredSparse)
+        public SparseArrayBase(int nRows, int nCols, int capacity) : base(nRows, nCols, capacity, SparseStorageFormat.CompressedRow)
         {
             bool initialized = false;
             try
@@ -675,7 +675,7 @@ namespace Numerics.Array
 				val = new UnmanagedSingleList(capacity);
 			}
 			System.Array.Clear(rowBegin, 0, sizedim0 + 1);
-			if (inputOrder == SortOrder.RowColSorted)
+			if (inputOrder == SortOrder.SortedBy0)
 			{
 				InitFromSortedList(index0List, index1List, valList, typeof(float) != typeof(object));
 			}
@@ -716,7 +716,7 @@ namespace Numerics.Array
 		{
 			// Column-major export uses a counting sort: count the cells per column, turn the
 			// counts into start offsets, then scatter the cells.
-			if (outputOrder == SortOrder.ColRowSorted)
+			if (outputOrder == SortOrder.SortedBy1)
 			{
 				int cellCount = CountCells;
 				index0List = new ArrayList(cellCount);
@@ -803,7 +803,7 @@ namespace Numerics.Array
 		/// </summary>
 		public virtual void ExportToLists(out List<int> index0List, out List<int> index1List, out List<float> valList, SortOrder outputOrder)
 		{
-			if (outputOrder == SortOrder.ColRowSorted)
+			if (outputOrder == SortOrder.SortedBy1)
 			{
 				int cellCount = CountCells;
 				index0List = new List<int>(cellCount);
@@ -1032,7 +1032,7 @@ namespace Numerics.Array
 							AddMatrixMarketEntry(rowIndices, row, col, value, nRows, nCols, zeroIndexing, symmetric, skewSymmetric);
 						}
 					}
-					else if (sff == SparseFileFormat.MatlabSparse)
+					else if (sff == SparseFileFormat.Coordinate)
 					{
 						// The Matlab form has no header, so the lines are counted first to size
 						// the buffers, and then the file is read again.
@@ -1144,7 +1144,7 @@ namespace Numerics.Array
 					}
 					else
 					{
-						if (sff == SparseFileFormat.MM2)
+						if (sff == SparseFileFormat.Harwell_Boeing)
 						{
 							throw new NotImplementedException(ArrayExceptStrings.notImplementedType);
 						}

@@ -796,7 +796,7 @@ namespace Numerics.Array
 
             // Row-major input goes through the checked sorted path, which throws on out-of-order
             // entries. Anything else goes through the reordering path.
-            if (inputOrder == SortOrder.RowMajor)
+            if (inputOrder == SortOrder.SortedBy0)
                 InitFromSortedList(index0List, index1List, valList, typeof(double) != typeof(object));
             else
                 InitFromUnsortedList(index0List, index1List, valList, typeof(double) != typeof(object));
@@ -844,7 +844,7 @@ namespace Numerics.Array
             int numInElem, i, firstRow;
             int[] fRowBegin;
 
-            if (outputOrder == SortOrder.ColMajor)
+            if (outputOrder == SortOrder.SortedBy1)
             {
                 numInElem = CountCells;
 
@@ -949,7 +949,7 @@ namespace Numerics.Array
             int numInElem, i, firstRow;
             int[] fRowBegin;
 
-            if (outputOrder == SortOrder.ColMajor)
+            if (outputOrder == SortOrder.SortedBy1)
             {
                 numInElem = CountCells;
 
@@ -1068,7 +1068,7 @@ namespace Numerics.Array
 
                     switch (sff)
                     {
-                        case SparseFileFormat.MM:
+                        case SparseFileFormat.MatrixMarket:
                             textLine = sr.ReadLine();
                             if (textLine == null)
                                 throw (new FormatException("Error reading matrix data file"));
@@ -1095,8 +1095,8 @@ namespace Numerics.Array
                                 skewSymmetric = skewSymmetric || (strings[4].ToLower() == "skew-symmetric");
                             // After the header, reading continues with the shared MTX steps for
                             // comment lines and the size line.
-                            goto case SparseFileFormat.MTX;
-                        case SparseFileFormat.MTX:
+                            goto case SparseFileFormat.MatrixMarketNoHeader;
+                        case SparseFileFormat.MatrixMarketNoHeader:
                             // Lines starting with '%' are comments and are skipped until the size
                             // line.
                             do
@@ -1479,7 +1479,7 @@ namespace Numerics.Array
                             }
                             sizedim1 = nCols;
                             break;
-                        case SparseFileFormat.Dimacs:
+                        case SparseFileFormat.Harwell_Boeing:
                             throw new NotImplementedException(ArrayExceptStrings.notImplementedType);
                         default:
                             // Unrecognised formats return without changing anything.

@@ -35,7 +35,7 @@ namespace Numerics.Array {
 
     public SparseArrayBase3(IList index0List, IList index1List, IList valList, 
       [ MarshalAs(UnmanagedType.U1)] bool listIsSorted) 
-      : base(index0List, index1List, valList, SparseStorageFormat.RowMaj) { 
+      : base(index0List, index1List, valList, SparseStorageFormat.CompressedRow) { 
         // This flag stays false until every step has finished. If any step throws, the finally
         // block releases what the base constructor allocated, then the exception continues to the
         // caller.
@@ -70,7 +70,7 @@ namespace Numerics.Array {
      [ MarshalAs(UnmanagedType.U1)] bool listIsSorted) 
       : base(nRows,nCols,(index0List.Count+CapMultiple-1) & 
              ~ (CapMultiple-1),
-             SparseStorageFormat.RowMaj) {
+             SparseStorageFormat.CompressedRow) {
           bool fTempLoadSuccess = false;      
           try {
             colIndx = new IndexBuffer((ulong)(index0List.Count+CapMultiple-1) & ~(ulong)(CapMultiple-1));
@@ -94,7 +94,7 @@ namespace Numerics.Array {
     /// Vector form: index0List holds single positions and valList the matching values.
     /// </summary>
     public SparseArrayBase3(IList index0List, IList valList, [ MarshalAs(UnmanagedType.U1)] bool listIsSorted) 
-      : base(index0List,valList,SparseStorageFormat.RowMaj) {        
+      : base(index0List,valList,SparseStorageFormat.CompressedRow) {        
         bool fTempLoadSuccess = false;      
         try {
           colIndx = new IndexBuffer((ulong)(index0List.Count+CapMultiple-1) & ~(ulong)(CapMultiple-1));
@@ -119,7 +119,7 @@ namespace Numerics.Array {
     /// </summary>
     public SparseArrayBase3(int size, IList index0List, IList valList, [ MarshalAs(UnmanagedType.U1)] bool listIsSorted) 
       : base(1,size,(index0List.Count+CapMultiple-1) & 
-             ~ (CapMultiple-1), SparseStorageFormat.RowMaj) {      
+             ~ (CapMultiple-1), SparseStorageFormat.CompressedRow) {      
         bool fTempLoadSuccess = false;      
         try {
           colIndx = new IndexBuffer((ulong)(index0List.Count+CapMultiple-1) & ~(ulong)(CapMultiple-1));
@@ -143,7 +143,7 @@ namespace Numerics.Array {
     /// Densifies nothing. It reserves room for every cell of the dense source, since at most
     /// size0*size1 of them can be non-null.
     /// </summary>
-    public SparseArrayBase3(IArray<object> da) : base(da,SparseStorageFormat.RowMaj) {      
+    public SparseArrayBase3(IArray<object> da) : base(da,SparseStorageFormat.CompressedRow) {      
       bool fTempLoadSuccess = false;      
       try {
         int nSize;
@@ -171,7 +171,7 @@ namespace Numerics.Array {
     /// Empty matrix with room for capacity cells. The capacity is not rounded here.
     /// </summary>
     public SparseArrayBase3(int nRows, int nCols, int capacity) 
-      : base(nRows,nCols,capacity,SparseStorageFormat.RowMaj) {
+      : base(nRows,nCols,capacity,SparseStorageFormat.CompressedRow) {
         bool fTempLoadSuccess = false;      
         try {
           // Unlike the list constructors, this one uses the caller's capacity exactly.
@@ -187,7 +187,7 @@ namespace Numerics.Array {
     }
 
     public SparseArrayBase3(int size, int capacity) 
-      : base(1,size,capacity,SparseStorageFormat.RowMaj) {    
+      : base(1,size,capacity,SparseStorageFormat.CompressedRow) {    
         bool fTempLoadSuccess = false;      
         try {
           colIndx = new IndexBuffer((ulong)capacity);
@@ -788,7 +788,7 @@ namespace Numerics.Array {
       where the first list gives the row offsets, the second list gives the
       column offsets, and the third list gives the values 
       The input list is in the given order as specified by "inputOrder".
-      If "inputOrder == SortOrder.Sorted", the input list should be sorted in row-major order.*/
+      If "inputOrder == SortOrder.SortedBy0", the input list should be sorted in row-major order.*/
     public virtual void ImportFromList(IList index0List, IList index1List, 
                                           IList valList, SortOrder inputOrder) {      
       int nNumElems = valList.Count;
@@ -809,7 +809,7 @@ namespace Numerics.Array {
       // them.
       System.Array.Clear(rowBegin, 0, sizedim0 + 1);
 
-      if(inputOrder == SortOrder.Sorted) {
+      if(inputOrder == SortOrder.SortedBy0) {
         InitFromSortedList(index0List,index1List,valList,false);
       }
       else {
@@ -847,7 +847,7 @@ namespace Numerics.Array {
       where the first list will contain the row offsets, the second list will contain the
       column offsets, and the third list will contain the values    
       The output is in the order as specified by "outputOrder".
-      If "outputOrder == SortOrder.Sorted", the output list is in row-major order.
+      If "outputOrder == SortOrder.SortedBy0", the output list is in row-major order.
       By default *ExportToListXX will export your sparse array list in row major order.                  
     */
     [Obsolete("ExportToList is going away, use ExportToLists instead",true)]
@@ -858,7 +858,7 @@ namespace Numerics.Array {
       int i,j,k,m,nRows,n,p,q;      
       
 
-      if(outputOrder == SortOrder.Unsorted) {
+      if(outputOrder == SortOrder.SortedBy1) {
         nRows = CountCells;
 
         index0List = new ArrayList(nRows);
@@ -963,7 +963,7 @@ namespace Numerics.Array {
                                               out List<object> valList, SortOrder outputOrder) {          
       int i,j,k,m,nRows,n,p,q;      
             
-      if(outputOrder == SortOrder.Unsorted) {
+      if(outputOrder == SortOrder.SortedBy1) {
          nRows = CountCells;
 
         index0List = new List<int>(nRows);
@@ -1083,9 +1083,9 @@ namespace Numerics.Array {
           nCols = 0;
           nSize = 0;
           switch(sff) {
-            case SparseFileFormat.MatMarket:
-            case SparseFileFormat.MatMarketNoHeader: {            
-              if(sff == SparseFileFormat.MatMarket) {
+            case SparseFileFormat.MatrixMarket:
+            case SparseFileFormat.MatrixMarketNoHeader: {            
+              if(sff == SparseFileFormat.MatrixMarket) {
                 line = sr.ReadLine();            
                 if(line == null) {
                   throw new FormatException("Error reading matrix data file");
@@ -1344,7 +1344,7 @@ namespace Numerics.Array {
               sizedim1 = nCols;
             }
             break;
-            case SparseFileFormat.PairMat: {
+            case SparseFileFormat.Coordinate: {
               // First pass only counts lines to size the buffers. The stream is then rewound for
               // the real read.
               nSize = 0;
@@ -1445,7 +1445,7 @@ namespace Numerics.Array {
               sizedim1 = nCols;                                     
             }
             break;           
-            case SparseFileFormat.ArrayMat:
+            case SparseFileFormat.Harwell_Boeing:
               throw new NotImplementedException(ArrayExceptStrings.notImplementedType);                            
             default:            
               return;

@@ -712,7 +712,7 @@ namespace Numerics.Array
             // Column starts are zeroed before the rebuild, because the init methods write only the
             // columns they reach and the insertor's dispose fills the rest.
             System.Array.Clear(this.colBegin, 0, this.sizedim1 + 1);
-            if (inputOrder == SortOrder.InOrder)
+            if (inputOrder == SortOrder.SortedBy1)
             {
                 this.InitFromSortedList(index0List, index1List, valList, typeof(double) != typeof(object));
             }
@@ -754,7 +754,7 @@ namespace Numerics.Array
         public virtual void ExportToList(out IList index0List, out IList index1List, out IList valList, SortOrder outputOrder)
         {
             int count = this.CountCells;
-            if (outputOrder == SortOrder.RowMajor)
+            if (outputOrder == SortOrder.SortedBy0)
             {
                 index0List = new ArrayList(count);
                 valList = new ArrayList(count);
@@ -828,7 +828,7 @@ namespace Numerics.Array
         public virtual void ExportToLists(out List<int> index0List, out List<int> index1List, out List<double> valList, SortOrder outputOrder)
         {
             int count = this.CountCells;
-            if (outputOrder == SortOrder.RowMajor)
+            if (outputOrder == SortOrder.SortedBy0)
             {
                 index0List = new List<int>(count);
                 index1List = new List<int>(count);
@@ -909,7 +909,7 @@ namespace Numerics.Array
                 int nCols = 0;
                 int row;
                 int col;
-                if (sff == SparseFileFormat.SparseText)
+                if (sff == SparseFileFormat.Coordinate)
                 {
                     // The file is read twice. The first pass only counts lines so that the buffers
                     // can be sized once, then the stream is rewound. DiscardBufferedData is needed
@@ -1181,7 +1181,7 @@ namespace Numerics.Array
                 }
                 else
                 {
-                    if (sff == SparseFileFormat.MatrixMarketArray)
+                    if (sff == SparseFileFormat.Harwell_Boeing)
                     {
                         throw new NotImplementedException(ArrayExceptStrings.notImplementedType);
                     }

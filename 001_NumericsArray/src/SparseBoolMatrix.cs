@@ -57,7 +57,7 @@ namespace Numerics.Array
         public SparseBoolMatrix(IList index0List, IList index1List,
             IList valList, bool listIsSorted)
             : base(index0List, index1List, valList,
-                SparseStorageFormat.CompressCol)
+                SparseStorageFormat.ColumnCompressed)
         {
             // On failure the base is disposed here, because the caller never receives a half-built
             // object to dispose itself. The flag is set only after the whole fill has finished.
@@ -115,7 +115,7 @@ namespace Numerics.Array
         public SparseBoolMatrix(int nRows, int nCols, IList index0List, IList index1List,
             IList valList, bool listIsSorted)
             : base(nRows, nCols, ((index0List.Count + BlockSize - 1) & ~(BlockSize - 1)),
-                SparseStorageFormat.CompressCol)
+                SparseStorageFormat.ColumnCompressed)
         {
             // The same failure-only cleanup as the inferred-size constructor, but here the base
             // takes the size explicitly together with the rounded capacity.
@@ -167,7 +167,7 @@ namespace Numerics.Array
         /// <param name="listIsSorted">True if the input lists are already sorted</param>
         public SparseBoolMatrix(IList index0List,
             IList valList, bool listIsSorted)
-            : base(index0List, valList, SparseStorageFormat.CompressCol)
+            : base(index0List, valList, SparseStorageFormat.ColumnCompressed)
         {
             // Column-vector form: the base is built with one column, so colBegin ends up with two
             // slots.
@@ -221,7 +221,7 @@ namespace Numerics.Array
         public SparseBoolMatrix(int size, IList index0List,
             IList valList, bool listIsSorted)
             : base(size, 1, ((index0List.Count + BlockSize - 1) & ~(BlockSize - 1)),
-                SparseStorageFormat.CompressCol)
+                SparseStorageFormat.ColumnCompressed)
         {
             // Same pattern as the other vector constructor, with the row count given explicitly.
             bool fSuccess = false;
@@ -261,7 +261,7 @@ namespace Numerics.Array
         /// </summary>
         /// <param name="da">A dense bool array</param>
 		public SparseBoolMatrix(IArray<bool> da)
-            : base(da, SparseStorageFormat.CompressCol)
+            : base(da, SparseStorageFormat.ColumnCompressed)
         {
             // Building from a dense source can hit an exception in the element access, so the
             // usual failure-only cleanup applies.
@@ -298,7 +298,7 @@ namespace Numerics.Array
         /// <param name="nCols">Size to initialize the array to be in column dimension</param>
         /// <param name="capacity">The initial capacity of the i, j and val lists</param>
 		public SparseBoolMatrix(int nRows, int nCols, int capacity)
-            : base(nRows, nCols, capacity, SparseStorageFormat.CompressCol)
+            : base(nRows, nCols, capacity, SparseStorageFormat.ColumnCompressed)
         {
             // Preallocation only: no entries are added, so every offset stays 0 and the matrix
             // reads as all false.
@@ -327,7 +327,7 @@ namespace Numerics.Array
         /// <param name="size">Size to initialize the array to be in the row dimension</param>
         /// <param name="capacity">The initial capacity of the i and val lists</param>
         public SparseBoolMatrix(int size, int capacity)
-            : base(size, 1, capacity, SparseStorageFormat.CompressCol)
+            : base(size, 1, capacity, SparseStorageFormat.ColumnCompressed)
         {
             bool fSuccess = false;
             try
@@ -1027,9 +1027,9 @@ namespace Numerics.Array
             // Offsets are cleared, so no column range from the old contents survives into the new
             // fill.
             System.Array.Clear(colBegin, 0, sizedim1 + 1);
-            // Only SortOrder.Ascending takes the sorted path. Every other order is treated as
+            // Only SortOrder.SortedBy1 takes the sorted path. Every other order is treated as
             // unsorted and gets sorted.
-            if (inputOrder == SortOrder.Ascending)
+            if (inputOrder == SortOrder.SortedBy1)
                 InitFromSortedList(index0List, index1List, valList,
                     (typeof(bool) != typeof(System.Object)));
             else
@@ -1093,8 +1093,8 @@ namespace Numerics.Array
             int nErr;
             int c;
             int k;
-            // InAppearance gives row-major output through a counting sort on row.
-            if (outputOrder == SortOrder.InAppearance)
+            // SortedBy0 gives row-major output through a counting sort on row.
+            if (outputOrder == SortOrder.SortedBy0)
             {
                 j = CountCells;
                 index0List = new ArrayList(j);
@@ -1176,7 +1176,7 @@ namespace Numerics.Array
 
 
         /// <summary>
-        /// Typed counterpart of the export. Row-major when InAppearance is asked for, column-major
+        /// Typed counterpart of the export. Row-major when SortedBy0 is asked for, column-major
         /// otherwise.
         /// </summary>
         public virtual void ExportToLists(out List<int> index0List,
@@ -1187,7 +1187,7 @@ namespace Numerics.Array
             int nErr;
             int c;
             int k;
-            if (outputOrder == SortOrder.InAppearance)
+            if (outputOrder == SortOrder.SortedBy0)
             {
                 // List entries are created up front, so the scatter can index them directly.
                 j = CountCells;
@@ -1309,7 +1309,7 @@ namespace Numerics.Array
                     i = 0;
                     switch (sff)
                     {
-                        case SparseFileFormat.Text:
+                        case SparseFileFormat.Coordinate:
                             // The lines are counted first to size the buffers, and then the stream
                             // is read again from the start.
                             int numlines = 0;
@@ -1709,7 +1709,7 @@ namespace Numerics.Array
                         default:
                             // Any other format is ignored without change, except the one that
                             // throws.
-                            if (sff == SparseFileFormat.SingleMatrixML)
+                            if (sff == SparseFileFormat.Harwell_Boeing)
 								throw new NotImplementedException(ArrayExceptStrings.notImplementedType);
 							return;
                     }

@@ -21,7 +21,7 @@ namespace Numerics.Array
         /// <param name="index1List">Column indices of non-zero elements.</param>
         /// <param name="valList">Values of non-zero elements.</param>
         /// <param name="listIsSorted">Whether the list is sorted in row-minor column-major order.  If not, the lists will be sorted.</param>
-        public SparseBoolMatrix2(System.Collections.IList index0List, System.Collections.IList index1List, System.Collections.IList valList, bool listIsSorted) : base(index0List, index1List, valList, SparseStorageFormat.CompressedSparseRow)
+        public SparseBoolMatrix2(System.Collections.IList index0List, System.Collections.IList index1List, System.Collections.IList valList, bool listIsSorted) : base(index0List, index1List, valList, SparseStorageFormat.CompressedRow)
         {
             bool flag = false;
             try
@@ -67,7 +67,7 @@ namespace Numerics.Array
         /// <param name="index1List">Column indices of non-zero elements.</param>
         /// <param name="valList">Values of non-zero elements.</param>
         /// <param name="listIsSorted">Whether the list is sorted in row-minor column-major order.  If not, the lists will be sorted.</param>
-        public SparseBoolMatrix2(int nRows, int nCols, System.Collections.IList index0List, System.Collections.IList index1List, System.Collections.IList valList, bool listIsSorted) : base(nRows, nCols, ((index0List.Count + 0x1ffff) & -131072), SparseStorageFormat.CompressedSparseRow)
+        public SparseBoolMatrix2(int nRows, int nCols, System.Collections.IList index0List, System.Collections.IList index1List, System.Collections.IList valList, bool listIsSorted) : base(nRows, nCols, ((index0List.Count + 0x1ffff) & -131072), SparseStorageFormat.CompressedRow)
         {
             bool flag = false;
             try
@@ -100,7 +100,7 @@ namespace Numerics.Array
         /// <param name="index0List">(0-based) Row indices of non-zero coefficients.</param>
         /// <param name="valList">Values of non-zero coefficients.</param>
         /// <param name="listIsSorted">Whether the list is sorted in ascending order by increasing row index.  If not, the lists will be sorted.</param>
-        public SparseBoolMatrix2(System.Collections.IList index0List, System.Collections.IList valList, bool listIsSorted) : base(index0List, valList, SparseStorageFormat.CompressedSparseRow)
+        public SparseBoolMatrix2(System.Collections.IList index0List, System.Collections.IList valList, bool listIsSorted) : base(index0List, valList, SparseStorageFormat.CompressedRow)
         {
             bool flag = false;
             try
@@ -134,7 +134,7 @@ namespace Numerics.Array
         /// <param name="index0List">(0-based) Indices of non-zero coefficients.</param>
         /// <param name="valList">Values of non-zero coefficients.</param>
         /// <param name="listIsSorted">Whether the list is sorted in ascending numerical order.  If not, the lists will be sorted.</param>
-        public SparseBoolMatrix2(int size, System.Collections.IList index0List, System.Collections.IList valList, bool listIsSorted) : base(1, size, ((index0List.Count + 0x1ffff) & -131072), SparseStorageFormat.CompressedSparseRow)
+        public SparseBoolMatrix2(int size, System.Collections.IList index0List, System.Collections.IList valList, bool listIsSorted) : base(1, size, ((index0List.Count + 0x1ffff) & -131072), SparseStorageFormat.CompressedRow)
         {
             bool flag = false;
             try
@@ -165,7 +165,7 @@ namespace Numerics.Array
         /// Create a new Sparse BOOL Matrix from an input Dense array
         /// </summary>
         /// <param name="da">Dense array to take data from.</param>
-        public SparseBoolMatrix2(IArray<bool> da) : base(da, SparseStorageFormat.CompressedSparseRow)
+        public SparseBoolMatrix2(IArray<bool> da) : base(da, SparseStorageFormat.CompressedRow)
         {
             bool flag = false;
             try
@@ -201,7 +201,7 @@ namespace Numerics.Array
         /// <param name="nRows">Number of rows in the matrix.</param>
         /// <param name="nCols">Number of columns in the matrix.</param>
         /// <param name="capacity">Size of internal storage.</param>
-        public SparseBoolMatrix2(int nRows, int nCols, int capacity) : base(nRows, nCols, capacity, SparseStorageFormat.CompressedSparseRow)
+        public SparseBoolMatrix2(int nRows, int nCols, int capacity) : base(nRows, nCols, capacity, SparseStorageFormat.CompressedRow)
         {
             bool flag = false;
             try
@@ -226,7 +226,7 @@ namespace Numerics.Array
         /// </summary>
         /// <param name="size">Size of vector.</param>
         /// <param name="capacity">Size of internal storage.</param>
-        public SparseBoolMatrix2(int size, int capacity) : base(1, size, capacity, SparseStorageFormat.CompressedSparseRow)
+        public SparseBoolMatrix2(int size, int capacity) : base(1, size, capacity, SparseStorageFormat.CompressedRow)
         {
             bool flag = false;
             try
@@ -743,7 +743,7 @@ namespace Numerics.Array
             // Row offsets are zeroed so that no value left over from the previous contents
             // survives the rebuild.
             System.Array.Clear(rowBegin, 0, (int)(sizedim0 + 1));
-            if (inputOrder == SortOrder.RowMinorSort)
+            if (inputOrder == SortOrder.SortedBy0)
             {
                 this.InitFromSortedList(index0List, index1List, valList, typeof(bool) != typeof(object));
             }
@@ -799,7 +799,7 @@ namespace Numerics.Array
             int[] indxRadixSort, rowBeginLocal;
             int k, index0, vPtr;
 
-            if (outputOrder == SortOrder.ColMinorSort)
+            if (outputOrder == SortOrder.SortedBy1)
             {
                 index1 = CountCells;
                 index0List = new System.Collections.ArrayList(index1); // should use an array, but trivial
@@ -900,7 +900,7 @@ namespace Numerics.Array
             int[] indxRadixSort, rowBeginLocal;
             int k, index0, vPtr;
 
-            if (outputOrder == SortOrder.ColMinorSort)
+            if (outputOrder == SortOrder.SortedBy1)
             {
                 index1 = CountCells;
                 index0List = new System.Collections.Generic.List<int>(index1); // should use an array, but trivial
@@ -1010,7 +1010,7 @@ namespace Numerics.Array
 
                     switch (sff)
                     {
-                        case SparseFileFormat.Simple:
+                        case SparseFileFormat.Coordinate:
                         {
                             // The file is read once to count its lines, which sets the buffer
                             // sizes, and then rewound for the real parse.
@@ -1137,7 +1137,7 @@ namespace Numerics.Array
                         }
 
                         case SparseFileFormat.MatrixMarket:
-                        case SparseFileFormat.Matlab:
+                        case SparseFileFormat.MatrixMarketNoHeader:
                         {
                             if (sff == SparseFileFormat.MatrixMarket)
                             {

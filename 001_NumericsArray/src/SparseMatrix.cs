@@ -17,7 +17,7 @@ namespace Numerics.Array
 		public SparseMatrix(IList index0List, IList index1List,
                   IList valList, bool listIsSorted)
             : base(index0List, index1List, valList,
-            SparseStorageFormat.CompressedSparseColumn)
+            SparseStorageFormat.ColumnCompressed)
 		{
             // The flag is set only after initialisation finishes. If anything throws first, the
             // finally block disposes the base, so a half-built object does not keep its buffers.
@@ -53,7 +53,7 @@ namespace Numerics.Array
                   IList index0List, IList index1List,
                   IList valList, bool listIsSorted)
             : base(nRows, nCols, ((index0List.Count + (131071)) & ~(131071)),
-                   SparseStorageFormat.CompressedSparseColumn)
+                   SparseStorageFormat.ColumnCompressed)
 		{
             bool Disposing = false;
             try
@@ -79,7 +79,7 @@ namespace Numerics.Array
 
 		// vector constructor
 		public SparseMatrix(IList index0List, IList valList, bool listIsSorted)
-            : base(index0List, valList, SparseStorageFormat.CompressedSparseColumn)
+            : base(index0List, valList, SparseStorageFormat.ColumnCompressed)
 		{
             bool Disposing = false;
             try
@@ -107,7 +107,7 @@ namespace Numerics.Array
                   IList index0List, IList valList,
                   bool listIsSorted)
             : base(size, 1, (index0List.Count + (131071)) & ~(131071),
-                   SparseStorageFormat.CompressedSparseColumn)
+                   SparseStorageFormat.ColumnCompressed)
 		{
             bool Disposing = false;
             try
@@ -131,7 +131,7 @@ namespace Numerics.Array
             }
 		}
 
-		public SparseMatrix(IArray<object> da) : base(da, SparseStorageFormat.CompressedSparseColumn)
+		public SparseMatrix(IArray<object> da) : base(da, SparseStorageFormat.ColumnCompressed)
 		{
             bool Disposing = false;
             try
@@ -153,7 +153,7 @@ namespace Numerics.Array
 		/// Empty matrix with preallocated room for capacity cells. colBegin is all zero, which is a
 		/// valid empty layout.
 		/// </summary>
-		public SparseMatrix(int nRows, int nCols, int capacity) : base(nRows, nCols, capacity, SparseStorageFormat.CompressedSparseColumn)
+		public SparseMatrix(int nRows, int nCols, int capacity) : base(nRows, nCols, capacity, SparseStorageFormat.ColumnCompressed)
 		{
             bool Disposing = false;
             try
@@ -168,7 +168,7 @@ namespace Numerics.Array
             }
 		}
 
-		public SparseMatrix(int size, int capacity) : base(size, 1, capacity, SparseStorageFormat.CompressedSparseColumn)
+		public SparseMatrix(int size, int capacity) : base(size, 1, capacity, SparseStorageFormat.ColumnCompressed)
 		{
             bool Disposing = false;
             try
@@ -735,7 +735,7 @@ namespace Numerics.Array
             }
             // Column starts are cleared so that both init paths begin from an empty layout.
             System.Array.Clear(this.colBegin, 0, sizedim1 + 1);
-            if (inputOrder == SortOrder.Column)
+            if (inputOrder == SortOrder.SortedBy1)
                 this.InitFromSortedList(index0List, index1List, valList, false);
             else
                 this.InitFromUnsortedList(index0List, index1List, valList, false);
@@ -779,7 +779,7 @@ namespace Numerics.Array
             int size, j, num1;
             int[] ii;
 
-            if (outputOrder == SortOrder.Row)
+            if (outputOrder == SortOrder.SortedBy0)
             {
                 size = CountCells;
 
@@ -873,7 +873,7 @@ namespace Numerics.Array
             int[] ii;
             int j, num1;
 
-            if (outputOrder == SortOrder.Row)
+            if (outputOrder == SortOrder.SortedBy0)
             {
                 size = CountCells;
 

@@ -563,7 +563,7 @@ namespace Numerics.Array
     /// for the end sentinel. If initialization throws, the finally block releases the base storage
     /// before the exception leaves.
     /// </summary>
-    public SparseMatrix3(IList index0List, IList index1List, IList valList, [MarshalAs(UnmanagedType.U1)] bool listIsSorted) : base(index0List, index1List, valList, SparseStorageFormat.CCS)
+    public SparseMatrix3(IList index0List, IList index1List, IList valList, [MarshalAs(UnmanagedType.U1)] bool listIsSorted) : base(index0List, index1List, valList, SparseStorageFormat.CompressedRow)
     {
       bool resetFieldsInConstructor = false;
       try
@@ -593,7 +593,7 @@ namespace Numerics.Array
         }
       }
     }
-    public SparseMatrix3(int nRows, int nCols, IList index0List, IList index1List, IList valList, [MarshalAs(UnmanagedType.U1)] bool listIsSorted) : base(nRows, nCols, index0List.Count + 131071 & -131072, SparseStorageFormat.CCS)
+    public SparseMatrix3(int nRows, int nCols, IList index0List, IList index1List, IList valList, [MarshalAs(UnmanagedType.U1)] bool listIsSorted) : base(nRows, nCols, index0List.Count + 131071 & -131072, SparseStorageFormat.CompressedRow)
     {
       bool resetFieldsInConstructor = false;
       try
@@ -619,7 +619,7 @@ namespace Numerics.Array
         }
       }
     }
-    public SparseMatrix3(IList index0List, IList valList, [MarshalAs(UnmanagedType.U1)] bool listIsSorted) : base(index0List, valList, SparseStorageFormat.CCS)
+    public SparseMatrix3(IList index0List, IList valList, [MarshalAs(UnmanagedType.U1)] bool listIsSorted) : base(index0List, valList, SparseStorageFormat.CompressedRow)
     {
       bool resetFieldsInConstructor = false;
       try
@@ -648,7 +648,7 @@ namespace Numerics.Array
     /// <summary>
     /// Row vector of the given length, so sizedim0 is 1 and rowBegin has two slots.
     /// </summary>
-    public SparseMatrix3(int size, IList index0List, IList valList, [MarshalAs(UnmanagedType.U1)] bool listIsSorted) : base(1, size, index0List.Count + 131071 & -131072, SparseStorageFormat.CCS)
+    public SparseMatrix3(int size, IList index0List, IList valList, [MarshalAs(UnmanagedType.U1)] bool listIsSorted) : base(1, size, index0List.Count + 131071 & -131072, SparseStorageFormat.CompressedRow)
     {
       bool resetFieldsInConstructor = false;
       try
@@ -676,7 +676,7 @@ namespace Numerics.Array
     /// The capacity is taken as the full element count of the dense input, which bounds the number
     /// of non-zeros.
     /// </summary>
-    public SparseMatrix3(IArray<int> da) : base(da, SparseStorageFormat.CCS)
+    public SparseMatrix3(IArray<int> da) : base(da, SparseStorageFormat.CompressedRow)
     {
       bool resetFieldsInConstructor = false;
       try
@@ -707,7 +707,7 @@ namespace Numerics.Array
     /// No cells are inserted, so rowBegin stays all zero. That is a valid empty matrix: every row
     /// is empty.
     /// </summary>
-    public SparseMatrix3(int nRows, int nCols, int capacity) : base(nRows, nCols, capacity, SparseStorageFormat.CCS)
+    public SparseMatrix3(int nRows, int nCols, int capacity) : base(nRows, nCols, capacity, SparseStorageFormat.CompressedRow)
     {
       bool resetFieldsInConstructor = false;
       try
@@ -1223,7 +1223,7 @@ namespace Numerics.Array
         this.val = new IndexBuffer(item);
       }
       System.Array.Clear(this.rowBegin, 0, this.sizedim0 + 1);
-      if (inputOrder == SortOrder.ByRow)
+      if (inputOrder == SortOrder.SortedBy0)
       {
         this.InitFromSortedList(index0List, index1List, valList, typeof(int) != typeof(object));
         return;
@@ -1259,7 +1259,7 @@ namespace Numerics.Array
     {
       // Same algorithm as ExportToLists, but into ArrayList. The lists are padded with nulls first
       // so that slots can be assigned by position.
-      if (outputOrder == SortOrder.ByColumn)
+      if (outputOrder == SortOrder.SortedBy1)
       {
         int countCells = this.CountCells;
         index0List = new ArrayList(countCells);
@@ -1327,7 +1327,7 @@ namespace Numerics.Array
     /// </summary>
     public virtual void ExportToLists(out List<int> index0List, out List<int> index1List, out List<int> valList, SortOrder outputOrder)
     {
-      if (outputOrder == SortOrder.ByColumn)
+      if (outputOrder == SortOrder.SortedBy1)
       {
         int countCells = this.CountCells;
         index0List = new List<int>(countCells);
@@ -1582,7 +1582,7 @@ namespace Numerics.Array
             }
             this.sizedim1 = sizedim2;
             break;
-          case SparseFileFormat.SsmlHb:
+          case SparseFileFormat.Coordinate:
           {
             // This format has no size header. The file is read once to count lines for capacity,
             // then rewound. DiscardBufferedData must come before the seek, or the reader would
@@ -1667,7 +1667,7 @@ namespace Numerics.Array
             this.sizedim1 = sizedim2;
             break;
           }
-          case SparseFileFormat.CustomSerialization:
+          case SparseFileFormat.Harwell_Boeing:
             throw new NotImplementedException(ArrayExceptStrings.notImplementedType);
           default:
             return;

@@ -156,7 +156,7 @@ namespace Numerics.Array
                     throw new ArgumentException(ArrayExceptStrings.negIndexSparse);
             }
 
-            if (storageFormat == SparseStorageFormat.ColumnSparse)
+            if (storageFormat == SparseStorageFormat.CompressedRow)
             {
                 sizedim0 = 1; sizedim1 = nRowMax;
             }
