@@ -3,7 +3,7 @@ using Xunit;
 namespace SolraRa.Tests
 {
     /// <summary>
-    /// SparseBoolArray from the console, in both storage formats (issue 12, bool part). The bool
+    /// SparseBoolArray from the console, in both storage formats. The bool
     /// classes are separate code from the double ones, so each job runs once here.
     /// </summary>
     public class SparseBoolTests

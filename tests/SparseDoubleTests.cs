@@ -3,7 +3,7 @@ using Xunit;
 namespace SolraRa.Tests
 {
     /// <summary>
-    /// SparseDoubleArray from the console, in both storage formats (issue 9).
+    /// SparseDoubleArray from the console, in both storage formats.
     /// </summary>
     public class SparseDoubleTests
     {

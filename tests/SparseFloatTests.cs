@@ -3,8 +3,8 @@ using Xunit;
 namespace SolraRa.Tests
 {
     /// <summary>
-    /// SparseFloatArray from the console, in both storage formats (issue 10): the jobs of the
-    /// sparse double issue, grouped, since the float classes are separate code.
+    /// SparseFloatArray from the console, in both storage formats: the jobs of the
+    /// sparse double tests, grouped, since the float classes are separate code.
     /// </summary>
     public class SparseFloatTests
     {

@@ -3,7 +3,7 @@ using Xunit;
 namespace SolraRa.Tests
 {
     /// <summary>
-    /// SparseIntArray from the console, in both storage formats (issue 11).
+    /// SparseIntArray from the console, in both storage formats.
     /// </summary>
     public class SparseIntTests
     {

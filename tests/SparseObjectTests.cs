@@ -3,7 +3,7 @@ using Xunit;
 namespace SolraRa.Tests
 {
     /// <summary>
-    /// SparseObjArray from the console, in both storage formats (issue 12, object part): the
+    /// SparseObjArray from the console, in both storage formats: the
     /// object classes are separate code from the double ones, with null as the implicit value.
     /// </summary>
     public class SparseObjectTests

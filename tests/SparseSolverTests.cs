@@ -4,7 +4,7 @@ using Xunit;
 namespace SolraRa.Tests
 {
     /// <summary>
-    /// SparseCholesky and SparseLU from the console (issue 14).
+    /// SparseCholesky and SparseLU from the console.
     /// </summary>
     public class SparseSolverTests
     {
