@@ -374,33 +374,33 @@ namespace Numerics.Array
             }
         }
 
-        private unsafe void bbz( float* a, DenseSingleArray b, float* bp, DenseSingleArray r, float* rp ) { ApplyDense( a, b, bp, r, rp, ( x, y ) => x * y, VMLFunc.VMLFunc_mul ); }
-        private unsafe void bca( float* a, DenseSingleArray b, float* bp, DenseSingleArray r, float* rp ) { ApplyDense( a, b, bp, r, rp, ( x, y ) => x / y, VMLFunc.VMLFunc_div ); }
-        private unsafe void bcb( float* a, DenseSingleArray b, float* bp, DenseSingleArray r, float* rp ) { ApplyDense( a, b, bp, r, rp, ( x, y ) => x + y, VMLFunc.VMLFunc_add ); }
-        private unsafe void bcc( float* a, DenseSingleArray b, float* bp, DenseSingleArray r, float* rp ) { ApplyDense( a, b, bp, r, rp, ( x, y ) => x - y, VMLFunc.VMLFunc_sub ); }
-        private unsafe void bcd( float* a, INumArray<float> b, DenseSingleArray r, float* rp ) { ApplyArray( a, b, r, rp, ( x, y ) => x * y ); }
-        private unsafe void bce( float* a, INumArray<float> b, DenseSingleArray r, float* rp ) { ApplyArray( a, b, r, rp, ( x, y ) => x / y ); }
-        private unsafe void bcf( float* a, INumArray<float> b, DenseSingleArray r, float* rp ) { ApplyArray( a, b, r, rp, ( x, y ) => x + y ); }
-        private unsafe void bcg( float* a, INumArray<float> b, DenseSingleArray r, float* rp ) { ApplyArray( a, b, r, rp, ( x, y ) => x - y ); }
-        private unsafe void bch( float* a, float s, DenseSingleArray r, float* rp ) { ApplyScalar( a, r, rp, x => x + s ); }
-        private unsafe void bci( float* a, float s, DenseSingleArray r, float* rp ) { ApplyScalar( a, r, rp, x => x - s ); }
-        private unsafe void bcj( float* a, float s, DenseSingleArray r, float* rp ) { ApplyScalar( a, r, rp, x => x * s ); }
-        private unsafe void bck( float* a, float s, DenseSingleArray r, float* rp ) { ApplyScalar( a, r, rp, x => x / s ); }
-        private unsafe void bcl( float* a, float s, DenseSingleArray r, float* rp ) { ApplyScalar( a, r, rp, x => s - x ); }
-        private unsafe void bcm( float* a, float s, DenseSingleArray r, float* rp ) { ApplyScalar( a, r, rp, x => s / x ); }
+        private unsafe void ElementMultiplyFast( float* a, DenseSingleArray b, float* bp, DenseSingleArray r, float* rp ) { ApplyDense( a, b, bp, r, rp, ( x, y ) => x * y, VMLFunc.VMLFunc_mul ); }
+        private unsafe void ElementDivideFast( float* a, DenseSingleArray b, float* bp, DenseSingleArray r, float* rp ) { ApplyDense( a, b, bp, r, rp, ( x, y ) => x / y, VMLFunc.VMLFunc_div ); }
+        private unsafe void AddFast( float* a, DenseSingleArray b, float* bp, DenseSingleArray r, float* rp ) { ApplyDense( a, b, bp, r, rp, ( x, y ) => x + y, VMLFunc.VMLFunc_add ); }
+        private unsafe void SubtractFast( float* a, DenseSingleArray b, float* bp, DenseSingleArray r, float* rp ) { ApplyDense( a, b, bp, r, rp, ( x, y ) => x - y, VMLFunc.VMLFunc_sub ); }
+        private unsafe void ElementMultiplySlow( float* a, INumArray<float> b, DenseSingleArray r, float* rp ) { ApplyArray( a, b, r, rp, ( x, y ) => x * y ); }
+        private unsafe void ElementDivideSlow( float* a, INumArray<float> b, DenseSingleArray r, float* rp ) { ApplyArray( a, b, r, rp, ( x, y ) => x / y ); }
+        private unsafe void AddSlow( float* a, INumArray<float> b, DenseSingleArray r, float* rp ) { ApplyArray( a, b, r, rp, ( x, y ) => x + y ); }
+        private unsafe void SubtractSlow( float* a, INumArray<float> b, DenseSingleArray r, float* rp ) { ApplyArray( a, b, r, rp, ( x, y ) => x - y ); }
+        private unsafe void AddScalar( float* a, float s, DenseSingleArray r, float* rp ) { ApplyScalar( a, r, rp, x => x + s ); }
+        private unsafe void SubtractScalar( float* a, float s, DenseSingleArray r, float* rp ) { ApplyScalar( a, r, rp, x => x - s ); }
+        private unsafe void MultiplyScalar( float* a, float s, DenseSingleArray r, float* rp ) { ApplyScalar( a, r, rp, x => x * s ); }
+        private unsafe void DivideScalar( float* a, float s, DenseSingleArray r, float* rp ) { ApplyScalar( a, r, rp, x => x / s ); }
+        private unsafe void RSubtractScalar( float* a, float s, DenseSingleArray r, float* rp ) { ApplyScalar( a, r, rp, x => s - x ); }
+        private unsafe void RDivideScalar( float* a, float s, DenseSingleArray r, float* rp ) { ApplyScalar( a, r, rp, x => s / x ); }
         // In place: the result is this array.
-        private unsafe void bcn( float* a, DenseSingleArray b, float* bp ) { bcb( a, b, bp, this, a ); }
-        private unsafe void bco( float* a, DenseSingleArray b, float* bp ) { bcc( a, b, bp, this, a ); }
-        private unsafe void bcp( float* a, INumArray<float> b ) { bcf( a, b, this, a ); }
-        private unsafe void bcq( float* a, INumArray<float> b ) { bcg( a, b, this, a ); }
-        private unsafe void bcr( float* a, float s ) { bch( a, s, this, a ); }
-        private unsafe void bcs( float* a, float s ) { bci( a, s, this, a ); }
-        private unsafe void bct( float* a, float s ) { bcj( a, s, this, a ); }
-        private unsafe void bcu( float* a, float s ) { bck( a, s, this, a ); }
-        private unsafe void bcz( float* a, INumArray<float> b, DenseSingleArray r, float* rp, int n1, int n2 ) { ApplyBroadcast( a, b, r, rp, n1, n2, ( x, y ) => x + y ); }
-        private unsafe void bda( float* a, INumArray<float> b, DenseSingleArray r, float* rp, int n1, int n2 ) { ApplyBroadcast( a, b, r, rp, n1, n2, ( x, y ) => x - y ); }
-        private unsafe void bdb( float* a, INumArray<float> b, DenseSingleArray r, float* rp, int n1, int n2 ) { ApplyBroadcast( a, b, r, rp, n1, n2, ( x, y ) => x * y ); }
-        private unsafe void bdc( float* a, INumArray<float> b, DenseSingleArray r, float* rp, int n1, int n2 ) { ApplyBroadcast( a, b, r, rp, n1, n2, ( x, y ) => x / y ); }
+        private unsafe void AddInPlaceFast( float* a, DenseSingleArray b, float* bp ) { AddFast( a, b, bp, this, a ); }
+        private unsafe void SubtractInPlaceFast( float* a, DenseSingleArray b, float* bp ) { SubtractFast( a, b, bp, this, a ); }
+        private unsafe void AddInPlaceSlow( float* a, INumArray<float> b ) { AddSlow( a, b, this, a ); }
+        private unsafe void SubtractInPlaceSlow( float* a, INumArray<float> b ) { SubtractSlow( a, b, this, a ); }
+        private unsafe void AddScalarInPlace( float* a, float s ) { AddScalar( a, s, this, a ); }
+        private unsafe void SubtractScalarInPlace( float* a, float s ) { SubtractScalar( a, s, this, a ); }
+        private unsafe void MultiplyScalarInPlace( float* a, float s ) { MultiplyScalar( a, s, this, a ); }
+        private unsafe void DivideScalarInPlace( float* a, float s ) { DivideScalar( a, s, this, a ); }
+        private unsafe void BroadcastAddSlow( float* a, INumArray<float> b, DenseSingleArray r, float* rp, int n1, int n2 ) { ApplyBroadcast( a, b, r, rp, n1, n2, ( x, y ) => x + y ); }
+        private unsafe void BroadcastSubtractSlow( float* a, INumArray<float> b, DenseSingleArray r, float* rp, int n1, int n2 ) { ApplyBroadcast( a, b, r, rp, n1, n2, ( x, y ) => x - y ); }
+        private unsafe void BroadcastMultiplySlow( float* a, INumArray<float> b, DenseSingleArray r, float* rp, int n1, int n2 ) { ApplyBroadcast( a, b, r, rp, n1, n2, ( x, y ) => x * y ); }
+        private unsafe void BroadcastDivideSlow( float* a, INumArray<float> b, DenseSingleArray r, float* rp, int n1, int n2 ) { ApplyBroadcast( a, b, r, rp, n1, n2, ( x, y ) => x / y ); }
         #endregion
 
         #region comparison helpers

@@ -676,11 +676,11 @@ namespace Numerics.Array
 
             if( null != ot )
             {
-                bbz( memPtr, ot, ot.memPtr, ourNewArray, ourNewArray.memPtr);
+                ElementMultiplyFast( memPtr, ot, ot.memPtr, ourNewArray, ourNewArray.memPtr);
             }
             else if( numdim <= 2 )
             {
-                bcd( memPtr, otherArray, ourNewArray, ourNewArray.memPtr);
+                ElementMultiplySlow( memPtr, otherArray, ourNewArray, ourNewArray.memPtr);
             }
             else
             {
@@ -706,11 +706,11 @@ namespace Numerics.Array
 
             if( null != ot )
             {
-                bca( memPtr, ot, ot.memPtr, ourNewArray, ourNewArray.memPtr);
+                ElementDivideFast( memPtr, ot, ot.memPtr, ourNewArray, ourNewArray.memPtr);
             }
             else if( numdim <= 2 )
             {
-                bce( memPtr, otherArray, ourNewArray, ourNewArray.memPtr);
+                ElementDivideSlow( memPtr, otherArray, ourNewArray, ourNewArray.memPtr);
             }
             else
             {
@@ -736,11 +736,11 @@ namespace Numerics.Array
 
             if( null != ot )
             {
-                bcb( memPtr, ot, ot.memPtr, ourNewArray, ourNewArray.memPtr);
+                AddFast( memPtr, ot, ot.memPtr, ourNewArray, ourNewArray.memPtr);
             }
             else if( numdim <= 2 )
             {
-                bcf( memPtr, otherArray, ourNewArray, ourNewArray.memPtr);
+                AddSlow( memPtr, otherArray, ourNewArray, ourNewArray.memPtr);
             }
             else
             {
@@ -766,11 +766,11 @@ namespace Numerics.Array
 
             if( null != ot )
             {
-                bcc( memPtr, ot, ot.memPtr, ourNewArray, ourNewArray.memPtr);
+                SubtractFast( memPtr, ot, ot.memPtr, ourNewArray, ourNewArray.memPtr);
             }
             else if( numdim <= 2 )
             {
-                bcg( memPtr, otherArray, ourNewArray, ourNewArray.memPtr);
+                SubtractSlow( memPtr, otherArray, ourNewArray, ourNewArray.memPtr);
             }
             else
             {
@@ -795,7 +795,7 @@ namespace Numerics.Array
                 ourNewArray = new DenseSingleArray( Size );
             }
 
-            bch( memPtr, value, ourNewArray, ourNewArray.memPtr);
+            AddScalar( memPtr, value, ourNewArray, ourNewArray.memPtr);
             return ourNewArray;
         }
 
@@ -811,7 +811,7 @@ namespace Numerics.Array
                 ourNewArray = new DenseSingleArray( Size );
             }
 
-            bci( memPtr, value, ourNewArray, ourNewArray.memPtr);
+            SubtractScalar( memPtr, value, ourNewArray, ourNewArray.memPtr);
             return ourNewArray;
         }
 
@@ -827,7 +827,7 @@ namespace Numerics.Array
                 ourNewArray = new DenseSingleArray( Size );
             }
 
-            bcj( memPtr, value, ourNewArray, ourNewArray.memPtr);
+            MultiplyScalar( memPtr, value, ourNewArray, ourNewArray.memPtr);
             return ourNewArray;
         }
 
@@ -843,7 +843,7 @@ namespace Numerics.Array
                 ourNewArray = new DenseSingleArray( Size );
             }
 
-            bck( memPtr, value, ourNewArray, ourNewArray.memPtr);
+            DivideScalar( memPtr, value, ourNewArray, ourNewArray.memPtr);
             return ourNewArray;
         }
 
@@ -859,7 +859,7 @@ namespace Numerics.Array
                 ourNewArray = new DenseSingleArray( Size );
             }
 
-            bcl( memPtr, value, ourNewArray, ourNewArray.memPtr);
+            RSubtractScalar( memPtr, value, ourNewArray, ourNewArray.memPtr);
             return ourNewArray;
         }
 
@@ -875,7 +875,7 @@ namespace Numerics.Array
                 ourNewArray = new DenseSingleArray( Size );
             }
 
-            bcm( memPtr, value, ourNewArray, ourNewArray.memPtr);
+            RDivideScalar( memPtr, value, ourNewArray, ourNewArray.memPtr);
             return ourNewArray;
         }
 
@@ -889,11 +889,11 @@ namespace Numerics.Array
             DenseSingleArray ot = otherArray as DenseSingleArray;
             if( null != ot )
             {
-                bcn( memPtr, ot, ot.memPtr);
+                AddInPlaceFast( memPtr, ot, ot.memPtr);
             }
             else if( numdim <= 2 )
             {
-                bcp( memPtr, otherArray);
+                AddInPlaceSlow( memPtr, otherArray);
             }
             else
             {
@@ -908,11 +908,11 @@ namespace Numerics.Array
             DenseSingleArray ot = otherArray as DenseSingleArray;
             if( null != ot )
             {
-                bco( memPtr, ot, ot.memPtr);
+                SubtractInPlaceFast( memPtr, ot, ot.memPtr);
             }
             else if( numdim <= 2 )
             {
-                bcq( memPtr, otherArray);
+                SubtractInPlaceSlow( memPtr, otherArray);
             }
             else
             {
@@ -922,22 +922,22 @@ namespace Numerics.Array
 
         private unsafe void PlusEqualsScalarImpl( float value )
         {
-            bcr( memPtr, value);
+            AddScalarInPlace( memPtr, value);
         }
 
         private unsafe void MinusEqualsScalarImpl( float value )
         {
-            bcs( memPtr, value);
+            SubtractScalarInPlace( memPtr, value);
         }
 
         private unsafe void TimesEqualsScalarImpl( float value )
         {
-            bct( memPtr, value);
+            MultiplyScalarInPlace( memPtr, value);
         }
 
         private unsafe void DivEqualsScalarImpl( float value )
         {
-            bcu( memPtr, value);
+            DivideScalarInPlace( memPtr, value);
         }
 
         private unsafe DenseSingleArray AddBroadcastImpl( INumArray<float> otherArray )
@@ -962,7 +962,7 @@ namespace Numerics.Array
                     }
                     else
                     {
-                        bcz( memPtr, otherArray, ret, ret.memPtr, n1, n2 );
+                        BroadcastAddSlow( memPtr, otherArray, ret, ret.memPtr, n1, n2 );
                     }
                 }
                 return ret;
@@ -1019,7 +1019,7 @@ namespace Numerics.Array
                     }
                     else
                     {
-                        bda( memPtr, otherArray, ret, ret.memPtr, n1, n2 );
+                        BroadcastSubtractSlow( memPtr, otherArray, ret, ret.memPtr, n1, n2 );
                     }
                 }
                 return ret;
@@ -1069,7 +1069,7 @@ namespace Numerics.Array
                     }
                     else
                     {
-                        bdb( memPtr, otherArray, ret, ret.memPtr, n1, n2 );
+                        BroadcastMultiplySlow( memPtr, otherArray, ret, ret.memPtr, n1, n2 );
                     }
                 }
                 return ret;
@@ -1119,7 +1119,7 @@ namespace Numerics.Array
                     }
                     else
                     {
-                        bdc( memPtr, otherArray, ret, ret.memPtr, n1, n2 );
+                        BroadcastDivideSlow( memPtr, otherArray, ret, ret.memPtr, n1, n2 );
                     }
                 }
                 return ret;
@@ -1373,7 +1373,7 @@ namespace Numerics.Array
         }
         public virtual unsafe void PlusEquals( float value )
         {
-            bcr( memPtr, value);
+            AddScalarInPlace( memPtr, value);
         }
         /// <summary>
         /// Performs elementwise subtraction of corresponding components of two matrices.
@@ -1390,15 +1390,15 @@ namespace Numerics.Array
         }
         public virtual unsafe void MinusEquals( float value )
         {
-            bcs( memPtr, value);
+            SubtractScalarInPlace( memPtr, value);
         }
         public virtual unsafe void TimesEquals( float value )
         {
-            bct( memPtr, value);
+            MultiplyScalarInPlace( memPtr, value);
         }
         public virtual unsafe void DivEquals( float value )
         {
-            bcu( memPtr, value);
+            DivideScalarInPlace( memPtr, value);
         }
         #endregion
 
