@@ -470,55 +470,36 @@ namespace Numerics.Array
         private static bool EQ( double x, double y ) { return x == y; }
         private static bool NE( double x, double y ) { return x != y; }
 
-        private void beq( INumArray<double> other, IndicatorMatrix result ) { CompareInto( other, result, v => v, LT ); }
-        private void ber( INumArray<float> other, IndicatorMatrix result ) { CompareInto( other, result, v => v, LT ); }
-        private void bes( INumArray<int> other, IndicatorMatrix result ) { CompareInto( other, result, v => v, LT ); }
-        private void bet( INumArray<double> other, IndicatorMatrix result ) { CompareInto( other, result, v => v, LE ); }
-        private void beu( INumArray<float> other, IndicatorMatrix result ) { CompareInto( other, result, v => v, LE ); }
-        private void bev( INumArray<int> other, IndicatorMatrix result ) { CompareInto( other, result, v => v, LE ); }
-        private void bew( INumArray<double> other, IndicatorMatrix result ) { CompareInto( other, result, v => v, GT ); }
-        private void bex( INumArray<float> other, IndicatorMatrix result ) { CompareInto( other, result, v => v, GT ); }
-        private void bey( INumArray<int> other, IndicatorMatrix result ) { CompareInto( other, result, v => v, GT ); }
-        private void bez( INumArray<double> other, IndicatorMatrix result ) { CompareInto( other, result, v => v, GE ); }
-        private void bfa( INumArray<float> other, IndicatorMatrix result ) { CompareInto( other, result, v => v, GE ); }
-        private void bfb( INumArray<int> other, IndicatorMatrix result ) { CompareInto( other, result, v => v, GE ); }
-        private void bfc( INumArray<double> other, IndicatorMatrix result ) { CompareInto( other, result, v => v, EQ ); }
-        private void bfd( INumArray<float> other, IndicatorMatrix result ) { CompareInto( other, result, v => v, EQ ); }
-        private void bfe( INumArray<int> other, IndicatorMatrix result ) { CompareInto( other, result, v => v, EQ ); }
-        private void bff( INumArray<double> other, IndicatorMatrix result ) { CompareInto( other, result, v => v, NE ); }
-        private void bfg( INumArray<float> other, IndicatorMatrix result ) { CompareInto( other, result, v => v, NE ); }
-        private void bfh( INumArray<int> other, IndicatorMatrix result ) { CompareInto( other, result, v => v, NE ); }
-        // The same-type forms the Element*Impl methods name in branches that never run.
-        private void bfi( INumArray<double> other, IndicatorMatrix result ) { beq( other, result ); }
-        private void bfj( INumArray<float> other, IndicatorMatrix result ) { ber( other, result ); }
-        private void bfk( INumArray<int> other, IndicatorMatrix result ) { bes( other, result ); }
-        private void bfl( INumArray<double> other, IndicatorMatrix result ) { bet( other, result ); }
-        private void bfm( INumArray<float> other, IndicatorMatrix result ) { beu( other, result ); }
-        private void bfn( INumArray<int> other, IndicatorMatrix result ) { bev( other, result ); }
-        private void bfo( INumArray<double> other, IndicatorMatrix result ) { bew( other, result ); }
-        private void bfp( INumArray<float> other, IndicatorMatrix result ) { bex( other, result ); }
-        private void bfq( INumArray<int> other, IndicatorMatrix result ) { bey( other, result ); }
-        private void bfr( INumArray<double> other, IndicatorMatrix result ) { bez( other, result ); }
-        private void bfs( INumArray<float> other, IndicatorMatrix result ) { bfa( other, result ); }
-        private void bft( INumArray<int> other, IndicatorMatrix result ) { bfb( other, result ); }
-        private void bfu( INumArray<double> other, IndicatorMatrix result ) { bfc( other, result ); }
-        private void bfv( INumArray<float> other, IndicatorMatrix result ) { bfd( other, result ); }
-        private void bfw( INumArray<int> other, IndicatorMatrix result ) { bfe( other, result ); }
-        private void bfx( INumArray<double> other, IndicatorMatrix result ) { bff( other, result ); }
-        private void bfy( INumArray<float> other, IndicatorMatrix result ) { bfg( other, result ); }
-        private void bfz( INumArray<int> other, IndicatorMatrix result ) { bfh( other, result ); }
-        private IArray<int> bgg( float value ) { return CompareValue( value, LT ); }
-        private IArray<int> bgh( float value ) { return CompareValue( value, LE ); }
-        private IArray<int> bgi( float value ) { return CompareValue( value, GT ); }
-        private IArray<int> bgj( float value ) { return CompareValue( value, GE ); }
-        private IArray<int> bgk( float value ) { return CompareValue( value, EQ ); }
-        private IArray<int> bgl( float value ) { return CompareValue( value, NE ); }
-        private IArray<int> bgm( IArrayBase other ) { return CompareArray( other, LT ); }
-        private IArray<int> bgn( IArrayBase other ) { return CompareArray( other, LE ); }
-        private IArray<int> bgo( IArrayBase other ) { return CompareArray( other, GT ); }
-        private IArray<int> bgp( IArrayBase other ) { return CompareArray( other, GE ); }
-        private IArray<int> bgq( IArrayBase other ) { return CompareArray( other, EQ ); }
-        private IArray<int> bgr( IArrayBase other ) { return CompareArray( other, NE ); }
+        private void CompareLessThan( INumArray<double> other, IndicatorMatrix result ) { CompareInto( other, result, v => v, LT ); }
+        private void CompareLessThan( INumArray<float> other, IndicatorMatrix result ) { CompareInto( other, result, v => v, LT ); }
+        private void CompareLessThan( INumArray<int> other, IndicatorMatrix result ) { CompareInto( other, result, v => v, LT ); }
+        private void CompareLessOrEqual( INumArray<double> other, IndicatorMatrix result ) { CompareInto( other, result, v => v, LE ); }
+        private void CompareLessOrEqual( INumArray<float> other, IndicatorMatrix result ) { CompareInto( other, result, v => v, LE ); }
+        private void CompareLessOrEqual( INumArray<int> other, IndicatorMatrix result ) { CompareInto( other, result, v => v, LE ); }
+        private void CompareGreaterThan( INumArray<double> other, IndicatorMatrix result ) { CompareInto( other, result, v => v, GT ); }
+        private void CompareGreaterThan( INumArray<float> other, IndicatorMatrix result ) { CompareInto( other, result, v => v, GT ); }
+        private void CompareGreaterThan( INumArray<int> other, IndicatorMatrix result ) { CompareInto( other, result, v => v, GT ); }
+        private void CompareGreaterOrEqual( INumArray<double> other, IndicatorMatrix result ) { CompareInto( other, result, v => v, GE ); }
+        private void CompareGreaterOrEqual( INumArray<float> other, IndicatorMatrix result ) { CompareInto( other, result, v => v, GE ); }
+        private void CompareGreaterOrEqual( INumArray<int> other, IndicatorMatrix result ) { CompareInto( other, result, v => v, GE ); }
+        private void CompareEqual( INumArray<double> other, IndicatorMatrix result ) { CompareInto( other, result, v => v, EQ ); }
+        private void CompareEqual( INumArray<float> other, IndicatorMatrix result ) { CompareInto( other, result, v => v, EQ ); }
+        private void CompareEqual( INumArray<int> other, IndicatorMatrix result ) { CompareInto( other, result, v => v, EQ ); }
+        private void CompareNotEqual( INumArray<double> other, IndicatorMatrix result ) { CompareInto( other, result, v => v, NE ); }
+        private void CompareNotEqual( INumArray<float> other, IndicatorMatrix result ) { CompareInto( other, result, v => v, NE ); }
+        private void CompareNotEqual( INumArray<int> other, IndicatorMatrix result ) { CompareInto( other, result, v => v, NE ); }
+        private IArray<int> CompareLessThanScalar( float value ) { return CompareValue( value, LT ); }
+        private IArray<int> CompareLessOrEqualScalar( float value ) { return CompareValue( value, LE ); }
+        private IArray<int> CompareGreaterThanScalar( float value ) { return CompareValue( value, GT ); }
+        private IArray<int> CompareGreaterOrEqualScalar( float value ) { return CompareValue( value, GE ); }
+        private IArray<int> CompareEqualScalar( float value ) { return CompareValue( value, EQ ); }
+        private IArray<int> CompareNotEqualScalar( float value ) { return CompareValue( value, NE ); }
+        private IArray<int> CompareLessThanMultiDim( IArrayBase other ) { return CompareArray( other, LT ); }
+        private IArray<int> CompareLessOrEqualMultiDim( IArrayBase other ) { return CompareArray( other, LE ); }
+        private IArray<int> CompareGreaterThanMultiDim( IArrayBase other ) { return CompareArray( other, GT ); }
+        private IArray<int> CompareGreaterOrEqualMultiDim( IArrayBase other ) { return CompareArray( other, GE ); }
+        private IArray<int> CompareEqualMultiDim( IArrayBase other ) { return CompareArray( other, EQ ); }
+        private IArray<int> CompareNotEqualMultiDim( IArrayBase other ) { return CompareArray( other, NE ); }
         #endregion
     }
 }

@@ -2101,7 +2101,7 @@ namespace Numerics.Array
         {
             if( this.NumDim > 2 )
             {
-                return this.bgm( arrb );
+                return this.CompareLessThanMultiDim( arrb );
             }
             IndicatorMatrix bret;
             INumArray<int> bothR;
@@ -2124,11 +2124,11 @@ namespace Numerics.Array
                 // second routine runs.
                 if( intype.Equals( (double)0 ) )
                 {
-                    this.bfi( bothT, bret );
+                    this.CompareLessThan( bothT, bret );
                 }
                 else
                 {
-                    this.beq( bothT, bret );
+                    this.CompareLessThan( bothT, bret );
                 }
                 return bret;
             }
@@ -2137,11 +2137,11 @@ namespace Numerics.Array
             {
                 if( intype.Equals( (float)0 ) )
                 {
-                    this.bfj( bothS, bret );
+                    this.CompareLessThan( bothS, bret );
                 }
                 else
                 {
-                    this.ber( bothS, bret );
+                    this.CompareLessThan( bothS, bret );
                 }
                 return bret;
             }
@@ -2150,11 +2150,11 @@ namespace Numerics.Array
             {
                 if( intype.Equals( (int)0 ) )
                 {
-                    this.bfk( bothR, bret );
+                    this.CompareLessThan( bothR, bret );
                 }
                 else
                 {
-                    this.bes( bothR, bret );
+                    this.CompareLessThan( bothR, bret );
                 }
                 return bret;
             }
@@ -2166,7 +2166,7 @@ namespace Numerics.Array
         {
             if( this.NumDim > 2 )
             {
-                return this.bgn( arrb );
+                return this.CompareLessOrEqualMultiDim( arrb );
             }
             IndicatorMatrix bret;
             INumArray<int> bothR;
@@ -2187,11 +2187,11 @@ namespace Numerics.Array
             {
                 if( intype.Equals( (double)0 ) )
                 {
-                    this.bfl( bothT, bret );
+                    this.CompareLessOrEqual( bothT, bret );
                 }
                 else
                 {
-                    this.bet( bothT, bret );
+                    this.CompareLessOrEqual( bothT, bret );
                 }
                 return bret;
             }
@@ -2200,11 +2200,11 @@ namespace Numerics.Array
             {
                 if( intype.Equals( (float)0 ) )
                 {
-                    this.bfm( bothS, bret );
+                    this.CompareLessOrEqual( bothS, bret );
                 }
                 else
                 {
-                    this.beu( bothS, bret );
+                    this.CompareLessOrEqual( bothS, bret );
                 }
                 return bret;
             }
@@ -2213,11 +2213,11 @@ namespace Numerics.Array
             {
                 if( intype.Equals( (int)0 ) )
                 {
-                    this.bfn( bothR, bret );
+                    this.CompareLessOrEqual( bothR, bret );
                 }
                 else
                 {
-                    this.bev( bothR, bret );
+                    this.CompareLessOrEqual( bothR, bret );
                 }
                 return bret;
             }
@@ -2228,7 +2228,7 @@ namespace Numerics.Array
         {
             if( this.NumDim > 2 )
             {
-                return this.bgo( arrb );
+                return this.CompareGreaterThanMultiDim( arrb );
             }
             IndicatorMatrix bret;
             INumArray<int> bothR;
@@ -2249,11 +2249,11 @@ namespace Numerics.Array
             {
                 if( intype.Equals( (double)0 ) )
                 {
-                    this.bfo( bothT, bret );
+                    this.CompareGreaterThan( bothT, bret );
                 }
                 else
                 {
-                    this.bew( bothT, bret );
+                    this.CompareGreaterThan( bothT, bret );
                 }
                 return bret;
             }
@@ -2262,11 +2262,11 @@ namespace Numerics.Array
             {
                 if( intype.Equals( (float)0 ) )
                 {
-                    this.bfp( bothS, bret );
+                    this.CompareGreaterThan( bothS, bret );
                 }
                 else
                 {
-                    this.bex( bothS, bret );
+                    this.CompareGreaterThan( bothS, bret );
                 }
                 return bret;
             }
@@ -2275,11 +2275,11 @@ namespace Numerics.Array
             {
                 if( intype.Equals( (int)0 ) )
                 {
-                    this.bfq( bothR, bret );
+                    this.CompareGreaterThan( bothR, bret );
                 }
                 else
                 {
-                    this.bey( bothR, bret );
+                    this.CompareGreaterThan( bothR, bret );
                 }
                 return bret;
             }
@@ -2290,7 +2290,7 @@ namespace Numerics.Array
         {
             if( this.NumDim > 2 )
             {
-                return this.bgp( arrb );
+                return this.CompareGreaterOrEqualMultiDim( arrb );
             }
             IndicatorMatrix bret;
             INumArray<int> bothR;
@@ -2311,11 +2311,11 @@ namespace Numerics.Array
             {
                 if( intype.Equals( (double)0 ) )
                 {
-                    this.bfr( bothT, bret );
+                    this.CompareGreaterOrEqual( bothT, bret );
                 }
                 else
                 {
-                    this.bez( bothT, bret );
+                    this.CompareGreaterOrEqual( bothT, bret );
                 }
                 return bret;
             }
@@ -2324,11 +2324,11 @@ namespace Numerics.Array
             {
                 if( intype.Equals( (float)0 ) )
                 {
-                    this.bfs( bothS, bret );
+                    this.CompareGreaterOrEqual( bothS, bret );
                 }
                 else
                 {
-                    this.bfa( bothS, bret );
+                    this.CompareGreaterOrEqual( bothS, bret );
                 }
                 return bret;
             }
@@ -2337,11 +2337,11 @@ namespace Numerics.Array
             {
                 if( intype.Equals( (int)0 ) )
                 {
-                    this.bft( bothR, bret );
+                    this.CompareGreaterOrEqual( bothR, bret );
                 }
                 else
                 {
-                    this.bfb( bothR, bret );
+                    this.CompareGreaterOrEqual( bothR, bret );
                 }
                 return bret;
             }
@@ -2352,7 +2352,7 @@ namespace Numerics.Array
         {
             if( this.NumDim > 2 )
             {
-                return this.bgq( arrb );
+                return this.CompareEqualMultiDim( arrb );
             }
             IndicatorMatrix bret;
             INumArray<int> bothR;
@@ -2373,11 +2373,11 @@ namespace Numerics.Array
             {
                 if( intype.Equals( (double)0 ) )
                 {
-                    this.bfu( bothT, bret );
+                    this.CompareEqual( bothT, bret );
                 }
                 else
                 {
-                    this.bfc( bothT, bret );
+                    this.CompareEqual( bothT, bret );
                 }
                 return bret;
             }
@@ -2386,11 +2386,11 @@ namespace Numerics.Array
             {
                 if( intype.Equals( (float)0 ) )
                 {
-                    this.bfv( bothS, bret );
+                    this.CompareEqual( bothS, bret );
                 }
                 else
                 {
-                    this.bfd( bothS, bret );
+                    this.CompareEqual( bothS, bret );
                 }
                 return bret;
             }
@@ -2399,11 +2399,11 @@ namespace Numerics.Array
             {
                 if( intype.Equals( (int)0 ) )
                 {
-                    this.bfw( bothR, bret );
+                    this.CompareEqual( bothR, bret );
                 }
                 else
                 {
-                    this.bfe( bothR, bret );
+                    this.CompareEqual( bothR, bret );
                 }
                 return bret;
             }
@@ -2414,7 +2414,7 @@ namespace Numerics.Array
         {
             if( this.NumDim > 2 )
             {
-                return this.bgr( arrb );
+                return this.CompareNotEqualMultiDim( arrb );
             }
             IndicatorMatrix bret;
             INumArray<int> bothR;
@@ -2435,11 +2435,11 @@ namespace Numerics.Array
             {
                 if( intype.Equals( (double)0 ) )
                 {
-                    this.bfx( bothT, bret );
+                    this.CompareNotEqual( bothT, bret );
                 }
                 else
                 {
-                    this.bff( bothT, bret );
+                    this.CompareNotEqual( bothT, bret );
                 }
                 return bret;
             }
@@ -2448,11 +2448,11 @@ namespace Numerics.Array
             {
                 if( intype.Equals( (float)0 ) )
                 {
-                    this.bfy( bothS, bret );
+                    this.CompareNotEqual( bothS, bret );
                 }
                 else
                 {
-                    this.bfg( bothS, bret );
+                    this.CompareNotEqual( bothS, bret );
                 }
                 return bret;
             }
@@ -2461,11 +2461,11 @@ namespace Numerics.Array
             {
                 if( intype.Equals( (int)0 ) )
                 {
-                    this.bfz( bothR, bret );
+                    this.CompareNotEqual( bothR, bret );
                 }
                 else
                 {
-                    this.bfh( bothR, bret );
+                    this.CompareNotEqual( bothR, bret );
                 }
                 return bret;
             }
@@ -2483,7 +2483,7 @@ namespace Numerics.Array
         }
         public virtual IArray<int> ElementLT( float value )
         {
-            return this.bgg( value );
+            return this.CompareLessThanScalar( value );
         }
         public virtual IArray<int> ElementLE( IArrayBase inputArray )
         {
@@ -2491,7 +2491,7 @@ namespace Numerics.Array
         }
         public virtual IArray<int> ElementLE( float value )
         {
-            return this.bgh( value );
+            return this.CompareLessOrEqualScalar( value );
         }
         public virtual IArray<int> ElementGT( IArrayBase inputArray )
         {
@@ -2499,7 +2499,7 @@ namespace Numerics.Array
         }
         public virtual IArray<int> ElementGT( float value )
         {
-            return this.bgi( value );
+            return this.CompareGreaterThanScalar( value );
         }
         public virtual IArray<int> ElementGE( IArrayBase inputArray )
         {
@@ -2507,7 +2507,7 @@ namespace Numerics.Array
         }
         public virtual IArray<int> ElementGE( float value )
         {
-            return this.bgj( value );
+            return this.CompareGreaterOrEqualScalar( value );
         }
         public virtual IArray<int> ElementEQ( IArrayBase inputArray )
         {
@@ -2515,7 +2515,7 @@ namespace Numerics.Array
         }
         public virtual IArray<int> ElementEQ( float value )
         {
-            return this.bgk( value );
+            return this.CompareEqualScalar( value );
         }
         public virtual IArray<int> ElementNE( IArrayBase inputArray )
         {
@@ -2523,7 +2523,7 @@ namespace Numerics.Array
         }
         public virtual IArray<int> ElementNE( float value )
         {
-            return this.bgl( value );
+            return this.CompareNotEqualScalar( value );
         }
 
         #endregion
