@@ -14,7 +14,7 @@ namespace Numerics.Array
 		/// </summary>
 		private unsafe void DecomposeMKL(INumArray<float> A)
 		{
-			var value = DenseSingleArray.bgt(A);
+			var value = DenseSingleArray.DeepCopyOf(A);
 			m_U = value;
 			if (SolraRa.Array.Module1.LAPACKE_spotrf(SolraRa.Array.Module1.LAPACK_ROW_MAJOR, (byte)'U', numrows, value.memPtr, numrows) != 0)
 			{
@@ -32,7 +32,7 @@ namespace Numerics.Array
 
 		private unsafe INumArray<float> SolveMKL(INumArray<float> B)
 		{
-			var result = DenseSingleArray.bgt(B);
+			var result = DenseSingleArray.DeepCopyOf(B);
 			SolraRa.Array.Module1.LAPACKE_spotrs(SolraRa.Array.Module1.LAPACK_ROW_MAJOR, (byte)'U', numrows, result.size1, m_U.memPtr, numrows, result.memPtr, result.size1);
 			return result;
 		}
@@ -46,7 +46,7 @@ namespace Numerics.Array
 		/// </summary>
 		private unsafe void DecomposeMKL(INumArray<double> A)
 		{
-			var value = DenseMatrix.bbq(A);
+			var value = DenseMatrix.DeepCopyOf(A);
 			m_U = value;
 			if (SolraRa.Array.Module1.LAPACKE_dpotrf(SolraRa.Array.Module1.LAPACK_ROW_MAJOR, (byte)'U', numrows, value.memPtr, numrows) != 0)
 			{
@@ -64,7 +64,7 @@ namespace Numerics.Array
 
 		private unsafe INumArray<double> SolveMKL(INumArray<double> B)
 		{
-			var result = DenseMatrix.bbq(B);
+			var result = DenseMatrix.DeepCopyOf(B);
 			SolraRa.Array.Module1.LAPACKE_dpotrs(SolraRa.Array.Module1.LAPACK_ROW_MAJOR, (byte)'U', numrows, result.size1, m_U.memPtr, numrows, result.memPtr, result.size1);
 			return result;
 		}
@@ -134,7 +134,7 @@ namespace Numerics.Array
 			}
 
 			var num = ((IArrayBase)A).size0;
-			var value = DenseSingleArray.bgt(A);
+			var value = DenseSingleArray.DeepCopyOf(A);
 			m_LU = value;
 			lapackPivots = new int[num];
 			fixed (int* ipiv = lapackPivots)
@@ -148,7 +148,7 @@ namespace Numerics.Array
 
 		private unsafe INumArray<float> InvMKL()
 		{
-			var value = DenseSingleArray.bgt(m_LU);
+			var value = DenseSingleArray.DeepCopyOf(m_LU);
 			var n = value.size0;
 			fixed (int* ipiv = lapackPivots)
 			{
@@ -160,7 +160,7 @@ namespace Numerics.Array
 
 		private unsafe INumArray<float> SolveMKL(INumArray<float> B)
 		{
-			var value = DenseSingleArray.bgt(B);
+			var value = DenseSingleArray.DeepCopyOf(B);
 			fixed (int* ipiv = lapackPivots)
 			{
 				SolraRa.Array.Module1.LAPACKE_sgetrs(SolraRa.Array.Module1.LAPACK_ROW_MAJOR, (byte)'N', numrows, value.size1, m_LU.memPtr, numrows, ipiv, value.memPtr, value.size1);
@@ -234,7 +234,7 @@ namespace Numerics.Array
 			}
 
 			var num = ((IArrayBase)A).size0;
-			var value = DenseMatrix.bbq(A);
+			var value = DenseMatrix.DeepCopyOf(A);
 			m_LU = value;
 			lapackPivots = Module1.LUFactor(value, out _);
 			pivv = System.Array.ConvertAll(lapackPivots, p => (long)p);
@@ -243,7 +243,7 @@ namespace Numerics.Array
 
 		private unsafe INumArray<double> InvMKL()
 		{
-			var value = DenseMatrix.bbq(m_LU);
+			var value = DenseMatrix.DeepCopyOf(m_LU);
 			var n = value.size0;
 			fixed (int* ipiv = lapackPivots)
 			{
@@ -255,7 +255,7 @@ namespace Numerics.Array
 
 		private unsafe INumArray<double> SolveMKL(INumArray<double> B)
 		{
-			var value = DenseMatrix.bbq(B);
+			var value = DenseMatrix.DeepCopyOf(B);
 			fixed (int* ipiv = lapackPivots)
 			{
 				SolraRa.Array.Module1.LAPACKE_dgetrs(SolraRa.Array.Module1.LAPACK_ROW_MAJOR, (byte)'N', numrows, value.size1, m_LU.memPtr, numrows, ipiv, value.memPtr, value.size1);

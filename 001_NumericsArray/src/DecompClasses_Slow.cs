@@ -63,7 +63,7 @@ namespace Numerics.Array
 				else
 				{
 					// The slow path factors a copy of A in place, so A itself is left unchanged.
-					var value = DenseSingleArray.bgt(A);
+					var value = DenseSingleArray.DeepCopyOf(A);
 					m_U = value;
 					value.Cholesky();
 				}
@@ -75,7 +75,7 @@ namespace Numerics.Array
 		}
 		private void DecomposeSlow(INumArray<float> A)
 		{
-			var value = DenseSingleArray.bgt(A);
+			var value = DenseSingleArray.DeepCopyOf(A);
 			m_U = value;
 			value.Cholesky();
 		}
@@ -110,7 +110,7 @@ namespace Numerics.Array
 
 			// Solving A*x = B runs forward substitution with U' and then back substitution with U,
 			// both on a copy of B.
-			var result = DenseSingleArray.bgt(B);
+			var result = DenseSingleArray.DeepCopyOf(B);
 			((DenseSingleArray)m_U.Transpose()).ForwardSub(result);
 			m_U.BackSub(result);
 			return result;
@@ -182,7 +182,7 @@ namespace Numerics.Array
 				else
 				{
 					// The slow path factors a copy of A in place, so A itself is left unchanged.
-					var value = DenseMatrix.bbq(A);
+					var value = DenseMatrix.DeepCopyOf(A);
 					m_U = value;
 					value.Cholesky();
 				}
@@ -194,7 +194,7 @@ namespace Numerics.Array
 		}
 		private void DecomposeSlow(INumArray<double> A)
 		{
-			var value = DenseMatrix.bbq(A);
+			var value = DenseMatrix.DeepCopyOf(A);
 			m_U = value;
 			value.Cholesky();
 		}
@@ -227,7 +227,7 @@ namespace Numerics.Array
 
 			// Solving A*x = B runs forward substitution with U' and then back substitution with U,
 			// both on a copy of B.
-			var result = DenseMatrix.bbq(B);
+			var result = DenseMatrix.DeepCopyOf(B);
 			((DenseMatrix)m_U.Transpose()).ForwardSub(result);
 			m_U.BackSub(result);
 			return result;
@@ -470,7 +470,7 @@ namespace Numerics.Array
 			}
 
 			var num = ((IArrayBase)A).size0;
-			var value = DenseSingleArray.bgt(A);
+			var value = DenseSingleArray.DeepCopyOf(A);
 			m_LU = value;
 			var value2 = value;
 			// Sized to the row count and filled by the in-place factoring; the value it returns is
@@ -488,7 +488,7 @@ namespace Numerics.Array
 		}
 		private INumArray<float> SolveSlow(INumArray<float> B)
 		{
-			var value = DenseSingleArray.bgt(B);
+			var value = DenseSingleArray.DeepCopyOf(B);
 			var lU = m_LU;
 			// Row swaps are applied during forward substitution with L, before back substitution
 			// with U.
@@ -732,7 +732,7 @@ namespace Numerics.Array
 			}
 
 			var num = ((IArrayBase)A).size0;
-			var value = DenseMatrix.bbq(A);
+			var value = DenseMatrix.DeepCopyOf(A);
 			m_LU = value;
 			var value2 = value;
 			// Sized to the row count and filled by the in-place factoring; the value it returns is
@@ -750,7 +750,7 @@ namespace Numerics.Array
 		}
 		private INumArray<double> SolveSlow(INumArray<double> B)
 		{
-			var value = DenseMatrix.bbq(B);
+			var value = DenseMatrix.DeepCopyOf(B);
 			var lU = m_LU;
 			// Row swaps are applied during forward substitution with L, before back substitution
 			// with U.

@@ -15,7 +15,7 @@ namespace Numerics.Array
         /// <summary>
         /// A packed deep copy of A, which the managed decompositions then factor in place.
         /// </summary>
-        internal static DenseMatrix bbq(INumArray<double> A)
+        internal static DenseMatrix DeepCopyOf(INumArray<double> A)
         {
             DenseMatrix dense = A as DenseMatrix;
             if (dense != null)

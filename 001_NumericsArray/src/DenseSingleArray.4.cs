@@ -12,7 +12,7 @@ namespace Numerics.Array
         /// <summary>
         /// A packed deep copy of A, which the managed decompositions then factor in place.
         /// </summary>
-        internal static DenseSingleArray bgt( INumArray<float> A )
+        internal static DenseSingleArray DeepCopyOf( INumArray<float> A )
         {
             DenseSingleArray dense = A as DenseSingleArray;
             if( dense != null )

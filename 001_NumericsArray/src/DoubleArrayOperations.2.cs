@@ -14,7 +14,7 @@ namespace Numerics.Array
         /// </summary>
         internal static double DetSlow(DenseMatrix arrayImpl)
         {
-            DenseMatrix lu = DenseMatrix.bbq(arrayImpl);
+            DenseMatrix lu = DenseMatrix.DeepCopyOf(arrayImpl);
             int n = lu.size0;
             double det = lu.LU(new long[n], 0.0);
             for (int i = 0; i < n; i++)
@@ -33,7 +33,7 @@ namespace Numerics.Array
             {
                 throw new ArgumentException(ArrayExceptStrings.arrayNotSquare);
             }
-            DenseMatrix lu = DenseMatrix.bbq(arrayImpl);
+            DenseMatrix lu = DenseMatrix.DeepCopyOf(arrayImpl);
             int n = lu.size0;
             long[] pivv = new long[n];
             lu.LU(pivv, 0.0);

@@ -16,7 +16,7 @@ namespace Numerics.Array
         {
             m_qrRows = numrows;
             m_qrCols = numcols;
-            DenseMatrix a = DenseMatrix.bbq(A);
+            DenseMatrix a = DenseMatrix.DeepCopyOf(A);
             m_QRVals = new Span<double>(a.memPtr, numrows * numcols).ToArray();
             m_tauVals = new double[minDim];
             int[] jpvt = new int[numcols];
@@ -52,7 +52,7 @@ namespace Numerics.Array
             {
                 throw new System.ArgumentException("QR.LSSolve only works with skinny or square matrices; try SVD.LSSolve instead.");
             }
-            DenseMatrix xg = DenseMatrix.bbq(B);
+            DenseMatrix xg = DenseMatrix.DeepCopyOf(B);
             int o = xg.size1;
             fixed (double* qr = m_QRVals, tau = m_tauVals)
             {

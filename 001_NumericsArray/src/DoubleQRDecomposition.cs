@@ -76,7 +76,7 @@ namespace Numerics.Array
             DenseMatrix[] tempcol;
             int[] QRP;
             var myap = A;
-            DenseMatrix mymat1=DenseMatrix.bbq(myap);
+            DenseMatrix mymat1=DenseMatrix.DeepCopyOf(myap);
 
 
 

@@ -16,7 +16,7 @@ namespace Numerics.Array
         private unsafe void DecomposeMKL(INumArray<double> A)
         {
             int n = A.size0;
-            m_R = DenseMatrix.bbq(A);
+            m_R = DenseMatrix.DeepCopyOf(A);
             m_U = new DenseMatrix(n, n);
             double[] wr = new double[n], wi = new double[n];
             int sdim, info;

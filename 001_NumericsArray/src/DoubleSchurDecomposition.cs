@@ -87,7 +87,7 @@ namespace Numerics.Array
             // similarity transform.
             m_U.FillIdentity();
 
-            m_R = DenseMatrix.bbq(A);
+            m_R = DenseMatrix.DeepCopyOf(A);
 
             // First, transform to upper Hessenberg form
             // (zeros below the first subdiagonal)

@@ -47,7 +47,7 @@ internal static partial class Module1
     /// </summary>
     internal static double Determinant(DenseMatrix a)
     {
-        DenseMatrix lu = DenseMatrix.bbq(a);
+        DenseMatrix lu = DenseMatrix.DeepCopyOf(a);
         int[] pivots = LUFactor(lu, out int info);
         if (info < 0)
         {
@@ -71,7 +71,7 @@ internal static partial class Module1
         {
             throw new ArgumentException(ArrayExceptStrings.arrayNotSquare);
         }
-        DenseMatrix inv = DenseMatrix.bbq(a);
+        DenseMatrix inv = DenseMatrix.DeepCopyOf(a);
         int n = inv.size0;
         int[] pivots = LUFactor(inv, out int info);
         if (info == 0)

@@ -16,7 +16,7 @@ namespace Numerics.Array
         {
             m_qrRows = numrows;
             m_qrCols = numcols;
-            DenseSingleArray a = DenseSingleArray.bgt(A);
+            DenseSingleArray a = DenseSingleArray.DeepCopyOf(A);
             m_QRVals = new Span<float>(a.memPtr, numrows * numcols).ToArray();
             m_tauVals = new float[minDim];
             int[] jpvt = new int[numcols];
@@ -52,7 +52,7 @@ namespace Numerics.Array
             {
                 throw new System.ArgumentException("QR.LSSolve only works with skinny or square matrices; try SVD.LSSolve instead.");
             }
-            DenseSingleArray xg = DenseSingleArray.bgt(B);
+            DenseSingleArray xg = DenseSingleArray.DeepCopyOf(B);
             int o = xg.size1;
             fixed (float* qr = m_QRVals, tau = m_tauVals)
             {

@@ -76,7 +76,7 @@ namespace Numerics.Array
             DenseSingleArray[] tempcol;
             int[] QRP;
             var myap = A;
-            DenseSingleArray mymat1=DenseSingleArray.bgt(myap);
+            DenseSingleArray mymat1=DenseSingleArray.DeepCopyOf(myap);
 
 
 

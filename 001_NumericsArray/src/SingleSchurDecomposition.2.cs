@@ -16,7 +16,7 @@ namespace Numerics.Array
         private unsafe void DecomposeMKL(INumArray<float> A)
         {
             int n = A.size0;
-            m_R = DenseSingleArray.bgt(A);
+            m_R = DenseSingleArray.DeepCopyOf(A);
             m_U = new DenseSingleArray(n, n);
             float[] wr = new float[n], wi = new float[n];
             int sdim, info;
