@@ -524,18 +524,18 @@ namespace Numerics.Array
 		}
 
 		// One source element type each, in the order SetFromArray tries them.
-		unsafe bool apq(int* memPtr, IArrayBase inputArray, int numRows, int numCols) { return SetFromType<double>(memPtr, inputArray, numRows, numCols, v => (int) v); }
-		unsafe bool apr(int* memPtr, IArrayBase inputArray, int numRows, int numCols) { return SetFromType<float>(memPtr, inputArray, numRows, numCols, v => (int) v); }
-		unsafe bool aps(int* memPtr, IArrayBase inputArray, int numRows, int numCols) { return SetFromType<long>(memPtr, inputArray, numRows, numCols, v => (int) v); }
-		unsafe bool apt(int* memPtr, IArrayBase inputArray, int numRows, int numCols) { return SetFromType<short>(memPtr, inputArray, numRows, numCols, v => v); }
-		unsafe bool apu(int* memPtr, IArrayBase inputArray, int numRows, int numCols) { return SetFromType<bool>(memPtr, inputArray, numRows, numCols, v => v ? 1 : 0); }
-		unsafe bool apv(int* memPtr, IArrayBase inputArray, int numRows, int numCols) { return SetFromType<object>(memPtr, inputArray, numRows, numCols, Int32Ops.ConvertVal); }
-		unsafe bool apw(int* memPtr, IArrayBase inputArray, IList<int> sizes) { return SetFromType<int>(memPtr, inputArray, sizes, v => v); }
-		unsafe bool apx(int* memPtr, IArrayBase inputArray, IList<int> sizes) { return SetFromType<double>(memPtr, inputArray, sizes, v => (int) v); }
-		unsafe bool apy(int* memPtr, IArrayBase inputArray, IList<int> sizes) { return SetFromType<float>(memPtr, inputArray, sizes, v => (int) v); }
-		unsafe bool apz(int* memPtr, IArrayBase inputArray, IList<int> sizes) { return SetFromType<long>(memPtr, inputArray, sizes, v => (int) v); }
-		unsafe bool aqa(int* memPtr, IArrayBase inputArray, IList<int> sizes) { return SetFromType<bool>(memPtr, inputArray, sizes, v => v ? 1 : 0); }
-		unsafe bool aqb(int* memPtr, IArrayBase inputArray, IList<int> sizes) { return SetFromType<object>(memPtr, inputArray, sizes, Int32Ops.ConvertVal); }
+		unsafe bool SetFromDoubleArray(int* memPtr, IArrayBase inputArray, int numRows, int numCols) { return SetFromType<double>(memPtr, inputArray, numRows, numCols, v => (int) v); }
+		unsafe bool SetFromFloatArray(int* memPtr, IArrayBase inputArray, int numRows, int numCols) { return SetFromType<float>(memPtr, inputArray, numRows, numCols, v => (int) v); }
+		unsafe bool SetFromLongArray(int* memPtr, IArrayBase inputArray, int numRows, int numCols) { return SetFromType<long>(memPtr, inputArray, numRows, numCols, v => (int) v); }
+		unsafe bool SetFromShortArray(int* memPtr, IArrayBase inputArray, int numRows, int numCols) { return SetFromType<short>(memPtr, inputArray, numRows, numCols, v => v); }
+		unsafe bool SetFromBoolArray(int* memPtr, IArrayBase inputArray, int numRows, int numCols) { return SetFromType<bool>(memPtr, inputArray, numRows, numCols, v => v ? 1 : 0); }
+		unsafe bool SetFromObjectArray(int* memPtr, IArrayBase inputArray, int numRows, int numCols) { return SetFromType<object>(memPtr, inputArray, numRows, numCols, Int32Ops.ConvertVal); }
+		unsafe bool SetFromIntArray(int* memPtr, IArrayBase inputArray, IList<int> sizes) { return SetFromType<int>(memPtr, inputArray, sizes, v => v); }
+		unsafe bool SetFromDoubleArray(int* memPtr, IArrayBase inputArray, IList<int> sizes) { return SetFromType<double>(memPtr, inputArray, sizes, v => (int) v); }
+		unsafe bool SetFromFloatArray(int* memPtr, IArrayBase inputArray, IList<int> sizes) { return SetFromType<float>(memPtr, inputArray, sizes, v => (int) v); }
+		unsafe bool SetFromLongArray(int* memPtr, IArrayBase inputArray, IList<int> sizes) { return SetFromType<long>(memPtr, inputArray, sizes, v => (int) v); }
+		unsafe bool SetFromBoolArray(int* memPtr, IArrayBase inputArray, IList<int> sizes) { return SetFromType<bool>(memPtr, inputArray, sizes, v => v ? 1 : 0); }
+		unsafe bool SetFromObjectArray(int* memPtr, IArrayBase inputArray, IList<int> sizes) { return SetFromType<object>(memPtr, inputArray, sizes, Int32Ops.ConvertVal); }
 		#endregion
 	}
 }

@@ -2142,18 +2142,18 @@ namespace Numerics.Array
 		unsafe protected bool SetFromArray(int *thisMemPtr, IArrayBase inputArray, IList<int> sizes) {
 			// Each attempt returns false if it cannot handle inputArray's type, so the next is
 			// tried in order. The first success stops the chain.
-			bool rval = apw(thisMemPtr, inputArray, sizes);
+			bool rval = SetFromIntArray(thisMemPtr, inputArray, sizes);
 			
 			if (!rval) {
-				rval = apx(thisMemPtr, inputArray, sizes);
+				rval = SetFromDoubleArray(thisMemPtr, inputArray, sizes);
 				if (!rval) {
-					rval = apy(thisMemPtr, inputArray, sizes);
+					rval = SetFromFloatArray(thisMemPtr, inputArray, sizes);
 					if (!rval) {
-						rval = apz(thisMemPtr, inputArray, sizes);
+						rval = SetFromLongArray(thisMemPtr, inputArray, sizes);
 						if (!rval) {
-							rval = aqa(thisMemPtr, inputArray, sizes);
+							rval = SetFromBoolArray(thisMemPtr, inputArray, sizes);
 							if (!rval) {
-								rval = aqb(thisMemPtr, inputArray, sizes);
+								rval = SetFromObjectArray(thisMemPtr, inputArray, sizes);
 							}
 						}
 					}
@@ -2180,19 +2180,19 @@ namespace Numerics.Array
 				return true;
 			}
 
-			bool rval = apq(thisMemPtr, inputArray, numRows, numCols);
+			bool rval = SetFromDoubleArray(thisMemPtr, inputArray, numRows, numCols);
 
 			// possible descendants
 			if (!rval) {
-				rval = apr(thisMemPtr, inputArray, numRows, numCols);
+				rval = SetFromFloatArray(thisMemPtr, inputArray, numRows, numCols);
 				if (!rval) {
-					rval = aps(thisMemPtr, inputArray, numRows, numCols);
+					rval = SetFromLongArray(thisMemPtr, inputArray, numRows, numCols);
 					if (!rval) {
-						rval = apt(thisMemPtr, inputArray, numRows, numCols);
+						rval = SetFromShortArray(thisMemPtr, inputArray, numRows, numCols);
 						if (!rval) {
-							rval = apu(thisMemPtr, inputArray, numRows, numCols);
+							rval = SetFromBoolArray(thisMemPtr, inputArray, numRows, numCols);
 							if (!rval) {
-								rval = apv(thisMemPtr, inputArray, numRows, numCols);
+								rval = SetFromObjectArray(thisMemPtr, inputArray, numRows, numCols);
 							}
 						}
 					}
