@@ -95,22 +95,22 @@ namespace Numerics.Array
         [return: MarshalAs(UnmanagedType.U1)]
         unsafe protected Boolean SetFromArray(System.Numerics.Complex* thisMemPtr, IArrayBase inputArray, IList<Int32> sizes)
         {
-            Boolean rettype = avp(thisMemPtr, inputArray, sizes);
+            Boolean rettype = SetFromConverted<System.Numerics.Complex>(thisMemPtr, inputArray, sizes);
             if (!rettype)
             {
-                rettype = avq(thisMemPtr, inputArray, sizes);
+                rettype = SetFromConverted<Double>(thisMemPtr, inputArray, sizes);
                 if (!rettype)
                 {
-                    rettype = avr(thisMemPtr, inputArray, sizes);
+                    rettype = SetFromConverted<Single>(thisMemPtr, inputArray, sizes);
                     if (!rettype)
                     {
-                        rettype = avs(thisMemPtr, inputArray, sizes);
+                        rettype = SetFromConverted<Int32>(thisMemPtr, inputArray, sizes);
                         if (!rettype)
                         {
-                            rettype = avt(thisMemPtr, inputArray, sizes);
+                            rettype = SetFromConverted<Boolean>(thisMemPtr, inputArray, sizes);
                             if (!rettype)
                             {
-                                rettype = avu(thisMemPtr, inputArray, sizes);
+                                rettype = SetFromConverted<Object>(thisMemPtr, inputArray, sizes);
                             }
                         }
                     }
@@ -133,22 +133,22 @@ namespace Numerics.Array
                 return rettype;
             }
             // Converters are tried in order until one returns true.
-            rettype = avj(thisMemPtr, inputArray, numRows, numCols);
+            rettype = SetFromConverted<Double>(thisMemPtr, inputArray, numRows, numCols);
             if (!rettype)
             {
-                rettype = avk(thisMemPtr, inputArray, numRows, numCols);
+                rettype = SetFromConverted<Single>(thisMemPtr, inputArray, numRows, numCols);
                 if (!rettype)
                 {
-                    rettype = avl(thisMemPtr, inputArray, numRows, numCols);
+                    rettype = SetFromConverted<Int32>(thisMemPtr, inputArray, numRows, numCols);
                     if (!rettype)
                     {
-                        rettype = avm(thisMemPtr, inputArray, numRows, numCols);
+                        rettype = SetFromConverted<Boolean>(thisMemPtr, inputArray, numRows, numCols);
                         if (!rettype)
                         {
-                            rettype = avn(thisMemPtr, inputArray, numRows, numCols);
+                            rettype = SetFromConverted<Object>(thisMemPtr, inputArray, numRows, numCols);
                             if (!rettype)
                             {
-                                rettype = avo(thisMemPtr, inputArray, numRows, numCols);
+                                rettype = SetFromConverted<System.Numerics.Complex>(thisMemPtr, inputArray, numRows, numCols);
                             }
                         }
                     }

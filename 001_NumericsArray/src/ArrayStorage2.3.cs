@@ -471,32 +471,6 @@ namespace Numerics.Array
                 Set(indices.Current, ComplexOps.ConvertVal(input[indices.Current]), thisMemPtr);
             return true;
         }
-
-        [return: MarshalAs(UnmanagedType.U1)]
-        unsafe protected Boolean avj(System.Numerics.Complex* thisMemPtr, IArrayBase inputArray, Int32 numRows, Int32 numCols) { return SetFromConverted<Double>(thisMemPtr, inputArray, numRows, numCols); }
-        [return: MarshalAs(UnmanagedType.U1)]
-        unsafe protected Boolean avk(System.Numerics.Complex* thisMemPtr, IArrayBase inputArray, Int32 numRows, Int32 numCols) { return SetFromConverted<Single>(thisMemPtr, inputArray, numRows, numCols); }
-        [return: MarshalAs(UnmanagedType.U1)]
-        unsafe protected Boolean avl(System.Numerics.Complex* thisMemPtr, IArrayBase inputArray, Int32 numRows, Int32 numCols) { return SetFromConverted<Int32>(thisMemPtr, inputArray, numRows, numCols); }
-        [return: MarshalAs(UnmanagedType.U1)]
-        unsafe protected Boolean avm(System.Numerics.Complex* thisMemPtr, IArrayBase inputArray, Int32 numRows, Int32 numCols) { return SetFromConverted<Boolean>(thisMemPtr, inputArray, numRows, numCols); }
-        [return: MarshalAs(UnmanagedType.U1)]
-        unsafe protected Boolean avn(System.Numerics.Complex* thisMemPtr, IArrayBase inputArray, Int32 numRows, Int32 numCols) { return SetFromConverted<Object>(thisMemPtr, inputArray, numRows, numCols); }
-        [return: MarshalAs(UnmanagedType.U1)]
-        unsafe protected Boolean avo(System.Numerics.Complex* thisMemPtr, IArrayBase inputArray, Int32 numRows, Int32 numCols) { return SetFromConverted<System.Numerics.Complex>(thisMemPtr, inputArray, numRows, numCols); }
-
-        [return: MarshalAs(UnmanagedType.U1)]
-        unsafe protected Boolean avp(System.Numerics.Complex* thisMemPtr, IArrayBase inputArray, IList<Int32> sizes) { return SetFromConverted<System.Numerics.Complex>(thisMemPtr, inputArray, sizes); }
-        [return: MarshalAs(UnmanagedType.U1)]
-        unsafe protected Boolean avq(System.Numerics.Complex* thisMemPtr, IArrayBase inputArray, IList<Int32> sizes) { return SetFromConverted<Double>(thisMemPtr, inputArray, sizes); }
-        [return: MarshalAs(UnmanagedType.U1)]
-        unsafe protected Boolean avr(System.Numerics.Complex* thisMemPtr, IArrayBase inputArray, IList<Int32> sizes) { return SetFromConverted<Single>(thisMemPtr, inputArray, sizes); }
-        [return: MarshalAs(UnmanagedType.U1)]
-        unsafe protected Boolean avs(System.Numerics.Complex* thisMemPtr, IArrayBase inputArray, IList<Int32> sizes) { return SetFromConverted<Int32>(thisMemPtr, inputArray, sizes); }
-        [return: MarshalAs(UnmanagedType.U1)]
-        unsafe protected Boolean avt(System.Numerics.Complex* thisMemPtr, IArrayBase inputArray, IList<Int32> sizes) { return SetFromConverted<Boolean>(thisMemPtr, inputArray, sizes); }
-        [return: MarshalAs(UnmanagedType.U1)]
-        unsafe protected Boolean avu(System.Numerics.Complex* thisMemPtr, IArrayBase inputArray, IList<Int32> sizes) { return SetFromConverted<Object>(thisMemPtr, inputArray, sizes); }
         #endregion
     }
 }
