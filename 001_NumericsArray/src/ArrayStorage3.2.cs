@@ -419,20 +419,6 @@ namespace Numerics.Array
 			return true;
 		}
 
-		// The typed attempts of the two SetFromArray chains, one per element type of the arrays.
-		protected unsafe bool SetArrayValsDiffType9J(object* thisMemPtr, IArrayBase inputArray, int numRows, int numCols) => this.SetFromTypedArray<int>(thisMemPtr, inputArray, numRows, numCols);
-		protected unsafe bool SetArrayValsDiffType10C(object* thisMemPtr, IArrayBase inputArray, int numRows, int numCols) => this.SetFromTypedArray<float>(thisMemPtr, inputArray, numRows, numCols);
-		protected unsafe bool SetArrayValsDiffType11C(object* thisMemPtr, IArrayBase inputArray, int numRows, int numCols) => this.SetFromTypedArray<double>(thisMemPtr, inputArray, numRows, numCols);
-		protected unsafe bool SetArrayValsDiffType12C(object* thisMemPtr, IArrayBase inputArray, int numRows, int numCols) => this.SetFromTypedArray<bool>(thisMemPtr, inputArray, numRows, numCols);
-		protected unsafe bool SetArrayValsDiffType13C(object* thisMemPtr, IArrayBase inputArray, int numRows, int numCols) => this.SetFromTypedArray<Complex>(thisMemPtr, inputArray, numRows, numCols);
-		protected unsafe bool SetArrayValsDiffType14C(object* thisMemPtr, IArrayBase inputArray, int numRows, int numCols) => this.SetFromTypedArray<object>(thisMemPtr, inputArray, numRows, numCols);
-		protected unsafe bool SetFromArray4D(object* thisMemPtr, IArrayBase inputArray, IList<int> sizes) => this.SetFromTypedArray<int>(thisMemPtr, inputArray, sizes);
-		protected unsafe bool SetFromArray5D(object* thisMemPtr, IArrayBase inputArray, IList<int> sizes) => this.SetFromTypedArray<float>(thisMemPtr, inputArray, sizes);
-		protected unsafe bool SetFromArray6D(object* thisMemPtr, IArrayBase inputArray, IList<int> sizes) => this.SetFromTypedArray<double>(thisMemPtr, inputArray, sizes);
-		protected unsafe bool SetFromArrayND(object* thisMemPtr, IArrayBase inputArray, IList<int> sizes) => this.SetFromTypedArray<bool>(thisMemPtr, inputArray, sizes);
-		protected unsafe bool SetFromArray3D(object* thisMemPtr, IArrayBase inputArray, IList<int> sizes) => this.SetFromTypedArray<Complex>(thisMemPtr, inputArray, sizes);
-		protected unsafe bool SetFromArray2D(object* thisMemPtr, IArrayBase inputArray, IList<int> sizes) => this.SetFromTypedArray<object>(thisMemPtr, inputArray, sizes);
-
 		/// <summary>
 		/// One row: elements separated by spaces, null shown as "null". When output is truncated
 		/// only the first and last GetMaxOutputLength columns are shown.

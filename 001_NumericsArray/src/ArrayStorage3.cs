@@ -1346,26 +1346,26 @@ namespace Numerics.Array
 			// The attempts run in this order and stop at the first one that returns true. The
 			// result is false only if all of them decline.
 			bool succeeded;
-			succeeded = SetFromArray4D(thisMemPtr, inputArray, sizes);
+			succeeded = SetFromTypedArray<int>(thisMemPtr, inputArray, sizes);
 			if (!succeeded)
 			{
-				succeeded = SetFromArray5D(thisMemPtr, inputArray, sizes);
+				succeeded = SetFromTypedArray<float>(thisMemPtr, inputArray, sizes);
 			}
 			if (!succeeded)
 			{
-				succeeded = SetFromArray6D(thisMemPtr, inputArray, sizes);
+				succeeded = SetFromTypedArray<double>(thisMemPtr, inputArray, sizes);
 			}
 			if (!succeeded)
 			{
-				succeeded = SetFromArrayND(thisMemPtr, inputArray, sizes);
+				succeeded = SetFromTypedArray<bool>(thisMemPtr, inputArray, sizes);
 			}
 			if (!succeeded)
 			{
-				succeeded = SetFromArray3D(thisMemPtr, inputArray, sizes);
+				succeeded = SetFromTypedArray<System.Numerics.Complex>(thisMemPtr, inputArray, sizes);
 			}
 			if (!succeeded)
 			{
-				succeeded = SetFromArray2D(thisMemPtr, inputArray, sizes);
+				succeeded = SetFromTypedArray<object>(thisMemPtr, inputArray, sizes);
 			}
 			return succeeded;
 		}
@@ -1384,22 +1384,22 @@ namespace Numerics.Array
 				return true;
 			}
 			//general case - cast from any types
-			lret = SetArrayValsDiffType9J(thisMemPtr, inputArray, numRows, numCols);
+			lret = SetFromTypedArray<int>(thisMemPtr, inputArray, numRows, numCols);
 			if (!lret)
 			{
-				lret = SetArrayValsDiffType10C(thisMemPtr, inputArray, numRows, numCols);
+				lret = SetFromTypedArray<float>(thisMemPtr, inputArray, numRows, numCols);
 				if (!lret)
 				{
-					lret = SetArrayValsDiffType11C(thisMemPtr, inputArray, numRows, numCols);
+					lret = SetFromTypedArray<double>(thisMemPtr, inputArray, numRows, numCols);
 					if (!lret)
 					{
-						lret = SetArrayValsDiffType12C(thisMemPtr, inputArray, numRows, numCols);
+						lret = SetFromTypedArray<bool>(thisMemPtr, inputArray, numRows, numCols);
 						if (!lret)
 						{
-							lret = SetArrayValsDiffType13C(thisMemPtr, inputArray, numRows, numCols);
+							lret = SetFromTypedArray<System.Numerics.Complex>(thisMemPtr, inputArray, numRows, numCols);
 							if (!lret)
 							{
-								lret = SetArrayValsDiffType14C(thisMemPtr, inputArray, numRows, numCols);
+								lret = SetFromTypedArray<object>(thisMemPtr, inputArray, numRows, numCols);
 							}
 						}
 					}
