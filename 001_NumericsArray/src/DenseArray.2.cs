@@ -260,44 +260,44 @@
     #endregion
 
     #region copies from other arrays
-    // TrySetFromType1..6 each take one element type (bool, int, float, double, object, Complex)
+    // TrySetFrom*Array each take one element type (bool, int, float, double, object, Complex)
     // and return false when the input is not of that type, so that SetFromArray tries the next.
 
-    protected unsafe bool TrySetFromType1(bool* thisMemPtr, IArrayBase inputArray, IList<int> sizes) {
+    protected unsafe bool TrySetFromBoolArray(bool* thisMemPtr, IArrayBase inputArray, IList<int> sizes) {
       return TrySetFrom<bool>(thisMemPtr, inputArray, sizes, v => v);
     }
-    protected unsafe bool TrySetFromType2(bool* thisMemPtr, IArrayBase inputArray, IList<int> sizes) {
+    protected unsafe bool TrySetFromIntArray(bool* thisMemPtr, IArrayBase inputArray, IList<int> sizes) {
       return TrySetFrom<int>(thisMemPtr, inputArray, sizes, v => v != 0);
     }
-    protected unsafe bool TrySetFromType3(bool* thisMemPtr, IArrayBase inputArray, IList<int> sizes) {
+    protected unsafe bool TrySetFromFloatArray(bool* thisMemPtr, IArrayBase inputArray, IList<int> sizes) {
       return TrySetFrom<float>(thisMemPtr, inputArray, sizes, v => v != 0);
     }
-    protected unsafe bool TrySetFromType4(bool* thisMemPtr, IArrayBase inputArray, IList<int> sizes) {
+    protected unsafe bool TrySetFromDoubleArray(bool* thisMemPtr, IArrayBase inputArray, IList<int> sizes) {
       return TrySetFrom<double>(thisMemPtr, inputArray, sizes, v => v != 0);
     }
-    protected unsafe bool TrySetFromType5(bool* thisMemPtr, IArrayBase inputArray, IList<int> sizes) {
+    protected unsafe bool TrySetFromObjectArray(bool* thisMemPtr, IArrayBase inputArray, IList<int> sizes) {
       return TrySetFrom<object>(thisMemPtr, inputArray, sizes, BoolOps.ConvertVal);
     }
-    protected unsafe bool TrySetFromType6(bool* thisMemPtr, IArrayBase inputArray, IList<int> sizes) {
+    protected unsafe bool TrySetFromComplexArray(bool* thisMemPtr, IArrayBase inputArray, IList<int> sizes) {
       return TrySetFrom<Complex>(thisMemPtr, inputArray, sizes, v => v != Complex.Zero);
     }
 
-    protected unsafe bool TrySetFromType1(bool* thisMemPtr, IArrayBase inputArray, int numRows, int numCols) {
+    protected unsafe bool TrySetFromBoolArray(bool* thisMemPtr, IArrayBase inputArray, int numRows, int numCols) {
       return TrySetFrom<bool>(thisMemPtr, inputArray, numRows, numCols, v => v);
     }
-    protected unsafe bool TrySetFromType2(bool* thisMemPtr, IArrayBase inputArray, int numRows, int numCols) {
+    protected unsafe bool TrySetFromIntArray(bool* thisMemPtr, IArrayBase inputArray, int numRows, int numCols) {
       return TrySetFrom<int>(thisMemPtr, inputArray, numRows, numCols, v => v != 0);
     }
-    protected unsafe bool TrySetFromType3(bool* thisMemPtr, IArrayBase inputArray, int numRows, int numCols) {
+    protected unsafe bool TrySetFromFloatArray(bool* thisMemPtr, IArrayBase inputArray, int numRows, int numCols) {
       return TrySetFrom<float>(thisMemPtr, inputArray, numRows, numCols, v => v != 0);
     }
-    protected unsafe bool TrySetFromType4(bool* thisMemPtr, IArrayBase inputArray, int numRows, int numCols) {
+    protected unsafe bool TrySetFromDoubleArray(bool* thisMemPtr, IArrayBase inputArray, int numRows, int numCols) {
       return TrySetFrom<double>(thisMemPtr, inputArray, numRows, numCols, v => v != 0);
     }
-    protected unsafe bool TrySetFromType5(bool* thisMemPtr, IArrayBase inputArray, int numRows, int numCols) {
+    protected unsafe bool TrySetFromObjectArray(bool* thisMemPtr, IArrayBase inputArray, int numRows, int numCols) {
       return TrySetFrom<object>(thisMemPtr, inputArray, numRows, numCols, BoolOps.ConvertVal);
     }
-    protected unsafe bool TrySetFromType6(bool* thisMemPtr, IArrayBase inputArray, int numRows, int numCols) {
+    protected unsafe bool TrySetFromComplexArray(bool* thisMemPtr, IArrayBase inputArray, int numRows, int numCols) {
       return TrySetFrom<Complex>(thisMemPtr, inputArray, numRows, numCols, v => v != Complex.Zero);
     }
 

@@ -1190,17 +1190,17 @@
     protected unsafe bool SetFromArray(bool* thisMemPtr, IArrayBase inputArray, IList<int> sizes) {
       // The converters are tried in a fixed order and the first that accepts the input wins; false
       // means none of them took it.
-      bool retVal = TrySetFromType1(thisMemPtr, inputArray, sizes);
+      bool retVal = TrySetFromBoolArray(thisMemPtr, inputArray, sizes);
       if (!retVal)
-        retVal = TrySetFromType2(thisMemPtr, inputArray, sizes);
+        retVal = TrySetFromIntArray(thisMemPtr, inputArray, sizes);
       if (!retVal)
-        retVal = TrySetFromType3(thisMemPtr, inputArray, sizes);
+        retVal = TrySetFromFloatArray(thisMemPtr, inputArray, sizes);
       if (!retVal)
-        retVal = TrySetFromType4(thisMemPtr, inputArray, sizes);
+        retVal = TrySetFromDoubleArray(thisMemPtr, inputArray, sizes);
       if (!retVal)
-        retVal = TrySetFromType5(thisMemPtr, inputArray, sizes);
+        retVal = TrySetFromObjectArray(thisMemPtr, inputArray, sizes);
       if (!retVal)
-        retVal = TrySetFromType6(thisMemPtr, inputArray, sizes);
+        retVal = TrySetFromComplexArray(thisMemPtr, inputArray, sizes);
       return retVal;
     }
 
@@ -1214,17 +1214,17 @@
         SetArrayValsSameType(thisMemPtr, iinput, numRows, numCols);
         return true;
       }
-      retVal = TrySetFromType1(thisMemPtr, inputArray, numRows, numCols);
+      retVal = TrySetFromBoolArray(thisMemPtr, inputArray, numRows, numCols);
       if (!retVal)
-        retVal = TrySetFromType2(thisMemPtr, inputArray, numRows, numCols);
+        retVal = TrySetFromIntArray(thisMemPtr, inputArray, numRows, numCols);
       if (!retVal)
-        retVal = TrySetFromType3(thisMemPtr, inputArray, numRows, numCols);
+        retVal = TrySetFromFloatArray(thisMemPtr, inputArray, numRows, numCols);
       if (!retVal)
-        retVal = TrySetFromType4(thisMemPtr, inputArray, numRows, numCols);
+        retVal = TrySetFromDoubleArray(thisMemPtr, inputArray, numRows, numCols);
       if (!retVal)
-        retVal = TrySetFromType5(thisMemPtr, inputArray, numRows, numCols);
+        retVal = TrySetFromObjectArray(thisMemPtr, inputArray, numRows, numCols);
       if (!retVal)
-        retVal = TrySetFromType6(thisMemPtr, inputArray, numRows, numCols);
+        retVal = TrySetFromComplexArray(thisMemPtr, inputArray, numRows, numCols);
       return retVal;
     }
     #endregion
