@@ -790,84 +790,84 @@ namespace Numerics.Array
         // through its real part) and returns false when the source is of another type.
         [CLSCompliant(false)]
         [return: MarshalAs(UnmanagedType.U1)]
-        protected unsafe bool TrySetFromArray2D1(double* thisMemPtr, IArrayBase inputArray, int numRows, int numCols)
+        protected unsafe bool TrySetFromDoubleArray(double* thisMemPtr, IArrayBase inputArray, int numRows, int numCols)
         {
             return SetFromArrayConverted<double>(thisMemPtr, inputArray, numRows, numCols, v => v);
         }
 
         [CLSCompliant(false)]
         [return: MarshalAs(UnmanagedType.U1)]
-        protected unsafe bool TrySetFromArray2D2(double* thisMemPtr, IArrayBase inputArray, int numRows, int numCols)
+        protected unsafe bool TrySetFromFloatArray(double* thisMemPtr, IArrayBase inputArray, int numRows, int numCols)
         {
             return SetFromArrayConverted<float>(thisMemPtr, inputArray, numRows, numCols, v => v);
         }
 
         [CLSCompliant(false)]
         [return: MarshalAs(UnmanagedType.U1)]
-        protected unsafe bool TrySetFromArray2D3(double* thisMemPtr, IArrayBase inputArray, int numRows, int numCols)
+        protected unsafe bool TrySetFromIntArray(double* thisMemPtr, IArrayBase inputArray, int numRows, int numCols)
         {
             return SetFromArrayConverted<int>(thisMemPtr, inputArray, numRows, numCols, v => v);
         }
 
         [CLSCompliant(false)]
         [return: MarshalAs(UnmanagedType.U1)]
-        protected unsafe bool TrySetFromArray2D4(double* thisMemPtr, IArrayBase inputArray, int numRows, int numCols)
+        protected unsafe bool TrySetFromBoolArray(double* thisMemPtr, IArrayBase inputArray, int numRows, int numCols)
         {
             return SetFromArrayConverted<bool>(thisMemPtr, inputArray, numRows, numCols, v => v ? 1.0 : 0.0);
         }
 
         [CLSCompliant(false)]
         [return: MarshalAs(UnmanagedType.U1)]
-        protected unsafe bool TrySetFromArray2D5(double* thisMemPtr, IArrayBase inputArray, int numRows, int numCols)
+        protected unsafe bool TrySetFromObjectArray(double* thisMemPtr, IArrayBase inputArray, int numRows, int numCols)
         {
             return SetFromArrayConverted<object>(thisMemPtr, inputArray, numRows, numCols, DoubleOps.ConvertVal);
         }
 
         [CLSCompliant(false)]
         [return: MarshalAs(UnmanagedType.U1)]
-        protected unsafe bool TrySetFromArray2D6(double* thisMemPtr, IArrayBase inputArray, int numRows, int numCols)
+        protected unsafe bool TrySetFromComplexArray(double* thisMemPtr, IArrayBase inputArray, int numRows, int numCols)
         {
             return SetFromArrayConverted<Complex>(thisMemPtr, inputArray, numRows, numCols, v => v.Real);
         }
 
         [CLSCompliant(false)]
         [return: MarshalAs(UnmanagedType.U1)]
-        protected unsafe bool TrySetFromArrayND1(double* thisMemPtr, IArrayBase inputArray, IList<int> sizes)
+        protected unsafe bool TrySetFromDoubleArray(double* thisMemPtr, IArrayBase inputArray, IList<int> sizes)
         {
             return SetFromArrayConverted<double>(thisMemPtr, inputArray, sizes, v => v);
         }
 
         [CLSCompliant(false)]
         [return: MarshalAs(UnmanagedType.U1)]
-        protected unsafe bool TrySetFromArrayND2(double* thisMemPtr, IArrayBase inputArray, IList<int> sizes)
+        protected unsafe bool TrySetFromFloatArray(double* thisMemPtr, IArrayBase inputArray, IList<int> sizes)
         {
             return SetFromArrayConverted<float>(thisMemPtr, inputArray, sizes, v => v);
         }
 
         [CLSCompliant(false)]
         [return: MarshalAs(UnmanagedType.U1)]
-        protected unsafe bool TrySetFromArrayND3(double* thisMemPtr, IArrayBase inputArray, IList<int> sizes)
+        protected unsafe bool TrySetFromIntArray(double* thisMemPtr, IArrayBase inputArray, IList<int> sizes)
         {
             return SetFromArrayConverted<int>(thisMemPtr, inputArray, sizes, v => v);
         }
 
         [CLSCompliant(false)]
         [return: MarshalAs(UnmanagedType.U1)]
-        protected unsafe bool TrySetFromArrayND4(double* thisMemPtr, IArrayBase inputArray, IList<int> sizes)
+        protected unsafe bool TrySetFromBoolArray(double* thisMemPtr, IArrayBase inputArray, IList<int> sizes)
         {
             return SetFromArrayConverted<bool>(thisMemPtr, inputArray, sizes, v => v ? 1.0 : 0.0);
         }
 
         [CLSCompliant(false)]
         [return: MarshalAs(UnmanagedType.U1)]
-        protected unsafe bool TrySetFromArrayND5(double* thisMemPtr, IArrayBase inputArray, IList<int> sizes)
+        protected unsafe bool TrySetFromObjectArray(double* thisMemPtr, IArrayBase inputArray, IList<int> sizes)
         {
             return SetFromArrayConverted<object>(thisMemPtr, inputArray, sizes, DoubleOps.ConvertVal);
         }
 
         [CLSCompliant(false)]
         [return: MarshalAs(UnmanagedType.U1)]
-        protected unsafe bool TrySetFromArrayND6(double* thisMemPtr, IArrayBase inputArray, IList<int> sizes)
+        protected unsafe bool TrySetFromComplexArray(double* thisMemPtr, IArrayBase inputArray, IList<int> sizes)
         {
             return SetFromArrayConverted<Complex>(thisMemPtr, inputArray, sizes, v => v.Real);
         }

@@ -1713,22 +1713,22 @@ namespace Numerics.Array
         {
             // Each typed attempt is tried in turn; false means no attempt recognised the input
             // type, and later attempts are not run after a match.
-            bool matched = TrySetFromArrayND1(thisMemPtr, inputArray, sizes);
+            bool matched = TrySetFromDoubleArray(thisMemPtr, inputArray, sizes);
             if (!matched)
             {
-                matched = TrySetFromArrayND2(thisMemPtr, inputArray, sizes);
+                matched = TrySetFromFloatArray(thisMemPtr, inputArray, sizes);
                 if (!matched)
                 {
-                    matched = TrySetFromArrayND3(thisMemPtr, inputArray, sizes);
+                    matched = TrySetFromIntArray(thisMemPtr, inputArray, sizes);
                     if (!matched)
                     {
-                        matched = TrySetFromArrayND4(thisMemPtr, inputArray, sizes);
+                        matched = TrySetFromBoolArray(thisMemPtr, inputArray, sizes);
                         if (!matched)
                         {
-                            matched = TrySetFromArrayND5(thisMemPtr, inputArray, sizes);
+                            matched = TrySetFromObjectArray(thisMemPtr, inputArray, sizes);
                             if (!matched)
                             {
-                                matched = TrySetFromArrayND6(thisMemPtr, inputArray, sizes);
+                                matched = TrySetFromComplexArray(thisMemPtr, inputArray, sizes);
                             }
                         }
                     }
@@ -1752,22 +1752,22 @@ namespace Numerics.Array
             }
             else
             {
-                bool matched = TrySetFromArray2D1(thisMemPtr, inputArray, numRows, numCols);
+                bool matched = TrySetFromDoubleArray(thisMemPtr, inputArray, numRows, numCols);
                 if (!matched)
                 {
-                    matched = TrySetFromArray2D2(thisMemPtr, inputArray, numRows, numCols);
+                    matched = TrySetFromFloatArray(thisMemPtr, inputArray, numRows, numCols);
                     if (!matched)
                     {
-                        matched = TrySetFromArray2D3(thisMemPtr, inputArray, numRows, numCols);
+                        matched = TrySetFromIntArray(thisMemPtr, inputArray, numRows, numCols);
                         if (!matched)
                         {
-                            matched = TrySetFromArray2D4(thisMemPtr, inputArray, numRows, numCols);
+                            matched = TrySetFromBoolArray(thisMemPtr, inputArray, numRows, numCols);
                             if (!matched)
                             {
-                                matched = TrySetFromArray2D5(thisMemPtr, inputArray, numRows, numCols);
+                                matched = TrySetFromObjectArray(thisMemPtr, inputArray, numRows, numCols);
                                 if (!matched)
                                 {
-                                    matched = TrySetFromArray2D6(thisMemPtr, inputArray, numRows, numCols);
+                                    matched = TrySetFromComplexArray(thisMemPtr, inputArray, numRows, numCols);
                                 }
                             }
                         }
