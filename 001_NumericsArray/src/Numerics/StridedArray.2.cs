@@ -700,18 +700,18 @@ namespace Numerics.Array
 		}
 
 		// One source element type each, in the order SetFromArray tries them.
-		unsafe bool SetSomethingFrom1dList(float* memPtr, IArrayBase inputArray, IList<int> sizes) { return SetFromType<float>(memPtr, inputArray, sizes, v => v); }
-		unsafe bool SetFromArrayDim2(float* memPtr, IArrayBase inputArray, IList<int> sizes) { return SetFromType<double>(memPtr, inputArray, sizes, v => (float) v); }
-		unsafe bool SetFrom1DArray(float* memPtr, IArrayBase inputArray, IList<int> sizes) { return SetFromType<int>(memPtr, inputArray, sizes, v => v); }
-		unsafe bool SetFromVectorND(float* memPtr, IArrayBase inputArray, IList<int> sizes) { return SetFromType<long>(memPtr, inputArray, sizes, v => v); }
-		unsafe bool SetFromNumArr1d(float* memPtr, IArrayBase inputArray, IList<int> sizes) { return SetFromType<bool>(memPtr, inputArray, sizes, v => v ? 1.0f : 0.0f); }
-		unsafe bool SetFromNumArrN(float* memPtr, IArrayBase inputArray, IList<int> sizes) { return SetFromType<object>(memPtr, inputArray, sizes, SingleOps.ConvertVal); }
-		unsafe bool SetFromVector2D(float* memPtr, IArrayBase inputArray, int numRows, int numCols) { return SetFromType<double>(memPtr, inputArray, numRows, numCols, v => (float) v); }
-		unsafe bool SetFromVector1D(float* memPtr, IArrayBase inputArray, int numRows, int numCols) { return SetFromType<int>(memPtr, inputArray, numRows, numCols, v => v); }
-		unsafe bool Set2DFromArray(float* memPtr, IArrayBase inputArray, int numRows, int numCols) { return SetFromType<long>(memPtr, inputArray, numRows, numCols, v => v); }
-		unsafe bool Set2DFromArr1D(float* memPtr, IArrayBase inputArray, int numRows, int numCols) { return SetFromType<short>(memPtr, inputArray, numRows, numCols, v => v); }
-		unsafe bool Set2DFromNumArray(float* memPtr, IArrayBase inputArray, int numRows, int numCols) { return SetFromType<bool>(memPtr, inputArray, numRows, numCols, v => v ? 1.0f : 0.0f); }
-		unsafe bool SetSomethingFromValue(float* memPtr, IArrayBase inputArray, int numRows, int numCols) { return SetFromType<object>(memPtr, inputArray, numRows, numCols, SingleOps.ConvertVal); }
+		unsafe bool SetFromFloatArray(float* memPtr, IArrayBase inputArray, IList<int> sizes) { return SetFromType<float>(memPtr, inputArray, sizes, v => v); }
+		unsafe bool SetFromDoubleArray(float* memPtr, IArrayBase inputArray, IList<int> sizes) { return SetFromType<double>(memPtr, inputArray, sizes, v => (float) v); }
+		unsafe bool SetFromIntArray(float* memPtr, IArrayBase inputArray, IList<int> sizes) { return SetFromType<int>(memPtr, inputArray, sizes, v => v); }
+		unsafe bool SetFromLongArray(float* memPtr, IArrayBase inputArray, IList<int> sizes) { return SetFromType<long>(memPtr, inputArray, sizes, v => v); }
+		unsafe bool SetFromBoolArray(float* memPtr, IArrayBase inputArray, IList<int> sizes) { return SetFromType<bool>(memPtr, inputArray, sizes, v => v ? 1.0f : 0.0f); }
+		unsafe bool SetFromObjectArray(float* memPtr, IArrayBase inputArray, IList<int> sizes) { return SetFromType<object>(memPtr, inputArray, sizes, SingleOps.ConvertVal); }
+		unsafe bool SetFromDoubleArray(float* memPtr, IArrayBase inputArray, int numRows, int numCols) { return SetFromType<double>(memPtr, inputArray, numRows, numCols, v => (float) v); }
+		unsafe bool SetFromIntArray(float* memPtr, IArrayBase inputArray, int numRows, int numCols) { return SetFromType<int>(memPtr, inputArray, numRows, numCols, v => v); }
+		unsafe bool SetFromLongArray(float* memPtr, IArrayBase inputArray, int numRows, int numCols) { return SetFromType<long>(memPtr, inputArray, numRows, numCols, v => v); }
+		unsafe bool SetFromShortArray(float* memPtr, IArrayBase inputArray, int numRows, int numCols) { return SetFromType<short>(memPtr, inputArray, numRows, numCols, v => v); }
+		unsafe bool SetFromBoolArray(float* memPtr, IArrayBase inputArray, int numRows, int numCols) { return SetFromType<bool>(memPtr, inputArray, numRows, numCols, v => v ? 1.0f : 0.0f); }
+		unsafe bool SetFromObjectArray(float* memPtr, IArrayBase inputArray, int numRows, int numCols) { return SetFromType<object>(memPtr, inputArray, numRows, numCols, SingleOps.ConvertVal); }
 		#endregion
 	}
 }

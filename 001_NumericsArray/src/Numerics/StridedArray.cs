@@ -1919,27 +1919,27 @@ namespace Numerics
 
                 // The setters are tried in order and the first one that accepts the input wins.
                 // Reordering them changes which conversion applies.
-                if (this.SetSomethingFrom1dList(thisMemPtr, inputArray, sizes))
+                if (this.SetFromFloatArray(thisMemPtr, inputArray, sizes))
                 {
                     success = true;
                 }
-                else if (this.SetFromArrayDim2(thisMemPtr, inputArray, sizes))
+                else if (this.SetFromDoubleArray(thisMemPtr, inputArray, sizes))
                 {
                     success = true;
                 }
-                else if (this.SetFrom1DArray(thisMemPtr, inputArray, sizes))
+                else if (this.SetFromIntArray(thisMemPtr, inputArray, sizes))
                 {
                     success = true;
                 }
-                else if (this.SetFromVectorND(thisMemPtr, inputArray, sizes))
+                else if (this.SetFromLongArray(thisMemPtr, inputArray, sizes))
                 {
                     success = true;
                 }
-                else if (this.SetFromNumArr1d(thisMemPtr, inputArray, sizes))
+                else if (this.SetFromBoolArray(thisMemPtr, inputArray, sizes))
                 {
                     success = true;
                 }
-                else if (this.SetFromNumArrN(thisMemPtr, inputArray, sizes))
+                else if (this.SetFromObjectArray(thisMemPtr, inputArray, sizes))
                 {
                     success = true;
                 }
@@ -1967,27 +1967,27 @@ namespace Numerics
                     return true;
                 }
 
-                if (this.SetFromVector2D(thisMemPtr, inputArray, numRows, numCols))
+                if (this.SetFromDoubleArray(thisMemPtr, inputArray, numRows, numCols))
                 {
                     success = true;
                 }
-                else if (this.SetFromVector1D(thisMemPtr, inputArray, numRows, numCols))
+                else if (this.SetFromIntArray(thisMemPtr, inputArray, numRows, numCols))
                 {
                     success = true;
                 }
-                else if (this.Set2DFromArray(thisMemPtr, inputArray, numRows, numCols))
+                else if (this.SetFromLongArray(thisMemPtr, inputArray, numRows, numCols))
                 {
                     success = true;
                 }
-                else if (this.Set2DFromArr1D(thisMemPtr, inputArray, numRows, numCols))
+                else if (this.SetFromShortArray(thisMemPtr, inputArray, numRows, numCols))
                 {
                     success = true;
                 }
-                else if (this.Set2DFromNumArray(thisMemPtr, inputArray, numRows, numCols))
+                else if (this.SetFromBoolArray(thisMemPtr, inputArray, numRows, numCols))
                 {
                     success = true;
                 }
-                else if (this.SetSomethingFromValue(thisMemPtr, inputArray, numRows, numCols))
+                else if (this.SetFromObjectArray(thisMemPtr, inputArray, numRows, numCols))
                 {
                     success = true;
                 }
