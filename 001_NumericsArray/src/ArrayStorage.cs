@@ -1263,7 +1263,7 @@ namespace Numerics.Array
 
 			// check that at least 1 element is in the range of the requested range,
 			// else raise exception
-			global::Module1.aex(startRow, endRow, stepRow, sizedim0, startCol, endCol, stepCol, sizedim1);
+			global::ArrayHelpers.CheckSliceRange(startRow, endRow, stepRow, sizedim0, startCol, endCol, stepCol, sizedim1);
 			
 			// compute the new size of the window
 			int colSize = (endCol - startCol) / stepCol + 1;
@@ -1342,7 +1342,7 @@ namespace Numerics.Array
 
 			// check that at least 1 element is in the range of the requested range,
 			// else raise exception
-			global::Module1.aex(startIndex, endIndex, step, len);
+			global::ArrayHelpers.CheckSliceRange(startIndex, endIndex, step, len);
 
 			// compute the new size
 			int size = ((int) endIndex - (int) startIndex) / step + 1;
@@ -1613,7 +1613,7 @@ namespace Numerics.Array
 			}
 
 			// check that at least 1 element is in the range, else raise exception
-			global::Module1.aex(startRow, endRow, stepRow, size0, startCol, endCol, stepCol, size1);
+			global::ArrayHelpers.CheckSliceRange(startRow, endRow, stepRow, size0, startCol, endCol, stepCol, size1);
 
 			// Raise an exception if the copy matrix sizes are different from those expected
 			int colSize = ((int) endCol - (int) startCol) / stepCol + 1;
@@ -1672,7 +1672,7 @@ namespace Numerics.Array
 			}
 
 			// check that at least 1 element is in the range, else raise exception
-			global::Module1.aex(startIdx, endIdx, step, length);
+			global::ArrayHelpers.CheckSliceRange(startIdx, endIdx, step, length);
 
 			// raise an exception if the copy matrix sizes are different from those expected
 			int elementSize64 = (int) ((int) endIdx - (int) startIdx) / step + 1;
@@ -1717,7 +1717,7 @@ namespace Numerics.Array
 			}
 
 			// check that at least 1 element is in the range, else raise exception
-			global::Module1.aex(startIdx, endIdx, step, length);
+			global::ArrayHelpers.CheckSliceRange(startIdx, endIdx, step, length);
 
 			// raise an exception if the copy matrix sizes are different from those expected
 			int elementSize64 = (int) ((int) endIdx - (int) startIdx) / step + 1;
@@ -1775,7 +1775,7 @@ namespace Numerics.Array
 			}
 
 			// check that at least 1 element is in the range, else raise exception
-			global::Module1.aex(startRow, endRow, stepRow, size0, startCol, endCol, stepCol, sizedim1);
+			global::ArrayHelpers.CheckSliceRange(startRow, endRow, stepRow, size0, startCol, endCol, stepCol, sizedim1);
 
 			// copy the array into the range
 			int clNumDim0 = ((IArrayBase) arrayToCopy).size0;
@@ -1835,7 +1835,7 @@ namespace Numerics.Array
 			}
 
 			// check that at least 1 element is in the range, else raise exception
-			global::Module1.aex(startRow, endRow, stepRow, sizedim0, startCol, endCol, stepCol, sizedim1);
+			global::ArrayHelpers.CheckSliceRange(startRow, endRow, stepRow, sizedim0, startCol, endCol, stepCol, sizedim1);
 
 			// go over range, setting to value
 			int clDim0size = ((int) endRow - (int) startRow) / stepRow + 1;

@@ -582,7 +582,7 @@ namespace Numerics.Array
                 lastCol = sizedim1 + lastCol;
             
             // Check whether the arguments are valid or not
-            Module1.aex(firstRow, lastRow, stepRow, sizedim0, 
+            ArrayHelpers.CheckSliceRange(firstRow, lastRow, stepRow, sizedim0, 
                         firstCol, lastCol, stepCol, sizedim1);
 
             // new indexing
@@ -628,7 +628,7 @@ namespace Numerics.Array
                 lastIndex = (Int32)len + lastIndex;
 
             // Check whether the arguments are valid or not
-            Module1.aex(firstIndex, lastIndex, step, len);
+            ArrayHelpers.CheckSliceRange(firstIndex, lastIndex, step, len);
             
             // Example: len 10, first 1, last 9, step 2 gives (9 - 1) / 2 + 1 = 5 entries: 1, 3, 5,
             // 7, 9.
@@ -841,7 +841,7 @@ namespace Numerics.Array
                 lastCol = thissizedim1 + lastCol;
 
             // Check whether the arguments are valid or not
-            Module1.aex(firstRow, lastRow, stepRow, thissizedim0,
+            ArrayHelpers.CheckSliceRange(firstRow, lastRow, stepRow, thissizedim0,
                         firstCol, lastCol, stepCol, thissizedim1);
 
             rowsaccslice = (lastRow - firstRow) / stepRow + 1;
@@ -886,7 +886,7 @@ namespace Numerics.Array
                 last = (Int32)thislen + last;
 
             // Check whether the arguments are valid or not
-            Module1.aex(first, last, step, thislen);
+            ArrayHelpers.CheckSliceRange(first, last, step, thislen);
 
             Int32 sizeNew = (last - first) / step + 1;
 
@@ -921,7 +921,7 @@ namespace Numerics.Array
                 last = (Int32)thisarraylen + last;
 
             // Check whether the arguments are valid or not
-            Module1.aex(first, last, step, thisarraylen);
+            ArrayHelpers.CheckSliceRange(first, last, step, thisarraylen);
 
             Int32 sizeNew = (last - first) / step + 1;
 
@@ -964,7 +964,7 @@ namespace Numerics.Array
                 lastCol = thissizedim1 + lastCol;
 
             // Check whether the arguments are valid or not
-            Module1.aex(firstRow, lastRow, stepRow, thissizedim0,
+            ArrayHelpers.CheckSliceRange(firstRow, lastRow, stepRow, thissizedim0,
                         firstCol, lastCol, stepCol, thissizedim1);
 
             
@@ -1009,7 +1009,7 @@ namespace Numerics.Array
                 lastCol = thissizedim1 + lastCol;
 
             // Check whether the arguments are valid or not
-            Module1.aex(firstRow, lastRow, stepRow, thissizedim0,
+            ArrayHelpers.CheckSliceRange(firstRow, lastRow, stepRow, thissizedim0,
                         firstCol, lastCol, stepCol, thissizedim1);
             
             Int32 rowsaccslice = (lastRow - firstRow) / stepRow + 1;

@@ -811,7 +811,7 @@ namespace Numerics.Array
 			{
 				lc = this.sizedim1 + lastCol;
 			}
-			Module1.aex(fr, lr, stepRow, this.sizedim0, fc, lc, stepCol, this.sizedim1);
+			ArrayHelpers.CheckSliceRange(fr, lr, stepRow, this.sizedim0, fc, lc, stepCol, this.sizedim1);
 			if (firstRow == lastRow)
 			{
 				i = 1;
@@ -879,7 +879,7 @@ namespace Numerics.Array
 			{
 				li = (int)lLen + lastIndex;
 			}
-			Module1.aex(fi, li, step, lLen);
+			ArrayHelpers.CheckSliceRange(fi, li, step, lLen);
 			int newLen;
 			if (firstIndex != lastIndex)
 			{
@@ -1108,7 +1108,7 @@ namespace Numerics.Array
 			{
 				colStop = lSizedim1 + lastCol;
 			}
-			Module1.aex(rowStart, rowStop, stepRow, lSizedim0, colStart, colStop, stepCol, lSizedim1);
+			ArrayHelpers.CheckSliceRange(rowStart, rowStop, stepRow, lSizedim0, colStart, colStop, stepCol, lSizedim1);
 			numRows = ((rowStop - rowStart) / stepRow) + 1;
 			numCols = ((colStop - colStart) / stepCol) + 1;
 			// Sizes must match exactly, with no broadcasting on this path.
@@ -1148,7 +1148,7 @@ namespace Numerics.Array
 			{
 				stop = (int)lLen + last;
 			}
-			Module1.aex(start, stop, step, lLen);
+			ArrayHelpers.CheckSliceRange(start, stop, step, lLen);
 			count = ((stop - start) / step) + 1;
 			// The lengths must match exactly, and orientation is not compared.
 			if (arrayToCopy.len != count)
@@ -1177,7 +1177,7 @@ namespace Numerics.Array
 			{
 				stop = (int)lLen + last;
 			}
-			Module1.aex(start, stop, step, lLen);
+			ArrayHelpers.CheckSliceRange(start, stop, step, lLen);
 			count = ((stop - start) / step) + 1;
 			if (((IArrayBase)arrayToCopy).NumElements != count)
 			{
@@ -1216,7 +1216,7 @@ namespace Numerics.Array
 			{
 				colStop = lSizedim1 + lastCol;
 			}
-			Module1.aex(rowStart, rowStop, stepRow, lSizedim0, colStart, colStop, stepCol, lSizedim1);
+			ArrayHelpers.CheckSliceRange(rowStart, rowStop, stepRow, lSizedim0, colStart, colStop, stepCol, lSizedim1);
 			numRows = ((rowStop - rowStart) / stepRow) + 1;
 			numCols = ((colStop - colStart) / stepCol) + 1;
 			if (((IArrayBase)arrayToCopy).size0 == numRows && ((IArrayBase)arrayToCopy).size1 == numCols)
@@ -1263,7 +1263,7 @@ namespace Numerics.Array
 			{
 				colStop = lSizedim1 + lastCol;
 			}
-			Module1.aex(rowStart, rowStop, stepRow, this.sizedim0, colStart, colStop, stepCol, this.sizedim1);
+			ArrayHelpers.CheckSliceRange(rowStart, rowStop, stepRow, this.sizedim0, colStart, colStop, stepCol, this.sizedim1);
 			int numRows = ((rowStop - rowStart) / stepRow) + 1;
 			int numCols = ((colStop - colStart) / stepCol) + 1;
 			int thisRow = rowStart;

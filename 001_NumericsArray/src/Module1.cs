@@ -506,8 +506,6 @@ internal static partial class Module1
         return count == dims[depth];
     }
 
-    internal static void aex(long first, long last, int step, long len) => ArrayHelpers.CheckSliceRange(first, last, step, len);
-    internal static void aex(long firstRow, long lastRow, int stepRow, long rows, long firstCol, long lastCol, int stepCol, long cols) => ArrayHelpers.CheckSliceRange(firstRow, lastRow, stepRow, rows, firstCol, lastCol, stepCol, cols);
     internal static void CheckSliceArgs(long first, long last, int step, long len) => ArrayHelpers.CheckSliceRange(first, last, step, len);
     internal static void CheckSliceArgs(long firstRow, long lastRow, int stepRow, long rows, long firstCol, long lastCol, int stepCol, long cols) => ArrayHelpers.CheckSliceRange(firstRow, lastRow, stepRow, rows, firstCol, lastCol, stepCol, cols);
     internal static void CheckSliceBounds(long first, long last, int step, long len) => ArrayHelpers.CheckSliceRange(first, last, step, len);

@@ -2550,7 +2550,7 @@ namespace Numerics.Array
             int colStart = firstCol < 0 ? sizedim1 + firstCol : firstCol;
             int colStop = lastCol < 0 ? sizedim1 + lastCol : lastCol;
 
-            global::Module1.aex(rowStart, rowStop, stepRow, sizedim0, colStart, colStop, stepCol, sizedim1);
+            global::ArrayHelpers.CheckSliceRange(rowStart, rowStop, stepRow, sizedim0, colStart, colStop, stepCol, sizedim1);
 
             // Bounds are inclusive. For example, start 1, stop 7 and step 3 give (7 - 1) / 3 + 1 =
             // 3 positions: 1, 4 and 7.
@@ -2648,7 +2648,7 @@ namespace Numerics.Array
             int first = firstIndex < 0 ? (int)length + firstIndex : firstIndex;
             int last = lastIndex < 0 ? (int)length + lastIndex : lastIndex;
 
-            global::Module1.aex(first, last, step, length);
+            global::ArrayHelpers.CheckSliceRange(first, last, step, length);
 
             // The same inclusive count is used: first 0, last 9, step 4 give 3 positions, 0, 4 and
             // 8.
@@ -2702,7 +2702,7 @@ namespace Numerics.Array
             int colStart = firstCol < 0 ? sizedim1 + firstCol : firstCol;
             int colStop = lastCol < 0 ? sizedim1 + lastCol : lastCol;
 
-            global::Module1.aex(rowStart, rowStop, stepRow, sizedim0, colStart, colStop, stepCol, sizedim1);
+            global::ArrayHelpers.CheckSliceRange(rowStart, rowStop, stepRow, sizedim0, colStart, colStop, stepCol, sizedim1);
 
             int nRows = (rowStop - rowStart) / stepRow + 1;
             int nCols = (colStop - colStart) / stepCol + 1;
@@ -2728,7 +2728,7 @@ namespace Numerics.Array
             int colStart = firstCol < 0 ? sizedim1 + firstCol : firstCol;
             int colStop = lastCol < 0 ? sizedim1 + lastCol : lastCol;
 
-            global::Module1.aex(rowStart, rowStop, stepRow, sizedim0, colStart, colStop, stepCol, sizedim1);
+            global::ArrayHelpers.CheckSliceRange(rowStart, rowStop, stepRow, sizedim0, colStart, colStop, stepCol, sizedim1);
 
             int nRows = (rowStop - rowStart) / stepRow + 1;
             int nCols = (colStop - colStart) / stepCol + 1;

@@ -2221,7 +2221,7 @@ namespace Numerics.Array
             {
                 colLast = sizedim1 + lastCol;
             }
-            Module1.aex(rowFirst, rowLast, stepRow, sizedim0, colFirst, colLast, stepCol, sizedim1);
+            ArrayHelpers.CheckSliceRange(rowFirst, rowLast, stepRow, sizedim0, colFirst, colLast, stepCol, sizedim1);
             // This is an inclusive count. For example, first 1, last 7 and step 3 select rows 1, 4
             // and 7, since (7 - 1) / 3 + 1 = 3. A negative step with last below first gives a
             // positive count the same way.
@@ -2338,7 +2338,7 @@ namespace Numerics.Array
             }
             // Negative bounds are resolved against the vector length before the list of selected
             // indices is built.
-            Module1.aex(num2, num3, step, length);
+            ArrayHelpers.CheckSliceRange(num2, num3, step, length);
             int num5 = ((num3 - num2) / step) + 1;
             List<int> index0List = new List<int>(num5);
             int num4 = num2;
@@ -2403,7 +2403,7 @@ namespace Numerics.Array
             {
                 lastCol2 = sizedim1 + lastCol;
             }
-            Module1.aex(firstRow2, lastRow2, stepRow, sizedim0, firstCol2, lastCol2, stepCol, sizedim1);
+            ArrayHelpers.CheckSliceRange(firstRow2, lastRow2, stepRow, sizedim0, firstCol2, lastCol2, stepCol, sizedim1);
             int rowCount = ((lastRow2 - firstRow2) / stepRow) + 1;
             int colCount = ((lastCol2 - firstCol2) / stepCol) + 1;
             int row = firstRow2;
@@ -2447,7 +2447,7 @@ namespace Numerics.Array
             {
                 lastCol2 = sizedim1 + lastCol;
             }
-            Module1.aex(firstRow2, lastRow2, stepRow, sizedim0, firstCol2, lastCol2, stepCol, sizedim1);
+            ArrayHelpers.CheckSliceRange(firstRow2, lastRow2, stepRow, sizedim0, firstCol2, lastCol2, stepCol, sizedim1);
             int rowCount = ((lastRow2 - firstRow2) / stepRow) + 1;
             int colCount = ((lastCol2 - firstCol2) / stepCol) + 1;
             int row = firstRow2;

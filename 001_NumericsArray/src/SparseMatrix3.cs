@@ -2588,7 +2588,7 @@ namespace Numerics.Array
       }
     }
     /// <summary>
-    /// Negative bounds count from the end: -1 means the last index. Module1.aex is passed the
+    /// Negative bounds count from the end: -1 means the last index. ArrayHelpers.CheckSliceRange is passed the
     /// resolved bounds. The output length per axis is (last - first) / step + 1. Example: rows 1..9
     /// with step 2 give 5 rows. For a positive column step, each row is walked forward with a
     /// cursor merged against the ascending target columns. For a negative step, it is walked
@@ -2618,7 +2618,7 @@ namespace Numerics.Array
       {
         num6 = sizedim3 + lastCol;
       }
-      Module1.aex(num, num3, stepRow, this.sizedim0, num4, num6, stepCol, this.sizedim1);
+      ArrayHelpers.CheckSliceRange(num, num3, stepRow, this.sizedim0, num4, num6, stepCol, this.sizedim1);
       int num7 = (num3 - num) / stepRow + 1;
       int num8 = (num6 - num4) / stepCol + 1;
       of result = new of(num7, num8);
@@ -2751,7 +2751,7 @@ namespace Numerics.Array
       {
         num4 = (int)length + lastIndex;
       }
-      Module1.aex(num3, num4, step, length);
+      ArrayHelpers.CheckSliceRange(num3, num4, step, length);
       int num5 = (num4 - num3) / step + 1;
       List<int> list = new List<int>(num5);
       int num6 = num3;
@@ -2812,7 +2812,7 @@ namespace Numerics.Array
       {
         num4 = this.sizedim1 + lastCol;
       }
-      Module1.aex(num, num2, stepRow, this.sizedim0, num3, num4, stepCol, this.sizedim1);
+      ArrayHelpers.CheckSliceRange(num, num2, stepRow, this.sizedim0, num3, num4, stepCol, this.sizedim1);
       int num5 = (num2 - num) / stepRow + 1;
       int num6 = (num4 - num3) / stepCol + 1;
       int num7 = num;
@@ -2855,7 +2855,7 @@ namespace Numerics.Array
       {
         num7 = sizedim3 + lastCol;
       }
-      Module1.aex(num, num3, stepRow, sizedim, num5, num7, stepCol, sizedim3);
+      ArrayHelpers.CheckSliceRange(num, num3, stepRow, sizedim, num5, num7, stepCol, sizedim3);
       int size = (num3 - num) / stepRow + 1;
       int size2 = (num7 - num5) / stepCol + 1;
       if (arrayToCopy.size0 != size)
