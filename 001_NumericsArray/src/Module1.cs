@@ -515,10 +515,6 @@ internal static partial class Module1
     internal static void FixEndIndices(long first, long last, int step, long len) => ArrayHelpers.CheckSliceRange(first, last, step, len);
     internal static void FixEndIndices(long firstRow, long lastRow, int stepRow, long rows, long firstCol, long lastCol, int stepCol, long cols) => ArrayHelpers.CheckSliceRange(firstRow, lastRow, stepRow, rows, firstCol, lastCol, stepCol, cols);
 
-    internal static void alv<T>(IList<int> keys, IList<T> vals, int lo, int hi) => ArrayHelpers.SortByKeys(keys, vals, lo, hi);
-    internal static void alv<T>(IList<int> keys, IList<int> perm, IList<T> vals, int lo, int hi) => ArrayHelpers.SortByKeys(keys, perm, vals, lo, hi);
-    internal static void aly<T>(IList<int> keys, IList<T> vals, int lo, int hi) => ArrayHelpers.SortByKeys(keys, vals, lo, hi);
-    internal static void aly<T>(IList<int> keys, IList<int> perm, IList<T> vals, int lo, int hi) => ArrayHelpers.SortByKeys(keys, perm, vals, lo, hi);
     internal static void Internals_creorder<T>(IList<int> keys, IList<T> vals, int lo, int hi) => ArrayHelpers.SortByKeys(keys, vals, lo, hi);
     internal static void Internals_creorder<T>(IList<int> keys, IList<int> perm, IList<T> vals, int lo, int hi) => ArrayHelpers.SortByKeys(keys, perm, vals, lo, hi);
     internal static void Introsort<T>(IList<int> keys, IList<T> vals, int lo, int hi) => ArrayHelpers.SortByKeys(keys, vals, lo, hi);

@@ -481,7 +481,7 @@ namespace Numerics.Array
                     }
                     // colIndx and val are reordered together on the linear position, so a value
                     // stays paired with its position.
-                    global::Module1.alv(colIndx, val, 0, CountCells - 1);
+                    global::ArrayHelpers.SortByKeys(colIndx, val, 0, CountCells - 1);
                     // CountCells is read again after this call, since the number of stored entries
                     // may change here.
                     SparseStorage.boi(colIndx, val);
@@ -499,7 +499,7 @@ namespace Numerics.Array
                         colIndx.Add((int)((long)sizedim1 * (long)idx0 + idx1));
                         val.Add((Tfloat)valList[i]);
                     }
-                    global::Module1.alv(colIndx, order, val, 0, CountCells - 1);
+                    global::ArrayHelpers.SortByKeys(colIndx, order, val, 0, CountCells - 1);
                     SparseStorage.boj(colIndx, val, order);
                 }
 
@@ -548,7 +548,7 @@ namespace Numerics.Array
                     }
                     // The entries are reordered as triples keyed by row. Columns within a row are
                     // handled by the loop below.
-                    global::Module1.alv(buffer, colIndx, val, 0, CountCells - 1);
+                    global::ArrayHelpers.SortByKeys(buffer, colIndx, val, 0, CountCells - 1);
 
                     // Sort each row on column number
                     int curRow = 0;
@@ -560,7 +560,7 @@ namespace Numerics.Array
                         if (buffer[i] > curRow)
                         {
                             if (i > rowStart + 1)
-                                global::Module1.alv(colIndx, val, rowStart, i - 1);
+                                global::ArrayHelpers.SortByKeys(colIndx, val, rowStart, i - 1);
                             rowStart = i;
                             curRow = buffer[i];
                         }
@@ -568,7 +568,7 @@ namespace Numerics.Array
                     // The final row run is not followed by a rise in row number, so it is handled
                     // after the loop.
                     if (sizedim > rowStart + 1)
-                        global::Module1.alv(colIndx, val, rowStart, sizedim - 1);
+                        global::ArrayHelpers.SortByKeys(colIndx, val, rowStart, sizedim - 1);
 
                     // The row buffer is passed in with the columns and values so that all three
                     // stay aligned if entries are merged.
@@ -602,7 +602,7 @@ namespace Numerics.Array
                     }
                     // Only the row numbers and original positions are reordered here. val is still
                     // empty at this point.
-                    global::Module1.aly(colIndx, buffer, 0, sizedim - 1);
+                    global::ArrayHelpers.SortByKeys(colIndx, buffer, 0, sizedim - 1);
 
                     int lastRow = 0;
                     for (int i = 0; i < sizedim; i++)
@@ -636,7 +636,7 @@ namespace Numerics.Array
                         int end = rowBegin[row + 1];
                         // Rows with zero or one entry are already ordered by column.
                         if (end - begin > 1)
-                            global::Module1.alv(colIndx, buffer, val, begin, end - 1);
+                            global::ArrayHelpers.SortByKeys(colIndx, buffer, val, begin, end - 1);
                     }
                     // rowBegin is passed in as well, since any merging of repeats inside a row
                     // shifts the starts of later rows.
@@ -673,7 +673,7 @@ namespace Numerics.Array
                         colIndx.Add((int)index0List[i]);
                         val.Add((Tfloat)valList[i]);
                     }
-                    global::Module1.alv(colIndx, val, 0, CountCells - 1);
+                    global::ArrayHelpers.SortByKeys(colIndx, val, 0, CountCells - 1);
                     SparseStorage.boi(colIndx, val);
                     rowBegin[0] = 0;
                     rowBegin[1] = CountCells;
@@ -689,7 +689,7 @@ namespace Numerics.Array
                         colIndx.Add((int)index0List[i]);
                         val.Add((Tfloat)valList[i]);
                     }
-                    global::Module1.alv(colIndx, order, val, 0, CountCells - 1);
+                    global::ArrayHelpers.SortByKeys(colIndx, order, val, 0, CountCells - 1);
                     SparseStorage.boj(colIndx, val, order);
                     rowBegin[0] = 0;
                     rowBegin[1] = CountCells;
@@ -728,7 +728,7 @@ namespace Numerics.Array
                 // val.
                 rowBegin[1] = CountCells;
 
-                global::Module1.alv(colIndx, val, 0, CountCells - 1);
+                global::ArrayHelpers.SortByKeys(colIndx, val, 0, CountCells - 1);
 
                 int len = CountCells;
 
@@ -1492,7 +1492,7 @@ namespace Numerics.Array
                     int rowStart = 0;
                     int countCells = val.Count;
                     // The three buffers are reordered together on row, keeping each triple intact.
-                    global::Module1.alv(rowIndices, colIndx, val, 0, countCells - 1);
+                    global::ArrayHelpers.SortByKeys(rowIndices, colIndx, val, 0, countCells - 1);
 
                     /* Sort each row on column number */
                     for (int iElem = 0; iElem < countCells; ++iElem)
@@ -1502,7 +1502,7 @@ namespace Numerics.Array
                         if (rowIndices[iElem] > curRow)
                         {
                             if (iElem > rowStart + 1)
-                                global::Module1.alv(colIndx, val, rowStart, iElem - 1);
+                                global::ArrayHelpers.SortByKeys(colIndx, val, rowStart, iElem - 1);
                             rowStart = iElem;
                             curRow = rowIndices[iElem];
                         }
@@ -1510,7 +1510,7 @@ namespace Numerics.Array
 
                     // The final row's run has no following rise, so it is ordered here.
                     if (countCells > rowStart + 1)
-                        global::Module1.alv(colIndx, val, rowStart, countCells - 1);
+                        global::ArrayHelpers.SortByKeys(colIndx, val, rowStart, countCells - 1);
 
                     // CountCells is re-read afterwards because entries may be merged here.
                     SparseStorage.boi(rowIndices, colIndx, val);

@@ -395,7 +395,7 @@ namespace Numerics.Array
                         this.rowIndx.Add((int)((((long)this.sizedim0) * col) + row));
                         this.val.Add((double)valList[k]);
                     }
-                    Module1.alv(this.rowIndx, this.val, 0, this.CountCells - 1);
+                    ArrayHelpers.SortByKeys(this.rowIndx, this.val, 0, this.CountCells - 1);
                     SparseStorage.boi(this.rowIndx, this.val);
                 }
                 else
@@ -412,7 +412,7 @@ namespace Numerics.Array
                         this.rowIndx.Add((int)((((long)this.sizedim0) * col) + row));
                         this.val.Add((double)valList[k]);
                     }
-                    Module1.alv(this.rowIndx, order, this.val, 0, this.CountCells - 1);
+                    ArrayHelpers.SortByKeys(this.rowIndx, order, this.val, 0, this.CountCells - 1);
                     SparseStorage.boj(this.rowIndx, this.val, order);
                 }
                 // The count is read again because the calls above can change the number of cells
@@ -460,7 +460,7 @@ namespace Numerics.Array
                         this.rowIndx.Add((int)index0List[k]);
                         this.val.Add((double)valList[k]);
                     }
-                    Module1.alv(cols, this.rowIndx, this.val, 0, this.CountCells - 1);
+                    ArrayHelpers.SortByKeys(cols, this.rowIndx, this.val, 0, this.CountCells - 1);
                     int currentCol = 0;
                     int runStart = 0;
                     for (int k = 0; k < count; k++)
@@ -472,7 +472,7 @@ namespace Numerics.Array
                         {
                             if (k > (runStart + 1))
                             {
-                                Module1.alv(this.rowIndx, this.val, runStart, k - 1);
+                                ArrayHelpers.SortByKeys(this.rowIndx, this.val, runStart, k - 1);
                             }
                             runStart = k;
                             currentCol = cols[k];
@@ -482,7 +482,7 @@ namespace Numerics.Array
                     // handled after the loop.
                     if (count > (runStart + 1))
                     {
-                        Module1.alv(this.rowIndx, this.val, runStart, count - 1);
+                        ArrayHelpers.SortByKeys(this.rowIndx, this.val, runStart, count - 1);
                     }
                     SparseStorage.boi(cols, this.rowIndx, this.val);
                     count = this.CountCells;
@@ -513,7 +513,7 @@ namespace Numerics.Array
                         // after colBegin has been built from the column order.
                         this.rowIndx.Add((int)index1List[k]);
                     }
-                    Module1.aly(this.rowIndx, cols, 0, count - 1);
+                    ArrayHelpers.SortByKeys(this.rowIndx, cols, 0, count - 1);
                     int lastCol = 0;
                     for (int k = 0; k < count; k++)
                     {
@@ -547,7 +547,7 @@ namespace Numerics.Array
                         {
                             // The last argument is the column's last entry, end - 1, as in the
                             // other calls in this method.
-                            Module1.alv(this.rowIndx, cols, this.val, begin, end - 1);
+                            ArrayHelpers.SortByKeys(this.rowIndx, cols, this.val, begin, end - 1);
                         }
                     }
                     SparseStorage.boj(this.sizedim1, this.colBegin, this.rowIndx, this.val, cols);
@@ -583,7 +583,7 @@ namespace Numerics.Array
                         }
                         while (num11 < count);
                     }
-                    Module1.alv(this.rowIndx, this.val, 0, this.CountCells - 1);
+                    ArrayHelpers.SortByKeys(this.rowIndx, this.val, 0, this.CountCells - 1);
                     SparseStorage.boi(this.rowIndx, this.val);
                     this.colBegin[0] = 0;
                     this.colBegin[1] = this.CountCells;
@@ -603,7 +603,7 @@ namespace Numerics.Array
                         }
                         while (num13 < count);
                     }
-                    Module1.alv(this.rowIndx, num10, this.val, 0, this.CountCells - 1);
+                    ArrayHelpers.SortByKeys(this.rowIndx, num10, this.val, 0, this.CountCells - 1);
                     SparseStorage.boj(this.rowIndx, this.val, num10);
                     this.colBegin[0] = 0;
                     this.colBegin[1] = this.CountCells;
@@ -650,7 +650,7 @@ namespace Numerics.Array
                 // A vector has one column, so the single column ends after the last distinct row.
                 // The repeats in the side buffer are not counted.
                 this.colBegin[1] = count;
-                Module1.alv(this.rowIndx, this.val, 0, count - 1);
+                ArrayHelpers.SortByKeys(this.rowIndx, this.val, 0, count - 1);
                 if (sumDuplicates)
                 {
                     int num6 = 0;
@@ -1193,14 +1193,14 @@ namespace Numerics.Array
                 int count = this.val.Count;
                 // The entries are handled with the column buffer leading. Each column run is then
                 // processed alone, the same as the large-shape branch of InitFromUnsortedList.
-                Module1.alv(colIndx, this.rowIndx, this.val, 0, count - 1);
+                ArrayHelpers.SortByKeys(colIndx, this.rowIndx, this.val, 0, count - 1);
                 for (int k = 0; k < count; k++)
                 {
                     if (colIndx[k] > lastCol)
                     {
                         if (k > (runStart + 1))
                         {
-                            Module1.alv(this.rowIndx, this.val, runStart, k - 1);
+                            ArrayHelpers.SortByKeys(this.rowIndx, this.val, runStart, k - 1);
                         }
                         runStart = k;
                         lastCol = colIndx[k];
@@ -1208,7 +1208,7 @@ namespace Numerics.Array
                 }
                 if (count > (runStart + 1))
                 {
-                    Module1.alv(this.rowIndx, this.val, runStart, count - 1);
+                    ArrayHelpers.SortByKeys(this.rowIndx, this.val, runStart, count - 1);
                 }
                 // After this call, the count is read again before column starts are built, because
                 // cells can be merged.

@@ -958,7 +958,7 @@ namespace Numerics.Array
             this.colIndx.Add((int)((long)this.sizedim1 * row + col));
             this.val.Add((int)valList[i]);
           }
-          Module1.aly(this.colIndx, this.val, 0, this.CountCells - 1);
+          ArrayHelpers.SortByKeys(this.colIndx, this.val, 0, this.CountCells - 1);
           SparseStorageInt.bra(this.colIndx, this.val);
         }
         else
@@ -974,7 +974,7 @@ namespace Numerics.Array
             this.colIndx.Add((int)((long)this.sizedim1 * row + col));
             this.val.Add((int)valList[i]);
           }
-          Module1.aly(this.colIndx, positions, this.val, 0, this.CountCells - 1);
+          ArrayHelpers.SortByKeys(this.colIndx, positions, this.val, 0, this.CountCells - 1);
           SparseStorageInt.brb(this.colIndx, this.val, positions);
         }
         // The count is re-read because merging duplicates can leave fewer cells than there were
@@ -1018,11 +1018,11 @@ namespace Numerics.Array
           this.colIndx.Add((int)index1List[n]);
           this.val.Add((int)valList[n]);
         }
-        Module1.aly(rowIndices, this.colIndx, this.val, 0, this.CountCells - 1);
+        ArrayHelpers.SortByKeys(rowIndices, this.colIndx, this.val, 0, this.CountCells - 1);
         int currentRow = 0;
         int segmentStart = 0;
         // After the pass over the whole range, each run of equal row indices is passed again to
-        // Module1.aly over just that run. The tail run after the loop is handled separately,
+        // ArrayHelpers.SortByKeys over just that run. The tail run after the loop is handled separately,
         // because the loop only closes a run when a larger row index appears.
         for (int f = 0; f < count; f++)
         {
@@ -1030,7 +1030,7 @@ namespace Numerics.Array
           {
             if (f > segmentStart + 1)
             {
-              Module1.aly(this.colIndx, this.val, segmentStart, f - 1);
+              ArrayHelpers.SortByKeys(this.colIndx, this.val, segmentStart, f - 1);
             }
             segmentStart = f;
             currentRow = rowIndices[f];
@@ -1038,7 +1038,7 @@ namespace Numerics.Array
         }
         if (count > segmentStart + 1)
         {
-          Module1.aly(this.colIndx, this.val, segmentStart, count - 1);
+          ArrayHelpers.SortByKeys(this.colIndx, this.val, segmentStart, count - 1);
         }
         SparseStorageInt.bra(rowIndices, this.colIndx, this.val);
         count = this.CountCells;
@@ -1068,7 +1068,7 @@ namespace Numerics.Array
         rowIndices.Add(q);
         this.colIndx.Add((int)index0List[q]);
       }
-      Module1.aly(this.colIndx, rowIndices, 0, count - 1);
+      ArrayHelpers.SortByKeys(this.colIndx, rowIndices, 0, count - 1);
       int previousRow = 0;
       for (int c = 0; c < count; c++)
       {
@@ -1093,7 +1093,7 @@ namespace Numerics.Array
         this.colIndx[m] = (int)index1List[source];
         this.val.Add((int)valList[source]);
       }
-      // Each row segment with more than one cell is passed to Module1.aly separately, with its
+      // Each row segment with more than one cell is passed to ArrayHelpers.SortByKeys separately, with its
       // input positions kept alongside.
       for (int y = 0; y < this.sizedim0; y++)
       {
@@ -1101,7 +1101,7 @@ namespace Numerics.Array
         int end = this.rowBegin[y + 1];
         if (end - start > 1)
         {
-          Module1.aly(this.colIndx, rowIndices, this.val, start, end - 1);
+          ArrayHelpers.SortByKeys(this.colIndx, rowIndices, this.val, start, end - 1);
         }
       }
       SparseStorageInt.brb(this.sizedim0, this.rowBegin, this.colIndx, this.val, rowIndices);
@@ -1132,7 +1132,7 @@ namespace Numerics.Array
             this.colIndx.Add((int)index0List[i]);
             this.val.Add((int)valList[i]);
           }
-          Module1.aly(this.colIndx, this.val, 0, this.CountCells - 1);
+          ArrayHelpers.SortByKeys(this.colIndx, this.val, 0, this.CountCells - 1);
           SparseStorageInt.bra(this.colIndx, this.val);
           this.rowBegin[0] = 0;
           this.rowBegin[1] = this.CountCells;
@@ -1145,7 +1145,7 @@ namespace Numerics.Array
           this.colIndx.Add((int)index0List[j]);
           this.val.Add((int)valList[j]);
         }
-        Module1.aly(this.colIndx, positions, this.val, 0, this.CountCells - 1);
+        ArrayHelpers.SortByKeys(this.colIndx, positions, this.val, 0, this.CountCells - 1);
         SparseStorageInt.brb(this.colIndx, this.val, positions);
         this.rowBegin[0] = 0;
         this.rowBegin[1] = this.CountCells;
@@ -1176,7 +1176,7 @@ namespace Numerics.Array
         }
         // This is the only row of the one-index form, so its end is the number of distinct cells.
         this.rowBegin[1] = this.CountCells;
-        Module1.aly(this.colIndx, this.val, 0, this.CountCells - 1);
+        ArrayHelpers.SortByKeys(this.colIndx, this.val, 0, this.CountCells - 1);
         int num5 = this.CountCells;
         // Each repeat is found by binary search among the distinct cells. With summing, its value
         // is added to the stored one. Otherwise, the later input overwrites the earlier one, and
@@ -1673,19 +1673,19 @@ namespace Numerics.Array
             return;
         }
         // This rebuild is shared by both formats. Runs of equal row index are passed to
-        // Module1.aly individually, then rowBegin is filled by the same gap-filling walk as the
+        // ArrayHelpers.SortByKeys individually, then rowBegin is filled by the same gap-filling walk as the
         // list import.
         int currentRow = 0;
         int segmentStart = 0;
         int count = this.val.Count;
-        Module1.aly(rowIndices, this.colIndx, this.val, 0, count - 1);
+        ArrayHelpers.SortByKeys(rowIndices, this.colIndx, this.val, 0, count - 1);
         for (int q = 0; q < count; q++)
         {
           if (rowIndices[q] > currentRow)
           {
             if (q > segmentStart + 1)
             {
-              Module1.aly(this.colIndx, this.val, segmentStart, q - 1);
+              ArrayHelpers.SortByKeys(this.colIndx, this.val, segmentStart, q - 1);
             }
             segmentStart = q;
             currentRow = rowIndices[q];
@@ -1693,7 +1693,7 @@ namespace Numerics.Array
         }
         if (count > segmentStart + 1)
         {
-          Module1.aly(this.colIndx, this.val, segmentStart, count - 1);
+          ArrayHelpers.SortByKeys(this.colIndx, this.val, segmentStart, count - 1);
         }
         SparseStorageInt.bra(rowIndices, this.colIndx, this.val);
         count = this.CountCells;
