@@ -7,7 +7,7 @@ using Numerics.Array;
 /// <summary>
 /// The slice-range check, the key sort and the duplicate merges that the array classes share.
 /// Callers name them in several ways (Module1, NativeHelpers, SliceChecks, ArrayFuncVirtual,
-/// AssertExtra, the storage bases' boi/boj and bra/brb); every name forwards here.
+/// AssertExtra, the storage bases' SumDuplicates/KeepLastDuplicates and SortColumnFunc/SortColumnFuncByOrder); every name forwards here.
 /// </summary>
 internal static class ArrayHelpers
 {
@@ -314,7 +314,7 @@ internal static class ArrayHelpers
     }
 
     /// <summary>
-    /// The duplicate merge of the sparse storage bases (boi, bra, SortColumnFunc). Entries must
+    /// The duplicate merge of the sparse storage bases (SumDuplicates, SortColumnFunc). Entries must
     /// already be sorted so that equal keys are adjacent. Each run of equal keys becomes one entry
     /// holding the sum of its values, and K and V are compacted, so CountCells shrinks. For K
     /// {2,2,5} and V {a,b,c}, the result is K {2,5} and V {a+b,c}.
@@ -366,7 +366,7 @@ internal static class ArrayHelpers
     }
 
     /// <summary>
-    /// The other merge of the storage bases (boj, brb, SortColumnFuncByOrder): among adjacent equal
+    /// The other merge of the storage bases (KeepLastDuplicates, SortColumnFuncByOrder): among adjacent equal
     /// keys, the value with the largest P (its original position in the input) stays, so the last
     /// one written wins.
     /// </summary>

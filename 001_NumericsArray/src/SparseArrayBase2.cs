@@ -484,7 +484,7 @@ namespace Numerics.Array
                     global::ArrayHelpers.SortByKeys(colIndx, val, 0, CountCells - 1);
                     // CountCells is read again after this call, since the number of stored entries
                     // may change here.
-                    SparseStorage.boi(colIndx, val);
+                    ArrayHelpers.SumDuplicates(colIndx, val);
                 }
                 else
                 {
@@ -500,7 +500,7 @@ namespace Numerics.Array
                         val.Add((Tfloat)valList[i]);
                     }
                     global::ArrayHelpers.SortByKeys(colIndx, order, val, 0, CountCells - 1);
-                    SparseStorage.boj(colIndx, val, order);
+                    ArrayHelpers.KeepLastDuplicates(colIndx, val, order);
                 }
 
                 // Split the linear positions back into rows and columns
@@ -572,7 +572,7 @@ namespace Numerics.Array
 
                     // The row buffer is passed in with the columns and values so that all three
                     // stay aligned if entries are merged.
-                    SparseStorage.boi(buffer, colIndx, val);
+                    ArrayHelpers.SumDuplicates(buffer, colIndx, val);
 
                     sizedim = CountCells;
                     int lastRow = 0;
@@ -640,7 +640,7 @@ namespace Numerics.Array
                     }
                     // rowBegin is passed in as well, since any merging of repeats inside a row
                     // shifts the starts of later rows.
-                    SparseStorage.boj(sizedim0, rowBegin, colIndx, val, buffer);
+                    ArrayHelpers.KeepLastDuplicates(sizedim0, rowBegin, colIndx, val, buffer);
                 }
             }
         }
@@ -674,7 +674,7 @@ namespace Numerics.Array
                         val.Add((Tfloat)valList[i]);
                     }
                     global::ArrayHelpers.SortByKeys(colIndx, val, 0, CountCells - 1);
-                    SparseStorage.boi(colIndx, val);
+                    ArrayHelpers.SumDuplicates(colIndx, val);
                     rowBegin[0] = 0;
                     rowBegin[1] = CountCells;
                 }
@@ -690,7 +690,7 @@ namespace Numerics.Array
                         val.Add((Tfloat)valList[i]);
                     }
                     global::ArrayHelpers.SortByKeys(colIndx, order, val, 0, CountCells - 1);
-                    SparseStorage.boj(colIndx, val, order);
+                    ArrayHelpers.KeepLastDuplicates(colIndx, val, order);
                     rowBegin[0] = 0;
                     rowBegin[1] = CountCells;
                 }
@@ -1513,7 +1513,7 @@ namespace Numerics.Array
                         global::ArrayHelpers.SortByKeys(colIndx, val, rowStart, countCells - 1);
 
                     // CountCells is re-read afterwards because entries may be merged here.
-                    SparseStorage.boi(rowIndices, colIndx, val);
+                    ArrayHelpers.SumDuplicates(rowIndices, colIndx, val);
                     countCells = CountCells;
 
                     /* Set up rowBegin */

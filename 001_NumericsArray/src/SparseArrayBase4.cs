@@ -396,7 +396,7 @@ namespace Numerics.Array
                         this.val.Add((double)valList[k]);
                     }
                     ArrayHelpers.SortByKeys(this.rowIndx, this.val, 0, this.CountCells - 1);
-                    SparseStorage.boi(this.rowIndx, this.val);
+                    ArrayHelpers.SumDuplicates(this.rowIndx, this.val);
                 }
                 else
                 {
@@ -413,7 +413,7 @@ namespace Numerics.Array
                         this.val.Add((double)valList[k]);
                     }
                     ArrayHelpers.SortByKeys(this.rowIndx, order, this.val, 0, this.CountCells - 1);
-                    SparseStorage.boj(this.rowIndx, this.val, order);
+                    ArrayHelpers.KeepLastDuplicates(this.rowIndx, this.val, order);
                 }
                 // The count is read again because the calls above can change the number of cells
                 // when several entries share a cell.
@@ -484,7 +484,7 @@ namespace Numerics.Array
                     {
                         ArrayHelpers.SortByKeys(this.rowIndx, this.val, runStart, count - 1);
                     }
-                    SparseStorage.boi(cols, this.rowIndx, this.val);
+                    ArrayHelpers.SumDuplicates(cols, this.rowIndx, this.val);
                     count = this.CountCells;
                     int lastCol = 0;
                     for (int k = 0; k < count; k++)
@@ -550,7 +550,7 @@ namespace Numerics.Array
                             ArrayHelpers.SortByKeys(this.rowIndx, cols, this.val, begin, end - 1);
                         }
                     }
-                    SparseStorage.boj(this.sizedim1, this.colBegin, this.rowIndx, this.val, cols);
+                    ArrayHelpers.KeepLastDuplicates(this.sizedim1, this.colBegin, this.rowIndx, this.val, cols);
                 }
             }
         }
@@ -584,7 +584,7 @@ namespace Numerics.Array
                         while (num11 < count);
                     }
                     ArrayHelpers.SortByKeys(this.rowIndx, this.val, 0, this.CountCells - 1);
-                    SparseStorage.boi(this.rowIndx, this.val);
+                    ArrayHelpers.SumDuplicates(this.rowIndx, this.val);
                     this.colBegin[0] = 0;
                     this.colBegin[1] = this.CountCells;
                 }
@@ -604,7 +604,7 @@ namespace Numerics.Array
                         while (num13 < count);
                     }
                     ArrayHelpers.SortByKeys(this.rowIndx, num10, this.val, 0, this.CountCells - 1);
-                    SparseStorage.boj(this.rowIndx, this.val, num10);
+                    ArrayHelpers.KeepLastDuplicates(this.rowIndx, this.val, num10);
                     this.colBegin[0] = 0;
                     this.colBegin[1] = this.CountCells;
                 }
@@ -1212,7 +1212,7 @@ namespace Numerics.Array
                 }
                 // After this call, the count is read again before column starts are built, because
                 // cells can be merged.
-                SparseStorage.boi(colIndx, this.rowIndx, this.val);
+                ArrayHelpers.SumDuplicates(colIndx, this.rowIndx, this.val);
                 count = this.CountCells;
                 lastCol = 0;
                 for (int k = 0; k < count; k++)

@@ -959,7 +959,7 @@ namespace Numerics.Array
             this.val.Add((int)valList[i]);
           }
           ArrayHelpers.SortByKeys(this.colIndx, this.val, 0, this.CountCells - 1);
-          SparseStorageInt.bra(this.colIndx, this.val);
+          ArrayHelpers.SumDuplicates(this.colIndx, this.val);
         }
         else
         {
@@ -975,7 +975,7 @@ namespace Numerics.Array
             this.val.Add((int)valList[i]);
           }
           ArrayHelpers.SortByKeys(this.colIndx, positions, this.val, 0, this.CountCells - 1);
-          SparseStorageInt.brb(this.colIndx, this.val, positions);
+          ArrayHelpers.KeepLastDuplicates(this.colIndx, this.val, positions);
         }
         // The count is re-read because merging duplicates can leave fewer cells than there were
         // inputs.
@@ -1040,7 +1040,7 @@ namespace Numerics.Array
         {
           ArrayHelpers.SortByKeys(this.colIndx, this.val, segmentStart, count - 1);
         }
-        SparseStorageInt.bra(rowIndices, this.colIndx, this.val);
+        ArrayHelpers.SumDuplicates(rowIndices, this.colIndx, this.val);
         count = this.CountCells;
         int lastRow = 0;
         for (int d = 0; d < count; d++)
@@ -1104,7 +1104,7 @@ namespace Numerics.Array
           ArrayHelpers.SortByKeys(this.colIndx, rowIndices, this.val, start, end - 1);
         }
       }
-      SparseStorageInt.brb(this.sizedim0, this.rowBegin, this.colIndx, this.val, rowIndices);
+      ArrayHelpers.KeepLastDuplicates(this.sizedim0, this.rowBegin, this.colIndx, this.val, rowIndices);
     }
     /// <summary>
     /// Handles the one-index form, which fills a single row: rowBegin has only entries 0 and 1 set.
@@ -1133,7 +1133,7 @@ namespace Numerics.Array
             this.val.Add((int)valList[i]);
           }
           ArrayHelpers.SortByKeys(this.colIndx, this.val, 0, this.CountCells - 1);
-          SparseStorageInt.bra(this.colIndx, this.val);
+          ArrayHelpers.SumDuplicates(this.colIndx, this.val);
           this.rowBegin[0] = 0;
           this.rowBegin[1] = this.CountCells;
           return;
@@ -1146,7 +1146,7 @@ namespace Numerics.Array
           this.val.Add((int)valList[j]);
         }
         ArrayHelpers.SortByKeys(this.colIndx, positions, this.val, 0, this.CountCells - 1);
-        SparseStorageInt.brb(this.colIndx, this.val, positions);
+        ArrayHelpers.KeepLastDuplicates(this.colIndx, this.val, positions);
         this.rowBegin[0] = 0;
         this.rowBegin[1] = this.CountCells;
         return;
@@ -1695,7 +1695,7 @@ namespace Numerics.Array
         {
           ArrayHelpers.SortByKeys(this.colIndx, this.val, segmentStart, count - 1);
         }
-        SparseStorageInt.bra(rowIndices, this.colIndx, this.val);
+        ArrayHelpers.SumDuplicates(rowIndices, this.colIndx, this.val);
         count = this.CountCells;
         currentRow = 0;
         for (int t = 0; t < count; t++)

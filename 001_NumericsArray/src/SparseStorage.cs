@@ -345,13 +345,13 @@ namespace Numerics.Array
         #region accum
         // The duplicate merges after a key sort; ArrayHelpers holds them for every element type.
         /// <summary>
-        /// SumDuplicates (boi for double): each run of adjacent equal keys becomes one entry holding
+        /// SumDuplicates: each run of adjacent equal keys becomes one entry holding
         /// the sum of its values; the two-key form merges only where both K and KSub are equal.
         /// </summary>
         public static void SumDuplicates(IndexBuffer K, TList V) { ArrayHelpers.SumDuplicates(K, V); }
         public static void SumDuplicates(IndexBuffer K, IndexBuffer KSub, TList V) { ArrayHelpers.SumDuplicates(K, KSub, V); }
         /// <summary>
-        /// KeepLastDuplicates (boj for double): among adjacent equal keys, the value with the largest
+        /// KeepLastDuplicates: among adjacent equal keys, the value with the largest
         /// P (its input position) stays; in the segmented form K holds dim+1 start offsets into KSub
         /// and V.
         /// </summary>
@@ -379,12 +379,6 @@ namespace Numerics.Array
                 return new CsrDoubleGaussElimination(nRows, nCols, i0, i1, v);
             return new SparseMatrix4(nRows, nCols, i0, i1, v);
         }
-
-        // The names the double format classes call the duplicate helpers by.
-        public static void boi(IndexBuffer K, UnmanagedDoubleList V) { ArrayHelpers.SumDuplicates(K, V); }
-        public static void boi(IndexBuffer K, IndexBuffer KSub, UnmanagedDoubleList V) { ArrayHelpers.SumDuplicates(K, KSub, V); }
-        public static void boj(IndexBuffer K, UnmanagedDoubleList V, IndexBuffer P) { ArrayHelpers.KeepLastDuplicates(K, V, P); }
-        public static void boj(int dim, int[] K, IndexBuffer KSub, UnmanagedDoubleList V, IndexBuffer P) { ArrayHelpers.KeepLastDuplicates(dim, K, KSub, V, P); }
     }
     #endregion
 }

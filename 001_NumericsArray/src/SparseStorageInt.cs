@@ -26,12 +26,8 @@ namespace Numerics.Array
             throw new NotImplementedException(ArrayExceptStrings.notImplForSparse);
         }
 
-        // The duplicate merges after a key sort (ArrayHelpers); SparseMatrix3 calls them bra/brb,
-        // CompressedSparseArray SortColumnFunc/SortColumnFuncByOrder.
-        public static void bra(IndexBuffer K, IndexBuffer V) { ArrayHelpers.SumDuplicates(K, V); }
-        public static void bra(IndexBuffer K, IndexBuffer KSub, IndexBuffer V) { ArrayHelpers.SumDuplicates(K, KSub, V); }
-        public static void brb(IndexBuffer K, IndexBuffer V, IndexBuffer P) { ArrayHelpers.KeepLastDuplicates(K, V, P); }
-        public static void brb(int dim, int[] K, IndexBuffer KSub, IndexBuffer V, IndexBuffer P) { ArrayHelpers.KeepLastDuplicates(dim, K, KSub, V, P); }
+        // The duplicate merges after a key sort (ArrayHelpers); CompressedSparseArray calls them
+        // SortColumnFunc/SortColumnFuncByOrder.
         public static void SortColumnFunc(IndexBuffer K, IndexBuffer V) { ArrayHelpers.SumDuplicates(K, V); }
         public static void SortColumnFunc(IndexBuffer K, IndexBuffer KSub, IndexBuffer V) { ArrayHelpers.SumDuplicates(K, KSub, V); }
         public static void SortColumnFuncByOrder(IndexBuffer K, IndexBuffer V, IndexBuffer P) { ArrayHelpers.KeepLastDuplicates(K, V, P); }
