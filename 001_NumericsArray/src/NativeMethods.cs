@@ -136,8 +136,4 @@ internal static partial class Module1
     internal static unsafe void* @new(ulong bytes) => NativeMethods.@new(bytes);
 
     internal static unsafe void delete(void* memory) => NativeMethods.delete(memory);
-
-    internal static unsafe void aoi(void* memory) => NativeMethods.free(memory);
-
-    internal static unsafe UMPardisoPT* aok(UMPardisoPT* memory) => NativeMethods.UMPardisoPT_Construct(memory);
 }

@@ -28,7 +28,7 @@ namespace Numerics.Array
             var memory = (UMPardisoPT*)Module1.@new(512UL);
             try
             {
-                umppt = memory != null ? Module1.aok(memory) : null;
+                umppt = memory != null ? NativeMethods.UMPardisoPT_Construct(memory) : null;
             }
             catch
             {
@@ -46,9 +46,9 @@ namespace Numerics.Array
         unsafe void FreeMem()
         {
             // free Memory allocated by the solver
-            if (a != null) { Module1.aoi(a); a = null; }
-            if (ia != null) { Module1.aoi(ia); ia = null; }
-            if (ja != null) { Module1.aoi(ja); ja = null; }
+            if (a != null) { NativeMethods.free(a); a = null; }
+            if (ia != null) { NativeMethods.free(ia); ia = null; }
+            if (ja != null) { NativeMethods.free(ja); ja = null; }
 
             PardisoCalls.Release(umppt, mtype, n, iparm);
             Module1.delete(umppt);
