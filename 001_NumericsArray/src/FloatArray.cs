@@ -523,7 +523,7 @@ namespace Numerics.Array
 			{
 				// When this check is true the system array is not copied here and falls through to
 				// the generic list path below.
-				if (!global::Module1.aiy(systemArray))
+				if (!global::Module1.IsJagged(systemArray))
 				{
 					int rank = systemArray.Rank;
 					if (rank == 1)
@@ -557,7 +557,7 @@ namespace Numerics.Array
 			}
 			List<int> dimensions = null;
 			// dimensions is filled by the call and is read only when values is non-null.
-			IList<float> values = global::Module1.ajm(enumer, ref dimensions);
+			IList<float> values = global::Module1.FlattenNestedFloats(enumer, ref dimensions);
 			if (values != null)
 			{
 				if (dimensions.Count == 1)

@@ -143,7 +143,7 @@ namespace Numerics.Array
 				return;
 			}
 			System.Array systemArray = enumer as System.Array;
-			if (systemArray != null && !global::Module1.aiy(systemArray)) {
+			if (systemArray != null && !global::Module1.IsJagged(systemArray)) {
 				int[] lengths = new int[systemArray.Rank];
 				for (int dim = 0; dim < lengths.Length; dim++) {
 					lengths[dim] = systemArray.GetLength(dim);

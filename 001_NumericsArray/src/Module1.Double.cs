@@ -92,13 +92,13 @@ internal static partial class Module1
 /// <summary>
 /// Reads nested lists (Python lists, jagged arrays) as a rectangular array: NativeDoubleArray
 /// asks whether a System.Array is jagged and, if so or for any other sequence, flattens it. Both
-/// are the float helpers (Module1.aiy, Module1.FlattenNested) for double values.
+/// are the float helpers (Module1.IsJagged, Module1.FlattenNested) for double values.
 /// </summary>
 internal static class ArrayIListExtension
 {
     internal static bool AIsIList(System.Array array)
     {
-        return Module1.aiy(array);
+        return Module1.IsJagged(array);
     }
 
     internal static IList<double> AIsIList(IEnumerable enumer, ref List<int> dims)

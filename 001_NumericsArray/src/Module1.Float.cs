@@ -13,7 +13,7 @@ internal static partial class Module1
     /// True when the elements of a .NET array are themselves lists (a jagged array), which
     /// are then read as nested lists rather than copied by rank.
     /// </summary>
-    internal static bool aiy(System.Array input)
+    internal static bool IsJagged(System.Array input)
     {
         foreach (object item in input)
         {
@@ -26,7 +26,7 @@ internal static partial class Module1
     /// Flattens nested lists into float values in row-major order and reports their shape in
     /// dims; null when the lists are ragged or hold lists and values at the same depth.
     /// </summary>
-    internal static IList<float> ajm(IEnumerable input, ref List<int> dims)
+    internal static IList<float> FlattenNestedFloats(IEnumerable input, ref List<int> dims)
     {
         return FlattenNested<float>(input, ref dims, SingleOps.ConvertVal);
     }
