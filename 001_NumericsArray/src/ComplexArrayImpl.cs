@@ -623,13 +623,13 @@ namespace Numerics.Array
         public virtual IEnumerable<ArrayEntry<Complex>> RowElements(int rowIndex)
         {
             Check2D();
-            return Module1.afz(this, rowIndex);
+            return Module1.RowEntries(this, rowIndex);
         }
 
         public virtual IEnumerable<ArrayEntry<Complex>> ColumnElements(int colIndex)
         {
             Check2D();
-            return Module1.aga(this, colIndex);
+            return Module1.ColumnEntries(this, colIndex);
         }
         #endregion
 

@@ -703,13 +703,13 @@ namespace Numerics.Array
         public virtual IEnumerable<ArrayEntry<double>> RowElements(int rowIndex)
         {
             Check2D();
-            return Module1.afz(this, rowIndex);
+            return Module1.RowEntries(this, rowIndex);
         }
 
         public virtual IEnumerable<ArrayEntry<double>> ColumnElements(int colIndex)
         {
             Check2D();
-            return Module1.aga(this, colIndex);
+            return Module1.ColumnEntries(this, colIndex);
         }
 
         /// <summary>

@@ -2617,7 +2617,7 @@ namespace Numerics.Array
         {
             Check2D();
 
-            return Module1.afz( this, rowIndex );
+            return Module1.RowEntries( this, rowIndex );
         }
 
         /// <summary>
@@ -2627,7 +2627,7 @@ namespace Numerics.Array
         public virtual System.Collections.Generic.IEnumerable<ArrayEntry<float>> ColumnElements( int colIndex )
         {
             Check2D();
-            return Module1.aga( this, colIndex );
+            return Module1.ColumnEntries( this, colIndex );
         }
 
         /// <summary>

@@ -560,12 +560,12 @@ namespace Numerics.Array
 
 		public virtual IEnumerable<ArrayEntry<int>> RowElements(int rowIndex) {
 			Check2D();
-			return global::Module1.afz(this, rowIndex);
+			return global::Module1.RowEntries(this, rowIndex);
 		}
 
 		public virtual IEnumerable<ArrayEntry<int>> ColumnElements(int colIndex) {
 			Check2D();
-			return global::Module1.aga(this, colIndex);
+			return global::Module1.ColumnEntries(this, colIndex);
 		}
 		#endregion
 

@@ -34,7 +34,7 @@ internal static partial class Module1
     /// <summary>
     /// The entries of one row (RowElements), produced as they are asked for.
     /// </summary>
-    internal static IEnumerable<ArrayEntry<T>> afz<T>(IArray<T> array, int rowIndex)
+    internal static IEnumerable<ArrayEntry<T>> RowEntries<T>(IArray<T> array, int rowIndex)
     {
         for (int j = 0; j < array.size1; j++)
         {
@@ -45,7 +45,7 @@ internal static partial class Module1
     /// <summary>
     /// The entries of one column (ColumnElements).
     /// </summary>
-    internal static IEnumerable<ArrayEntry<T>> aga<T>(IArray<T> array, int colIndex)
+    internal static IEnumerable<ArrayEntry<T>> ColumnEntries<T>(IArray<T> array, int colIndex)
     {
         for (int i = 0; i < array.size0; i++)
         {
