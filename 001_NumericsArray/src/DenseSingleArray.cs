@@ -1889,14 +1889,14 @@ namespace Numerics.Array
                             DenseSingleArray roop = (DenseSingleArray)ret.GetSlice( d, d, 0, end2 );
                             if( null == indexArray )
                             {
-                                Module1.afx( roop, roop.memPtr );
+                                Module1.SortVectorAscending( roop, roop.memPtr );
                             }
                             else
                             {
                                 // The index matrix is sliced the same way so its entries track the
                                 // permutation of that row.
                                 IndicatorMatrix index = (IndicatorMatrix)indexArray.GetSlice( d, d, 0, end2 );
-                                Module1.afx( roop, roop.memPtr, index, index.memPtr);
+                                Module1.SortVectorAscending( roop, roop.memPtr, index, index.memPtr);
                             }
                         }
                     } break;
@@ -1911,12 +1911,12 @@ namespace Numerics.Array
                             DenseSingleArray ncol = (DenseSingleArray)ret.GetSlice( 0, end1, d, d );
                             if( null == indexArray )
                             {
-                                Module1.afx( ncol, ncol.memPtr );
+                                Module1.SortVectorAscending( ncol, ncol.memPtr );
                             }
                             else
                             {
                                 IndicatorMatrix index = (IndicatorMatrix)indexArray.GetSlice( 0, end1, d, d );
-                                Module1.afx( ncol, ncol.memPtr, index, index.memPtr);
+                                Module1.SortVectorAscending( ncol, ncol.memPtr, index, index.memPtr);
                             }
                         }
                         break;
@@ -1927,11 +1927,11 @@ namespace Numerics.Array
             {
                 if( null == indexArray )
                 {
-                    Module1.afx( ret, ret.memPtr );
+                    Module1.SortVectorAscending( ret, ret.memPtr );
                 }
                 else
                 {
-                    Module1.afx( ret, ret.memPtr, indexArray, indexArray.memPtr);
+                    Module1.SortVectorAscending( ret, ret.memPtr, indexArray, indexArray.memPtr);
                 }
             }
             return ret;
@@ -1959,12 +1959,12 @@ namespace Numerics.Array
                             DenseSingleArray roop = (DenseSingleArray)ret.GetSlice( d, d, 0, end2 );
                             if( null == indexArray )
                             {
-                                Module1.afy( roop, roop.memPtr );
+                                Module1.SortVectorDescending( roop, roop.memPtr );
                             }
                             else
                             {
                                 IndicatorMatrix index = (IndicatorMatrix)indexArray.GetSlice( d, d, 0, end2 );
-                                Module1.afy( roop, roop.memPtr, index, index.memPtr);
+                                Module1.SortVectorDescending( roop, roop.memPtr, index, index.memPtr);
                             }
                         }
                     } break;
@@ -1979,12 +1979,12 @@ namespace Numerics.Array
                             DenseSingleArray ncol = (DenseSingleArray)ret.GetSlice( 0, end1, d, d );
                             if( null == indexArray )
                             {
-                                Module1.afy( ncol, ncol.memPtr );
+                                Module1.SortVectorDescending( ncol, ncol.memPtr );
                             }
                             else
                             {
                                 IndicatorMatrix index = (IndicatorMatrix)indexArray.GetSlice( 0, end1, d, d );
-                                Module1.afy( ncol, ncol.memPtr, index, index.memPtr);
+                                Module1.SortVectorDescending( ncol, ncol.memPtr, index, index.memPtr);
                             }
                         }
                         break;
@@ -1995,11 +1995,11 @@ namespace Numerics.Array
             {
                 if( null == indexArray )
                 {
-                    Module1.afy( ret, ret.memPtr );
+                    Module1.SortVectorDescending( ret, ret.memPtr );
                 }
                 else
                 {
-                    Module1.afy( ret, ret.memPtr, indexArray, indexArray.memPtr);
+                    Module1.SortVectorDescending( ret, ret.memPtr, indexArray, indexArray.memPtr);
                 }
             }
             return ret;
@@ -2020,7 +2020,7 @@ namespace Numerics.Array
             {
                 toSort = (DenseSingleArray)ToVector();
             }
-            Module1.afx( toSort, toSort.memPtr );
+            Module1.SortVectorAscending( toSort, toSort.memPtr );
             return toSort;
         }
 
@@ -2039,7 +2039,7 @@ namespace Numerics.Array
             {
                 toSort = (DenseSingleArray)ToVector();
             }
-            Module1.afy( toSort, toSort.memPtr );
+            Module1.SortVectorDescending( toSort, toSort.memPtr );
             return toSort;
         }
 
@@ -2063,7 +2063,7 @@ namespace Numerics.Array
             }
             // Index vector sized to the element count from the two dimension sizes.
             IndicatorMatrix index = new IndicatorMatrix( sizedim1 * sizedim0);
-            Module1.afx( toSort, toSort.memPtr, index, index.memPtr);
+            Module1.SortVectorAscending( toSort, toSort.memPtr, index, index.memPtr);
             indexArray = index;
             return toSort;
         }
@@ -2086,7 +2086,7 @@ namespace Numerics.Array
                 toSort = (DenseSingleArray)ToVector();
             }
             IndicatorMatrix index = new IndicatorMatrix( sizedim1 * sizedim0);
-            Module1.afy( toSort, toSort.memPtr, index, index.memPtr);
+            Module1.SortVectorDescending( toSort, toSort.memPtr, index, index.memPtr);
             indexArray = index;
             return toSort;
         }

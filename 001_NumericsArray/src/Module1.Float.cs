@@ -57,29 +57,29 @@ internal static partial class Module1
     /// Sorts a float vector (or a row or column view) in place, ascending; equal values keep
     /// their order.
     /// </summary>
-    internal static unsafe void afx(DenseSingleArray array, float* memPtr)
+    internal static unsafe void SortVectorAscending(DenseSingleArray array, float* memPtr)
     {
         SortVector(array, memPtr, null, null, false);
     }
 
     /// <summary>
-    /// As afx, and writes into index (a vector of as many elements) the position each sorted
+    /// As SortVectorAscending, and writes into index (a vector of as many elements) the position each sorted
     /// value had.
     /// </summary>
-    internal static unsafe void afx(DenseSingleArray array, float* memPtr, IndicatorMatrix index, int* indexMemPtr)
+    internal static unsafe void SortVectorAscending(DenseSingleArray array, float* memPtr, IndicatorMatrix index, int* indexMemPtr)
     {
         SortVector(array, memPtr, index, indexMemPtr, false);
     }
 
     /// <summary>
-    /// As afx, descending.
+    /// As SortVectorAscending, descending.
     /// </summary>
-    internal static unsafe void afy(DenseSingleArray array, float* memPtr)
+    internal static unsafe void SortVectorDescending(DenseSingleArray array, float* memPtr)
     {
         SortVector(array, memPtr, null, null, true);
     }
 
-    internal static unsafe void afy(DenseSingleArray array, float* memPtr, IndicatorMatrix index, int* indexMemPtr)
+    internal static unsafe void SortVectorDescending(DenseSingleArray array, float* memPtr, IndicatorMatrix index, int* indexMemPtr)
     {
         SortVector(array, memPtr, index, indexMemPtr, true);
     }
