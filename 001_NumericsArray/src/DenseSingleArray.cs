@@ -992,7 +992,7 @@ namespace Numerics.Array
             byte broadcasted = ( ret.MultiDimData != null ) ? (byte)1 : (byte)0;
             System.Diagnostics.Debug.Assert( broadcasted != 0 );
 
-            Module1.ahx( this, memPtr, asize, hisArray, hisArray.memPtr, bsize, ret, ret.memPtr, bsizev );
+            Module1.BroadcastAddMultiDim( this, memPtr, asize, hisArray, hisArray.memPtr, bsize, ret, ret.memPtr, bsizev );
             return ret;
         }
 
@@ -1043,7 +1043,7 @@ namespace Numerics.Array
             byte broadcasted = ( ret.MultiDimData != null ) ? (byte)1 : (byte)0;
             System.Diagnostics.Debug.Assert( broadcasted != 0 );
 
-            Module1.ahy( this, memPtr, asize, hisArray, hisArray.memPtr, bsize, ret, ret.memPtr, bsizev );
+            Module1.BroadcastSubtractMultiDim( this, memPtr, asize, hisArray, hisArray.memPtr, bsize, ret, ret.memPtr, bsizev );
             return ret;
         }
 
@@ -1093,7 +1093,7 @@ namespace Numerics.Array
             byte broadcasted = ( ret.MultiDimData != null ) ? (byte)1 : (byte)0;
             System.Diagnostics.Debug.Assert( broadcasted != 0 );
 
-            Module1.ahz( this, memPtr, asize, hisArray, hisArray.memPtr, bsize, ret, ret.memPtr, bsizev );
+            Module1.BroadcastMultiplyMultiDim( this, memPtr, asize, hisArray, hisArray.memPtr, bsize, ret, ret.memPtr, bsizev );
             return ret;
         }
 
@@ -1143,7 +1143,7 @@ namespace Numerics.Array
             byte broadcasted = ( ret.MultiDimData != null ) ? (byte)1 : (byte)0;
             System.Diagnostics.Debug.Assert( broadcasted != 0 );
 
-            Module1.aia( this, memPtr, asize, hisArray, hisArray.memPtr, bsize, ret, ret.memPtr, bsizev );
+            Module1.BroadcastDivideMultiDim( this, memPtr, asize, hisArray, hisArray.memPtr, bsize, ret, ret.memPtr, bsizev );
             return ret;
         }
 

@@ -110,7 +110,7 @@ internal static partial class Module1
     }
 
     /// <summary>
-    /// N-D broadcasting r = a op b (ahx add, ahy subtract, ahz multiply, aia divide): r has
+    /// N-D broadcasting r = a op b (BroadcastAddMultiDim, BroadcastSubtractMultiDim, BroadcastMultiplyMultiDim, BroadcastDivideMultiDim): r has
     /// the broadcast size rsize, and the sizes of a and b line up with it from the last
     /// dimension, a dimension of size 1 being repeated.
     /// </summary>
@@ -128,22 +128,22 @@ internal static partial class Module1
         }
     }
 
-    internal static unsafe void ahx(DenseSingleArray a, float* ap, int[] asize, DenseSingleArray b, float* bp, int[] bsize, DenseSingleArray r, float* rp, int[] rsize)
+    internal static unsafe void BroadcastAddMultiDim(DenseSingleArray a, float* ap, int[] asize, DenseSingleArray b, float* bp, int[] bsize, DenseSingleArray r, float* rp, int[] rsize)
     {
         BroadcastOp(a, ap, asize, b, bp, bsize, r, rp, rsize, (x, y) => x + y);
     }
 
-    internal static unsafe void ahy(DenseSingleArray a, float* ap, int[] asize, DenseSingleArray b, float* bp, int[] bsize, DenseSingleArray r, float* rp, int[] rsize)
+    internal static unsafe void BroadcastSubtractMultiDim(DenseSingleArray a, float* ap, int[] asize, DenseSingleArray b, float* bp, int[] bsize, DenseSingleArray r, float* rp, int[] rsize)
     {
         BroadcastOp(a, ap, asize, b, bp, bsize, r, rp, rsize, (x, y) => x - y);
     }
 
-    internal static unsafe void ahz(DenseSingleArray a, float* ap, int[] asize, DenseSingleArray b, float* bp, int[] bsize, DenseSingleArray r, float* rp, int[] rsize)
+    internal static unsafe void BroadcastMultiplyMultiDim(DenseSingleArray a, float* ap, int[] asize, DenseSingleArray b, float* bp, int[] bsize, DenseSingleArray r, float* rp, int[] rsize)
     {
         BroadcastOp(a, ap, asize, b, bp, bsize, r, rp, rsize, (x, y) => x * y);
     }
 
-    internal static unsafe void aia(DenseSingleArray a, float* ap, int[] asize, DenseSingleArray b, float* bp, int[] bsize, DenseSingleArray r, float* rp, int[] rsize)
+    internal static unsafe void BroadcastDivideMultiDim(DenseSingleArray a, float* ap, int[] asize, DenseSingleArray b, float* bp, int[] bsize, DenseSingleArray r, float* rp, int[] rsize)
     {
         BroadcastOp(a, ap, asize, b, bp, bsize, r, rp, rsize, (x, y) => x / y);
     }
