@@ -152,7 +152,7 @@ internal static partial class Module1
     /// For stacking arrays one below the other: the array must have size columns; returns the
     /// rows it adds.
     /// </summary>
-    internal static int ajf(IArray<float> array, int size)
+    internal static int VerticalStackRows(IArray<float> array, int size)
     {
         if (array.NumDim != 2 || array.size1 != size)
         {
@@ -165,7 +165,7 @@ internal static partial class Module1
     /// For stacking arrays side by side: the array must have size rows; returns the columns it
     /// adds.
     /// </summary>
-    internal static int ajg(IArray<float> array, int size)
+    internal static int HorizontalStackColumns(IArray<float> array, int size)
     {
         if (array.NumDim != 2 || array.size0 != size)
         {

@@ -39,7 +39,7 @@ namespace Numerics.Array
             {
                 // Each later input must fit the column width; the helper returns how many rows it
                 // contributes.
-                int a3 = Module1.ajf( arraysToStack[j], size );
+                int a3 = Module1.VerticalStackRows( arraysToStack[j], size );
                 d[j] = a3;
                 n = n + a3;
             }
@@ -90,7 +90,7 @@ namespace Numerics.Array
             }
             for( j = 1; j < arraysToStack.Length; ++j )
             {
-                int a3 = Module1.ajg( arraysToStack[j], size );
+                int a3 = Module1.HorizontalStackColumns( arraysToStack[j], size );
                 d[j] = a3;
                 n = n + a3;
             }
