@@ -143,7 +143,7 @@ namespace Numerics.Array
 				return;
 			}
 			System.Array systemArray = enumer as System.Array;
-			if (systemArray != null && !global::Module1.aiy(systemArray)) {
+			if (systemArray != null && !global::Module1.IsJagged(systemArray)) {
 				int[] lengths = new int[systemArray.Rank];
 				for (int dim = 0; dim < lengths.Length; dim++) {
 					lengths[dim] = systemArray.GetLength(dim);
@@ -560,12 +560,12 @@ namespace Numerics.Array
 
 		public virtual IEnumerable<ArrayEntry<int>> RowElements(int rowIndex) {
 			Check2D();
-			return global::Module1.afz(this, rowIndex);
+			return global::Module1.RowEntries(this, rowIndex);
 		}
 
 		public virtual IEnumerable<ArrayEntry<int>> ColumnElements(int colIndex) {
 			Check2D();
-			return global::Module1.aga(this, colIndex);
+			return global::Module1.ColumnEntries(this, colIndex);
 		}
 		#endregion
 

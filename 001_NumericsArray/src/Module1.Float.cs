@@ -13,7 +13,7 @@ internal static partial class Module1
     /// True when the elements of a .NET array are themselves lists (a jagged array), which
     /// are then read as nested lists rather than copied by rank.
     /// </summary>
-    internal static bool aiy(System.Array input)
+    internal static bool IsJagged(System.Array input)
     {
         foreach (object item in input)
         {
@@ -26,7 +26,7 @@ internal static partial class Module1
     /// Flattens nested lists into float values in row-major order and reports their shape in
     /// dims; null when the lists are ragged or hold lists and values at the same depth.
     /// </summary>
-    internal static IList<float> ajm(IEnumerable input, ref List<int> dims)
+    internal static IList<float> FlattenNestedFloats(IEnumerable input, ref List<int> dims)
     {
         return FlattenNested<float>(input, ref dims, SingleOps.ConvertVal);
     }
@@ -34,7 +34,7 @@ internal static partial class Module1
     /// <summary>
     /// The entries of one row (RowElements), produced as they are asked for.
     /// </summary>
-    internal static IEnumerable<ArrayEntry<T>> afz<T>(IArray<T> array, int rowIndex)
+    internal static IEnumerable<ArrayEntry<T>> RowEntries<T>(IArray<T> array, int rowIndex)
     {
         for (int j = 0; j < array.size1; j++)
         {
@@ -45,7 +45,7 @@ internal static partial class Module1
     /// <summary>
     /// The entries of one column (ColumnElements).
     /// </summary>
-    internal static IEnumerable<ArrayEntry<T>> aga<T>(IArray<T> array, int colIndex)
+    internal static IEnumerable<ArrayEntry<T>> ColumnEntries<T>(IArray<T> array, int colIndex)
     {
         for (int i = 0; i < array.size0; i++)
         {
@@ -57,29 +57,29 @@ internal static partial class Module1
     /// Sorts a float vector (or a row or column view) in place, ascending; equal values keep
     /// their order.
     /// </summary>
-    internal static unsafe void afx(DenseSingleArray array, float* memPtr)
+    internal static unsafe void SortVectorAscending(DenseSingleArray array, float* memPtr)
     {
         SortVector(array, memPtr, null, null, false);
     }
 
     /// <summary>
-    /// As afx, and writes into index (a vector of as many elements) the position each sorted
+    /// As SortVectorAscending, and writes into index (a vector of as many elements) the position each sorted
     /// value had.
     /// </summary>
-    internal static unsafe void afx(DenseSingleArray array, float* memPtr, IndicatorMatrix index, int* indexMemPtr)
+    internal static unsafe void SortVectorAscending(DenseSingleArray array, float* memPtr, IndicatorMatrix index, int* indexMemPtr)
     {
         SortVector(array, memPtr, index, indexMemPtr, false);
     }
 
     /// <summary>
-    /// As afx, descending.
+    /// As SortVectorAscending, descending.
     /// </summary>
-    internal static unsafe void afy(DenseSingleArray array, float* memPtr)
+    internal static unsafe void SortVectorDescending(DenseSingleArray array, float* memPtr)
     {
         SortVector(array, memPtr, null, null, true);
     }
 
-    internal static unsafe void afy(DenseSingleArray array, float* memPtr, IndicatorMatrix index, int* indexMemPtr)
+    internal static unsafe void SortVectorDescending(DenseSingleArray array, float* memPtr, IndicatorMatrix index, int* indexMemPtr)
     {
         SortVector(array, memPtr, index, indexMemPtr, true);
     }
@@ -110,7 +110,7 @@ internal static partial class Module1
     }
 
     /// <summary>
-    /// N-D broadcasting r = a op b (ahx add, ahy subtract, ahz multiply, aia divide): r has
+    /// N-D broadcasting r = a op b (BroadcastAddMultiDim, BroadcastSubtractMultiDim, BroadcastMultiplyMultiDim, BroadcastDivideMultiDim): r has
     /// the broadcast size rsize, and the sizes of a and b line up with it from the last
     /// dimension, a dimension of size 1 being repeated.
     /// </summary>
@@ -128,22 +128,22 @@ internal static partial class Module1
         }
     }
 
-    internal static unsafe void ahx(DenseSingleArray a, float* ap, int[] asize, DenseSingleArray b, float* bp, int[] bsize, DenseSingleArray r, float* rp, int[] rsize)
+    internal static unsafe void BroadcastAddMultiDim(DenseSingleArray a, float* ap, int[] asize, DenseSingleArray b, float* bp, int[] bsize, DenseSingleArray r, float* rp, int[] rsize)
     {
         BroadcastOp(a, ap, asize, b, bp, bsize, r, rp, rsize, (x, y) => x + y);
     }
 
-    internal static unsafe void ahy(DenseSingleArray a, float* ap, int[] asize, DenseSingleArray b, float* bp, int[] bsize, DenseSingleArray r, float* rp, int[] rsize)
+    internal static unsafe void BroadcastSubtractMultiDim(DenseSingleArray a, float* ap, int[] asize, DenseSingleArray b, float* bp, int[] bsize, DenseSingleArray r, float* rp, int[] rsize)
     {
         BroadcastOp(a, ap, asize, b, bp, bsize, r, rp, rsize, (x, y) => x - y);
     }
 
-    internal static unsafe void ahz(DenseSingleArray a, float* ap, int[] asize, DenseSingleArray b, float* bp, int[] bsize, DenseSingleArray r, float* rp, int[] rsize)
+    internal static unsafe void BroadcastMultiplyMultiDim(DenseSingleArray a, float* ap, int[] asize, DenseSingleArray b, float* bp, int[] bsize, DenseSingleArray r, float* rp, int[] rsize)
     {
         BroadcastOp(a, ap, asize, b, bp, bsize, r, rp, rsize, (x, y) => x * y);
     }
 
-    internal static unsafe void aia(DenseSingleArray a, float* ap, int[] asize, DenseSingleArray b, float* bp, int[] bsize, DenseSingleArray r, float* rp, int[] rsize)
+    internal static unsafe void BroadcastDivideMultiDim(DenseSingleArray a, float* ap, int[] asize, DenseSingleArray b, float* bp, int[] bsize, DenseSingleArray r, float* rp, int[] rsize)
     {
         BroadcastOp(a, ap, asize, b, bp, bsize, r, rp, rsize, (x, y) => x / y);
     }
@@ -152,7 +152,7 @@ internal static partial class Module1
     /// For stacking arrays one below the other: the array must have size columns; returns the
     /// rows it adds.
     /// </summary>
-    internal static int ajf(IArray<float> array, int size)
+    internal static int VerticalStackRows(IArray<float> array, int size)
     {
         if (array.NumDim != 2 || array.size1 != size)
         {
@@ -165,7 +165,7 @@ internal static partial class Module1
     /// For stacking arrays side by side: the array must have size rows; returns the columns it
     /// adds.
     /// </summary>
-    internal static int ajg(IArray<float> array, int size)
+    internal static int HorizontalStackColumns(IArray<float> array, int size)
     {
         if (array.NumDim != 2 || array.size0 != size)
         {

@@ -7,7 +7,7 @@ using Numerics.Array;
 /// <summary>
 /// The slice-range check, the key sort and the duplicate merges that the array classes share.
 /// Callers name them in several ways (Module1, NativeHelpers, SliceChecks, ArrayFuncVirtual,
-/// AssertExtra, the storage bases' boi/boj and bra/brb); every name forwards here.
+/// AssertExtra, the storage bases' SumDuplicates/KeepLastDuplicates and SortColumnFunc/SortColumnFuncByOrder); every name forwards here.
 /// </summary>
 internal static class ArrayHelpers
 {
@@ -314,7 +314,7 @@ internal static class ArrayHelpers
     }
 
     /// <summary>
-    /// The duplicate merge of the sparse storage bases (boi, bra, SortColumnFunc). Entries must
+    /// The duplicate merge of the sparse storage bases (SumDuplicates, SortColumnFunc). Entries must
     /// already be sorted so that equal keys are adjacent. Each run of equal keys becomes one entry
     /// holding the sum of its values, and K and V are compacted, so CountCells shrinks. For K
     /// {2,2,5} and V {a,b,c}, the result is K {2,5} and V {a+b,c}.
@@ -366,7 +366,7 @@ internal static class ArrayHelpers
     }
 
     /// <summary>
-    /// The other merge of the storage bases (boj, brb, SortColumnFuncByOrder): among adjacent equal
+    /// The other merge of the storage bases (KeepLastDuplicates, SortColumnFuncByOrder): among adjacent equal
     /// keys, the value with the largest P (its original position in the input) stays, so the last
     /// one written wins.
     /// </summary>
@@ -506,8 +506,6 @@ internal static partial class Module1
         return count == dims[depth];
     }
 
-    internal static void aex(long first, long last, int step, long len) => ArrayHelpers.CheckSliceRange(first, last, step, len);
-    internal static void aex(long firstRow, long lastRow, int stepRow, long rows, long firstCol, long lastCol, int stepCol, long cols) => ArrayHelpers.CheckSliceRange(firstRow, lastRow, stepRow, rows, firstCol, lastCol, stepCol, cols);
     internal static void CheckSliceArgs(long first, long last, int step, long len) => ArrayHelpers.CheckSliceRange(first, last, step, len);
     internal static void CheckSliceArgs(long firstRow, long lastRow, int stepRow, long rows, long firstCol, long lastCol, int stepCol, long cols) => ArrayHelpers.CheckSliceRange(firstRow, lastRow, stepRow, rows, firstCol, lastCol, stepCol, cols);
     internal static void CheckSliceBounds(long first, long last, int step, long len) => ArrayHelpers.CheckSliceRange(first, last, step, len);
@@ -517,10 +515,6 @@ internal static partial class Module1
     internal static void FixEndIndices(long first, long last, int step, long len) => ArrayHelpers.CheckSliceRange(first, last, step, len);
     internal static void FixEndIndices(long firstRow, long lastRow, int stepRow, long rows, long firstCol, long lastCol, int stepCol, long cols) => ArrayHelpers.CheckSliceRange(firstRow, lastRow, stepRow, rows, firstCol, lastCol, stepCol, cols);
 
-    internal static void alv<T>(IList<int> keys, IList<T> vals, int lo, int hi) => ArrayHelpers.SortByKeys(keys, vals, lo, hi);
-    internal static void alv<T>(IList<int> keys, IList<int> perm, IList<T> vals, int lo, int hi) => ArrayHelpers.SortByKeys(keys, perm, vals, lo, hi);
-    internal static void aly<T>(IList<int> keys, IList<T> vals, int lo, int hi) => ArrayHelpers.SortByKeys(keys, vals, lo, hi);
-    internal static void aly<T>(IList<int> keys, IList<int> perm, IList<T> vals, int lo, int hi) => ArrayHelpers.SortByKeys(keys, perm, vals, lo, hi);
     internal static void Internals_creorder<T>(IList<int> keys, IList<T> vals, int lo, int hi) => ArrayHelpers.SortByKeys(keys, vals, lo, hi);
     internal static void Internals_creorder<T>(IList<int> keys, IList<int> perm, IList<T> vals, int lo, int hi) => ArrayHelpers.SortByKeys(keys, perm, vals, lo, hi);
     internal static void Introsort<T>(IList<int> keys, IList<T> vals, int lo, int hi) => ArrayHelpers.SortByKeys(keys, vals, lo, hi);

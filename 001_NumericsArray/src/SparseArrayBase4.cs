@@ -395,8 +395,8 @@ namespace Numerics.Array
                         this.rowIndx.Add((int)((((long)this.sizedim0) * col) + row));
                         this.val.Add((double)valList[k]);
                     }
-                    Module1.alv(this.rowIndx, this.val, 0, this.CountCells - 1);
-                    SparseStorage.boi(this.rowIndx, this.val);
+                    ArrayHelpers.SortByKeys(this.rowIndx, this.val, 0, this.CountCells - 1);
+                    ArrayHelpers.SumDuplicates(this.rowIndx, this.val);
                 }
                 else
                 {
@@ -412,8 +412,8 @@ namespace Numerics.Array
                         this.rowIndx.Add((int)((((long)this.sizedim0) * col) + row));
                         this.val.Add((double)valList[k]);
                     }
-                    Module1.alv(this.rowIndx, order, this.val, 0, this.CountCells - 1);
-                    SparseStorage.boj(this.rowIndx, this.val, order);
+                    ArrayHelpers.SortByKeys(this.rowIndx, order, this.val, 0, this.CountCells - 1);
+                    ArrayHelpers.KeepLastDuplicates(this.rowIndx, this.val, order);
                 }
                 // The count is read again because the calls above can change the number of cells
                 // when several entries share a cell.
@@ -460,7 +460,7 @@ namespace Numerics.Array
                         this.rowIndx.Add((int)index0List[k]);
                         this.val.Add((double)valList[k]);
                     }
-                    Module1.alv(cols, this.rowIndx, this.val, 0, this.CountCells - 1);
+                    ArrayHelpers.SortByKeys(cols, this.rowIndx, this.val, 0, this.CountCells - 1);
                     int currentCol = 0;
                     int runStart = 0;
                     for (int k = 0; k < count; k++)
@@ -472,7 +472,7 @@ namespace Numerics.Array
                         {
                             if (k > (runStart + 1))
                             {
-                                Module1.alv(this.rowIndx, this.val, runStart, k - 1);
+                                ArrayHelpers.SortByKeys(this.rowIndx, this.val, runStart, k - 1);
                             }
                             runStart = k;
                             currentCol = cols[k];
@@ -482,9 +482,9 @@ namespace Numerics.Array
                     // handled after the loop.
                     if (count > (runStart + 1))
                     {
-                        Module1.alv(this.rowIndx, this.val, runStart, count - 1);
+                        ArrayHelpers.SortByKeys(this.rowIndx, this.val, runStart, count - 1);
                     }
-                    SparseStorage.boi(cols, this.rowIndx, this.val);
+                    ArrayHelpers.SumDuplicates(cols, this.rowIndx, this.val);
                     count = this.CountCells;
                     int lastCol = 0;
                     for (int k = 0; k < count; k++)
@@ -513,7 +513,7 @@ namespace Numerics.Array
                         // after colBegin has been built from the column order.
                         this.rowIndx.Add((int)index1List[k]);
                     }
-                    Module1.aly(this.rowIndx, cols, 0, count - 1);
+                    ArrayHelpers.SortByKeys(this.rowIndx, cols, 0, count - 1);
                     int lastCol = 0;
                     for (int k = 0; k < count; k++)
                     {
@@ -547,10 +547,10 @@ namespace Numerics.Array
                         {
                             // The last argument is the column's last entry, end - 1, as in the
                             // other calls in this method.
-                            Module1.alv(this.rowIndx, cols, this.val, begin, end - 1);
+                            ArrayHelpers.SortByKeys(this.rowIndx, cols, this.val, begin, end - 1);
                         }
                     }
-                    SparseStorage.boj(this.sizedim1, this.colBegin, this.rowIndx, this.val, cols);
+                    ArrayHelpers.KeepLastDuplicates(this.sizedim1, this.colBegin, this.rowIndx, this.val, cols);
                 }
             }
         }
@@ -583,8 +583,8 @@ namespace Numerics.Array
                         }
                         while (num11 < count);
                     }
-                    Module1.alv(this.rowIndx, this.val, 0, this.CountCells - 1);
-                    SparseStorage.boi(this.rowIndx, this.val);
+                    ArrayHelpers.SortByKeys(this.rowIndx, this.val, 0, this.CountCells - 1);
+                    ArrayHelpers.SumDuplicates(this.rowIndx, this.val);
                     this.colBegin[0] = 0;
                     this.colBegin[1] = this.CountCells;
                 }
@@ -603,8 +603,8 @@ namespace Numerics.Array
                         }
                         while (num13 < count);
                     }
-                    Module1.alv(this.rowIndx, num10, this.val, 0, this.CountCells - 1);
-                    SparseStorage.boj(this.rowIndx, this.val, num10);
+                    ArrayHelpers.SortByKeys(this.rowIndx, num10, this.val, 0, this.CountCells - 1);
+                    ArrayHelpers.KeepLastDuplicates(this.rowIndx, this.val, num10);
                     this.colBegin[0] = 0;
                     this.colBegin[1] = this.CountCells;
                 }
@@ -650,7 +650,7 @@ namespace Numerics.Array
                 // A vector has one column, so the single column ends after the last distinct row.
                 // The repeats in the side buffer are not counted.
                 this.colBegin[1] = count;
-                Module1.alv(this.rowIndx, this.val, 0, count - 1);
+                ArrayHelpers.SortByKeys(this.rowIndx, this.val, 0, count - 1);
                 if (sumDuplicates)
                 {
                     int num6 = 0;
@@ -1193,14 +1193,14 @@ namespace Numerics.Array
                 int count = this.val.Count;
                 // The entries are handled with the column buffer leading. Each column run is then
                 // processed alone, the same as the large-shape branch of InitFromUnsortedList.
-                Module1.alv(colIndx, this.rowIndx, this.val, 0, count - 1);
+                ArrayHelpers.SortByKeys(colIndx, this.rowIndx, this.val, 0, count - 1);
                 for (int k = 0; k < count; k++)
                 {
                     if (colIndx[k] > lastCol)
                     {
                         if (k > (runStart + 1))
                         {
-                            Module1.alv(this.rowIndx, this.val, runStart, k - 1);
+                            ArrayHelpers.SortByKeys(this.rowIndx, this.val, runStart, k - 1);
                         }
                         runStart = k;
                         lastCol = colIndx[k];
@@ -1208,11 +1208,11 @@ namespace Numerics.Array
                 }
                 if (count > (runStart + 1))
                 {
-                    Module1.alv(this.rowIndx, this.val, runStart, count - 1);
+                    ArrayHelpers.SortByKeys(this.rowIndx, this.val, runStart, count - 1);
                 }
                 // After this call, the count is read again before column starts are built, because
                 // cells can be merged.
-                SparseStorage.boi(colIndx, this.rowIndx, this.val);
+                ArrayHelpers.SumDuplicates(colIndx, this.rowIndx, this.val);
                 count = this.CountCells;
                 lastCol = 0;
                 for (int k = 0; k < count; k++)
@@ -2221,7 +2221,7 @@ namespace Numerics.Array
             {
                 colLast = sizedim1 + lastCol;
             }
-            Module1.aex(rowFirst, rowLast, stepRow, sizedim0, colFirst, colLast, stepCol, sizedim1);
+            ArrayHelpers.CheckSliceRange(rowFirst, rowLast, stepRow, sizedim0, colFirst, colLast, stepCol, sizedim1);
             // This is an inclusive count. For example, first 1, last 7 and step 3 select rows 1, 4
             // and 7, since (7 - 1) / 3 + 1 = 3. A negative step with last below first gives a
             // positive count the same way.
@@ -2338,7 +2338,7 @@ namespace Numerics.Array
             }
             // Negative bounds are resolved against the vector length before the list of selected
             // indices is built.
-            Module1.aex(num2, num3, step, length);
+            ArrayHelpers.CheckSliceRange(num2, num3, step, length);
             int num5 = ((num3 - num2) / step) + 1;
             List<int> index0List = new List<int>(num5);
             int num4 = num2;
@@ -2403,7 +2403,7 @@ namespace Numerics.Array
             {
                 lastCol2 = sizedim1 + lastCol;
             }
-            Module1.aex(firstRow2, lastRow2, stepRow, sizedim0, firstCol2, lastCol2, stepCol, sizedim1);
+            ArrayHelpers.CheckSliceRange(firstRow2, lastRow2, stepRow, sizedim0, firstCol2, lastCol2, stepCol, sizedim1);
             int rowCount = ((lastRow2 - firstRow2) / stepRow) + 1;
             int colCount = ((lastCol2 - firstCol2) / stepCol) + 1;
             int row = firstRow2;
@@ -2447,7 +2447,7 @@ namespace Numerics.Array
             {
                 lastCol2 = sizedim1 + lastCol;
             }
-            Module1.aex(firstRow2, lastRow2, stepRow, sizedim0, firstCol2, lastCol2, stepCol, sizedim1);
+            ArrayHelpers.CheckSliceRange(firstRow2, lastRow2, stepRow, sizedim0, firstCol2, lastCol2, stepCol, sizedim1);
             int rowCount = ((lastRow2 - firstRow2) / stepRow) + 1;
             int colCount = ((lastCol2 - firstCol2) / stepCol) + 1;
             int row = firstRow2;

@@ -958,8 +958,8 @@ namespace Numerics.Array
             this.colIndx.Add((int)((long)this.sizedim1 * row + col));
             this.val.Add((int)valList[i]);
           }
-          Module1.aly(this.colIndx, this.val, 0, this.CountCells - 1);
-          SparseStorageInt.bra(this.colIndx, this.val);
+          ArrayHelpers.SortByKeys(this.colIndx, this.val, 0, this.CountCells - 1);
+          ArrayHelpers.SumDuplicates(this.colIndx, this.val);
         }
         else
         {
@@ -974,8 +974,8 @@ namespace Numerics.Array
             this.colIndx.Add((int)((long)this.sizedim1 * row + col));
             this.val.Add((int)valList[i]);
           }
-          Module1.aly(this.colIndx, positions, this.val, 0, this.CountCells - 1);
-          SparseStorageInt.brb(this.colIndx, this.val, positions);
+          ArrayHelpers.SortByKeys(this.colIndx, positions, this.val, 0, this.CountCells - 1);
+          ArrayHelpers.KeepLastDuplicates(this.colIndx, this.val, positions);
         }
         // The count is re-read because merging duplicates can leave fewer cells than there were
         // inputs.
@@ -1018,11 +1018,11 @@ namespace Numerics.Array
           this.colIndx.Add((int)index1List[n]);
           this.val.Add((int)valList[n]);
         }
-        Module1.aly(rowIndices, this.colIndx, this.val, 0, this.CountCells - 1);
+        ArrayHelpers.SortByKeys(rowIndices, this.colIndx, this.val, 0, this.CountCells - 1);
         int currentRow = 0;
         int segmentStart = 0;
         // After the pass over the whole range, each run of equal row indices is passed again to
-        // Module1.aly over just that run. The tail run after the loop is handled separately,
+        // ArrayHelpers.SortByKeys over just that run. The tail run after the loop is handled separately,
         // because the loop only closes a run when a larger row index appears.
         for (int f = 0; f < count; f++)
         {
@@ -1030,7 +1030,7 @@ namespace Numerics.Array
           {
             if (f > segmentStart + 1)
             {
-              Module1.aly(this.colIndx, this.val, segmentStart, f - 1);
+              ArrayHelpers.SortByKeys(this.colIndx, this.val, segmentStart, f - 1);
             }
             segmentStart = f;
             currentRow = rowIndices[f];
@@ -1038,9 +1038,9 @@ namespace Numerics.Array
         }
         if (count > segmentStart + 1)
         {
-          Module1.aly(this.colIndx, this.val, segmentStart, count - 1);
+          ArrayHelpers.SortByKeys(this.colIndx, this.val, segmentStart, count - 1);
         }
-        SparseStorageInt.bra(rowIndices, this.colIndx, this.val);
+        ArrayHelpers.SumDuplicates(rowIndices, this.colIndx, this.val);
         count = this.CountCells;
         int lastRow = 0;
         for (int d = 0; d < count; d++)
@@ -1068,7 +1068,7 @@ namespace Numerics.Array
         rowIndices.Add(q);
         this.colIndx.Add((int)index0List[q]);
       }
-      Module1.aly(this.colIndx, rowIndices, 0, count - 1);
+      ArrayHelpers.SortByKeys(this.colIndx, rowIndices, 0, count - 1);
       int previousRow = 0;
       for (int c = 0; c < count; c++)
       {
@@ -1093,7 +1093,7 @@ namespace Numerics.Array
         this.colIndx[m] = (int)index1List[source];
         this.val.Add((int)valList[source]);
       }
-      // Each row segment with more than one cell is passed to Module1.aly separately, with its
+      // Each row segment with more than one cell is passed to ArrayHelpers.SortByKeys separately, with its
       // input positions kept alongside.
       for (int y = 0; y < this.sizedim0; y++)
       {
@@ -1101,10 +1101,10 @@ namespace Numerics.Array
         int end = this.rowBegin[y + 1];
         if (end - start > 1)
         {
-          Module1.aly(this.colIndx, rowIndices, this.val, start, end - 1);
+          ArrayHelpers.SortByKeys(this.colIndx, rowIndices, this.val, start, end - 1);
         }
       }
-      SparseStorageInt.brb(this.sizedim0, this.rowBegin, this.colIndx, this.val, rowIndices);
+      ArrayHelpers.KeepLastDuplicates(this.sizedim0, this.rowBegin, this.colIndx, this.val, rowIndices);
     }
     /// <summary>
     /// Handles the one-index form, which fills a single row: rowBegin has only entries 0 and 1 set.
@@ -1132,8 +1132,8 @@ namespace Numerics.Array
             this.colIndx.Add((int)index0List[i]);
             this.val.Add((int)valList[i]);
           }
-          Module1.aly(this.colIndx, this.val, 0, this.CountCells - 1);
-          SparseStorageInt.bra(this.colIndx, this.val);
+          ArrayHelpers.SortByKeys(this.colIndx, this.val, 0, this.CountCells - 1);
+          ArrayHelpers.SumDuplicates(this.colIndx, this.val);
           this.rowBegin[0] = 0;
           this.rowBegin[1] = this.CountCells;
           return;
@@ -1145,8 +1145,8 @@ namespace Numerics.Array
           this.colIndx.Add((int)index0List[j]);
           this.val.Add((int)valList[j]);
         }
-        Module1.aly(this.colIndx, positions, this.val, 0, this.CountCells - 1);
-        SparseStorageInt.brb(this.colIndx, this.val, positions);
+        ArrayHelpers.SortByKeys(this.colIndx, positions, this.val, 0, this.CountCells - 1);
+        ArrayHelpers.KeepLastDuplicates(this.colIndx, this.val, positions);
         this.rowBegin[0] = 0;
         this.rowBegin[1] = this.CountCells;
         return;
@@ -1176,7 +1176,7 @@ namespace Numerics.Array
         }
         // This is the only row of the one-index form, so its end is the number of distinct cells.
         this.rowBegin[1] = this.CountCells;
-        Module1.aly(this.colIndx, this.val, 0, this.CountCells - 1);
+        ArrayHelpers.SortByKeys(this.colIndx, this.val, 0, this.CountCells - 1);
         int num5 = this.CountCells;
         // Each repeat is found by binary search among the distinct cells. With summing, its value
         // is added to the stored one. Otherwise, the later input overwrites the earlier one, and
@@ -1673,19 +1673,19 @@ namespace Numerics.Array
             return;
         }
         // This rebuild is shared by both formats. Runs of equal row index are passed to
-        // Module1.aly individually, then rowBegin is filled by the same gap-filling walk as the
+        // ArrayHelpers.SortByKeys individually, then rowBegin is filled by the same gap-filling walk as the
         // list import.
         int currentRow = 0;
         int segmentStart = 0;
         int count = this.val.Count;
-        Module1.aly(rowIndices, this.colIndx, this.val, 0, count - 1);
+        ArrayHelpers.SortByKeys(rowIndices, this.colIndx, this.val, 0, count - 1);
         for (int q = 0; q < count; q++)
         {
           if (rowIndices[q] > currentRow)
           {
             if (q > segmentStart + 1)
             {
-              Module1.aly(this.colIndx, this.val, segmentStart, q - 1);
+              ArrayHelpers.SortByKeys(this.colIndx, this.val, segmentStart, q - 1);
             }
             segmentStart = q;
             currentRow = rowIndices[q];
@@ -1693,9 +1693,9 @@ namespace Numerics.Array
         }
         if (count > segmentStart + 1)
         {
-          Module1.aly(this.colIndx, this.val, segmentStart, count - 1);
+          ArrayHelpers.SortByKeys(this.colIndx, this.val, segmentStart, count - 1);
         }
-        SparseStorageInt.bra(rowIndices, this.colIndx, this.val);
+        ArrayHelpers.SumDuplicates(rowIndices, this.colIndx, this.val);
         count = this.CountCells;
         currentRow = 0;
         for (int t = 0; t < count; t++)
@@ -2588,7 +2588,7 @@ namespace Numerics.Array
       }
     }
     /// <summary>
-    /// Negative bounds count from the end: -1 means the last index. Module1.aex is passed the
+    /// Negative bounds count from the end: -1 means the last index. ArrayHelpers.CheckSliceRange is passed the
     /// resolved bounds. The output length per axis is (last - first) / step + 1. Example: rows 1..9
     /// with step 2 give 5 rows. For a positive column step, each row is walked forward with a
     /// cursor merged against the ascending target columns. For a negative step, it is walked
@@ -2618,7 +2618,7 @@ namespace Numerics.Array
       {
         num6 = sizedim3 + lastCol;
       }
-      Module1.aex(num, num3, stepRow, this.sizedim0, num4, num6, stepCol, this.sizedim1);
+      ArrayHelpers.CheckSliceRange(num, num3, stepRow, this.sizedim0, num4, num6, stepCol, this.sizedim1);
       int num7 = (num3 - num) / stepRow + 1;
       int num8 = (num6 - num4) / stepCol + 1;
       of result = new of(num7, num8);
@@ -2751,7 +2751,7 @@ namespace Numerics.Array
       {
         num4 = (int)length + lastIndex;
       }
-      Module1.aex(num3, num4, step, length);
+      ArrayHelpers.CheckSliceRange(num3, num4, step, length);
       int num5 = (num4 - num3) / step + 1;
       List<int> list = new List<int>(num5);
       int num6 = num3;
@@ -2812,7 +2812,7 @@ namespace Numerics.Array
       {
         num4 = this.sizedim1 + lastCol;
       }
-      Module1.aex(num, num2, stepRow, this.sizedim0, num3, num4, stepCol, this.sizedim1);
+      ArrayHelpers.CheckSliceRange(num, num2, stepRow, this.sizedim0, num3, num4, stepCol, this.sizedim1);
       int num5 = (num2 - num) / stepRow + 1;
       int num6 = (num4 - num3) / stepCol + 1;
       int num7 = num;
@@ -2855,7 +2855,7 @@ namespace Numerics.Array
       {
         num7 = sizedim3 + lastCol;
       }
-      Module1.aex(num, num3, stepRow, sizedim, num5, num7, stepCol, sizedim3);
+      ArrayHelpers.CheckSliceRange(num, num3, stepRow, sizedim, num5, num7, stepCol, sizedim3);
       int size = (num3 - num) / stepRow + 1;
       int size2 = (num7 - num5) / stepCol + 1;
       if (arrayToCopy.size0 != size)
