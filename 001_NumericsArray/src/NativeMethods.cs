@@ -127,13 +127,3 @@ namespace Numerics.Array
         }
     }
 }
-
-/// <summary>
-/// The obfuscated names of the C runtime calls and of the PARDISO handle's construction.
-/// </summary>
-internal static partial class Module1
-{
-    internal static unsafe void* @new(ulong bytes) => NativeMethods.@new(bytes);
-
-    internal static unsafe void delete(void* memory) => NativeMethods.delete(memory);
-}

@@ -25,14 +25,14 @@ namespace Numerics.Array
 
             // If the setup call throws, the raw block is released here before the exception
             // propagates, so a failed constructor leaks no native memory.
-            var memory = (UMPardisoPT*)Module1.@new(512UL);
+            var memory = (UMPardisoPT*)NativeMethods.@new((ulong)sizeof(UMPardisoPT));
             try
             {
                 umppt = memory != null ? NativeMethods.UMPardisoPT_Construct(memory) : null;
             }
             catch
             {
-                Module1.delete(memory);
+                NativeMethods.delete(memory);
                 throw;
             }
         }
@@ -51,7 +51,7 @@ namespace Numerics.Array
             if (ja != null) { NativeMethods.free(ja); ja = null; }
 
             PardisoCalls.Release(umppt, mtype, n, iparm);
-            Module1.delete(umppt);
+            NativeMethods.delete(umppt);
             umppt = null;
         }
 
