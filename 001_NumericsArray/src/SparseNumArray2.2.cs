@@ -30,45 +30,6 @@ namespace Numerics.Array
 		}
 
 		#region Comparison helpers
-		// cXXdd, cXXf, cXXi compare with a double, float or int operand; the _1 forms are the
-		// converting variants, which here are the same comparison.
-		private void cLTdd(INumArray<double> other, IndicatorMatrix result) { CompareInto(other, result, LT); }
-		private void cLTdd_1(INumArray<double> other, IndicatorMatrix result) { CompareInto(other, result, LT); }
-		private void cLTf(INumArray<float> other, IndicatorMatrix result) { CompareInto(other, result, LT); }
-		private void cLTf_1(INumArray<float> other, IndicatorMatrix result) { CompareInto(other, result, LT); }
-		private void cLTi(INumArray<int> other, IndicatorMatrix result) { CompareInto(other, result, LT); }
-		private void cLTi_1(INumArray<int> other, IndicatorMatrix result) { CompareInto(other, result, LT); }
-		private void cLEdd(INumArray<double> other, IndicatorMatrix result) { CompareInto(other, result, LE); }
-		private void cLEdd_1(INumArray<double> other, IndicatorMatrix result) { CompareInto(other, result, LE); }
-		private void cLEf(INumArray<float> other, IndicatorMatrix result) { CompareInto(other, result, LE); }
-		private void cLEf_1(INumArray<float> other, IndicatorMatrix result) { CompareInto(other, result, LE); }
-		private void cLEi(INumArray<int> other, IndicatorMatrix result) { CompareInto(other, result, LE); }
-		private void cLEi_1(INumArray<int> other, IndicatorMatrix result) { CompareInto(other, result, LE); }
-		private void cGTdd(INumArray<double> other, IndicatorMatrix result) { CompareInto(other, result, GT); }
-		private void cGTdd_1(INumArray<double> other, IndicatorMatrix result) { CompareInto(other, result, GT); }
-		private void cGTf(INumArray<float> other, IndicatorMatrix result) { CompareInto(other, result, GT); }
-		private void cGTf_1(INumArray<float> other, IndicatorMatrix result) { CompareInto(other, result, GT); }
-		private void cGTi(INumArray<int> other, IndicatorMatrix result) { CompareInto(other, result, GT); }
-		private void cGTi_1(INumArray<int> other, IndicatorMatrix result) { CompareInto(other, result, GT); }
-		private void cGEdd(INumArray<double> other, IndicatorMatrix result) { CompareInto(other, result, GE); }
-		private void cGEdd_1(INumArray<double> other, IndicatorMatrix result) { CompareInto(other, result, GE); }
-		private void cGEf(INumArray<float> other, IndicatorMatrix result) { CompareInto(other, result, GE); }
-		private void cGEf_1(INumArray<float> other, IndicatorMatrix result) { CompareInto(other, result, GE); }
-		private void cGEi(INumArray<int> other, IndicatorMatrix result) { CompareInto(other, result, GE); }
-		private void cGEi_1(INumArray<int> other, IndicatorMatrix result) { CompareInto(other, result, GE); }
-		private void cEqdd(INumArray<double> other, IndicatorMatrix result) { CompareInto(other, result, EQ); }
-		private void cEqdd_1(INumArray<double> other, IndicatorMatrix result) { CompareInto(other, result, EQ); }
-		private void cEqf(INumArray<float> other, IndicatorMatrix result) { CompareInto(other, result, EQ); }
-		private void cEqf_1(INumArray<float> other, IndicatorMatrix result) { CompareInto(other, result, EQ); }
-		private void cEqi(INumArray<int> other, IndicatorMatrix result) { CompareInto(other, result, EQ); }
-		private void cEqi_1(INumArray<int> other, IndicatorMatrix result) { CompareInto(other, result, EQ); }
-		private void cNedd(INumArray<double> other, IndicatorMatrix result) { CompareInto(other, result, NE); }
-		private void cNedd_1(INumArray<double> other, IndicatorMatrix result) { CompareInto(other, result, NE); }
-		private void cNef(INumArray<float> other, IndicatorMatrix result) { CompareInto(other, result, NE); }
-		private void cNef_1(INumArray<float> other, IndicatorMatrix result) { CompareInto(other, result, NE); }
-		private void cNei(INumArray<int> other, IndicatorMatrix result) { CompareInto(other, result, NE); }
-		private void cNei_1(INumArray<int> other, IndicatorMatrix result) { CompareInto(other, result, NE); }
-
 		private IArray<int> CompareLTValue(double value) { return CompareValue(value, LT); }
 		private IArray<int> CompareLEValue(double value) { return CompareValue(value, LE); }
 		private IArray<int> CompareGTValue(double value) { return CompareValue(value, GT); }

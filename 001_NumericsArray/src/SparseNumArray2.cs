@@ -652,25 +652,25 @@ namespace Numerics.Array
 			INumArray<double> dd = arrb as INumArray<double>;
 			if (dd != null) {
 				if (t.Equals(0d))
-					cLTdd(dd, retArray);
+					CompareInto(dd, retArray, LT);
 				else
-					cLTdd_1(dd, retArray);
+					CompareInto(dd, retArray, LT);
 			}
 			else {
 				INumArray<float> fd = arrb as INumArray<float>;
 				if (fd != null) {
 					if (t.Equals(0f))
-						cLTf(fd, retArray);
+						CompareInto(fd, retArray, LT);
 					else
-						cLTf_1(fd, retArray);
+						CompareInto(fd, retArray, LT);
 				}
 				else {
 					INumArray<int> id = arrb as INumArray<int>;
 					if (id != null) {
 						if (t.Equals(0))
-							cLTi(id, retArray);
+							CompareInto(id, retArray, LT);
 						else
-							cLTi_1(id, retArray);
+							CompareInto(id, retArray, LT);
 					}
 					else
 						throw new NotImplementedException(ArrayExceptStrings.notImplementedType);
@@ -692,25 +692,25 @@ namespace Numerics.Array
 			INumArray<double> dd = arrb as INumArray<double>;
 			if (dd != null) {
 				if (t.Equals(0d))
-					cLEdd(dd, retArray);
+					CompareInto(dd, retArray, LE);
 				else
-					cLEdd_1(dd, retArray);
+					CompareInto(dd, retArray, LE);
 			}
 			else {
 				INumArray<float> fd = arrb as INumArray<float>;
 				if (fd != null) {
 					if (t.Equals(0f))
-						cLEf(fd, retArray);
+						CompareInto(fd, retArray, LE);
 					else
-						cLEf_1(fd, retArray);
+						CompareInto(fd, retArray, LE);
 				}
 				else {
 					INumArray<int> id = arrb as INumArray<int>;
 					if (id != null) {
 						if (t.Equals(0))
-							cLEi(id, retArray);
+							CompareInto(id, retArray, LE);
 						else
-							cLEi_1(id, retArray);
+							CompareInto(id, retArray, LE);
 					}
 					else
 						throw new NotImplementedException(ArrayExceptStrings.notImplementedType);
@@ -732,25 +732,25 @@ namespace Numerics.Array
 			INumArray<double> dd = arrb as INumArray<double>;
 			if (dd != null) {
 				if (t.Equals(0d))
-					cGTdd(dd, retArray);
+					CompareInto(dd, retArray, GT);
 				else
-					cGTdd_1(dd, retArray);
+					CompareInto(dd, retArray, GT);
 			}
 			else {
 				INumArray<float> fd = arrb as INumArray<float>;
 				if (fd != null) {
 					if (t.Equals(0f))
-						cGTf(fd, retArray);
+						CompareInto(fd, retArray, GT);
 					else
-						cGTf_1(fd, retArray);
+						CompareInto(fd, retArray, GT);
 				}
 				else {
 					INumArray<int> id = arrb as INumArray<int>;
 					if (id != null) {
 						if (t.Equals(0))
-							cGTi(id, retArray);
+							CompareInto(id, retArray, GT);
 						else
-							cGTi_1(id, retArray);
+							CompareInto(id, retArray, GT);
 					}
 					else
 						throw new NotImplementedException(ArrayExceptStrings.notImplementedType);
@@ -772,9 +772,9 @@ namespace Numerics.Array
 			INumArray<double> dd = arrb as INumArray<double>;
 			if (dd != null) {
 				if (t.Equals(0d))
-					cGEdd(dd, retArray);
+					CompareInto(dd, retArray, GE);
 				else
-					cGEdd_1(dd, retArray);
+					CompareInto(dd, retArray, GE);
 			}
 			else {
 				INumArray<float> fd = arrb as INumArray<float>;
@@ -783,17 +783,17 @@ namespace Numerics.Array
 					// overloads go through the private CompareXX methods above. Both kinds return
 					// an IndicatorMatrix with the same shape as this array.
 					if (t.Equals(0f))
-						cGEf(fd, retArray);
+						CompareInto(fd, retArray, GE);
 					else
-						cGEf_1(fd, retArray);
+						CompareInto(fd, retArray, GE);
 				}
 				else {
 					INumArray<int> id = arrb as INumArray<int>;
 					if (id != null) {
 						if (t.Equals(0))
-							cGEi(id, retArray);
+							CompareInto(id, retArray, GE);
 						else
-							cGEi_1(id, retArray);
+							CompareInto(id, retArray, GE);
 					}
 					else
 						throw new NotImplementedException(ArrayExceptStrings.notImplementedType);
@@ -815,25 +815,25 @@ namespace Numerics.Array
 			INumArray<double> dd = arrb as INumArray<double>;
 			if (dd != null) {
 				if (t.Equals(0d))
-					cEqdd(dd, retArray);
+					CompareInto(dd, retArray, EQ);
 				else
-					cEqdd_1(dd, retArray);
+					CompareInto(dd, retArray, EQ);
 			}
 			else {
 				INumArray<float> fd = arrb as INumArray<float>;
 				if (fd != null) {
 					if (t.Equals(0f))
-						cEqf(fd, retArray);
+						CompareInto(fd, retArray, EQ);
 					else
-						cEqf_1(fd, retArray);
+						CompareInto(fd, retArray, EQ);
 				}
 				else {
 					INumArray<int> id = arrb as INumArray<int>;
 					if (id != null) {
 						if (t.Equals(0))
-							cEqi(id, retArray);
+							CompareInto(id, retArray, EQ);
 						else
-							cEqi_1(id, retArray);
+							CompareInto(id, retArray, EQ);
 					}
 					else
 						throw new NotImplementedException(ArrayExceptStrings.notImplementedType);
@@ -855,25 +855,25 @@ namespace Numerics.Array
 			INumArray<double> dd = arrb as INumArray<double>;
 			if (dd != null) {
 				if (t.Equals(0d))
-					cNedd(dd, retArray);
+					CompareInto(dd, retArray, NE);
 				else
-					cNedd_1(dd, retArray);
+					CompareInto(dd, retArray, NE);
 			}
 			else {
 				INumArray<float> fd = arrb as INumArray<float>;
 				if (fd != null) {
 					if (t.Equals(0f))
-						cNef(fd, retArray);
+						CompareInto(fd, retArray, NE);
 					else
-						cNef_1(fd, retArray);
+						CompareInto(fd, retArray, NE);
 				}
 				else {
 					INumArray<int> id = arrb as INumArray<int>;
 					if (id != null) {
 						if (t.Equals(0))
-							cNei(id, retArray);
+							CompareInto(id, retArray, NE);
 						else
-							cNei_1(id, retArray);
+							CompareInto(id, retArray, NE);
 					}
 					else
 						throw new NotImplementedException(ArrayExceptStrings.notImplementedType);
