@@ -9,8 +9,8 @@ namespace Numerics.Array
     /// <summary>
     /// Represents an N-dimensional array of double-precision floating point numbers: the class
     /// that fills the "Array&lt;double&gt;" role, on NativeDoubleArray and MultiDimArray, modelled on
-    /// DenseSingleArray. This file holds what the interfaces ask for; DenseMatrix.2.cs holds the
-    /// members the decompositions and sparse classes call.
+    /// DenseSingleArray. This file holds what the interfaces ask for; DenseMatrix.LinearAlgebra.cs
+    /// holds the members the decompositions and sparse classes call.
     /// </summary>
     [Serializable]
     internal partial class DenseMatrix : NativeDoubleArray, INumArray<double>, IArrayEnumerable<double>, IMelvaraInternals<double>, IMelvaraInternalsDenseNumeric<double>, IMelvaraInternalsDense<double>, IArrayAccessor<double>

@@ -15,7 +15,7 @@ namespace Numerics.Array
     /// <summary>
     /// The rest of the complex storage: layout set-up for N dimensions, element access, the
     /// recursive index-list walks, the string form and the converters that ArrayStorage2.cs and
-    /// ArrayStorage2.2.cs call.
+    /// ArrayStorage2.GetSlice.cs call.
     /// </summary>
     partial class ArrayStorage2
     {
