@@ -5,7 +5,7 @@ using Xunit;
 namespace SolraRa.Tests
 {
     /// <summary>
-    /// Python indexing and slicing of the sparse arrays from the console (006), and the
+    /// Python indexing and slicing of the sparse arrays from the console (SolraRa.PythonExtensions), and the
     /// Python-style assignment extension methods of ObjArray from C#.
     /// </summary>
     public class SlicingTests

@@ -6,8 +6,8 @@ using System.Runtime.Serialization;
 namespace Numerics.Array
 {
 	/// <summary>
-	/// What MultiDimEnumerator asks of the array it walks. It names 001's own MultiDimIndex, so it
-	/// is declared here and not in MatrixInterf.
+	/// What MultiDimEnumerator asks of the array it walks. It names the implementation's own
+	/// MultiDimIndex, so it is declared here and not in MatrixInterf.
 	/// </summary>
 	internal interface IArrayOps<T>
 	{
