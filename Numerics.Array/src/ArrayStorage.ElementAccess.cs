@@ -480,7 +480,7 @@ namespace Numerics.Array
 
 		unsafe protected void SetDiagonalSlow(int* memPtr, IArray<int> diagArray) {
 			int count = MinDim();
-			CheckDiagonal(count, ((IArrayBase) diagArray).NumDim <= 2 && (diagArray.size0 == 1 || diagArray.size1 == 1), diagArray.NumElements);
+			CheckDiagonal(count, diagArray.NumDim <= 2 && (diagArray.size0 == 1 || diagArray.size1 == 1), diagArray.NumElements);
 			for (int i = 0; i < count; i++) {
 				Set(i, i, diagArray[i], memPtr);
 			}

@@ -1345,7 +1345,7 @@ namespace Numerics.Array
 			global::ArrayHelpers.CheckSliceRange(startIndex, endIndex, step, len);
 
 			// compute the new size
-			int size = ((int) endIndex - (int) startIndex) / step + 1;
+			int size = (endIndex - startIndex) / step + 1;
 			slicedArray.len = size;
 			slicedArray.numdim = numdim;
 			slicedArray.isVector = true;
@@ -1573,7 +1573,7 @@ namespace Numerics.Array
 			locs = new int[clNumDim];
 			// Enumeration starts at dimension 0 with the first selected index. destMemPtr is
 			// passed by ref so that the recursion can advance the write position.
-			EnumerateIndex(0, (int) indices[0][0], indices, strides, srcMemPtr, ref destMemPtr, locs);
+			EnumerateIndex(0, indices[0][0], indices, strides, srcMemPtr, ref destMemPtr, locs);
 		}
 
 
@@ -1616,8 +1616,8 @@ namespace Numerics.Array
 			global::ArrayHelpers.CheckSliceRange(startRow, endRow, stepRow, size0, startCol, endCol, stepCol, size1);
 
 			// Raise an exception if the copy matrix sizes are different from those expected
-			int colSize = ((int) endCol - (int) startCol) / stepCol + 1;
-			int rowSize = ((int) endRow - (int) startRow) / stepRow + 1;
+			int colSize = (endCol - startCol) / stepCol + 1;
+			int rowSize = (endRow - startRow) / stepRow + 1;
 			// The source must match the selected range's shape exactly; no broadcasting is done on
 			// this path.
 			if (arrayToCopy.sizedim0 != rowSize) {
@@ -1628,10 +1628,10 @@ namespace Numerics.Array
 			}
 
 			// copy elements
-			int idx0 = (int) startRow;
+			int idx0 = startRow;
 
 			for (int i = 0; i < rowSize; ++i) {
-				int idx1 = (int) startCol;
+				int idx1 = startCol;
 				for (int j = 0; j < colSize; ++j) {
 					// Each target cell advances by the slice steps from the resolved start, and
 					// the source is read contiguously at (i,j).
@@ -1778,13 +1778,13 @@ namespace Numerics.Array
 			global::ArrayHelpers.CheckSliceRange(startRow, endRow, stepRow, size0, startCol, endCol, stepCol, sizedim1);
 
 			// copy the array into the range
-			int clNumDim0 = ((IArrayBase) arrayToCopy).size0;
-			int clNumDim1 = ((IArrayBase) arrayToCopy).size1;
+			int clNumDim0 = arrayToCopy.size0;
+			int clNumDim1 = arrayToCopy.size1;
 
 			// Rows and columns are compared separately, so a source with the same element count
 			// but a different shape is rejected.
-			if (clNumDim0 == ((int) endRow - (int) startRow) / stepRow + 1 && clNumDim1 ==
-				((int) endCol - (int) startCol) / stepCol + 1) {
+			if (clNumDim0 == (endRow - startRow) / stepRow + 1 && clNumDim1 ==
+				(endCol - startCol) / stepCol + 1) {
 					int idx0 = startRow;
 					for (int i = 0; i < clNumDim0; i++) {
 						int idx1 = startCol;
@@ -1838,8 +1838,8 @@ namespace Numerics.Array
 			global::ArrayHelpers.CheckSliceRange(startRow, endRow, stepRow, sizedim0, startCol, endCol, stepCol, sizedim1);
 
 			// go over range, setting to value
-			int clDim0size = ((int) endRow - (int) startRow) / stepRow + 1;
-			int clDim1size = ((int) endCol - (int) startCol) / stepCol + 1;
+			int clDim0size = (endRow - startRow) / stepRow + 1;
+			int clDim1size = (endCol - startCol) / stepCol + 1;
 
 			// The range is resolved and checked in the same way as SetSliceFast, but every
 			// selected cell receives the same value.
@@ -1867,7 +1867,7 @@ namespace Numerics.Array
 			int[] locs = new int[clNumDim];
 			// Unlike FillArray, this passes destMemPtr by value, so any advancing must be done
 			// inside the recursion.
-			EnumerateToSetValue(0, (int) indices[0][0], indices, strides, value, destMemPtr, locs);
+			EnumerateToSetValue(0, indices[0][0], indices, strides, value, destMemPtr, locs);
 		}
 
 		/// <summary>
@@ -1881,13 +1881,13 @@ namespace Numerics.Array
 			int clNumDim = numdim;
 			int[] locs = new int[clNumDim];
 			int[] srcLocs = new int[clNumDim];
-			EnumerateToSetSlice(0, (int) indices[0][0], indices, strides, arrayToCopy, destMemPtr, locs, srcLocs);
+			EnumerateToSetSlice(0, indices[0][0], indices, strides, arrayToCopy, destMemPtr, locs, srcLocs);
 		}
 
 		unsafe protected void FillSliceFromArray(List<IList<int>> indices, long[] strides, ArrayStorage arrayToCopy, int *arrMemPtr, int *destMemPtr) {
 			int[] locs = new int[numdim];
 			int[] srcLocs = new int[numdim];
-			EnumerateToSetSlice(0, (int) indices[0][0], indices, strides, arrayToCopy, arrMemPtr, destMemPtr, locs, srcLocs);
+			EnumerateToSetSlice(0, indices[0][0], indices, strides, arrayToCopy, arrMemPtr, destMemPtr, locs, srcLocs);
 		}
 
 		/// <summary>

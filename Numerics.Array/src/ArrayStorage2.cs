@@ -304,7 +304,7 @@ namespace Numerics.Array
             if (size == 0)
                 hasZeroSize = true;
 
-            Int64 sizeLong = (Int64)size;
+            Int64 sizeLong = size;
             if (sizeLong > Int32.MaxValue)
                 throw new ArgumentException(ArrayExceptStrings.createArrayFail);
 
@@ -489,9 +489,9 @@ namespace Numerics.Array
         {
             Int64 gistmp;
             if (sizedim0 == 1)
-                gistmp = (Int64)stride1 * index + offset;
+                gistmp = stride1 * index + offset;
             else
-                gistmp = (Int64)stride0 * index + offset;
+                gistmp = stride0 * index + offset;
             return gistmp;
         }
 

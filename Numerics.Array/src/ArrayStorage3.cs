@@ -1179,7 +1179,7 @@ namespace Numerics.Array
 			}
 			ArrayHelpers.CheckSliceRange(start, stop, step, lLen);
 			count = ((stop - start) / step) + 1;
-			if (((IArrayBase)arrayToCopy).NumElements != count)
+			if (arrayToCopy.NumElements != count)
 			{
 				throw new ArgumentException(ArrayExceptStrings.vectorLengthMismatch);
 			}
@@ -1219,7 +1219,7 @@ namespace Numerics.Array
 			ArrayHelpers.CheckSliceRange(rowStart, rowStop, stepRow, lSizedim0, colStart, colStop, stepCol, lSizedim1);
 			numRows = ((rowStop - rowStart) / stepRow) + 1;
 			numCols = ((colStop - colStart) / stepCol) + 1;
-			if (((IArrayBase)arrayToCopy).size0 == numRows && ((IArrayBase)arrayToCopy).size1 == numCols)
+			if (arrayToCopy.size0 == numRows && arrayToCopy.size1 == numCols)
 			{
 				int thisRow = rowStart;
 				for (j = 0; j < numRows; j++)

@@ -12,7 +12,7 @@ namespace Numerics.Array {
         /// otherwise), with their eigenvectors as columns under Module1.FixSigns's sign rule.
         /// </summary>
         private unsafe void DecomposeMKL(IArray<float> A, IArray<float> B, int k, [MarshalAs(UnmanagedType.U1)] bool full) {
-            int n = ((IArrayBase)A).size0;
+            int n = A.size0;
             int count = (k > 0 && k < n) ? k : n;
             byte jobz = full ? (byte)'V' : (byte)'N';
             DenseSingleArray a = new DenseSingleArray(A);

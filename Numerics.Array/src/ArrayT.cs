@@ -35,14 +35,14 @@ namespace Numerics.Array {
             if ((null) == (A)) {
                 throw new ArgumentNullException("A");
             }
-            if ((((IArrayBase)A).size0) == (0) || (((IArrayBase)A).size1) == (0)) {
+            if ((A.size0) == (0) || (A.size1) == (0)) {
                 throw new ArgumentException(ArrayExceptStrings.zeroSize);
             }
-            if ((((IArrayBase)A).size0) != (((IArrayBase)A).size1)) {
+            if ((A.size0) != (A.size1)) {
                 throw new ArgumentException(ArrayExceptStrings.arrayNotSquare);
             }
             if ((null) != (B)) {
-                if (((((IArrayBase)B).size0) != (((IArrayBase)A).size0)) || (((IArrayBase)B).size1) != (((IArrayBase)A).size1)) {
+                if (((B.size0) != (A.size0)) || (B.size1) != (A.size1)) {
                     throw new ArgumentException(ArrayExceptStrings.arrayMismatch);
                 }
             }
@@ -100,14 +100,14 @@ namespace Numerics.Array {
         /// then stand in for those of A.
         /// </summary>
         private void LanczosDecompose(ISparseNumArray<float> A, [MarshalAs(UnmanagedType.U1)] bool full) {
-            int colCount = ((IArrayBase)A).size1;
+            int colCount = A.size1;
             // The start vector is all ones. For 4 rows its two-norm is 2, so the first basis
             // column holds 0.5 in every entry.
-            DenseSingleArray start = new DenseSingleArray(((IArrayBase)A).size0, 1);
-            for (int i = 0; i < ((IArrayBase)A).size0; i++) {
+            DenseSingleArray start = new DenseSingleArray(A.size0, 1);
+            for (int i = 0; i < A.size0; i++) {
                 ((FloatArray)start)[i, 0] = 1f;
             }
-            int rowCount = ((IArrayBase)A).size0;
+            int rowCount = A.size0;
             DenseSingleArray basis = new DenseSingleArray(rowCount, colCount);
             DenseSingleArray tridiagonal = new DenseSingleArray(colCount, colCount);
             // For the all-ones start vector this is sqrt(rowCount), which is never zero because
@@ -117,7 +117,7 @@ namespace Numerics.Array {
             int lastRow = rowCount - 1;
             // alpha0 = q0' * A * q0. The projection onto q0 is then removed so that work is
             // orthogonal to q0.
-            DenseSingleArray work = (DenseSingleArray)((INumArray<float>)A).Multiply((INumArray<float>)basis.GetSlice(0, lastRow, 0, 0));
+            DenseSingleArray work = (DenseSingleArray)A.Multiply((INumArray<float>)basis.GetSlice(0, lastRow, 0, 0));
             ((FloatArray)tridiagonal)[0, 0] = work.Dot((INumArray<float>)basis.GetSlice(0, lastRow, 0, 0));
             work = work.op_Subtraction(((INumArray<float>)basis.GetSlice(0, lastRow, 0, 0)).Multiply(((FloatArray)tridiagonal)[0, 0]));
             int j;
@@ -136,7 +136,7 @@ namespace Numerics.Array {
                     // below needs it.
                     DenseSingleArray previous = (DenseSingleArray)basis.GetSlice(0, lastRow, j - 1, j - 1);
                     basis.SetCol(j, work.op_Division(beta));
-                    work = (DenseSingleArray)((INumArray<float>)A).Multiply((INumArray<float>)basis.GetSlice(0, lastRow, j, j));
+                    work = (DenseSingleArray)A.Multiply((INumArray<float>)basis.GetSlice(0, lastRow, j, j));
                     ((FloatArray)tridiagonal)[j, j] = work.Dot((INumArray<float>)basis.GetSlice(0, lastRow, j, j));
                     // Three-term recurrence: w = A*q(j) - alpha(j)*q(j) - beta(j)*q(j-1).
                     work = work.op_Subtraction(((INumArray<float>)basis.GetSlice(0, lastRow, j, j)).Multiply(((FloatArray)tridiagonal)[j, j])).op_Subtraction(previous.Multiply(beta));
@@ -160,14 +160,14 @@ namespace Numerics.Array {
             }
             // Eigenvectors of T are mapped back to the original space as V = Q * Y.
             if (null != (this.m_V)) {
-                this.m_V = (DenseSingleArray)basis.Multiply((INumArray<float>)this.m_V);
+                this.m_V = (DenseSingleArray)basis.Multiply(m_V);
             }
         }
 
         private void DecomposeSlow(IArray<float> A, IArray<float> B, int k, [MarshalAs(UnmanagedType.U1)] bool full) {
             // The fallback handles only k == 0 or k == n and no B. Any other request throws
             // NotImplementedException rather than returning a partial result.
-            if (k != 0 && (k != ((IArrayBase)A).size0)) {
+            if (k != 0 && (k != A.size0)) {
                 throw new NotImplementedException(ArrayExceptStrings.supportedFastMath);
             }
             if (null != (B)) {
@@ -227,11 +227,11 @@ namespace Numerics.Array {
             if ((null) == (A)) {
                 throw new ArgumentNullException("A");
             }
-            if ((((IArrayBase)A).size0) == (0) || (((IArrayBase)A).size1) == (0)) {
+            if ((A.size0) == (0) || (A.size1) == (0)) {
                 throw new ArgumentException(ArrayExceptStrings.zeroSize);
             }
             // A deep copy is stored, so later changes to the caller's A do not affect this object.
-            this.m_A = (INumArray<float>)((IArray<float>)A).CopyDeep();
+            this.m_A = (INumArray<float>)A.CopyDeep();
             this.svdAlways = alwaysUseSVD;
             // Rank is computed only when SVD is not forced. Otherwise it keeps its previous value,
             // which is 0 on a fresh object.
@@ -268,10 +268,10 @@ namespace Numerics.Array {
             if ((null) == (A)) {
                 throw new ArgumentNullException("A");
             }
-            if ((((IArrayBase)A).size0) == (0) || (((IArrayBase)A).size1) == (0)) {
+            if ((A.size0) == (0) || (A.size1) == (0)) {
                 throw new ArgumentException(ArrayExceptStrings.zeroSize);
             }
-            this.m_A = (INumArray<double>)((IArray<double>)A).CopyDeep();
+            this.m_A = (INumArray<double>)A.CopyDeep();
             this.svdAlways = alwaysUseSVD;
             // Same rule as the float version: rank is set only when SVD is not forced.
             if (!alwaysUseSVD) {

@@ -55,7 +55,7 @@ namespace Numerics.Array
           int column = position % columns;
           int row = position / columns;
           ArrayEntry<bool> entry = new ArrayEntry<bool>(row, column, this.arrayToEnumerate[row, column]);
-          return (object) entry;
+          return entry;
         }
       }
 
@@ -99,7 +99,7 @@ namespace Numerics.Array
       public void Dispose()
       {
         this.Dispose(true);
-        GC.SuppressFinalize((object) this);
+        GC.SuppressFinalize(this);
       }
     }
 }

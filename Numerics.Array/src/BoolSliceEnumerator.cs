@@ -36,7 +36,7 @@ namespace Numerics.Array
         get
         {
           if (this.currentValid)
-            return this.arrayToEnumerate.GetSlice((IList<ISlice>) this.slices);
+            return this.arrayToEnumerate.GetSlice(slices);
           throw new InvalidOperationException();
         }
       }
@@ -46,7 +46,7 @@ namespace Numerics.Array
         get
         {
           if (this.currentValid)
-            return (object) this.arrayToEnumerate.GetSlice((IList<ISlice>) this.slices);
+            return this.arrayToEnumerate.GetSlice(slices);
           throw new InvalidOperationException();
         }
       }
@@ -58,7 +58,7 @@ namespace Numerics.Array
       public void Dispose()
       {
         this.Dispose(true);
-        GC.SuppressFinalize((object) this);
+        GC.SuppressFinalize(this);
       }
     }
 }

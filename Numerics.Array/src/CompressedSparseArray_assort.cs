@@ -210,7 +210,7 @@ namespace Numerics.Array
 
 			private ArrayEntry<Int32> GetCurrent()
 			{
-				var ae = new ArrayEntry<Int32>( sparseArray.rowIndx[ indx ], col, ( (SparseStorageInt)sparseArray ).val[ indx ] );
+				var ae = new ArrayEntry<Int32>( sparseArray.rowIndx[ indx ], col, sparseArray.val[ indx ] );
 				return ae;
 			}
 
@@ -349,7 +349,7 @@ namespace Numerics.Array
 				[return: MarshalAs (UnmanagedType.Struct)]
 				get
 				{
-					var ae = new ArrayEntry<Int32>( row, col, ( (SparseStorageInt)sparseArray ).val[ indx ] );
+					var ae = new ArrayEntry<Int32>( row, col, sparseArray.val[ indx ] );
 					return ae;
 				}
 			}
@@ -759,7 +759,7 @@ namespace Numerics.Array
 
 			private ArrayEntry<Int32> GetCurrent()
 			{
-				var ae = new ArrayEntry<Int32>( sparseArray.rowIndx[ indx ], col, ( (SparseStorageInt)sparseArray ).val[ indx ] );
+				var ae = new ArrayEntry<Int32>( sparseArray.rowIndx[ indx ], col, sparseArray.val[ indx ] );
 				return ae;
 			}
 

@@ -98,7 +98,7 @@ namespace Numerics.Array
 				( (CompressedSparseArray)retMat ).colBegin[ j ] = curIndx;
 				curIndx += buf[ j ];
 				// buf now holds each destination column's next free slot.
-				buf[ j ] = ( (CompressedSparseArray)retMat ).colBegin[ j ];
+				buf[ j ] = retMat.colBegin[ j ];
 			}
 
 			( (CompressedSparseArray)retMat ).colBegin[ sizedim0 ] = curIndx;

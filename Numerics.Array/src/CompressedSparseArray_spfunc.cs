@@ -41,7 +41,7 @@ namespace Numerics.Array
 			retRI = new IndexBuffer( strt, pIndx.pMem, len );
 			
 
-			return new ConcreteCompressedSparseArray( sizedim0, (IList)retRI, (IList)retv,  true );
+			return new ConcreteCompressedSparseArray( sizedim0, retRI, retv,  true );
 		}
 
 		/// <summary>
@@ -54,7 +54,7 @@ namespace Numerics.Array
 			Int32 j;
 			Int32 len, strt;
 			Int32[] col;
-			var retv = new ConcreteCompressedSparseArray( (Int32)1, sizedim1 );
+			var retv = new ConcreteCompressedSparseArray(1, sizedim1 );
 			SortedInsertor insertor = null;
 			Int32 internalIndx;
 
@@ -145,9 +145,9 @@ namespace Numerics.Array
 				( (SparseStorageInt)retv ).val.AddRange( sp2.pMem, sp2.Count );
 
 				Int32 tmp = j + 1;
-				Int32[] p = ( (CompressedSparseArray)retv ).colBegin;
+				Int32[] p = retv.colBegin;
 				// Each copied column closes its own range in the result's colBegin.
-				p[ tmp ] = ( (SparseStorageInt)retv ).CountCells;
+				p[ tmp ] = retv.CountCells;
 			}
 
 			return retv;

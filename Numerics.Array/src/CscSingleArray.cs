@@ -398,7 +398,7 @@ namespace Numerics.Array
         /// </summary>
         public virtual INumArray<float> RDenseMult(INumArray<float> d)
         {
-            return (INumArray<float>)((IArray<float>)rows.Multiply((INumArray<float>)d.T)).T;
+            return (INumArray<float>)rows.Multiply((INumArray<float>)d.T).T;
         }
 
         /// <summary>

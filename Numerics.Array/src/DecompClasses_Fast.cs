@@ -90,14 +90,14 @@ namespace Numerics.Array
 				throw new ArgumentNullException("A");
 			}
 
-			if (((IArrayBase)A).size0 == 0 || ((IArrayBase)A).size1 == 0)
+			if (A.size0 == 0 || A.size1 == 0)
 			{
 				throw new ArgumentException(ArrayExceptStrings.zeroSize);
 			}
 
 			m_A = A;
-			numrows = ((IArrayBase)A).size0;
-			numcols = ((IArrayBase)A).size1;
+			numrows = A.size0;
+			numcols = A.size1;
 			minDim = Math.Min(numrows, numcols);
 			maxDim = Math.Max(numrows, numcols);
 			norm = FloatStatisticsOps.OneNorm(A as DenseSingleArray);
@@ -128,12 +128,12 @@ namespace Numerics.Array
 		/// </summary>
 		private unsafe void DecomposeMKL(INumArray<float> A)
 		{
-			if (((IArrayBase)A).size0 != ((IArrayBase)A).size1)
+			if (A.size0 != A.size1)
 			{
 				throw new ArgumentException(ArrayExceptStrings.arrayNotSquare);
 			}
 
-			var num = ((IArrayBase)A).size0;
+			var num = A.size0;
 			var value = DenseSingleArray.DeepCopyOf(A);
 			m_LU = value;
 			lapackPivots = new int[num];
@@ -190,14 +190,14 @@ namespace Numerics.Array
 				throw new ArgumentNullException("A");
 			}
 
-			if (((IArrayBase)A).size0 == 0 || ((IArrayBase)A).size1 == 0)
+			if (A.size0 == 0 || A.size1 == 0)
 			{
 				throw new ArgumentException(ArrayExceptStrings.zeroSize);
 			}
 
 			m_A = A;
-			numrows = ((IArrayBase)A).size0;
-			numcols = ((IArrayBase)A).size1;
+			numrows = A.size0;
+			numcols = A.size1;
 			minDim = Math.Min(numrows, numcols);
 			maxDim = Math.Max(numrows, numcols);
 			norm = DoubleArrayOperations.OneNorm(A as DenseMatrix);
@@ -228,12 +228,12 @@ namespace Numerics.Array
 		/// </summary>
 		private void DecomposeMKL(INumArray<double> A)
 		{
-			if (((IArrayBase)A).size0 != ((IArrayBase)A).size1)
+			if (A.size0 != A.size1)
 			{
 				throw new ArgumentException(ArrayExceptStrings.arrayNotSquare);
 			}
 
-			var num = ((IArrayBase)A).size0;
+			var num = A.size0;
 			var value = DenseMatrix.DeepCopyOf(A);
 			m_LU = value;
 			lapackPivots = Module1.LUFactor(value, out _);

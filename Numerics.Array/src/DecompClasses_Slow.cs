@@ -22,7 +22,7 @@ namespace Numerics.Array
 			get
 			{
 				Debug.Assert(m_U != null);
-				return m_U as DenseSingleArray;
+				return m_U;
 			}
 		}
 
@@ -47,15 +47,15 @@ namespace Numerics.Array
 
 			// A matrix with zero rows or zero columns is rejected as zero-size before the
 			// square-shape check runs.
-			if (((IArrayBase)A).size0 != 0 && ((IArrayBase)A).size1 != 0)
+			if (A.size0 != 0 && A.size1 != 0)
 			{
-				if (((IArrayBase)A).size0 != ((IArrayBase)A).size1)
+				if (A.size0 != A.size1)
 				{
 					throw new ArgumentException(ArrayExceptStrings.arrayNotSquare);
 				}
 
 				// Saved so Solve can check B's row count without touching the factor.
-				numrows = ((IArrayBase)A).size0;
+				numrows = A.size0;
 				if (ArrayInternalSettings.GetFastMathEnabled())
 				{
 					DecomposeMKL(A);
@@ -89,7 +89,7 @@ namespace Numerics.Array
 
 			// Solve must follow a successful Decompose; before that numrows is 0, so any non-empty
 			// B is rejected here.
-			if (((IArrayBase)B).size0 != numrows)
+			if (B.size0 != numrows)
 			{
 				throw new ArgumentException(ArrayExceptStrings.rowSizeMismatch);
 			}
@@ -103,7 +103,7 @@ namespace Numerics.Array
 		}
 		private INumArray<float> SolveSlow(INumArray<float> B)
 		{
-			if (((StridedArray)m_U).size0 != ((IArrayBase)B).size0)
+			if (m_U.size0 != B.size0)
 			{
 				throw new ArgumentException(ArrayExceptStrings.rowSizeMismatch);
 			}
@@ -143,7 +143,7 @@ namespace Numerics.Array
 			get
 			{
 				Debug.Assert(m_U != null);
-				return m_U as DenseMatrix;
+				return m_U;
 			}
 		}
 
@@ -166,15 +166,15 @@ namespace Numerics.Array
 				throw new ArgumentNullException("A");
 			}
 
-			if (((IArrayBase)A).size0 != 0 && ((IArrayBase)A).size1 != 0)
+			if (A.size0 != 0 && A.size1 != 0)
 			{
-				if (((IArrayBase)A).size0 != ((IArrayBase)A).size1)
+				if (A.size0 != A.size1)
 				{
 					throw new ArgumentException(ArrayExceptStrings.arrayNotSquare);
 				}
 
 				// Saved so Solve can check B's row count without touching the factor.
-				numrows = ((IArrayBase)A).size0;
+				numrows = A.size0;
 				if (ArrayInternalSettings.GetFastMathEnabled())
 				{
 					DecomposeMKL(A);
@@ -206,7 +206,7 @@ namespace Numerics.Array
 				throw new ArgumentNullException("B");
 			}
 
-			if (((IArrayBase)B).size0 != numrows)
+			if (B.size0 != numrows)
 			{
 				throw new ArgumentException(ArrayExceptStrings.rowSizeMismatch);
 			}
@@ -220,7 +220,7 @@ namespace Numerics.Array
 		}
 		private INumArray<double> SolveSlow(INumArray<double> B)
 		{
-			if (((MultiDimArray)m_U).size0 != ((IArrayBase)B).size0)
+			if (m_U.size0 != B.size0)
 			{
 				throw new ArgumentException(ArrayExceptStrings.rowSizeMismatch);
 			}
@@ -293,7 +293,7 @@ namespace Numerics.Array
 			get
 			{
 				Debug.Assert(m_LU != null);
-				return m_LU as DenseSingleArray;
+				return m_LU;
 			}
 		}
 
@@ -305,7 +305,7 @@ namespace Numerics.Array
 		{
 			get
 			{
-				var value = new DenseSingleArray(((StridedArray)m_LU).size0, ((StridedArray)m_LU).size0);
+				var value = new DenseSingleArray(m_LU.size0, m_LU.size0);
 				value.FillIdentity();
 				long[] array;
 				int num2;
@@ -395,14 +395,14 @@ namespace Numerics.Array
 
 		public virtual INumArray<float> Inv()
 		{
-			if (((StridedArray)m_LU).size0 != ((StridedArray)m_LU).size1)
+			if (m_LU.size0 != m_LU.size1)
 			{
 				throw new ArgumentException(ArrayExceptStrings.arrayNotSquare);
 			}
 
 			// The inverse is refused when the cached rank is below the row count, meaning the
 			// matrix is singular at the default tolerance.
-			if (def_rank < ((StridedArray)m_LU).size0)
+			if (def_rank < m_LU.size0)
 			{
 				throw new ArrayComputationFailedException(ArrayExceptStrings.arraySingular);
 			}
@@ -422,13 +422,13 @@ namespace Numerics.Array
 				throw new ArgumentNullException("B");
 			}
 
-			if (((StridedArray)m_LU).size0 != ((StridedArray)m_LU).size1)
+			if (m_LU.size0 != m_LU.size1)
 			{
 				throw new ArgumentException(ArrayExceptStrings.arrayNotSquare);
 			}
 
 			var num = numrows;
-			if (((IArrayBase)B).size0 != num)
+			if (B.size0 != num)
 			{
 				throw new ArgumentException(ArrayExceptStrings.rowSizeMismatch);
 			}
@@ -464,12 +464,12 @@ namespace Numerics.Array
 
 		private void DecomposeSlow(INumArray<float> A)
 		{
-			if (((IArrayBase)A).size0 != ((IArrayBase)A).size1)
+			if (A.size0 != A.size1)
 			{
 				throw new ArgumentException(ArrayExceptStrings.arrayNotSquare);
 			}
 
-			var num = ((IArrayBase)A).size0;
+			var num = A.size0;
 			var value = DenseSingleArray.DeepCopyOf(A);
 			m_LU = value;
 			var value2 = value;
@@ -480,7 +480,7 @@ namespace Numerics.Array
 		}
 		private INumArray<float> InvSlow()
 		{
-			var value = new DenseSingleArray(((StridedArray)m_LU).size0, ((StridedArray)m_LU).size1);
+			var value = new DenseSingleArray(m_LU.size0, m_LU.size1);
 			value.FillIdentity();
 			// The inverse is found by solving A*X = I, which also reruns Solve's shape and rank
 			// checks.
@@ -555,7 +555,7 @@ namespace Numerics.Array
 			get
 			{
 				Debug.Assert(m_LU != null);
-				return m_LU as DenseMatrix;
+				return m_LU;
 			}
 		}
 
@@ -567,7 +567,7 @@ namespace Numerics.Array
 		{
 			get
 			{
-				var value = new DenseMatrix(((MultiDimArray)m_LU).size0, ((MultiDimArray)m_LU).size0);
+				var value = new DenseMatrix(m_LU.size0, m_LU.size0);
 				value.FillIdentity();
 				long[] array;
 				int num2;
@@ -657,14 +657,14 @@ namespace Numerics.Array
 
 		public virtual INumArray<double> Inv()
 		{
-			if (((MultiDimArray)m_LU).size0 != ((MultiDimArray)m_LU).size1)
+			if (m_LU.size0 != m_LU.size1)
 			{
 				throw new ArgumentException(ArrayExceptStrings.arrayNotSquare);
 			}
 
 			// The inverse is refused when the cached rank is below the row count, meaning the
 			// matrix is singular at the default tolerance.
-			if (def_rank < ((MultiDimArray)m_LU).size0)
+			if (def_rank < m_LU.size0)
 			{
 				throw new ArrayComputationFailedException(ArrayExceptStrings.arraySingular);
 			}
@@ -684,13 +684,13 @@ namespace Numerics.Array
 				throw new ArgumentNullException("B");
 			}
 
-			if (((MultiDimArray)m_LU).size0 != ((MultiDimArray)m_LU).size1)
+			if (m_LU.size0 != m_LU.size1)
 			{
 				throw new ArgumentException(ArrayExceptStrings.arrayNotSquare);
 			}
 
 			var num = numrows;
-			if (((IArrayBase)B).size0 != num)
+			if (B.size0 != num)
 			{
 				throw new ArgumentException(ArrayExceptStrings.rowSizeMismatch);
 			}
@@ -726,12 +726,12 @@ namespace Numerics.Array
 
 		private void DecomposeSlow(INumArray<double> A)
 		{
-			if (((IArrayBase)A).size0 != ((IArrayBase)A).size1)
+			if (A.size0 != A.size1)
 			{
 				throw new ArgumentException(ArrayExceptStrings.arrayNotSquare);
 			}
 
-			var num = ((IArrayBase)A).size0;
+			var num = A.size0;
 			var value = DenseMatrix.DeepCopyOf(A);
 			m_LU = value;
 			var value2 = value;
@@ -742,7 +742,7 @@ namespace Numerics.Array
 		}
 		private INumArray<double> InvSlow()
 		{
-			var value = new DenseMatrix(((MultiDimArray)m_LU).size0, ((MultiDimArray)m_LU).size1);
+			var value = new DenseMatrix(m_LU.size0, m_LU.size1);
 			value.FillIdentity();
 			// The inverse is found by solving A*X = I, which also reruns Solve's shape and rank
 			// checks.

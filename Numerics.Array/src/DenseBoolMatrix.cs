@@ -416,7 +416,7 @@ namespace Numerics.Array
 
         public virtual IArray<bool> CopyDeep()
         {
-            return new DenseBoolMatrix((IArray<bool>)this);
+            return new DenseBoolMatrix(this);
         }
 
         public virtual IArray<bool> CopyShallow()

@@ -22,7 +22,7 @@ namespace Numerics.Array
             {
                 return (DenseMatrix)dense.CopyDeep();
             }
-            return new DenseMatrix((IArray<double>)A);
+            return new DenseMatrix(A);
         }
 
         internal unsafe double Sum()

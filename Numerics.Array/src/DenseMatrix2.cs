@@ -349,7 +349,7 @@ namespace Numerics.Array
 		public virtual unsafe void SetSlice(IArray<object> arrayToCopy, IList<ISlice> slices)
 		{
 			List<IList<int>> indices = this.GetSliceIndices(slices);
-			ArrayHelpers.CheckSelectionCount(indices, ((IArrayBase)arrayToCopy).NumElements);
+			ArrayHelpers.CheckSelectionCount(indices, arrayToCopy.NumElements);
 			DenseMatrix2 source = arrayToCopy as DenseMatrix2;
 			fixed (object* p = this.Memory)
 			{
@@ -479,7 +479,7 @@ namespace Numerics.Array
 		/// </summary>
 		public virtual IArray<object> CopyDeep()
 		{
-			return new DenseMatrix2((IArray<object>)this);
+			return new DenseMatrix2(this);
 		}
 
 		public virtual IArray<object> CopyShallow()
@@ -532,7 +532,7 @@ namespace Numerics.Array
 			{
 				this.CheckDim();
 				int mindim = this.MinDim();
-				this.CheckDiagonal(mindim, value.size0 == 1 || value.size1 == 1, ((IArrayBase)value).NumElements);
+				this.CheckDiagonal(mindim, value.size0 == 1 || value.size1 == 1, value.NumElements);
 				fixed (object* p = this.Memory)
 				{
 					for (int i = 0; i < mindim; i++)

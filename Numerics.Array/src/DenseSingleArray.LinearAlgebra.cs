@@ -19,7 +19,7 @@ namespace Numerics.Array
             {
                 return (DenseSingleArray)dense.CopyDeep();
             }
-            return new DenseSingleArray( (IArray<float>)A );
+            return new DenseSingleArray(A);
         }
 
         internal unsafe float Trace()

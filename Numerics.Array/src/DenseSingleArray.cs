@@ -1248,11 +1248,11 @@ namespace Numerics.Array
                 if( transa )
                 {
                     // Transposes are views, so no element data is copied here.
-                    a = ((IArray<float>)a ).Transpose() as INumArray<float>;
+                    a = a.Transpose() as INumArray<float>;
                 }
                 if( transb )
                 {
-                    b = ((IArray<float>)b ).Transpose() as INumArray<float>;
+                    b = b.Transpose() as INumArray<float>;
                 }
                 DenseSingleArray realA = (a) as DenseSingleArray;
                 if( null == realA )
@@ -1753,7 +1753,7 @@ namespace Numerics.Array
                     throw new System.ArgumentOutOfRangeException( ArrayExceptStrings.invalidIndex );
                 }
                 val = Get( j, memPtr );
-                ((StridedArray)ret).Set( i, val, ret.memPtr );
+                ret.Set( i, val, ret.memPtr );
             }
             return ret;
 
@@ -2115,7 +2115,7 @@ namespace Numerics.Array
                 throw new System.ArgumentException( ArrayExceptStrings.arrayMismatch );
             }
             bret = new IndicatorMatrix( a1, b1, true );
-            float a = (float)0;
+            float a = 0;
             intype = a.GetType();
             bothT = arrb as INumArray<double>;
             if( null != bothT )

@@ -42,7 +42,7 @@ namespace Numerics.Array
         get
         {
           int iCurCol = this.iCurCol;
-          return (object) this.curArray.GetSlice(0, this.maxRow, iCurCol, iCurCol);
+          return this.curArray.GetSlice(0, this.maxRow, iCurCol, iCurCol);
         }
       }
 
@@ -62,7 +62,7 @@ namespace Numerics.Array
       public void Dispose()
       {
         this.Dispose(true);
-        GC.SuppressFinalize((object) this);
+        GC.SuppressFinalize(this);
       }
     }
 }

@@ -19,7 +19,7 @@ namespace Numerics.Array
       public DoubleIndexedEntryEnumerator(IArray<double> arrayToEnumerate, MultiDimIndex md)
       {
         this.arrayToEnumerate = arrayToEnumerate;
-        this.indexEnumer = new MultiDimIndexEnumerator((IList<int>) md.sizes, md.numElements);
+        this.indexEnumer = new MultiDimIndexEnumerator(md.sizes, md.numElements);
       }
 
       public virtual void Reset()
@@ -57,7 +57,7 @@ namespace Numerics.Array
           if (this.currentValid)
           {
             IList<int> current = this.indexEnumer.Current;
-            return (object) new ArrayEntry<double>(current, this.arrayToEnumerate[current]);
+            return new ArrayEntry<double>(current, this.arrayToEnumerate[current]);
           }
           throw new InvalidOperationException();
         }
@@ -73,7 +73,7 @@ namespace Numerics.Array
       public void Dispose()
       {
         this.Dispose(true);
-        GC.SuppressFinalize((object) this);
+        GC.SuppressFinalize(this);
       }
     }
 }

@@ -58,7 +58,7 @@ namespace Numerics.Array
 
                 DenseMatrix QQ = new DenseMatrix(len, len);
                 QQ.FillIdentity();
-                QQ = QQ.op_Subtraction((INumArray<double>)((DenseMatrix)Q.Transpose()).op_Multiply((INumArray<double>)Q).op_Multiply(2.0));
+                QQ = QQ.op_Subtraction(((DenseMatrix)Q.Transpose()).op_Multiply(Q).op_Multiply(2.0));
 
                 List<int> vecrange = new List<int>();
                 for (int k = 0; k < len; k++)

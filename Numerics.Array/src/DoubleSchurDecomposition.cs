@@ -176,7 +176,7 @@ namespace Numerics.Array
             QQ.FillIdentity();
 
             // With Q a unit row vector, I - 2Q'Q is a symmetric orthogonal 3x3 reflector.
-            QQ = QQ.op_Subtraction((INumArray<double>)((DenseMatrix)Q.Transpose()).op_Multiply((INumArray<double>)Q).op_Multiply(2.0));
+            QQ = QQ.op_Subtraction(((DenseMatrix)Q.Transpose()).op_Multiply(Q).op_Multiply(2.0));
 
             vecrange = new List<int>();
             vecrange.Add(m + 0);
@@ -206,12 +206,12 @@ namespace Numerics.Array
             DenseMatrix U = m_U;
 
             // rotate rows
-            R.SetRows(vecrange, ((DenseMatrix)Q.Transpose()).op_Multiply((INumArray<double>)R.GetRows(vecrange)));
+            R.SetRows(vecrange, ((DenseMatrix)Q.Transpose()).op_Multiply(R.GetRows(vecrange)));
             // rotate columns.
-            R.SetCols(vecrange, R.GetCols(vecrange).op_Multiply((INumArray<double>)Q));
+            R.SetCols(vecrange, R.GetCols(vecrange).op_Multiply(Q));
 
             // make the update of the accumulated U.
-            U.SetCols(vecrange, U.GetCols(vecrange).op_Multiply((INumArray<double>)Q));
+            U.SetCols(vecrange, U.GetCols(vecrange).op_Multiply(Q));
         }
 
         #endregion

@@ -55,7 +55,7 @@ namespace Numerics.Array
         /// </summary>
         static double GaussCSC(SparseDoubleArray sparseArrayImpl)
         {
-            SparseMatrix4 tmp1 = new SparseMatrix4((ISparseArray<double>)sparseArrayImpl); // working copy of the input
+            SparseMatrix4 tmp1 = new SparseMatrix4(sparseArrayImpl); // working copy of the input
             int j, k;
             double sgn = 1;
             // The loop stops before the last row because that row has nothing below it to
@@ -103,7 +103,7 @@ namespace Numerics.Array
         /// </summary>
         static double GaussCSR(SparseNumArray2 sparseArrayImpl)
         {
-            CsrDoubleGaussElimination tmp1 = new CsrDoubleGaussElimination((ISparseArray<double>)sparseArrayImpl); // working copy of the input
+            CsrDoubleGaussElimination tmp1 = new CsrDoubleGaussElimination(sparseArrayImpl); // working copy of the input
             int j, k;
             double sgn = 1;
             for (int i = 0; i < sparseArrayImpl.sizedim1 - 1; i++)
@@ -359,7 +359,7 @@ namespace Numerics.Array
         /// </summary>
         static float GaussCSC(CscSingleArray sparseArrayImpl)
         {
-            CscSingleGaussElimination tmp1 = new CscSingleGaussElimination((ISparseArray<float>)sparseArrayImpl); // working copy of the input
+            CscSingleGaussElimination tmp1 = new CscSingleGaussElimination(sparseArrayImpl); // working copy of the input
             int j, k;
             float sgn = 1;
             for (int i = 0; i < sparseArrayImpl.sizedim1 - 1; i++)
@@ -399,7 +399,7 @@ namespace Numerics.Array
         /// </summary>
         static float GaussCSR(SparseNumArray sparseArrayImpl)
         {
-            CsrSingleGaussElimination tmp1 = new CsrSingleGaussElimination((ISparseArray<float>)sparseArrayImpl); // working copy of the input
+            CsrSingleGaussElimination tmp1 = new CsrSingleGaussElimination(sparseArrayImpl); // working copy of the input
             int j, k;
             float sgn = 1;
             for (int i = 0; i < sparseArrayImpl.sizedim1 - 1; i++)

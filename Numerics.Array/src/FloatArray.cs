@@ -43,7 +43,7 @@ namespace Numerics.Array
 			// The count comes from the base sizing call, which also sets up the shape; the cast
 			// narrows it to int before the block is allocated.
 			int count = (int)base.SizeInit1D(size);
-			MemoryBlock memory = new MemoryBlock((long)count);
+			MemoryBlock memory = new MemoryBlock(count);
 			this.shomem = memory;
 			this.memPtr = memory.MemoryPtr();
 		}
@@ -51,7 +51,7 @@ namespace Numerics.Array
 		protected unsafe void Init2D(int size0, int size1)
 		{
 			int count = (int)base.SizeInit2D(size0, size1);
-			MemoryBlock memory = new MemoryBlock((long)count);
+			MemoryBlock memory = new MemoryBlock(count);
 			this.shomem = memory;
 			this.memPtr = memory.MemoryPtr();
 		}
@@ -61,7 +61,7 @@ namespace Numerics.Array
 			int count = (int)base.SizeInit2D(size0, size1);
 			// The false argument skips zero-filling, so callers must write every element before
 			// reading any.
-			MemoryBlock memory = new MemoryBlock((long)count, false);
+			MemoryBlock memory = new MemoryBlock(count, false);
 			this.shomem = memory;
 			this.memPtr = memory.MemoryPtr();
 		}
@@ -69,7 +69,7 @@ namespace Numerics.Array
 		protected unsafe void InitND(IList<int> sizes)
 		{
 			int count = (int)base.SizeInitND(sizes);
-			MemoryBlock memory = new MemoryBlock((long)count);
+			MemoryBlock memory = new MemoryBlock(count);
 			this.shomem = memory;
 			this.memPtr = memory.MemoryPtr();
 		}
@@ -334,7 +334,7 @@ namespace Numerics.Array
 				int count = list.Count;
 				// The block is sized from the list count before filling, so the list must not
 				// change length while being copied.
-				MemoryBlock memory = new MemoryBlock((long)(int)base.SizeInit1D(count));
+				MemoryBlock memory = new MemoryBlock((int)base.SizeInit1D(count));
 				this.shomem = memory;
 				this.memPtr = memory.MemoryPtr();
 				int index = 0;
@@ -358,7 +358,7 @@ namespace Numerics.Array
 				if (collection != null)
 				{
 					int collectionCount = collection.Count;
-					MemoryBlock collectionMemory = new MemoryBlock((long)(int)base.SizeInit1D(collectionCount));
+					MemoryBlock collectionMemory = new MemoryBlock((int)base.SizeInit1D(collectionCount));
 					this.shomem = collectionMemory;
 					this.memPtr = collectionMemory.MemoryPtr();
 					int position = 0;
@@ -453,7 +453,7 @@ namespace Numerics.Array
 				{
 					// Non-FloatArray sources of more than two dimensions cannot be broadcast by
 					// the slow path.
-					if (((IArrayBase)arrayToCopy).NumDim <= 2)
+					if (arrayToCopy.NumDim <= 2)
 					{
 						base.BroadcastCopySlow(this.memPtr, arrayToCopy);
 					}
@@ -482,7 +482,7 @@ namespace Numerics.Array
 		protected unsafe void CreateFromSystemArray1D(float[] inputArray)
 		{
 			int length = inputArray.Length;
-			MemoryBlock memory = new MemoryBlock((long)(int)base.SizeInit1D(length));
+			MemoryBlock memory = new MemoryBlock((int)base.SizeInit1D(length));
 			this.shomem = memory;
 			this.memPtr = memory.MemoryPtr();
 			int index = 0;
@@ -506,7 +506,7 @@ namespace Numerics.Array
 				Debug.Assert(arrayBase.NumDim <= 2);
 				int size0 = arrayBase.size0;
 				int size1 = arrayBase.size1;
-				MemoryBlock memory = new MemoryBlock((long)(int)base.SizeInit2D(size0, size1));
+				MemoryBlock memory = new MemoryBlock((int)base.SizeInit2D(size0, size1));
 				this.shomem = memory;
 				float* ptr = memory.MemoryPtr();
 				this.memPtr = ptr;

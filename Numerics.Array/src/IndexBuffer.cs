@@ -29,7 +29,7 @@ namespace Numerics.Array
         {
             this.shallow = false;
             this.pMem = (int*) 0;
-            this.mCapacity = (ulong) 0;
+            this.mCapacity = 0;
             this.mCount = 0L;
         }
 
@@ -53,7 +53,7 @@ namespace Numerics.Array
             this.shallow = true;
             this.pMem = mem + index;
             this.mCapacity = (ulong) count;
-            this.mCount = (long) count;
+            this.mCount = count;
         }
 
         /// <summary>
@@ -107,7 +107,7 @@ namespace Numerics.Array
             ulong bytes = capacity * sizeof(int);
             int* mem = (int*) MelvaraMemoryCount.AllocateMemory(bytes);
             if (count > 0L)
-                Buffer.MemoryCopy((void*) this.pMem, (void*) mem, bytes, (ulong) count * sizeof(int));
+                Buffer.MemoryCopy(pMem, mem, bytes, (ulong) count * sizeof(int));
             this.DeleteMem();
             this.pMem = mem;
             this.memPressureSize = bytes;
@@ -135,8 +135,8 @@ namespace Numerics.Array
             int* numPtr = this.pMem;
             if (numPtr != null && !this.shallow)
             {
-                MelvaraMemoryCount.DeallocateMemory((void*) numPtr, this.memPressureSize);
-                this.memPressureSize = (ulong) 0;
+                MelvaraMemoryCount.DeallocateMemory(numPtr, this.memPressureSize);
+                this.memPressureSize = 0;
             }
             this.pMem = (int*) 0;
         }
@@ -197,19 +197,19 @@ namespace Numerics.Array
         {
             if (count <= 0)
                 return;
-            this.EnsureCapacity(this.mCount + (long) count);
-            Buffer.MemoryCopy((void*) items, (void*) (this.pMem + this.mCount), (long) count * sizeof(int), (long) count * sizeof(int));
-            this.mCount += (long) count;
+            this.EnsureCapacity(this.mCount + count);
+            Buffer.MemoryCopy(items, this.pMem + this.mCount, (long) count * sizeof(int), (long) count * sizeof(int));
+            this.mCount += count;
         }
 
         public virtual unsafe void Insert(int index, int item)
         {
-            if (index < 0 || (long) index > this.mCount)
+            if (index < 0 || index > this.mCount)
                 throw new ArgumentOutOfRangeException(nameof(index));
             this.EnsureCapacity(this.mCount + 1L);
             int* at = this.pMem + index;
-            long moved = (this.mCount - (long) index) * sizeof(int);
-            Buffer.MemoryCopy((void*) at, (void*) (at + 1), moved, moved);
+            long moved = (this.mCount - index) * sizeof(int);
+            Buffer.MemoryCopy(at, at + 1, moved, moved);
             *at = item;
             this.mCount++;
         }
@@ -234,9 +234,9 @@ namespace Numerics.Array
             if (index < 0 || count < 0 || (long) index + (long) count > this.mCount)
                 throw new ArgumentOutOfRangeException(nameof(index));
             int* at = this.pMem + index;
-            long moved = (this.mCount - (long) index - (long) count) * sizeof(int);
-            Buffer.MemoryCopy((void*) (at + count), (void*) at, moved, moved);
-            this.mCount -= (long) count;
+            long moved = (this.mCount - index - count) * sizeof(int);
+            Buffer.MemoryCopy(at + count, at, moved, moved);
+            this.mCount -= count;
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
@@ -308,13 +308,13 @@ namespace Numerics.Array
         {
             if (index < 0L || count < 0L || index + count > this.mCount)
                 throw new ArgumentOutOfRangeException(nameof(index));
-            new Span<int>((void*) (this.pMem + index), (int) count).CopyTo(new Span<int>(manArray, arrayIndex, (int) count));
+            new Span<int>(this.pMem + index, (int) count).CopyTo(new Span<int>(manArray, arrayIndex, (int) count));
         }
 
         void ICollection.CopyTo(System.Array array, int index)
         {
             for (int i = 0; i < this.Count; i++)
-                array.SetValue((object) this[i], index + i);
+                array.SetValue(this[i], index + i);
         }
 
         public virtual IEnumerator<int> GetEnumerator()
@@ -392,7 +392,7 @@ namespace Numerics.Array
         {
             get
             {
-                return (object) this[index];
+                return this[index];
             }
             set
             {
@@ -403,14 +403,14 @@ namespace Numerics.Array
         protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
             this.DeleteMem();
-            this.mCapacity = (ulong) 0;
+            this.mCapacity = 0;
             this.mCount = 0L;
         }
 
         public void Dispose()
         {
             this.Dispose(true);
-            GC.SuppressFinalize((object) this);
+            GC.SuppressFinalize(this);
         }
 
         /// <summary>
@@ -445,7 +445,7 @@ namespace Numerics.Array
             {
                 get
                 {
-                    return (object) this.mList[this.mIndex];
+                    return this.mList[this.mIndex];
                 }
             }
 

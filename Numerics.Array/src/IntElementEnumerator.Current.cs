@@ -23,7 +23,7 @@ namespace Numerics.Array
       {
         get
         {
-          return (object) this.Current;
+          return Current;
         }
       }
     }

@@ -24,8 +24,8 @@ namespace Numerics.Array
         this.arr = arrIn;
         // Bounds are inclusive last indices, taken once, so later resizing of the matrix is not
         // seen.
-        this.lastRowIndex = ((ArrayStorage) arrIn).sizedim0 - 1;
-        this.lastColIndex = ((ArrayStorage) arrIn).sizedim1 - 1;
+        this.lastRowIndex = arrIn.sizedim0 - 1;
+        this.lastColIndex = arrIn.sizedim1 - 1;
         this.colIndex = -1;
       }
 
@@ -70,7 +70,7 @@ namespace Numerics.Array
       public void Dispose()
       {
         this.Dispose(true);
-        GC.SuppressFinalize((object) this);
+        GC.SuppressFinalize(this);
       }
     }
 }

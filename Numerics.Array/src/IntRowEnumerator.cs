@@ -42,7 +42,7 @@ namespace Numerics.Array
         get
         {
           int curRow = this.iCurRow;
-          return (object) this.curArray.GetSlice(curRow, curRow, 0, this.maxCol);
+          return this.curArray.GetSlice(curRow, curRow, 0, this.maxCol);
         }
       }
 
@@ -62,7 +62,7 @@ namespace Numerics.Array
       public void Dispose()
       {
         this.Dispose(true);
-        GC.SuppressFinalize((object) this);
+        GC.SuppressFinalize(this);
       }
     }
 }

@@ -19,7 +19,7 @@ namespace Numerics.Array
         int[] sizes = md != null ? md.sizes : arrayToEnumerate.Size;
         this.slices = new ISlice[sizes.Length];
         for (int d = 0; d < sizes.Length; d++)
-          this.slices[d] = (ISlice) new SimpleSlice(0, sizes[d] - 1);
+          this.slices[d] = new SimpleSlice(0, sizes[d] - 1);
         this.maxIndex = sizes[dim] - 1;
         this.Reset();
       }
@@ -30,7 +30,7 @@ namespace Numerics.Array
         if (this.curIndex < this.maxIndex)
         {
           this.curIndex++;
-          this.slices[this.dim] = (ISlice) new SimpleSlice(this.curIndex, this.curIndex);
+          this.slices[this.dim] = new SimpleSlice(this.curIndex, this.curIndex);
           this.currentValid = true;
         }
         else

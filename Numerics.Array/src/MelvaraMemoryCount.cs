@@ -18,7 +18,7 @@ internal class MelvaraMemoryCount
     static int lockState = 0;
 
     // The C runtime's malloc and free, reached through NativeMemory (msvcrt.dll loads only on Windows).
-    private static unsafe void* malloc(UIntPtr size) => NativeMemory.Alloc((nuint)size);
+    private static unsafe void* malloc(UIntPtr size) => NativeMemory.Alloc(size);
 
     private static unsafe void free(void* ptr) => NativeMemory.Free(ptr);
 

@@ -32,14 +32,14 @@ namespace Numerics.Array
             this.bytes = (ulong) size * (ulong) sizeof(T);
             this.memPtr = (T*) MelvaraMemoryCount.AllocateMemory(this.bytes);
             if (zero && this.bytes > 0UL)
-                NativeMemory.Clear((void*) this.memPtr, (nuint) this.bytes);
+                NativeMemory.Clear(memPtr, (nuint) this.bytes);
         }
 
         protected unsafe MemoryBlock(SerializationInfo info, StreamingContext context)
           : this(IntTSerializer.Get(info, "size"), false)
         {
             T[] items = (T[]) info.GetValue("mem", typeof(T[]));
-            items.AsSpan().CopyTo(new Span<T>((void*) this.memPtr, (int) this.size));
+            items.AsSpan().CopyTo(new Span<T>(memPtr, (int) this.size));
         }
 
         ~MemoryBlock()
@@ -55,14 +55,14 @@ namespace Numerics.Array
         public unsafe void GetObjectData(SerializationInfo info, StreamingContext context)
         {
             IntTSerializer.Set(info, "size", this.size);
-            info.AddValue("mem", new Span<T>((void*) this.memPtr, (int) this.size).ToArray(), typeof(T[]));
+            info.AddValue("mem", new Span<T>(memPtr, (int) this.size).ToArray(), typeof(T[]));
         }
 
         protected virtual unsafe void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
             if (this.memPtr != null)
             {
-                MelvaraMemoryCount.DeallocateMemory((void*) this.memPtr, this.bytes);
+                MelvaraMemoryCount.DeallocateMemory(memPtr, this.bytes);
                 this.memPtr = null;
             }
         }
@@ -70,7 +70,7 @@ namespace Numerics.Array
         public void Dispose()
         {
             this.Dispose(true);
-            GC.SuppressFinalize((object) this);
+            GC.SuppressFinalize(this);
         }
     }
 

@@ -43,7 +43,7 @@ namespace Numerics.Array
             {
                 // release the raw memory if the construction failed
                 if (!constructed)
-                    NativeMethods.delete((void*)buffer);
+                    NativeMethods.delete(buffer);
             }
         }
 
@@ -83,16 +83,16 @@ namespace Numerics.Array
             {
                 // Free unmanaged objects.
                 if (a != null)
-                    NativeMethods.free((void*)a);
+                    NativeMethods.free(a);
                 if (ia != null)
-                    NativeMethods.free((void*)ia);
+                    NativeMethods.free(ia);
                 if (ja != null)
-                    NativeMethods.free((void*)ja);
+                    NativeMethods.free(ja);
                 // PARDISO's memory for the factors goes first (release phase), then the handle.
                 PardisoCalls.Release(umppt, mtype, n, iparm);
                 // Unlike a, ia and ja, the solver object is deleted without a null check and uses
                 // delete rather than free, matching its @new allocation.
-                NativeMethods.delete((void*)umppt);
+                NativeMethods.delete(umppt);
                 a = null;
                 ia = null;
                 ja = null;

@@ -179,7 +179,7 @@ namespace Numerics.Array
             {
                 if (numdim == 2)
                 {
-                    return (dim == 0) ? (int)sizedim0 : (int)sizedim1;
+                    return (dim == 0) ? sizedim0 : sizedim1;
                 }
                 else
                 {
@@ -804,7 +804,7 @@ namespace Numerics.Array
                 for (int i = 0; i < Length; i++)
                 {
                     double v = Get(i, memPtr);
-                    arrayCopy.SetValue(v, i + (int)startIndex);
+                    arrayCopy.SetValue(v, i + startIndex);
                 }
             }
             else
@@ -822,7 +822,7 @@ namespace Numerics.Array
                 for (int i = 0; i < Length; i++)
                 {
                     double v = Get(i, memPtr);
-                    arrayCopy[i + (int)startIndex] = v;
+                    arrayCopy[i + startIndex] = v;
                 }
             }
             else
@@ -1184,8 +1184,8 @@ namespace Numerics.Array
 
             // Size of a stepped range includes both ends: rows 1 to 7 with step 3 give (7-1)/3 + 1
             // = 3 rows (1, 4, 7).
-            int newsize0 = (int)((lastRow2 - firstRow2) / stepRow) + 1;
-            int newsize1 = (int)((lastCol2 - firstCol2) / stepCol) + 1;
+            int newsize0 = (lastRow2 - firstRow2) / stepRow + 1;
+            int newsize1 = (lastCol2 - firstCol2) / stepCol + 1;
 
             slicedArray.sizedim0 = newsize0;
             slicedArray.sizedim1 = newsize1;
@@ -1239,7 +1239,7 @@ namespace Numerics.Array
             int lastIndex2 = (lastIndex < 0) ? (int)len + lastIndex : lastIndex;
             ArrayFuncVirtual.CheckRange(firstIndex2, lastIndex2, step, len);
 
-            int newlength = (int)((lastIndex2 - firstIndex2) / step) + 1;
+            int newlength = (lastIndex2 - firstIndex2) / step + 1;
             slicedArray.len = newlength;
             slicedArray.numdim = numdim;
             slicedArray.isVector = true;
@@ -1482,8 +1482,8 @@ namespace Numerics.Array
 
             // The source must match the slice's shape exactly; row and column mismatches throw
             // separate exceptions.
-            int size0NewArray = (int)((lastRow2 - firstRow2) / stepRow) + 1;
-            int size1NewArray = (int)((lastCol2 - firstCol2) / stepCol) + 1;
+            int size0NewArray = (lastRow2 - firstRow2) / stepRow + 1;
+            int size1NewArray = (lastCol2 - firstCol2) / stepCol + 1;
             if (arrayToCopy.sizedim0 != size0NewArray)
             {
                 throw new ArgumentException(ArrayExceptStrings.rowSizeMismatch);
@@ -1522,7 +1522,7 @@ namespace Numerics.Array
 
             // In the flat form, the source length must equal the number of positions in the
             // stepped range.
-            int sizeNewArray = (int)((last2 - first2) / step) + 1;
+            int sizeNewArray = (last2 - first2) / step + 1;
             if (arrayToCopy.len != sizeNewArray)
             {
                 throw new ArgumentException(ArrayExceptStrings.vectorLengthMismatch);
@@ -1549,7 +1549,7 @@ namespace Numerics.Array
             ArrayFuncVirtual.CheckRange(first2, last2, step, sourcesize);
 
 
-            int sizeNewArray = (int)((last2 - first2) / step) + 1;
+            int sizeNewArray = (last2 - first2) / step + 1;
             // Accepts any IArray<double>; elements are read through its indexer, which is slower
             // than direct pointer access.
             if (arrayToCopy.NumElements != sizeNewArray)
@@ -1581,8 +1581,8 @@ namespace Numerics.Array
                 firstCol2, lastCol2, stepCol, sourcesize1);
 
 
-            int size0NewArray = (int)((lastRow2 - firstRow2) / stepRow) + 1;
-            int size1NewArray = (int)((lastCol2 - firstCol2) / stepCol) + 1;
+            int size0NewArray = (lastRow2 - firstRow2) / stepRow + 1;
+            int size1NewArray = (lastCol2 - firstCol2) / stepCol + 1;
             // The source must have exactly the slice's shape; no broadcasting is done here.
             if (arrayToCopy.size0 != size0NewArray ||
             arrayToCopy.size1 != size1NewArray)
@@ -1618,8 +1618,8 @@ namespace Numerics.Array
                 firstCol2, lastCol2, stepCol, sizedim1);
 
 
-            int size0NewArray = (int)((lastRow2 - firstRow2) / stepRow) + 1;
-            int size1NewArray = (int)((lastCol2 - firstCol2) / stepCol) + 1;
+            int size0NewArray = (lastRow2 - firstRow2) / stepRow + 1;
+            int size1NewArray = (lastCol2 - firstCol2) / stepCol + 1;
 
 
 

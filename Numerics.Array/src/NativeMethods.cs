@@ -46,7 +46,7 @@ namespace Numerics.Array
         /// </summary>
         internal static SparseNumArray2 Reset(ISparseNumArray<double> A, UMPardisoPT* pt, long mtype, long n, ref long[] iparm, long numberOfMKLThreads, ref double* a, ref long* ia, ref long* ja)
         {
-            SparseNumArray2 csrA = A as SparseNumArray2 ?? new CsrDoubleGaussElimination((ISparseArray<double>)A);
+            SparseNumArray2 csrA = A as SparseNumArray2 ?? new CsrDoubleGaussElimination(A);
             Release(pt, mtype, n, iparm);
             NativeMethods.free(a);
             NativeMethods.free(ia);
@@ -110,7 +110,7 @@ namespace Numerics.Array
             }
             if (error != 0)
                 throw new ArrayComputationFailedException("PARDISO error " + error + ".");
-            DenseMatrix X = new DenseMatrix((IList<int>)B.Size);
+            DenseMatrix X = new DenseMatrix(B.Size);
             for (int i = 0; i < rows; i++)
                 for (int k = 0; k < nrhs; k++)
                     X[i * nrhs + k] = x[k * rows + i];

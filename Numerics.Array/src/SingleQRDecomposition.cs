@@ -162,7 +162,7 @@ namespace Numerics.Array
                     double beta = vec.Dot(vec);
 
                     // vecnew = (I-2wwt)v, where w is the unit vectors.
-                    vec1 = vec1.op_Subtraction((INumArray<float>)vec.op_Multiply((float)((2 * alpha) / beta)));
+                    vec1 = vec1.op_Subtraction(vec.op_Multiply((float)((2 * alpha) / beta)));
                     mymat1.Update(vec1, i, m_p[j]);
 
                 }
@@ -187,7 +187,7 @@ namespace Numerics.Array
 
                     factor = vec.Dot(vec1);
 
-                    ColNew = vec1.op_Subtraction((INumArray<float>)vec.op_Multiply((float)((2d * factor) / norm)));
+                    ColNew = vec1.op_Subtraction(vec.op_Multiply((float)((2d * factor) / norm)));
                     
 
                     m_Q.Update(ColNew, i, j);

@@ -58,7 +58,7 @@ namespace Numerics.Array
 
                 DenseSingleArray QQ = new DenseSingleArray(len, len);
                 QQ.FillIdentity();
-                QQ = QQ.op_Subtraction((INumArray<float>)((DenseSingleArray)Q.Transpose()).op_Multiply((INumArray<float>)Q).op_Multiply(2.0f));
+                QQ = QQ.op_Subtraction(((DenseSingleArray)Q.Transpose()).op_Multiply(Q).op_Multiply(2.0f));
 
                 List<int> vecrange = new List<int>();
                 for (int k = 0; k < len; k++)

@@ -176,7 +176,7 @@ namespace Numerics.Array
             QQ.FillIdentity();
 
             // With Q a unit row vector, I - 2Q'Q is a symmetric orthogonal 3x3 reflector.
-            QQ = QQ.op_Subtraction((INumArray<float>)((DenseSingleArray)Q.Transpose()).op_Multiply((INumArray<float>)Q).op_Multiply(2.0f));
+            QQ = QQ.op_Subtraction(((DenseSingleArray)Q.Transpose()).op_Multiply(Q).op_Multiply(2.0f));
 
             vecrange = new List<int>();
             vecrange.Add(m + 0);
@@ -206,11 +206,11 @@ namespace Numerics.Array
             DenseSingleArray U = m_U;
 
             // rotate rows
-            R.SetRows(vecrange, ((DenseSingleArray)Q.Transpose()).op_Multiply((INumArray<float>)R.GetRows(vecrange)));
+            R.SetRows(vecrange, ((DenseSingleArray)Q.Transpose()).op_Multiply(R.GetRows(vecrange)));
             // rotate columns.
-            R.SetCols(vecrange, R.GetCols(vecrange).op_Multiply((INumArray<float>)Q));
+            R.SetCols(vecrange, R.GetCols(vecrange).op_Multiply(Q));
             // make the update of the accumulated U.
-            U.SetCols(vecrange, U.GetCols(vecrange).op_Multiply((INumArray<float>)Q));
+            U.SetCols(vecrange, U.GetCols(vecrange).op_Multiply(Q));
         }
 
         #endregion

@@ -264,7 +264,7 @@ namespace Numerics.Array
 						{
 							// The sum is done in double and narrowed back to float, e.g. 0.1f +
 							// 0.2f is added as doubles before rounding once.
-							float previous = SingleOps.ConvertVal((object)val[val.Count - 1]);
+							float previous = SingleOps.ConvertVal(val[val.Count - 1]);
 							val[val.Count - 1] = (float)((double)previous + (double)value);
 						}
 						else
@@ -329,7 +329,7 @@ namespace Numerics.Array
 						float value = SingleOps.ConvertVal(valList[i]);
 						if (lastIndex == (int)index0List[i])
 						{
-							float previous = SingleOps.ConvertVal((object)val[val.Count - 1]);
+							float previous = SingleOps.ConvertVal(val[val.Count - 1]);
 							val[val.Count - 1] = (float)((double)previous + (double)value);
 						}
 						else
@@ -1425,7 +1425,7 @@ namespace Numerics.Array
 			int length = rowBegin[rowidx + 1] - start;
 			UnmanagedSingleList values = new UnmanagedSingleList(start, val.memoryPointer, length);
 			IndexBuffer columns = new IndexBuffer(start, colIndx.pMem, length);
-			return new CsrSingleGaussElimination(sizedim1, (IList)columns, (IList)values, true);
+			return new CsrSingleGaussElimination(sizedim1, columns, values, true);
 		}
 		
 		public virtual ISparseArray<float> GetColSparse(int colidx)
@@ -1826,7 +1826,7 @@ namespace Numerics.Array
 				}
 			}
 			// The result holds the values in the order the entries were given.
-			return new CsrSingleGaussElimination((IEnumerable)list);
+			return new CsrSingleGaussElimination(list);
 		}
 		
 		public virtual void SetEntries(float value, IEnumerable<IArrayEntry> entries)
@@ -2665,7 +2665,7 @@ namespace Numerics.Array
 		
 		public virtual IArray<float> CopyDeep()
 		{
-			return new CsrSingleGaussElimination((ISparseArray<float>)this);
+			return new CsrSingleGaussElimination(this);
 		}
 		
 		/// <summary>

@@ -325,7 +325,7 @@ namespace Numerics.Array
                         if (prev_idx0 == (int)index0List[i] && prev_idx1 == (int)index1List[i])
                         {
                             // It's a duplicate, so sum the values 
-                            double temp = DoubleOps.ConvertVal((object)val[val.Count - 1]);
+                            double temp = DoubleOps.ConvertVal(val[val.Count - 1]);
                             // A repeat of the previous position is folded into the last stored
                             // value. Only adjacent repeats are caught, which is enough for sorted
                             // input.
@@ -403,7 +403,7 @@ namespace Numerics.Array
                         if (prev_idx0 == (int)index0List[i])
                         {
                             // It's a duplicate, so sum the values 
-                            double temp = DoubleOps.ConvertVal((object)val[val.Count - 1]);
+                            double temp = DoubleOps.ConvertVal(val[val.Count - 1]);
                             val[val.Count - 1] = temp + v;
                         }
                         else
@@ -1759,7 +1759,7 @@ namespace Numerics.Array
             
             // The view is built as a single-row array through the sorted single-index path.
             // Columns of a row are ascending, so that path accepts them.
-            return new CsrDoubleGaussElimination(sizedim1, (IList)tempColIndx, (IList)tempValArray, true);
+            return new CsrDoubleGaussElimination(sizedim1, tempColIndx, tempValArray, true);
         }
 
         public virtual ISparseArray<Tfloat> GetColSparse(int colidx)
@@ -2016,8 +2016,8 @@ namespace Numerics.Array
                     {
                         long index = ebegin1;
 
-                        val.CopyTo(index, tempNewVals, 0, (long)diff);
-                        colIndx.CopyTo(index, tempColIdxs, 0, (long)diff);
+                        val.CopyTo(index, tempNewVals, 0, diff);
+                        colIndx.CopyTo(index, tempColIdxs, 0, diff);
                         
                         // Take this block out and put it in at the other location
                         val.RemoveRange(ebegin1, diff);
@@ -2036,8 +2036,8 @@ namespace Numerics.Array
                         // row2's surplus is inserted after row1's shared prefix. Every row start
                         // from row1 + 1 up to row2 grows by diff.
                         long index = ebegin2;
-                        val.CopyTo(index, tempNewVals, 0, (long)diff);
-                        colIndx.CopyTo(index, tempColIdxs, 0, (long)diff);
+                        val.CopyTo(index, tempNewVals, 0, diff);
+                        colIndx.CopyTo(index, tempColIdxs, 0, diff);
 
                         // Put in those numbers
                         val.RemoveRange(ebegin2, diff);
@@ -2216,7 +2216,7 @@ namespace Numerics.Array
                 ret.Add(Get(t.Row, t.Col));
             }
             // Values are returned in the order of entries, as a one-dimensional array.
-            return new CsrDoubleGaussElimination((IEnumerable)ret);
+            return new CsrDoubleGaussElimination(ret);
         }
 
         /// <summary>
@@ -2933,7 +2933,7 @@ namespace Numerics.Array
 
         public virtual IArray<Tfloat> CopyDeep()
         {
-            return new CsrDoubleGaussElimination((ISparseArray<Tfloat>)this);
+            return new CsrDoubleGaussElimination(this);
         }
 
         /// <summary>

@@ -509,7 +509,7 @@ namespace Numerics.Array {
             }          
             
             // First pass orders the cells by row only. Columns within a row are still unordered.
-            Module1.SortByIndex(indicesDn,colIndx,val, 0, (int)CountCells - 1);
+            Module1.SortByIndex(indicesDn,colIndx,val, 0, CountCells - 1);
             
             j1 = 0;
             s1 = 0;
@@ -688,7 +688,7 @@ namespace Numerics.Array {
 
           // The single row spans the whole storage.
           rowBegin[0] = 0;
-          rowBegin[1] = (int)CountCells;
+          rowBegin[1] = CountCells;
         }
         else {
           // Original positions let duplicate handling keep the later occurrence after sorting.
@@ -748,7 +748,7 @@ namespace Numerics.Array {
         }
 
         // The single row spans every unique cell stored so far.
-        rowBegin[1] = (int)CountCells;        
+        rowBegin[1] = CountCells;        
         // Bitmap insertion does not order the cells, so they are sorted by column here.
         Module1.SortByIndex(colIndx, val,0 , CountCells-1);
 
@@ -2198,7 +2198,7 @@ namespace Numerics.Array {
       int row,col;       
       
       foreach(IArrayEntry e in entries) {       
-        temp = (IArrayEntry)e;        
+        temp = e;        
         row = temp.Row;
         col = temp.Col;
         CheckRowIndex(row);
@@ -2206,7 +2206,7 @@ namespace Numerics.Array {
         t.Add(Get(e.Row,e.Col));
       }
 
-      return new SparseMatrix2((IEnumerable)t);
+      return new SparseMatrix2(t);
     }
 
     /// <summary>
@@ -2220,7 +2220,7 @@ namespace Numerics.Array {
       IArrayEntry temp;
       int row,col;
       foreach(IArrayEntry e in entries) {        
-        temp = (IArrayEntry)e;        
+        temp = e;        
         row = temp.Row;
         col = temp.Col;
         CheckRowIndex(row);
@@ -3276,7 +3276,7 @@ namespace Numerics.Array {
     /// </summary>
     /// <returns></returns>
     public virtual IArray<object> CopyDeep() {      
-      return new SparseMatrix2((ISparseArray<object>)this);      
+      return new SparseMatrix2(this);      
     }
 
     /// <summary>
@@ -3803,7 +3803,7 @@ namespace Numerics.Array {
       /// </summary>
       /// <returns></returns>
       public virtual IEnumerator GetEnumeratorObject() {
-        return (IEnumerator)this;
+        return this;
       }
 
       /// <summary>
@@ -3819,7 +3819,7 @@ namespace Numerics.Array {
       /// </summary>
       /// <returns></returns>
       public virtual IEnumerator<ArrayEntry<object>> GetEnumerator() {        
-        return (IEnumerator<ArrayEntry<object>>)this;
+        return this;
       }
 
       /// <summary>
@@ -3897,7 +3897,7 @@ namespace Numerics.Array {
       /// </summary>
       /// <returns></returns>
       public virtual IEnumerator GetEnumeratorObj() {
-        return (IEnumerator)this;
+        return this;
       }
 
       /// <summary>
@@ -3913,7 +3913,7 @@ namespace Numerics.Array {
       /// </summary>
       /// <returns></returns>
       public virtual IEnumerator<ArrayEntry<object>> GetEnumerator() {        
-        return (IEnumerator<ArrayEntry<object>>)this;
+        return this;
       }
 
       /// <summary>
@@ -4079,7 +4079,7 @@ namespace Numerics.Array {
         /// </summary>
         /// <returns></returns>
         public virtual IEnumerator GetEnumeratorObj() {
-          return (IEnumerator)this;        
+          return this;        
         }
 
         /// <summary>
@@ -4095,7 +4095,7 @@ namespace Numerics.Array {
         /// </summary>
         /// <returns></returns>
         public virtual IEnumerator<IArray<object>> GetEnumerator() {        
-          return (IEnumerator<IArray<object>>)this;          
+          return this;          
         }
 
         /// <summary>
@@ -4172,7 +4172,7 @@ namespace Numerics.Array {
         /// </summary>
         /// <returns></returns>
         public virtual IEnumerator GetEnumeratorObj() {
-          return (IEnumerator)this;        
+          return this;        
         }
 
         /// <summary>
@@ -4188,7 +4188,7 @@ namespace Numerics.Array {
         /// </summary>
         /// <returns></returns>
         public virtual IEnumerator<IArray<object>> GetEnumerator() {        
-          return (IEnumerator<IArray<object>>)this;                  
+          return this;                  
         }
 
         /// <summary>
@@ -4292,7 +4292,7 @@ namespace Numerics.Array {
       /// </summary>
       /// <returns></returns>
       public virtual IEnumerator GetEnumeratorObj() {
-        return (IEnumerator)this;
+        return this;
       }
 
       /// <summary>
@@ -4308,7 +4308,7 @@ namespace Numerics.Array {
       /// </summary>
       /// <returns></returns>
       public virtual IEnumerator<ArrayEntry<object>> GetEnumerator() {        
-        return (IEnumerator<ArrayEntry<object>>)this;
+        return this;
       }
 
       /// <summary>

@@ -1247,7 +1247,7 @@ namespace Numerics.Array
                 sb.Append(" ");
             }
             int num2 = 0;
-            if (0 < Math.Min(maxOutputLength, (int)this.sizedim1))
+            if (0 < Math.Min(maxOutputLength, this.sizedim1))
             {
                 do
                 {
@@ -1255,7 +1255,7 @@ namespace Numerics.Array
                     sb.Append(str + " ");
                     num2++;
                 }
-                while (num2 < Math.Min(maxOutputLength, (int)this.sizedim1));
+                while (num2 < Math.Min(maxOutputLength, this.sizedim1));
             }
             // A row with more than twice the limit prints its first and last limit columns with a
             // count of hidden ones between them. For example, a limit of 3 and 10 columns prints
@@ -1302,14 +1302,14 @@ namespace Numerics.Array
             sb = new StringBuilder();
             sb.Append("[");
             int num2 = 0;
-            if (0 < Math.Min(maxOutputLength, (int)this.sizedim0))
+            if (0 < Math.Min(maxOutputLength, this.sizedim0))
             {
                 do
                 {
                     this.BuildRowString(sb, num2);
                     num2++;
                 }
-                while (num2 < Math.Min(maxOutputLength, (int)this.sizedim0));
+                while (num2 < Math.Min(maxOutputLength, this.sizedim0));
             }
             int num4 = maxOutputLength * 2;
             int sizedim0 = this.sizedim0;
@@ -1834,7 +1834,7 @@ namespace Numerics.Array
                     valList.Add(this.Get(item.Row, item.Col));
                 }
             }
-            return new SparseMatrix4((IEnumerable)valList);
+            return new SparseMatrix4(valList);
         }
 
         public virtual void SetEntries(double value, IEnumerable<IArrayEntry> entries)
@@ -2623,7 +2623,7 @@ namespace Numerics.Array
 
         public virtual IArray<double> CopyDeep()
         {
-            return new SparseMatrix4((ISparseArray<double>)this);
+            return new SparseMatrix4(this);
         }
 
         public virtual void Deepen()

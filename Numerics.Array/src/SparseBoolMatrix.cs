@@ -880,7 +880,7 @@ namespace Numerics.Array
                 int nMemSize;
                 // log2(32) is 5, so each int in the bitmap covers 32 rows and row r maps to word r
                 // >> 5.
-                int rowShift = (int)(Math.Log((double)(32), (double)(2)));
+                int rowShift = (int)(Math.Log(32, 2));
                 // Sorting is used when the bitmap (rows / 32 words) would be larger than the
                 // input. For example, 10,000 rows with 100 entries gives 312 words, which is more
                 // than 100, so the sort path runs.
@@ -933,7 +933,7 @@ namespace Numerics.Array
                         k = (int)(index0List[i]) >> rowShift;
                         // Bit within the word: 70 - (2 << 5) = 6, so the mask is 1 << 6.
                         int ind = (int)(index0List[i]) - (k << rowShift);
-                        int mask = (int)(1 << ind);
+                        int mask = 1 << ind;
                         // The bit is already set, so this row was seen before. The entry goes to
                         // the later pass instead of being stored twice.
                         if ((occupiedRows[k] & mask) != 0)
@@ -1129,8 +1129,8 @@ namespace Numerics.Array
                         // Takes the next free slot for this row and then advances it.
                         nErr = rowtemp[rowIndx[k]]++;
                         index1List[nErr] = c;
-                        index0List[nErr] = (int)(rowIndx[k]);
-                        valList[nErr] = (bool)(val[k]);
+                        index0List[nErr] = rowIndx[k];
+                        valList[nErr] = val[k];
                         k++;
                     }
                 }
@@ -1139,7 +1139,7 @@ namespace Numerics.Array
             {
                 // Storage order, which is column-major: rows and values are copied as they are.
                 j = CountCells;
-                index0List = new ArrayList((ICollection)rowIndx);
+                index0List = new ArrayList(rowIndx);
                 valList = new ArrayList(val);
                 index1List = new ArrayList(j);
                 // Each column index is repeated as many times as the column has cells.
@@ -1170,7 +1170,7 @@ namespace Numerics.Array
 			if (sizedim0 == 1)
 				index0List = new ArrayList(colBegin);
 			else
-				index0List = new ArrayList((ICollection)rowIndx);
+				index0List = new ArrayList(rowIndx);
 			valList = new ArrayList(val);
 		}
 
@@ -1225,8 +1225,8 @@ namespace Numerics.Array
                         // forward.
                         nErr = rowtemp[rowIndx[k]]++;
                         index1List[nErr] = c;
-                        index0List[nErr] = (int)(rowIndx[k]);
-                        valList[nErr] = (bool)(val[k]);
+                        index0List[nErr] = rowIndx[k];
+                        valList[nErr] = val[k];
                         k++;
                     }
                 }
@@ -1235,7 +1235,7 @@ namespace Numerics.Array
             {
                 // Column-major export: rows and values are copied straight from storage.
                 j = CountCells;
-                index0List = new List<int>((IEnumerable<int>)rowIndx);
+                index0List = new List<int>(rowIndx);
                 index1List = new List<int>(j);
                 valList = new List<bool>(val);
                 // Builds the column list by repeating c once for each cell in column c.
@@ -1268,7 +1268,7 @@ namespace Numerics.Array
 			if (sizedim0 == 1)
 				index0List = ArrayHelpers.OffsetsToIndices(colBegin, sizedim1);
 			else
-				index0List = new List<int>((IEnumerable<int>)rowIndx);
+				index0List = new List<int>(rowIndx);
 			// Values are copied into a new list.
 			valList = new List<bool>(val);
 		}
@@ -1933,7 +1933,7 @@ namespace Numerics.Array
             // Binary search on the sorted rows of column j only.
             idx = rowIndx.BinarySearch(colStart, colRangeSize, i, null);
             if (idx >= 0)
-                return (bool)val[idx];
+                return val[idx];
             else
             {
                 // A cell that is not stored reads as false, the zero value.
@@ -1983,7 +1983,7 @@ namespace Numerics.Array
             {
                 // Setting a missing cell to false stores nothing, since absent already reads as
                 // false.
-                if ((bool)value)
+                if (value)
                 {
                     // Inserting at the complement position keeps the column's rows ascending.
                     int insertIntoCell = ~cellFound;
@@ -2027,7 +2027,7 @@ namespace Numerics.Array
             int colRange = colBegin[colidx + 1] - colStart;
             var rowindices = new IndexBuffer(colStart, rowIndx.pMem, colRange);
             // listIsSorted is true because the rows within one column are already ascending.
-            return new ConcreteSparseBoolMatrix(sizedim0, (IList)rowindices, (IList)val.GetRange(colStart, colRange), true);
+            return new ConcreteSparseBoolMatrix(sizedim0, rowindices, val.GetRange(colStart, colRange), true);
         }
 
         /// <summary>
@@ -2277,14 +2277,14 @@ namespace Numerics.Array
                             if (row2CellIndex >= 0)
                             {
                                 bool bTemp = val[row1CellIndex];
-                                val[row1CellIndex] = (bool)(val[row2CellIndex]);
+                                val[row1CellIndex] = val[row2CellIndex];
                                 val[row2CellIndex] = bTemp;
                             }
                             else
                             {
                                 // Where row2 would go. Inserting there keeps the column sorted.
                                 row2CellIndex = ~row2CellIndex;
-                                val.Insert(row2CellIndex, (bool)(val[row1CellIndex]));
+                                val.Insert(row2CellIndex, val[row1CellIndex]);
                                 rowIndx.Insert(row2CellIndex, row2);
                                 // If the insert landed at or before row1's cell, that cell has
                                 // moved one place right.
@@ -2306,7 +2306,7 @@ namespace Numerics.Array
                         {
                             // The mirror case: row2 is stored and row1 is not.
                             row1CellIndex = ~row1CellIndex;
-                            val.Insert(row1CellIndex, (bool)(val[row2CellIndex]));
+                            val.Insert(row1CellIndex, val[row2CellIndex]);
                             rowIndx.Insert(row1CellIndex, row1);
                             // The insert shifts row2's cell right when it lands at or before it.
                             if (row1CellIndex <= row2CellIndex)
@@ -2353,7 +2353,7 @@ namespace Numerics.Array
                 colBeginArray[j] = scratch - removed;
                 while (i < colBegin[j + 1])
                 {
-                    if ((bool)(val[i]))
+                    if (val[i])
                     {
                         // When nothing has been removed yet, the cell is already in place.
                         if (removed > 0)
@@ -2507,7 +2507,7 @@ namespace Numerics.Array
 				CheckColIndex(entry.Col);
 				retvalEntries.Add(Get(entry.Row, entry.Col));
 			}
-			return new ConcreteSparseBoolMatrix((IEnumerable)retvalEntries);
+			return new ConcreteSparseBoolMatrix(retvalEntries);
 		}
 
 
@@ -3197,7 +3197,7 @@ namespace Numerics.Array
             // Negative indices count back from the vector length.
             int first = firstIndex; if (firstIndex < 0) first = maxRowCol + firstIndex;
             int last = lastIndex; if (lastIndex < 0) last = maxRowCol + lastIndex;
-            Module1.FixEndIndices(first, last, step, (long)maxRowCol);
+            Module1.FixEndIndices(first, last, step, maxRowCol);
             // Inclusive count: 0 to 9 with step 2 gives 5 indices.
             int amount = ((last - first) / step + 1);
             List<int> inds = new List<int>(amount);
@@ -3319,7 +3319,7 @@ namespace Numerics.Array
                 {
                     // Staging allows false to overwrite stored cells. CommitValues then keeps them
                     // as explicit falses.
-                    AccumulateValue(i, j, (bool)value);
+                    AccumulateValue(i, j, value);
                     j += stepCol;
                 }
                 i += stepRow;
@@ -3365,7 +3365,7 @@ namespace Numerics.Array
                 {
                     // arr is indexed by slice position, not by target position, so it must be at
                     // least rowLength by colLength.
-                    bool y = (bool)arr[p, q];
+                    bool y = arr[p, q];
                     AccumulateValue(i, j, y);
                     j += stepCol;
                 }
@@ -3639,7 +3639,7 @@ namespace Numerics.Array
         public virtual IArray<bool> CopyDeep()
         {
 			// A separate copy built through the sparse-array constructor.
-			return new ConcreteSparseBoolMatrix((ISparseArray<bool>)this);
+			return new ConcreteSparseBoolMatrix(this);
 		}
 
 
@@ -3695,7 +3695,7 @@ namespace Numerics.Array
             for (i = 0; i < sizedim0; i++)
             {
                 retobj.colBegin[i] = accumulate;
-                accumulate += (int)(colstart[i]);
+                accumulate += colstart[i];
                 colstart[i] = retobj.colBegin[i];
             }
             retobj.colBegin[sizedim0] = accumulate;
@@ -3708,7 +3708,7 @@ namespace Numerics.Array
                     // The post-increment reserves the next slot in output column rowIndx[i].
                     newRow = colstart[rowIndx[i]]++;
                     retobj.rowIndx[newRow] = col;
-                    retobj.val[newRow] = (bool)(val[i]);
+                    retobj.val[newRow] = val[i];
                     i++;
                 }
             }
@@ -3798,7 +3798,7 @@ namespace Numerics.Array
                     throw new ArgumentException(ArrayExceptStrings.diagonalMismatch);
                 for (i = 0; i < diagsize; i++)
                 {
-                    val = (bool)(value[i]);
+                    val = value[i];
                     colBeginArray = colBegin;
                     row = colBeginArray[i];
                     // Searches column i for row i, the same lookup as Set.
@@ -3806,15 +3806,15 @@ namespace Numerics.Array
                     if (cellIndex >= 0)
                     {
                         // An existing diagonal cell is overwritten, even with false.
-                        this.val[cellIndex] = (bool)val;
+                        this.val[cellIndex] = val;
                     }
                     else
                     {
                         // A missing cell is added only when the value is true.
-                        if ((bool)val)
+                        if (val)
                         {
                             int insertIntoCell = ~cellIndex;
-                            this.val.Insert(insertIntoCell, (bool)val);
+                            this.val.Insert(insertIntoCell, val);
                             rowIndx.Insert(insertIntoCell, i);
                             // Later column starts move up by one to cover the inserted cell.
                             j = i + 1;
@@ -3850,7 +3850,7 @@ namespace Numerics.Array
                 while (i < colBegin[j + 1])
                 {
                     int position = rowIndx[i];
-                    retobj[position, j] = (bool)(val[i]);
+                    retobj[position, j] = val[i];
                     i++;
                 }
             }
@@ -3882,7 +3882,7 @@ namespace Numerics.Array
                 while (i < colBegin[j + 1])
                 {
                     int position = rowIndx[i] + j2;
-                    retobj[position] = (bool)(val[i]);
+                    retobj[position] = val[i];
                     i++;
                 }
             }
@@ -4130,7 +4130,7 @@ namespace Numerics.Array
 			
 			private ArrayEntry<bool> GetCurrent()
             {
-                ArrayEntry<bool> retval = new ArrayEntry<bool>((int) sparseArray.rowIndx[indx], col, (bool) sparseArray.val[indx]);
+                ArrayEntry<bool> retval = new ArrayEntry<bool>(sparseArray.rowIndx[indx], col, sparseArray.val[indx]);
                 return retval;
             }
 			
@@ -4237,7 +4237,7 @@ namespace Numerics.Array
             {
                 get
                 {
-                    ArrayEntry<bool> retval = new ArrayEntry<bool>(row, col, (bool) sparseArray.val[indx]);
+                    ArrayEntry<bool> retval = new ArrayEntry<bool>(row, col, sparseArray.val[indx]);
                     return retval;
                 }
             }
@@ -4372,7 +4372,7 @@ namespace Numerics.Array
 
                 get
                 {
-                    return (bool) (curArray.Get(iCurRow, iCurCol));
+                    return curArray.Get(iCurRow, iCurCol);
                 }
             }
 
@@ -4408,7 +4408,7 @@ namespace Numerics.Array
 			public RowEnumerator(IArray<bool> arr)
             {
                 // The column bound is fixed at construction; a size change afterwards is not seen.
-                maxCol = ((IArrayBase) arr).size1 - 1;
+                maxCol = arr.size1 - 1;
                 curArray = arr;
                 iCurRow = -1;
             }
@@ -4425,7 +4425,7 @@ namespace Numerics.Array
                 // Each MoveNext moves to the next row, and Current slices that row anew on every
                 // read.
                 iCurRow = iCurRow + 1;
-                return (iCurRow < ((IArrayBase) curArray).size0) ? true : false;
+                return (iCurRow < curArray.size0) ? true : false;
             }
 
 
@@ -4496,7 +4496,7 @@ namespace Numerics.Array
             {
                 curArray = arr;
                 // The row bound is fixed at construction.
-                maxRow = ((IArrayBase) arr).size0 - 1;
+                maxRow = arr.size0 - 1;
                 iCurCol = -1;
             }
 
@@ -4511,7 +4511,7 @@ namespace Numerics.Array
             {
                 // Current builds a new column slice each time it is read.
                 iCurCol = iCurCol + 1;
-                return (iCurCol < ((IArrayBase) curArray).size1) ? true : false;
+                return (iCurCol < curArray.size1) ? true : false;
             }
 
 
@@ -4575,7 +4575,7 @@ namespace Numerics.Array
 			private ArrayEntry<bool> GetCurrent()
             {
                 ArrayEntry<bool> retval = new ArrayEntry<bool>(
-                    sparseArray.rowIndx[indx], col, (bool) sparseArray.val[indx]);
+                    sparseArray.rowIndx[indx], col, sparseArray.val[indx]);
                 return retval;
             }
 			

@@ -32,7 +32,7 @@ namespace Numerics.Array
                 // rowBegin has one more slot than there are rows. rowBegin[r] up to rowBegin[r+1]
                 // is row r's range in colIndx and val, and the last slot holds the total cell
                 // count.
-                this.rowBegin = new int[((int) (this.sizedim0 + 1))];
+                this.rowBegin = new int[(this.sizedim0 + 1)];
                 if (listIsSorted)
                 {
                     // The last argument is always true for bool, so repeated (row, column) pairs
@@ -73,7 +73,7 @@ namespace Numerics.Array
             try
             {
                 this.colIndx = new IndexBuffer(((ulong) (((long) index0List.Count) + 0x1ffffL)) & 0xfffffffffffe0000L);
-                this.rowBegin = new int[((int) (this.sizedim0 + 1))];
+                this.rowBegin = new int[(this.sizedim0 + 1)];
                 if (listIsSorted)
                 {
                     this.InitFromSortedList(index0List, index1List, valList, typeof(bool) != typeof(object));
@@ -106,7 +106,7 @@ namespace Numerics.Array
             try
             {
                 this.colIndx = new IndexBuffer(((ulong) (((long) index0List.Count) + 0x1ffffL)) & 0xfffffffffffe0000L);
-                this.rowBegin = new int[((int) (this.sizedim0 + 1))];
+                this.rowBegin = new int[(this.sizedim0 + 1)];
                 if (listIsSorted)
                 {
                     this.InitFromSortedList(index0List, valList, typeof(bool) != typeof(object));
@@ -140,7 +140,7 @@ namespace Numerics.Array
             try
             {
                 this.colIndx = new IndexBuffer(((ulong) (((long) index0List.Count) + 0x1ffffL)) & 0xfffffffffffe0000L);
-                this.rowBegin = new int[((int) (this.sizedim0 + 1))];
+                this.rowBegin = new int[(this.sizedim0 + 1)];
                 if (listIsSorted)
                 {
                     this.InitFromSortedList(index0List, valList, typeof(bool) != typeof(object));
@@ -182,7 +182,7 @@ namespace Numerics.Array
                     nCells = da.Length;
                 }
                 this.colIndx = new IndexBuffer(((ulong) (((long) nCells) + 0x1ffffL)) & 0xfffffffffffe0000L);
-                this.rowBegin = new int[((int) (this.sizedim0 + 1))];
+                this.rowBegin = new int[(this.sizedim0 + 1)];
                 this.InitFromDenseMatrix(da);
                 flag = true;
             }
@@ -209,7 +209,7 @@ namespace Numerics.Array
                 // This capacity is used exactly as given, with no rounding, unlike the list-based
                 // constructors.
                 this.colIndx = new IndexBuffer((ulong) capacity);
-                this.rowBegin = new int[((int) (this.sizedim0 + 1))];
+                this.rowBegin = new int[(this.sizedim0 + 1)];
                 flag = true;
             }
             finally
@@ -232,7 +232,7 @@ namespace Numerics.Array
             try
             {
                 this.colIndx = new IndexBuffer((ulong) capacity);
-                this.rowBegin = new int[((int) (this.sizedim0 + 1))];
+                this.rowBegin = new int[(this.sizedim0 + 1)];
                 flag = true;
             }
             finally
@@ -480,7 +480,7 @@ namespace Numerics.Array
                     // gives row 3 and column 7. colIndx is overwritten in place with the bare
                     // column.
                     long index1Val = colIndx[k];
-                    long numCols = (long)sizedim1;
+                    long numCols = sizedim1;
                     int newrow = (int)(index1Val / numCols);
                     int newcol = (int)(index1Val % numCols);
                     if (newrow > oldrow)
@@ -497,7 +497,7 @@ namespace Numerics.Array
                 }
                 // Rows after the last occupied row start at the final count, which gives them
                 // empty ranges.
-                for (int l = oldrow + 1; l <= (int)(sizedim0); l++)
+                for (int l = oldrow + 1; l <= sizedim0; l++)
                 {
                     rowBegin[l] = nCells;
                 }
@@ -551,7 +551,7 @@ namespace Numerics.Array
                             maxRow = tmpIdx[i];
                         }
                     }
-                    for (k = maxRow + 1; k <= (int)(sizedim0); k++)
+                    for (k = maxRow + 1; k <= sizedim0; k++)
                     {
                         rowBegin[k] = nCells;
                     }
@@ -579,7 +579,7 @@ namespace Numerics.Array
                             maxRow = colIndx[i];
                         }
                     }
-                    for (k = maxRow + 1; k <= (int)(sizedim0); k++)
+                    for (k = maxRow + 1; k <= sizedim0; k++)
                     {
                         rowBegin[k] = nCells;
                     }
@@ -591,7 +591,7 @@ namespace Numerics.Array
                         colIndx[i] = (int)index1List[src];
                         val.Add((bool)valList[src]);
                     }
-                    for (i = 0; i < (int)(sizedim0); i++)
+                    for (i = 0; i < sizedim0; i++)
                     {
                         int rowStart = rowBegin[i];
                         int rowEnd = rowBegin[i + 1];
@@ -611,7 +611,7 @@ namespace Numerics.Array
         void InitFromUnsortedList(System.Collections.IList index0List, System.Collections.IList valList, bool sumDuplicates)
         {
             int nCells = index0List.Count;
-            if (nCells != (int)(valList.Count))
+            if (nCells != valList.Count)
             {
                 throw new ArgumentException(ArrayExceptStrings.inputObjMismatch);
             }
@@ -626,7 +626,7 @@ namespace Numerics.Array
 
             // When the vector is long compared with the number of entries, the bitmap would be
             // larger than the data. In that case the entries are sorted and merged directly.
-            if (((sizedim1) >> (int)(rowBits)) > (nCells)) // Avoid the putative bit bin counting
+            if (((sizedim1) >> rowBits) > (nCells)) // Avoid the putative bit bin counting
             {
                 // Insert the values naively into the sparse array.
                 if (sumDuplicates)
@@ -663,15 +663,15 @@ namespace Numerics.Array
             // Repeats are set aside here so that the first occurrence of each index is the only
             // one stored and sorted.
             dupes = new IndexBuffer((ulong)Math.Min(0x400, nCells));
-            tempForUniqueness = new int[((((sizedim1) >> (int)(rowBits))) + 1)];
+            tempForUniqueness = new int[((((sizedim1) >> rowBits)) + 1)];
             rowBegin[0] = 0;
             for (i = 0; i < nCells; i++)
             {
                 j = (int)(index0List[i]);
                 // A set bit means this index has already been stored, and the entry is recorded as
                 // a repeat.
-                k = (int)(j >> rowBits); // We use each 32-bit value of the array to serve as a bin covering a range of 32 indices
-                int bitNum = (int)j - (k << rowBits);
+                k = j >> rowBits; // We use each 32-bit value of the array to serve as a bin covering a range of 32 indices
+                int bitNum = j - (k << rowBits);
                 int bitToCheck = 1 << bitNum;
                 if ((tempForUniqueness[k] & bitToCheck) != 0)
                 {
@@ -742,7 +742,7 @@ namespace Numerics.Array
             }
             // Row offsets are zeroed so that no value left over from the previous contents
             // survives the rebuild.
-            System.Array.Clear(rowBegin, 0, (int)(sizedim0 + 1));
+            System.Array.Clear(rowBegin, 0, sizedim0 + 1);
             if (inputOrder == SortOrder.SortedBy0)
             {
                 this.InitFromSortedList(index0List, index1List, valList, typeof(bool) != typeof(object));
@@ -774,7 +774,7 @@ namespace Numerics.Array
                 colIndx = new IndexBuffer((ulong)nCells);
                 val = new List<bool>(nCells);
             }
-            System.Array.Clear(rowBegin, 0, (int)(sizedim0 + 1));
+            System.Array.Clear(rowBegin, 0, sizedim0 + 1);
             if (sortedInput)
             {
                 this.InitFromSortedList(index0List, valList, typeof(bool) != typeof(object));
@@ -1485,7 +1485,7 @@ namespace Numerics.Array
                         }
                     }
                     i = maxcol + 1;
-                    while (i <= (int)(sizedim0))
+                    while (i <= sizedim0)
                     {
                         rowBegin[i] = j;
                         i++;
@@ -1505,27 +1505,27 @@ namespace Numerics.Array
         {
             int maxOutputLengths = ArrayInternalSettings.GetMaxOutputLength();
             if (!ArrayInternalSettings.GetTruncateMatrixOutput())
-                maxOutputLengths = (int)sizedim1;
+                maxOutputLengths = sizedim1;
 
             if (row != 0)
                 sb.Append(" ");
-            for (int i = 0; i < System.Math.Min(maxOutputLengths, (int)sizedim1); i++)
+            for (int i = 0; i < System.Math.Min(maxOutputLengths, sizedim1); i++)
             {
-                string strVal = BoolOps.FormatVal((bool)Get(row, i));
+                string strVal = BoolOps.FormatVal(Get(row, i));
                 sb.Append(strVal + " ");
             }
             // Columns past twice the output limit are shown as a count. For example, with a limit
             // of 3 and 10 columns, columns 0-2 and 7-9 are printed and the 4 in between are
             // summarised.
             int stop1 = maxOutputLengths * 2;
-            int sizeMinusStep = (int)sizedim1;
+            int sizeMinusStep = sizedim1;
             if (sizeMinusStep > stop1)
                 sb.Append(string.Format(" ...{0} cols... ", sizeMinusStep - stop1));
             // The tail never starts before the head ends, so a short row prints no column twice.
             int startPoint2 = System.Math.Max(maxOutputLengths, sizeMinusStep - maxOutputLengths);
-            for (int i = startPoint2; i < (int)sizedim1; i++)
+            for (int i = startPoint2; i < sizedim1; i++)
             {
-                string strVal = BoolOps.FormatVal((bool)Get(row, i));
+                string strVal = BoolOps.FormatVal(Get(row, i));
                 sb.Append(strVal + " ");
             }
             if (row != sizedim0 - 1)
@@ -1544,20 +1544,20 @@ namespace Numerics.Array
         {
             int maxOutputLengths = ArrayInternalSettings.GetMaxOutputLength();
             if (!ArrayInternalSettings.GetTruncateMatrixOutput())
-                maxOutputLengths = (int)sizedim0;
+                maxOutputLengths = sizedim0;
             StringBuilder sb = new StringBuilder();
             sb.Append("[");
-            for (int i = 0; i < System.Math.Min(maxOutputLengths, (int)sizedim0); i++)
+            for (int i = 0; i < System.Math.Min(maxOutputLengths, sizedim0); i++)
             {
                 BuildRowString(sb, i);
             }
             // The same head/tail truncation as for columns, applied to rows.
             int stop1 = maxOutputLengths * 2;
-            int sizeMinusStep = (int)sizedim0;
+            int sizeMinusStep = sizedim0;
             if (sizeMinusStep > stop1)
                 sb.Append(string.Format(" ...{0} rows...\n", sizeMinusStep - stop1));
             int startPoint2 = System.Math.Max(maxOutputLengths, sizeMinusStep - maxOutputLengths);
-            for (int i = startPoint2; i < (int)sizedim0; i++)
+            for (int i = startPoint2; i < sizedim0; i++)
             {
                 BuildRowString(sb, i);
             }
@@ -1649,12 +1649,12 @@ namespace Numerics.Array
                 val.Insert(lookupIdx, value);
                 colIndx.Insert(lookupIdx, j);
                 int rowMinor;
-                if ((rowMinor = (int)(i + 1)) <= (int)(sizedim0))
+                if ((rowMinor = i + 1) <= sizedim0)
                 {
                     do
                     {
                         (rowBeginLocal = this.rowBegin)[rowMinor]++;
-                    } while (++rowMinor <= (int)(sizedim0));
+                    } while (++rowMinor <= sizedim0);
                 }
             }
         }
@@ -1667,13 +1667,13 @@ namespace Numerics.Array
         {
             // This is a row-major linear index. For example, (2,3) in 5 columns gives 13. It can
             // overflow int for very large matrices.
-            return (int)(this.sizedim1 * i + j);
+            return this.sizedim1 * i + j;
         }
 
         unsafe void DecodeLocationHash(int hash, int* i, int* j)
         {
-            *i = hash / (int)this.sizedim1;
-            *j = hash % (int)this.sizedim1;
+            *i = hash / sizedim1;
+            *j = hash % sizedim1;
         }
 
         /// <summary>
@@ -1686,16 +1686,16 @@ namespace Numerics.Array
             CheckRowIndex(rowidx);
 
             int start, runLength; int[] rowBeginLocal = this.rowBegin;
-            start = (int)(rowBeginLocal)[rowidx];
-            runLength = (int)(rowBeginLocal)[rowidx + 1] - start;
+            start = (rowBeginLocal)[rowidx];
+            runLength = (rowBeginLocal)[rowidx + 1] - start;
             IndexBuffer tmpColIndx;
             IndexBuffer curColIndx = this.colIndx;
             // The buffer is built over the existing storage at offset start, and the constructor's
             // sorted path copies it into the new vector.
             tmpColIndx = new IndexBuffer(start, curColIndx.pMem, runLength);
-            return new ConcreteSparseBoolMatrix2((int)sizedim1,
-                                          (System.Collections.IList)tmpColIndx,
-                                          (System.Collections.IList)val.GetRange(start, runLength), true);
+            return new ConcreteSparseBoolMatrix2(sizedim1,
+                                          tmpColIndx,
+                                          val.GetRange(start, runLength), true);
         }
 
         /// <summary>
@@ -1707,10 +1707,10 @@ namespace Numerics.Array
         {
             int cellIndex;
             CheckColIndex(colidx);
-            ConcreteSparseBoolMatrix2 arr = new ConcreteSparseBoolMatrix2((int)sizedim0, 1);
+            ConcreteSparseBoolMatrix2 arr = new ConcreteSparseBoolMatrix2(sizedim0, 1);
             using (SortedInsertor tmp = new SortedInsertor(arr))
             {
-                for (int rowidx = 0; rowidx < (int)(sizedim0); rowidx++) // this could be really slow if sizedim0 is large and the number of non-zeros in each row is small
+                for (int rowidx = 0; rowidx < sizedim0; rowidx++) // this could be really slow if sizedim0 is large and the number of non-zeros in each row is small
                 {
                     int start, runLength; int[] rowBeginLocal = this.rowBegin;
                     start = rowBeginLocal[rowidx];
@@ -1743,7 +1743,7 @@ namespace Numerics.Array
             // copied in the order given.
             if (rowsToGet.Count > sizedim0 || rowsToGet.Count == 0)
                 throw new ArgumentException(ArrayExceptStrings.invalidSize);
-            ConcreteSparseBoolMatrix2 arr = new ConcreteSparseBoolMatrix2(rowsToGet.Count, (int)sizedim1);
+            ConcreteSparseBoolMatrix2 arr = new ConcreteSparseBoolMatrix2(rowsToGet.Count, sizedim1);
             (arr).rowBegin[0] = 0;
             for (int i = 0; i < rowsToGet.Count; i++)
             {
@@ -1772,12 +1772,12 @@ namespace Numerics.Array
             int i, j, cellIndex;
             if (colsToGet.Count > sizedim1 || colsToGet.Count == 0)
                 throw new ArgumentException(ArrayExceptStrings.invalidSize);
-            ConcreteSparseBoolMatrix2 arr = new ConcreteSparseBoolMatrix2((int)sizedim0, colsToGet.Count);
+            ConcreteSparseBoolMatrix2 arr = new ConcreteSparseBoolMatrix2(sizedim0, colsToGet.Count);
             using (SortedInsertor tmp = new SortedInsertor(arr))
             {
                 // The result's columns follow the order of colsToGet. SortedInsertor needs j to
                 // rise inside each row, and it does, since j is the loop counter.
-                for (i = 0; i < (int)(sizedim0); i++) // this could be really slow if sizedim0 is large and the number of non-zeros in each row is small
+                for (i = 0; i < sizedim0; i++) // this could be really slow if sizedim0 is large and the number of non-zeros in each row is small
                 {
                     int start, runLength, colIdx;
                     int[] rowBeginLocal = this.rowBegin;
@@ -1928,7 +1928,7 @@ namespace Numerics.Array
                         // row2's end. The removal has already shifted row2 left by diff, hence
                         // curIdx2-diff.
                         val.CopyTo(curIdx1, tmp1, 0, diff);
-                        colIndx.CopyTo((long)curIdx1, tmp2, 0, (long)diff);
+                        colIndx.CopyTo(curIdx1, tmp2, 0, diff);
                         val.RemoveRange(curIdx1, diff);
                         colIndx.RemoveRange(curIdx1, diff);
                         val.InsertRange(curIdx2 - diff, tmp1);
@@ -1940,7 +1940,7 @@ namespace Numerics.Array
                         // Row2 is longer: its extra tail moves to the end of the new row1 region,
                         // right after the swapped cells.
                         val.CopyTo(curIdx2, tmp1, 0, diff);
-                        colIndx.CopyTo((long)curIdx2, tmp2, 0, (long)diff);
+                        colIndx.CopyTo(curIdx2, tmp2, 0, diff);
                         val.RemoveRange(curIdx2, diff);
                         colIndx.RemoveRange(curIdx2, diff);
                         val.InsertRange(curIdx1, tmp1);
@@ -2020,7 +2020,7 @@ namespace Numerics.Array
             CheckColIndex(j);
             // Pending writes are kept in a SortedDictionary by row-major index, so later writes to
             // the same cell replace earlier ones and commit happens in insertion order.
-            int idx = (int)(this.sizedim1 * i + j);
+            int idx = this.sizedim1 * i + j;
             if (this.accumVals.ContainsKey(idx))
                 this.accumVals[idx] = val;
             else
@@ -2060,18 +2060,18 @@ namespace Numerics.Array
                     // Moves forward to the row that owns cell i, passing over empty rows.
                     if (i >= rowBegin[nextRow])
                     {
-                        while (nextRow <= (int)(sizedim0))
+                        while (nextRow <= sizedim0)
                             if (i < rowBegin[++nextRow])
                                 break;
                     }
                     curIdx = colIndx[i];
-                    j = (int)(this.sizedim1 * (nextRow - 1) + (int)curIdx);
+                    j = this.sizedim1 * (nextRow - 1) + curIdx;
                     if (!this.accumVals.ContainsKey(j))
                         this.accumVals.Add(j, val[i]);
                 }
                 colIndx.Clear();
                 val.Clear();
-                System.Array.Clear(rowBegin, 0, (int)(sizedim0 + 1));
+                System.Array.Clear(rowBegin, 0, sizedim0 + 1);
                 // Storage is rebuilt with capacity rounded up to a multiple of 131072, and keys
                 // are inserted in ascending order, which gives sorted CSR.
                 colIndx.Capacity = (int)(this.accumVals.Count + 0x1ffffL) & -131072;
@@ -2082,7 +2082,7 @@ namespace Numerics.Array
                     insertor = tmpIns;
                     foreach (int key in this.accumVals.Keys)
                     {
-                        int tmpRow = key, tmpDim1 = (int)(this.sizedim1);
+                        int tmpRow = key, tmpDim1 = this.sizedim1;
                         curIdx = (tmpRow / tmpDim1);
                         int tmpCol = tmpRow % tmpDim1;
                         insertor.Insert(curIdx, tmpCol, this.accumVals[key]);
@@ -2126,7 +2126,7 @@ namespace Numerics.Array
                 tmp.Dispose();
             }
             // The results come back in the order the entries were enumerated.
-            return new ConcreteSparseBoolMatrix2((System.Collections.IEnumerable)curResult);
+            return new ConcreteSparseBoolMatrix2(curResult);
         }
 
         /// <summary>
@@ -2378,7 +2378,7 @@ namespace Numerics.Array
         /// </summary>
         public virtual int Count
         {
-            get { return (int)(size0 * size1); }
+            get { return size0 * size1; }
         }
 
         /// <summary>
@@ -2653,8 +2653,8 @@ namespace Numerics.Array
         public virtual IArray<bool> GetSliceDeep(int firstRow, int lastRow, int stepRow, int firstCol, int lastCol, int stepCol)
         {
             int i, j, n, t, s, curVal, step;
-            int rows = (int)(sizedim0);
-            int cols = (int)(sizedim1);
+            int rows = sizedim0;
+            int cols = sizedim1;
             // Negative bounds count from the end. For example, -1 on 5 rows means row 4.
             curVal = firstRow; if (firstRow < 0) firstRow = rows + firstRow;
             int stop0 = lastRow; if (lastRow < 0) stop0 = rows + lastRow;
@@ -2797,9 +2797,9 @@ namespace Numerics.Array
             else
                 throw new System.NotImplementedException(ArrayExceptStrings.supportedOnly1D);
 
-            int curDim = (int)sizedim1;
+            int curDim = sizedim1;
             if ((isTall = (curDim == 1)) == true)
-                curDim = (int)sizedim0;
+                curDim = sizedim0;
             arraylength = curDim;
             curIdx = firstIndex; if (firstIndex < 0) curIdx = (int)arraylength + firstIndex;
             curIdx2 = lastIndex; if (lastIndex < 0) curIdx2 = (int)arraylength + lastIndex;
@@ -2893,7 +2893,7 @@ namespace Numerics.Array
         /// <param name="stepCol">Step size in the column-dimension.</param>
         public virtual void SetSlice(bool value, int firstRow, int lastRow, int stepRow, int firstCol, int lastCol, int stepCol)
         {
-            int i, j, curRow, rows = (int)(sizedim0), cols = (int)(sizedim1);
+            int i, j, curRow, rows = sizedim0, cols = sizedim1;
             int radix;
             curRow = firstRow; if (firstRow < 0) firstRow = rows + firstRow;
             int stopRow = lastRow; if (lastRow < 0) stopRow = rows + lastRow;
@@ -2931,7 +2931,7 @@ namespace Numerics.Array
         /// <param name="stepCol">The number of input cells to check against the value.  Should be fixed at 1.</param>
         public virtual void SetSlice(IArray<bool> arrayToCopy, int firstRow, int lastRow, int stepRow, int firstCol, int lastCol, int stepCol)
         {
-            int i, j, curRow, rows = (int)(sizedim0), cols = (int)(sizedim1);
+            int i, j, curRow, rows = sizedim0, cols = sizedim1;
             int radix; bool tmp;
             curRow = firstRow; if (firstRow < 0) firstRow = rows + firstRow;
             int stopRow = lastRow; if (lastRow < 0) stopRow = rows + lastRow;
@@ -2941,9 +2941,9 @@ namespace Numerics.Array
             int numRepRows = 1 + ((stopRow - firstRow) / stepRow);
             int numRepCols = 1 + ((stopCol - firstCol) / stepCol);
             // The source shape must equal the slice's row and column counts.
-            if (arrayToCopy.size0 != (int)numRepRows)
+            if (arrayToCopy.size0 != numRepRows)
                 throw new ArgumentException(ArrayExceptStrings.rowSizeMismatch);
-            if (arrayToCopy.size1 != (int)numRepCols)
+            if (arrayToCopy.size1 != numRepCols)
                 throw new ArgumentException(ArrayExceptStrings.colSizeMismatch);
             curRow = firstRow;
             for (i = 0; i < numRepRows; i++)
@@ -3158,7 +3158,7 @@ namespace Numerics.Array
                     for (j = rowBeginLocal[rowidx]; j < rowBeginLocal[rowidx + 1]; j++)
                     {
                         cellIdx = colIndx[j];
-                        linIdx = (int)(this.sizedim1 * rowidx + cellIdx);
+                        linIdx = this.sizedim1 * rowidx + cellIdx;
                         // Row-major flattening. For example, cell (1,2) in 4 columns goes to index
                         // 6. The target must be freshly built, since its insertor appends.
                         tmp.Insert(linIdx, val[j]);
@@ -3209,7 +3209,7 @@ namespace Numerics.Array
         /// </summary>
         public virtual IArray<bool> CopyDeep()
         {
-            return new ConcreteSparseBoolMatrix2((ISparseArray<bool>)this);
+            return new ConcreteSparseBoolMatrix2(this);
         }
         /// <summary>
         /// Converts a shallow BOOL Array into a deep BOOL Array instance.
@@ -3238,7 +3238,7 @@ namespace Numerics.Array
             int elemIdx, inputMajor;
             outputMinorTemp = new int[sizedim1];
             int cellCount = CountCells;
-            ret = new ConcreteSparseBoolMatrix2((int)sizedim1, (int)sizedim0, cellCount);
+            ret = new ConcreteSparseBoolMatrix2(sizedim1, sizedim0, cellCount);
 
             for (elemIdx = 0; elemIdx < cellCount; elemIdx++)
             {
@@ -3308,7 +3308,7 @@ namespace Numerics.Array
                 {
                     CheckDim();
                     int i; int len;
-                    ConcreteSparseBoolMatrix2 outArr = new ConcreteSparseBoolMatrix2((int)(len = (sizedim0 < sizedim1 ? sizedim0 : sizedim1)), 1);
+                    ConcreteSparseBoolMatrix2 outArr = new ConcreteSparseBoolMatrix2(len = (sizedim0 < sizedim1 ? sizedim0 : sizedim1), 1);
                     try
                     {
                         tmp = new SortedInsertor(outArr);
@@ -3352,12 +3352,12 @@ namespace Numerics.Array
                         val.Insert(j, val1);
                         colIndx.Insert(j, i);
                         int k2;
-                        if ((k2 = i + 1) <= (int)(sizedim0))
+                        if ((k2 = i + 1) <= sizedim0)
                         {
                             do
                             {
                                 (arr = this.rowBegin)[k2]++;
-                            } while (++k2 <= (int)(sizedim0));
+                            } while (++k2 <= sizedim0);
                         }
                     }
                 }
@@ -3393,10 +3393,10 @@ namespace Numerics.Array
             int j, k, rows;
             int[] arr;
             // Row-major layout: cell (i,k) goes to i*cols+k.
-            bool[] vals = new bool[sizedim1 * (rows = (int)sizedim0)];
+            bool[] vals = new bool[sizedim1 * (rows = sizedim0)];
             for (int i = 0; i < rows; i++)
             {
-                int rowOffset = (int)sizedim1 * i;
+                int rowOffset = sizedim1 * i;
                 j = (arr = this.rowBegin)[i];
                 if (j < arr[i + 1])
                     do
@@ -3413,7 +3413,7 @@ namespace Numerics.Array
         /// </summary>
         public virtual IArray<bool> ToVector()
         {
-            ConcreteSparseBoolMatrix2 arr = new ConcreteSparseBoolMatrix2(1, (int)(sizedim1 * sizedim0));
+            ConcreteSparseBoolMatrix2 arr = new ConcreteSparseBoolMatrix2(1, sizedim1 * sizedim0);
             this.Flatten(arr);
             return arr;
         }
@@ -3479,12 +3479,12 @@ namespace Numerics.Array
                 // Every rowBegin slot after the last row touched is set to the final cell count.
                 // Without this, trailing empty rows would keep stale offsets. For example, with 3
                 // rows and inserts that stop at row 0 after 2 cells, rowBegin[1..3] all become 2.
-                if ((rowptr = curRow + 1) <= (int)(curArray.size0))
+                if ((rowptr = curRow + 1) <= curArray.size0)
                 {
                     do
                     {
                         curArray.rowBegin[rowptr] = cnt;
-                    } while (++rowptr <= (int)(curArray.size0));
+                    } while (++rowptr <= curArray.size0);
                 }
             }
 
@@ -3788,7 +3788,7 @@ namespace Numerics.Array
                     int s;
                     // Position is reached by walking every cell in row-major order, stored or not,
                     // and each value is read through Get.
-                    if ((s = iCurCol) == (int)curArray.size1 - 1) // are we at the end
+                    if ((s = iCurCol) == curArray.size1 - 1) // are we at the end
                     {
                         iCurRow++;
                         iCurCol = 0;

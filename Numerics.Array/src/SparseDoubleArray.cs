@@ -63,7 +63,7 @@ namespace Numerics.Array
             {
                 return this;
             }
-            return new DenseMatrix((IArray<double>)this).op_Addition(val);
+            return new DenseMatrix(this).op_Addition(val);
         }
 
         internal INumArray<double> op_Subtraction(double val)
@@ -74,7 +74,7 @@ namespace Numerics.Array
             {
                 return this;
             }
-            return new DenseMatrix((IArray<double>)this).op_Subtraction(val);
+            return new DenseMatrix(this).op_Subtraction(val);
         }
 
         internal SparseDoubleArray op_Multiply(double val)
@@ -86,8 +86,8 @@ namespace Numerics.Array
                 return new SparseMatrix4(size0, size1);
             }
             // The copy is scaled in place, so this array's stored values stay untouched.
-            var result = new SparseMatrix4((ISparseArray<double>)this);
-            ((SparseDoubleArray)result).MultVal(val);
+            var result = new SparseMatrix4(this);
+            result.MultVal(val);
             return result;
         }
 
@@ -97,8 +97,8 @@ namespace Numerics.Array
         /// </summary>
         internal SparseDoubleArray op_Division(double val)
         {
-            var result = new SparseMatrix4((ISparseArray<double>)this);
-            ((SparseDoubleArray)result).DivVal(val);
+            var result = new SparseMatrix4(this);
+            result.DivVal(val);
             return result;
         }
 
@@ -220,7 +220,7 @@ namespace Numerics.Array
             {
                 return this;
             }
-            return new DenseMatrix((IArray<double>)this).op_Addition(val);
+            return new DenseMatrix(this).op_Addition(val);
         }
 
         public virtual INumArray<double> Subtract(double val)
@@ -229,7 +229,7 @@ namespace Numerics.Array
             {
                 return this;
             }
-            return new DenseMatrix((IArray<double>)this).op_Subtraction(val);
+            return new DenseMatrix(this).op_Subtraction(val);
         }
 
         /// <summary>
@@ -250,7 +250,7 @@ namespace Numerics.Array
                     double factor = values[col, 0];
                     for (int k = colBegin[col]; k < colBegin[col + 1]; k++)
                     {
-                        ((NativeDoubleArray)result).SetPlus(rowIndx[k], 0, val[k] * factor);
+                        result.SetPlus(rowIndx[k], 0, val[k] * factor);
                     }
                 }
             }
@@ -264,7 +264,7 @@ namespace Numerics.Array
                         double v = val[k];
                         for (int j = 0; j < shape.size1; j++)
                         {
-                            ((NativeDoubleArray)result).SetPlus(row, j, values[col, j] * v);
+                            result.SetPlus(row, j, values[col, j] * v);
                         }
                     }
                 }
@@ -280,8 +280,8 @@ namespace Numerics.Array
             {
                 return new SparseMatrix4(size0, size1);
             }
-            var result = new SparseMatrix4((ISparseArray<double>)this);
-            ((SparseDoubleArray)result).MultVal(val);
+            var result = new SparseMatrix4(this);
+            result.MultVal(val);
             return result;
         }
 
@@ -342,22 +342,22 @@ namespace Numerics.Array
 
         public virtual INumArray<double> Divide(double val)
         {
-            var result = new SparseMatrix4((ISparseArray<double>)this);
-            ((SparseDoubleArray)result).DivVal(val);
+            var result = new SparseMatrix4(this);
+            result.DivVal(val);
             return result;
         }
 
         public virtual INumArray<double> RSubtract(double val)
         {
-            return new DenseMatrix((IArray<double>)this).RSubtract(val);
+            return new DenseMatrix(this).RSubtract(val);
         }
 
         public virtual INumArray<double> RDivide(double val)
         {
             // Every cell of the copy is replaced, implicit zeros included, so the result is
             // generally fully populated.
-            var result = new SparseMatrix4((ISparseArray<double>)this);
-            ((SparseDoubleArray)result).RDivVal(val);
+            var result = new SparseMatrix4(this);
+            result.RDivVal(val);
             return result;
         }
 
@@ -636,8 +636,8 @@ namespace Numerics.Array
 
         public virtual INumArray<double> Negate()
         {
-            var result = new SparseMatrix4((ISparseArray<double>)this);
-            ((SparseDoubleArray)result).NegateVals();
+            var result = new SparseMatrix4(this);
+            result.NegateVals();
             return result;
         }
 
@@ -655,13 +655,13 @@ namespace Numerics.Array
             {
                 throw new ArgumentException(ArrayExceptStrings.arrMultMismatch);
             }
-            var transposed = (INumArray<double>)((IArray<double>)d).Transpose();
+            var transposed = (INumArray<double>)d.Transpose();
             var dense = transposed as DenseMatrix;
             if (dense != null)
             {
-                return (INumArray<double>)((IArray<double>)TransposedMultiplyDenseArr(dense)).Transpose();
+                return (INumArray<double>)TransposedMultiplyDenseArr(dense).Transpose();
             }
-            return (INumArray<double>)((IArray<double>)TransposedMultiplyDenseInterface(transposed)).Transpose();
+            return (INumArray<double>)TransposedMultiplyDenseInterface(transposed).Transpose();
         }
 
         private IArray<int> ElementLTArray(IArrayBase arrb)

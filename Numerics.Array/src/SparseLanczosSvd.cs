@@ -713,17 +713,17 @@ namespace Numerics.Array
 
             // A matrix with a zero dimension is rejected here, which makes the else branch below
             // unreachable.
-            if (!(((IArrayBase)A).size0 != 0 && ((IArrayBase)A).size1 != 0))
+            if (!(A.size0 != 0 && A.size1 != 0))
                 throw new System.ArgumentException(ArrayExceptStrings.zeroSize);
 
             int rows;
             int cols;
             Random rnd = new Random();
 
-            if (((IArrayBase)A).size0 != 0 && ((IArrayBase)A).size1 != 0)
+            if (A.size0 != 0 && A.size1 != 0)
             {
-                numRows = ((IArrayBase)A).size0;
-                int dim0 = ((IArrayBase)A).size1;
+                numRows = A.size0;
+                int dim0 = A.size1;
 
                 numCols = dim0;
 
@@ -738,8 +738,8 @@ namespace Numerics.Array
                 t = tind;
 
                 Bkt = new DenseMatrix((int)(this.k + tind),(int)(this.k + tind));
-                Qkt = new DenseMatrix(numRows, (int)(t + this.k));
-                Pkt = new DenseMatrix(numCols, (int)(t + this.k));
+                Qkt = new DenseMatrix(numRows, t + this.k);
+                Pkt = new DenseMatrix(numCols, t + this.k);
                 q = new DenseMatrix(numRows, 1);
                 r = new DenseMatrix(numCols, 1);
                 p = new DenseMatrix(numCols, 1);

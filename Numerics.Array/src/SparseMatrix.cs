@@ -456,7 +456,7 @@ namespace Numerics.Array
 				{ // get column starts
 					// Unpacks the linear index. Continuing the example, 14 / 4 = column 3 and 14 %
 					// 4 = row 2.
-					long div = (int)rowIndx[i];
+					long div = rowIndx[i];
 					long tDim = sizedim0;
 					int idx0 = (int)(div / tDim); // column number
 					int idx1 = (int)(div % tDim); // row number
@@ -476,7 +476,7 @@ namespace Numerics.Array
 				}
 
 				// Columns after the last occupied one begin at the end of the data.
-				for (int i = prevC + 1; i <= (int)sizedim1; i++)
+				for (int i = prevC + 1; i <= sizedim1; i++)
 					colBegin[i] = CountCells;
 			}
 			else
@@ -598,7 +598,7 @@ namespace Numerics.Array
 				throw new ArgumentException(ArrayExceptStrings.inputObjMismatch);
 
             // thresh is 5, so rows are grouped 32 to a bitmap word.
-            int thresh = (int)Math.Log((double)32, (double)2);
+            int thresh = (int)Math.Log(32, 2);
 
             // For example, with 1000 rows, 1000 >> 5 = 31, so the sort path is taken only for 30
             // entries or fewer.
@@ -644,7 +644,7 @@ namespace Numerics.Array
                 IndexBuffer colIdx;
                 int[] subRows;
 
-                int nRows = (int)sizedim0;
+                int nRows = sizedim0;
 
                 colIdx = new IndexBuffer((ulong)Math.Min(1024, inputSize));
                 // One int of bits for every 32 rows.
@@ -825,7 +825,7 @@ namespace Numerics.Array
             else
             {
                 size = this.CountCells;
-                index0List = new ArrayList((ICollection)this.rowIndx);
+                index0List = new ArrayList(rowIndx);
                 valList = new ArrayList(this.val);
                 index1List = new ArrayList(size);
 
@@ -861,7 +861,7 @@ namespace Numerics.Array
             if (this.sizedim0 == 1) // row vector
                 index0List = new ArrayList(colBegin);
             else
-                index0List = new ArrayList((ICollection)rowIndx);
+                index0List = new ArrayList(rowIndx);
             valList = new ArrayList(this.val);
         }
 
@@ -1506,7 +1506,7 @@ namespace Numerics.Array
 		    int maxcols = ArrayInternalSettings.GetMaxOutputLength();
 
 			if (!ArrayInternalSettings.GetTruncateMatrixOutput())
-				maxcols = (int)sizedim1;
+				maxcols = sizedim1;
 			
 			object val;
 			string curVal;
@@ -1523,7 +1523,7 @@ namespace Numerics.Array
 				sb.Append(curVal + " ");
 			}
 
-			int nCols = (int)sizedim1;
+			int nCols = sizedim1;
 			if (nCols > maxcols * 2)
 				sb.Append(string.Format(" ...{0} cols... ", (nCols - (maxcols << 1))));
 
@@ -1540,7 +1540,7 @@ namespace Numerics.Array
 			}
 
 			// Drops the trailing space. Rows other than the last end with ";\n".
-			if (row != (int)(sizedim0 - 1))
+			if (row != sizedim0 - 1)
 			{
 				sb.Remove(sb.Length - 1, 1);
 				sb.Append(";\n");
@@ -1558,7 +1558,7 @@ namespace Numerics.Array
 		    int maxrows = ArrayInternalSettings.GetMaxOutputLength();
 
 			if (!ArrayInternalSettings.GetTruncateMatrixOutput())
-				maxrows = (int)sizedim0;
+				maxrows = sizedim0;
 			//Build output string
 
 			StringBuilder sb = new StringBuilder();
@@ -1568,7 +1568,7 @@ namespace Numerics.Array
 			for (int i = 0; i < Math.Min(maxrows, sizedim0); i++)
 				BuildRowString(sb, i);
 
-			int nRows = (int)sizedim0;
+			int nRows = sizedim0;
 			if (nRows > maxrows * 2)
 				sb.Append(string.Format(" ...{0} rows...\n", (nRows - (maxrows<<1))));
 
@@ -1690,7 +1690,7 @@ namespace Numerics.Array
 
 
 			IndexBuffer rowIndxArr = new IndexBuffer(startIdx, this.rowIndx.pMem, count);
-            return new ConcreteSparseMatrix(this.sizedim0, (IList)rowIndxArr, (IList)this.val.GetRange(startIdx, count), true);
+            return new ConcreteSparseMatrix(this.sizedim0, rowIndxArr, this.val.GetRange(startIdx, count), true);
 		}
 
 		/// <summary>
@@ -2068,7 +2068,7 @@ namespace Numerics.Array
 
                     int curRow = rowIndx[curCell];
 
-                    int curIndex = (int)sizedim0 * (int)(endCol - 1) + (int)curRow; // compute linear index
+                    int curIndex = sizedim0 * (endCol - 1) + curRow; // compute linear index
 
                     if (!accumVals.ContainsKey(curIndex))
                         accumVals.Add(curIndex, val[curCell]);
@@ -2092,7 +2092,7 @@ namespace Numerics.Array
                     foreach (int key in accumVals.Keys)
                     {
                         idx = key;
-                        col = (int)sizedim0;
+                        col = sizedim0;
 
                         // Decodes the key: key / rows is the column and key % rows is the row. The
                         // variable names are swapped relative to their contents, and Insert gets
@@ -2135,7 +2135,7 @@ namespace Numerics.Array
                 retVal.Add(Get(entry.Row, entry.Col));
 			}
 
-			return new ConcreteSparseMatrix((IEnumerable)retVal);
+			return new ConcreteSparseMatrix(retVal);
 		}
 
         virtual public void SetEntries(object value,  IEnumerable<IArrayEntry> entries)
@@ -2302,7 +2302,7 @@ namespace Numerics.Array
         /// </summary>
         virtual public int Count
         {
-            get { return (int)(size0 * size1); }
+            get { return size0 * size1; }
         }
 
         virtual public bool IsReadOnly
@@ -2490,13 +2490,13 @@ namespace Numerics.Array
 				ISlice slice = slices[0];
 				if (sizedim0 == 1)
 					return GetSliceDeep(0, 0, 1,
-						slice.Start((int)this.size1),
-						slice.Stop((int)this.size1),
+						slice.Start(size1),
+						slice.Stop(size1),
 						slice.Step());
 				else
 					// Col Vector
-					return GetSliceDeep(slice.Start((int)this.size0),
-						slice.Stop((int)this.size0),
+					return GetSliceDeep(slice.Start(size0),
+						slice.Stop(size0),
 						slice.Step(), 0, 0, 1);
 			}
 			else if (slices.Count == NumDim)
@@ -2504,11 +2504,11 @@ namespace Numerics.Array
 				ISlice last = slices[1];
 				ISlice first = slices[0];
 					
-				return GetSliceDeep(first.Start((int)this.size0),
-					first.Stop((int)this.size0),
+				return GetSliceDeep(first.Start(size0),
+					first.Stop(size0),
 					first.Step(),
-					last.Start((int)this.size1),
-					last.Stop((int)this.size1),
+					last.Start(size1),
+					last.Stop(size1),
 					last.Step());
 			}
 			else
@@ -2524,7 +2524,7 @@ namespace Numerics.Array
 		{
 			SortedInsertor si = null;
 			
-			int sz0 = (int)this.sizedim0;
+			int sz0 = sizedim0;
 			int norm_firstRow, norm_lastRow, norm_firstCol, norm_lastCol;
 			norm_firstRow = firstRow;
 
@@ -2535,7 +2535,7 @@ namespace Numerics.Array
 			if (lastRow < 0)
 				norm_lastRow = sz0 + lastRow;
 
-			int sz1 = (int)this.sizedim1;
+			int sz1 = sizedim1;
 			norm_firstCol = firstCol;
 			if (firstCol < 0)
 				norm_firstCol = sz1 + firstCol;
@@ -2649,8 +2649,8 @@ namespace Numerics.Array
 		/// </summary>
 		virtual public IArray<object> GetSliceDeep(int firstIndex, int lastIndex, int step)
 		{
-			int sz0 = (int)this.sizedim0;
-			int sz1 = (int)this.sizedim1;
+			int sz0 = sizedim0;
+			int sz1 = sizedim1;
 
 			if (sz0 == 1 || sz1 == 1)
 			{
@@ -2733,21 +2733,21 @@ namespace Numerics.Array
             int norm_firstRow, norm_lastRow, norm_firstCol, norm_lastCol;
 			norm_firstRow = firstRow;
 			if (firstRow < 0)
-				norm_firstRow = (int)sizedim0 + firstRow;
+				norm_firstRow = sizedim0 + firstRow;
 
 			norm_lastRow = lastRow;
 			if (lastRow < 0)
-				norm_lastRow = (int)sizedim0 + lastRow;
+				norm_lastRow = sizedim0 + lastRow;
 
 			norm_firstCol = firstCol;
 			if (firstCol < 0)
-				norm_firstCol = (int)sizedim1 + firstCol;
+				norm_firstCol = sizedim1 + firstCol;
 
 			norm_lastCol = lastCol;
 			if (lastCol < 0)
-				norm_lastCol = (int)sizedim1 + lastCol;
+				norm_lastCol = sizedim1 + lastCol;
 
-            Module1.CheckSliceBounds(norm_firstRow, norm_lastRow, stepRow, (int)sizedim0, norm_firstCol, norm_lastCol, stepCol, (int)sizedim1);
+            Module1.CheckSliceBounds(norm_firstRow, norm_lastRow, stepRow, sizedim0, norm_firstCol, norm_lastCol, stepCol, sizedim1);
 
 			// assumes correct bounds, optimize bounds check off of loop...
 			count = (norm_lastRow - norm_firstRow) / stepRow + 1; // size of each column
@@ -2778,21 +2778,21 @@ namespace Numerics.Array
             int norm_firstRow, norm_lastRow, norm_firstCol, norm_lastCol;
 			norm_firstRow = firstRow;
 			if (firstRow < 0)
-				norm_firstRow = (int)sizedim0 + firstRow;
+				norm_firstRow = sizedim0 + firstRow;
 
 			norm_lastRow = lastRow;
 			if (lastRow < 0)
-				norm_lastRow = (int)sizedim0 + lastRow;
+				norm_lastRow = sizedim0 + lastRow;
 
 			norm_firstCol = firstCol;
 			if (firstCol < 0)
-				norm_firstCol = (int)sizedim1 + firstCol;
+				norm_firstCol = sizedim1 + firstCol;
 
 			norm_lastCol = lastCol;
 			if (lastCol < 0)
-				norm_lastCol = (int)sizedim1 + lastCol;
+				norm_lastCol = sizedim1 + lastCol;
 
-            Module1.CheckSliceBounds(norm_firstRow, norm_lastRow, stepRow, (int)sizedim0, norm_firstCol, norm_lastCol, stepCol, (int)sizedim1);
+            Module1.CheckSliceBounds(norm_firstRow, norm_lastRow, stepRow, sizedim0, norm_firstCol, norm_lastCol, stepCol, sizedim1);
 
 			// assumes correct bounds, optimize bounds check off of loop...
 			count = (norm_lastRow - norm_firstRow) / stepRow + 1; // size of each column
@@ -2828,14 +2828,14 @@ namespace Numerics.Array
 				ISlice slice = slices[0];
 				if (sizedim0 == 1)
 					SetSlice(value, 0, 0, 1,
-						slice.Start((int)this.size1),
-						slice.Stop((int)this.size1),
+						slice.Start(size1),
+						slice.Stop(size1),
 						slice.Step());
 				else
 					// Col Vector
 					SetSlice(value, 
-						slice.Start((int)this.size0),
-						slice.Stop((int)this.size0),
+						slice.Start(size0),
+						slice.Stop(size0),
 						slice.Step(), 0, 0, 1);
 			}
 			else if (slices.Count == NumDim)
@@ -2845,11 +2845,11 @@ namespace Numerics.Array
 
 					
 				SetSlice(value,
-					first.Start((int)this.size0),
-					first.Stop((int)this.size0),
+					first.Start(size0),
+					first.Stop(size0),
 					first.Step(),
-					last.Start((int)this.size1),
-					last.Stop((int)this.size1),
+					last.Start(size1),
+					last.Stop(size1),
 					last.Step());
 			}
 			else
@@ -2871,14 +2871,14 @@ namespace Numerics.Array
 				ISlice slice = slices[0];
 				if (sizedim0 == 1)
 					SetSlice(arr, 0, 0, 1,
-						slice.Start((int)this.size1),
-						slice.Stop((int)this.size1),
+						slice.Start(size1),
+						slice.Stop(size1),
 						slice.Step());
 				else
 					// Col Vector
 					SetSlice(arr,
-						slice.Start((int)this.size0),
-						slice.Stop((int)this.size0),
+						slice.Start(size0),
+						slice.Stop(size0),
 						slice.Step(), 0, 0, 1);
 			}
 			else if (slices.Count == NumDim)
@@ -2888,11 +2888,11 @@ namespace Numerics.Array
 
 					
 				SetSlice(arr,
-					first.Start((int)this.size0),
-					first.Stop((int)this.size0),
+					first.Start(size0),
+					first.Stop(size0),
 					first.Step(),
-					last.Start((int)this.size1),
-					last.Stop((int)this.size1),
+					last.Start(size1),
+					last.Stop(size1),
 					last.Step());
 			}
 			else
@@ -2985,7 +2985,7 @@ namespace Numerics.Array
 						do
 						{
 							int curRow = rowIndx[idx1];
-							idx0 = (int)this.sizedim0 * j + curRow;
+							idx0 = sizedim0 * j + curRow;
 							si.Insert(idx0, val[idx1]);
 							idx1++;
                             cB = colBegin;
@@ -3033,7 +3033,7 @@ namespace Numerics.Array
 
 		virtual public IArray<object> CopyDeep()
 		{
-			return new ConcreteSparseMatrix((ISparseArray<object>)this);
+			return new ConcreteSparseMatrix(this);
 		}
 
 		/// <summary>
@@ -3143,7 +3143,7 @@ namespace Numerics.Array
 
                     int i;
                     // A rows-by-columns matrix has min(rows, columns) diagonal cells.
-                    int colSZ = sizedim0 < sizedim1 ? (int)sizedim0 : (int)sizedim1;
+                    int colSZ = sizedim0 < sizedim1 ? sizedim0 : sizedim1;
                     
                     ConcreteSparseMatrix diag = new ConcreteSparseMatrix(colSZ, 1);
 
@@ -3175,7 +3175,7 @@ namespace Numerics.Array
 
                 object insertVal;
 
-                int sZ = sizedim0 < sizedim1 ? (int)sizedim0 : (int)sizedim1;
+                int sZ = sizedim0 < sizedim1 ? sizedim0 : sizedim1;
 
                 // The input must be a vector of exactly min(rows, columns) elements. The rule for
                 // setting each element is the same as in Set: overwrite when present, insert when
@@ -3259,13 +3259,13 @@ namespace Numerics.Array
             int[] cB;
             object[] retVal;
 
-            int tmpSz1 = (int)sizedim1;
+            int tmpSz1 = sizedim1;
             // Column-major layout: cell (r, c) goes to rows * c + r.
             retVal = new object[sizedim0 * tmpSz1];
 
             for (j = 0; j < sizedim1; j++)
             {
-                int dim0j = (int)sizedim0 * j;
+                int dim0j = sizedim0 * j;
 
                 cB = colBegin;
                 i = cB[j];
@@ -3274,7 +3274,7 @@ namespace Numerics.Array
                 {
                     do
                     {
-                        int curRow = (int)rowIndx[i] + dim0j;
+                        int curRow = rowIndx[i] + dim0j;
                         retVal[curRow] = val[i];
                         i++;
                         cB = colBegin;
@@ -3345,7 +3345,7 @@ namespace Numerics.Array
             /// <returns>Returns true if there is another entry in the enumeration.</returns>
             public virtual bool MoveNext()
             {
-                int indxToSet = (int)indx + 1;
+                int indxToSet = indx + 1;
                 indx = indxToSet;
                 return indxToSet < sparseArray.colBegin[col + 1];
             }
@@ -3502,7 +3502,7 @@ namespace Numerics.Array
 				else
 				{
 					int curRow = iCurRow;
-					if (curRow == (int)curArray.size0 - 1)
+					if (curRow == curArray.size0 - 1)
 					{ // last row
 						iCurCol++;
 						iCurRow = 0;
@@ -3511,7 +3511,7 @@ namespace Numerics.Array
 						iCurRow = curRow + 1;
 				}
 
-                return iCurCol < (int)curArray.size1;
+                return iCurCol < curArray.size1;
 			}
 
 			public virtual object Current
@@ -3560,7 +3560,7 @@ namespace Numerics.Array
 			public RowEnumerator(IArray<object> arr)
 			{
                 // get max col
-                maxCol = (int)arr.size1 - 1;
+                maxCol = arr.size1 - 1;
                 
                 curArray = arr;
                 
@@ -3582,7 +3582,7 @@ namespace Numerics.Array
             public virtual bool MoveNext()
             {
                 iCurRow++;
-                return iCurRow < (int)curArray.size0;
+                return iCurRow < curArray.size0;
             }
 
 			object System.Collections.IEnumerator.Current
@@ -3649,7 +3649,7 @@ namespace Numerics.Array
 			public ColEnumerator(IArray<object> arr)
 			{
                 curArray = arr;
-				maxRow = (int)(arr.size0) - 1;
+				maxRow = arr.size0 - 1;
 				iCurCol = -1;
 			}
 
@@ -3668,7 +3668,7 @@ namespace Numerics.Array
             public virtual bool MoveNext()
             {
                 iCurCol++;
-                return iCurCol < (int)curArray.size1;
+                return iCurCol < curArray.size1;
             }
 
 			object System.Collections.IEnumerator.Current

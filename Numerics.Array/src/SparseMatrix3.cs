@@ -1892,7 +1892,7 @@ namespace Numerics.Array
       IndexBuffer value = new IndexBuffer(num, pm.pMem, num2);
       pm = this.colIndx;
       IndexBuffer cm = new IndexBuffer(num, pm.pMem, num2);
-      return new of(this.sizedim1, (IList)cm, (IList)value, true);
+      return new of(this.sizedim1, cm, value, true);
     }
     /// <summary>
     /// Collects column colidx into a size0 x 1 result, one binary search per row. The loop stops at
@@ -2088,8 +2088,8 @@ namespace Numerics.Array
           // amount. The shift is then negated, so the rows in between move down.
           if (num4 > num5)
           {
-            long length = (long)num9;
-            long num10 = (long)num2;
+            long length = num9;
+            long num10 = num2;
             this.val.CopyTo(num10, array, 0, length);
             this.colIndx.CopyTo(num10, array2, 0, length);
             this.val.RemoveRange(num2, num9);
@@ -2104,8 +2104,8 @@ namespace Numerics.Array
             // after the swapped prefix that now sits at row1. The rows in between move up by num9.
             if (num5 > num4)
             {
-              long length2 = (long)num9;
-              long num11 = (long)num3;
+              long length2 = num9;
+              long num11 = num3;
               this.val.CopyTo(num11, array, 0, length2);
               this.colIndx.CopyTo(num11, array2, 0, length2);
               this.val.RemoveRange(num3, num9);
@@ -2272,7 +2272,7 @@ namespace Numerics.Array
         this.CheckColIndex(current.Col);
         list.Add(this.Get(current.Row, current.Col));
       }
-      return new of((IEnumerable)list);
+      return new of(list);
     }
     public virtual void SetEntries(int value, IEnumerable<IArrayEntry> entries)
     {
@@ -3050,7 +3050,7 @@ namespace Numerics.Array
     }
     public virtual IArray<int> CopyDeep()
     {
-      return new of((ISparseArray<int>)this);
+      return new of(this);
     }
     /// <summary>
     /// Replaces the buffers and rowBegin with copies, so the object no longer shares storage with a

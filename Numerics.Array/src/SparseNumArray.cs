@@ -626,7 +626,7 @@ namespace Numerics.Array
 					{
 						if (rn.NextDouble() < density)
 						{
-							valLoc = (float)rn.Next(maxint);
+							valLoc = rn.Next(maxint);
 							t.Insert(loc0, loc1, valLoc);
 						}
 					}
@@ -697,7 +697,7 @@ namespace Numerics.Array
 			if (this.sizedim0 != d.size1) { throw new ArgumentException(ArrayExceptStrings.arrMultMismatch); }
 
 
-			INumArray<float> retarr = (INumArray<float>)((IArray<float>)d).Transpose();
+			INumArray<float> retarr = (INumArray<float>)d.Transpose();
 
 			// det if denseinterface can be done more efficiently
 			// in this case we do a sparse x dense multiplication and transpose the result
@@ -706,11 +706,11 @@ namespace Numerics.Array
 			// uses the interface-based one.
 			if (null != theDense)
 			{
-				return (INumArray<float>)((IArray<float>)TransposedMultiplyDenseArr(theDense)).Transpose();
+				return (INumArray<float>)TransposedMultiplyDenseArr(theDense).Transpose();
 			}
 			else
 			{
-				return (INumArray<float>)((IArray<float>)TransposedMultiplyDenseInterface(retarr)).Transpose();
+				return (INumArray<float>)TransposedMultiplyDenseInterface(retarr).Transpose();
 			}
 		}
 

@@ -26,7 +26,7 @@ namespace Numerics.Array
 		#endregion
 
 		protected override IArray<double> NewDenseArray(int size0, int size1) {
-			return (IArray<double>)new DenseMatrix(size0, size1);
+			return new DenseMatrix(size0, size1);
 		}
 
 		#region Arithmetics
@@ -39,7 +39,7 @@ namespace Numerics.Array
 		[SpecialName]
 		internal new INumArray<double> op_Addition(double val) {
 			if (val == 0) return this;
-			return new DenseMatrix((IArray<double>)this).op_Addition(val);
+			return new DenseMatrix(this).op_Addition(val);
 		}
 
 		/// <summary>
@@ -50,7 +50,7 @@ namespace Numerics.Array
 		[SpecialName]
 		internal new INumArray<double> op_Subtraction(double val) {
 			if (val == 0) return this;
-			return new DenseMatrix((IArray<double>)this).op_Subtraction(val);
+			return new DenseMatrix(this).op_Subtraction(val);
 		}
 
 		/// <summary>
@@ -64,7 +64,7 @@ namespace Numerics.Array
 			if (val == 0)
 				return new CsrDoubleGaussElimination(size0, size1);
 
-			CsrDoubleGaussElimination mA = new CsrDoubleGaussElimination((ISparseArray<double>)this);
+			CsrDoubleGaussElimination mA = new CsrDoubleGaussElimination(this);
 			mA.MultVal(val);
 			return mA;
 		}
@@ -77,7 +77,7 @@ namespace Numerics.Array
 		/// <returns></returns>
 		[SpecialName]
 		internal SparseNumArray2 op_Division(double val) {
-			CsrDoubleGaussElimination mA = new CsrDoubleGaussElimination((ISparseArray<double>)this);
+			CsrDoubleGaussElimination mA = new CsrDoubleGaussElimination(this);
 			mA.DivVal(val);
 			return mA;
 		}
@@ -193,7 +193,7 @@ namespace Numerics.Array
 		/// <returns></returns>
 		public virtual INumArray<double> Add(double val) {
 			if (val == 0) return this;
-			return new DenseMatrix((IArray<double>)this).op_Addition(val);
+			return new DenseMatrix(this).op_Addition(val);
 		}
 
 		/// <summary>
@@ -203,7 +203,7 @@ namespace Numerics.Array
 		/// <returns></returns>
 		public virtual INumArray<double> Subtract(double val) {
 			if (val == 0) return this;
-			return new DenseMatrix((IArray<double>)this).op_Subtraction(val);
+			return new DenseMatrix(this).op_Subtraction(val);
 		}
 
 		/// <summary>
@@ -243,7 +243,7 @@ namespace Numerics.Array
 			if (val == 0)
 				return new CsrDoubleGaussElimination(size0, size1);
 
-			CsrDoubleGaussElimination mA = new CsrDoubleGaussElimination((ISparseArray<double>)this);
+			CsrDoubleGaussElimination mA = new CsrDoubleGaussElimination(this);
 			mA.MultVal(val);
 			return mA;
 		}
@@ -275,7 +275,7 @@ namespace Numerics.Array
 		/// </summary>
 		/// <param name="v">>Value by which elements will be divided</param>
 		public virtual INumArray<double> Divide(double val) {
-			CsrDoubleGaussElimination mA = new CsrDoubleGaussElimination((ISparseArray<double>)this);
+			CsrDoubleGaussElimination mA = new CsrDoubleGaussElimination(this);
 			mA.DivVal(val);
 			return mA;
 		}
@@ -285,7 +285,7 @@ namespace Numerics.Array
 		/// </summary>
 		/// <param name="v">Value from which every array element will be subtracted</param>
 		public virtual INumArray<double> RSubtract(double val) {
-			return new DenseMatrix((IArray<double>)this).RSubtract(val);
+			return new DenseMatrix(this).RSubtract(val);
 		}
 
 		/// <summary>
@@ -293,7 +293,7 @@ namespace Numerics.Array
 		/// </summary>
 		/// <param name="v">Value which will be divided by array elements</param>
 		public virtual INumArray<double> RDivide(double val) {
-			CsrDoubleGaussElimination mA = new CsrDoubleGaussElimination((ISparseArray<double>)this);
+			CsrDoubleGaussElimination mA = new CsrDoubleGaussElimination(this);
 			mA.RDivVal(val);
 			return mA;
 		}
@@ -381,7 +381,7 @@ namespace Numerics.Array
 			int c = 0;
 			int maxr = -1;
 			int maxc = 0;
-			double max = val.Count == NumElements? double.MinValue: (double)0;
+			double max = val.Count == NumElements? double.MinValue: 0;
 			// Only a stored value strictly greater than the current best moves the result, so ties
 			// keep the first one found in row-major order.
 			for (int r = 0; r < sizedim0; r++) {
@@ -433,7 +433,7 @@ namespace Numerics.Array
 			int c = 0;
 			int maxr = -1;
 			int maxc = 0;
-			double max = val.Count == NumElements ? double.MaxValue : (double)0;
+			double max = val.Count == NumElements ? double.MaxValue : 0;
 			for (int r = 0; r < sizedim0; r++) {
 				for (int n = rowBegin[r]; n < rowBegin[r + 1]; n++) {
 					double v = (double)val[n];
@@ -541,7 +541,7 @@ namespace Numerics.Array
 						if (rn.NextDouble() < density) {
 							// Values are integers from 0 to maxint - 1, stored as doubles. A drawn
 							// 0 is still inserted as a stored cell.
-							d = (double)rn.Next(maxint);
+							d = rn.Next(maxint);
 							s.Insert(r, c, d);
 						}
 					}
@@ -561,7 +561,7 @@ namespace Numerics.Array
 			int n = Math.Min(sizedim0, sizedim1);
 			for (int r = 0; r < n; r++)
 			{
-				val.Add((double)1);
+				val.Add(1);
 				colIndx.Add(r);
 				rowBegin[r] = r;
 			}
@@ -603,7 +603,7 @@ namespace Numerics.Array
 		/// </summary>
 		/// <returns></returns>
 		public virtual INumArray<double> Negate() {
-			CsrDoubleGaussElimination mA = new CsrDoubleGaussElimination((ISparseArray<double>)this);
+			CsrDoubleGaussElimination mA = new CsrDoubleGaussElimination(this);
 			mA.NegateVals();
 			return mA;
 		}
@@ -626,8 +626,8 @@ namespace Numerics.Array
 			// A DenseMatrix transpose gets the specialised routine; any other INumArray uses the
 			// generic indexer path.
 			if ((ma = mT as DenseMatrix) != null)
-				return (((INumArray<double>)TransposedMultiplyDenseArr(ma)).Transpose() as INumArray<double>);
-			return (((INumArray<double>)TransposedMultiplyDenseInterface(mT)).Transpose() as INumArray<double>);
+				return (TransposedMultiplyDenseArr(ma).Transpose() as INumArray<double>);
+			return (TransposedMultiplyDenseInterface(mT).Transpose() as INumArray<double>);
 		}
 
 		#endregion Methods

@@ -20,12 +20,12 @@ namespace Numerics.Array {
             if ((null) == (A)) {
                 throw new ArgumentNullException("A");
             }
-            if ((((IArrayBase)A).size0) == (0) || (((IArrayBase)A).size1) == (0)) {
+            if ((A.size0) == (0) || (A.size1) == (0)) {
                 throw new ArgumentException(ArrayExceptStrings.zeroSize);
             }
-            int m = ((IArrayBase)A).size0;
-            int n = ((IArrayBase)A).size1;
-            DenseMatrix a = new DenseMatrix((IArray<double>)A);
+            int m = A.size0;
+            int n = A.size1;
+            DenseMatrix a = new DenseMatrix(A);
             DenseMatrix s = new DenseMatrix(Math.Min(m, n));
             DenseMatrix u = full ? new DenseMatrix(m, m) : null;
             DenseMatrix vt = full ? new DenseMatrix(n, n) : null;

@@ -18,12 +18,12 @@ namespace Numerics.Array {
             if ((null) == (A)) {
                 throw new ArgumentNullException("A");
             }
-            if ((((IArrayBase)A).size0) == (0) || (((IArrayBase)A).size1) == (0)) {
+            if ((A.size0) == (0) || (A.size1) == (0)) {
                 throw new ArgumentException(ArrayExceptStrings.zeroSize);
             }
-            int m = ((IArrayBase)A).size0;
-            int n = ((IArrayBase)A).size1;
-            DenseSingleArray a = new DenseSingleArray((IArray<float>)A);
+            int m = A.size0;
+            int n = A.size1;
+            DenseSingleArray a = new DenseSingleArray(A);
             DenseSingleArray s = new DenseSingleArray(Math.Min(m, n));
             int info = SolraRa.Array.Module1.LAPACKE_sgesdd(SolraRa.Array.Module1.LAPACK_ROW_MAJOR, (byte)'N', m, n, a.memPtr, n, s.memPtr, null, m, null, n);
             Module1.CheckInfo(info);

@@ -20,18 +20,18 @@ namespace Numerics.Array {
             if ((null) == (A)) {
                 throw new ArgumentNullException("A");
             }
-            if ((((IArrayBase)A).size0) == (0) || (((IArrayBase)A).size1) == (0)) {
+            if ((A.size0) == (0) || (A.size1) == (0)) {
                 throw new ArgumentException(ArrayExceptStrings.zeroSize);
             }
-            if ((((IArrayBase)A).size0) != (((IArrayBase)A).size1)) {
+            if ((A.size0) != (A.size1)) {
                 throw new ArgumentException(ArrayExceptStrings.arrayNotSquare);
             }
             if ((null) != (B)) {
-                if (((((IArrayBase)B).size0) != (((IArrayBase)A).size0)) || (((IArrayBase)B).size1) != (((IArrayBase)A).size1)) {
+                if (((B.size0) != (A.size0)) || (B.size1) != (A.size1)) {
                     throw new ArgumentException(ArrayExceptStrings.arrayMismatch);
                 }
             }
-            int n = ((IArrayBase)A).size0;
+            int n = A.size0;
             int count = (k > 0 && k < n) ? k : n;
             byte jobz = full ? (byte)'V' : (byte)'N';
             DenseMatrix a = new DenseMatrix(A);

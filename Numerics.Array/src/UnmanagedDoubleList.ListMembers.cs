@@ -20,7 +20,7 @@ namespace Numerics.Array
             this.shallow = true;
             this.memoryPointer = mem + index;
             this.mCapacity = (ulong) count;
-            this.mCount = (long) count;
+            this.mCount = count;
         }
 
         /// <summary>
@@ -38,7 +38,7 @@ namespace Numerics.Array
         {
             double[] items = (double[]) info.GetValue("mem", typeof(double[]));
             this.AllocateMemory(SizeTSerializer.Get(info, "cap"));
-            this.AddRange((IEnumerable<double>) items);
+            this.AddRange(items);
         }
 
         ~UnmanagedDoubleList()
@@ -76,7 +76,7 @@ namespace Numerics.Array
             ulong bytes = capacity * sizeof(double);
             double* mem = (double*) MelvaraMemoryCount.AllocateMemory(bytes);
             if (count > 0L)
-                Buffer.MemoryCopy((void*) this.memoryPointer, (void*) mem, bytes, (ulong) count * sizeof(double));
+                Buffer.MemoryCopy(memoryPointer, mem, bytes, (ulong) count * sizeof(double));
             this.DeleteMem();
             this.memoryPointer = mem;
             this.memPressureSize = bytes;
@@ -129,9 +129,9 @@ namespace Numerics.Array
         {
             if (count <= 0)
                 return;
-            this.EnsureCapacity(this.mCount + (long) count);
-            Buffer.MemoryCopy((void*) items, (void*) (this.memoryPointer + this.mCount), (long) count * sizeof(double), (long) count * sizeof(double));
-            this.mCount += (long) count;
+            this.EnsureCapacity(this.mCount + count);
+            Buffer.MemoryCopy(items, this.memoryPointer + this.mCount, (long) count * sizeof(double), (long) count * sizeof(double));
+            this.mCount += count;
         }
 
         /// <summary>
@@ -139,12 +139,12 @@ namespace Numerics.Array
         /// </summary>
         public virtual unsafe void Insert(int index, double item)
         {
-            if (index < 0 || (long) index > this.mCount)
+            if (index < 0 || index > this.mCount)
                 throw new ArgumentOutOfRangeException(nameof(index));
             this.EnsureCapacity(this.mCount + 1L);
             double* at = this.memoryPointer + index;
             long moved = (this.mCount - (long) index) * sizeof(double);
-            Buffer.MemoryCopy((void*) at, (void*) (at + 1), moved, moved);
+            Buffer.MemoryCopy(at, at + 1, moved, moved);
             *at = item;
             this.mCount++;
         }
@@ -163,8 +163,8 @@ namespace Numerics.Array
                 throw new ArgumentOutOfRangeException(nameof(index));
             double* at = this.memoryPointer + index;
             long moved = (this.mCount - (long) index - (long) count) * sizeof(double);
-            Buffer.MemoryCopy((void*) (at + count), (void*) at, moved, moved);
-            this.mCount -= (long) count;
+            Buffer.MemoryCopy(at + count, at, moved, moved);
+            this.mCount -= count;
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
@@ -194,13 +194,13 @@ namespace Numerics.Array
         {
             if (index < 0L || count < 0L || index + count > this.mCount)
                 throw new ArgumentOutOfRangeException(nameof(index));
-            new Span<double>((void*) (this.memoryPointer + index), (int) count).CopyTo(new Span<double>(manArray, arrayIndex, (int) count));
+            new Span<double>(this.memoryPointer + index, (int) count).CopyTo(new Span<double>(manArray, arrayIndex, (int) count));
         }
 
         void ICollection.CopyTo(System.Array array, int index)
         {
             for (int i = 0; i < this.Count; i++)
-                array.SetValue((object) this[i], index + i);
+                array.SetValue(this[i], index + i);
         }
 
         public virtual int IListIndexOf(object item)
@@ -237,7 +237,7 @@ namespace Numerics.Array
         {
             get
             {
-                return (object) this[index];
+                return this[index];
             }
             set
             {

@@ -30,7 +30,7 @@ namespace Numerics.Array
     {
       this.shallow = false;
       this.memoryPointer = (float*) 0;
-      this.mCapacity = (ulong) 0;
+      this.mCapacity = 0;
       this.mCount = 0L;
     }
 
@@ -45,7 +45,7 @@ namespace Numerics.Array
     private void x_Dispose()
     {
       this.DeleteMem();
-      this.mCapacity = (ulong) 0;
+      this.mCapacity = 0;
       this.mCount = 0L;
     }
 
@@ -58,10 +58,10 @@ namespace Numerics.Array
       float* numPtr = this.memoryPointer;
       if (numPtr != null && !this.shallow)
       {
-        MelvaraMemoryCount.DeallocateMemory((void*) numPtr, this.memPressureSize);
+        MelvaraMemoryCount.DeallocateMemory(numPtr, this.memPressureSize);
         // The recorded size is reset with the free so the next deallocation reports only memory
         // allocated afterwards.
-        this.memPressureSize = (ulong) 0;
+        this.memPressureSize = 0;
       }
       this.memoryPointer = (float*) 0;
     }
@@ -230,7 +230,7 @@ namespace Numerics.Array
 
         private UnmanagedSingleList ForceISerializableCtor()
         {
-            return new UnmanagedSingleList((SerializationInfo) null, new StreamingContext());
+            return new UnmanagedSingleList(null, new StreamingContext());
         }
 
         [HandleProcessCorruptedStateExceptions]
@@ -239,7 +239,7 @@ namespace Numerics.Array
             if (disposing)
             {
                 this.DeleteMem();
-                this.mCapacity = (ulong) 0;
+                this.mCapacity = 0;
                 this.mCount = 0L;
             }
             else
@@ -251,7 +251,7 @@ namespace Numerics.Array
         public void Dispose()
         {
             this.Dispose(true);
-            GC.SuppressFinalize((object) this);
+            GC.SuppressFinalize(this);
         }
 
         /// <summary>
@@ -326,7 +326,7 @@ namespace Numerics.Array
             public void Dispose()
             {
                 this.Dispose(true);
-                GC.SuppressFinalize((object)this);
+                GC.SuppressFinalize(this);
             }
         }
     }

@@ -48,7 +48,7 @@ namespace Numerics.Array
 			iCurCol = -1;
 			// Computed once, so rows added to the array after construction are not reflected in
 			// the slices.
-			maxRow = ((IArrayBase)arr).size0 - 1;
+			maxRow = arr.size0 - 1;
 		}
 
 		private void m_Dispose()
@@ -65,7 +65,7 @@ namespace Numerics.Array
 			iCurCol++;
 			// The column count is read on every call, so the number of columns yielded follows the
 			// array's current size1.
-			return iCurCol < ((IArrayBase)curArray).size1;
+			return iCurCol < curArray.size1;
 		}
 
 		private IArray<object> GetCurrent()
@@ -138,7 +138,7 @@ namespace Numerics.Array
 			this.startIndex = startIndex;
 			this.stopIndex = stopIndex;
 			this.step = step;
-			arrsize1 = ((IArrayBase)inputArray).size1;
+			arrsize1 = inputArray.size1;
 			// Starts one step before startIndex so the first MoveNext lands exactly on startIndex.
 			index = startIndex - step;
 		}
@@ -149,8 +149,8 @@ namespace Numerics.Array
 			step = 1;
 			// Covers every element: stopIndex is size0 * size1 and is exclusive, while startIndex
 			// keeps its default of 0.
-			stopIndex = ((IArrayBase)arrayToEnumerate).size1 * ((IArrayBase)inputArray).size0;
-			arrsize1 = ((IArrayBase)arrayToEnumerate).size1;
+			stopIndex = arrayToEnumerate.size1 * inputArray.size0;
+			arrsize1 = arrayToEnumerate.size1;
 			index = startIndex - step;
 		}
 

@@ -782,7 +782,7 @@ namespace SolraRa.Array
             var islices = new List<ISlice>(slices.Length);
             for (int i = 0; i < slices.Length; ++i)
             {
-                islices.Add(slices[i] as ISlice);
+                islices.Add(slices[i]);
             }
             arrayInterf.SetSlice(arrayToCopy.Interf, islices);
         }
@@ -798,7 +798,7 @@ namespace SolraRa.Array
             var islices = new List<ISlice>(slices.Length);
             for (int i = 0; i < slices.Length; ++i)
             {
-                islices.Add(slices[i] as ISlice);
+                islices.Add(slices[i]);
             }
             arrayInterf.SetSlice(arrayToCopy, islices);
         }
@@ -809,7 +809,7 @@ namespace SolraRa.Array
             var islices = new List<ISlice>(slices.Length);
             for (int i = 0; i < slices.Length; ++i)
             {
-                islices.Add(slices[i] as ISlice);
+                islices.Add(slices[i]);
             }
             arrayInterf.SetSlice(value, islices);
         }
@@ -819,7 +819,7 @@ namespace SolraRa.Array
             var islices = new List<ISlice>(slices.Length);
             for (int i = 0; i < slices.Length; ++i)
             {
-                islices.Add(slices[i] as ISlice);
+                islices.Add(slices[i]);
             }
             return arrayInterf.GetSlice(islices);
         }
@@ -830,7 +830,7 @@ namespace SolraRa.Array
              var islices = new List<ISlice>(slices.Length);
              for (int i = 0; i < slices.Length; ++i)
              {
-                 islices.Add(slices[i] as ISlice);
+                 islices.Add(slices[i]);
              }
              return arrayInterf.GetSliceDeep(islices);
          }

@@ -30,7 +30,7 @@ namespace SolraRa.Array
 
         public static InterfType MultiDim(int[] sizes)
         {
-            return Create(new Type[] { typeof(IList<int>) }, (object)sizes);
+            return Create(new Type[] { typeof(IList<int>) }, sizes);
         }
 
         public static InterfType FromArray(IArrayBase input)
@@ -45,12 +45,12 @@ namespace SolraRa.Array
 
         public static InterfType FromSystemArray1d(TYPE[] input)
         {
-            return Create(new Type[] { typeof(TYPE[]) }, (object)input);
+            return Create(new Type[] { typeof(TYPE[]) }, input);
         }
 
         public static InterfType FromSystemArray2d(TYPE[,] input)
         {
-            return Create(new Type[] { typeof(IEnumerable) }, (object)input);
+            return Create(new Type[] { typeof(IEnumerable) }, input);
         }
 
         public static InterfType FromEnumerable(IEnumerable input)

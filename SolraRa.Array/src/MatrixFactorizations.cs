@@ -14,7 +14,7 @@ namespace SolraRa.Array
             // double epsilon. For n = 4, sqrt(n) = 2, so the asymmetric part must have a norm
             // below 2e-16 times the matrix norm. An all-zero matrix gives 0 < 0, which is false,
             // so it is treated as asymmetric.
-            return Math.Sqrt((double)inputMatrix.size0) * diff.Norm(NormType.Frobenius) < 4.0e-16 * inputMatrix.Norm(NormType.Frobenius);
+            return Math.Sqrt(inputMatrix.size0) * diff.Norm(NormType.Frobenius) < 4.0e-16 * inputMatrix.Norm(NormType.Frobenius);
         }
 
 
@@ -24,7 +24,7 @@ namespace SolraRa.Array
             // The float overload uses 3e-7, near single-precision epsilon, so float input is
             // judged by its own precision. For n = 9, sqrt(n) = 3, so the difference norm must be
             // below 1e-7 times the matrix norm.
-            return Math.Sqrt((double)inputMatrix.size0) * diff.Norm(NormType.Frobenius) < 3.0e-7 * inputMatrix.Norm(NormType.Frobenius);
+            return Math.Sqrt(inputMatrix.size0) * diff.Norm(NormType.Frobenius) < 3.0e-7 * inputMatrix.Norm(NormType.Frobenius);
         }
 
 
@@ -32,14 +32,14 @@ namespace SolraRa.Array
         {
             SparseDoubleArray diff = inputMatrix - inputMatrix.Transpose();
             // The sparse overloads apply the same Frobenius test and tolerances as the dense ones.
-            return Math.Sqrt((double)inputMatrix.size0) * diff.Norm(NormType.Frobenius) < 4.0e-16 * inputMatrix.Norm(NormType.Frobenius);
+            return Math.Sqrt(inputMatrix.size0) * diff.Norm(NormType.Frobenius) < 4.0e-16 * inputMatrix.Norm(NormType.Frobenius);
         }
 
 
         public static bool IsSymmetric(SparseFloatArray inputMatrix)
         {
             SparseFloatArray diff = inputMatrix - inputMatrix.Transpose();
-            return Math.Sqrt((double)inputMatrix.size0) * diff.Norm(NormType.Frobenius) < 3.0e-7 * inputMatrix.Norm(NormType.Frobenius);
+            return Math.Sqrt(inputMatrix.size0) * diff.Norm(NormType.Frobenius) < 3.0e-7 * inputMatrix.Norm(NormType.Frobenius);
         }
     }
 
@@ -78,12 +78,12 @@ namespace SolraRa.Array
                     sym = LinearAlgebraFactory<ISymEigen<double>>.Create();
                     // A third argument of 0 is the default count, used where no numEigenvalues is
                     // given.
-                    sym.Decompose((IArray<double>)a.Interf, b == null ? null : (IArray<double>)b.Interf, 0, false);
+                    sym.Decompose(a.Interf, b == null ? null : b.Interf, 0, false);
                 }
                 else
                 {
                     asym = LinearAlgebraFactory<IAsymEigen<System.Numerics.Complex>>.Create();
-                    asym.Decompose((IArray<double>)a.Interf, b == null ? null : (IArray<double>)b.Interf, false);
+                    asym.Decompose(a.Interf, b == null ? null : b.Interf, false);
                 }
             }
             catch (Exception e)
@@ -106,9 +106,9 @@ namespace SolraRa.Array
             {
                 // Each read wraps sym.D or asym.D in a new array object.
                 if (sym != null)
-                    return new DoubleArray((IArray<double>)sym.D);
+                    return new DoubleArray(sym.D);
                 else
-                    return new ComplexArray((IArray<System.Numerics.Complex>)asym.D);
+                    return new ComplexArray(asym.D);
             }
         }
 
@@ -154,7 +154,7 @@ namespace SolraRa.Array
             try
             {
                 sym = LinearAlgebraFactory<ISymEigen<double>>.Create();
-                sym.Decompose((IArray<double>)a.Interf, b == null ? null : (IArray<double>)b.Interf, k, false);
+                sym.Decompose(a.Interf, b == null ? null : b.Interf, k, false);
             }
             catch (Exception e)
             {
@@ -165,7 +165,7 @@ namespace SolraRa.Array
 
         public DoubleArray D
         {
-            get { return new DoubleArray((IArray<double>)sym.D); }
+            get { return new DoubleArray(sym.D); }
         }
 
     }
@@ -197,7 +197,7 @@ namespace SolraRa.Array
             try
             {
                 asym = LinearAlgebraFactory<IAsymEigen<System.Numerics.Complex>>.Create();
-                asym.Decompose((IArray<double>)a.Interf, b == null ? null : (IArray<double>)b.Interf, false);
+                asym.Decompose(a.Interf, b == null ? null : b.Interf, false);
             }
             catch (Exception e)
             {
@@ -208,7 +208,7 @@ namespace SolraRa.Array
 
         public ComplexArray D
         {
-            get { return new ComplexArray((IArray<System.Numerics.Complex>)asym.D); }
+            get { return new ComplexArray(asym.D); }
         }
 
     }
@@ -243,7 +243,7 @@ namespace SolraRa.Array
                 if (TestSymmetric.IsSymmetric(a))
                 {
                     symfloat = LinearAlgebraFactory<ISymEigen<float>>.Create();
-                    symfloat.Decompose((IArray<float>)a.Interf, b == null ? null : (IArray<float>)b.Interf, 0, false);
+                    symfloat.Decompose(a.Interf, b == null ? null : b.Interf, 0, false);
                 }
                 else
                 {
@@ -256,7 +256,7 @@ namespace SolraRa.Array
                     if (b != null)
                         db = DoubleArray.From(b);
                     asym = LinearAlgebraFactory<IAsymEigen<System.Numerics.Complex>>.Create();
-                    asym.Decompose((IArray<double>)da.Interf, b == null ? null : (IArray<double>)db.Interf, false);
+                    asym.Decompose(da.Interf, b == null ? null : db.Interf, false);
                 }
             }
             catch (Exception e)
@@ -275,9 +275,9 @@ namespace SolraRa.Array
             get
             {
                 if (symfloat != null)
-                    return new FloatArray((IArray<float>)symfloat.D);
+                    return new FloatArray(symfloat.D);
                 else
-                    return new ComplexArray((IArray<System.Numerics.Complex>)asym.D);
+                    return new ComplexArray(asym.D);
             }
         }
 
@@ -316,7 +316,7 @@ namespace SolraRa.Array
             try
             {
                 symfloat = LinearAlgebraFactory<ISymEigen<float>>.Create();
-                symfloat.Decompose((IArray<float>)a.Interf, b == null ? null : (IArray<float>)b.Interf, k, false);
+                symfloat.Decompose(a.Interf, b == null ? null : b.Interf, k, false);
             }
             catch (Exception e)
             {
@@ -327,7 +327,7 @@ namespace SolraRa.Array
 
         public FloatArray D
         {
-            get { return new FloatArray((IArray<float>)symfloat.D); }
+            get { return new FloatArray(symfloat.D); }
         }
 
     }
@@ -362,7 +362,7 @@ namespace SolraRa.Array
                 if (b != null)
                     db = DoubleArray.From(b);
                 asym = LinearAlgebraFactory<IAsymEigen<System.Numerics.Complex>>.Create();
-                asym.Decompose((IArray<double>)da.Interf, b == null ? null : (IArray<double>)db.Interf, false);
+                asym.Decompose(da.Interf, b == null ? null : db.Interf, false);
             }
             catch (Exception e)
             {
@@ -373,7 +373,7 @@ namespace SolraRa.Array
 
         public ComplexArray D
         {
-            get { return new ComplexArray((IArray<System.Numerics.Complex>)asym.D); }
+            get { return new ComplexArray(asym.D); }
         }
 
     }
@@ -525,7 +525,7 @@ namespace SolraRa.Array
                 eigw = LinearAlgebraFactory<ISymEigen<double>>.Create();
                 // k = 0 when no count was given. A nonzero k comes from the numEigenvalues
                 // constructors.
-                eigw.Decompose((IArray<double>)a.Interf, b == null ? null : (IArray<double>)b.Interf, k, true);
+                eigw.Decompose(a.Interf, b == null ? null : b.Interf, k, true);
             }
             catch (Exception e)
             {
@@ -539,7 +539,7 @@ namespace SolraRa.Array
         /// </summary>
         public DoubleArray D
         {
-            get { return new DoubleArray((IArray<double>)eigw.D); }
+            get { return new DoubleArray(eigw.D); }
         }
 
         /// <summary>
@@ -547,7 +547,7 @@ namespace SolraRa.Array
         /// </summary>
         public DoubleArray V
         {
-            get { return new DoubleArray((IArray<double>)eigw.V); }
+            get { return new DoubleArray(eigw.V); }
         }
 
     }
@@ -585,7 +585,7 @@ namespace SolraRa.Array
             try
             {
                 eigw = LinearAlgebraFactory<ISymEigen<float>>.Create();
-                eigw.Decompose((IArray<float>)a.Interf, b == null ? null : (IArray<float>)b.Interf, k, true);
+                eigw.Decompose(a.Interf, b == null ? null : b.Interf, k, true);
             }
             catch (Exception e)
             {
@@ -596,12 +596,12 @@ namespace SolraRa.Array
 
         public FloatArray D
         {
-            get { return new FloatArray((IArray<float>)eigw.D); }
+            get { return new FloatArray(eigw.D); }
         }
 
         public FloatArray V
         {
-            get { return new FloatArray((IArray<float>)eigw.V); }
+            get { return new FloatArray(eigw.V); }
         }
 
     }
@@ -635,7 +635,7 @@ namespace SolraRa.Array
                 eigw = LinearAlgebraFactory<IAsymEigen<System.Numerics.Complex>>.Create();
                 // A.Interf is passed without the cast the other classes use. B is cast to
                 // IArray<double> only when present.
-                eigw.Decompose(A.Interf, B == null ? null : (IArray<double>)B.Interf, true);
+                eigw.Decompose(A.Interf, B == null ? null : B.Interf, true);
             }
             catch (Exception e)
             {
@@ -646,12 +646,12 @@ namespace SolraRa.Array
 
         public ComplexArray D
         {
-            get { return new ComplexArray((IArray<System.Numerics.Complex>)eigw.D); }
+            get { return new ComplexArray(eigw.D); }
         }
 
         public ComplexArray V
         {
-            get { return new ComplexArray((IArray<System.Numerics.Complex>)eigw.V); }
+            get { return new ComplexArray(eigw.V); }
         }
 
     }
@@ -688,7 +688,7 @@ namespace SolraRa.Array
                 if (B != null)
                     db = DoubleArray.From(B);
                 eigw = LinearAlgebraFactory<IAsymEigen<System.Numerics.Complex>>.Create();
-                eigw.Decompose((IArray<double>)da.Interf, B == null ? null : (IArray<double>)db.Interf, true);
+                eigw.Decompose(da.Interf, B == null ? null : db.Interf, true);
             }
             catch (Exception e)
             {
@@ -702,12 +702,12 @@ namespace SolraRa.Array
         /// </summary>
         public ComplexArray D
         {
-            get { return new ComplexArray((IArray<Complex>)eigw.D); }
+            get { return new ComplexArray(eigw.D); }
         }
 
         public ComplexArray V
         {
-            get { return new ComplexArray((IArray<Complex>)eigw.V); }
+            get { return new ComplexArray(eigw.V); }
         }
 
     }

@@ -62,7 +62,7 @@ namespace SolraRa.Array {
            }
            // The constructor runs Init and then SymFactor. This means Solve can be called straight
            // after construction, with no separate call needed.
-           Init((ISparseNumArray<double>)A.sparseNumArrayInterf);
+           Init(A.sparseNumArrayInterf);
            SymFactor();
        } // SparseCholesky constructor
 
@@ -147,7 +147,7 @@ namespace SolraRa.Array {
            }
            // As in SparseCholesky, Init and then SymFactor run here, so Solve is ready as soon as
            // the constructor returns.
-           Init((ISparseNumArray<double>)A.sparseNumArrayInterf);
+           Init(A.sparseNumArrayInterf);
            SymFactor();
        } // SparseLU constructor
 

@@ -135,7 +135,7 @@ namespace SolraRa.PythonExtensions
             }
             // The cast fixes at compile time which __setitem__ overload receives the boxed
             // indices. The value goes in as a separate argument.
-            ObjArraySlicing.__setitem__(inputArray, (IEnumerable)indicesObjects, value);
+            ObjArraySlicing.__setitem__(inputArray, indicesObjects, value);
         }
     }
 }

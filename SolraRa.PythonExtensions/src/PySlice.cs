@@ -55,7 +55,7 @@ namespace SolraRa.PythonExtensions
             {
                 // A single index becomes the one-element range start to start + 1. Stop later
                 // turns this into the inclusive bound start. For -1 that bound is the end.
-                this.stop = start.Value == -1 ? (int?)null : start.Value + 1;
+                this.stop = start.Value == -1 ? null : start.Value + 1;
             }
             else
             {

@@ -106,7 +106,7 @@ namespace SolraRa.PythonExtensions
     {
         static int? Bound(object bound)
         {
-            return bound == null ? (int?)null : Convert.ToInt32(bound);
+            return bound == null ? null : Convert.ToInt32(bound);
         }
 
         public static void IronPythonSliceToPySlice(ISlice slice, int length, out int start, out int stop, out int step)

@@ -650,7 +650,7 @@ namespace Numerics
                     this.hasZeroSize = true;
                 }
                 {
-                    long len = (long) size;
+                    long len = size;
                     if (len > Int32.MaxValue)
                     {
                         throw new ArgumentException(ArrayExceptStrings.createArrayFail);
@@ -757,7 +757,7 @@ namespace Numerics
                 long len = 1;
                 for (int i = 0; i < this.numdim; i++)
                 {
-                    len *= (long)sizes[i];
+                    len *= sizes[i];
                 }
 
                 this.MultiDimData = new MultiDimIndex(mdsizes, len);
