@@ -38,11 +38,11 @@ namespace Numerics.Array
       private void FillRemainingRows()
       {
         int countCells = this.curArray.CountCells;
-        int num = this.curRow + 1;
-        while (num <= this.curArray.size0)
+        int row = this.curRow + 1;
+        while (row <= this.curArray.size0)
         {
-          this.curArray.rowBegin[num] = countCells;
-          num++;
+          this.curArray.rowBegin[row] = countCells;
+          row++;
         }
       }
       /// <summary>
@@ -179,19 +179,19 @@ namespace Numerics.Array
         // Scans row by row, binary-searching each row for the fixed column, until a row containing
         // it is found. The cost is one search per row even when the column is sparse.
         this.indx = -1;
-        int num = this.row;
+        int currentRow = this.row;
         int found;
         do
         {
-          this.row = num + 1;
-          num = this.row;
-          if (num >= this.sparseArray.size0)
+          this.row = currentRow + 1;
+          currentRow = this.row;
+          if (currentRow >= this.sparseArray.size0)
           {
             return false;
           }
           int[] rowBegin = this.sparseArray.rowBegin;
-          int start = rowBegin[num];
-          found = this.sparseArray.colIndx.BinarySearch(start, rowBegin[num + 1] - start, this.col, null);
+          int start = rowBegin[currentRow];
+          found = this.sparseArray.colIndx.BinarySearch(start, rowBegin[currentRow + 1] - start, this.col, null);
           this.indx = found;
         }
         while (this.indx < 0);
@@ -256,9 +256,9 @@ namespace Numerics.Array
       [return: MarshalAs(UnmanagedType.U1)]
       public virtual bool MoveNext()
       {
-        int num = this.indx + 1;
-        this.indx = num;
-        return num < this.sparseArray.rowBegin[this.row + 1];
+        int nextIndx = this.indx + 1;
+        this.indx = nextIndx;
+        return nextIndx < this.sparseArray.rowBegin[this.row + 1];
       }
       public virtual IEnumerator GetEnumeratorObj()
       {
@@ -313,15 +313,15 @@ namespace Numerics.Array
         }
         else
         {
-          int num = this.iCurCol;
-          if (num == this.curArray.size1 - 1)
+          int col = this.iCurCol;
+          if (col == this.curArray.size1 - 1)
           {
             this.iCurRow++;
             this.iCurCol = 0;
           }
           else
           {
-            this.iCurCol = num + 1;
+            this.iCurCol = col + 1;
           }
         }
         return this.iCurRow < this.curArray.size0;
@@ -356,8 +356,8 @@ namespace Numerics.Array
       private IArray<int> curArray;
       private IArray<int> GetCurrent()
       {
-        int num = this.iCurRow;
-        return this.curArray.GetSliceDeep(num, num, 0, this.maxCol);
+        int row = this.iCurRow;
+        return this.curArray.GetSliceDeep(row, row, 0, this.maxCol);
       }
       public RowEnumerator(IArray<int> arr)
       {
@@ -379,16 +379,16 @@ namespace Numerics.Array
       {
         get
         {
-          int num = this.iCurRow;
-          return this.curArray.GetSliceDeep(num, num, 0, this.maxCol);
+          int row = this.iCurRow;
+          return this.curArray.GetSliceDeep(row, row, 0, this.maxCol);
         }
       }
       public virtual IArray<int> Current
       {
         get
         {
-          int num = this.iCurRow;
-          return this.curArray.GetSliceDeep(num, num, 0, this.maxCol);
+          int row = this.iCurRow;
+          return this.curArray.GetSliceDeep(row, row, 0, this.maxCol);
         }
       }
       public virtual IEnumerator GetEnumeratorObj()
@@ -419,8 +419,8 @@ namespace Numerics.Array
       private IArray<int> curArray;
       private IArray<int> GetCurrent()
       {
-        int num = this.iCurCol;
-        return this.curArray.GetSliceDeep(0, this.maxRow, num, num);
+        int col = this.iCurCol;
+        return this.curArray.GetSliceDeep(0, this.maxRow, col, col);
       }
       public ColEnumerator(IArray<int> arr)
       {
@@ -442,16 +442,16 @@ namespace Numerics.Array
       {
         get
         {
-          int num = this.iCurCol;
-          return this.curArray.GetSliceDeep(0, this.maxRow, num, num);
+          int col = this.iCurCol;
+          return this.curArray.GetSliceDeep(0, this.maxRow, col, col);
         }
       }
       public virtual IArray<int> Current
       {
         get
         {
-          int num = this.iCurCol;
-          return this.curArray.GetSliceDeep(0, this.maxRow, num, num);
+          int col = this.iCurCol;
+          return this.curArray.GetSliceDeep(0, this.maxRow, col, col);
         }
       }
       public virtual IEnumerator GetEnumeratorObj()
@@ -514,19 +514,19 @@ namespace Numerics.Array
       public virtual bool MoveNext()
       {
         this.indx++;
-        int num = this.indx;
-        if (num >= this.sparseArray.CountCells)
+        int cellIndex = this.indx;
+        if (cellIndex >= this.sparseArray.CountCells)
         {
           return false;
         }
-        int num2 = this.row;
-        SparseMatrix3 array = this.sparseArray;
+        int currentRow = this.row;
+        SparseMatrix3 matrix = this.sparseArray;
         // When the next cell lies past the end of the current row, the row advances, skipping any
         // number of empty rows. The inner loop cannot run past the last row, because indx <
         // CountCells and the rowBegin sentinel equals CountCells.
-        if (array.rowBegin[num2 + 1] <= num)
+        if (matrix.rowBegin[currentRow + 1] <= cellIndex)
         {
-          int i = num2;
+          int i = currentRow;
           do
           {
             i++;
@@ -534,7 +534,7 @@ namespace Numerics.Array
           }
           while (this.sparseArray.rowBegin[this.row + 1] <= this.indx);
         }
-        return this.row < array.size0;
+        return this.row < matrix.size0;
       }
       public virtual IEnumerator GetEnumeratorObj()
       {
