@@ -681,16 +681,16 @@ namespace Numerics.Array
       bool resetFieldsInConstructor = false;
       try
       {
-        int num;
+        int elementCount;
         if (da.NumDim > 1)
         {
-          num = da.size0 * da.size1;
+          elementCount = da.size0 * da.size1;
         }
         else
         {
-          num = da.Length;
+          elementCount = da.Length;
         }
-        this.colIndx = new IndexBuffer((ulong)((long)(num + 131071) & -131072L));
+        this.colIndx = new IndexBuffer((ulong)((long)(elementCount + 131071) & -131072L));
         this.rowBegin = new int[checked(this.sizedim0 + 1)];
         this.InitFromDenseMatrix(da);
         resetFieldsInConstructor = true;
@@ -770,25 +770,25 @@ namespace Numerics.Array
       {
         throw new ArgumentException(ArrayExceptStrings.invalidSize);
       }
-      int num = 0;
+      int zero = 0;
       using (SparseMatrix3.SortedInsertor sortedInsertor = new SparseMatrix3.SortedInsertor(this))
       {
-        int num3;
-        int index;
+        int vectorValue;
+        int matrixValue;
         if (da.NumDim > 1)
         {
           int i = 0;
           while (i < da.size0)
           {
-            int num2 = 0;
-            while (num2 < da.size1)
+            int j = 0;
+            while (j < da.size1)
             {
-              index = da[i, num2];
-              if (index != num)
+              matrixValue = da[i, j];
+              if (matrixValue != zero)
               {
-                sortedInsertor.Insert(i, num2, index);
+                sortedInsertor.Insert(i, j, matrixValue);
               }
-              num2++;
+              j++;
             }
             i++;
           }
@@ -798,10 +798,10 @@ namespace Numerics.Array
           int j = 0;
           while (j < da.size0)
           {
-            num3 = da[j];
-            if (num3 != num)
+            vectorValue = da[j];
+            if (vectorValue != zero)
             {
-              sortedInsertor.Insert(j, 0, num3);
+              sortedInsertor.Insert(j, 0, vectorValue);
             }
             j++;
           }
@@ -817,34 +817,34 @@ namespace Numerics.Array
     private void InitFromSortedList(IList index0List, IList index1List, IList valList, [MarshalAs(UnmanagedType.U1)] bool sumDuplicates)
     {
       int count = index0List.Count;
-      int count2 = index1List.Count;
-      int count3 = valList.Count;
-      if (count != count2 || count != count3)
+      int index1Count = index1List.Count;
+      int valCount = valList.Count;
+      if (count != index1Count || count != valCount)
       {
         throw new ArgumentException(ArrayExceptStrings.inputObjMismatch);
       }
       using (SparseMatrix3.SortedInsertor sortedInsertor = new SparseMatrix3.SortedInsertor(this))
       {
         // -1 never matches a real index, so the first triple is always inserted.
-        int num = -1;
-        int num2 = -1;
-        int num3;
+        int lastRow = -1;
+        int lastCol = -1;
+        int value;
         if (sumDuplicates)
         {
           int i = 0;
           while (i < count)
           {
-            num3 = (int)valList[i];
-            if (num == (int)index0List[i] && num2 == (int)index1List[i])
+            value = (int)valList[i];
+            if (lastRow == (int)index0List[i] && lastCol == (int)index1List[i])
             {
-              int num4 = Int32Ops.ConvertVal(this.val[this.val.Count - 1]);
-              this.val[this.val.Count - 1] = num4 + num3;
+              int storedValue = Int32Ops.ConvertVal(this.val[this.val.Count - 1]);
+              this.val[this.val.Count - 1] = storedValue + value;
             }
             else
             {
-              num = (int)index0List[i];
-              num2 = (int)index1List[i];
-              sortedInsertor.TestAndInsert(num, num2, num3);
+              lastRow = (int)index0List[i];
+              lastCol = (int)index1List[i];
+              sortedInsertor.TestAndInsert(lastRow, lastCol, value);
             }
             i++;
           }
@@ -854,16 +854,16 @@ namespace Numerics.Array
           int j = 0;
           while (j < count)
           {
-            num3 = (int)valList[j];
-            if (num == (int)index0List[j] && num2 == (int)index1List[j])
+            value = (int)valList[j];
+            if (lastRow == (int)index0List[j] && lastCol == (int)index1List[j])
             {
-              this.val[this.val.Count - 1] = num3;
+              this.val[this.val.Count - 1] = value;
             }
             else
             {
-              num = (int)index0List[j];
-              num2 = (int)index1List[j];
-              sortedInsertor.TestAndInsert(num, num2, num3);
+              lastRow = (int)index0List[j];
+              lastCol = (int)index1List[j];
+              sortedInsertor.TestAndInsert(lastRow, lastCol, value);
             }
             j++;
           }
@@ -877,30 +877,30 @@ namespace Numerics.Array
     private void InitFromSortedList(IList index0List, IList valList, [MarshalAs(UnmanagedType.U1)] bool sumDuplicates)
     {
       int count = index0List.Count;
-      int count2 = valList.Count;
-      if (count != count2)
+      int valCount = valList.Count;
+      if (count != valCount)
       {
         throw new ArgumentException(ArrayExceptStrings.inputObjMismatch);
       }
       using (SparseMatrix3.SortedInsertor sortedInsertor = new SparseMatrix3.SortedInsertor(this))
       {
-        int num = -1;
-        int num2;
+        int lastIndex = -1;
+        int value;
         if (sumDuplicates)
         {
           int i = 0;
           while (i < count)
           {
-            num2 = (int)valList[i];
-            if (num == (int)index0List[i])
+            value = (int)valList[i];
+            if (lastIndex == (int)index0List[i])
             {
-              int num3 = Int32Ops.ConvertVal(this.val[this.val.Count - 1]);
-              this.val[this.val.Count - 1] = num3 + num2;
+              int storedValue = Int32Ops.ConvertVal(this.val[this.val.Count - 1]);
+              this.val[this.val.Count - 1] = storedValue + value;
             }
             else
             {
-              num = (int)index0List[i];
-              sortedInsertor.TestAndInsert(num, num2);
+              lastIndex = (int)index0List[i];
+              sortedInsertor.TestAndInsert(lastIndex, value);
             }
             i++;
           }
@@ -910,15 +910,15 @@ namespace Numerics.Array
           int j = 0;
           while (j < count)
           {
-            num2 = (int)valList[j];
-            if (num == (int)index0List[j])
+            value = (int)valList[j];
+            if (lastIndex == (int)index0List[j])
             {
-              this.val[this.val.Count - 1] = num2;
+              this.val[this.val.Count - 1] = value;
             }
             else
             {
-              num = (int)index0List[j];
-              sortedInsertor.TestAndInsert(num, num2);
+              lastIndex = (int)index0List[j];
+              sortedInsertor.TestAndInsert(lastIndex, value);
             }
             j++;
           }
@@ -935,17 +935,17 @@ namespace Numerics.Array
     private void InitFromUnsortedList(IList index0List, IList index1List, IList valList, [MarshalAs(UnmanagedType.U1)] bool sumDuplicates)
     {
       int count = index0List.Count;
-      int count2 = index1List.Count;
-      int count3 = valList.Count;
-      if (count != count2 || count != count3)
+      int index1Count = index1List.Count;
+      int valCount = valList.Count;
+      if (count != index1Count || count != valCount)
       {
         throw new ArgumentException(ArrayExceptStrings.inputObjMismatch);
       }
-      int sizedim = this.sizedim1;
-      int sizedim2 = this.sizedim0;
+      int colCount = this.sizedim1;
+      int rowCount = this.sizedim0;
       // This overflow test multiplies unchecked and divides back. If the product wrapped, the
       // quotient no longer equals the row count, and the packed key could not be stored in an int.
-      if (unchecked(sizedim2 * sizedim) / sizedim == sizedim2)
+      if (unchecked(rowCount * colCount) / colCount == rowCount)
       {
         if (sumDuplicates)
         {
@@ -1115,15 +1115,15 @@ namespace Numerics.Array
     private void InitFromUnsortedList(IList index0List, IList valList, [MarshalAs(UnmanagedType.U1)] bool sumDuplicates)
     {
       int count = index0List.Count;
-      int count2 = valList.Count;
-      if (count != count2)
+      int valCount = valList.Count;
+      if (count != valCount)
       {
         throw new ArgumentException(ArrayExceptStrings.inputObjMismatch);
       }
-      // num is 5, so index >> 5 selects a 32-bit word and the low 5 bits select a bit. Example:
+      // wordShift is 5, so index >> 5 selects a 32-bit word and the low 5 bits select a bit. Example:
       // index 70 is word 2, bit 6.
-      int num = (int)Math.Log(32.0, 2.0);
-      if (this.sizedim1 >> num > count)
+      int wordShift = (int)Math.Log(32.0, 2.0);
+      if (this.sizedim1 >> wordShift > count)
       {
         if (sumDuplicates)
         {
@@ -1156,14 +1156,14 @@ namespace Numerics.Array
         // duplicates collects the input positions of repeated indices. Only the first occurrence
         // of each index is stored in the buffers.
         IndexBuffer duplicates = new IndexBuffer((ulong)Math.Min(1024, count));
-        int[] array = new int[(this.sizedim1 >> num) + 1];
+        int[] seenBits = new int[(this.sizedim1 >> wordShift) + 1];
         this.rowBegin[0] = 0;
         for (int k = 0; k < count; k++)
         {
-          int num2 = (int)index0List[k] >> num;
-          int num3 = (int)index0List[k] - (num2 << num);
-          int num4 = 1 << num3;
-          if ((array[num2] & num4) != 0)
+          int word = (int)index0List[k] >> wordShift;
+          int bit = (int)index0List[k] - (word << wordShift);
+          int mask = 1 << bit;
+          if ((seenBits[word] & mask) != 0)
           {
             duplicates.Add(k);
           }
@@ -1171,13 +1171,13 @@ namespace Numerics.Array
           {
             this.colIndx.Add((int)index0List[k]);
             this.val.Add((int)valList[k]);
-            array[num2] |= num4;
+            seenBits[word] |= mask;
           }
         }
         // This is the only row of the one-index form, so its end is the number of distinct cells.
         this.rowBegin[1] = this.CountCells;
         ArrayHelpers.SortByKeys(this.colIndx, this.val, 0, this.CountCells - 1);
-        int num5 = this.CountCells;
+        int distinctCount = this.CountCells;
         // Each repeat is found by binary search among the distinct cells. With summing, its value
         // is added to the stored one. Otherwise, the later input overwrites the earlier one, and
         // the last occurrence wins.
@@ -1185,19 +1185,19 @@ namespace Numerics.Array
         {
           for (int l = 0; l < duplicates.Count; l++)
           {
-            int num6 = duplicates[l];
-            int index = this.colIndx.BinarySearch(0, num5, (int)index0List[num6], null);
-            int num7 = Int32Ops.ConvertVal(valList[num6]);
-            int num8 = this.val[index];
-            this.val[index] = num8 + num7;
+            int position = duplicates[l];
+            int index = this.colIndx.BinarySearch(0, distinctCount, (int)index0List[position], null);
+            int value = Int32Ops.ConvertVal(valList[position]);
+            int storedValue = this.val[index];
+            this.val[index] = storedValue + value;
           }
           return;
         }
         for (int m = 0; m < duplicates.Count; m++)
         {
-          int num9 = duplicates[m];
-          int index2 = this.colIndx.BinarySearch(0, num5, (int)index0List[num9], null);
-          this.val[index2] = (int)valList[num9];
+          int position = duplicates[m];
+          int index = this.colIndx.BinarySearch(0, distinctCount, (int)index0List[position], null);
+          this.val[index] = (int)valList[position];
         }
       }
     }
@@ -1208,19 +1208,18 @@ namespace Numerics.Array
     /// </summary>
     public virtual void ImportFromList(IList index0List, IList index1List, IList valList, SortOrder inputOrder)
     {
-      int num = valList.Count;
-      IndexBuffer indices = this.colIndx;
-      if (indices.Capacity <= num)
+      int count = valList.Count;
+      if (this.colIndx.Capacity <= count)
       {
-        indices.Clear();
+        this.colIndx.Clear();
         this.val.Clear();
       }
       else
       {
-        num = (num + 131071 & -131072);
-        ulong item = (ulong)num;
-        this.colIndx = new IndexBuffer(item);
-        this.val = new IndexBuffer(item);
+        count = (count + 131071 & -131072);
+        ulong capacity = (ulong)count;
+        this.colIndx = new IndexBuffer(capacity);
+        this.val = new IndexBuffer(capacity);
       }
       System.Array.Clear(this.rowBegin, 0, this.sizedim0 + 1);
       if (inputOrder == SortOrder.SortedBy0)
@@ -1232,19 +1231,18 @@ namespace Numerics.Array
     }
     public virtual void ImportFromList(IList index0List, IList valList, [MarshalAs(UnmanagedType.U1)] bool sortedInput)
     {
-      int num = valList.Count;
-      IndexBuffer indices = this.colIndx;
-      if (indices.Capacity <= num)
+      int count = valList.Count;
+      if (this.colIndx.Capacity <= count)
       {
-        indices.Clear();
+        this.colIndx.Clear();
         this.val.Clear();
       }
       else
       {
-        num = (num + 131071 & -131072);
-        ulong item = (ulong)num;
-        this.colIndx = new IndexBuffer(item);
-        this.val = new IndexBuffer(item);
+        count = (count + 131071 & -131072);
+        ulong capacity = (ulong)count;
+        this.colIndx = new IndexBuffer(capacity);
+        this.val = new IndexBuffer(capacity);
       }
       System.Array.Clear(this.rowBegin, 0, this.sizedim0 + 1);
       if (sortedInput)
@@ -1265,42 +1263,42 @@ namespace Numerics.Array
         index0List = new ArrayList(countCells);
         index1List = new ArrayList(countCells);
         valList = new ArrayList(countCells);
-        int[] array = new int[this.sizedim1];
+        int[] colOffset = new int[this.sizedim1];
         for (int i = 0; i < countCells; i++)
         {
           index0List.Add(null);
           index1List.Add(null);
           valList.Add(null);
-          array[this.colIndx[i]]++;
+          colOffset[this.colIndx[i]]++;
         }
-        int num = array[0];
-        array[0] = 0;
+        int prevCount = colOffset[0];
+        colOffset[0] = 0;
         for (int j = 1; j < this.sizedim1; j++)
         {
-          int num2 = array[j - 1] + num;
-          num = array[j];
-          array[j] = num2;
+          int start = colOffset[j - 1] + prevCount;
+          prevCount = colOffset[j];
+          colOffset[j] = start;
         }
         for (int k = 0; k < this.sizedim0; k++)
         {
-          for (int num3 = this.rowBegin[k]; num3 < this.rowBegin[k + 1]; num3++)
+          for (int cell = this.rowBegin[k]; cell < this.rowBegin[k + 1]; cell++)
           {
-            int position = array[this.colIndx[num3]]++;
+            int position = colOffset[this.colIndx[cell]]++;
             index0List[position] = k;
-            index1List[position] = this.colIndx[num3];
-            valList[position] = this.val[num3];
+            index1List[position] = this.colIndx[cell];
+            valList[position] = this.val[cell];
           }
         }
         return;
       }
-      int countCells2 = this.CountCells;
+      int cellCount = this.CountCells;
       index1List = new ArrayList(this.colIndx);
       valList = new ArrayList(this.val);
-      index0List = new ArrayList(countCells2);
+      index0List = new ArrayList(cellCount);
       int l = 0;
-      while (l < this.sizedim0 && index0List.Count < countCells2)
+      while (l < this.sizedim0 && index0List.Count < cellCount)
       {
-        for (int num6 = this.rowBegin[l]; num6 < this.rowBegin[l + 1]; num6++)
+        for (int cell = this.rowBegin[l]; cell < this.rowBegin[l + 1]; cell++)
         {
           index0List.Add(l);
         }
@@ -1333,46 +1331,46 @@ namespace Numerics.Array
         index0List = new List<int>(countCells);
         index1List = new List<int>(countCells);
         valList = new List<int>(countCells);
-        int[] array = new int[this.sizedim1];
+        int[] colOffset = new int[this.sizedim1];
         for (int i = 0; i < countCells; i++)
         {
           index0List.Add(-1);
           index1List.Add(-1);
           valList.Add(0);
-          array[this.colIndx[i]]++;
+          colOffset[this.colIndx[i]]++;
         }
-        // This is an exclusive prefix sum done in place. num holds the count of the previous
+        // This is an exclusive prefix sum done in place. prevCount holds the count of the previous
         // column before it is overwritten. Example: counts [2,0,3] become starts [0,2,2].
-        int num = array[0];
-        array[0] = 0;
+        int prevCount = colOffset[0];
+        colOffset[0] = 0;
         for (int j = 1; j < this.sizedim1; j++)
         {
-          int num2 = array[j - 1] + num;
-          num = array[j];
-          array[j] = num2;
+          int start = colOffset[j - 1] + prevCount;
+          prevCount = colOffset[j];
+          colOffset[j] = start;
         }
         for (int k = 0; k < this.sizedim0; k++)
         {
-          for (int num3 = this.rowBegin[k]; num3 < this.rowBegin[k + 1]; num3++)
+          for (int cell = this.rowBegin[k]; cell < this.rowBegin[k + 1]; cell++)
           {
-            int position = array[this.colIndx[num3]]++;
+            int position = colOffset[this.colIndx[cell]]++;
             index0List[position] = k;
-            index1List[position] = this.colIndx[num3];
-            valList[position] = this.val[num3];
+            index1List[position] = this.colIndx[cell];
+            valList[position] = this.val[cell];
           }
         }
         return;
       }
-      int countCells2 = this.CountCells;
+      int cellCount = this.CountCells;
       index1List = new List<int>(this.colIndx);
-      index0List = new List<int>(countCells2);
+      index0List = new List<int>(cellCount);
       valList = new List<int>(this.val);
       int l = 0;
       // The row loop stops early once every cell has a row index. This skips the trailing empty
       // rows.
-      while (l < this.sizedim0 && index0List.Count < countCells2)
+      while (l < this.sizedim0 && index0List.Count < cellCount)
       {
-        for (int num6 = this.rowBegin[l]; num6 < this.rowBegin[l + 1]; num6++)
+        for (int cell = this.rowBegin[l]; cell < this.rowBegin[l + 1]; cell++)
         {
           index0List.Add(l);
         }
