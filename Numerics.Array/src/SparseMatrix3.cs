@@ -1405,15 +1405,15 @@ namespace Numerics.Array
         bool isSymmetric = false;
         bool isSkewSymmetric = false;
         int value = 1;
-        string text = null;
+        string line = null;
         char[] separator = new char[]
         {
           ' ',
           ','
         };
-        string[] array = null;
-        int sizedim = 0;
-        int sizedim2 = 0;
+        string[] fields = null;
+        int rowCount = 0;
+        int colCount = 0;
         int nnz = 0;
         IndexBuffer rowIndices;
         switch (sff)
@@ -1422,26 +1422,26 @@ namespace Numerics.Array
           case SparseFileFormat.MatrixMarketNoHeader:
             if (sff == SparseFileFormat.MatrixMarket)
             {
-              text = streamReader.ReadLine();
-              if (text == null)
+              line = streamReader.ReadLine();
+              if (line == null)
               {
                 throw new FormatException("Error reading matrix data file");
               }
-              array = text.Split(separator, 6, StringSplitOptions.RemoveEmptyEntries);
+              fields = line.Split(separator, 6, StringSplitOptions.RemoveEmptyEntries);
               // Complex and hermitian data are rejected, since values are stored as int.
-              if (array[0] != "%%MatrixMarket" || array[1].ToLower() != "matrix" || array[2].ToLower() != "coordinate" || array[3].ToLower() == "complex" || array[4].ToLower() == "hermitian")
+              if (fields[0] != "%%MatrixMarket" || fields[1].ToLower() != "matrix" || fields[2].ToLower() != "coordinate" || fields[3].ToLower() == "complex" || fields[4].ToLower() == "hermitian")
               {
                 throw new FormatException("Error reading matrix data file");
               }
-              if (array[3].ToLower() == "pattern")
+              if (fields[3].ToLower() == "pattern")
               {
                 isPattern = true;
               }
-              if (array[4].ToLower() == "symmetric")
+              if (fields[4].ToLower() == "symmetric")
               {
                 isSymmetric = true;
               }
-              else if (array[4].ToLower() == "skew-symmetric")
+              else if (fields[4].ToLower() == "skew-symmetric")
               {
                 isSkewSymmetric = true;
               }
@@ -1450,18 +1450,18 @@ namespace Numerics.Array
             // reached.
             do
             {
-              text = streamReader.ReadLine();
-              if (text == null)
+              line = streamReader.ReadLine();
+              if (line == null)
               {
                 throw new FormatException("Error reading matrix data file");
               }
             }
-            while (text[0] == '%');
-            array = text.Split(separator, 4, StringSplitOptions.RemoveEmptyEntries);
-            sizedim = int.Parse(array[0]);
-            sizedim2 = int.Parse(array[1]);
-            nnz = int.Parse(array[2]);
-            if (sizedim <= 0 || sizedim2 <= 0 || nnz <= 0)
+            while (line[0] == '%');
+            fields = line.Split(separator, 4, StringSplitOptions.RemoveEmptyEntries);
+            rowCount = int.Parse(fields[0]);
+            colCount = int.Parse(fields[1]);
+            nnz = int.Parse(fields[2]);
+            if (rowCount <= 0 || colCount <= 0 || nnz <= 0)
             {
               throw new InvalidDataException();
             }
@@ -1478,19 +1478,19 @@ namespace Numerics.Array
             {
               if (this.val == null || nnz * 2 > this.val.Capacity)
               {
-                ulong capacity2 = (ulong)(nnz * 2);
-                this.val = new IndexBuffer(capacity2);
-                this.colIndx = new IndexBuffer(capacity2);
+                ulong capacity = (ulong)(nnz * 2);
+                this.val = new IndexBuffer(capacity);
+                this.colIndx = new IndexBuffer(capacity);
               }
             }
             this.val.Clear();
             this.colIndx.Clear();
-            if (sizedim != this.sizedim0)
+            if (rowCount != this.sizedim0)
             {
-              this.rowBegin = new int[sizedim + 1];
+              this.rowBegin = new int[rowCount + 1];
             }
-            this.sizedim0 = sizedim;
-            this.sizedim1 = sizedim2;
+            this.sizedim0 = rowCount;
+            this.sizedim1 = colCount;
             if (!isSymmetric && !isSkewSymmetric)
             {
               rowIndices = new IndexBuffer((ulong)nnz);
@@ -1501,8 +1501,8 @@ namespace Numerics.Array
             }
             for (int n = 0; n < nnz; n++)
             {
-              text = streamReader.ReadLine();
-              if (text == null)
+              line = streamReader.ReadLine();
+              if (line == null)
               {
                 if (n == 0)
                 {
@@ -1515,39 +1515,39 @@ namespace Numerics.Array
               // to int.
               if (n == 0)
               {
-                array = text.Split(separator, 4, StringSplitOptions.RemoveEmptyEntries);
-                if (array.Length == 2)
+                fields = line.Split(separator, 4, StringSplitOptions.RemoveEmptyEntries);
+                if (fields.Length == 2)
                 {
                   isPattern = true;
                 }
                 else
                 {
-                  value = (int)double.Parse(array[2]);
+                  value = (int)double.Parse(fields[2]);
                 }
               }
               else if (isPattern)
               {
-                array = text.Split(separator, 3, StringSplitOptions.RemoveEmptyEntries);
+                fields = line.Split(separator, 3, StringSplitOptions.RemoveEmptyEntries);
               }
               else
               {
-                array = text.Split(separator, 4, StringSplitOptions.RemoveEmptyEntries);
-                value = (int)double.Parse(array[2]);
+                fields = line.Split(separator, 4, StringSplitOptions.RemoveEmptyEntries);
+                value = (int)double.Parse(fields[2]);
               }
-              int row = int.Parse(array[0]);
-              int col = int.Parse(array[1]);
+              int row = int.Parse(fields[0]);
+              int col = int.Parse(fields[1]);
               // With one-based indexing (the MatrixMarket convention), indices are shifted down by
               // one after the range check. Example: "1 1" becomes cell (0,0).
               if (zeroIndexing)
               {
-                if (row < 0 || col < 0 || row >= sizedim || col >= sizedim2)
+                if (row < 0 || col < 0 || row >= rowCount || col >= colCount)
                 {
                   throw new ArgumentOutOfRangeException(ArrayExceptStrings.invalidIndex);
                 }
               }
               else
               {
-                if (row <= 0 || col <= 0 || row > sizedim || col > sizedim2)
+                if (row <= 0 || col <= 0 || row > rowCount || col > colCount)
                 {
                   throw new ArgumentOutOfRangeException(ArrayExceptStrings.invalidIndex);
                 }
@@ -1573,12 +1573,12 @@ namespace Numerics.Array
                 }
               }
             }
-            if (sizedim != this.sizedim0)
+            if (rowCount != this.sizedim0)
             {
-              this.sizedim0 = sizedim;
-              this.rowBegin = new int[sizedim + 1];
+              this.sizedim0 = rowCount;
+              this.rowBegin = new int[rowCount + 1];
             }
-            this.sizedim1 = sizedim2;
+            this.sizedim1 = colCount;
             break;
           case SparseFileFormat.Coordinate:
           {
@@ -1603,31 +1603,31 @@ namespace Numerics.Array
             this.colIndx.Clear();
             rowIndices = new IndexBuffer((ulong)lineCount);
             bool firstLine = true;
-            while ((text = streamReader.ReadLine()) != null)
+            while ((line = streamReader.ReadLine()) != null)
             {
               if (firstLine)
               {
-                array = text.Split(separator, 4, StringSplitOptions.RemoveEmptyEntries);
-                if (array.Length == 2)
+                fields = line.Split(separator, 4, StringSplitOptions.RemoveEmptyEntries);
+                if (fields.Length == 2)
                 {
                   isPattern = true;
                 }
                 else
                 {
-                  value = (int)double.Parse(array[2]);
+                  value = (int)double.Parse(fields[2]);
                 }
               }
               else if (isPattern)
               {
-                array = text.Split(separator, 3, StringSplitOptions.RemoveEmptyEntries);
+                fields = line.Split(separator, 3, StringSplitOptions.RemoveEmptyEntries);
               }
               else
               {
-                array = text.Split(separator, 4, StringSplitOptions.RemoveEmptyEntries);
-                value = (int)double.Parse(array[2]);
+                fields = line.Split(separator, 4, StringSplitOptions.RemoveEmptyEntries);
+                value = (int)double.Parse(fields[2]);
               }
-              int row = int.Parse(array[0]);
-              int col = int.Parse(array[1]);
+              int row = int.Parse(fields[0]);
+              int col = int.Parse(fields[1]);
               if (zeroIndexing)
               {
                 if (row < 0 || col < 0)
@@ -1646,23 +1646,23 @@ namespace Numerics.Array
               }
               rowIndices.Add(row);
               this.colIndx.Add(col);
-              if (sizedim < row + 1)
+              if (rowCount < row + 1)
               {
-                sizedim = row + 1;
+                rowCount = row + 1;
               }
-              if (sizedim2 < col + 1)
+              if (colCount < col + 1)
               {
-                sizedim2 = col + 1;
+                colCount = col + 1;
               }
               this.val.Add(value);
               firstLine = false;
             }
-            if (sizedim != this.sizedim0)
+            if (rowCount != this.sizedim0)
             {
-              this.sizedim0 = sizedim;
-              this.rowBegin = new int[sizedim + 1];
+              this.sizedim0 = rowCount;
+              this.rowBegin = new int[rowCount + 1];
             }
-            this.sizedim1 = sizedim2;
+            this.sizedim1 = colCount;
             break;
           }
           case SparseFileFormat.Harwell_Boeing:
@@ -1714,40 +1714,40 @@ namespace Numerics.Array
       }
     }
     /// <summary>
-    /// With truncation on, at most num columns are printed from each end, with a "...k cols..."
-    /// marker between them. The marker count is size1 - 2 * num. The tail starts at max(num, size1
-    /// - num), so columns are never printed twice when the row is short.
+    /// With truncation on, at most maxCols columns are printed from each end, with a "...k cols..."
+    /// marker between them. The marker count is size1 - 2 * maxCols. The tail starts at max(maxCols, size1
+    /// - maxCols), so columns are never printed twice when the row is short.
     /// </summary>
     private void BuildRowString(StringBuilder sb, int row)
     {
-      int num = ArrayInternalSettings.GetMaxOutputLength();
+      int maxCols = ArrayInternalSettings.GetMaxOutputLength();
       if (!ArrayInternalSettings.GetTruncateMatrixOutput())
       {
-        num = this.sizedim1;
+        maxCols = this.sizedim1;
       }
       if (row != 0)
       {
         sb.Append(" ");
       }
       int i = 0;
-      while (i < Math.Min(num, this.sizedim1))
+      while (i < Math.Min(maxCols, this.sizedim1))
       {
         string str = Int32Ops.FormatVal(this.Get(row, i));
         sb.Append(str + " ");
         i++;
       }
-      int num2 = num * 2;
-      int num3 = this.sizedim1;
-      if (num3 > num2)
+      int shownCols = maxCols * 2;
+      int colCount = this.sizedim1;
+      if (colCount > shownCols)
       {
-        sb.Append(string.Format(" ...{0} cols... ", num3 - num2));
+        sb.Append(string.Format(" ...{0} cols... ", colCount - shownCols));
       }
-      int num4 = Math.Max(num, this.sizedim1 - num);
-      while (num4 < this.sizedim1)
+      int col = Math.Max(maxCols, this.sizedim1 - maxCols);
+      while (col < this.sizedim1)
       {
-        string str2 = Int32Ops.FormatVal(this.Get(row, num4));
-        sb.Append(str2 + " ");
-        num4++;
+        string str = Int32Ops.FormatVal(this.Get(row, col));
+        sb.Append(str + " ");
+        col++;
       }
       // The trailing space is replaced by ";\n" between rows. The last row only loses the space.
       if (row != this.sizedim0 - 1)
@@ -1763,30 +1763,30 @@ namespace Numerics.Array
     /// </summary>
     public override string ToString()
     {
-      int num = ArrayInternalSettings.GetMaxOutputLength();
+      int maxRows = ArrayInternalSettings.GetMaxOutputLength();
       if (!ArrayInternalSettings.GetTruncateMatrixOutput())
       {
-        num = this.sizedim0;
+        maxRows = this.sizedim0;
       }
       StringBuilder stringBuilder = new StringBuilder();
       stringBuilder.Append("[");
       int i = 0;
-      while (i < Math.Min(num, this.sizedim0))
+      while (i < Math.Min(maxRows, this.sizedim0))
       {
         this.BuildRowString(stringBuilder, i);
         i++;
       }
-      int num2 = num * 2;
-      int num3 = this.sizedim0;
-      if (num3 > num2)
+      int shownRows = maxRows * 2;
+      int rowCount = this.sizedim0;
+      if (rowCount > shownRows)
       {
-        stringBuilder.Append(string.Format(" ...{0} rows...\n", num3 - num2));
+        stringBuilder.Append(string.Format(" ...{0} rows...\n", rowCount - shownRows));
       }
-      int num4 = Math.Max(num, this.sizedim0 - num);
-      while (num4 < this.sizedim0)
+      int row = Math.Max(maxRows, this.sizedim0 - maxRows);
+      while (row < this.sizedim0)
       {
-        this.BuildRowString(stringBuilder, num4);
-        num4++;
+        this.BuildRowString(stringBuilder, row);
+        row++;
       }
       stringBuilder.Append("];");
       return stringBuilder.ToString();
