@@ -1798,8 +1798,8 @@ namespace Numerics.Array
     internal int FindIndex(int i, int j)
     {
       int[] rowBegin = this.rowBegin;
-      int num = rowBegin[i];
-      return this.colIndx.BinarySearch(num, rowBegin[i + 1] - num, j, null);
+      int start = rowBegin[i];
+      return this.colIndx.BinarySearch(start, rowBegin[i + 1] - start, j, null);
     }
     internal int Get(int idx)
     {
@@ -1817,12 +1817,12 @@ namespace Numerics.Array
     internal int Get(int i, int j)
     {
       int[] rowBegin = this.rowBegin;
-      int num = rowBegin[i];
-      int num2 = this.colIndx.BinarySearch(num, rowBegin[i + 1] - num, j, null);
+      int start = rowBegin[i];
+      int found = this.colIndx.BinarySearch(start, rowBegin[i + 1] - start, j, null);
       int result;
-      if (num2 >= 0)
+      if (found >= 0)
       {
-        result = this.val[num2];
+        result = this.val[found];
       }
       else
       {
@@ -1847,23 +1847,23 @@ namespace Numerics.Array
     /// </summary>
     internal void Set(int i, int j, int value)
     {
-      int[] array = this.rowBegin;
-      int num = array[i];
-      int num2 = this.colIndx.BinarySearch(num, array[i + 1] - num, j, null);
-      if (num2 >= 0)
+      int[] rowStarts = this.rowBegin;
+      int start = rowStarts[i];
+      int found = this.colIndx.BinarySearch(start, rowStarts[i + 1] - start, j, null);
+      if (found >= 0)
       {
-        this.val[num2] = value;
+        this.val[found] = value;
         return;
       }
       if (value != 0)
       {
-        int num3 = ~num2;
-        this.val.Insert(num3, value);
-        this.colIndx.Insert(num3, j);
-        for (int num4 = i + 1; num4 <= this.sizedim0; num4++)
+        int insertAt = ~found;
+        this.val.Insert(insertAt, value);
+        this.colIndx.Insert(insertAt, j);
+        for (int r = i + 1; r <= this.sizedim0; r++)
         {
-          array = this.rowBegin;
-          array[num4] = array[num4] + 1;
+          rowStarts = this.rowBegin;
+          rowStarts[r] = rowStarts[r] + 1;
         }
       }
     }
@@ -1883,14 +1883,14 @@ namespace Numerics.Array
     public virtual unsafe ISparseArray<int> GetRowSparse(int rowidx)
     {
       this.CheckRowIndex(rowidx);
-      int[] array = this.rowBegin;
-      int num = array[rowidx];
-      int num2 = array[rowidx + 1] - num;
-      IndexBuffer pm = this.val;
-      IndexBuffer value = new IndexBuffer(num, pm.pMem, num2);
-      pm = this.colIndx;
-      IndexBuffer cm = new IndexBuffer(num, pm.pMem, num2);
-      return new of(this.sizedim1, cm, value, true);
+      int[] rowStarts = this.rowBegin;
+      int start = rowStarts[rowidx];
+      int length = rowStarts[rowidx + 1] - start;
+      IndexBuffer source = this.val;
+      IndexBuffer values = new IndexBuffer(start, source.pMem, length);
+      source = this.colIndx;
+      IndexBuffer cols = new IndexBuffer(start, source.pMem, length);
+      return new of(this.sizedim1, cols, values, true);
     }
     /// <summary>
     /// Collects column colidx into a size0 x 1 result, one binary search per row. The loop stops at
@@ -1908,10 +1908,10 @@ namespace Numerics.Array
           int length = this.rowBegin[i + 1] - start;
           if (length > 0)
           {
-            int num = this.colIndx.BinarySearch(start, length, colidx, null);
-            if (num >= 0)
+            int found = this.colIndx.BinarySearch(start, length, colidx, null);
+            if (found >= 0)
             {
-              sortedInsertor.Insert(i, 0, this.val[num]);
+              sortedInsertor.Insert(i, 0, this.val[found]);
             }
           }
           else
@@ -1937,19 +1937,18 @@ namespace Numerics.Array
         result.rowBegin[0] = 0;
         for (int i = 0; i < rowsToGet.Count; i++)
         {
-          int num = rowsToGet[i];
-          this.CheckRowIndex(num);
+          int row = rowsToGet[i];
+          this.CheckRowIndex(row);
           int[] rowBegin = this.rowBegin;
-          int num2 = rowBegin[num];
-          int count = rowBegin[num + 1] - num2;
-          IndexBuffer pm = this.colIndx;
-          IndexBuffer cols = new IndexBuffer(num2, pm.pMem, count);
+          int start = rowBegin[row];
+          int count = rowBegin[row + 1] - start;
+          IndexBuffer source = this.colIndx;
+          IndexBuffer cols = new IndexBuffer(start, source.pMem, count);
           result.colIndx.AddRange(cols.pMem, cols.Count);
-          pm = this.val;
-          IndexBuffer values = new IndexBuffer(num2, pm.pMem, count);
+          source = this.val;
+          IndexBuffer values = new IndexBuffer(start, source.pMem, count);
           result.val.AddRange(values.pMem, values.Count);
-          int num3 = i + 1;
-          result.rowBegin[num3] = result.CountCells;
+          result.rowBegin[i + 1] = result.CountCells;
         }
         return result;
       }
@@ -1971,16 +1970,16 @@ namespace Numerics.Array
           {
             for (int j = 0; j < colsToGet.Count; j++)
             {
-              int num = colsToGet[j];
-              this.CheckColIndex(num);
+              int col = colsToGet[j];
+              this.CheckColIndex(col);
               int start = this.rowBegin[i];
               int length = this.rowBegin[i + 1] - start;
               if (length > 0)
               {
-                int num4 = this.colIndx.BinarySearch(start, length, num, null);
-                if (num4 >= 0)
+                int found = this.colIndx.BinarySearch(start, length, col, null);
+                if (found >= 0)
                 {
-                  sortedInsertor.Insert(i, j, this.val[num4]);
+                  sortedInsertor.Insert(i, j, this.val[found]);
                 }
               }
               else
@@ -2020,14 +2019,14 @@ namespace Numerics.Array
       this.CheckRowIndex(i);
       this.CheckColIndex(j);
       int[] rowBegin = this.rowBegin;
-      int num = rowBegin[i];
-      return this.colIndx.BinarySearch(num, rowBegin[i + 1] - num, j, null);
+      int start = rowBegin[i];
+      return this.colIndx.BinarySearch(start, rowBegin[i + 1] - start, j, null);
     }
     public virtual int RowLength(int row)
     {
       this.CheckRowIndex(row);
-      int[] array = this.rowBegin;
-      return array[row + 1] - array[row];
+      int[] rowStarts = this.rowBegin;
+      return rowStarts[row + 1] - rowStarts[row];
     }
     /// <summary>
     /// Counts the stored cells in the column by scanning every stored cell, so the cost is linear
@@ -2036,15 +2035,15 @@ namespace Numerics.Array
     public virtual int ColumnLength(int col)
     {
       this.CheckColIndex(col);
-      int num = 0;
-      for (int num2 = 0; num2 < this.colIndx.Count; num2++)
+      int count = 0;
+      for (int cell = 0; cell < this.colIndx.Count; cell++)
       {
-        if (this.colIndx[num2] == col)
+        if (this.colIndx[cell] == col)
         {
-          num++;
+          count++;
         }
       }
-      return num;
+      return count;
     }
     public virtual void SwapRows(int row1, int row2)
     {
@@ -2055,119 +2054,119 @@ namespace Numerics.Array
         // Ordering the rows lets every later step assume row1 lies before row2 in the buffers.
         if (row1 > row2)
         {
-          int num = row1;
+          int swap = row1;
           row1 = row2;
-          row2 = num;
+          row2 = swap;
         }
         int[] rowBegin = this.rowBegin;
-        int num2 = rowBegin[row1];
-        int num3 = rowBegin[row2];
-        int num4 = rowBegin[row1 + 1] - num2;
-        int num5 = rowBegin[row2 + 1] - num3;
-        int num6 = Math.Min(num4, num5);
-        for (int i = num6; i > 0; i--)
+        int pos1 = rowBegin[row1];
+        int pos2 = rowBegin[row2];
+        int length1 = rowBegin[row1 + 1] - pos1;
+        int length2 = rowBegin[row2 + 1] - pos2;
+        int commonLength = Math.Min(length1, length2);
+        for (int i = commonLength; i > 0; i--)
         {
-          int num7 = this.val[num2];
-          this.val[num2] = this.val[num3];
-          this.val[num3] = num7;
-          int num8 = this.colIndx[num2];
-          this.colIndx[num2] = this.colIndx[num3];
-          this.colIndx[num3] = num8;
-          num2++;
-          num3++;
+          int savedVal = this.val[pos1];
+          this.val[pos1] = this.val[pos2];
+          this.val[pos2] = savedVal;
+          int savedCol = this.colIndx[pos1];
+          this.colIndx[pos1] = this.colIndx[pos2];
+          this.colIndx[pos2] = savedCol;
+          pos1++;
+          pos2++;
         }
-        int num9 = Math.Abs(num5 - num4);
-        if (num9 > 0)
+        int shift = Math.Abs(length2 - length1);
+        if (shift > 0)
         {
-          int[] array = new int[num9];
-          int[] array2 = new int[num9];
-          // The longer row was the first one. Its tail is cut out and reinserted at num3 - num9,
-          // because removing num9 cells earlier has already pulled row2's position back by that
+          int[] tailVals = new int[shift];
+          int[] tailCols = new int[shift];
+          // The longer row was the first one. Its tail is cut out and reinserted at pos2 - shift,
+          // because removing shift cells earlier has already pulled row2's position back by that
           // amount. The shift is then negated, so the rows in between move down.
-          if (num4 > num5)
+          if (length1 > length2)
           {
-            long length = num9;
-            long num10 = num2;
-            this.val.CopyTo(num10, array, 0, length);
-            this.colIndx.CopyTo(num10, array2, 0, length);
-            this.val.RemoveRange(num2, num9);
-            this.colIndx.RemoveRange(num2, num9);
-            this.val.InsertRange(num3 - num9, array);
-            this.colIndx.InsertRange(num3 - num9, array2);
-            num9 = -num9;
+            long tailLength = shift;
+            long tailStart = pos1;
+            this.val.CopyTo(tailStart, tailVals, 0, tailLength);
+            this.colIndx.CopyTo(tailStart, tailCols, 0, tailLength);
+            this.val.RemoveRange(pos1, shift);
+            this.colIndx.RemoveRange(pos1, shift);
+            this.val.InsertRange(pos2 - shift, tailVals);
+            this.colIndx.InsertRange(pos2 - shift, tailCols);
+            shift = -shift;
           }
           else
           {
-            // The longer row was the second one. Its tail is cut out and inserted at num2, right
-            // after the swapped prefix that now sits at row1. The rows in between move up by num9.
-            if (num5 > num4)
+            // The longer row was the second one. Its tail is cut out and inserted at pos1, right
+            // after the swapped prefix that now sits at row1. The rows in between move up by shift.
+            if (length2 > length1)
             {
-              long length2 = num9;
-              long num11 = num3;
-              this.val.CopyTo(num11, array, 0, length2);
-              this.colIndx.CopyTo(num11, array2, 0, length2);
-              this.val.RemoveRange(num3, num9);
-              this.colIndx.RemoveRange(num3, num9);
-              this.val.InsertRange(num2, array);
-              this.colIndx.InsertRange(num2, array2);
+              long tailLength = shift;
+              long tailStart = pos2;
+              this.val.CopyTo(tailStart, tailVals, 0, tailLength);
+              this.colIndx.CopyTo(tailStart, tailCols, 0, tailLength);
+              this.val.RemoveRange(pos2, shift);
+              this.colIndx.RemoveRange(pos2, shift);
+              this.val.InsertRange(pos1, tailVals);
+              this.colIndx.InsertRange(pos1, tailCols);
             }
           }
           // After the swap, rowBegin[row1] and rowBegin[row2 + 1] are unchanged, since the total
           // cell count of the two rows is the same. Only the boundaries in between move.
-          for (int num12 = row1 + 1; num12 <= row2; num12++)
+          for (int r = row1 + 1; r <= row2; r++)
           {
             rowBegin = this.rowBegin;
-            rowBegin[num12] = rowBegin[num12] + num9;
+            rowBegin[r] = rowBegin[r] + shift;
           }
         }
       }
     }
     /// <summary>
-    /// Compacts out stored cells whose value is zero in a single forward pass. num counts the zeros
-    /// seen so far. Each surviving cell moves back by num, and each row start moves back by the
+    /// Compacts out stored cells whose value is zero in a single forward pass. zeroCount counts the zeros
+    /// seen so far. Each surviving cell moves back by zeroCount, and each row start moves back by the
     /// zeros found in earlier rows. Example: values [5,0,7 | 0,2] with rowBegin [0,3,5] become
     /// [5,7,2] with rowBegin [0,2,3].
     /// </summary>
     public virtual void RemoveZeros()
     {
-      int num = 0;
+      int zeroCount = 0;
       int countCells = this.CountCells;
       for (int i = 0; i < this.sizedim0; i++)
       {
         int[] rowBegin = this.rowBegin;
         // The original row start is read before rowBegin[i] is lowered. The scan must walk the old
         // positions, and the loop bound rowBegin[i + 1] is still unadjusted at this point.
-        int num2 = rowBegin[i];
-        rowBegin[i] = num2 - num;
-        int num4 = num2;
-        while (num4 < this.rowBegin[i + 1])
+        int rowStart = rowBegin[i];
+        rowBegin[i] = rowStart - zeroCount;
+        int cell = rowStart;
+        while (cell < this.rowBegin[i + 1])
         {
-          if (this.val[num4] != 0)
+          if (this.val[cell] != 0)
           {
-            if (num > 0)
+            if (zeroCount > 0)
             {
-              int index = num4 - num;
-              this.val[index] = this.val[num4];
-              this.colIndx[index] = this.colIndx[num4];
+              int index = cell - zeroCount;
+              this.val[index] = this.val[cell];
+              this.colIndx[index] = this.colIndx[cell];
             }
           }
           else
           {
-            num++;
+            zeroCount++;
           }
-          num4++;
+          cell++;
         }
       }
       // The end sentinel is not touched by the row loop, so it is lowered here by the total number
       // of zeros removed.
       int[] lastRowBegin = this.rowBegin;
-      int num5 = this.sizedim0;
-      lastRowBegin[num5] = lastRowBegin[num5] - num;
-      // Survivors were packed to the front, so the last num cells are stale copies and are dropped
+      int sentinel = this.sizedim0;
+      lastRowBegin[sentinel] = lastRowBegin[sentinel] - zeroCount;
+      // Survivors were packed to the front, so the last zeroCount cells are stale copies and are dropped
       // in one range.
-      int num6 = countCells - num;
-      this.val.RemoveRange(num6, num);
-      this.colIndx.RemoveRange(num6, num);
+      int keptCount = countCells - zeroCount;
+      this.val.RemoveRange(keptCount, zeroCount);
+      this.colIndx.RemoveRange(keptCount, zeroCount);
     }
     /// <summary>
     /// Stages a write keyed by cols * i + j in a sorted dictionary. A later write to the same cell
@@ -2181,13 +2180,13 @@ namespace Numerics.Array
       }
       this.CheckRowIndex(i);
       this.CheckColIndex(j);
-      int num = this.sizedim1 * i + j;
-      if (this.accumVals.ContainsKey(num))
+      int key = this.sizedim1 * i + j;
+      if (this.accumVals.ContainsKey(key))
       {
-        this.accumVals[num] = val;
+        this.accumVals[key] = val;
         return;
       }
-      this.accumVals.Add(num, val);
+      this.accumVals.Add(key, val);
     }
     public virtual void AccumulateValue(int idx, int val)
     {
@@ -2216,8 +2215,8 @@ namespace Numerics.Array
           // exceeds j, so the row is i - 1.
           if (j >= this.rowBegin[i])
           {
-            int num = this.sizedim0;
-            while (i <= num)
+            int rowCount = this.sizedim0;
+            while (i <= rowCount)
             {
               i++;
               if (j < this.rowBegin[i])
@@ -2226,11 +2225,11 @@ namespace Numerics.Array
               }
             }
           }
-          int num2 = this.colIndx[j];
-          int num3 = this.sizedim1 * (i - 1) + num2;
-          if (!this.accumVals.ContainsKey(num3))
+          int col = this.colIndx[j];
+          int key = this.sizedim1 * (i - 1) + col;
+          if (!this.accumVals.ContainsKey(key))
           {
-            this.accumVals.Add(num3, this.val[j]);
+            this.accumVals.Add(key, this.val[j]);
           }
           j++;
         }
@@ -2249,10 +2248,10 @@ namespace Numerics.Array
               do
               {
                 int current = enumerator.Current;
-                int num4 = this.sizedim1;
-                int i2 = current / num4;
-                int num5 = current % num4;
-                sortedInsertor.Insert(i2, num5, this.accumVals[current]);
+                int colCount = this.sizedim1;
+                int row = current / colCount;
+                int col = current % colCount;
+                sortedInsertor.Insert(row, col, this.accumVals[current]);
               }
               while (enumerator.MoveNext());
             }
