@@ -2577,9 +2577,9 @@ namespace Numerics.Array
       {
         if (slices.Count == this.NumDim)
         {
-          ISlice slice2 = slices[1];
-          ISlice slice = slices[0];
-          return this.GetSliceDeep(slice.Start(this.size0), slice.Stop(this.size0), slice.Step(), slice2.Start(this.size1), slice2.Stop(this.size1), slice2.Step());
+          ISlice colSlice = slices[1];
+          ISlice rowSlice = slices[0];
+          return this.GetSliceDeep(rowSlice.Start(this.size0), rowSlice.Stop(this.size0), rowSlice.Step(), colSlice.Start(this.size1), colSlice.Stop(this.size1), colSlice.Step());
         }
         throw new ArgumentException(ArrayExceptStrings.indexCountMismatch);
       }
@@ -2593,123 +2593,123 @@ namespace Numerics.Array
     /// </summary>
     public virtual IArray<int> GetSliceDeep(int firstRow, int lastRow, int stepRow, int firstCol, int lastCol, int stepCol)
     {
-      int sizedim = this.sizedim0;
-      int num = firstRow;
+      int numRows = this.sizedim0;
+      int startRow = firstRow;
       if (firstRow < 0)
       {
-        num = sizedim + firstRow;
+        startRow = numRows + firstRow;
       }
-      int num3 = lastRow;
+      int endRow = lastRow;
       if (lastRow < 0)
       {
-        num3 = sizedim + lastRow;
+        endRow = numRows + lastRow;
       }
-      int sizedim3 = this.sizedim1;
-      int num4 = firstCol;
+      int numCols = this.sizedim1;
+      int startCol = firstCol;
       if (firstCol < 0)
       {
-        num4 = sizedim3 + firstCol;
+        startCol = numCols + firstCol;
       }
-      int num6 = lastCol;
+      int endCol = lastCol;
       if (lastCol < 0)
       {
-        num6 = sizedim3 + lastCol;
+        endCol = numCols + lastCol;
       }
-      ArrayHelpers.CheckSliceRange(num, num3, stepRow, this.sizedim0, num4, num6, stepCol, this.sizedim1);
-      int num7 = (num3 - num) / stepRow + 1;
-      int num8 = (num6 - num4) / stepCol + 1;
-      of result = new of(num7, num8);
+      ArrayHelpers.CheckSliceRange(startRow, endRow, stepRow, this.sizedim0, startCol, endCol, stepCol, this.sizedim1);
+      int sliceRows = (endRow - startRow) / stepRow + 1;
+      int sliceCols = (endCol - startCol) / stepCol + 1;
+      of result = new of(sliceRows, sliceCols);
       using (SparseMatrix3.SortedInsertor sortedInsertor = new SparseMatrix3.SortedInsertor(result))
       {
-        int num9 = num;
+        int row = startRow;
         if (stepCol > 0)
         {
           int i = 0;
-          while (i < num7)
+          while (i < sliceRows)
           {
-            int[] array = this.rowBegin;
-            int num10 = array[num9];
-            int num11 = array[num9 + 1];
-            if (num10 < num11)
+            int[] rowStarts = this.rowBegin;
+            int cell = rowStarts[row];
+            int rowEnd = rowStarts[row + 1];
+            if (cell < rowEnd)
             {
-              int num12 = num4;
+              int col = startCol;
               int j = 0;
-              while (j < num8)
+              while (j < sliceCols)
               {
                 // The cursor moves past stored columns smaller than the target. Once it runs off
                 // the row, no later target can match, so the row is done.
-                if (this.colIndx[num10] < num12)
+                if (this.colIndx[cell] < col)
                 {
                   do
                   {
-                    num10++;
-                    if (num10 >= num11)
+                    cell++;
+                    if (cell >= rowEnd)
                     {
                       break;
                     }
                   }
-                  while (this.colIndx[num10] < num12);
+                  while (this.colIndx[cell] < col);
                 }
-                if (num10 >= num11)
+                if (cell >= rowEnd)
                 {
                   break;
                 }
                 // Only exact column hits are copied. Targets with no stored cell stay implicit
                 // zeros in the result.
-                if (this.colIndx[num10] == num12 && !IsNull(this.val[num10]))
+                if (this.colIndx[cell] == col && !IsNull(this.val[cell]))
                 {
-                  sortedInsertor.Insert(i, j, this.val[num10]);
+                  sortedInsertor.Insert(i, j, this.val[cell]);
                 }
-                num12 += stepCol;
+                col += stepCol;
                 j++;
               }
             }
-            num9 += stepRow;
+            row += stepRow;
             i++;
           }
         }
         else
         {
           int k = 0;
-          while (k < num7)
+          while (k < sliceRows)
           {
-            int[] array2 = this.rowBegin;
-            int num12 = array2[num9];
-            int num11 = array2[num9 + 1];
+            int[] rowStarts = this.rowBegin;
+            int rowStart = rowStarts[row];
+            int rowEnd = rowStarts[row + 1];
             // For a descending column step, the cursor starts at the row's last cell and moves
             // left while the stored column exceeds the target.
-            int num10 = num11 - 1;
-            if (num12 < num11)
+            int cell = rowEnd - 1;
+            if (rowStart < rowEnd)
             {
-              int num13 = num4;
+              int col = startCol;
               int l = 0;
-              while (l < num8)
+              while (l < sliceCols)
               {
-                if (this.colIndx[num10] > num13)
+                if (this.colIndx[cell] > col)
                 {
                   do
                   {
-                    num10--;
-                    if (num10 < num12)
+                    cell--;
+                    if (cell < rowStart)
                     {
                       break;
                     }
                   }
-                  while (this.colIndx[num10] > num13);
+                  while (this.colIndx[cell] > col);
                 }
-                if (num10 < num12)
+                if (cell < rowStart)
                 {
                   break;
                 }
-                if (this.colIndx[num10] == num13 && !IsNull(this.val[num10]))
+                if (this.colIndx[cell] == col && !IsNull(this.val[cell]))
                 {
-                  sortedInsertor.Insert(k, l, this.val[num10]);
+                  sortedInsertor.Insert(k, l, this.val[cell]);
                 }
-                num13 += stepCol;
+                col += stepCol;
                 l++;
               }
             }
-            num9 += stepRow;
+            row += stepRow;
             k++;
           }
         }
@@ -2730,32 +2730,32 @@ namespace Numerics.Array
     /// </summary>
     public virtual IArray<int> GetSliceDeep(int firstIndex, int lastIndex, int step)
     {
-      int sizedim = this.sizedim0;
-      if (sizedim != 1 && this.sizedim1 != 1)
+      int numRows = this.sizedim0;
+      if (numRows != 1 && this.sizedim1 != 1)
       {
         throw new NotImplementedException(ArrayExceptStrings.supportedOnly1D);
       }
-      int sizedim2 = this.sizedim1;
-      bool isColumn = sizedim2 == 1;
-      long length = isColumn ? sizedim : sizedim2;
-      int num3 = firstIndex;
+      int numCols = this.sizedim1;
+      bool isColumn = numCols == 1;
+      long length = isColumn ? numRows : numCols;
+      int start = firstIndex;
       if (firstIndex < 0)
       {
-        num3 = (int)length + firstIndex;
+        start = (int)length + firstIndex;
       }
-      int num4 = lastIndex;
+      int end = lastIndex;
       if (lastIndex < 0)
       {
-        num4 = (int)length + lastIndex;
+        end = (int)length + lastIndex;
       }
-      ArrayHelpers.CheckSliceRange(num3, num4, step, length);
-      int num5 = (num4 - num3) / step + 1;
-      List<int> list = new List<int>(num5);
-      int num6 = num3;
-      for (int num8 = 0; num8 < num5; num8++)
+      ArrayHelpers.CheckSliceRange(start, end, step, length);
+      int count = (end - start) / step + 1;
+      List<int> list = new List<int>(count);
+      int index = start;
+      for (int i = 0; i < count; i++)
       {
-        list.Add(num6);
-        num6 += step;
+        list.Add(index);
+        index += step;
       }
       if (isColumn)
       {
@@ -2789,39 +2789,39 @@ namespace Numerics.Array
     /// </summary>
     public virtual void SetSlice(int value, int firstRow, int lastRow, int stepRow, int firstCol, int lastCol, int stepCol)
     {
-      int num = firstRow;
+      int startRow = firstRow;
       if (firstRow < 0)
       {
-        num = this.sizedim0 + firstRow;
+        startRow = this.sizedim0 + firstRow;
       }
-      int num2 = lastRow;
+      int endRow = lastRow;
       if (lastRow < 0)
       {
-        num2 = this.sizedim0 + lastRow;
+        endRow = this.sizedim0 + lastRow;
       }
-      int num3 = firstCol;
+      int startCol = firstCol;
       if (firstCol < 0)
       {
-        num3 = this.sizedim1 + firstCol;
+        startCol = this.sizedim1 + firstCol;
       }
-      int num4 = lastCol;
+      int endCol = lastCol;
       if (lastCol < 0)
       {
-        num4 = this.sizedim1 + lastCol;
+        endCol = this.sizedim1 + lastCol;
       }
-      ArrayHelpers.CheckSliceRange(num, num2, stepRow, this.sizedim0, num3, num4, stepCol, this.sizedim1);
-      int num5 = (num2 - num) / stepRow + 1;
-      int num6 = (num4 - num3) / stepCol + 1;
-      int num7 = num;
-      for (int i = 0; i < num5; i++)
+      ArrayHelpers.CheckSliceRange(startRow, endRow, stepRow, this.sizedim0, startCol, endCol, stepCol, this.sizedim1);
+      int sliceRows = (endRow - startRow) / stepRow + 1;
+      int sliceCols = (endCol - startCol) / stepCol + 1;
+      int row = startRow;
+      for (int i = 0; i < sliceRows; i++)
       {
-        int num8 = num3;
-        for (int j = 0; j < num6; j++)
+        int col = startCol;
+        for (int j = 0; j < sliceCols; j++)
         {
-          this.AccumulateValue(num7, num8, value);
-          num8 += stepCol;
+          this.AccumulateValue(row, col, value);
+          col += stepCol;
         }
-        num7 += stepRow;
+        row += stepRow;
       }
       this.CommitValues();
     }
@@ -2830,50 +2830,50 @@ namespace Numerics.Array
     /// </summary>
     public virtual void SetSlice(IArray<int> arrayToCopy, int firstRow, int lastRow, int stepRow, int firstCol, int lastCol, int stepCol)
     {
-      int sizedim = this.sizedim0;
-      int sizedim3 = this.sizedim1;
-      int num = firstRow;
+      int numRows = this.sizedim0;
+      int numCols = this.sizedim1;
+      int startRow = firstRow;
       if (firstRow < 0)
       {
-        num = sizedim + firstRow;
+        startRow = numRows + firstRow;
       }
-      int num3 = lastRow;
+      int endRow = lastRow;
       if (lastRow < 0)
       {
-        num3 = sizedim + lastRow;
+        endRow = numRows + lastRow;
       }
-      int num5 = firstCol;
+      int startCol = firstCol;
       if (firstCol < 0)
       {
-        num5 = sizedim3 + firstCol;
+        startCol = numCols + firstCol;
       }
-      int num7 = lastCol;
+      int endCol = lastCol;
       if (lastCol < 0)
       {
-        num7 = sizedim3 + lastCol;
+        endCol = numCols + lastCol;
       }
-      ArrayHelpers.CheckSliceRange(num, num3, stepRow, sizedim, num5, num7, stepCol, sizedim3);
-      int size = (num3 - num) / stepRow + 1;
-      int size2 = (num7 - num5) / stepCol + 1;
-      if (arrayToCopy.size0 != size)
+      ArrayHelpers.CheckSliceRange(startRow, endRow, stepRow, numRows, startCol, endCol, stepCol, numCols);
+      int sliceRows = (endRow - startRow) / stepRow + 1;
+      int sliceCols = (endCol - startCol) / stepCol + 1;
+      if (arrayToCopy.size0 != sliceRows)
       {
         throw new ArgumentException(ArrayExceptStrings.rowSizeMismatch);
       }
-      if (arrayToCopy.size1 != size2)
+      if (arrayToCopy.size1 != sliceCols)
       {
         throw new ArgumentException(ArrayExceptStrings.colSizeMismatch);
       }
-      int num8 = num;
-      for (int i = 0; i < size; i++)
+      int row = startRow;
+      for (int i = 0; i < sliceRows; i++)
       {
-        int num9 = num5;
-        for (int j = 0; j < size2; j++)
+        int col = startCol;
+        for (int j = 0; j < sliceCols; j++)
         {
           int value = arrayToCopy[i, j];
-          this.AccumulateValue(num8, num9, value);
-          num9 += stepCol;
+          this.AccumulateValue(row, col, value);
+          col += stepCol;
         }
-        num8 += stepRow;
+        row += stepRow;
       }
       this.CommitValues();
     }
@@ -2898,9 +2898,9 @@ namespace Numerics.Array
       }
       if (slices.Count == this.NumDim)
       {
-        ISlice slice2 = slices[1];
-        ISlice slice = slices[0];
-        this.SetSlice(value, slice.Start(this.size0), slice.Stop(this.size0), slice.Step(), slice2.Start(this.size1), slice2.Stop(this.size1), slice2.Step());
+        ISlice colSlice = slices[1];
+        ISlice rowSlice = slices[0];
+        this.SetSlice(value, rowSlice.Start(this.size0), rowSlice.Stop(this.size0), rowSlice.Step(), colSlice.Start(this.size1), colSlice.Stop(this.size1), colSlice.Step());
         return;
       }
       throw new ArgumentException(ArrayExceptStrings.indexCountMismatch);
@@ -2926,9 +2926,9 @@ namespace Numerics.Array
       }
       if (slices.Count == this.NumDim)
       {
-        ISlice slice2 = slices[1];
-        ISlice slice = slices[0];
-        this.SetSlice(arr, slice.Start(this.size0), slice.Stop(this.size0), slice.Step(), slice2.Start(this.size1), slice2.Stop(this.size1), slice2.Step());
+        ISlice colSlice = slices[1];
+        ISlice rowSlice = slices[0];
+        this.SetSlice(arr, rowSlice.Start(this.size0), rowSlice.Stop(this.size0), rowSlice.Step(), colSlice.Start(this.size1), colSlice.Stop(this.size1), colSlice.Step());
         return;
       }
       throw new ArgumentException(ArrayExceptStrings.indexCountMismatch);
@@ -3010,11 +3010,11 @@ namespace Numerics.Array
       {
         for (int i = 0; i < this.sizedim0; i++)
         {
-          for (int num = this.rowBegin[i]; num < this.rowBegin[i + 1]; num++)
+          for (int cell = this.rowBegin[i]; cell < this.rowBegin[i + 1]; cell++)
           {
-            int j = this.colIndx[num];
-            int num2 = this.sizedim1 * i + j;
-            sortedInsertor.Insert(num2, this.val[num]);
+            int j = this.colIndx[cell];
+            int flatIndex = this.sizedim1 * i + j;
+            sortedInsertor.Insert(flatIndex, this.val[cell]);
           }
         }
       }
@@ -3055,17 +3055,17 @@ namespace Numerics.Array
     /// </summary>
     public virtual void Deepen()
     {
-      IndexBuffer pm = new IndexBuffer(this.val);
-      IndexBuffer cm = new IndexBuffer(this.colIndx);
-      int[] array = this.rowBegin;
-      int[] array2 = new int[array.Length];
-      array.CopyTo(array2, 0);
-      this.val = pm;
-      this.colIndx = cm;
-      this.rowBegin = array2;
+      IndexBuffer valCopy = new IndexBuffer(this.val);
+      IndexBuffer colIndxCopy = new IndexBuffer(this.colIndx);
+      int[] oldRowBegin = this.rowBegin;
+      int[] rowBeginCopy = new int[oldRowBegin.Length];
+      oldRowBegin.CopyTo(rowBeginCopy, 0);
+      this.val = valCopy;
+      this.colIndx = colIndxCopy;
+      this.rowBegin = rowBeginCopy;
     }
     /// <summary>
-    /// Builds the transpose with a counting sort on column index. array first counts the cells in
+    /// Builds the transpose with a counting sort on column index. colOffset first counts the cells in
     /// each column. It then becomes the running start offset of each column, and it is advanced as
     /// cells are placed. Example: column counts [2,0,3] give result.rowBegin [0,2,2,5]. Rows are
     /// scanned in ascending order, so the row indices within each output row come out sorted.
@@ -3074,32 +3074,32 @@ namespace Numerics.Array
     {
       int countCells = this.CountCells;
       of result = new of(this.sizedim1, this.sizedim0, countCells);
-      int[] array = new int[this.sizedim1];
+      int[] colOffset = new int[this.sizedim1];
       // The output buffers are padded to countCells first so that cells can be written by position
       // rather than appended.
       for (int i = 0; i < countCells; i++)
       {
         result.colIndx.Add(0);
         result.val.Add(0);
-        array[this.colIndx[i]]++;
+        colOffset[this.colIndx[i]]++;
       }
-      int num = 0;
+      int offset = 0;
       for (int j = 0; j < this.sizedim1; j++)
       {
-        result.rowBegin[j] = num;
-        num += array[j];
-        // array[j] is reset to the start offset of column j. It then serves as the write cursor
+        result.rowBegin[j] = offset;
+        offset += colOffset[j];
+        // colOffset[j] is reset to the start offset of column j. It then serves as the write cursor
         // for that column in the placement loop.
-        array[j] = result.rowBegin[j];
+        colOffset[j] = result.rowBegin[j];
       }
-      result.rowBegin[this.sizedim1] = num;
+      result.rowBegin[this.sizedim1] = offset;
       for (int k = 0; k < this.sizedim0; k++)
       {
-        for (int num2 = this.rowBegin[k]; num2 < this.rowBegin[k + 1]; num2++)
+        for (int cell = this.rowBegin[k]; cell < this.rowBegin[k + 1]; cell++)
         {
-          int position = array[this.colIndx[num2]]++;
+          int position = colOffset[this.colIndx[cell]]++;
           result.colIndx[position] = k;
-          result.val[position] = this.val[num2];
+          result.val[position] = this.val[cell];
         }
       }
       return result;
@@ -3147,25 +3147,25 @@ namespace Numerics.Array
         }
         for (int i = 0; i < minSize; i++)
         {
-          int num = value[i];
-          int[] array = this.rowBegin;
-          int num2 = array[i];
-          int num3 = this.colIndx.BinarySearch(num2, array[i + 1] - num2, i, null);
-          if (num3 >= 0)
+          int entry = value[i];
+          int[] rowStarts = this.rowBegin;
+          int start = rowStarts[i];
+          int found = this.colIndx.BinarySearch(start, rowStarts[i + 1] - start, i, null);
+          if (found >= 0)
           {
-            this.val[num3] = num;
+            this.val[found] = entry;
           }
           else
           {
-            if (num != 0)
+            if (entry != 0)
             {
-              int num4 = ~num3;
-              this.val.Insert(num4, num);
-              this.colIndx.Insert(num4, i);
-              for (int num5 = i + 1; num5 <= this.sizedim0; num5++)
+              int insertAt = ~found;
+              this.val.Insert(insertAt, entry);
+              this.colIndx.Insert(insertAt, i);
+              for (int r = i + 1; r <= this.sizedim0; r++)
               {
-                array = this.rowBegin;
-                array[num5] = array[num5] + 1;
+                rowStarts = this.rowBegin;
+                rowStarts[r] = rowStarts[r] + 1;
               }
             }
           }
@@ -3178,32 +3178,32 @@ namespace Numerics.Array
     public virtual int[,] ToSystemArray()
     {
       this.CheckDim();
-      int[,] array = new int[this.sizedim0, this.sizedim1];
+      int[,] dense = new int[this.sizedim0, this.sizedim1];
       for (int i = 0; i < this.sizedim0; i++)
       {
-        for (int num = this.rowBegin[i]; num < this.rowBegin[i + 1]; num++)
+        for (int cell = this.rowBegin[i]; cell < this.rowBegin[i + 1]; cell++)
         {
-          int j = this.colIndx[num];
-          array[i, j] = this.val[num];
+          int j = this.colIndx[cell];
+          dense[i, j] = this.val[cell];
         }
       }
-      return array;
+      return dense;
     }
     public virtual int[] ToFlatSystemArray()
     {
       this.CheckDim();
       // Cell (i, j) lands at cols * i + j. Example: 4 columns, cell (2,1) goes to index 9.
-      int[] array = new int[this.sizedim1 * this.sizedim0];
+      int[] flat = new int[this.sizedim1 * this.sizedim0];
       for (int i = 0; i < this.sizedim0; i++)
       {
-        int num = this.sizedim1 * i;
-        for (int num2 = this.rowBegin[i]; num2 < this.rowBegin[i + 1]; num2++)
+        int rowOffset = this.sizedim1 * i;
+        for (int cell = this.rowBegin[i]; cell < this.rowBegin[i + 1]; cell++)
         {
-          int num3 = this.colIndx[num2] + num;
-          array[num3] = this.val[num2];
+          int flatIndex = this.colIndx[cell] + rowOffset;
+          flat[flatIndex] = this.val[cell];
         }
       }
-      return array;
+      return flat;
     }
     public virtual IArray<int> ToVector()
     {
