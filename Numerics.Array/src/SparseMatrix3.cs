@@ -38,11 +38,11 @@ namespace Numerics.Array
       private void FillRemainingRows()
       {
         int countCells = this.curArray.CountCells;
-        int num = this.curRow + 1;
-        while (num <= this.curArray.size0)
+        int row = this.curRow + 1;
+        while (row <= this.curArray.size0)
         {
-          this.curArray.rowBegin[num] = countCells;
-          num++;
+          this.curArray.rowBegin[row] = countCells;
+          row++;
         }
       }
       /// <summary>
@@ -179,19 +179,19 @@ namespace Numerics.Array
         // Scans row by row, binary-searching each row for the fixed column, until a row containing
         // it is found. The cost is one search per row even when the column is sparse.
         this.indx = -1;
-        int num = this.row;
+        int currentRow = this.row;
         int found;
         do
         {
-          this.row = num + 1;
-          num = this.row;
-          if (num >= this.sparseArray.size0)
+          this.row = currentRow + 1;
+          currentRow = this.row;
+          if (currentRow >= this.sparseArray.size0)
           {
             return false;
           }
           int[] rowBegin = this.sparseArray.rowBegin;
-          int start = rowBegin[num];
-          found = this.sparseArray.colIndx.BinarySearch(start, rowBegin[num + 1] - start, this.col, null);
+          int start = rowBegin[currentRow];
+          found = this.sparseArray.colIndx.BinarySearch(start, rowBegin[currentRow + 1] - start, this.col, null);
           this.indx = found;
         }
         while (this.indx < 0);
@@ -256,9 +256,9 @@ namespace Numerics.Array
       [return: MarshalAs(UnmanagedType.U1)]
       public virtual bool MoveNext()
       {
-        int num = this.indx + 1;
-        this.indx = num;
-        return num < this.sparseArray.rowBegin[this.row + 1];
+        int nextIndx = this.indx + 1;
+        this.indx = nextIndx;
+        return nextIndx < this.sparseArray.rowBegin[this.row + 1];
       }
       public virtual IEnumerator GetEnumeratorObj()
       {
@@ -313,15 +313,15 @@ namespace Numerics.Array
         }
         else
         {
-          int num = this.iCurCol;
-          if (num == this.curArray.size1 - 1)
+          int col = this.iCurCol;
+          if (col == this.curArray.size1 - 1)
           {
             this.iCurRow++;
             this.iCurCol = 0;
           }
           else
           {
-            this.iCurCol = num + 1;
+            this.iCurCol = col + 1;
           }
         }
         return this.iCurRow < this.curArray.size0;
@@ -356,8 +356,8 @@ namespace Numerics.Array
       private IArray<int> curArray;
       private IArray<int> GetCurrent()
       {
-        int num = this.iCurRow;
-        return this.curArray.GetSliceDeep(num, num, 0, this.maxCol);
+        int row = this.iCurRow;
+        return this.curArray.GetSliceDeep(row, row, 0, this.maxCol);
       }
       public RowEnumerator(IArray<int> arr)
       {
@@ -379,16 +379,16 @@ namespace Numerics.Array
       {
         get
         {
-          int num = this.iCurRow;
-          return this.curArray.GetSliceDeep(num, num, 0, this.maxCol);
+          int row = this.iCurRow;
+          return this.curArray.GetSliceDeep(row, row, 0, this.maxCol);
         }
       }
       public virtual IArray<int> Current
       {
         get
         {
-          int num = this.iCurRow;
-          return this.curArray.GetSliceDeep(num, num, 0, this.maxCol);
+          int row = this.iCurRow;
+          return this.curArray.GetSliceDeep(row, row, 0, this.maxCol);
         }
       }
       public virtual IEnumerator GetEnumeratorObj()
@@ -419,8 +419,8 @@ namespace Numerics.Array
       private IArray<int> curArray;
       private IArray<int> GetCurrent()
       {
-        int num = this.iCurCol;
-        return this.curArray.GetSliceDeep(0, this.maxRow, num, num);
+        int col = this.iCurCol;
+        return this.curArray.GetSliceDeep(0, this.maxRow, col, col);
       }
       public ColEnumerator(IArray<int> arr)
       {
@@ -442,16 +442,16 @@ namespace Numerics.Array
       {
         get
         {
-          int num = this.iCurCol;
-          return this.curArray.GetSliceDeep(0, this.maxRow, num, num);
+          int col = this.iCurCol;
+          return this.curArray.GetSliceDeep(0, this.maxRow, col, col);
         }
       }
       public virtual IArray<int> Current
       {
         get
         {
-          int num = this.iCurCol;
-          return this.curArray.GetSliceDeep(0, this.maxRow, num, num);
+          int col = this.iCurCol;
+          return this.curArray.GetSliceDeep(0, this.maxRow, col, col);
         }
       }
       public virtual IEnumerator GetEnumeratorObj()
@@ -514,19 +514,19 @@ namespace Numerics.Array
       public virtual bool MoveNext()
       {
         this.indx++;
-        int num = this.indx;
-        if (num >= this.sparseArray.CountCells)
+        int cellIndex = this.indx;
+        if (cellIndex >= this.sparseArray.CountCells)
         {
           return false;
         }
-        int num2 = this.row;
-        SparseMatrix3 array = this.sparseArray;
+        int currentRow = this.row;
+        SparseMatrix3 matrix = this.sparseArray;
         // When the next cell lies past the end of the current row, the row advances, skipping any
         // number of empty rows. The inner loop cannot run past the last row, because indx <
         // CountCells and the rowBegin sentinel equals CountCells.
-        if (array.rowBegin[num2 + 1] <= num)
+        if (matrix.rowBegin[currentRow + 1] <= cellIndex)
         {
-          int i = num2;
+          int i = currentRow;
           do
           {
             i++;
@@ -534,7 +534,7 @@ namespace Numerics.Array
           }
           while (this.sparseArray.rowBegin[this.row + 1] <= this.indx);
         }
-        return this.row < array.size0;
+        return this.row < matrix.size0;
       }
       public virtual IEnumerator GetEnumeratorObj()
       {
@@ -681,16 +681,16 @@ namespace Numerics.Array
       bool resetFieldsInConstructor = false;
       try
       {
-        int num;
+        int elementCount;
         if (da.NumDim > 1)
         {
-          num = da.size0 * da.size1;
+          elementCount = da.size0 * da.size1;
         }
         else
         {
-          num = da.Length;
+          elementCount = da.Length;
         }
-        this.colIndx = new IndexBuffer((ulong)((long)(num + 131071) & -131072L));
+        this.colIndx = new IndexBuffer((ulong)((long)(elementCount + 131071) & -131072L));
         this.rowBegin = new int[checked(this.sizedim0 + 1)];
         this.InitFromDenseMatrix(da);
         resetFieldsInConstructor = true;
@@ -770,25 +770,25 @@ namespace Numerics.Array
       {
         throw new ArgumentException(ArrayExceptStrings.invalidSize);
       }
-      int num = 0;
+      int zero = 0;
       using (SparseMatrix3.SortedInsertor sortedInsertor = new SparseMatrix3.SortedInsertor(this))
       {
-        int num3;
-        int index;
+        int vectorValue;
+        int matrixValue;
         if (da.NumDim > 1)
         {
           int i = 0;
           while (i < da.size0)
           {
-            int num2 = 0;
-            while (num2 < da.size1)
+            int j = 0;
+            while (j < da.size1)
             {
-              index = da[i, num2];
-              if (index != num)
+              matrixValue = da[i, j];
+              if (matrixValue != zero)
               {
-                sortedInsertor.Insert(i, num2, index);
+                sortedInsertor.Insert(i, j, matrixValue);
               }
-              num2++;
+              j++;
             }
             i++;
           }
@@ -798,10 +798,10 @@ namespace Numerics.Array
           int j = 0;
           while (j < da.size0)
           {
-            num3 = da[j];
-            if (num3 != num)
+            vectorValue = da[j];
+            if (vectorValue != zero)
             {
-              sortedInsertor.Insert(j, 0, num3);
+              sortedInsertor.Insert(j, 0, vectorValue);
             }
             j++;
           }
@@ -817,34 +817,34 @@ namespace Numerics.Array
     private void InitFromSortedList(IList index0List, IList index1List, IList valList, [MarshalAs(UnmanagedType.U1)] bool sumDuplicates)
     {
       int count = index0List.Count;
-      int count2 = index1List.Count;
-      int count3 = valList.Count;
-      if (count != count2 || count != count3)
+      int index1Count = index1List.Count;
+      int valCount = valList.Count;
+      if (count != index1Count || count != valCount)
       {
         throw new ArgumentException(ArrayExceptStrings.inputObjMismatch);
       }
       using (SparseMatrix3.SortedInsertor sortedInsertor = new SparseMatrix3.SortedInsertor(this))
       {
         // -1 never matches a real index, so the first triple is always inserted.
-        int num = -1;
-        int num2 = -1;
-        int num3;
+        int lastRow = -1;
+        int lastCol = -1;
+        int value;
         if (sumDuplicates)
         {
           int i = 0;
           while (i < count)
           {
-            num3 = (int)valList[i];
-            if (num == (int)index0List[i] && num2 == (int)index1List[i])
+            value = (int)valList[i];
+            if (lastRow == (int)index0List[i] && lastCol == (int)index1List[i])
             {
-              int num4 = Int32Ops.ConvertVal(this.val[this.val.Count - 1]);
-              this.val[this.val.Count - 1] = num4 + num3;
+              int storedValue = Int32Ops.ConvertVal(this.val[this.val.Count - 1]);
+              this.val[this.val.Count - 1] = storedValue + value;
             }
             else
             {
-              num = (int)index0List[i];
-              num2 = (int)index1List[i];
-              sortedInsertor.TestAndInsert(num, num2, num3);
+              lastRow = (int)index0List[i];
+              lastCol = (int)index1List[i];
+              sortedInsertor.TestAndInsert(lastRow, lastCol, value);
             }
             i++;
           }
@@ -854,16 +854,16 @@ namespace Numerics.Array
           int j = 0;
           while (j < count)
           {
-            num3 = (int)valList[j];
-            if (num == (int)index0List[j] && num2 == (int)index1List[j])
+            value = (int)valList[j];
+            if (lastRow == (int)index0List[j] && lastCol == (int)index1List[j])
             {
-              this.val[this.val.Count - 1] = num3;
+              this.val[this.val.Count - 1] = value;
             }
             else
             {
-              num = (int)index0List[j];
-              num2 = (int)index1List[j];
-              sortedInsertor.TestAndInsert(num, num2, num3);
+              lastRow = (int)index0List[j];
+              lastCol = (int)index1List[j];
+              sortedInsertor.TestAndInsert(lastRow, lastCol, value);
             }
             j++;
           }
@@ -877,30 +877,30 @@ namespace Numerics.Array
     private void InitFromSortedList(IList index0List, IList valList, [MarshalAs(UnmanagedType.U1)] bool sumDuplicates)
     {
       int count = index0List.Count;
-      int count2 = valList.Count;
-      if (count != count2)
+      int valCount = valList.Count;
+      if (count != valCount)
       {
         throw new ArgumentException(ArrayExceptStrings.inputObjMismatch);
       }
       using (SparseMatrix3.SortedInsertor sortedInsertor = new SparseMatrix3.SortedInsertor(this))
       {
-        int num = -1;
-        int num2;
+        int lastIndex = -1;
+        int value;
         if (sumDuplicates)
         {
           int i = 0;
           while (i < count)
           {
-            num2 = (int)valList[i];
-            if (num == (int)index0List[i])
+            value = (int)valList[i];
+            if (lastIndex == (int)index0List[i])
             {
-              int num3 = Int32Ops.ConvertVal(this.val[this.val.Count - 1]);
-              this.val[this.val.Count - 1] = num3 + num2;
+              int storedValue = Int32Ops.ConvertVal(this.val[this.val.Count - 1]);
+              this.val[this.val.Count - 1] = storedValue + value;
             }
             else
             {
-              num = (int)index0List[i];
-              sortedInsertor.TestAndInsert(num, num2);
+              lastIndex = (int)index0List[i];
+              sortedInsertor.TestAndInsert(lastIndex, value);
             }
             i++;
           }
@@ -910,15 +910,15 @@ namespace Numerics.Array
           int j = 0;
           while (j < count)
           {
-            num2 = (int)valList[j];
-            if (num == (int)index0List[j])
+            value = (int)valList[j];
+            if (lastIndex == (int)index0List[j])
             {
-              this.val[this.val.Count - 1] = num2;
+              this.val[this.val.Count - 1] = value;
             }
             else
             {
-              num = (int)index0List[j];
-              sortedInsertor.TestAndInsert(num, num2);
+              lastIndex = (int)index0List[j];
+              sortedInsertor.TestAndInsert(lastIndex, value);
             }
             j++;
           }
@@ -935,17 +935,17 @@ namespace Numerics.Array
     private void InitFromUnsortedList(IList index0List, IList index1List, IList valList, [MarshalAs(UnmanagedType.U1)] bool sumDuplicates)
     {
       int count = index0List.Count;
-      int count2 = index1List.Count;
-      int count3 = valList.Count;
-      if (count != count2 || count != count3)
+      int index1Count = index1List.Count;
+      int valCount = valList.Count;
+      if (count != index1Count || count != valCount)
       {
         throw new ArgumentException(ArrayExceptStrings.inputObjMismatch);
       }
-      int sizedim = this.sizedim1;
-      int sizedim2 = this.sizedim0;
+      int colCount = this.sizedim1;
+      int rowCount = this.sizedim0;
       // This overflow test multiplies unchecked and divides back. If the product wrapped, the
       // quotient no longer equals the row count, and the packed key could not be stored in an int.
-      if (unchecked(sizedim2 * sizedim) / sizedim == sizedim2)
+      if (unchecked(rowCount * colCount) / colCount == rowCount)
       {
         if (sumDuplicates)
         {
@@ -1115,15 +1115,15 @@ namespace Numerics.Array
     private void InitFromUnsortedList(IList index0List, IList valList, [MarshalAs(UnmanagedType.U1)] bool sumDuplicates)
     {
       int count = index0List.Count;
-      int count2 = valList.Count;
-      if (count != count2)
+      int valCount = valList.Count;
+      if (count != valCount)
       {
         throw new ArgumentException(ArrayExceptStrings.inputObjMismatch);
       }
-      // num is 5, so index >> 5 selects a 32-bit word and the low 5 bits select a bit. Example:
+      // wordShift is 5, so index >> 5 selects a 32-bit word and the low 5 bits select a bit. Example:
       // index 70 is word 2, bit 6.
-      int num = (int)Math.Log(32.0, 2.0);
-      if (this.sizedim1 >> num > count)
+      int wordShift = (int)Math.Log(32.0, 2.0);
+      if (this.sizedim1 >> wordShift > count)
       {
         if (sumDuplicates)
         {
@@ -1156,14 +1156,14 @@ namespace Numerics.Array
         // duplicates collects the input positions of repeated indices. Only the first occurrence
         // of each index is stored in the buffers.
         IndexBuffer duplicates = new IndexBuffer((ulong)Math.Min(1024, count));
-        int[] array = new int[(this.sizedim1 >> num) + 1];
+        int[] seenBits = new int[(this.sizedim1 >> wordShift) + 1];
         this.rowBegin[0] = 0;
         for (int k = 0; k < count; k++)
         {
-          int num2 = (int)index0List[k] >> num;
-          int num3 = (int)index0List[k] - (num2 << num);
-          int num4 = 1 << num3;
-          if ((array[num2] & num4) != 0)
+          int word = (int)index0List[k] >> wordShift;
+          int bit = (int)index0List[k] - (word << wordShift);
+          int mask = 1 << bit;
+          if ((seenBits[word] & mask) != 0)
           {
             duplicates.Add(k);
           }
@@ -1171,13 +1171,13 @@ namespace Numerics.Array
           {
             this.colIndx.Add((int)index0List[k]);
             this.val.Add((int)valList[k]);
-            array[num2] |= num4;
+            seenBits[word] |= mask;
           }
         }
         // This is the only row of the one-index form, so its end is the number of distinct cells.
         this.rowBegin[1] = this.CountCells;
         ArrayHelpers.SortByKeys(this.colIndx, this.val, 0, this.CountCells - 1);
-        int num5 = this.CountCells;
+        int distinctCount = this.CountCells;
         // Each repeat is found by binary search among the distinct cells. With summing, its value
         // is added to the stored one. Otherwise, the later input overwrites the earlier one, and
         // the last occurrence wins.
@@ -1185,19 +1185,19 @@ namespace Numerics.Array
         {
           for (int l = 0; l < duplicates.Count; l++)
           {
-            int num6 = duplicates[l];
-            int index = this.colIndx.BinarySearch(0, num5, (int)index0List[num6], null);
-            int num7 = Int32Ops.ConvertVal(valList[num6]);
-            int num8 = this.val[index];
-            this.val[index] = num8 + num7;
+            int position = duplicates[l];
+            int index = this.colIndx.BinarySearch(0, distinctCount, (int)index0List[position], null);
+            int value = Int32Ops.ConvertVal(valList[position]);
+            int storedValue = this.val[index];
+            this.val[index] = storedValue + value;
           }
           return;
         }
         for (int m = 0; m < duplicates.Count; m++)
         {
-          int num9 = duplicates[m];
-          int index2 = this.colIndx.BinarySearch(0, num5, (int)index0List[num9], null);
-          this.val[index2] = (int)valList[num9];
+          int position = duplicates[m];
+          int index = this.colIndx.BinarySearch(0, distinctCount, (int)index0List[position], null);
+          this.val[index] = (int)valList[position];
         }
       }
     }
@@ -1208,19 +1208,18 @@ namespace Numerics.Array
     /// </summary>
     public virtual void ImportFromList(IList index0List, IList index1List, IList valList, SortOrder inputOrder)
     {
-      int num = valList.Count;
-      IndexBuffer indices = this.colIndx;
-      if (indices.Capacity <= num)
+      int count = valList.Count;
+      if (this.colIndx.Capacity <= count)
       {
-        indices.Clear();
+        this.colIndx.Clear();
         this.val.Clear();
       }
       else
       {
-        num = (num + 131071 & -131072);
-        ulong item = (ulong)num;
-        this.colIndx = new IndexBuffer(item);
-        this.val = new IndexBuffer(item);
+        count = (count + 131071 & -131072);
+        ulong capacity = (ulong)count;
+        this.colIndx = new IndexBuffer(capacity);
+        this.val = new IndexBuffer(capacity);
       }
       System.Array.Clear(this.rowBegin, 0, this.sizedim0 + 1);
       if (inputOrder == SortOrder.SortedBy0)
@@ -1232,19 +1231,18 @@ namespace Numerics.Array
     }
     public virtual void ImportFromList(IList index0List, IList valList, [MarshalAs(UnmanagedType.U1)] bool sortedInput)
     {
-      int num = valList.Count;
-      IndexBuffer indices = this.colIndx;
-      if (indices.Capacity <= num)
+      int count = valList.Count;
+      if (this.colIndx.Capacity <= count)
       {
-        indices.Clear();
+        this.colIndx.Clear();
         this.val.Clear();
       }
       else
       {
-        num = (num + 131071 & -131072);
-        ulong item = (ulong)num;
-        this.colIndx = new IndexBuffer(item);
-        this.val = new IndexBuffer(item);
+        count = (count + 131071 & -131072);
+        ulong capacity = (ulong)count;
+        this.colIndx = new IndexBuffer(capacity);
+        this.val = new IndexBuffer(capacity);
       }
       System.Array.Clear(this.rowBegin, 0, this.sizedim0 + 1);
       if (sortedInput)
@@ -1265,42 +1263,42 @@ namespace Numerics.Array
         index0List = new ArrayList(countCells);
         index1List = new ArrayList(countCells);
         valList = new ArrayList(countCells);
-        int[] array = new int[this.sizedim1];
+        int[] colOffset = new int[this.sizedim1];
         for (int i = 0; i < countCells; i++)
         {
           index0List.Add(null);
           index1List.Add(null);
           valList.Add(null);
-          array[this.colIndx[i]]++;
+          colOffset[this.colIndx[i]]++;
         }
-        int num = array[0];
-        array[0] = 0;
+        int prevCount = colOffset[0];
+        colOffset[0] = 0;
         for (int j = 1; j < this.sizedim1; j++)
         {
-          int num2 = array[j - 1] + num;
-          num = array[j];
-          array[j] = num2;
+          int start = colOffset[j - 1] + prevCount;
+          prevCount = colOffset[j];
+          colOffset[j] = start;
         }
         for (int k = 0; k < this.sizedim0; k++)
         {
-          for (int num3 = this.rowBegin[k]; num3 < this.rowBegin[k + 1]; num3++)
+          for (int cell = this.rowBegin[k]; cell < this.rowBegin[k + 1]; cell++)
           {
-            int position = array[this.colIndx[num3]]++;
+            int position = colOffset[this.colIndx[cell]]++;
             index0List[position] = k;
-            index1List[position] = this.colIndx[num3];
-            valList[position] = this.val[num3];
+            index1List[position] = this.colIndx[cell];
+            valList[position] = this.val[cell];
           }
         }
         return;
       }
-      int countCells2 = this.CountCells;
+      int cellCount = this.CountCells;
       index1List = new ArrayList(this.colIndx);
       valList = new ArrayList(this.val);
-      index0List = new ArrayList(countCells2);
+      index0List = new ArrayList(cellCount);
       int l = 0;
-      while (l < this.sizedim0 && index0List.Count < countCells2)
+      while (l < this.sizedim0 && index0List.Count < cellCount)
       {
-        for (int num6 = this.rowBegin[l]; num6 < this.rowBegin[l + 1]; num6++)
+        for (int cell = this.rowBegin[l]; cell < this.rowBegin[l + 1]; cell++)
         {
           index0List.Add(l);
         }
@@ -1333,46 +1331,46 @@ namespace Numerics.Array
         index0List = new List<int>(countCells);
         index1List = new List<int>(countCells);
         valList = new List<int>(countCells);
-        int[] array = new int[this.sizedim1];
+        int[] colOffset = new int[this.sizedim1];
         for (int i = 0; i < countCells; i++)
         {
           index0List.Add(-1);
           index1List.Add(-1);
           valList.Add(0);
-          array[this.colIndx[i]]++;
+          colOffset[this.colIndx[i]]++;
         }
-        // This is an exclusive prefix sum done in place. num holds the count of the previous
+        // This is an exclusive prefix sum done in place. prevCount holds the count of the previous
         // column before it is overwritten. Example: counts [2,0,3] become starts [0,2,2].
-        int num = array[0];
-        array[0] = 0;
+        int prevCount = colOffset[0];
+        colOffset[0] = 0;
         for (int j = 1; j < this.sizedim1; j++)
         {
-          int num2 = array[j - 1] + num;
-          num = array[j];
-          array[j] = num2;
+          int start = colOffset[j - 1] + prevCount;
+          prevCount = colOffset[j];
+          colOffset[j] = start;
         }
         for (int k = 0; k < this.sizedim0; k++)
         {
-          for (int num3 = this.rowBegin[k]; num3 < this.rowBegin[k + 1]; num3++)
+          for (int cell = this.rowBegin[k]; cell < this.rowBegin[k + 1]; cell++)
           {
-            int position = array[this.colIndx[num3]]++;
+            int position = colOffset[this.colIndx[cell]]++;
             index0List[position] = k;
-            index1List[position] = this.colIndx[num3];
-            valList[position] = this.val[num3];
+            index1List[position] = this.colIndx[cell];
+            valList[position] = this.val[cell];
           }
         }
         return;
       }
-      int countCells2 = this.CountCells;
+      int cellCount = this.CountCells;
       index1List = new List<int>(this.colIndx);
-      index0List = new List<int>(countCells2);
+      index0List = new List<int>(cellCount);
       valList = new List<int>(this.val);
       int l = 0;
       // The row loop stops early once every cell has a row index. This skips the trailing empty
       // rows.
-      while (l < this.sizedim0 && index0List.Count < countCells2)
+      while (l < this.sizedim0 && index0List.Count < cellCount)
       {
-        for (int num6 = this.rowBegin[l]; num6 < this.rowBegin[l + 1]; num6++)
+        for (int cell = this.rowBegin[l]; cell < this.rowBegin[l + 1]; cell++)
         {
           index0List.Add(l);
         }
@@ -1407,15 +1405,15 @@ namespace Numerics.Array
         bool isSymmetric = false;
         bool isSkewSymmetric = false;
         int value = 1;
-        string text = null;
+        string line = null;
         char[] separator = new char[]
         {
           ' ',
           ','
         };
-        string[] array = null;
-        int sizedim = 0;
-        int sizedim2 = 0;
+        string[] fields = null;
+        int rowCount = 0;
+        int colCount = 0;
         int nnz = 0;
         IndexBuffer rowIndices;
         switch (sff)
@@ -1424,26 +1422,26 @@ namespace Numerics.Array
           case SparseFileFormat.MatrixMarketNoHeader:
             if (sff == SparseFileFormat.MatrixMarket)
             {
-              text = streamReader.ReadLine();
-              if (text == null)
+              line = streamReader.ReadLine();
+              if (line == null)
               {
                 throw new FormatException("Error reading matrix data file");
               }
-              array = text.Split(separator, 6, StringSplitOptions.RemoveEmptyEntries);
+              fields = line.Split(separator, 6, StringSplitOptions.RemoveEmptyEntries);
               // Complex and hermitian data are rejected, since values are stored as int.
-              if (array[0] != "%%MatrixMarket" || array[1].ToLower() != "matrix" || array[2].ToLower() != "coordinate" || array[3].ToLower() == "complex" || array[4].ToLower() == "hermitian")
+              if (fields[0] != "%%MatrixMarket" || fields[1].ToLower() != "matrix" || fields[2].ToLower() != "coordinate" || fields[3].ToLower() == "complex" || fields[4].ToLower() == "hermitian")
               {
                 throw new FormatException("Error reading matrix data file");
               }
-              if (array[3].ToLower() == "pattern")
+              if (fields[3].ToLower() == "pattern")
               {
                 isPattern = true;
               }
-              if (array[4].ToLower() == "symmetric")
+              if (fields[4].ToLower() == "symmetric")
               {
                 isSymmetric = true;
               }
-              else if (array[4].ToLower() == "skew-symmetric")
+              else if (fields[4].ToLower() == "skew-symmetric")
               {
                 isSkewSymmetric = true;
               }
@@ -1452,18 +1450,18 @@ namespace Numerics.Array
             // reached.
             do
             {
-              text = streamReader.ReadLine();
-              if (text == null)
+              line = streamReader.ReadLine();
+              if (line == null)
               {
                 throw new FormatException("Error reading matrix data file");
               }
             }
-            while (text[0] == '%');
-            array = text.Split(separator, 4, StringSplitOptions.RemoveEmptyEntries);
-            sizedim = int.Parse(array[0]);
-            sizedim2 = int.Parse(array[1]);
-            nnz = int.Parse(array[2]);
-            if (sizedim <= 0 || sizedim2 <= 0 || nnz <= 0)
+            while (line[0] == '%');
+            fields = line.Split(separator, 4, StringSplitOptions.RemoveEmptyEntries);
+            rowCount = int.Parse(fields[0]);
+            colCount = int.Parse(fields[1]);
+            nnz = int.Parse(fields[2]);
+            if (rowCount <= 0 || colCount <= 0 || nnz <= 0)
             {
               throw new InvalidDataException();
             }
@@ -1480,19 +1478,19 @@ namespace Numerics.Array
             {
               if (this.val == null || nnz * 2 > this.val.Capacity)
               {
-                ulong capacity2 = (ulong)(nnz * 2);
-                this.val = new IndexBuffer(capacity2);
-                this.colIndx = new IndexBuffer(capacity2);
+                ulong capacity = (ulong)(nnz * 2);
+                this.val = new IndexBuffer(capacity);
+                this.colIndx = new IndexBuffer(capacity);
               }
             }
             this.val.Clear();
             this.colIndx.Clear();
-            if (sizedim != this.sizedim0)
+            if (rowCount != this.sizedim0)
             {
-              this.rowBegin = new int[sizedim + 1];
+              this.rowBegin = new int[rowCount + 1];
             }
-            this.sizedim0 = sizedim;
-            this.sizedim1 = sizedim2;
+            this.sizedim0 = rowCount;
+            this.sizedim1 = colCount;
             if (!isSymmetric && !isSkewSymmetric)
             {
               rowIndices = new IndexBuffer((ulong)nnz);
@@ -1503,8 +1501,8 @@ namespace Numerics.Array
             }
             for (int n = 0; n < nnz; n++)
             {
-              text = streamReader.ReadLine();
-              if (text == null)
+              line = streamReader.ReadLine();
+              if (line == null)
               {
                 if (n == 0)
                 {
@@ -1517,39 +1515,39 @@ namespace Numerics.Array
               // to int.
               if (n == 0)
               {
-                array = text.Split(separator, 4, StringSplitOptions.RemoveEmptyEntries);
-                if (array.Length == 2)
+                fields = line.Split(separator, 4, StringSplitOptions.RemoveEmptyEntries);
+                if (fields.Length == 2)
                 {
                   isPattern = true;
                 }
                 else
                 {
-                  value = (int)double.Parse(array[2]);
+                  value = (int)double.Parse(fields[2]);
                 }
               }
               else if (isPattern)
               {
-                array = text.Split(separator, 3, StringSplitOptions.RemoveEmptyEntries);
+                fields = line.Split(separator, 3, StringSplitOptions.RemoveEmptyEntries);
               }
               else
               {
-                array = text.Split(separator, 4, StringSplitOptions.RemoveEmptyEntries);
-                value = (int)double.Parse(array[2]);
+                fields = line.Split(separator, 4, StringSplitOptions.RemoveEmptyEntries);
+                value = (int)double.Parse(fields[2]);
               }
-              int row = int.Parse(array[0]);
-              int col = int.Parse(array[1]);
+              int row = int.Parse(fields[0]);
+              int col = int.Parse(fields[1]);
               // With one-based indexing (the MatrixMarket convention), indices are shifted down by
               // one after the range check. Example: "1 1" becomes cell (0,0).
               if (zeroIndexing)
               {
-                if (row < 0 || col < 0 || row >= sizedim || col >= sizedim2)
+                if (row < 0 || col < 0 || row >= rowCount || col >= colCount)
                 {
                   throw new ArgumentOutOfRangeException(ArrayExceptStrings.invalidIndex);
                 }
               }
               else
               {
-                if (row <= 0 || col <= 0 || row > sizedim || col > sizedim2)
+                if (row <= 0 || col <= 0 || row > rowCount || col > colCount)
                 {
                   throw new ArgumentOutOfRangeException(ArrayExceptStrings.invalidIndex);
                 }
@@ -1575,12 +1573,12 @@ namespace Numerics.Array
                 }
               }
             }
-            if (sizedim != this.sizedim0)
+            if (rowCount != this.sizedim0)
             {
-              this.sizedim0 = sizedim;
-              this.rowBegin = new int[sizedim + 1];
+              this.sizedim0 = rowCount;
+              this.rowBegin = new int[rowCount + 1];
             }
-            this.sizedim1 = sizedim2;
+            this.sizedim1 = colCount;
             break;
           case SparseFileFormat.Coordinate:
           {
@@ -1605,31 +1603,31 @@ namespace Numerics.Array
             this.colIndx.Clear();
             rowIndices = new IndexBuffer((ulong)lineCount);
             bool firstLine = true;
-            while ((text = streamReader.ReadLine()) != null)
+            while ((line = streamReader.ReadLine()) != null)
             {
               if (firstLine)
               {
-                array = text.Split(separator, 4, StringSplitOptions.RemoveEmptyEntries);
-                if (array.Length == 2)
+                fields = line.Split(separator, 4, StringSplitOptions.RemoveEmptyEntries);
+                if (fields.Length == 2)
                 {
                   isPattern = true;
                 }
                 else
                 {
-                  value = (int)double.Parse(array[2]);
+                  value = (int)double.Parse(fields[2]);
                 }
               }
               else if (isPattern)
               {
-                array = text.Split(separator, 3, StringSplitOptions.RemoveEmptyEntries);
+                fields = line.Split(separator, 3, StringSplitOptions.RemoveEmptyEntries);
               }
               else
               {
-                array = text.Split(separator, 4, StringSplitOptions.RemoveEmptyEntries);
-                value = (int)double.Parse(array[2]);
+                fields = line.Split(separator, 4, StringSplitOptions.RemoveEmptyEntries);
+                value = (int)double.Parse(fields[2]);
               }
-              int row = int.Parse(array[0]);
-              int col = int.Parse(array[1]);
+              int row = int.Parse(fields[0]);
+              int col = int.Parse(fields[1]);
               if (zeroIndexing)
               {
                 if (row < 0 || col < 0)
@@ -1648,23 +1646,23 @@ namespace Numerics.Array
               }
               rowIndices.Add(row);
               this.colIndx.Add(col);
-              if (sizedim < row + 1)
+              if (rowCount < row + 1)
               {
-                sizedim = row + 1;
+                rowCount = row + 1;
               }
-              if (sizedim2 < col + 1)
+              if (colCount < col + 1)
               {
-                sizedim2 = col + 1;
+                colCount = col + 1;
               }
               this.val.Add(value);
               firstLine = false;
             }
-            if (sizedim != this.sizedim0)
+            if (rowCount != this.sizedim0)
             {
-              this.sizedim0 = sizedim;
-              this.rowBegin = new int[sizedim + 1];
+              this.sizedim0 = rowCount;
+              this.rowBegin = new int[rowCount + 1];
             }
-            this.sizedim1 = sizedim2;
+            this.sizedim1 = colCount;
             break;
           }
           case SparseFileFormat.Harwell_Boeing:
@@ -1716,40 +1714,40 @@ namespace Numerics.Array
       }
     }
     /// <summary>
-    /// With truncation on, at most num columns are printed from each end, with a "...k cols..."
-    /// marker between them. The marker count is size1 - 2 * num. The tail starts at max(num, size1
-    /// - num), so columns are never printed twice when the row is short.
+    /// With truncation on, at most maxCols columns are printed from each end, with a "...k cols..."
+    /// marker between them. The marker count is size1 - 2 * maxCols. The tail starts at max(maxCols, size1
+    /// - maxCols), so columns are never printed twice when the row is short.
     /// </summary>
     private void BuildRowString(StringBuilder sb, int row)
     {
-      int num = ArrayInternalSettings.GetMaxOutputLength();
+      int maxCols = ArrayInternalSettings.GetMaxOutputLength();
       if (!ArrayInternalSettings.GetTruncateMatrixOutput())
       {
-        num = this.sizedim1;
+        maxCols = this.sizedim1;
       }
       if (row != 0)
       {
         sb.Append(" ");
       }
       int i = 0;
-      while (i < Math.Min(num, this.sizedim1))
+      while (i < Math.Min(maxCols, this.sizedim1))
       {
         string str = Int32Ops.FormatVal(this.Get(row, i));
         sb.Append(str + " ");
         i++;
       }
-      int num2 = num * 2;
-      int num3 = this.sizedim1;
-      if (num3 > num2)
+      int shownCols = maxCols * 2;
+      int colCount = this.sizedim1;
+      if (colCount > shownCols)
       {
-        sb.Append(string.Format(" ...{0} cols... ", num3 - num2));
+        sb.Append(string.Format(" ...{0} cols... ", colCount - shownCols));
       }
-      int num4 = Math.Max(num, this.sizedim1 - num);
-      while (num4 < this.sizedim1)
+      int col = Math.Max(maxCols, this.sizedim1 - maxCols);
+      while (col < this.sizedim1)
       {
-        string str2 = Int32Ops.FormatVal(this.Get(row, num4));
-        sb.Append(str2 + " ");
-        num4++;
+        string str = Int32Ops.FormatVal(this.Get(row, col));
+        sb.Append(str + " ");
+        col++;
       }
       // The trailing space is replaced by ";\n" between rows. The last row only loses the space.
       if (row != this.sizedim0 - 1)
@@ -1765,30 +1763,30 @@ namespace Numerics.Array
     /// </summary>
     public override string ToString()
     {
-      int num = ArrayInternalSettings.GetMaxOutputLength();
+      int maxRows = ArrayInternalSettings.GetMaxOutputLength();
       if (!ArrayInternalSettings.GetTruncateMatrixOutput())
       {
-        num = this.sizedim0;
+        maxRows = this.sizedim0;
       }
       StringBuilder stringBuilder = new StringBuilder();
       stringBuilder.Append("[");
       int i = 0;
-      while (i < Math.Min(num, this.sizedim0))
+      while (i < Math.Min(maxRows, this.sizedim0))
       {
         this.BuildRowString(stringBuilder, i);
         i++;
       }
-      int num2 = num * 2;
-      int num3 = this.sizedim0;
-      if (num3 > num2)
+      int shownRows = maxRows * 2;
+      int rowCount = this.sizedim0;
+      if (rowCount > shownRows)
       {
-        stringBuilder.Append(string.Format(" ...{0} rows...\n", num3 - num2));
+        stringBuilder.Append(string.Format(" ...{0} rows...\n", rowCount - shownRows));
       }
-      int num4 = Math.Max(num, this.sizedim0 - num);
-      while (num4 < this.sizedim0)
+      int row = Math.Max(maxRows, this.sizedim0 - maxRows);
+      while (row < this.sizedim0)
       {
-        this.BuildRowString(stringBuilder, num4);
-        num4++;
+        this.BuildRowString(stringBuilder, row);
+        row++;
       }
       stringBuilder.Append("];");
       return stringBuilder.ToString();
@@ -1800,8 +1798,8 @@ namespace Numerics.Array
     internal int FindIndex(int i, int j)
     {
       int[] rowBegin = this.rowBegin;
-      int num = rowBegin[i];
-      return this.colIndx.BinarySearch(num, rowBegin[i + 1] - num, j, null);
+      int start = rowBegin[i];
+      return this.colIndx.BinarySearch(start, rowBegin[i + 1] - start, j, null);
     }
     internal int Get(int idx)
     {
@@ -1819,12 +1817,12 @@ namespace Numerics.Array
     internal int Get(int i, int j)
     {
       int[] rowBegin = this.rowBegin;
-      int num = rowBegin[i];
-      int num2 = this.colIndx.BinarySearch(num, rowBegin[i + 1] - num, j, null);
+      int start = rowBegin[i];
+      int found = this.colIndx.BinarySearch(start, rowBegin[i + 1] - start, j, null);
       int result;
-      if (num2 >= 0)
+      if (found >= 0)
       {
-        result = this.val[num2];
+        result = this.val[found];
       }
       else
       {
@@ -1849,23 +1847,23 @@ namespace Numerics.Array
     /// </summary>
     internal void Set(int i, int j, int value)
     {
-      int[] array = this.rowBegin;
-      int num = array[i];
-      int num2 = this.colIndx.BinarySearch(num, array[i + 1] - num, j, null);
-      if (num2 >= 0)
+      int[] rowStarts = this.rowBegin;
+      int start = rowStarts[i];
+      int found = this.colIndx.BinarySearch(start, rowStarts[i + 1] - start, j, null);
+      if (found >= 0)
       {
-        this.val[num2] = value;
+        this.val[found] = value;
         return;
       }
       if (value != 0)
       {
-        int num3 = ~num2;
-        this.val.Insert(num3, value);
-        this.colIndx.Insert(num3, j);
-        for (int num4 = i + 1; num4 <= this.sizedim0; num4++)
+        int insertAt = ~found;
+        this.val.Insert(insertAt, value);
+        this.colIndx.Insert(insertAt, j);
+        for (int r = i + 1; r <= this.sizedim0; r++)
         {
-          array = this.rowBegin;
-          array[num4] = array[num4] + 1;
+          rowStarts = this.rowBegin;
+          rowStarts[r] = rowStarts[r] + 1;
         }
       }
     }
@@ -1885,14 +1883,14 @@ namespace Numerics.Array
     public virtual unsafe ISparseArray<int> GetRowSparse(int rowidx)
     {
       this.CheckRowIndex(rowidx);
-      int[] array = this.rowBegin;
-      int num = array[rowidx];
-      int num2 = array[rowidx + 1] - num;
-      IndexBuffer pm = this.val;
-      IndexBuffer value = new IndexBuffer(num, pm.pMem, num2);
-      pm = this.colIndx;
-      IndexBuffer cm = new IndexBuffer(num, pm.pMem, num2);
-      return new of(this.sizedim1, cm, value, true);
+      int[] rowStarts = this.rowBegin;
+      int start = rowStarts[rowidx];
+      int length = rowStarts[rowidx + 1] - start;
+      IndexBuffer source = this.val;
+      IndexBuffer values = new IndexBuffer(start, source.pMem, length);
+      source = this.colIndx;
+      IndexBuffer cols = new IndexBuffer(start, source.pMem, length);
+      return new of(this.sizedim1, cols, values, true);
     }
     /// <summary>
     /// Collects column colidx into a size0 x 1 result, one binary search per row. The loop stops at
@@ -1910,10 +1908,10 @@ namespace Numerics.Array
           int length = this.rowBegin[i + 1] - start;
           if (length > 0)
           {
-            int num = this.colIndx.BinarySearch(start, length, colidx, null);
-            if (num >= 0)
+            int found = this.colIndx.BinarySearch(start, length, colidx, null);
+            if (found >= 0)
             {
-              sortedInsertor.Insert(i, 0, this.val[num]);
+              sortedInsertor.Insert(i, 0, this.val[found]);
             }
           }
           else
@@ -1939,19 +1937,18 @@ namespace Numerics.Array
         result.rowBegin[0] = 0;
         for (int i = 0; i < rowsToGet.Count; i++)
         {
-          int num = rowsToGet[i];
-          this.CheckRowIndex(num);
+          int row = rowsToGet[i];
+          this.CheckRowIndex(row);
           int[] rowBegin = this.rowBegin;
-          int num2 = rowBegin[num];
-          int count = rowBegin[num + 1] - num2;
-          IndexBuffer pm = this.colIndx;
-          IndexBuffer cols = new IndexBuffer(num2, pm.pMem, count);
+          int start = rowBegin[row];
+          int count = rowBegin[row + 1] - start;
+          IndexBuffer source = this.colIndx;
+          IndexBuffer cols = new IndexBuffer(start, source.pMem, count);
           result.colIndx.AddRange(cols.pMem, cols.Count);
-          pm = this.val;
-          IndexBuffer values = new IndexBuffer(num2, pm.pMem, count);
+          source = this.val;
+          IndexBuffer values = new IndexBuffer(start, source.pMem, count);
           result.val.AddRange(values.pMem, values.Count);
-          int num3 = i + 1;
-          result.rowBegin[num3] = result.CountCells;
+          result.rowBegin[i + 1] = result.CountCells;
         }
         return result;
       }
@@ -1973,16 +1970,16 @@ namespace Numerics.Array
           {
             for (int j = 0; j < colsToGet.Count; j++)
             {
-              int num = colsToGet[j];
-              this.CheckColIndex(num);
+              int col = colsToGet[j];
+              this.CheckColIndex(col);
               int start = this.rowBegin[i];
               int length = this.rowBegin[i + 1] - start;
               if (length > 0)
               {
-                int num4 = this.colIndx.BinarySearch(start, length, num, null);
-                if (num4 >= 0)
+                int found = this.colIndx.BinarySearch(start, length, col, null);
+                if (found >= 0)
                 {
-                  sortedInsertor.Insert(i, j, this.val[num4]);
+                  sortedInsertor.Insert(i, j, this.val[found]);
                 }
               }
               else
@@ -2022,14 +2019,14 @@ namespace Numerics.Array
       this.CheckRowIndex(i);
       this.CheckColIndex(j);
       int[] rowBegin = this.rowBegin;
-      int num = rowBegin[i];
-      return this.colIndx.BinarySearch(num, rowBegin[i + 1] - num, j, null);
+      int start = rowBegin[i];
+      return this.colIndx.BinarySearch(start, rowBegin[i + 1] - start, j, null);
     }
     public virtual int RowLength(int row)
     {
       this.CheckRowIndex(row);
-      int[] array = this.rowBegin;
-      return array[row + 1] - array[row];
+      int[] rowStarts = this.rowBegin;
+      return rowStarts[row + 1] - rowStarts[row];
     }
     /// <summary>
     /// Counts the stored cells in the column by scanning every stored cell, so the cost is linear
@@ -2038,15 +2035,15 @@ namespace Numerics.Array
     public virtual int ColumnLength(int col)
     {
       this.CheckColIndex(col);
-      int num = 0;
-      for (int num2 = 0; num2 < this.colIndx.Count; num2++)
+      int count = 0;
+      for (int cell = 0; cell < this.colIndx.Count; cell++)
       {
-        if (this.colIndx[num2] == col)
+        if (this.colIndx[cell] == col)
         {
-          num++;
+          count++;
         }
       }
-      return num;
+      return count;
     }
     public virtual void SwapRows(int row1, int row2)
     {
@@ -2057,119 +2054,119 @@ namespace Numerics.Array
         // Ordering the rows lets every later step assume row1 lies before row2 in the buffers.
         if (row1 > row2)
         {
-          int num = row1;
+          int swap = row1;
           row1 = row2;
-          row2 = num;
+          row2 = swap;
         }
         int[] rowBegin = this.rowBegin;
-        int num2 = rowBegin[row1];
-        int num3 = rowBegin[row2];
-        int num4 = rowBegin[row1 + 1] - num2;
-        int num5 = rowBegin[row2 + 1] - num3;
-        int num6 = Math.Min(num4, num5);
-        for (int i = num6; i > 0; i--)
+        int pos1 = rowBegin[row1];
+        int pos2 = rowBegin[row2];
+        int length1 = rowBegin[row1 + 1] - pos1;
+        int length2 = rowBegin[row2 + 1] - pos2;
+        int commonLength = Math.Min(length1, length2);
+        for (int i = commonLength; i > 0; i--)
         {
-          int num7 = this.val[num2];
-          this.val[num2] = this.val[num3];
-          this.val[num3] = num7;
-          int num8 = this.colIndx[num2];
-          this.colIndx[num2] = this.colIndx[num3];
-          this.colIndx[num3] = num8;
-          num2++;
-          num3++;
+          int savedVal = this.val[pos1];
+          this.val[pos1] = this.val[pos2];
+          this.val[pos2] = savedVal;
+          int savedCol = this.colIndx[pos1];
+          this.colIndx[pos1] = this.colIndx[pos2];
+          this.colIndx[pos2] = savedCol;
+          pos1++;
+          pos2++;
         }
-        int num9 = Math.Abs(num5 - num4);
-        if (num9 > 0)
+        int shift = Math.Abs(length2 - length1);
+        if (shift > 0)
         {
-          int[] array = new int[num9];
-          int[] array2 = new int[num9];
-          // The longer row was the first one. Its tail is cut out and reinserted at num3 - num9,
-          // because removing num9 cells earlier has already pulled row2's position back by that
+          int[] tailVals = new int[shift];
+          int[] tailCols = new int[shift];
+          // The longer row was the first one. Its tail is cut out and reinserted at pos2 - shift,
+          // because removing shift cells earlier has already pulled row2's position back by that
           // amount. The shift is then negated, so the rows in between move down.
-          if (num4 > num5)
+          if (length1 > length2)
           {
-            long length = num9;
-            long num10 = num2;
-            this.val.CopyTo(num10, array, 0, length);
-            this.colIndx.CopyTo(num10, array2, 0, length);
-            this.val.RemoveRange(num2, num9);
-            this.colIndx.RemoveRange(num2, num9);
-            this.val.InsertRange(num3 - num9, array);
-            this.colIndx.InsertRange(num3 - num9, array2);
-            num9 = -num9;
+            long tailLength = shift;
+            long tailStart = pos1;
+            this.val.CopyTo(tailStart, tailVals, 0, tailLength);
+            this.colIndx.CopyTo(tailStart, tailCols, 0, tailLength);
+            this.val.RemoveRange(pos1, shift);
+            this.colIndx.RemoveRange(pos1, shift);
+            this.val.InsertRange(pos2 - shift, tailVals);
+            this.colIndx.InsertRange(pos2 - shift, tailCols);
+            shift = -shift;
           }
           else
           {
-            // The longer row was the second one. Its tail is cut out and inserted at num2, right
-            // after the swapped prefix that now sits at row1. The rows in between move up by num9.
-            if (num5 > num4)
+            // The longer row was the second one. Its tail is cut out and inserted at pos1, right
+            // after the swapped prefix that now sits at row1. The rows in between move up by shift.
+            if (length2 > length1)
             {
-              long length2 = num9;
-              long num11 = num3;
-              this.val.CopyTo(num11, array, 0, length2);
-              this.colIndx.CopyTo(num11, array2, 0, length2);
-              this.val.RemoveRange(num3, num9);
-              this.colIndx.RemoveRange(num3, num9);
-              this.val.InsertRange(num2, array);
-              this.colIndx.InsertRange(num2, array2);
+              long tailLength = shift;
+              long tailStart = pos2;
+              this.val.CopyTo(tailStart, tailVals, 0, tailLength);
+              this.colIndx.CopyTo(tailStart, tailCols, 0, tailLength);
+              this.val.RemoveRange(pos2, shift);
+              this.colIndx.RemoveRange(pos2, shift);
+              this.val.InsertRange(pos1, tailVals);
+              this.colIndx.InsertRange(pos1, tailCols);
             }
           }
           // After the swap, rowBegin[row1] and rowBegin[row2 + 1] are unchanged, since the total
           // cell count of the two rows is the same. Only the boundaries in between move.
-          for (int num12 = row1 + 1; num12 <= row2; num12++)
+          for (int r = row1 + 1; r <= row2; r++)
           {
             rowBegin = this.rowBegin;
-            rowBegin[num12] = rowBegin[num12] + num9;
+            rowBegin[r] = rowBegin[r] + shift;
           }
         }
       }
     }
     /// <summary>
-    /// Compacts out stored cells whose value is zero in a single forward pass. num counts the zeros
-    /// seen so far. Each surviving cell moves back by num, and each row start moves back by the
+    /// Compacts out stored cells whose value is zero in a single forward pass. zeroCount counts the zeros
+    /// seen so far. Each surviving cell moves back by zeroCount, and each row start moves back by the
     /// zeros found in earlier rows. Example: values [5,0,7 | 0,2] with rowBegin [0,3,5] become
     /// [5,7,2] with rowBegin [0,2,3].
     /// </summary>
     public virtual void RemoveZeros()
     {
-      int num = 0;
+      int zeroCount = 0;
       int countCells = this.CountCells;
       for (int i = 0; i < this.sizedim0; i++)
       {
         int[] rowBegin = this.rowBegin;
         // The original row start is read before rowBegin[i] is lowered. The scan must walk the old
         // positions, and the loop bound rowBegin[i + 1] is still unadjusted at this point.
-        int num2 = rowBegin[i];
-        rowBegin[i] = num2 - num;
-        int num4 = num2;
-        while (num4 < this.rowBegin[i + 1])
+        int rowStart = rowBegin[i];
+        rowBegin[i] = rowStart - zeroCount;
+        int cell = rowStart;
+        while (cell < this.rowBegin[i + 1])
         {
-          if (this.val[num4] != 0)
+          if (this.val[cell] != 0)
           {
-            if (num > 0)
+            if (zeroCount > 0)
             {
-              int index = num4 - num;
-              this.val[index] = this.val[num4];
-              this.colIndx[index] = this.colIndx[num4];
+              int index = cell - zeroCount;
+              this.val[index] = this.val[cell];
+              this.colIndx[index] = this.colIndx[cell];
             }
           }
           else
           {
-            num++;
+            zeroCount++;
           }
-          num4++;
+          cell++;
         }
       }
       // The end sentinel is not touched by the row loop, so it is lowered here by the total number
       // of zeros removed.
       int[] lastRowBegin = this.rowBegin;
-      int num5 = this.sizedim0;
-      lastRowBegin[num5] = lastRowBegin[num5] - num;
-      // Survivors were packed to the front, so the last num cells are stale copies and are dropped
+      int sentinel = this.sizedim0;
+      lastRowBegin[sentinel] = lastRowBegin[sentinel] - zeroCount;
+      // Survivors were packed to the front, so the last zeroCount cells are stale copies and are dropped
       // in one range.
-      int num6 = countCells - num;
-      this.val.RemoveRange(num6, num);
-      this.colIndx.RemoveRange(num6, num);
+      int keptCount = countCells - zeroCount;
+      this.val.RemoveRange(keptCount, zeroCount);
+      this.colIndx.RemoveRange(keptCount, zeroCount);
     }
     /// <summary>
     /// Stages a write keyed by cols * i + j in a sorted dictionary. A later write to the same cell
@@ -2183,13 +2180,13 @@ namespace Numerics.Array
       }
       this.CheckRowIndex(i);
       this.CheckColIndex(j);
-      int num = this.sizedim1 * i + j;
-      if (this.accumVals.ContainsKey(num))
+      int key = this.sizedim1 * i + j;
+      if (this.accumVals.ContainsKey(key))
       {
-        this.accumVals[num] = val;
+        this.accumVals[key] = val;
         return;
       }
-      this.accumVals.Add(num, val);
+      this.accumVals.Add(key, val);
     }
     public virtual void AccumulateValue(int idx, int val)
     {
@@ -2218,8 +2215,8 @@ namespace Numerics.Array
           // exceeds j, so the row is i - 1.
           if (j >= this.rowBegin[i])
           {
-            int num = this.sizedim0;
-            while (i <= num)
+            int rowCount = this.sizedim0;
+            while (i <= rowCount)
             {
               i++;
               if (j < this.rowBegin[i])
@@ -2228,11 +2225,11 @@ namespace Numerics.Array
               }
             }
           }
-          int num2 = this.colIndx[j];
-          int num3 = this.sizedim1 * (i - 1) + num2;
-          if (!this.accumVals.ContainsKey(num3))
+          int col = this.colIndx[j];
+          int key = this.sizedim1 * (i - 1) + col;
+          if (!this.accumVals.ContainsKey(key))
           {
-            this.accumVals.Add(num3, this.val[j]);
+            this.accumVals.Add(key, this.val[j]);
           }
           j++;
         }
@@ -2251,10 +2248,10 @@ namespace Numerics.Array
               do
               {
                 int current = enumerator.Current;
-                int num4 = this.sizedim1;
-                int i2 = current / num4;
-                int num5 = current % num4;
-                sortedInsertor.Insert(i2, num5, this.accumVals[current]);
+                int colCount = this.sizedim1;
+                int row = current / colCount;
+                int col = current % colCount;
+                sortedInsertor.Insert(row, col, this.accumVals[current]);
               }
               while (enumerator.MoveNext());
             }
@@ -2580,9 +2577,9 @@ namespace Numerics.Array
       {
         if (slices.Count == this.NumDim)
         {
-          ISlice slice2 = slices[1];
-          ISlice slice = slices[0];
-          return this.GetSliceDeep(slice.Start(this.size0), slice.Stop(this.size0), slice.Step(), slice2.Start(this.size1), slice2.Stop(this.size1), slice2.Step());
+          ISlice colSlice = slices[1];
+          ISlice rowSlice = slices[0];
+          return this.GetSliceDeep(rowSlice.Start(this.size0), rowSlice.Stop(this.size0), rowSlice.Step(), colSlice.Start(this.size1), colSlice.Stop(this.size1), colSlice.Step());
         }
         throw new ArgumentException(ArrayExceptStrings.indexCountMismatch);
       }
@@ -2596,123 +2593,123 @@ namespace Numerics.Array
     /// </summary>
     public virtual IArray<int> GetSliceDeep(int firstRow, int lastRow, int stepRow, int firstCol, int lastCol, int stepCol)
     {
-      int sizedim = this.sizedim0;
-      int num = firstRow;
+      int numRows = this.sizedim0;
+      int startRow = firstRow;
       if (firstRow < 0)
       {
-        num = sizedim + firstRow;
+        startRow = numRows + firstRow;
       }
-      int num3 = lastRow;
+      int endRow = lastRow;
       if (lastRow < 0)
       {
-        num3 = sizedim + lastRow;
+        endRow = numRows + lastRow;
       }
-      int sizedim3 = this.sizedim1;
-      int num4 = firstCol;
+      int numCols = this.sizedim1;
+      int startCol = firstCol;
       if (firstCol < 0)
       {
-        num4 = sizedim3 + firstCol;
+        startCol = numCols + firstCol;
       }
-      int num6 = lastCol;
+      int endCol = lastCol;
       if (lastCol < 0)
       {
-        num6 = sizedim3 + lastCol;
+        endCol = numCols + lastCol;
       }
-      ArrayHelpers.CheckSliceRange(num, num3, stepRow, this.sizedim0, num4, num6, stepCol, this.sizedim1);
-      int num7 = (num3 - num) / stepRow + 1;
-      int num8 = (num6 - num4) / stepCol + 1;
-      of result = new of(num7, num8);
+      ArrayHelpers.CheckSliceRange(startRow, endRow, stepRow, this.sizedim0, startCol, endCol, stepCol, this.sizedim1);
+      int sliceRows = (endRow - startRow) / stepRow + 1;
+      int sliceCols = (endCol - startCol) / stepCol + 1;
+      of result = new of(sliceRows, sliceCols);
       using (SparseMatrix3.SortedInsertor sortedInsertor = new SparseMatrix3.SortedInsertor(result))
       {
-        int num9 = num;
+        int row = startRow;
         if (stepCol > 0)
         {
           int i = 0;
-          while (i < num7)
+          while (i < sliceRows)
           {
-            int[] array = this.rowBegin;
-            int num10 = array[num9];
-            int num11 = array[num9 + 1];
-            if (num10 < num11)
+            int[] rowStarts = this.rowBegin;
+            int cell = rowStarts[row];
+            int rowEnd = rowStarts[row + 1];
+            if (cell < rowEnd)
             {
-              int num12 = num4;
+              int col = startCol;
               int j = 0;
-              while (j < num8)
+              while (j < sliceCols)
               {
                 // The cursor moves past stored columns smaller than the target. Once it runs off
                 // the row, no later target can match, so the row is done.
-                if (this.colIndx[num10] < num12)
+                if (this.colIndx[cell] < col)
                 {
                   do
                   {
-                    num10++;
-                    if (num10 >= num11)
+                    cell++;
+                    if (cell >= rowEnd)
                     {
                       break;
                     }
                   }
-                  while (this.colIndx[num10] < num12);
+                  while (this.colIndx[cell] < col);
                 }
-                if (num10 >= num11)
+                if (cell >= rowEnd)
                 {
                   break;
                 }
                 // Only exact column hits are copied. Targets with no stored cell stay implicit
                 // zeros in the result.
-                if (this.colIndx[num10] == num12 && !IsNull(this.val[num10]))
+                if (this.colIndx[cell] == col && !IsNull(this.val[cell]))
                 {
-                  sortedInsertor.Insert(i, j, this.val[num10]);
+                  sortedInsertor.Insert(i, j, this.val[cell]);
                 }
-                num12 += stepCol;
+                col += stepCol;
                 j++;
               }
             }
-            num9 += stepRow;
+            row += stepRow;
             i++;
           }
         }
         else
         {
           int k = 0;
-          while (k < num7)
+          while (k < sliceRows)
           {
-            int[] array2 = this.rowBegin;
-            int num12 = array2[num9];
-            int num11 = array2[num9 + 1];
+            int[] rowStarts = this.rowBegin;
+            int rowStart = rowStarts[row];
+            int rowEnd = rowStarts[row + 1];
             // For a descending column step, the cursor starts at the row's last cell and moves
             // left while the stored column exceeds the target.
-            int num10 = num11 - 1;
-            if (num12 < num11)
+            int cell = rowEnd - 1;
+            if (rowStart < rowEnd)
             {
-              int num13 = num4;
+              int col = startCol;
               int l = 0;
-              while (l < num8)
+              while (l < sliceCols)
               {
-                if (this.colIndx[num10] > num13)
+                if (this.colIndx[cell] > col)
                 {
                   do
                   {
-                    num10--;
-                    if (num10 < num12)
+                    cell--;
+                    if (cell < rowStart)
                     {
                       break;
                     }
                   }
-                  while (this.colIndx[num10] > num13);
+                  while (this.colIndx[cell] > col);
                 }
-                if (num10 < num12)
+                if (cell < rowStart)
                 {
                   break;
                 }
-                if (this.colIndx[num10] == num13 && !IsNull(this.val[num10]))
+                if (this.colIndx[cell] == col && !IsNull(this.val[cell]))
                 {
-                  sortedInsertor.Insert(k, l, this.val[num10]);
+                  sortedInsertor.Insert(k, l, this.val[cell]);
                 }
-                num13 += stepCol;
+                col += stepCol;
                 l++;
               }
             }
-            num9 += stepRow;
+            row += stepRow;
             k++;
           }
         }
@@ -2733,32 +2730,32 @@ namespace Numerics.Array
     /// </summary>
     public virtual IArray<int> GetSliceDeep(int firstIndex, int lastIndex, int step)
     {
-      int sizedim = this.sizedim0;
-      if (sizedim != 1 && this.sizedim1 != 1)
+      int numRows = this.sizedim0;
+      if (numRows != 1 && this.sizedim1 != 1)
       {
         throw new NotImplementedException(ArrayExceptStrings.supportedOnly1D);
       }
-      int sizedim2 = this.sizedim1;
-      bool isColumn = sizedim2 == 1;
-      long length = isColumn ? sizedim : sizedim2;
-      int num3 = firstIndex;
+      int numCols = this.sizedim1;
+      bool isColumn = numCols == 1;
+      long length = isColumn ? numRows : numCols;
+      int start = firstIndex;
       if (firstIndex < 0)
       {
-        num3 = (int)length + firstIndex;
+        start = (int)length + firstIndex;
       }
-      int num4 = lastIndex;
+      int end = lastIndex;
       if (lastIndex < 0)
       {
-        num4 = (int)length + lastIndex;
+        end = (int)length + lastIndex;
       }
-      ArrayHelpers.CheckSliceRange(num3, num4, step, length);
-      int num5 = (num4 - num3) / step + 1;
-      List<int> list = new List<int>(num5);
-      int num6 = num3;
-      for (int num8 = 0; num8 < num5; num8++)
+      ArrayHelpers.CheckSliceRange(start, end, step, length);
+      int count = (end - start) / step + 1;
+      List<int> list = new List<int>(count);
+      int index = start;
+      for (int i = 0; i < count; i++)
       {
-        list.Add(num6);
-        num6 += step;
+        list.Add(index);
+        index += step;
       }
       if (isColumn)
       {
@@ -2792,39 +2789,39 @@ namespace Numerics.Array
     /// </summary>
     public virtual void SetSlice(int value, int firstRow, int lastRow, int stepRow, int firstCol, int lastCol, int stepCol)
     {
-      int num = firstRow;
+      int startRow = firstRow;
       if (firstRow < 0)
       {
-        num = this.sizedim0 + firstRow;
+        startRow = this.sizedim0 + firstRow;
       }
-      int num2 = lastRow;
+      int endRow = lastRow;
       if (lastRow < 0)
       {
-        num2 = this.sizedim0 + lastRow;
+        endRow = this.sizedim0 + lastRow;
       }
-      int num3 = firstCol;
+      int startCol = firstCol;
       if (firstCol < 0)
       {
-        num3 = this.sizedim1 + firstCol;
+        startCol = this.sizedim1 + firstCol;
       }
-      int num4 = lastCol;
+      int endCol = lastCol;
       if (lastCol < 0)
       {
-        num4 = this.sizedim1 + lastCol;
+        endCol = this.sizedim1 + lastCol;
       }
-      ArrayHelpers.CheckSliceRange(num, num2, stepRow, this.sizedim0, num3, num4, stepCol, this.sizedim1);
-      int num5 = (num2 - num) / stepRow + 1;
-      int num6 = (num4 - num3) / stepCol + 1;
-      int num7 = num;
-      for (int i = 0; i < num5; i++)
+      ArrayHelpers.CheckSliceRange(startRow, endRow, stepRow, this.sizedim0, startCol, endCol, stepCol, this.sizedim1);
+      int sliceRows = (endRow - startRow) / stepRow + 1;
+      int sliceCols = (endCol - startCol) / stepCol + 1;
+      int row = startRow;
+      for (int i = 0; i < sliceRows; i++)
       {
-        int num8 = num3;
-        for (int j = 0; j < num6; j++)
+        int col = startCol;
+        for (int j = 0; j < sliceCols; j++)
         {
-          this.AccumulateValue(num7, num8, value);
-          num8 += stepCol;
+          this.AccumulateValue(row, col, value);
+          col += stepCol;
         }
-        num7 += stepRow;
+        row += stepRow;
       }
       this.CommitValues();
     }
@@ -2833,50 +2830,50 @@ namespace Numerics.Array
     /// </summary>
     public virtual void SetSlice(IArray<int> arrayToCopy, int firstRow, int lastRow, int stepRow, int firstCol, int lastCol, int stepCol)
     {
-      int sizedim = this.sizedim0;
-      int sizedim3 = this.sizedim1;
-      int num = firstRow;
+      int numRows = this.sizedim0;
+      int numCols = this.sizedim1;
+      int startRow = firstRow;
       if (firstRow < 0)
       {
-        num = sizedim + firstRow;
+        startRow = numRows + firstRow;
       }
-      int num3 = lastRow;
+      int endRow = lastRow;
       if (lastRow < 0)
       {
-        num3 = sizedim + lastRow;
+        endRow = numRows + lastRow;
       }
-      int num5 = firstCol;
+      int startCol = firstCol;
       if (firstCol < 0)
       {
-        num5 = sizedim3 + firstCol;
+        startCol = numCols + firstCol;
       }
-      int num7 = lastCol;
+      int endCol = lastCol;
       if (lastCol < 0)
       {
-        num7 = sizedim3 + lastCol;
+        endCol = numCols + lastCol;
       }
-      ArrayHelpers.CheckSliceRange(num, num3, stepRow, sizedim, num5, num7, stepCol, sizedim3);
-      int size = (num3 - num) / stepRow + 1;
-      int size2 = (num7 - num5) / stepCol + 1;
-      if (arrayToCopy.size0 != size)
+      ArrayHelpers.CheckSliceRange(startRow, endRow, stepRow, numRows, startCol, endCol, stepCol, numCols);
+      int sliceRows = (endRow - startRow) / stepRow + 1;
+      int sliceCols = (endCol - startCol) / stepCol + 1;
+      if (arrayToCopy.size0 != sliceRows)
       {
         throw new ArgumentException(ArrayExceptStrings.rowSizeMismatch);
       }
-      if (arrayToCopy.size1 != size2)
+      if (arrayToCopy.size1 != sliceCols)
       {
         throw new ArgumentException(ArrayExceptStrings.colSizeMismatch);
       }
-      int num8 = num;
-      for (int i = 0; i < size; i++)
+      int row = startRow;
+      for (int i = 0; i < sliceRows; i++)
       {
-        int num9 = num5;
-        for (int j = 0; j < size2; j++)
+        int col = startCol;
+        for (int j = 0; j < sliceCols; j++)
         {
           int value = arrayToCopy[i, j];
-          this.AccumulateValue(num8, num9, value);
-          num9 += stepCol;
+          this.AccumulateValue(row, col, value);
+          col += stepCol;
         }
-        num8 += stepRow;
+        row += stepRow;
       }
       this.CommitValues();
     }
@@ -2901,9 +2898,9 @@ namespace Numerics.Array
       }
       if (slices.Count == this.NumDim)
       {
-        ISlice slice2 = slices[1];
-        ISlice slice = slices[0];
-        this.SetSlice(value, slice.Start(this.size0), slice.Stop(this.size0), slice.Step(), slice2.Start(this.size1), slice2.Stop(this.size1), slice2.Step());
+        ISlice colSlice = slices[1];
+        ISlice rowSlice = slices[0];
+        this.SetSlice(value, rowSlice.Start(this.size0), rowSlice.Stop(this.size0), rowSlice.Step(), colSlice.Start(this.size1), colSlice.Stop(this.size1), colSlice.Step());
         return;
       }
       throw new ArgumentException(ArrayExceptStrings.indexCountMismatch);
@@ -2929,9 +2926,9 @@ namespace Numerics.Array
       }
       if (slices.Count == this.NumDim)
       {
-        ISlice slice2 = slices[1];
-        ISlice slice = slices[0];
-        this.SetSlice(arr, slice.Start(this.size0), slice.Stop(this.size0), slice.Step(), slice2.Start(this.size1), slice2.Stop(this.size1), slice2.Step());
+        ISlice colSlice = slices[1];
+        ISlice rowSlice = slices[0];
+        this.SetSlice(arr, rowSlice.Start(this.size0), rowSlice.Stop(this.size0), rowSlice.Step(), colSlice.Start(this.size1), colSlice.Stop(this.size1), colSlice.Step());
         return;
       }
       throw new ArgumentException(ArrayExceptStrings.indexCountMismatch);
@@ -3013,11 +3010,11 @@ namespace Numerics.Array
       {
         for (int i = 0; i < this.sizedim0; i++)
         {
-          for (int num = this.rowBegin[i]; num < this.rowBegin[i + 1]; num++)
+          for (int cell = this.rowBegin[i]; cell < this.rowBegin[i + 1]; cell++)
           {
-            int j = this.colIndx[num];
-            int num2 = this.sizedim1 * i + j;
-            sortedInsertor.Insert(num2, this.val[num]);
+            int j = this.colIndx[cell];
+            int flatIndex = this.sizedim1 * i + j;
+            sortedInsertor.Insert(flatIndex, this.val[cell]);
           }
         }
       }
@@ -3058,17 +3055,17 @@ namespace Numerics.Array
     /// </summary>
     public virtual void Deepen()
     {
-      IndexBuffer pm = new IndexBuffer(this.val);
-      IndexBuffer cm = new IndexBuffer(this.colIndx);
-      int[] array = this.rowBegin;
-      int[] array2 = new int[array.Length];
-      array.CopyTo(array2, 0);
-      this.val = pm;
-      this.colIndx = cm;
-      this.rowBegin = array2;
+      IndexBuffer valCopy = new IndexBuffer(this.val);
+      IndexBuffer colIndxCopy = new IndexBuffer(this.colIndx);
+      int[] oldRowBegin = this.rowBegin;
+      int[] rowBeginCopy = new int[oldRowBegin.Length];
+      oldRowBegin.CopyTo(rowBeginCopy, 0);
+      this.val = valCopy;
+      this.colIndx = colIndxCopy;
+      this.rowBegin = rowBeginCopy;
     }
     /// <summary>
-    /// Builds the transpose with a counting sort on column index. array first counts the cells in
+    /// Builds the transpose with a counting sort on column index. colOffset first counts the cells in
     /// each column. It then becomes the running start offset of each column, and it is advanced as
     /// cells are placed. Example: column counts [2,0,3] give result.rowBegin [0,2,2,5]. Rows are
     /// scanned in ascending order, so the row indices within each output row come out sorted.
@@ -3077,32 +3074,32 @@ namespace Numerics.Array
     {
       int countCells = this.CountCells;
       of result = new of(this.sizedim1, this.sizedim0, countCells);
-      int[] array = new int[this.sizedim1];
+      int[] colOffset = new int[this.sizedim1];
       // The output buffers are padded to countCells first so that cells can be written by position
       // rather than appended.
       for (int i = 0; i < countCells; i++)
       {
         result.colIndx.Add(0);
         result.val.Add(0);
-        array[this.colIndx[i]]++;
+        colOffset[this.colIndx[i]]++;
       }
-      int num = 0;
+      int offset = 0;
       for (int j = 0; j < this.sizedim1; j++)
       {
-        result.rowBegin[j] = num;
-        num += array[j];
-        // array[j] is reset to the start offset of column j. It then serves as the write cursor
+        result.rowBegin[j] = offset;
+        offset += colOffset[j];
+        // colOffset[j] is reset to the start offset of column j. It then serves as the write cursor
         // for that column in the placement loop.
-        array[j] = result.rowBegin[j];
+        colOffset[j] = result.rowBegin[j];
       }
-      result.rowBegin[this.sizedim1] = num;
+      result.rowBegin[this.sizedim1] = offset;
       for (int k = 0; k < this.sizedim0; k++)
       {
-        for (int num2 = this.rowBegin[k]; num2 < this.rowBegin[k + 1]; num2++)
+        for (int cell = this.rowBegin[k]; cell < this.rowBegin[k + 1]; cell++)
         {
-          int position = array[this.colIndx[num2]]++;
+          int position = colOffset[this.colIndx[cell]]++;
           result.colIndx[position] = k;
-          result.val[position] = this.val[num2];
+          result.val[position] = this.val[cell];
         }
       }
       return result;
@@ -3150,25 +3147,25 @@ namespace Numerics.Array
         }
         for (int i = 0; i < minSize; i++)
         {
-          int num = value[i];
-          int[] array = this.rowBegin;
-          int num2 = array[i];
-          int num3 = this.colIndx.BinarySearch(num2, array[i + 1] - num2, i, null);
-          if (num3 >= 0)
+          int entry = value[i];
+          int[] rowStarts = this.rowBegin;
+          int start = rowStarts[i];
+          int found = this.colIndx.BinarySearch(start, rowStarts[i + 1] - start, i, null);
+          if (found >= 0)
           {
-            this.val[num3] = num;
+            this.val[found] = entry;
           }
           else
           {
-            if (num != 0)
+            if (entry != 0)
             {
-              int num4 = ~num3;
-              this.val.Insert(num4, num);
-              this.colIndx.Insert(num4, i);
-              for (int num5 = i + 1; num5 <= this.sizedim0; num5++)
+              int insertAt = ~found;
+              this.val.Insert(insertAt, entry);
+              this.colIndx.Insert(insertAt, i);
+              for (int r = i + 1; r <= this.sizedim0; r++)
               {
-                array = this.rowBegin;
-                array[num5] = array[num5] + 1;
+                rowStarts = this.rowBegin;
+                rowStarts[r] = rowStarts[r] + 1;
               }
             }
           }
@@ -3181,32 +3178,32 @@ namespace Numerics.Array
     public virtual int[,] ToSystemArray()
     {
       this.CheckDim();
-      int[,] array = new int[this.sizedim0, this.sizedim1];
+      int[,] dense = new int[this.sizedim0, this.sizedim1];
       for (int i = 0; i < this.sizedim0; i++)
       {
-        for (int num = this.rowBegin[i]; num < this.rowBegin[i + 1]; num++)
+        for (int cell = this.rowBegin[i]; cell < this.rowBegin[i + 1]; cell++)
         {
-          int j = this.colIndx[num];
-          array[i, j] = this.val[num];
+          int j = this.colIndx[cell];
+          dense[i, j] = this.val[cell];
         }
       }
-      return array;
+      return dense;
     }
     public virtual int[] ToFlatSystemArray()
     {
       this.CheckDim();
       // Cell (i, j) lands at cols * i + j. Example: 4 columns, cell (2,1) goes to index 9.
-      int[] array = new int[this.sizedim1 * this.sizedim0];
+      int[] flat = new int[this.sizedim1 * this.sizedim0];
       for (int i = 0; i < this.sizedim0; i++)
       {
-        int num = this.sizedim1 * i;
-        for (int num2 = this.rowBegin[i]; num2 < this.rowBegin[i + 1]; num2++)
+        int rowOffset = this.sizedim1 * i;
+        for (int cell = this.rowBegin[i]; cell < this.rowBegin[i + 1]; cell++)
         {
-          int num3 = this.colIndx[num2] + num;
-          array[num3] = this.val[num2];
+          int flatIndex = this.colIndx[cell] + rowOffset;
+          flat[flatIndex] = this.val[cell];
         }
       }
-      return array;
+      return flat;
     }
     public virtual IArray<int> ToVector()
     {
