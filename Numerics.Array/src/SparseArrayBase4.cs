@@ -2191,9 +2191,9 @@ namespace Numerics.Array
             {
                 throw new ArgumentException(ArrayExceptStrings.indexCountMismatch);
             }
-            ISlice slice3 = slices[0];
-            ISlice slice2 = slices[1];
-            return this.GetSliceDeep(slice3.Start(this.size0), slice3.Stop(this.size0), slice3.Step(), slice2.Start(this.size1), slice2.Stop(this.size1), slice2.Step());
+            ISlice rowSlice = slices[0];
+            ISlice colSlice = slices[1];
+            return this.GetSliceDeep(rowSlice.Start(this.size0), rowSlice.Stop(this.size0), rowSlice.Step(), colSlice.Start(this.size1), colSlice.Stop(this.size1), colSlice.Step());
         }
 
         public virtual IArray<double> GetSliceDeep(int firstRow, int lastRow, int stepRow, int firstCol, int lastCol, int stepCol)
@@ -2326,26 +2326,26 @@ namespace Numerics.Array
                 sizedim = this.sizedim1;
             }
             long length = sizedim;
-            int num2 = firstIndex;
+            int first = firstIndex;
             if (firstIndex < 0)
             {
-                num2 = ((int)length) + firstIndex;
+                first = ((int)length) + firstIndex;
             }
-            int num3 = lastIndex;
+            int last = lastIndex;
             if (lastIndex < 0)
             {
-                num3 = ((int)length) + lastIndex;
+                last = ((int)length) + lastIndex;
             }
             // Negative bounds are resolved against the vector length before the list of selected
             // indices is built.
-            ArrayHelpers.CheckSliceRange(num2, num3, step, length);
-            int num5 = ((num3 - num2) / step) + 1;
-            List<int> index0List = new List<int>(num5);
-            int num4 = num2;
-            for (int k = 0; k < num5; k++)
+            ArrayHelpers.CheckSliceRange(first, last, step, length);
+            int count = ((last - first) / step) + 1;
+            List<int> index0List = new List<int>(count);
+            int index = first;
+            for (int k = 0; k < count; k++)
             {
-                index0List.Add(num4);
-                num4 += step;
+                index0List.Add(index);
+                index += step;
             }
             if (this.sizedim1 == 1)
             {
@@ -2382,34 +2382,34 @@ namespace Numerics.Array
         public virtual void SetSlice(double value, int firstRow, int lastRow, int stepRow, int firstCol, int lastCol, int stepCol)
         {
             int sizedim0 = this.sizedim0;
-            int firstRow2 = firstRow;
+            int rowFirst = firstRow;
             if (firstRow < 0)
             {
-                firstRow2 = sizedim0 + firstRow;
+                rowFirst = sizedim0 + firstRow;
             }
-            int lastRow2 = lastRow;
+            int rowLast = lastRow;
             if (lastRow < 0)
             {
-                lastRow2 = sizedim0 + lastRow;
+                rowLast = sizedim0 + lastRow;
             }
             int sizedim1 = this.sizedim1;
-            int firstCol2 = firstCol;
+            int colFirst = firstCol;
             if (firstCol < 0)
             {
-                firstCol2 = sizedim1 + firstCol;
+                colFirst = sizedim1 + firstCol;
             }
-            int lastCol2 = lastCol;
+            int colLast = lastCol;
             if (lastCol < 0)
             {
-                lastCol2 = sizedim1 + lastCol;
+                colLast = sizedim1 + lastCol;
             }
-            ArrayHelpers.CheckSliceRange(firstRow2, lastRow2, stepRow, sizedim0, firstCol2, lastCol2, stepCol, sizedim1);
-            int rowCount = ((lastRow2 - firstRow2) / stepRow) + 1;
-            int colCount = ((lastCol2 - firstCol2) / stepCol) + 1;
-            int row = firstRow2;
+            ArrayHelpers.CheckSliceRange(rowFirst, rowLast, stepRow, sizedim0, colFirst, colLast, stepCol, sizedim1);
+            int rowCount = ((rowLast - rowFirst) / stepRow) + 1;
+            int colCount = ((colLast - colFirst) / stepCol) + 1;
+            int row = rowFirst;
             for (int r = 0; r < rowCount; r++)
             {
-                int col = firstCol2;
+                int col = colFirst;
                 for (int c = 0; c < colCount; c++)
                 {
                     // Every cell in the range is routed through the pending set and committed
@@ -2426,34 +2426,34 @@ namespace Numerics.Array
         public virtual void SetSlice(IArray<double> arr, int firstRow, int lastRow, int stepRow, int firstCol, int lastCol, int stepCol)
         {
             int sizedim0 = this.sizedim0;
-            int firstRow2 = firstRow;
+            int rowFirst = firstRow;
             if (firstRow < 0)
             {
-                firstRow2 = sizedim0 + firstRow;
+                rowFirst = sizedim0 + firstRow;
             }
-            int lastRow2 = lastRow;
+            int rowLast = lastRow;
             if (lastRow < 0)
             {
-                lastRow2 = sizedim0 + lastRow;
+                rowLast = sizedim0 + lastRow;
             }
             int sizedim1 = this.sizedim1;
-            int firstCol2 = firstCol;
+            int colFirst = firstCol;
             if (firstCol < 0)
             {
-                firstCol2 = sizedim1 + firstCol;
+                colFirst = sizedim1 + firstCol;
             }
-            int lastCol2 = lastCol;
+            int colLast = lastCol;
             if (lastCol < 0)
             {
-                lastCol2 = sizedim1 + lastCol;
+                colLast = sizedim1 + lastCol;
             }
-            ArrayHelpers.CheckSliceRange(firstRow2, lastRow2, stepRow, sizedim0, firstCol2, lastCol2, stepCol, sizedim1);
-            int rowCount = ((lastRow2 - firstRow2) / stepRow) + 1;
-            int colCount = ((lastCol2 - firstCol2) / stepCol) + 1;
-            int row = firstRow2;
+            ArrayHelpers.CheckSliceRange(rowFirst, rowLast, stepRow, sizedim0, colFirst, colLast, stepCol, sizedim1);
+            int rowCount = ((rowLast - rowFirst) / stepRow) + 1;
+            int colCount = ((colLast - colFirst) / stepCol) + 1;
+            int row = rowFirst;
             for (int r = 0; r < rowCount; r++)
             {
-                int col = firstCol2;
+                int col = colFirst;
                 for (int c = 0; c < colCount; c++)
                 {
                     // The source is read by slice position (r, c), not by target position, so arr
@@ -2490,9 +2490,9 @@ namespace Numerics.Array
             {
                 throw new ArgumentException(ArrayExceptStrings.indexCountMismatch);
             }
-            ISlice slice3 = slices[0];
-            ISlice slice2 = slices[1];
-            this.SetSlice(value, slice3.Start(this.size0), slice3.Stop(this.size0), slice3.Step(), slice2.Start(this.size1), slice2.Stop(this.size1), slice2.Step());
+            ISlice rowSlice = slices[0];
+            ISlice colSlice = slices[1];
+            this.SetSlice(value, rowSlice.Start(this.size0), rowSlice.Stop(this.size0), rowSlice.Step(), colSlice.Start(this.size1), colSlice.Stop(this.size1), colSlice.Step());
         }
 
         public virtual void SetSlice(IArray<double> arr, IList<ISlice> slices)
@@ -2518,9 +2518,9 @@ namespace Numerics.Array
             {
                 throw new ArgumentException(ArrayExceptStrings.indexCountMismatch);
             }
-            ISlice slice3 = slices[0];
-            ISlice slice2 = slices[1];
-            this.SetSlice(arr, slice3.Start(this.size0), slice3.Stop(this.size0), slice3.Step(), slice2.Start(this.size1), slice2.Stop(this.size1), slice2.Step());
+            ISlice rowSlice = slices[0];
+            ISlice colSlice = slices[1];
+            this.SetSlice(arr, rowSlice.Start(this.size0), rowSlice.Stop(this.size0), rowSlice.Step(), colSlice.Start(this.size1), colSlice.Stop(this.size1), colSlice.Step());
         }
 
         public virtual void SetSlice(double value, int firstRow, int lastRow, int firstCol, int lastCol)
@@ -2628,14 +2628,14 @@ namespace Numerics.Array
 
         public virtual void Deepen()
         {
-            UnmanagedDoubleList collection = new UnmanagedDoubleList(this.val);
+            UnmanagedDoubleList values = new UnmanagedDoubleList(this.val);
             IndexBuffer rowIndx = new IndexBuffer(this.rowIndx);
-            int[] numArray = this.colBegin;
-            int[] array = new int[numArray.Length];
-            numArray.CopyTo(array, 0);
-            this.val = collection;
+            int[] source = this.colBegin;
+            int[] colBeginCopy = new int[source.Length];
+            source.CopyTo(colBeginCopy, 0);
+            this.val = values;
             this.rowIndx = rowIndx;
-            this.colBegin = array;
+            this.colBegin = colBeginCopy;
         }
 
         public virtual IArray<double> TransposeDeep()
@@ -2699,11 +2699,11 @@ namespace Numerics.Array
                     int sizedim1 = this.sizedim1;
                     // The diagonal length is the smaller dimension. An empty matrix gives a 0 by 0
                     // result.
-                    int num4 = (sizedim0 >= sizedim1) ? sizedim1 : sizedim0;
-                    SparseMatrix4 result = new SparseMatrix4(num4, 1);
+                    int length = (sizedim0 >= sizedim1) ? sizedim1 : sizedim0;
+                    SparseMatrix4 result = new SparseMatrix4(length, 1);
                     using (SortedInsertor insertor = new SortedInsertor(result))
                     {
-                        for (int k = 0; k < num4; k++)
+                        for (int k = 0; k < length; k++)
                         {
                             insertor.Insert(k, 0, this.Get(k, k));
                         }
@@ -2714,51 +2714,50 @@ namespace Numerics.Array
             }
             set
             {
-                int num3;
+                int k;
                 int[] colBegin;
                 int index;
-                int num5;
-                int num6;
+                int insertAt;
+                int start;
                 this.CheckDim();
                 int sizedim0 = this.sizedim0;
                 int sizedim1 = this.sizedim1;
-                int num2 = (sizedim0 >= sizedim1) ? sizedim1 : sizedim0;
+                int length = (sizedim0 >= sizedim1) ? sizedim1 : sizedim0;
                 // The value must be a vector of exactly min(rows, columns) elements.
-                if (((value.size0 == 1) || (value.size1 == 1)) && (value.Length == num2))
+                if (((value.size0 == 1) || (value.size1 == 1)) && (value.Length == length))
                 {
-                    num3 = 0;
-                    if (0 >= num2)
+                    k = 0;
+                    if (0 >= length)
                     {
                         return;
                     }
                     do
                     {
-                        double num4 = value[num3];
+                        double diagValue = value[k];
                         colBegin = this.colBegin;
-                        num6 = colBegin[num3];
-                        int[] numArray2 = colBegin;
-                        index = this.rowIndx.BinarySearch(num6, numArray2[num3 + 1] - num6, num3, null);
+                        start = colBegin[k];
+                        index = this.rowIndx.BinarySearch(start, colBegin[k + 1] - start, k, null);
                         // Existing diagonal cells are overwritten even with zero. New cells are
                         // added only for non-zero values, and each addition shifts all later
                         // column starts.
                         if (index >= 0)
                         {
-                            this.val[index] = num4;
+                            this.val[index] = diagValue;
                         }
-                        else if (num4 != 0.0)
+                        else if (diagValue != 0.0)
                         {
-                            num5 = ~index;
-                            this.val.Insert(num5, num4);
-                            this.rowIndx.Insert(num5, num3);
-                            for (int i = num3 + 1; i <= this.sizedim1; i++)
+                            insertAt = ~index;
+                            this.val.Insert(insertAt, diagValue);
+                            this.rowIndx.Insert(insertAt, k);
+                            for (int i = k + 1; i <= this.sizedim1; i++)
                             {
                                 colBegin = this.colBegin;
                                 colBegin[i] = colBegin[i] + 1;
                             }
                         }
-                        num3++;
+                        k++;
                     }
-                    while (num3 < num2);
+                    while (k < length);
                 }
                 else
                 {
@@ -2770,33 +2769,33 @@ namespace Numerics.Array
         public virtual double[,] ToSystemArray()
         {
             this.CheckDim();
-            double[,] numArray = new double[this.sizedim0, this.sizedim1];
+            double[,] result = new double[this.sizedim0, this.sizedim1];
             for (int col = 0; col < this.sizedim1; col++)
             {
                 for (int k = this.colBegin[col]; k < this.colBegin[col + 1]; k++)
                 {
                     // Unstored cells stay 0.0 from the array allocation.
-                    numArray[this.rowIndx[k], col] = this.val[k];
+                    result[this.rowIndx[k], col] = this.val[k];
                 }
             }
-            return numArray;
+            return result;
         }
 
         public virtual double[] ToFlatSystemArray()
         {
             this.CheckDim();
             int sizedim1 = this.sizedim1;
-            double[] numArray = new double[this.sizedim0 * sizedim1];
+            double[] result = new double[this.sizedim0 * sizedim1];
             for (int col = 0; col < this.sizedim1; col++)
             {
                 int offset = this.sizedim0 * col;
                 for (int k = this.colBegin[col]; k < this.colBegin[col + 1]; k++)
                 {
                     // The flat layout is column-major: index = row + sizedim0 * col.
-                    numArray[this.rowIndx[k] + offset] = this.val[k];
+                    result[this.rowIndx[k] + offset] = this.val[k];
                 }
             }
-            return numArray;
+            return result;
         }
 
         public virtual IArray<double> ToVector()
@@ -2870,15 +2869,15 @@ namespace Numerics.Array
             /// </summary>
             public void Insert(int i, int j, double v)
             {
-                int num2;
+                int count;
                 if (j > this.curCol)
                 {
-                    num2 = this.curArray.CountCells;
+                    count = this.curArray.CountCells;
                     // The skipped columns and the new column all start at the current cell count,
                     // which leaves the skipped ones empty.
-                    for (int num3 = this.curCol + 1; num3 <= j; num3++)
+                    for (int col = this.curCol + 1; col <= j; col++)
                     {
-                        this.curArray.colBegin[num3] = num2;
+                        this.curArray.colBegin[col] = count;
                     }
                     this.curCol = j;
                 }
@@ -2921,12 +2920,12 @@ namespace Numerics.Array
                 {
                     throw new ArgumentException(ArrayExceptStrings.unsortedIndexSparse);
                 }
-                int num2 = this.curRow;
-                if (i > num2)
+                int curRow = this.curRow;
+                if (i > curRow)
                 {
                     this.curRow = i;
                 }
-                else if (i < num2)
+                else if (i < curRow)
                 {
                     throw new ArgumentException(ArrayExceptStrings.unsortedIndexSparse);
                 }
@@ -2995,9 +2994,9 @@ namespace Numerics.Array
             [return: MarshalAs(UnmanagedType.U1)]
             public virtual bool MoveNext()
             {
-                int num = this.indx + 1;
-                this.indx = num;
-                return num < this.sparseArray.colBegin[this.col + 1];
+                int next = this.indx + 1;
+                this.indx = next;
+                return next < this.sparseArray.colBegin[this.col + 1];
             }
 
             public virtual IEnumerator GetEnumeratorObj()
@@ -3150,15 +3149,15 @@ namespace Numerics.Array
                 }
                 else
                 {
-                    int num = this.iCurRow;
-                    if (num == (this.curArray.size0 - 1))
+                    int row = this.iCurRow;
+                    if (row == (this.curArray.size0 - 1))
                     {
                         this.iCurCol++;
                         this.iCurRow = 0;
                     }
                     else
                     {
-                        this.iCurRow = num + 1;
+                        this.iCurRow = row + 1;
                     }
                 }
                 return this.iCurCol < this.curArray.size1;
@@ -3176,8 +3175,8 @@ namespace Numerics.Array
             {
                 get
                 {
-                    double num = this.curArray.Get(this.iCurRow, this.iCurCol);
-                    return num;
+                    double current = this.curArray.Get(this.iCurRow, this.iCurCol);
+                    return current;
                 }
             }
 
@@ -3202,9 +3201,9 @@ namespace Numerics.Array
             // Methods
             private IArray<double> GetCurrent()
             {
-                int num = this.iCurRow;
+                int row = this.iCurRow;
                 // Each row is returned as a fresh deep 1 by n slice.
-                return this.curArray.GetSliceDeep(num, num, 0, this.maxCol);
+                return this.curArray.GetSliceDeep(row, row, 0, this.maxCol);
             }
 
             public RowEnumerator(IArray<double> arr)
@@ -3230,8 +3229,8 @@ namespace Numerics.Array
             {
                 get
                 {
-                    int num = this.iCurRow;
-                    return this.curArray.GetSliceDeep(num, num, 0, this.maxCol);
+                    int row = this.iCurRow;
+                    return this.curArray.GetSliceDeep(row, row, 0, this.maxCol);
                 }
             }
 
@@ -3239,8 +3238,8 @@ namespace Numerics.Array
             {
                 get
                 {
-                    int num = this.iCurRow;
-                    return this.curArray.GetSliceDeep(num, num, 0, this.maxCol);
+                    int row = this.iCurRow;
+                    return this.curArray.GetSliceDeep(row, row, 0, this.maxCol);
                 }
             }
 
@@ -3280,8 +3279,8 @@ namespace Numerics.Array
             // Methods
             private IArray<double> GetCurrent()
             {
-                int num = this.iCurCol;
-                return this.curArray.GetSliceDeep(0, this.maxRow, num, num);
+                int col = this.iCurCol;
+                return this.curArray.GetSliceDeep(0, this.maxRow, col, col);
             }
 
             public ColEnumerator(IArray<double> arr)
@@ -3307,8 +3306,8 @@ namespace Numerics.Array
             {
                 get
                 {
-                    int num = this.iCurCol;
-                    return this.curArray.GetSliceDeep(0, this.maxRow, num, num);
+                    int col = this.iCurCol;
+                    return this.curArray.GetSliceDeep(0, this.maxRow, col, col);
                 }
             }
 
@@ -3316,8 +3315,8 @@ namespace Numerics.Array
             {
                 get
                 {
-                    int num = this.iCurCol;
-                    return this.curArray.GetSliceDeep(0, this.maxRow, num, num);
+                    int col = this.iCurCol;
+                    return this.curArray.GetSliceDeep(0, this.maxRow, col, col);
                 }
             }
 
@@ -3392,25 +3391,25 @@ namespace Numerics.Array
             [return: MarshalAs(UnmanagedType.U1)]
             public virtual bool MoveNext()
             {
-                int num;
-                int num2;
+                int nextCol;
+                int col;
                 this.indx++;
                 int indx = this.indx;
                 if (indx >= this.sparseArray.CountCells)
                 {
                     return false;
                 }
-                num2 = this.col;
+                col = this.col;
                 SparseArrayBase4 sparseArray = this.sparseArray;
                 // Columns whose end is at or before the current cell are skipped, which passes
                 // over empty columns.
-                if (sparseArray.colBegin[num2 + 1] <= indx)
+                if (sparseArray.colBegin[col + 1] <= indx)
                 {
-                    num = num2;
+                    nextCol = col;
                     do
                     {
-                        num++;
-                        this.col = num;
+                        nextCol++;
+                        this.col = nextCol;
                     }
                     while (this.sparseArray.colBegin[this.col + 1] <= this.indx);
                 }
