@@ -1246,37 +1246,37 @@ namespace Numerics.Array
             {
                 sb.Append(" ");
             }
-            int num2 = 0;
+            int headCol = 0;
             if (0 < Math.Min(maxOutputLength, this.sizedim1))
             {
                 do
                 {
-                    string str = DoubleOps.FormatVal(this.Get(row, num2));
-                    sb.Append(str + " ");
-                    num2++;
+                    string formatted = DoubleOps.FormatVal(this.Get(row, headCol));
+                    sb.Append(formatted + " ");
+                    headCol++;
                 }
-                while (num2 < Math.Min(maxOutputLength, this.sizedim1));
+                while (headCol < Math.Min(maxOutputLength, this.sizedim1));
             }
             // A row with more than twice the limit prints its first and last limit columns with a
             // count of hidden ones between them. For example, a limit of 3 and 10 columns prints
             // columns 0 to 2, "...4 cols...", then columns 7 to 9.
-            int num4 = maxOutputLength * 2;
+            int twiceLimit = maxOutputLength * 2;
             int sizedim1 = this.sizedim1;
-            if (sizedim1 > num4)
+            if (sizedim1 > twiceLimit)
             {
-                sb.Append(string.Format(" ...{0} cols... ", sizedim1 - num4));
+                sb.Append(string.Format(" ...{0} cols... ", sizedim1 - twiceLimit));
             }
             // Starting at max(limit, n - limit) means a short row does not print columns twice.
-            int num3 = Math.Max(maxOutputLength, this.sizedim1 - maxOutputLength);
-            if (num3 < this.sizedim1)
+            int tailCol = Math.Max(maxOutputLength, this.sizedim1 - maxOutputLength);
+            if (tailCol < this.sizedim1)
             {
                 do
                 {
-                    string str2 = DoubleOps.FormatVal(this.Get(row, num3));
-                    sb.Append(str2 + " ");
-                    num3++;
+                    string formatted = DoubleOps.FormatVal(this.Get(row, tailCol));
+                    sb.Append(formatted + " ");
+                    tailCol++;
                 }
-                while (num3 < this.sizedim1);
+                while (tailCol < this.sizedim1);
             }
             if (row != (this.sizedim0 - 1))
             {
@@ -1301,33 +1301,33 @@ namespace Numerics.Array
             }
             sb = new StringBuilder();
             sb.Append("[");
-            int num2 = 0;
+            int headRow = 0;
             if (0 < Math.Min(maxOutputLength, this.sizedim0))
             {
                 do
                 {
-                    this.BuildRowString(sb, num2);
-                    num2++;
+                    this.BuildRowString(sb, headRow);
+                    headRow++;
                 }
-                while (num2 < Math.Min(maxOutputLength, this.sizedim0));
+                while (headRow < Math.Min(maxOutputLength, this.sizedim0));
             }
-            int num4 = maxOutputLength * 2;
+            int twiceLimit = maxOutputLength * 2;
             int sizedim0 = this.sizedim0;
-            if (sizedim0 > num4)
+            if (sizedim0 > twiceLimit)
             {
-                sb.Append(string.Format(" ...{0} rows...\n", sizedim0 - num4));
+                sb.Append(string.Format(" ...{0} rows...\n", sizedim0 - twiceLimit));
             }
             // Rows are elided the same way as columns. The first and last limit rows are printed,
             // and the count between them is rows minus twice the limit.
-            int num3 = Math.Max(maxOutputLength, this.sizedim0 - maxOutputLength);
-            if (num3 < this.sizedim0)
+            int tailRow = Math.Max(maxOutputLength, this.sizedim0 - maxOutputLength);
+            if (tailRow < this.sizedim0)
             {
                 do
                 {
-                    this.BuildRowString(sb, num3);
-                    num3++;
+                    this.BuildRowString(sb, tailRow);
+                    tailRow++;
                 }
-                while (num3 < this.sizedim0);
+                while (tailRow < this.sizedim0);
             }
             sb.Append("];");
             return sb.ToString();
@@ -1336,29 +1336,28 @@ namespace Numerics.Array
         internal int FindIndex(int i, int j)
         {
             int index;
-            int[] numArray = this.colBegin;
-            int num2 = numArray[j];
-            int[] collection = numArray;
+            int[] colBegin = this.colBegin;
+            int start = colBegin[j];
             // The search covers only column j's slice of rowIndx. A miss returns the bitwise
             // complement of the insertion point, as List.BinarySearch does.
-            index = this.rowIndx.BinarySearch(num2, collection[j + 1] - num2, i, null);
+            index = this.rowIndx.BinarySearch(start, colBegin[j + 1] - start, i, null);
             return index;
         }
 
         internal double Get(int idx)
         {
-            double num;
+            double result;
             // A one-row array treats idx as a column, and any other shape treats it as a row in
             // column 0.
             if (this.sizedim0 == 1)
             {
-                num = this.Get(0, idx);
+                result = this.Get(0, idx);
             }
             else
             {
-                num = this.Get(idx, 0);
+                result = this.Get(idx, 0);
             }
-            return num;
+            return result;
         }
 
         /// <summary>
@@ -1367,14 +1366,13 @@ namespace Numerics.Array
         /// </summary>
         internal double Get(int i, int j)
         {
-            int num2;
+            int index;
             int[] colBegin = this.colBegin;
-            int num3 = colBegin[j];
-            int[] collection = colBegin;
-            num2 = this.rowIndx.BinarySearch(num3, collection[j + 1] - num3, i, null);
-            if (num2 >= 0)
+            int start = colBegin[j];
+            index = this.rowIndx.BinarySearch(start, colBegin[j + 1] - start, i, null);
+            if (index >= 0)
             {
-                return this.val[num2];
+                return this.val[index];
             }
             return 0.0;
         }
@@ -1393,39 +1391,38 @@ namespace Numerics.Array
 
         internal void Set(int i, int j, double value)
         {
-            int num;
+            int col;
             int[] colBegin;
-            int num3;
-            int num4;
-            int num6;
+            int position;
+            int insertAt;
+            int start;
             int index = j + 1;
             colBegin = this.colBegin;
-            num6 = colBegin[j];
-            int[] collection = colBegin;
-            num3 = this.rowIndx.BinarySearch(num6, collection[index] - num6, i, null);
+            start = colBegin[j];
+            position = this.rowIndx.BinarySearch(start, colBegin[index] - start, i, null);
             // An existing cell is overwritten even with 0.0, so a stored zero can remain until
             // RemoveZeros runs.
-            if (num3 >= 0)
+            if (position >= 0)
             {
-                this.val[num3] = value;
+                this.val[position] = value;
             }
             else if (value != 0.0)
             {
-                num4 = ~num3;
-                this.val.Insert(num4, value);
-                this.rowIndx.Insert(num4, i);
+                insertAt = ~position;
+                this.val.Insert(insertAt, value);
+                this.rowIndx.Insert(insertAt, i);
                 // Inserting one cell shifts the start of every later column, and the end marker,
                 // by one.
-                num = index;
-                if (num <= this.sizedim1)
+                col = index;
+                if (col <= this.sizedim1)
                 {
                     do
                     {
                         colBegin = this.colBegin;
-                        colBegin[num] = colBegin[num] + 1;
-                        num++;
+                        colBegin[col] = colBegin[col] + 1;
+                        col++;
                     }
-                    while (num <= this.sizedim1);
+                    while (col <= this.sizedim1);
                 }
             }
         }
@@ -1561,128 +1558,127 @@ namespace Numerics.Array
             int index;
             this.CheckRowIndex(i);
             this.CheckColIndex(j);
-            int[] numArray = this.colBegin;
-            int num3 = numArray[j];
-            int[] collection = numArray;
+            int[] colBegin = this.colBegin;
+            int start = colBegin[j];
             // A negative result means (i, j) is not stored, and its complement is where it would
             // be inserted.
-            index = this.rowIndx.BinarySearch(num3, collection[j + 1] - num3, i, null);
+            index = this.rowIndx.BinarySearch(start, colBegin[j + 1] - start, i, null);
             return index;
         }
 
         public virtual int ColumnLength(int col)
         {
-            int[] array;
+            int[] colBegin;
             this.CheckColIndex(col);
-            array = this.colBegin;
-            return (array[col + 1] - array[col]);
+            colBegin = this.colBegin;
+            return (colBegin[col + 1] - colBegin[col]);
         }
 
         public virtual int RowLength(int row)
         {
-            int num;
-            int num2 = 0;
+            int k;
+            int count = 0;
             this.CheckRowIndex(row);
-            num = 0;
+            k = 0;
             // Rows are not indexed, so counting one row scans every stored cell.
             if (0 < this.rowIndx.Count)
             {
                 do
                 {
-                    if (this.rowIndx[num] == row)
+                    if (this.rowIndx[k] == row)
                     {
-                        num2++;
+                        count++;
                     }
-                    num++;
+                    k++;
                 }
-                while (num < this.rowIndx.Count);
+                while (k < this.rowIndx.Count);
             }
-            return num2;
+            return count;
         }
 
         public virtual void SwapRows(int row1, int row2)
         {
-            int num;
-            int num2;
+            int index2;
+            int index1;
             this.CheckRowIndex(row1);
             this.CheckRowIndex(row2);
             if (row1 != row2)
             {
-                int num3 = 0;
+                int col = 0;
                 if (0 < this.sizedim1)
                 {
                     do
                     {
                         int[] colBegin = this.colBegin;
-                        int num4 = colBegin[num3];
-                        int num5 = colBegin[num3 + 1] - num4;
+                        int start = colBegin[col];
+                        int length = colBegin[col + 1] - start;
                         // Columns where neither row is stored are skipped. An empty column at the
                         // cell-count position ends the scan early.
-                        if (num5 > 0)
+                        if (length > 0)
                         {
                             IndexBuffer rowIndx = this.rowIndx;
-                            num2 = rowIndx.BinarySearch(num4, num5, row1, null);
-                            num = rowIndx.BinarySearch(num4, num5, row2, null);
-                            if (num2 < 0)
+                            index1 = rowIndx.BinarySearch(start, length, row1, null);
+                            index2 = rowIndx.BinarySearch(start, length, row2, null);
+                            if (index1 < 0)
                             {
-                                if (num >= 0)
+                                if (index2 >= 0)
                                 {
                                     // Only row2 is stored in this column. The value is inserted at
                                     // row1's slot and the old cell is removed. If the insert came
                                     // before it, the old cell has moved one place right. Column
                                     // starts are unchanged because the column keeps the same cell
                                     // count.
-                                    num2 = ~num2;
-                                    this.val.Insert(num2, this.val[num]);
-                                    this.rowIndx.Insert(num2, row1);
-                                    if (num2 <= num)
+                                    index1 = ~index1;
+                                    this.val.Insert(index1, this.val[index2]);
+                                    this.rowIndx.Insert(index1, row1);
+                                    if (index1 <= index2)
                                     {
-                                        int num6 = num + 1;
-                                        this.val.RemoveAt(num6);
-                                        this.rowIndx.RemoveAt(num6);
+                                        int index = index2 + 1;
+                                        this.val.RemoveAt(index);
+                                        this.rowIndx.RemoveAt(index);
                                     }
                                     else
                                     {
-                                        this.val.RemoveAt(num);
-                                        this.rowIndx.RemoveAt(num);
+                                        this.val.RemoveAt(index2);
+                                        this.rowIndx.RemoveAt(index2);
                                     }
                                 }
                             }
-                            else if (num >= 0)
+                            else if (index2 >= 0)
                             {
                                 // When both rows are stored, only the values are exchanged. The
                                 // row indices stay sorted.
-                                double num7 = this.val[num2];
-                                this.val[num2] = this.val[num];
-                                this.val[num] = num7;
+                                double row1Value = this.val[index1];
+                                this.val[index1] = this.val[index2];
+                                this.val[index2] = row1Value;
                             }
                             else
                             {
                                 // Only row1 is stored: this mirrors the case above with the roles
                                 // of the two rows swapped.
-                                num = ~num;
-                                this.val.Insert(num, this.val[num2]);
-                                this.rowIndx.Insert(num, row2);
-                                if (num <= num2)
+                                index2 = ~index2;
+                                this.val.Insert(index2, this.val[index1]);
+                                this.rowIndx.Insert(index2, row2);
+                                if (index2 <= index1)
                                 {
-                                    int index = num2 + 1;
+                                    int index = index1 + 1;
                                     this.val.RemoveAt(index);
                                     this.rowIndx.RemoveAt(index);
                                 }
                                 else
                                 {
-                                    this.val.RemoveAt(num2);
-                                    this.rowIndx.RemoveAt(num2);
+                                    this.val.RemoveAt(index1);
+                                    this.rowIndx.RemoveAt(index1);
                                 }
                             }
                         }
-                        else if (this.colBegin[num3] == this.CountCells)
+                        else if (this.colBegin[col] == this.CountCells)
                         {
                             break;
                         }
-                        num3++;
+                        col++;
                     }
-                    while (num3 < this.sizedim1);
+                    while (col < this.sizedim1);
                 }
             }
         }
@@ -1696,21 +1692,21 @@ namespace Numerics.Array
             for (int i = 0; i < this.sizedim1; i++)
             {
                 int[] colBegin = this.colBegin;
-                int num4 = colBegin[i];
-                int index = num4;
+                int start = colBegin[i];
+                int index = start;
                 // The start of column i is lowered before its cells are scanned. The loop bound
                 // still reads column i + 1's unshifted start, which matches the unshifted index,
                 // because that start is lowered only on the next pass.
-                this.colBegin[i] = num4 - capacity;
+                this.colBegin[i] = start - capacity;
                 while (index < this.colBegin[i + 1])
                 {
                     if (this.val[index] != 0.0)
                     {
                         if (capacity > 0)
                         {
-                            int num3 = index - capacity;
-                            this.val[num3] = this.val[index];
-                            this.rowIndx[num3] = this.rowIndx[index];
+                            int target = index - capacity;
+                            this.val[target] = this.val[index];
+                            this.rowIndx[target] = this.rowIndx[index];
                         }
                     }
                     else
@@ -1720,14 +1716,13 @@ namespace Numerics.Array
                     index++;
                 }
             }
-            int[] array = this.colBegin;
             int sizedim1 = this.sizedim1;
             // The end marker is lowered last, and then the stale tail of length capacity is cut
             // from both buffers.
-            array[sizedim1] -= capacity;
-            int num1 = count - capacity;
-            this.val.RemoveRange(num1, capacity);
-            this.rowIndx.RemoveRange(num1, capacity);
+            this.colBegin[sizedim1] -= capacity;
+            int keptCount = count - capacity;
+            this.val.RemoveRange(keptCount, capacity);
+            this.rowIndx.RemoveRange(keptCount, capacity);
         }
 
         public virtual void AccumulateValue(int i, int j, double val)
@@ -2119,17 +2114,17 @@ namespace Numerics.Array
                 // Single-index access is allowed only for one-row or one-column arrays.
                 if ((this.sizedim0 == 1) || (this.sizedim1 == 1))
                 {
-                    double num;
+                    double result;
                     this.CheckIndex(idx);
                     if (this.sizedim0 == 1)
                     {
-                        num = this.Get(0, idx);
+                        result = this.Get(0, idx);
                     }
                     else
                     {
-                        num = this.Get(idx, 0);
+                        result = this.Get(idx, 0);
                     }
-                    return num;
+                    return result;
                 }
                 throw new NotImplementedException(ArrayExceptStrings.supportedOnly1D);
             }
