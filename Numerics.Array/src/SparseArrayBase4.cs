@@ -19,10 +19,10 @@ namespace Numerics.Array
         public SparseArrayBase4(IList index0List, IList index1List, IList valList, [MarshalAs(UnmanagedType.U1)] bool listIsSorted)
             : base(index0List, index1List, valList, SparseStorageFormat.ColumnCompressed)
         {
-            // The flag is set only after initialization finishes. If an init method throws, for
+            // initialized is set only after initialization finishes. If an init method throws, for
             // example on mismatched list lengths or an unsorted sorted list, the finally block
             // releases the native buffers that are already allocated.
-            bool flag = false;
+            bool initialized = false;
             try
             {
                 // The capacity is the entry count rounded up to a multiple of 131072 (0x20000).
@@ -38,17 +38,17 @@ namespace Numerics.Array
                     // The typeof test is always true for double, so duplicates in the list are
                     // always summed here.
                     this.InitFromSortedList(index0List, index1List, valList, typeof(double) != typeof(object));
-                    flag = true;
+                    initialized = true;
                 }
                 else
                 {
                     this.InitFromUnsortedList(index0List, index1List, valList, typeof(double) != typeof(object));
-                    flag = true;
+                    initialized = true;
                 }
             }
             finally
             {
-                if (!flag)
+                if (!initialized)
                 {
                     base.Dispose(true);
                 }
@@ -58,7 +58,7 @@ namespace Numerics.Array
         public SparseArrayBase4(int nRows, int nCols, IList index0List, IList index1List, IList valList, [MarshalAs(UnmanagedType.U1)] bool listIsSorted)
             : base(nRows, nCols, (index0List.Count + 0x1ffff) & -131072, SparseStorageFormat.ColumnCompressed)
         {
-            bool flag = false;
+            bool initialized = false;
             try
             {
                 this.rowIndx = new IndexBuffer((ulong)(index0List.Count + 0x1ffff) & 0xfffffffffffe0000L);
@@ -66,17 +66,17 @@ namespace Numerics.Array
                 if (listIsSorted)
                 {
                     this.InitFromSortedList(index0List, index1List, valList, typeof(double) != typeof(object));
-                    flag = true;
+                    initialized = true;
                 }
                 else
                 {
                     this.InitFromUnsortedList(index0List, index1List, valList, typeof(double) != typeof(object));
-                    flag = true;
+                    initialized = true;
                 }
             }
             finally
             {
-                if (!flag)
+                if (!initialized)
                 {
                     base.Dispose(true);
                 }
@@ -86,7 +86,7 @@ namespace Numerics.Array
         public SparseArrayBase4(IList index0List, IList valList, [MarshalAs(UnmanagedType.U1)] bool listIsSorted)
             : base(index0List, valList, SparseStorageFormat.ColumnCompressed)
         {
-            bool flag = false;
+            bool initialized = false;
             try
             {
                 this.rowIndx = new IndexBuffer((ulong)(index0List.Count + 0x1ffff) & 0xfffffffffffe0000L);
@@ -94,17 +94,17 @@ namespace Numerics.Array
                 if (listIsSorted)
                 {
                     this.InitFromSortedList(index0List, valList, typeof(double) != typeof(object));
-                    flag = true;
+                    initialized = true;
                 }
                 else
                 {
                     this.InitFromUnsortedList(index0List, valList, typeof(double) != typeof(object));
-                    flag = true;
+                    initialized = true;
                 }
             }
             finally
             {
-                if (!flag)
+                if (!initialized)
                 {
                     base.Dispose(true);
                 }
@@ -117,7 +117,7 @@ namespace Numerics.Array
         public SparseArrayBase4(int size, IList index0List, IList valList, [MarshalAs(UnmanagedType.U1)] bool listIsSorted)
             : base(size, 1, (index0List.Count + 0x1ffff) & -131072, SparseStorageFormat.ColumnCompressed)
         {
-            bool flag = false;
+            bool initialized = false;
             try
             {
                 this.rowIndx = new IndexBuffer((ulong)(index0List.Count + 0x1ffff) & 0xfffffffffffe0000L);
@@ -126,11 +126,11 @@ namespace Numerics.Array
                     this.InitFromSortedList(index0List, valList, typeof(double) != typeof(object));
                 else
                     this.InitFromUnsortedList(index0List, valList, typeof(double) != typeof(object));
-                flag = true;
+                initialized = true;
             }
             finally
             {
-                if (!flag)
+                if (!initialized)
                 {
                     base.Dispose(true);
                 }
@@ -145,21 +145,21 @@ namespace Numerics.Array
         public SparseArrayBase4(IArray<double> da)
             : base(da, SparseStorageFormat.ColumnCompressed)
         {
-            bool flag = false;
+            bool initialized = false;
             try
             {
-                int num = da.size0 * da.size1;
+                int maxCells = da.size0 * da.size1;
                 // The dense product rows times columns is the upper bound on non-zero cells. It is
                 // rounded up to a multiple of 131072 like the list constructors. The int product
                 // can overflow for very large shapes.
-                this.rowIndx = new IndexBuffer((ulong)(num + 0x1ffff) & 0xfffffffffffe0000L);
+                this.rowIndx = new IndexBuffer((ulong)(maxCells + 0x1ffff) & 0xfffffffffffe0000L);
                 this.colBegin = new int[this.sizedim1 + 1];
                 this.InitFromDenseMatrix(da);
-                flag = true;
+                initialized = true;
             }
             finally
             {
-                if (!flag)
+                if (!initialized)
                 {
                     base.Dispose(true);
                 }
@@ -169,18 +169,18 @@ namespace Numerics.Array
         public SparseArrayBase4(int nRows, int nCols, int capacity)
             : base(nRows, nCols, capacity, SparseStorageFormat.ColumnCompressed)
         {
-            bool flag = false;
+            bool initialized = false;
             try
             {
                 // Unlike the other constructors, the capacity is used exactly as given, without
                 // rounding.
                 this.rowIndx = new IndexBuffer((ulong)capacity);
                 this.colBegin = new int[this.sizedim1 + 1];
-                flag = true;
+                initialized = true;
             }
             finally
             {
-                if (!flag)
+                if (!initialized)
                 {
                     base.Dispose(true);
                 }
@@ -233,73 +233,73 @@ namespace Numerics.Array
         {
             SortedInsertor insertor = null;
             int count = index0List.Count;
-            int num2 = index1List.Count;
-            int num3 = valList.Count;
+            int index1Count = index1List.Count;
+            int valCount = valList.Count;
             // All three lists must have the same length, otherwise an ArgumentException is thrown
             // after this block. An empty list leaves every column empty when the insertor is
             // disposed.
-            if ((count == num2) && (count == num3))
+            if ((count == index1Count) && (count == valCount))
             {
                 using (SortedInsertor insertor2 = new SortedInsertor(this))
                 {
                     insertor = insertor2;
                     // -1 can never match a real index, so the first entry is always inserted.
-                    int num4 = -1;
-                    int num5 = -1;
+                    int lastRow = -1;
+                    int lastCol = -1;
                     if (sumDuplicates)
                     {
-                        int num6 = 0;
+                        int k = 0;
                         if (0 >= count)
                         {
                             return;
                         }
                         do
                         {
-                            double num7 = (double)valList[num6];
+                            double value = (double)valList[k];
                             // A repeat of the previous coordinate is added onto the value just
                             // appended instead of becoming a second cell. Only adjacent repeats
                             // are merged, which relies on the list being sorted.
-                            if ((num4 == ((int)index0List[num6])) && (num5 == ((int)index1List[num6])))
+                            if ((lastRow == ((int)index0List[k])) && (lastCol == ((int)index1List[k])))
                             {
-                                double objA = DoubleOps.ConvertVal(this.val[this.val.Count - 1]);
-                                this.val[this.val.Count - 1] = objA + num7;
+                                double lastValue = DoubleOps.ConvertVal(this.val[this.val.Count - 1]);
+                                this.val[this.val.Count - 1] = lastValue + value;
                             }
                             else
                             {
-                                num4 = (int)index0List[num6];
-                                num5 = (int)index1List[num6];
+                                lastRow = (int)index0List[k];
+                                lastCol = (int)index1List[k];
                                 // TestAndInsert throws if the column goes backwards, or if the row
                                 // goes backwards within a column.
-                                insertor.TestAndInsert(num4, num5, num7);
+                                insertor.TestAndInsert(lastRow, lastCol, value);
                             }
-                            num6++;
+                            k++;
                         }
-                        while (num6 < count);
+                        while (k < count);
                         return;
                     }
-                    int num8 = 0;
+                    int entry = 0;
                     if (0 >= count)
                     {
                         return;
                     }
                     do
                     {
-                        double num9 = (double)valList[num8];
-                        if ((num4 == ((int)index0List[num8])) && (num5 == ((int)index1List[num8])))
+                        double value = (double)valList[entry];
+                        if ((lastRow == ((int)index0List[entry])) && (lastCol == ((int)index1List[entry])))
                         {
                             // In the non-summing path, a repeated coordinate keeps only its last
                             // value.
-                            this.val[this.val.Count - 1] = num9;
+                            this.val[this.val.Count - 1] = value;
                         }
                         else
                         {
-                            num4 = (int)index0List[num8];
-                            num5 = (int)index1List[num8];
-                            insertor.TestAndInsert(num4, num5, num9);
+                            lastRow = (int)index0List[entry];
+                            lastCol = (int)index1List[entry];
+                            insertor.TestAndInsert(lastRow, lastCol, value);
                         }
-                        num8++;
+                        entry++;
                     }
-                    while (num8 < count);
+                    while (entry < count);
                     return;
                 }
             }
@@ -310,62 +310,62 @@ namespace Numerics.Array
         {
             SortedInsertor insertor = null;
             int count = index0List.Count;
-            int num2 = valList.Count;
-            if (count != num2)
+            int valCount = valList.Count;
+            if (count != valCount)
             {
                 throw new ArgumentException(ArrayExceptStrings.inputObjMismatch);
             }
             using (SortedInsertor insertor2 = new SortedInsertor(this))
             {
                 insertor = insertor2;
-                int num3 = -1;
+                int lastRow = -1;
                 if (sumDuplicates)
                 {
-                    int num4 = 0;
+                    int k = 0;
                     if (0 >= count)
                     {
                         return;
                     }
                     do
                     {
-                        double num5 = (double)valList[num4];
+                        double value = (double)valList[k];
                         // For a vector the coordinate is just the row, so adjacent equal rows are
                         // merged into the last appended cell.
-                        if (num3 == ((int)index0List[num4]))
+                        if (lastRow == ((int)index0List[k]))
                         {
-                            double objA = DoubleOps.ConvertVal(this.val[this.val.Count - 1]);
-                            this.val[this.val.Count - 1] = objA + num5;
+                            double lastValue = DoubleOps.ConvertVal(this.val[this.val.Count - 1]);
+                            this.val[this.val.Count - 1] = lastValue + value;
                         }
                         else
                         {
-                            num3 = (int)index0List[num4];
-                            insertor.TestAndInsert(num3, num5);
+                            lastRow = (int)index0List[k];
+                            insertor.TestAndInsert(lastRow, value);
                         }
-                        num4++;
+                        k++;
                     }
-                    while (num4 < count);
+                    while (k < count);
                     return;
                 }
-                int num6 = 0;
+                int entry = 0;
                 if (0 >= count)
                 {
                     return;
                 }
                 do
                 {
-                    double num7 = (double)valList[num6];
-                    if (num3 == ((int)index0List[num6]))
+                    double value = (double)valList[entry];
+                    if (lastRow == ((int)index0List[entry]))
                     {
-                        this.val[this.val.Count - 1] = num7;
+                        this.val[this.val.Count - 1] = value;
                     }
                     else
                     {
-                        num3 = (int)index0List[num6];
-                        insertor.TestAndInsert(num3, num7);
+                        lastRow = (int)index0List[entry];
+                        insertor.TestAndInsert(lastRow, value);
                     }
-                    num6++;
+                    entry++;
                 }
-                while (num6 < count);
+                while (entry < count);
             }
         }
 
@@ -557,31 +557,31 @@ namespace Numerics.Array
 
         private void InitFromUnsortedList(IList index0List, IList valList, [MarshalAs(UnmanagedType.U1)] bool sumDuplicates)
         {
-            IndexBuffer num3;
+            IndexBuffer repeats;
             int count = index0List.Count;
-            int num2 = valList.Count;
-            if (count != num2)
+            int valCount = valList.Count;
+            if (count != valCount)
             {
                 throw new ArgumentException(ArrayExceptStrings.inputObjMismatch);
             }
-            int num5 = (int)Math.Log(32.0, 2.0);
+            int shift = (int)Math.Log(32.0, 2.0);
             // The bit-per-row table is used only when the input has at least as many entries as
             // the table has words. For a long vector with few entries, the rows go straight into
             // the buffers and the call over the whole range runs on them instead.
-            if ((this.sizedim0 >> num5) > count)
+            if ((this.sizedim0 >> shift) > count)
             {
                 if (sumDuplicates)
                 {
-                    int num11 = 0;
+                    int k = 0;
                     if (0 < count)
                     {
                         do
                         {
-                            this.rowIndx.Add((int)index0List[num11]);
-                            this.val.Add((double)valList[num11]);
-                            num11++;
+                            this.rowIndx.Add((int)index0List[k]);
+                            this.val.Add((double)valList[k]);
+                            k++;
                         }
-                        while (num11 < count);
+                        while (k < count);
                     }
                     ArrayHelpers.SortByKeys(this.rowIndx, this.val, 0, this.CountCells - 1);
                     ArrayHelpers.SumDuplicates(this.rowIndx, this.val);
@@ -590,21 +590,21 @@ namespace Numerics.Array
                 }
                 else
                 {
-                    IndexBuffer num10 = new IndexBuffer((ulong)count);
-                    int num13 = 0;
+                    IndexBuffer order = new IndexBuffer((ulong)count);
+                    int k = 0;
                     if (0 < count)
                     {
                         do
                         {
-                            num10[num13] = num13;
-                            this.rowIndx.Add((int)index0List[num13]);
-                            this.val.Add((double)valList[num13]);
-                            num13++;
+                            order[k] = k;
+                            this.rowIndx.Add((int)index0List[k]);
+                            this.val.Add((double)valList[k]);
+                            k++;
                         }
-                        while (num13 < count);
+                        while (k < count);
                     }
-                    ArrayHelpers.SortByKeys(this.rowIndx, num10, this.val, 0, this.CountCells - 1);
-                    ArrayHelpers.KeepLastDuplicates(this.rowIndx, this.val, num10);
+                    ArrayHelpers.SortByKeys(this.rowIndx, order, this.val, 0, this.CountCells - 1);
+                    ArrayHelpers.KeepLastDuplicates(this.rowIndx, this.val, order);
                     this.colBegin[0] = 0;
                     this.colBegin[1] = this.CountCells;
                 }
@@ -613,38 +613,38 @@ namespace Numerics.Array
             {
                 // The side buffer starts at no more than 1024 slots, whatever the size of the
                 // input, because it normally holds only the repeated rows.
-                num3 = new IndexBuffer((ulong)Math.Min(0x400, count));
-                int[] numArray = new int[(this.sizedim0 >> num5) + 1];
+                repeats = new IndexBuffer((ulong)Math.Min(0x400, count));
+                int[] seenRows = new int[(this.sizedim0 >> shift) + 1];
                 this.colBegin[0] = 0;
-                int num15 = 0;
+                int k = 0;
                 if (0 < count)
                 {
                     do
                     {
-                        int num18 = ((int)index0List[num15]) >> num5;
+                        int word = ((int)index0List[k]) >> shift;
                         // The row is split into a 32-bit word and a bit in that word, because the
                         // shift is 5. For example, row 70 gives word 70 >> 5 = 2 and bit 70 - 64 =
                         // 6, so the mask is 1 << 6. The array holds one word for every 32 rows,
                         // plus one.
-                        int num19 = ((int)index0List[num15]) - (num18 << num5);
-                        int num21 = 1 << num19;
+                        int bit = ((int)index0List[k]) - (word << shift);
+                        int mask = 1 << bit;
                         // A row whose bit is already set is a repeat. Only its position in the
                         // input is kept in the side buffer, so rowIndx holds each row exactly once
                         // before the sort, and the repeats are folded in afterwards by binary
                         // search.
-                        if ((numArray[num18] & num21) != 0)
+                        if ((seenRows[word] & mask) != 0)
                         {
-                            num3.Add(num15);
+                            repeats.Add(k);
                         }
                         else
                         {
-                            this.rowIndx.Add((int)index0List[num15]);
-                            this.val.Add((double)valList[num15]);
-                            numArray[num18] |= num21;
+                            this.rowIndx.Add((int)index0List[k]);
+                            this.val.Add((double)valList[k]);
+                            seenRows[word] |= mask;
                         }
-                        num15++;
+                        k++;
                     }
-                    while (num15 < count);
+                    while (k < count);
                 }
                 count = this.CountCells;
                 // A vector has one column, so the single column ends after the last distinct row.
@@ -653,37 +653,37 @@ namespace Numerics.Array
                 ArrayHelpers.SortByKeys(this.rowIndx, this.val, 0, count - 1);
                 if (sumDuplicates)
                 {
-                    int num6 = 0;
-                    if (0 < num3.Count)
+                    int repeat = 0;
+                    if (0 < repeats.Count)
                     {
                         do
                         {
-                            int num8 = num3[num6];
+                            int position = repeats[repeat];
                             // The binary search covers only the count distinct rows, and the
                             // repeated row is always among them because its first occurrence was
                             // stored. For that reason the index here is never negative.
-                            int index = this.rowIndx.BinarySearch(0, count, (int)index0List[num8], null);
-                            double num7 = DoubleOps.ConvertVal(valList[num8]);
-                            double num9 = this.val[index];
-                            this.val[index] = num9 + num7;
-                            num6++;
+                            int index = this.rowIndx.BinarySearch(0, count, (int)index0List[position], null);
+                            double value = DoubleOps.ConvertVal(valList[position]);
+                            double current = this.val[index];
+                            this.val[index] = current + value;
+                            repeat++;
                         }
-                        while (num6 < num3.Count);
+                        while (repeat < repeats.Count);
                     }
                 }
                 else
                 {
-                    int num7 = 0;
-                    if (0 < num3.Count)
+                    int repeat = 0;
+                    if (0 < repeats.Count)
                     {
                         do
                         {
-                            int num16 = num3[num7];
-                            int index = this.rowIndx.BinarySearch(0, count, (int)index0List[num16], null);
-                            this.val[index] = (double)valList[num16];
-                            num7++;
+                            int position = repeats[repeat];
+                            int index = this.rowIndx.BinarySearch(0, count, (int)index0List[position], null);
+                            this.val[index] = (double)valList[position];
+                            repeat++;
                         }
-                        while (num7 < num3.Count);
+                        while (repeat < repeats.Count);
                     }
                 }
             }
@@ -691,23 +691,22 @@ namespace Numerics.Array
 
         public virtual void ImportFromList(IList index0List, IList index1List, IList valList, SortOrder inputOrder)
         {
-            int num = valList.Count;
-            ulong num4;
-            IndexBuffer num2 = this.rowIndx;
+            int count = valList.Count;
+            ulong capacity;
             // The buffers are reused and cleared when the current capacity is at most the incoming
             // count. Otherwise new buffers are made with the count rounded up to a multiple of
             // 131072.
-            if (num2.Capacity <= num)
+            if (this.rowIndx.Capacity <= count)
             {
-                num2.Clear();
+                this.rowIndx.Clear();
                 this.val.Clear();
             }
             else
             {
-                num = (num + 0x1ffff) & -131072;
-                num4 = (ulong)num;
-                this.rowIndx = new IndexBuffer(num4);
-                this.val = new UnmanagedDoubleList(num4);
+                count = (count + 0x1ffff) & -131072;
+                capacity = (ulong)count;
+                this.rowIndx = new IndexBuffer(capacity);
+                this.val = new UnmanagedDoubleList(capacity);
             }
             // Column starts are zeroed before the rebuild, because the init methods write only the
             // columns they reach and the insertor's dispose fills the rest.
@@ -724,20 +723,19 @@ namespace Numerics.Array
 
         public virtual void ImportFromList(IList index0List, IList valList, [MarshalAs(UnmanagedType.U1)] bool sortedInput)
         {
-            int num = valList.Count;
-            ulong num4;
-            IndexBuffer num2 = this.rowIndx;
-            if (num2.Capacity <= num)
+            int count = valList.Count;
+            ulong capacity;
+            if (this.rowIndx.Capacity <= count)
             {
-                num2.Clear();
+                this.rowIndx.Clear();
                 this.val.Clear();
             }
             else
             {
-                num = (num + 0x1ffff) & -131072;
-                num4 = (ulong)num;
-                this.rowIndx = new IndexBuffer(num4);
-                this.val = new UnmanagedDoubleList(num4);
+                count = (count + 0x1ffff) & -131072;
+                capacity = (ulong)count;
+                this.rowIndx = new IndexBuffer(capacity);
+                this.val = new UnmanagedDoubleList(capacity);
             }
             System.Array.Clear(this.colBegin, 0, this.sizedim1 + 1);
             if (sortedInput)
