@@ -19,10 +19,10 @@ namespace Numerics.Array
         public SparseArrayBase4(IList index0List, IList index1List, IList valList, [MarshalAs(UnmanagedType.U1)] bool listIsSorted)
             : base(index0List, index1List, valList, SparseStorageFormat.ColumnCompressed)
         {
-            // The flag is set only after initialization finishes. If an init method throws, for
+            // initialized is set only after initialization finishes. If an init method throws, for
             // example on mismatched list lengths or an unsorted sorted list, the finally block
             // releases the native buffers that are already allocated.
-            bool flag = false;
+            bool initialized = false;
             try
             {
                 // The capacity is the entry count rounded up to a multiple of 131072 (0x20000).
@@ -38,17 +38,17 @@ namespace Numerics.Array
                     // The typeof test is always true for double, so duplicates in the list are
                     // always summed here.
                     this.InitFromSortedList(index0List, index1List, valList, typeof(double) != typeof(object));
-                    flag = true;
+                    initialized = true;
                 }
                 else
                 {
                     this.InitFromUnsortedList(index0List, index1List, valList, typeof(double) != typeof(object));
-                    flag = true;
+                    initialized = true;
                 }
             }
             finally
             {
-                if (!flag)
+                if (!initialized)
                 {
                     base.Dispose(true);
                 }
@@ -58,7 +58,7 @@ namespace Numerics.Array
         public SparseArrayBase4(int nRows, int nCols, IList index0List, IList index1List, IList valList, [MarshalAs(UnmanagedType.U1)] bool listIsSorted)
             : base(nRows, nCols, (index0List.Count + 0x1ffff) & -131072, SparseStorageFormat.ColumnCompressed)
         {
-            bool flag = false;
+            bool initialized = false;
             try
             {
                 this.rowIndx = new IndexBuffer((ulong)(index0List.Count + 0x1ffff) & 0xfffffffffffe0000L);
@@ -66,17 +66,17 @@ namespace Numerics.Array
                 if (listIsSorted)
                 {
                     this.InitFromSortedList(index0List, index1List, valList, typeof(double) != typeof(object));
-                    flag = true;
+                    initialized = true;
                 }
                 else
                 {
                     this.InitFromUnsortedList(index0List, index1List, valList, typeof(double) != typeof(object));
-                    flag = true;
+                    initialized = true;
                 }
             }
             finally
             {
-                if (!flag)
+                if (!initialized)
                 {
                     base.Dispose(true);
                 }
@@ -86,7 +86,7 @@ namespace Numerics.Array
         public SparseArrayBase4(IList index0List, IList valList, [MarshalAs(UnmanagedType.U1)] bool listIsSorted)
             : base(index0List, valList, SparseStorageFormat.ColumnCompressed)
         {
-            bool flag = false;
+            bool initialized = false;
             try
             {
                 this.rowIndx = new IndexBuffer((ulong)(index0List.Count + 0x1ffff) & 0xfffffffffffe0000L);
@@ -94,17 +94,17 @@ namespace Numerics.Array
                 if (listIsSorted)
                 {
                     this.InitFromSortedList(index0List, valList, typeof(double) != typeof(object));
-                    flag = true;
+                    initialized = true;
                 }
                 else
                 {
                     this.InitFromUnsortedList(index0List, valList, typeof(double) != typeof(object));
-                    flag = true;
+                    initialized = true;
                 }
             }
             finally
             {
-                if (!flag)
+                if (!initialized)
                 {
                     base.Dispose(true);
                 }
@@ -117,7 +117,7 @@ namespace Numerics.Array
         public SparseArrayBase4(int size, IList index0List, IList valList, [MarshalAs(UnmanagedType.U1)] bool listIsSorted)
             : base(size, 1, (index0List.Count + 0x1ffff) & -131072, SparseStorageFormat.ColumnCompressed)
         {
-            bool flag = false;
+            bool initialized = false;
             try
             {
                 this.rowIndx = new IndexBuffer((ulong)(index0List.Count + 0x1ffff) & 0xfffffffffffe0000L);
@@ -126,11 +126,11 @@ namespace Numerics.Array
                     this.InitFromSortedList(index0List, valList, typeof(double) != typeof(object));
                 else
                     this.InitFromUnsortedList(index0List, valList, typeof(double) != typeof(object));
-                flag = true;
+                initialized = true;
             }
             finally
             {
-                if (!flag)
+                if (!initialized)
                 {
                     base.Dispose(true);
                 }
@@ -145,21 +145,21 @@ namespace Numerics.Array
         public SparseArrayBase4(IArray<double> da)
             : base(da, SparseStorageFormat.ColumnCompressed)
         {
-            bool flag = false;
+            bool initialized = false;
             try
             {
-                int num = da.size0 * da.size1;
+                int maxCells = da.size0 * da.size1;
                 // The dense product rows times columns is the upper bound on non-zero cells. It is
                 // rounded up to a multiple of 131072 like the list constructors. The int product
                 // can overflow for very large shapes.
-                this.rowIndx = new IndexBuffer((ulong)(num + 0x1ffff) & 0xfffffffffffe0000L);
+                this.rowIndx = new IndexBuffer((ulong)(maxCells + 0x1ffff) & 0xfffffffffffe0000L);
                 this.colBegin = new int[this.sizedim1 + 1];
                 this.InitFromDenseMatrix(da);
-                flag = true;
+                initialized = true;
             }
             finally
             {
-                if (!flag)
+                if (!initialized)
                 {
                     base.Dispose(true);
                 }
@@ -169,18 +169,18 @@ namespace Numerics.Array
         public SparseArrayBase4(int nRows, int nCols, int capacity)
             : base(nRows, nCols, capacity, SparseStorageFormat.ColumnCompressed)
         {
-            bool flag = false;
+            bool initialized = false;
             try
             {
                 // Unlike the other constructors, the capacity is used exactly as given, without
                 // rounding.
                 this.rowIndx = new IndexBuffer((ulong)capacity);
                 this.colBegin = new int[this.sizedim1 + 1];
-                flag = true;
+                initialized = true;
             }
             finally
             {
-                if (!flag)
+                if (!initialized)
                 {
                     base.Dispose(true);
                 }
@@ -233,73 +233,73 @@ namespace Numerics.Array
         {
             SortedInsertor insertor = null;
             int count = index0List.Count;
-            int num2 = index1List.Count;
-            int num3 = valList.Count;
+            int index1Count = index1List.Count;
+            int valCount = valList.Count;
             // All three lists must have the same length, otherwise an ArgumentException is thrown
             // after this block. An empty list leaves every column empty when the insertor is
             // disposed.
-            if ((count == num2) && (count == num3))
+            if ((count == index1Count) && (count == valCount))
             {
                 using (SortedInsertor insertor2 = new SortedInsertor(this))
                 {
                     insertor = insertor2;
                     // -1 can never match a real index, so the first entry is always inserted.
-                    int num4 = -1;
-                    int num5 = -1;
+                    int lastRow = -1;
+                    int lastCol = -1;
                     if (sumDuplicates)
                     {
-                        int num6 = 0;
+                        int k = 0;
                         if (0 >= count)
                         {
                             return;
                         }
                         do
                         {
-                            double num7 = (double)valList[num6];
+                            double value = (double)valList[k];
                             // A repeat of the previous coordinate is added onto the value just
                             // appended instead of becoming a second cell. Only adjacent repeats
                             // are merged, which relies on the list being sorted.
-                            if ((num4 == ((int)index0List[num6])) && (num5 == ((int)index1List[num6])))
+                            if ((lastRow == ((int)index0List[k])) && (lastCol == ((int)index1List[k])))
                             {
-                                double objA = DoubleOps.ConvertVal(this.val[this.val.Count - 1]);
-                                this.val[this.val.Count - 1] = objA + num7;
+                                double lastValue = DoubleOps.ConvertVal(this.val[this.val.Count - 1]);
+                                this.val[this.val.Count - 1] = lastValue + value;
                             }
                             else
                             {
-                                num4 = (int)index0List[num6];
-                                num5 = (int)index1List[num6];
+                                lastRow = (int)index0List[k];
+                                lastCol = (int)index1List[k];
                                 // TestAndInsert throws if the column goes backwards, or if the row
                                 // goes backwards within a column.
-                                insertor.TestAndInsert(num4, num5, num7);
+                                insertor.TestAndInsert(lastRow, lastCol, value);
                             }
-                            num6++;
+                            k++;
                         }
-                        while (num6 < count);
+                        while (k < count);
                         return;
                     }
-                    int num8 = 0;
+                    int entry = 0;
                     if (0 >= count)
                     {
                         return;
                     }
                     do
                     {
-                        double num9 = (double)valList[num8];
-                        if ((num4 == ((int)index0List[num8])) && (num5 == ((int)index1List[num8])))
+                        double value = (double)valList[entry];
+                        if ((lastRow == ((int)index0List[entry])) && (lastCol == ((int)index1List[entry])))
                         {
                             // In the non-summing path, a repeated coordinate keeps only its last
                             // value.
-                            this.val[this.val.Count - 1] = num9;
+                            this.val[this.val.Count - 1] = value;
                         }
                         else
                         {
-                            num4 = (int)index0List[num8];
-                            num5 = (int)index1List[num8];
-                            insertor.TestAndInsert(num4, num5, num9);
+                            lastRow = (int)index0List[entry];
+                            lastCol = (int)index1List[entry];
+                            insertor.TestAndInsert(lastRow, lastCol, value);
                         }
-                        num8++;
+                        entry++;
                     }
-                    while (num8 < count);
+                    while (entry < count);
                     return;
                 }
             }
@@ -310,62 +310,62 @@ namespace Numerics.Array
         {
             SortedInsertor insertor = null;
             int count = index0List.Count;
-            int num2 = valList.Count;
-            if (count != num2)
+            int valCount = valList.Count;
+            if (count != valCount)
             {
                 throw new ArgumentException(ArrayExceptStrings.inputObjMismatch);
             }
             using (SortedInsertor insertor2 = new SortedInsertor(this))
             {
                 insertor = insertor2;
-                int num3 = -1;
+                int lastRow = -1;
                 if (sumDuplicates)
                 {
-                    int num4 = 0;
+                    int k = 0;
                     if (0 >= count)
                     {
                         return;
                     }
                     do
                     {
-                        double num5 = (double)valList[num4];
+                        double value = (double)valList[k];
                         // For a vector the coordinate is just the row, so adjacent equal rows are
                         // merged into the last appended cell.
-                        if (num3 == ((int)index0List[num4]))
+                        if (lastRow == ((int)index0List[k]))
                         {
-                            double objA = DoubleOps.ConvertVal(this.val[this.val.Count - 1]);
-                            this.val[this.val.Count - 1] = objA + num5;
+                            double lastValue = DoubleOps.ConvertVal(this.val[this.val.Count - 1]);
+                            this.val[this.val.Count - 1] = lastValue + value;
                         }
                         else
                         {
-                            num3 = (int)index0List[num4];
-                            insertor.TestAndInsert(num3, num5);
+                            lastRow = (int)index0List[k];
+                            insertor.TestAndInsert(lastRow, value);
                         }
-                        num4++;
+                        k++;
                     }
-                    while (num4 < count);
+                    while (k < count);
                     return;
                 }
-                int num6 = 0;
+                int entry = 0;
                 if (0 >= count)
                 {
                     return;
                 }
                 do
                 {
-                    double num7 = (double)valList[num6];
-                    if (num3 == ((int)index0List[num6]))
+                    double value = (double)valList[entry];
+                    if (lastRow == ((int)index0List[entry]))
                     {
-                        this.val[this.val.Count - 1] = num7;
+                        this.val[this.val.Count - 1] = value;
                     }
                     else
                     {
-                        num3 = (int)index0List[num6];
-                        insertor.TestAndInsert(num3, num7);
+                        lastRow = (int)index0List[entry];
+                        insertor.TestAndInsert(lastRow, value);
                     }
-                    num6++;
+                    entry++;
                 }
-                while (num6 < count);
+                while (entry < count);
             }
         }
 
@@ -557,31 +557,31 @@ namespace Numerics.Array
 
         private void InitFromUnsortedList(IList index0List, IList valList, [MarshalAs(UnmanagedType.U1)] bool sumDuplicates)
         {
-            IndexBuffer num3;
+            IndexBuffer repeats;
             int count = index0List.Count;
-            int num2 = valList.Count;
-            if (count != num2)
+            int valCount = valList.Count;
+            if (count != valCount)
             {
                 throw new ArgumentException(ArrayExceptStrings.inputObjMismatch);
             }
-            int num5 = (int)Math.Log(32.0, 2.0);
+            int shift = (int)Math.Log(32.0, 2.0);
             // The bit-per-row table is used only when the input has at least as many entries as
             // the table has words. For a long vector with few entries, the rows go straight into
             // the buffers and the call over the whole range runs on them instead.
-            if ((this.sizedim0 >> num5) > count)
+            if ((this.sizedim0 >> shift) > count)
             {
                 if (sumDuplicates)
                 {
-                    int num11 = 0;
+                    int k = 0;
                     if (0 < count)
                     {
                         do
                         {
-                            this.rowIndx.Add((int)index0List[num11]);
-                            this.val.Add((double)valList[num11]);
-                            num11++;
+                            this.rowIndx.Add((int)index0List[k]);
+                            this.val.Add((double)valList[k]);
+                            k++;
                         }
-                        while (num11 < count);
+                        while (k < count);
                     }
                     ArrayHelpers.SortByKeys(this.rowIndx, this.val, 0, this.CountCells - 1);
                     ArrayHelpers.SumDuplicates(this.rowIndx, this.val);
@@ -590,21 +590,21 @@ namespace Numerics.Array
                 }
                 else
                 {
-                    IndexBuffer num10 = new IndexBuffer((ulong)count);
-                    int num13 = 0;
+                    IndexBuffer order = new IndexBuffer((ulong)count);
+                    int k = 0;
                     if (0 < count)
                     {
                         do
                         {
-                            num10[num13] = num13;
-                            this.rowIndx.Add((int)index0List[num13]);
-                            this.val.Add((double)valList[num13]);
-                            num13++;
+                            order[k] = k;
+                            this.rowIndx.Add((int)index0List[k]);
+                            this.val.Add((double)valList[k]);
+                            k++;
                         }
-                        while (num13 < count);
+                        while (k < count);
                     }
-                    ArrayHelpers.SortByKeys(this.rowIndx, num10, this.val, 0, this.CountCells - 1);
-                    ArrayHelpers.KeepLastDuplicates(this.rowIndx, this.val, num10);
+                    ArrayHelpers.SortByKeys(this.rowIndx, order, this.val, 0, this.CountCells - 1);
+                    ArrayHelpers.KeepLastDuplicates(this.rowIndx, this.val, order);
                     this.colBegin[0] = 0;
                     this.colBegin[1] = this.CountCells;
                 }
@@ -613,38 +613,38 @@ namespace Numerics.Array
             {
                 // The side buffer starts at no more than 1024 slots, whatever the size of the
                 // input, because it normally holds only the repeated rows.
-                num3 = new IndexBuffer((ulong)Math.Min(0x400, count));
-                int[] numArray = new int[(this.sizedim0 >> num5) + 1];
+                repeats = new IndexBuffer((ulong)Math.Min(0x400, count));
+                int[] seenRows = new int[(this.sizedim0 >> shift) + 1];
                 this.colBegin[0] = 0;
-                int num15 = 0;
+                int k = 0;
                 if (0 < count)
                 {
                     do
                     {
-                        int num18 = ((int)index0List[num15]) >> num5;
+                        int word = ((int)index0List[k]) >> shift;
                         // The row is split into a 32-bit word and a bit in that word, because the
                         // shift is 5. For example, row 70 gives word 70 >> 5 = 2 and bit 70 - 64 =
                         // 6, so the mask is 1 << 6. The array holds one word for every 32 rows,
                         // plus one.
-                        int num19 = ((int)index0List[num15]) - (num18 << num5);
-                        int num21 = 1 << num19;
+                        int bit = ((int)index0List[k]) - (word << shift);
+                        int mask = 1 << bit;
                         // A row whose bit is already set is a repeat. Only its position in the
                         // input is kept in the side buffer, so rowIndx holds each row exactly once
                         // before the sort, and the repeats are folded in afterwards by binary
                         // search.
-                        if ((numArray[num18] & num21) != 0)
+                        if ((seenRows[word] & mask) != 0)
                         {
-                            num3.Add(num15);
+                            repeats.Add(k);
                         }
                         else
                         {
-                            this.rowIndx.Add((int)index0List[num15]);
-                            this.val.Add((double)valList[num15]);
-                            numArray[num18] |= num21;
+                            this.rowIndx.Add((int)index0List[k]);
+                            this.val.Add((double)valList[k]);
+                            seenRows[word] |= mask;
                         }
-                        num15++;
+                        k++;
                     }
-                    while (num15 < count);
+                    while (k < count);
                 }
                 count = this.CountCells;
                 // A vector has one column, so the single column ends after the last distinct row.
@@ -653,37 +653,37 @@ namespace Numerics.Array
                 ArrayHelpers.SortByKeys(this.rowIndx, this.val, 0, count - 1);
                 if (sumDuplicates)
                 {
-                    int num6 = 0;
-                    if (0 < num3.Count)
+                    int repeat = 0;
+                    if (0 < repeats.Count)
                     {
                         do
                         {
-                            int num8 = num3[num6];
+                            int position = repeats[repeat];
                             // The binary search covers only the count distinct rows, and the
                             // repeated row is always among them because its first occurrence was
                             // stored. For that reason the index here is never negative.
-                            int index = this.rowIndx.BinarySearch(0, count, (int)index0List[num8], null);
-                            double num7 = DoubleOps.ConvertVal(valList[num8]);
-                            double num9 = this.val[index];
-                            this.val[index] = num9 + num7;
-                            num6++;
+                            int index = this.rowIndx.BinarySearch(0, count, (int)index0List[position], null);
+                            double value = DoubleOps.ConvertVal(valList[position]);
+                            double current = this.val[index];
+                            this.val[index] = current + value;
+                            repeat++;
                         }
-                        while (num6 < num3.Count);
+                        while (repeat < repeats.Count);
                     }
                 }
                 else
                 {
-                    int num7 = 0;
-                    if (0 < num3.Count)
+                    int repeat = 0;
+                    if (0 < repeats.Count)
                     {
                         do
                         {
-                            int num16 = num3[num7];
-                            int index = this.rowIndx.BinarySearch(0, count, (int)index0List[num16], null);
-                            this.val[index] = (double)valList[num16];
-                            num7++;
+                            int position = repeats[repeat];
+                            int index = this.rowIndx.BinarySearch(0, count, (int)index0List[position], null);
+                            this.val[index] = (double)valList[position];
+                            repeat++;
                         }
-                        while (num7 < num3.Count);
+                        while (repeat < repeats.Count);
                     }
                 }
             }
@@ -691,23 +691,22 @@ namespace Numerics.Array
 
         public virtual void ImportFromList(IList index0List, IList index1List, IList valList, SortOrder inputOrder)
         {
-            int num = valList.Count;
-            ulong num4;
-            IndexBuffer num2 = this.rowIndx;
+            int count = valList.Count;
+            ulong capacity;
             // The buffers are reused and cleared when the current capacity is at most the incoming
             // count. Otherwise new buffers are made with the count rounded up to a multiple of
             // 131072.
-            if (num2.Capacity <= num)
+            if (this.rowIndx.Capacity <= count)
             {
-                num2.Clear();
+                this.rowIndx.Clear();
                 this.val.Clear();
             }
             else
             {
-                num = (num + 0x1ffff) & -131072;
-                num4 = (ulong)num;
-                this.rowIndx = new IndexBuffer(num4);
-                this.val = new UnmanagedDoubleList(num4);
+                count = (count + 0x1ffff) & -131072;
+                capacity = (ulong)count;
+                this.rowIndx = new IndexBuffer(capacity);
+                this.val = new UnmanagedDoubleList(capacity);
             }
             // Column starts are zeroed before the rebuild, because the init methods write only the
             // columns they reach and the insertor's dispose fills the rest.
@@ -724,20 +723,19 @@ namespace Numerics.Array
 
         public virtual void ImportFromList(IList index0List, IList valList, [MarshalAs(UnmanagedType.U1)] bool sortedInput)
         {
-            int num = valList.Count;
-            ulong num4;
-            IndexBuffer num2 = this.rowIndx;
-            if (num2.Capacity <= num)
+            int count = valList.Count;
+            ulong capacity;
+            if (this.rowIndx.Capacity <= count)
             {
-                num2.Clear();
+                this.rowIndx.Clear();
                 this.val.Clear();
             }
             else
             {
-                num = (num + 0x1ffff) & -131072;
-                num4 = (ulong)num;
-                this.rowIndx = new IndexBuffer(num4);
-                this.val = new UnmanagedDoubleList(num4);
+                count = (count + 0x1ffff) & -131072;
+                capacity = (ulong)count;
+                this.rowIndx = new IndexBuffer(capacity);
+                this.val = new UnmanagedDoubleList(capacity);
             }
             System.Array.Clear(this.colBegin, 0, this.sizedim1 + 1);
             if (sortedInput)
@@ -1246,37 +1244,37 @@ namespace Numerics.Array
             {
                 sb.Append(" ");
             }
-            int num2 = 0;
+            int headCol = 0;
             if (0 < Math.Min(maxOutputLength, this.sizedim1))
             {
                 do
                 {
-                    string str = DoubleOps.FormatVal(this.Get(row, num2));
-                    sb.Append(str + " ");
-                    num2++;
+                    string formatted = DoubleOps.FormatVal(this.Get(row, headCol));
+                    sb.Append(formatted + " ");
+                    headCol++;
                 }
-                while (num2 < Math.Min(maxOutputLength, this.sizedim1));
+                while (headCol < Math.Min(maxOutputLength, this.sizedim1));
             }
             // A row with more than twice the limit prints its first and last limit columns with a
             // count of hidden ones between them. For example, a limit of 3 and 10 columns prints
             // columns 0 to 2, "...4 cols...", then columns 7 to 9.
-            int num4 = maxOutputLength * 2;
+            int twiceLimit = maxOutputLength * 2;
             int sizedim1 = this.sizedim1;
-            if (sizedim1 > num4)
+            if (sizedim1 > twiceLimit)
             {
-                sb.Append(string.Format(" ...{0} cols... ", sizedim1 - num4));
+                sb.Append(string.Format(" ...{0} cols... ", sizedim1 - twiceLimit));
             }
             // Starting at max(limit, n - limit) means a short row does not print columns twice.
-            int num3 = Math.Max(maxOutputLength, this.sizedim1 - maxOutputLength);
-            if (num3 < this.sizedim1)
+            int tailCol = Math.Max(maxOutputLength, this.sizedim1 - maxOutputLength);
+            if (tailCol < this.sizedim1)
             {
                 do
                 {
-                    string str2 = DoubleOps.FormatVal(this.Get(row, num3));
-                    sb.Append(str2 + " ");
-                    num3++;
+                    string formatted = DoubleOps.FormatVal(this.Get(row, tailCol));
+                    sb.Append(formatted + " ");
+                    tailCol++;
                 }
-                while (num3 < this.sizedim1);
+                while (tailCol < this.sizedim1);
             }
             if (row != (this.sizedim0 - 1))
             {
@@ -1301,33 +1299,33 @@ namespace Numerics.Array
             }
             sb = new StringBuilder();
             sb.Append("[");
-            int num2 = 0;
+            int headRow = 0;
             if (0 < Math.Min(maxOutputLength, this.sizedim0))
             {
                 do
                 {
-                    this.BuildRowString(sb, num2);
-                    num2++;
+                    this.BuildRowString(sb, headRow);
+                    headRow++;
                 }
-                while (num2 < Math.Min(maxOutputLength, this.sizedim0));
+                while (headRow < Math.Min(maxOutputLength, this.sizedim0));
             }
-            int num4 = maxOutputLength * 2;
+            int twiceLimit = maxOutputLength * 2;
             int sizedim0 = this.sizedim0;
-            if (sizedim0 > num4)
+            if (sizedim0 > twiceLimit)
             {
-                sb.Append(string.Format(" ...{0} rows...\n", sizedim0 - num4));
+                sb.Append(string.Format(" ...{0} rows...\n", sizedim0 - twiceLimit));
             }
             // Rows are elided the same way as columns. The first and last limit rows are printed,
             // and the count between them is rows minus twice the limit.
-            int num3 = Math.Max(maxOutputLength, this.sizedim0 - maxOutputLength);
-            if (num3 < this.sizedim0)
+            int tailRow = Math.Max(maxOutputLength, this.sizedim0 - maxOutputLength);
+            if (tailRow < this.sizedim0)
             {
                 do
                 {
-                    this.BuildRowString(sb, num3);
-                    num3++;
+                    this.BuildRowString(sb, tailRow);
+                    tailRow++;
                 }
-                while (num3 < this.sizedim0);
+                while (tailRow < this.sizedim0);
             }
             sb.Append("];");
             return sb.ToString();
@@ -1336,29 +1334,28 @@ namespace Numerics.Array
         internal int FindIndex(int i, int j)
         {
             int index;
-            int[] numArray = this.colBegin;
-            int num2 = numArray[j];
-            int[] collection = numArray;
+            int[] colBegin = this.colBegin;
+            int start = colBegin[j];
             // The search covers only column j's slice of rowIndx. A miss returns the bitwise
             // complement of the insertion point, as List.BinarySearch does.
-            index = this.rowIndx.BinarySearch(num2, collection[j + 1] - num2, i, null);
+            index = this.rowIndx.BinarySearch(start, colBegin[j + 1] - start, i, null);
             return index;
         }
 
         internal double Get(int idx)
         {
-            double num;
+            double result;
             // A one-row array treats idx as a column, and any other shape treats it as a row in
             // column 0.
             if (this.sizedim0 == 1)
             {
-                num = this.Get(0, idx);
+                result = this.Get(0, idx);
             }
             else
             {
-                num = this.Get(idx, 0);
+                result = this.Get(idx, 0);
             }
-            return num;
+            return result;
         }
 
         /// <summary>
@@ -1367,14 +1364,13 @@ namespace Numerics.Array
         /// </summary>
         internal double Get(int i, int j)
         {
-            int num2;
+            int index;
             int[] colBegin = this.colBegin;
-            int num3 = colBegin[j];
-            int[] collection = colBegin;
-            num2 = this.rowIndx.BinarySearch(num3, collection[j + 1] - num3, i, null);
-            if (num2 >= 0)
+            int start = colBegin[j];
+            index = this.rowIndx.BinarySearch(start, colBegin[j + 1] - start, i, null);
+            if (index >= 0)
             {
-                return this.val[num2];
+                return this.val[index];
             }
             return 0.0;
         }
@@ -1393,39 +1389,38 @@ namespace Numerics.Array
 
         internal void Set(int i, int j, double value)
         {
-            int num;
+            int col;
             int[] colBegin;
-            int num3;
-            int num4;
-            int num6;
+            int position;
+            int insertAt;
+            int start;
             int index = j + 1;
             colBegin = this.colBegin;
-            num6 = colBegin[j];
-            int[] collection = colBegin;
-            num3 = this.rowIndx.BinarySearch(num6, collection[index] - num6, i, null);
+            start = colBegin[j];
+            position = this.rowIndx.BinarySearch(start, colBegin[index] - start, i, null);
             // An existing cell is overwritten even with 0.0, so a stored zero can remain until
             // RemoveZeros runs.
-            if (num3 >= 0)
+            if (position >= 0)
             {
-                this.val[num3] = value;
+                this.val[position] = value;
             }
             else if (value != 0.0)
             {
-                num4 = ~num3;
-                this.val.Insert(num4, value);
-                this.rowIndx.Insert(num4, i);
+                insertAt = ~position;
+                this.val.Insert(insertAt, value);
+                this.rowIndx.Insert(insertAt, i);
                 // Inserting one cell shifts the start of every later column, and the end marker,
                 // by one.
-                num = index;
-                if (num <= this.sizedim1)
+                col = index;
+                if (col <= this.sizedim1)
                 {
                     do
                     {
                         colBegin = this.colBegin;
-                        colBegin[num] = colBegin[num] + 1;
-                        num++;
+                        colBegin[col] = colBegin[col] + 1;
+                        col++;
                     }
-                    while (num <= this.sizedim1);
+                    while (col <= this.sizedim1);
                 }
             }
         }
@@ -1561,128 +1556,127 @@ namespace Numerics.Array
             int index;
             this.CheckRowIndex(i);
             this.CheckColIndex(j);
-            int[] numArray = this.colBegin;
-            int num3 = numArray[j];
-            int[] collection = numArray;
+            int[] colBegin = this.colBegin;
+            int start = colBegin[j];
             // A negative result means (i, j) is not stored, and its complement is where it would
             // be inserted.
-            index = this.rowIndx.BinarySearch(num3, collection[j + 1] - num3, i, null);
+            index = this.rowIndx.BinarySearch(start, colBegin[j + 1] - start, i, null);
             return index;
         }
 
         public virtual int ColumnLength(int col)
         {
-            int[] array;
+            int[] colBegin;
             this.CheckColIndex(col);
-            array = this.colBegin;
-            return (array[col + 1] - array[col]);
+            colBegin = this.colBegin;
+            return (colBegin[col + 1] - colBegin[col]);
         }
 
         public virtual int RowLength(int row)
         {
-            int num;
-            int num2 = 0;
+            int k;
+            int count = 0;
             this.CheckRowIndex(row);
-            num = 0;
+            k = 0;
             // Rows are not indexed, so counting one row scans every stored cell.
             if (0 < this.rowIndx.Count)
             {
                 do
                 {
-                    if (this.rowIndx[num] == row)
+                    if (this.rowIndx[k] == row)
                     {
-                        num2++;
+                        count++;
                     }
-                    num++;
+                    k++;
                 }
-                while (num < this.rowIndx.Count);
+                while (k < this.rowIndx.Count);
             }
-            return num2;
+            return count;
         }
 
         public virtual void SwapRows(int row1, int row2)
         {
-            int num;
-            int num2;
+            int index2;
+            int index1;
             this.CheckRowIndex(row1);
             this.CheckRowIndex(row2);
             if (row1 != row2)
             {
-                int num3 = 0;
+                int col = 0;
                 if (0 < this.sizedim1)
                 {
                     do
                     {
                         int[] colBegin = this.colBegin;
-                        int num4 = colBegin[num3];
-                        int num5 = colBegin[num3 + 1] - num4;
+                        int start = colBegin[col];
+                        int length = colBegin[col + 1] - start;
                         // Columns where neither row is stored are skipped. An empty column at the
                         // cell-count position ends the scan early.
-                        if (num5 > 0)
+                        if (length > 0)
                         {
                             IndexBuffer rowIndx = this.rowIndx;
-                            num2 = rowIndx.BinarySearch(num4, num5, row1, null);
-                            num = rowIndx.BinarySearch(num4, num5, row2, null);
-                            if (num2 < 0)
+                            index1 = rowIndx.BinarySearch(start, length, row1, null);
+                            index2 = rowIndx.BinarySearch(start, length, row2, null);
+                            if (index1 < 0)
                             {
-                                if (num >= 0)
+                                if (index2 >= 0)
                                 {
                                     // Only row2 is stored in this column. The value is inserted at
                                     // row1's slot and the old cell is removed. If the insert came
                                     // before it, the old cell has moved one place right. Column
                                     // starts are unchanged because the column keeps the same cell
                                     // count.
-                                    num2 = ~num2;
-                                    this.val.Insert(num2, this.val[num]);
-                                    this.rowIndx.Insert(num2, row1);
-                                    if (num2 <= num)
+                                    index1 = ~index1;
+                                    this.val.Insert(index1, this.val[index2]);
+                                    this.rowIndx.Insert(index1, row1);
+                                    if (index1 <= index2)
                                     {
-                                        int num6 = num + 1;
-                                        this.val.RemoveAt(num6);
-                                        this.rowIndx.RemoveAt(num6);
+                                        int index = index2 + 1;
+                                        this.val.RemoveAt(index);
+                                        this.rowIndx.RemoveAt(index);
                                     }
                                     else
                                     {
-                                        this.val.RemoveAt(num);
-                                        this.rowIndx.RemoveAt(num);
+                                        this.val.RemoveAt(index2);
+                                        this.rowIndx.RemoveAt(index2);
                                     }
                                 }
                             }
-                            else if (num >= 0)
+                            else if (index2 >= 0)
                             {
                                 // When both rows are stored, only the values are exchanged. The
                                 // row indices stay sorted.
-                                double num7 = this.val[num2];
-                                this.val[num2] = this.val[num];
-                                this.val[num] = num7;
+                                double row1Value = this.val[index1];
+                                this.val[index1] = this.val[index2];
+                                this.val[index2] = row1Value;
                             }
                             else
                             {
                                 // Only row1 is stored: this mirrors the case above with the roles
                                 // of the two rows swapped.
-                                num = ~num;
-                                this.val.Insert(num, this.val[num2]);
-                                this.rowIndx.Insert(num, row2);
-                                if (num <= num2)
+                                index2 = ~index2;
+                                this.val.Insert(index2, this.val[index1]);
+                                this.rowIndx.Insert(index2, row2);
+                                if (index2 <= index1)
                                 {
-                                    int index = num2 + 1;
+                                    int index = index1 + 1;
                                     this.val.RemoveAt(index);
                                     this.rowIndx.RemoveAt(index);
                                 }
                                 else
                                 {
-                                    this.val.RemoveAt(num2);
-                                    this.rowIndx.RemoveAt(num2);
+                                    this.val.RemoveAt(index1);
+                                    this.rowIndx.RemoveAt(index1);
                                 }
                             }
                         }
-                        else if (this.colBegin[num3] == this.CountCells)
+                        else if (this.colBegin[col] == this.CountCells)
                         {
                             break;
                         }
-                        num3++;
+                        col++;
                     }
-                    while (num3 < this.sizedim1);
+                    while (col < this.sizedim1);
                 }
             }
         }
@@ -1696,21 +1690,21 @@ namespace Numerics.Array
             for (int i = 0; i < this.sizedim1; i++)
             {
                 int[] colBegin = this.colBegin;
-                int num4 = colBegin[i];
-                int index = num4;
+                int start = colBegin[i];
+                int index = start;
                 // The start of column i is lowered before its cells are scanned. The loop bound
                 // still reads column i + 1's unshifted start, which matches the unshifted index,
                 // because that start is lowered only on the next pass.
-                this.colBegin[i] = num4 - capacity;
+                this.colBegin[i] = start - capacity;
                 while (index < this.colBegin[i + 1])
                 {
                     if (this.val[index] != 0.0)
                     {
                         if (capacity > 0)
                         {
-                            int num3 = index - capacity;
-                            this.val[num3] = this.val[index];
-                            this.rowIndx[num3] = this.rowIndx[index];
+                            int target = index - capacity;
+                            this.val[target] = this.val[index];
+                            this.rowIndx[target] = this.rowIndx[index];
                         }
                     }
                     else
@@ -1720,14 +1714,13 @@ namespace Numerics.Array
                     index++;
                 }
             }
-            int[] array = this.colBegin;
             int sizedim1 = this.sizedim1;
             // The end marker is lowered last, and then the stale tail of length capacity is cut
             // from both buffers.
-            array[sizedim1] -= capacity;
-            int num1 = count - capacity;
-            this.val.RemoveRange(num1, capacity);
-            this.rowIndx.RemoveRange(num1, capacity);
+            this.colBegin[sizedim1] -= capacity;
+            int keptCount = count - capacity;
+            this.val.RemoveRange(keptCount, capacity);
+            this.rowIndx.RemoveRange(keptCount, capacity);
         }
 
         public virtual void AccumulateValue(int i, int j, double val)
@@ -2119,17 +2112,17 @@ namespace Numerics.Array
                 // Single-index access is allowed only for one-row or one-column arrays.
                 if ((this.sizedim0 == 1) || (this.sizedim1 == 1))
                 {
-                    double num;
+                    double result;
                     this.CheckIndex(idx);
                     if (this.sizedim0 == 1)
                     {
-                        num = this.Get(0, idx);
+                        result = this.Get(0, idx);
                     }
                     else
                     {
-                        num = this.Get(idx, 0);
+                        result = this.Get(idx, 0);
                     }
-                    return num;
+                    return result;
                 }
                 throw new NotImplementedException(ArrayExceptStrings.supportedOnly1D);
             }
@@ -2191,9 +2184,9 @@ namespace Numerics.Array
             {
                 throw new ArgumentException(ArrayExceptStrings.indexCountMismatch);
             }
-            ISlice slice3 = slices[0];
-            ISlice slice2 = slices[1];
-            return this.GetSliceDeep(slice3.Start(this.size0), slice3.Stop(this.size0), slice3.Step(), slice2.Start(this.size1), slice2.Stop(this.size1), slice2.Step());
+            ISlice rowSlice = slices[0];
+            ISlice colSlice = slices[1];
+            return this.GetSliceDeep(rowSlice.Start(this.size0), rowSlice.Stop(this.size0), rowSlice.Step(), colSlice.Start(this.size1), colSlice.Stop(this.size1), colSlice.Step());
         }
 
         public virtual IArray<double> GetSliceDeep(int firstRow, int lastRow, int stepRow, int firstCol, int lastCol, int stepCol)
@@ -2326,26 +2319,26 @@ namespace Numerics.Array
                 sizedim = this.sizedim1;
             }
             long length = sizedim;
-            int num2 = firstIndex;
+            int first = firstIndex;
             if (firstIndex < 0)
             {
-                num2 = ((int)length) + firstIndex;
+                first = ((int)length) + firstIndex;
             }
-            int num3 = lastIndex;
+            int last = lastIndex;
             if (lastIndex < 0)
             {
-                num3 = ((int)length) + lastIndex;
+                last = ((int)length) + lastIndex;
             }
             // Negative bounds are resolved against the vector length before the list of selected
             // indices is built.
-            ArrayHelpers.CheckSliceRange(num2, num3, step, length);
-            int num5 = ((num3 - num2) / step) + 1;
-            List<int> index0List = new List<int>(num5);
-            int num4 = num2;
-            for (int k = 0; k < num5; k++)
+            ArrayHelpers.CheckSliceRange(first, last, step, length);
+            int count = ((last - first) / step) + 1;
+            List<int> index0List = new List<int>(count);
+            int index = first;
+            for (int k = 0; k < count; k++)
             {
-                index0List.Add(num4);
-                num4 += step;
+                index0List.Add(index);
+                index += step;
             }
             if (this.sizedim1 == 1)
             {
@@ -2382,34 +2375,34 @@ namespace Numerics.Array
         public virtual void SetSlice(double value, int firstRow, int lastRow, int stepRow, int firstCol, int lastCol, int stepCol)
         {
             int sizedim0 = this.sizedim0;
-            int firstRow2 = firstRow;
+            int rowFirst = firstRow;
             if (firstRow < 0)
             {
-                firstRow2 = sizedim0 + firstRow;
+                rowFirst = sizedim0 + firstRow;
             }
-            int lastRow2 = lastRow;
+            int rowLast = lastRow;
             if (lastRow < 0)
             {
-                lastRow2 = sizedim0 + lastRow;
+                rowLast = sizedim0 + lastRow;
             }
             int sizedim1 = this.sizedim1;
-            int firstCol2 = firstCol;
+            int colFirst = firstCol;
             if (firstCol < 0)
             {
-                firstCol2 = sizedim1 + firstCol;
+                colFirst = sizedim1 + firstCol;
             }
-            int lastCol2 = lastCol;
+            int colLast = lastCol;
             if (lastCol < 0)
             {
-                lastCol2 = sizedim1 + lastCol;
+                colLast = sizedim1 + lastCol;
             }
-            ArrayHelpers.CheckSliceRange(firstRow2, lastRow2, stepRow, sizedim0, firstCol2, lastCol2, stepCol, sizedim1);
-            int rowCount = ((lastRow2 - firstRow2) / stepRow) + 1;
-            int colCount = ((lastCol2 - firstCol2) / stepCol) + 1;
-            int row = firstRow2;
+            ArrayHelpers.CheckSliceRange(rowFirst, rowLast, stepRow, sizedim0, colFirst, colLast, stepCol, sizedim1);
+            int rowCount = ((rowLast - rowFirst) / stepRow) + 1;
+            int colCount = ((colLast - colFirst) / stepCol) + 1;
+            int row = rowFirst;
             for (int r = 0; r < rowCount; r++)
             {
-                int col = firstCol2;
+                int col = colFirst;
                 for (int c = 0; c < colCount; c++)
                 {
                     // Every cell in the range is routed through the pending set and committed
@@ -2426,34 +2419,34 @@ namespace Numerics.Array
         public virtual void SetSlice(IArray<double> arr, int firstRow, int lastRow, int stepRow, int firstCol, int lastCol, int stepCol)
         {
             int sizedim0 = this.sizedim0;
-            int firstRow2 = firstRow;
+            int rowFirst = firstRow;
             if (firstRow < 0)
             {
-                firstRow2 = sizedim0 + firstRow;
+                rowFirst = sizedim0 + firstRow;
             }
-            int lastRow2 = lastRow;
+            int rowLast = lastRow;
             if (lastRow < 0)
             {
-                lastRow2 = sizedim0 + lastRow;
+                rowLast = sizedim0 + lastRow;
             }
             int sizedim1 = this.sizedim1;
-            int firstCol2 = firstCol;
+            int colFirst = firstCol;
             if (firstCol < 0)
             {
-                firstCol2 = sizedim1 + firstCol;
+                colFirst = sizedim1 + firstCol;
             }
-            int lastCol2 = lastCol;
+            int colLast = lastCol;
             if (lastCol < 0)
             {
-                lastCol2 = sizedim1 + lastCol;
+                colLast = sizedim1 + lastCol;
             }
-            ArrayHelpers.CheckSliceRange(firstRow2, lastRow2, stepRow, sizedim0, firstCol2, lastCol2, stepCol, sizedim1);
-            int rowCount = ((lastRow2 - firstRow2) / stepRow) + 1;
-            int colCount = ((lastCol2 - firstCol2) / stepCol) + 1;
-            int row = firstRow2;
+            ArrayHelpers.CheckSliceRange(rowFirst, rowLast, stepRow, sizedim0, colFirst, colLast, stepCol, sizedim1);
+            int rowCount = ((rowLast - rowFirst) / stepRow) + 1;
+            int colCount = ((colLast - colFirst) / stepCol) + 1;
+            int row = rowFirst;
             for (int r = 0; r < rowCount; r++)
             {
-                int col = firstCol2;
+                int col = colFirst;
                 for (int c = 0; c < colCount; c++)
                 {
                     // The source is read by slice position (r, c), not by target position, so arr
@@ -2490,9 +2483,9 @@ namespace Numerics.Array
             {
                 throw new ArgumentException(ArrayExceptStrings.indexCountMismatch);
             }
-            ISlice slice3 = slices[0];
-            ISlice slice2 = slices[1];
-            this.SetSlice(value, slice3.Start(this.size0), slice3.Stop(this.size0), slice3.Step(), slice2.Start(this.size1), slice2.Stop(this.size1), slice2.Step());
+            ISlice rowSlice = slices[0];
+            ISlice colSlice = slices[1];
+            this.SetSlice(value, rowSlice.Start(this.size0), rowSlice.Stop(this.size0), rowSlice.Step(), colSlice.Start(this.size1), colSlice.Stop(this.size1), colSlice.Step());
         }
 
         public virtual void SetSlice(IArray<double> arr, IList<ISlice> slices)
@@ -2518,9 +2511,9 @@ namespace Numerics.Array
             {
                 throw new ArgumentException(ArrayExceptStrings.indexCountMismatch);
             }
-            ISlice slice3 = slices[0];
-            ISlice slice2 = slices[1];
-            this.SetSlice(arr, slice3.Start(this.size0), slice3.Stop(this.size0), slice3.Step(), slice2.Start(this.size1), slice2.Stop(this.size1), slice2.Step());
+            ISlice rowSlice = slices[0];
+            ISlice colSlice = slices[1];
+            this.SetSlice(arr, rowSlice.Start(this.size0), rowSlice.Stop(this.size0), rowSlice.Step(), colSlice.Start(this.size1), colSlice.Stop(this.size1), colSlice.Step());
         }
 
         public virtual void SetSlice(double value, int firstRow, int lastRow, int firstCol, int lastCol)
@@ -2628,14 +2621,14 @@ namespace Numerics.Array
 
         public virtual void Deepen()
         {
-            UnmanagedDoubleList collection = new UnmanagedDoubleList(this.val);
+            UnmanagedDoubleList values = new UnmanagedDoubleList(this.val);
             IndexBuffer rowIndx = new IndexBuffer(this.rowIndx);
-            int[] numArray = this.colBegin;
-            int[] array = new int[numArray.Length];
-            numArray.CopyTo(array, 0);
-            this.val = collection;
+            int[] source = this.colBegin;
+            int[] colBeginCopy = new int[source.Length];
+            source.CopyTo(colBeginCopy, 0);
+            this.val = values;
             this.rowIndx = rowIndx;
-            this.colBegin = array;
+            this.colBegin = colBeginCopy;
         }
 
         public virtual IArray<double> TransposeDeep()
@@ -2699,11 +2692,11 @@ namespace Numerics.Array
                     int sizedim1 = this.sizedim1;
                     // The diagonal length is the smaller dimension. An empty matrix gives a 0 by 0
                     // result.
-                    int num4 = (sizedim0 >= sizedim1) ? sizedim1 : sizedim0;
-                    SparseMatrix4 result = new SparseMatrix4(num4, 1);
+                    int length = (sizedim0 >= sizedim1) ? sizedim1 : sizedim0;
+                    SparseMatrix4 result = new SparseMatrix4(length, 1);
                     using (SortedInsertor insertor = new SortedInsertor(result))
                     {
-                        for (int k = 0; k < num4; k++)
+                        for (int k = 0; k < length; k++)
                         {
                             insertor.Insert(k, 0, this.Get(k, k));
                         }
@@ -2714,51 +2707,50 @@ namespace Numerics.Array
             }
             set
             {
-                int num3;
+                int k;
                 int[] colBegin;
                 int index;
-                int num5;
-                int num6;
+                int insertAt;
+                int start;
                 this.CheckDim();
                 int sizedim0 = this.sizedim0;
                 int sizedim1 = this.sizedim1;
-                int num2 = (sizedim0 >= sizedim1) ? sizedim1 : sizedim0;
+                int length = (sizedim0 >= sizedim1) ? sizedim1 : sizedim0;
                 // The value must be a vector of exactly min(rows, columns) elements.
-                if (((value.size0 == 1) || (value.size1 == 1)) && (value.Length == num2))
+                if (((value.size0 == 1) || (value.size1 == 1)) && (value.Length == length))
                 {
-                    num3 = 0;
-                    if (0 >= num2)
+                    k = 0;
+                    if (0 >= length)
                     {
                         return;
                     }
                     do
                     {
-                        double num4 = value[num3];
+                        double diagValue = value[k];
                         colBegin = this.colBegin;
-                        num6 = colBegin[num3];
-                        int[] numArray2 = colBegin;
-                        index = this.rowIndx.BinarySearch(num6, numArray2[num3 + 1] - num6, num3, null);
+                        start = colBegin[k];
+                        index = this.rowIndx.BinarySearch(start, colBegin[k + 1] - start, k, null);
                         // Existing diagonal cells are overwritten even with zero. New cells are
                         // added only for non-zero values, and each addition shifts all later
                         // column starts.
                         if (index >= 0)
                         {
-                            this.val[index] = num4;
+                            this.val[index] = diagValue;
                         }
-                        else if (num4 != 0.0)
+                        else if (diagValue != 0.0)
                         {
-                            num5 = ~index;
-                            this.val.Insert(num5, num4);
-                            this.rowIndx.Insert(num5, num3);
-                            for (int i = num3 + 1; i <= this.sizedim1; i++)
+                            insertAt = ~index;
+                            this.val.Insert(insertAt, diagValue);
+                            this.rowIndx.Insert(insertAt, k);
+                            for (int i = k + 1; i <= this.sizedim1; i++)
                             {
                                 colBegin = this.colBegin;
                                 colBegin[i] = colBegin[i] + 1;
                             }
                         }
-                        num3++;
+                        k++;
                     }
-                    while (num3 < num2);
+                    while (k < length);
                 }
                 else
                 {
@@ -2770,33 +2762,33 @@ namespace Numerics.Array
         public virtual double[,] ToSystemArray()
         {
             this.CheckDim();
-            double[,] numArray = new double[this.sizedim0, this.sizedim1];
+            double[,] result = new double[this.sizedim0, this.sizedim1];
             for (int col = 0; col < this.sizedim1; col++)
             {
                 for (int k = this.colBegin[col]; k < this.colBegin[col + 1]; k++)
                 {
                     // Unstored cells stay 0.0 from the array allocation.
-                    numArray[this.rowIndx[k], col] = this.val[k];
+                    result[this.rowIndx[k], col] = this.val[k];
                 }
             }
-            return numArray;
+            return result;
         }
 
         public virtual double[] ToFlatSystemArray()
         {
             this.CheckDim();
             int sizedim1 = this.sizedim1;
-            double[] numArray = new double[this.sizedim0 * sizedim1];
+            double[] result = new double[this.sizedim0 * sizedim1];
             for (int col = 0; col < this.sizedim1; col++)
             {
                 int offset = this.sizedim0 * col;
                 for (int k = this.colBegin[col]; k < this.colBegin[col + 1]; k++)
                 {
                     // The flat layout is column-major: index = row + sizedim0 * col.
-                    numArray[this.rowIndx[k] + offset] = this.val[k];
+                    result[this.rowIndx[k] + offset] = this.val[k];
                 }
             }
-            return numArray;
+            return result;
         }
 
         public virtual IArray<double> ToVector()
@@ -2870,15 +2862,15 @@ namespace Numerics.Array
             /// </summary>
             public void Insert(int i, int j, double v)
             {
-                int num2;
+                int count;
                 if (j > this.curCol)
                 {
-                    num2 = this.curArray.CountCells;
+                    count = this.curArray.CountCells;
                     // The skipped columns and the new column all start at the current cell count,
                     // which leaves the skipped ones empty.
-                    for (int num3 = this.curCol + 1; num3 <= j; num3++)
+                    for (int col = this.curCol + 1; col <= j; col++)
                     {
-                        this.curArray.colBegin[num3] = num2;
+                        this.curArray.colBegin[col] = count;
                     }
                     this.curCol = j;
                 }
@@ -2921,12 +2913,12 @@ namespace Numerics.Array
                 {
                     throw new ArgumentException(ArrayExceptStrings.unsortedIndexSparse);
                 }
-                int num2 = this.curRow;
-                if (i > num2)
+                int curRow = this.curRow;
+                if (i > curRow)
                 {
                     this.curRow = i;
                 }
-                else if (i < num2)
+                else if (i < curRow)
                 {
                     throw new ArgumentException(ArrayExceptStrings.unsortedIndexSparse);
                 }
@@ -2995,9 +2987,9 @@ namespace Numerics.Array
             [return: MarshalAs(UnmanagedType.U1)]
             public virtual bool MoveNext()
             {
-                int num = this.indx + 1;
-                this.indx = num;
-                return num < this.sparseArray.colBegin[this.col + 1];
+                int next = this.indx + 1;
+                this.indx = next;
+                return next < this.sparseArray.colBegin[this.col + 1];
             }
 
             public virtual IEnumerator GetEnumeratorObj()
@@ -3150,15 +3142,15 @@ namespace Numerics.Array
                 }
                 else
                 {
-                    int num = this.iCurRow;
-                    if (num == (this.curArray.size0 - 1))
+                    int row = this.iCurRow;
+                    if (row == (this.curArray.size0 - 1))
                     {
                         this.iCurCol++;
                         this.iCurRow = 0;
                     }
                     else
                     {
-                        this.iCurRow = num + 1;
+                        this.iCurRow = row + 1;
                     }
                 }
                 return this.iCurCol < this.curArray.size1;
@@ -3176,8 +3168,8 @@ namespace Numerics.Array
             {
                 get
                 {
-                    double num = this.curArray.Get(this.iCurRow, this.iCurCol);
-                    return num;
+                    double current = this.curArray.Get(this.iCurRow, this.iCurCol);
+                    return current;
                 }
             }
 
@@ -3202,9 +3194,9 @@ namespace Numerics.Array
             // Methods
             private IArray<double> GetCurrent()
             {
-                int num = this.iCurRow;
+                int row = this.iCurRow;
                 // Each row is returned as a fresh deep 1 by n slice.
-                return this.curArray.GetSliceDeep(num, num, 0, this.maxCol);
+                return this.curArray.GetSliceDeep(row, row, 0, this.maxCol);
             }
 
             public RowEnumerator(IArray<double> arr)
@@ -3230,8 +3222,8 @@ namespace Numerics.Array
             {
                 get
                 {
-                    int num = this.iCurRow;
-                    return this.curArray.GetSliceDeep(num, num, 0, this.maxCol);
+                    int row = this.iCurRow;
+                    return this.curArray.GetSliceDeep(row, row, 0, this.maxCol);
                 }
             }
 
@@ -3239,8 +3231,8 @@ namespace Numerics.Array
             {
                 get
                 {
-                    int num = this.iCurRow;
-                    return this.curArray.GetSliceDeep(num, num, 0, this.maxCol);
+                    int row = this.iCurRow;
+                    return this.curArray.GetSliceDeep(row, row, 0, this.maxCol);
                 }
             }
 
@@ -3280,8 +3272,8 @@ namespace Numerics.Array
             // Methods
             private IArray<double> GetCurrent()
             {
-                int num = this.iCurCol;
-                return this.curArray.GetSliceDeep(0, this.maxRow, num, num);
+                int col = this.iCurCol;
+                return this.curArray.GetSliceDeep(0, this.maxRow, col, col);
             }
 
             public ColEnumerator(IArray<double> arr)
@@ -3307,8 +3299,8 @@ namespace Numerics.Array
             {
                 get
                 {
-                    int num = this.iCurCol;
-                    return this.curArray.GetSliceDeep(0, this.maxRow, num, num);
+                    int col = this.iCurCol;
+                    return this.curArray.GetSliceDeep(0, this.maxRow, col, col);
                 }
             }
 
@@ -3316,8 +3308,8 @@ namespace Numerics.Array
             {
                 get
                 {
-                    int num = this.iCurCol;
-                    return this.curArray.GetSliceDeep(0, this.maxRow, num, num);
+                    int col = this.iCurCol;
+                    return this.curArray.GetSliceDeep(0, this.maxRow, col, col);
                 }
             }
 
@@ -3392,25 +3384,25 @@ namespace Numerics.Array
             [return: MarshalAs(UnmanagedType.U1)]
             public virtual bool MoveNext()
             {
-                int num;
-                int num2;
+                int nextCol;
+                int col;
                 this.indx++;
                 int indx = this.indx;
                 if (indx >= this.sparseArray.CountCells)
                 {
                     return false;
                 }
-                num2 = this.col;
+                col = this.col;
                 SparseArrayBase4 sparseArray = this.sparseArray;
                 // Columns whose end is at or before the current cell are skipped, which passes
                 // over empty columns.
-                if (sparseArray.colBegin[num2 + 1] <= indx)
+                if (sparseArray.colBegin[col + 1] <= indx)
                 {
-                    num = num2;
+                    nextCol = col;
                     do
                     {
-                        num++;
-                        this.col = num;
+                        nextCol++;
+                        this.col = nextCol;
                     }
                     while (this.sparseArray.colBegin[this.col + 1] <= this.indx);
                 }
