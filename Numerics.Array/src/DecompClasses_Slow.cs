@@ -307,53 +307,53 @@ namespace Numerics.Array
 			{
 				var value = new DenseSingleArray(m_LU.size0, m_LU.size0);
 				value.FillIdentity();
-				long[] array;
-				int num2;
-				int num3;
-				int num4;
-				int num5;
+				long[] pivots;
+				int row;
+				int rowIndex;
+				int pivot;
+				int pivotIndex;
 				DenseSingleArray pivotRow;
 				DenseSingleArray currentRow;
 				if (ArrayInternalSettings.GetFastMathEnabled())
 				{
-					num3 = 0;
-					array = pivv;
-					if (0 < array.Length)
+					rowIndex = 0;
+					pivots = pivv;
+					if (0 < pivots.Length)
 					{
 						do
 						{
 							// Pivots from the fast path are 1-based, so 1 is subtracted to get the
 							// row index.
-							num5 = (int)array[num3] - 1;
+							pivotIndex = (int)pivots[rowIndex] - 1;
 							DenseSingleArray m;
-							DenseSingleArray value2 = value.GetRow(num3);
-							m = value.GetRow(num5);
-							value.SetRow(num3, m);
-							value.SetRow(num5, value2);
-							num3++;
-							array = pivv;
+							DenseSingleArray value2 = value.GetRow(rowIndex);
+							m = value.GetRow(pivotIndex);
+							value.SetRow(rowIndex, m);
+							value.SetRow(pivotIndex, value2);
+							rowIndex++;
+							pivots = pivv;
 						}
-						while (num3 < array.Length);
+						while (rowIndex < pivots.Length);
 					}
 				}
 				else
 				{
-					num2 = 0;
-					array = pivv;
+					row = 0;
+					pivots = pivv;
 					// The slow-path pivots are already 0-based, and the last entry is not applied.
-					if (0 < array.Length - 1)
+					if (0 < pivots.Length - 1)
 					{
 						do
 						{
-							num4 = (int)array[num2];
-							currentRow = value.GetRow(num2);
-							pivotRow = value.GetRow(num4);
-							value.SetRow(num2, pivotRow);
-							value.SetRow(num4, currentRow);
-							num2++;
-							array = pivv;
+							pivot = (int)pivots[row];
+							currentRow = value.GetRow(row);
+							pivotRow = value.GetRow(pivot);
+							value.SetRow(row, pivotRow);
+							value.SetRow(pivot, currentRow);
+							row++;
+							pivots = pivv;
 						}
-						while (num2 < array.Length - 1);
+						while (row < pivots.Length - 1);
 					}
 				}
 
@@ -371,23 +371,23 @@ namespace Numerics.Array
 			// the cached rank instead of recounting.
 			if (!(tolerance < 0f) && (double)tolerance != (double)def_tolerance)
 			{
-				var num = 0;
-				var num2 = 0;
+				var count = 0;
+				var i = 0;
 				if (0 < minDim)
 				{
 					do
 					{
-						if (Math.Abs(((FloatArray)m_LU)[num2, num2]) >= tolerance)
+						if (Math.Abs(((FloatArray)m_LU)[i, i]) >= tolerance)
 						{
-							num++;
+							count++;
 						}
 
-						num2++;
+						i++;
 					}
-					while (num2 < minDim);
+					while (i < minDim);
 				}
 
-				return num;
+				return count;
 			}
 
 			return def_rank;
@@ -427,15 +427,15 @@ namespace Numerics.Array
 				throw new ArgumentException(ArrayExceptStrings.arrayNotSquare);
 			}
 
-			var num = numrows;
-			if (B.size0 != num)
+			var rows = numrows;
+			if (B.size0 != rows)
 			{
 				throw new ArgumentException(ArrayExceptStrings.rowSizeMismatch);
 			}
 
 			// Rank is checked after the shape checks, so a shape error is reported before a
 			// singularity error.
-			if (def_rank < num)
+			if (def_rank < rows)
 			{
 				throw new ArrayComputationFailedException("The system cannot be solved: the matrix is singular or close to singular.");
 			}
@@ -469,13 +469,13 @@ namespace Numerics.Array
 				throw new ArgumentException(ArrayExceptStrings.arrayNotSquare);
 			}
 
-			var num = A.size0;
+			var rows = A.size0;
 			var value = DenseSingleArray.DeepCopyOf(A);
 			m_LU = value;
 			var value2 = value;
 			// Sized to the row count and filled by the in-place factoring; the value it returns is
 			// kept as iDet.
-			pivv = new long[num];
+			pivv = new long[rows];
 			iDet = value2.LU(pivv, def_tolerance);
 		}
 		private INumArray<float> InvSlow()
@@ -569,53 +569,53 @@ namespace Numerics.Array
 			{
 				var value = new DenseMatrix(m_LU.size0, m_LU.size0);
 				value.FillIdentity();
-				long[] array;
-				int num2;
-				int num3;
-				int num4;
-				int num5;
+				long[] pivots;
+				int row;
+				int rowIndex;
+				int pivot;
+				int pivotIndex;
 				DenseMatrix pivotRow;
 				DenseMatrix currentRow;
 				if (ArrayInternalSettings.GetFastMathEnabled())
 				{
-					num3 = 0;
-					array = pivv;
-					if (0 < array.Length)
+					rowIndex = 0;
+					pivots = pivv;
+					if (0 < pivots.Length)
 					{
 						do
 						{
 							// Pivots from the fast path are 1-based, so 1 is subtracted to get the
 							// row index.
-							num5 = (int)array[num3] - 1;
+							pivotIndex = (int)pivots[rowIndex] - 1;
 							DenseMatrix m;
-							DenseMatrix value2 = value.GetRow(num3);
-							m = value.GetRow(num5);
-							value.SetRow(num3, m);
-							value.SetRow(num5, value2);
-							num3++;
-							array = pivv;
+							DenseMatrix value2 = value.GetRow(rowIndex);
+							m = value.GetRow(pivotIndex);
+							value.SetRow(rowIndex, m);
+							value.SetRow(pivotIndex, value2);
+							rowIndex++;
+							pivots = pivv;
 						}
-						while (num3 < array.Length);
+						while (rowIndex < pivots.Length);
 					}
 				}
 				else
 				{
-					num2 = 0;
-					array = pivv;
+					row = 0;
+					pivots = pivv;
 					// The slow-path pivots are already 0-based, and the last entry is not applied.
-					if (0 < array.Length - 1)
+					if (0 < pivots.Length - 1)
 					{
 						do
 						{
-							num4 = (int)array[num2];
-							currentRow = value.GetRow(num2);
-							pivotRow = value.GetRow(num4);
-							value.SetRow(num2, pivotRow);
-							value.SetRow(num4, currentRow);
-							num2++;
-							array = pivv;
+							pivot = (int)pivots[row];
+							currentRow = value.GetRow(row);
+							pivotRow = value.GetRow(pivot);
+							value.SetRow(row, pivotRow);
+							value.SetRow(pivot, currentRow);
+							row++;
+							pivots = pivv;
 						}
-						while (num2 < array.Length - 1);
+						while (row < pivots.Length - 1);
 					}
 				}
 
@@ -633,23 +633,23 @@ namespace Numerics.Array
 			// the cached rank instead of recounting.
 			if (!(tolerance < 0.0) && tolerance != def_tolerance)
 			{
-				var num = 0;
-				var num2 = 0;
+				var count = 0;
+				var i = 0;
 				if (0 < minDim)
 				{
 					do
 					{
-						if (Math.Abs(((NativeDoubleArray)m_LU)[num2, num2]) >= tolerance)
+						if (Math.Abs(((NativeDoubleArray)m_LU)[i, i]) >= tolerance)
 						{
-							num++;
+							count++;
 						}
 
-						num2++;
+						i++;
 					}
-					while (num2 < minDim);
+					while (i < minDim);
 				}
 
-				return num;
+				return count;
 			}
 
 			return def_rank;
@@ -689,15 +689,15 @@ namespace Numerics.Array
 				throw new ArgumentException(ArrayExceptStrings.arrayNotSquare);
 			}
 
-			var num = numrows;
-			if (B.size0 != num)
+			var rows = numrows;
+			if (B.size0 != rows)
 			{
 				throw new ArgumentException(ArrayExceptStrings.rowSizeMismatch);
 			}
 
 			// Rank is checked after the shape checks, so a shape error is reported before a
 			// singularity error.
-			if (def_rank < num)
+			if (def_rank < rows)
 			{
 				throw new ArrayComputationFailedException("The system cannot be solved: the matrix is singular or close to singular.");
 			}
@@ -731,13 +731,13 @@ namespace Numerics.Array
 				throw new ArgumentException(ArrayExceptStrings.arrayNotSquare);
 			}
 
-			var num = A.size0;
+			var rows = A.size0;
 			var value = DenseMatrix.DeepCopyOf(A);
 			m_LU = value;
 			var value2 = value;
 			// Sized to the row count and filled by the in-place factoring; the value it returns is
 			// kept as iDet.
-			pivv = new long[num];
+			pivv = new long[rows];
 			iDet = value2.LU(pivv, def_tolerance);
 		}
 		private INumArray<double> InvSlow()

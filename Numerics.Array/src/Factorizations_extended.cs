@@ -21,8 +21,8 @@ namespace Numerics.Array
         {
             sparseArrayImpl.CheckZeroSize(); // check if empty and throw the exception if yes
             double acc = 0;
-            int num = sparseArrayImpl.CountCells;
-            for (int i = 0; i < num; i++) acc += sparseArrayImpl.val[i];
+            int cellCount = sparseArrayImpl.CountCells;
+            for (int i = 0; i < cellCount; i++) acc += sparseArrayImpl.val[i];
             // The product of the two dimensions is an int and can overflow for very large matrices
             // before the division.
             return acc / (sparseArrayImpl.sizedim1 * sparseArrayImpl.sizedim0); ;
@@ -36,8 +36,8 @@ namespace Numerics.Array
         {
             double mean_ = MeanImpl(sparseArrayImpl);
             double acc = 0;
-            int num = sparseArrayImpl.CountCells;
-            for (int i = 0; i < num; i++)
+            int cellCount = sparseArrayImpl.CountCells;
+            for (int i = 0; i < cellCount; i++)
             {
                 double sum = (sparseArrayImpl.val[i] - mean_);
                 acc += sum * sum;
@@ -45,7 +45,7 @@ namespace Numerics.Array
             double minus_m = -mean_;
             // With values 2 and 4 in a 2x2, the mean is 1.5, acc is 0.25 + 6.25 = 6.5, the two
             // zeros add 2 * 2.25 = 4.5, giving 11 / denom.
-            int n = (sparseArrayImpl.sizedim1 * sparseArrayImpl.sizedim0) - num; // count of zero elements
+            int n = (sparseArrayImpl.sizedim1 * sparseArrayImpl.sizedim0) - cellCount; // count of zero elements
             return ((n * (minus_m * minus_m) + acc) / denom);
         }
 
@@ -55,7 +55,7 @@ namespace Numerics.Array
         /// </summary>
         static double GaussCSC(SparseDoubleArray sparseArrayImpl)
         {
-            SparseMatrix4 tmp1 = new SparseMatrix4(sparseArrayImpl); // working copy of the input
+            SparseMatrix4 workingCopy = new SparseMatrix4(sparseArrayImpl); // working copy of the input
             int j, k;
             double sgn = 1;
             // The loop stops before the last row because that row has nothing below it to
@@ -64,27 +64,27 @@ namespace Numerics.Array
             {// sizedim1 is always the same as sizedim0
                 // A zero pivot is replaced by the first row below it with a non-zero entry in the
                 // same column, without partial pivoting by magnitude.
-                if (tmp1.Get(i, i) == 0)
+                if (workingCopy.Get(i, i) == 0)
                 {
                     for (j = i + 1; j < sparseArrayImpl.sizedim0; j++)
-                        if (tmp1.Get(j, i) != 0)
+                        if (workingCopy.Get(j, i) != 0)
                             break;
                     if (j < sparseArrayImpl.sizedim0)
                     {// found a row with non-zero element in the corresponging column
-                        tmp1.SwapRows(i, j);
+                        workingCopy.SwapRows(i, j);
                         sgn = -sgn;
                     }
                 }
                 // Still zero after the search means the whole column below is zero, so the matrix
                 // is singular and 0 is returned early.
-                if (tmp1.Get(i, i) != 0)
+                if (workingCopy.Get(i, i) != 0)
                 {
                     for (k = i + 1; k < sparseArrayImpl.sizedim0; k++)
                     {
-                        if (tmp1.Get(k, i) != 0)
+                        if (workingCopy.Get(k, i) != 0)
                         {
-                            double d = tmp1.Get(k, i) / tmp1.Get(i, i);
-                            tmp1.AddScaled(i, -d, k); // scaled sum of rows following the pivot row
+                            double d = workingCopy.Get(k, i) / workingCopy.Get(i, i);
+                            workingCopy.AddScaled(i, -d, k); // scaled sum of rows following the pivot row
                         } // end if
                     } // end for
                 } // end if
@@ -93,8 +93,8 @@ namespace Numerics.Array
             } // end for
             // The product of the diagonal of the upper triangular result times the swap sign is
             // the determinant.
-            for (k = 0; k < tmp1.sizedim0; k++)
-                sgn *= tmp1.Get(k, k);
+            for (k = 0; k < workingCopy.sizedim0; k++)
+                sgn *= workingCopy.Get(k, k);
             return sgn;
         }
 
@@ -103,38 +103,38 @@ namespace Numerics.Array
         /// </summary>
         static double GaussCSR(SparseNumArray2 sparseArrayImpl)
         {
-            CsrDoubleGaussElimination tmp1 = new CsrDoubleGaussElimination(sparseArrayImpl); // working copy of the input
+            CsrDoubleGaussElimination workingCopy = new CsrDoubleGaussElimination(sparseArrayImpl); // working copy of the input
             int j, k;
             double sgn = 1;
             for (int i = 0; i < sparseArrayImpl.sizedim1 - 1; i++)
             {// sizedim1 is always the same as sizedim0
-                if (tmp1.Get(i, i) == 0)
+                if (workingCopy.Get(i, i) == 0)
                 {
                     for (j = i + 1; j < sparseArrayImpl.sizedim0; j++)
-                        if (tmp1.Get(j, i) != 0)
+                        if (workingCopy.Get(j, i) != 0)
                             break;
                     if (j < sparseArrayImpl.sizedim0)
                     {// found a row with non-zero element in the corresponging column
-                        tmp1.SwapRows(i, j);
+                        workingCopy.SwapRows(i, j);
                         sgn = -sgn;
                     }
                 }
-                if (tmp1.Get(i, i) != 0)
+                if (workingCopy.Get(i, i) != 0)
                 {
                     for (k = i + 1; k < sparseArrayImpl.sizedim0; k++)
                     {
-                        if (tmp1.Get(k, i) != 0)
+                        if (workingCopy.Get(k, i) != 0)
                         {
-                            double d = tmp1.Get(k, i) / tmp1.Get(i, i);
-                            tmp1.AddScaled(i, -d, k); // scaled sum of rows following the pivot row
+                            double d = workingCopy.Get(k, i) / workingCopy.Get(i, i);
+                            workingCopy.AddScaled(i, -d, k); // scaled sum of rows following the pivot row
                         } // end if
                     } // end for
                 } // end if
                 else
                     return 0; // it have been the singular matrix
             } // end for
-            for (k = 0; k < tmp1.sizedim0; k++)
-                sgn *= tmp1.Get(k, k);
+            for (k = 0; k < workingCopy.sizedim0; k++)
+                sgn *= workingCopy.Get(k, k);
             return sgn;
         }
 
@@ -165,8 +165,8 @@ namespace Numerics.Array
             double acc = 0;
             // Only stored values contribute; zeros add nothing to the sum of squares, so 3 and 4
             // give a norm of 5.
-            int num = sparseArrayImpl.val.Count;
-            for (int i = 0; i < num; i++)
+            int valueCount = sparseArrayImpl.val.Count;
+            for (int i = 0; i < valueCount; i++)
             {
                 double d = sparseArrayImpl.val[i];
                 acc += d * d;
@@ -327,8 +327,8 @@ namespace Numerics.Array
         {
             sparseArrayImpl.CheckZeroSize(); // check if empty and throw the exception if yes
             float acc = 0;
-            int num = sparseArrayImpl.CountCells;
-            for (int i=0; i<num; i++ ) acc += sparseArrayImpl.val[i];
+            int cellCount = sparseArrayImpl.CountCells;
+            for (int i=0; i<cellCount; i++ ) acc += sparseArrayImpl.val[i];
             return (acc / (float)(sparseArrayImpl.sizedim1*sparseArrayImpl.sizedim0)) ;
         }
 
@@ -340,14 +340,14 @@ namespace Numerics.Array
         {
             float mean_ = MeanImpl(sparseArrayImpl);
             float acc = 0;
-            int num = sparseArrayImpl.CountCells;
-            for (int i = 0; i < num; i++)
+            int cellCount = sparseArrayImpl.CountCells;
+            for (int i = 0; i < cellCount; i++)
             {
                 double sum = (sparseArrayImpl.val[i] - mean_);
                 acc = (float)(sum * sum + acc);
             }
             double minus_m = -mean_;
-            int n = (sparseArrayImpl.sizedim1 * sparseArrayImpl.sizedim0) - num; // count of zero elements
+            int n = (sparseArrayImpl.sizedim1 * sparseArrayImpl.sizedim0) - cellCount; // count of zero elements
             // The zero-element term is computed in double and rounded to float before dividing by
             // denom.
             return ((float) ((float)((float)n * (minus_m * minus_m) + acc) / denom));
@@ -359,38 +359,38 @@ namespace Numerics.Array
         /// </summary>
         static float GaussCSC(CscSingleArray sparseArrayImpl)
         {
-            CscSingleGaussElimination tmp1 = new CscSingleGaussElimination(sparseArrayImpl); // working copy of the input
+            CscSingleGaussElimination workingCopy = new CscSingleGaussElimination(sparseArrayImpl); // working copy of the input
             int j, k;
             float sgn = 1;
             for (int i = 0; i < sparseArrayImpl.sizedim1 - 1; i++)
             {// sizedim1 is always the same as sizedim0
-                if (tmp1.Get(i, i) == 0)
+                if (workingCopy.Get(i, i) == 0)
                 {
                     for (j = i + 1; j < sparseArrayImpl.sizedim0; j++)
-                        if (tmp1.Get(j, i) != 0)
+                        if (workingCopy.Get(j, i) != 0)
                             break;
                     if (j < sparseArrayImpl.sizedim0)
                     {// found a row with non-zero element in the corresponging column
-                        tmp1.SwapRows(i, j);
+                        workingCopy.SwapRows(i, j);
                         sgn = -sgn;
                     }
                 }
-                if (tmp1.Get(i, i) != 0)
+                if (workingCopy.Get(i, i) != 0)
                 {
                     for (k = i + 1; k < sparseArrayImpl.sizedim0; k++)
                     {
-                        if (tmp1.Get(k, i) != 0)
+                        if (workingCopy.Get(k, i) != 0)
                         {
-                            float d = tmp1.Get(k, i) / tmp1.Get(i, i);
-                            tmp1.AddScaled(i, -d, k); // scaled sum of rows following the pivot row
+                            float d = workingCopy.Get(k, i) / workingCopy.Get(i, i);
+                            workingCopy.AddScaled(i, -d, k); // scaled sum of rows following the pivot row
                         } // end if
                     } // end for
                 } // end if
                 else
                     return 0; // it have been the singular matrix
             } // end for
-            for (k = 0; k < tmp1.sizedim0; k++)
-                sgn *= tmp1.Get(k, k);
+            for (k = 0; k < workingCopy.sizedim0; k++)
+                sgn *= workingCopy.Get(k, k);
             return sgn;
         }
 
@@ -399,38 +399,38 @@ namespace Numerics.Array
         /// </summary>
         static float GaussCSR(SparseNumArray sparseArrayImpl)
         {
-            CsrSingleGaussElimination tmp1 = new CsrSingleGaussElimination(sparseArrayImpl); // working copy of the input
+            CsrSingleGaussElimination workingCopy = new CsrSingleGaussElimination(sparseArrayImpl); // working copy of the input
             int j, k;
             float sgn = 1;
             for (int i = 0; i < sparseArrayImpl.sizedim1 - 1; i++)
             {// sizedim1 is always the same as sizedim0
-                if (tmp1.Get(i, i) == 0)
+                if (workingCopy.Get(i, i) == 0)
                 {
                     for (j = i + 1; j < sparseArrayImpl.sizedim0; j++)
-                        if (tmp1.Get(j, i) != 0)
+                        if (workingCopy.Get(j, i) != 0)
                             break;
                     if (j < sparseArrayImpl.sizedim0)
                     {// found a row with non-zero element in the corresponging column
-                        tmp1.SwapRows(i, j);
+                        workingCopy.SwapRows(i, j);
                         sgn = -sgn;
                     }
                 }
-                if (tmp1.Get(i, i) != 0)
+                if (workingCopy.Get(i, i) != 0)
                 {
                     for (k = i + 1; k < sparseArrayImpl.sizedim0; k++)
                     {
-                        if (tmp1.Get(k, i) != 0)
+                        if (workingCopy.Get(k, i) != 0)
                         {
-                            float d = tmp1.Get(k, i) / tmp1.Get(i, i);
-                            tmp1.AddScaled(i, -d, k); // scaled sum of rows following the pivot row
+                            float d = workingCopy.Get(k, i) / workingCopy.Get(i, i);
+                            workingCopy.AddScaled(i, -d, k); // scaled sum of rows following the pivot row
                         } // end if
                     } // end for
                 } // end if
                 else
                     return 0; // it have been the singular matrix
             } // end for
-            for (k = 0; k < tmp1.sizedim0; k++)
-                sgn *= tmp1.Get(k, k);
+            for (k = 0; k < workingCopy.sizedim0; k++)
+                sgn *= workingCopy.Get(k, k);
             return sgn;
         }
 
@@ -460,8 +460,8 @@ namespace Numerics.Array
             System.Diagnostics.Debug.Assert(sparseArrayImpl != null);
             sparseArrayImpl.CheckZeroSize();
             float acc = 0;
-            int num = sparseArrayImpl.val.Count;
-            for (int i = 0; i < num; i++)
+            int valueCount = sparseArrayImpl.val.Count;
+            for (int i = 0; i < valueCount; i++)
             {
                 double d = sparseArrayImpl.val[i];
                 acc = (float)(d * d + acc);
