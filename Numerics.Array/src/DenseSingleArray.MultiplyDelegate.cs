@@ -6,6 +6,6 @@ namespace Numerics.Array
         /// Signature shared by the managed and MKL matrix product routines so either can be stored
         /// in MultiplyProc.
         /// </summary>
-        private delegate DenseSingleArray MultMatDelegate( DenseSingleArray array1, INumArray<float> array2 );
+        private delegate DenseSingleArray MultMatDelegate( DenseSingleArray a, INumArray<float> b );
     }
 }

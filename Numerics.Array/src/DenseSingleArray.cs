@@ -19,30 +19,30 @@ namespace Numerics.Array
 
         #region Static methods
         /// <summary>
-        /// MKL path for this * array2: requires array1 columns to equal array2 rows, and returns a
+        /// MKL path for this * b: requires a's columns to equal b's rows, and returns a
         /// 0x0 array whenever any of the three dimensions is zero instead of calling the kernel.
         /// </summary>
-        private static DenseSingleArray MultMKL(DenseSingleArray array1, INumArray<float> array2)
+        private static DenseSingleArray MultMKL(DenseSingleArray a, INumArray<float> b)
         {
             DenseSingleArray result;
-            int size0 = array1.sizedim1;
-            if( size0 != (array2).size0 )
+            int size0 = a.sizedim1;
+            if( size0 != (b).size0 )
             {
                 throw new System.ArgumentException( ArrayExceptStrings.arrMultMismatch );
             }
 
             // Any zero dimension skips the kernel; note the empty result is 0x0 rather than size0
             // x size1 of the product, unlike MultImpl.
-            if( array1.sizedim0 != 0 && size0 != 0 && (array2).size1 != 0 )
+            if( a.sizedim0 != 0 && size0 != 0 && (b).size1 != 0 )
             {
-                int firstDimSize = array1.size0;
-                int secondDim = array1.size1;
-                int thirdDimSize = (array2).size1;
+                int firstDimSize = a.size0;
+                int secondDim = a.size1;
+                int thirdDimSize = (b).size1;
                 result = new DenseSingleArray( firstDimSize, thirdDimSize );
 
                 // alpha 1 and beta 0 make the kernel overwrite result with the plain product, so
                 // the fresh array need not be zeroed first.
-                MultIntoMKL( 1.0f, array1, false, array2, false, 0.0f, result,
+                MultIntoMKL( 1.0f, a, false, b, false, 0.0f, result,
                     firstDimSize, thirdDimSize, secondDim );
                 return result;
             }
@@ -1151,19 +1151,19 @@ namespace Numerics.Array
         /// Managed matrix product. Checks rank and inner dimension, then picks a kernel by the
         /// operands' memory layout; results are zero-filled before accumulation.
         /// </summary>
-        private static DenseSingleArray MultImpl( DenseSingleArray array1, INumArray<float> array2 )
+        private static DenseSingleArray MultImpl( DenseSingleArray a, INumArray<float> b )
         {
-            if( ( array1 ).NumDim > 2 )
+            if( ( a ).NumDim > 2 )
             {
                 throw new System.NotImplementedException( ArrayExceptStrings.notSupportedMultiDim );
             }
-            if( ( array2 ).NumDim > 2 )
+            if( ( b ).NumDim > 2 )
             {
                 throw new System.NotImplementedException( ArrayExceptStrings.notSupportedMultiDim );
             }
 
 
-            if( array1.sizedim1 != ( array2 ).size0 )
+            if( a.sizedim1 != ( b ).size0 )
             {
                 throw new System.ArgumentException( ArrayExceptStrings.arrMultMismatch );
             }
@@ -1171,9 +1171,9 @@ namespace Numerics.Array
             DenseSingleArray realA2;
             int thirdDim;
 
-            int size0 = array1.sizedim0;
-            thirdDim = (array2).size1;
-            realA2 = array2 as DenseSingleArray;
+            int size0 = a.sizedim0;
+            thirdDim = (b).size1;
+            realA2 = b as DenseSingleArray;
             // When either outer dimension is zero the zero-filled size0 x thirdDim result is
             // returned without a kernel call.
             if( size0 != 0 && thirdDim != 0 )
@@ -1182,33 +1182,33 @@ namespace Numerics.Array
                 {
                     // Row-major left operand with column-major right operand: both inner loops run
                     // along unit stride.
-                    if( array1.stride1 == 1 && realA2.stride0 == 1 )
+                    if( a.stride1 == 1 && realA2.stride0 == 1 )
                     {
-                        DenseSingleArray array3 = new DenseSingleArray( size0, thirdDim, true );
-                        array1.MultFastOverK( realA2, array3 );
-                        return array3;
+                        DenseSingleArray result = new DenseSingleArray( size0, thirdDim, true );
+                        a.MultFastOverK( realA2, result );
+                        return result;
                     }
                     else if( realA2.stride1 == 1 )
                     {
-                        DenseSingleArray array3 = new DenseSingleArray( size0, thirdDim, true );
-                        array1.MultFastOverM( realA2, array3 );
-                        return array3;
+                        DenseSingleArray result = new DenseSingleArray( size0, thirdDim, true );
+                        a.MultFastOverM( realA2, result );
+                        return result;
                     }
-                    else if( array1.stride0 == 1 )
+                    else if( a.stride0 == 1 )
                     {
-                        DenseSingleArray array3 = new DenseSingleArray( thirdDim, size0, true );
-                        array3 = array3.Transpose() as DenseSingleArray;
-                        array1.MultFastOverN( realA2, array3 );
-                        return array3;
+                        DenseSingleArray result = new DenseSingleArray( thirdDim, size0, true );
+                        result = result.Transpose() as DenseSingleArray;
+                        a.MultFastOverN( realA2, result );
+                        return result;
                     }
                 }
                 {
                     // Fallback for non-dense right operands or layouts matched above; also writes
                     // into a column-major result.
-                    DenseSingleArray array3 = new DenseSingleArray( thirdDim, size0, true );
-                    array3 = array3.Transpose() as DenseSingleArray;
-                    array1.MultSlow( array2, array3 );
-                    return array3;
+                    DenseSingleArray result = new DenseSingleArray( thirdDim, size0, true );
+                    result = result.Transpose() as DenseSingleArray;
+                    a.MultSlow( b, result );
+                    return result;
                 }
             }
             else
@@ -1262,17 +1262,17 @@ namespace Numerics.Array
                     realA = new DenseSingleArray( a );
                 }
 
-                // multiply into temp;
-                DenseSingleArray temp = MultImpl( realA, b );
+                // multiply into product;
+                DenseSingleArray product = MultImpl( realA, b );
 
                 // scale if needed
                 if( alpha != 1.0 )
                 {
-                    temp.TimesEquals( alpha );
+                    product.TimesEquals( alpha );
                 }
 
                 // ourselves
-                this.PlusEquals( temp );
+                this.PlusEquals( product );
 
             }
         }
