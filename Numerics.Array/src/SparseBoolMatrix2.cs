@@ -23,7 +23,7 @@ namespace Numerics.Array
         /// <param name="listIsSorted">Whether the list is sorted in row-minor column-major order.  If not, the lists will be sorted.</param>
         public SparseBoolMatrix2(System.Collections.IList index0List, System.Collections.IList index1List, System.Collections.IList valList, bool listIsSorted) : base(index0List, index1List, valList, SparseStorageFormat.CompressedRow)
         {
-            bool flag = false;
+            bool initialized = false;
             try
             {
                 // Storage capacity is rounded up to a multiple of 131072 (0x20000). For example, a
@@ -38,12 +38,12 @@ namespace Numerics.Array
                     // The last argument is always true for bool, so repeated (row, column) pairs
                     // are merged by logical OR, not overwritten.
                     this.InitFromSortedList(index0List, index1List, valList, typeof(bool) != typeof(object));
-                    flag = true;
+                    initialized = true;
                 }
                 else
                 {
                     this.InitFromUnsortedList(index0List, index1List, valList, typeof(bool) != typeof(object));
-                    flag = true;
+                    initialized = true;
                 }
             }
             finally
@@ -51,7 +51,7 @@ namespace Numerics.Array
                 // If sizing or filling throws, the base resources are released before the
                 // exception leaves the constructor, since the caller never gets an object to
                 // dispose.
-                if (!flag)
+                if (!initialized)
                 {
                     base.Dispose(true);
                 }
@@ -69,7 +69,7 @@ namespace Numerics.Array
         /// <param name="listIsSorted">Whether the list is sorted in row-minor column-major order.  If not, the lists will be sorted.</param>
         public SparseBoolMatrix2(int nRows, int nCols, System.Collections.IList index0List, System.Collections.IList index1List, System.Collections.IList valList, bool listIsSorted) : base(nRows, nCols, ((index0List.Count + 0x1ffff) & -131072), SparseStorageFormat.CompressedRow)
         {
-            bool flag = false;
+            bool initialized = false;
             try
             {
                 this.colIndx = new IndexBuffer(((ulong) (((long) index0List.Count) + 0x1ffffL)) & 0xfffffffffffe0000L);
@@ -77,17 +77,17 @@ namespace Numerics.Array
                 if (listIsSorted)
                 {
                     this.InitFromSortedList(index0List, index1List, valList, typeof(bool) != typeof(object));
-                    flag = true;
+                    initialized = true;
                 }
                 else
                 {
                     this.InitFromUnsortedList(index0List, index1List, valList, typeof(bool) != typeof(object));
-                    flag = true;
+                    initialized = true;
                 }
             }
             finally
             {
-                if (!flag)
+                if (!initialized)
                 {
                     base.Dispose(true);
                 }
@@ -102,7 +102,7 @@ namespace Numerics.Array
         /// <param name="listIsSorted">Whether the list is sorted in ascending order by increasing row index.  If not, the lists will be sorted.</param>
         public SparseBoolMatrix2(System.Collections.IList index0List, System.Collections.IList valList, bool listIsSorted) : base(index0List, valList, SparseStorageFormat.CompressedRow)
         {
-            bool flag = false;
+            bool initialized = false;
             try
             {
                 this.colIndx = new IndexBuffer(((ulong) (((long) index0List.Count) + 0x1ffffL)) & 0xfffffffffffe0000L);
@@ -110,17 +110,17 @@ namespace Numerics.Array
                 if (listIsSorted)
                 {
                     this.InitFromSortedList(index0List, valList, typeof(bool) != typeof(object));
-                    flag = true;
+                    initialized = true;
                 }
                 else
                 {
                     this.InitFromUnsortedList(index0List, valList, typeof(bool) != typeof(object));
-                    flag = true;
+                    initialized = true;
                 }
             }
             finally
             {
-                if (!flag)
+                if (!initialized)
                 {
                     base.Dispose(true);
                 }
@@ -136,7 +136,7 @@ namespace Numerics.Array
         /// <param name="listIsSorted">Whether the list is sorted in ascending numerical order.  If not, the lists will be sorted.</param>
         public SparseBoolMatrix2(int size, System.Collections.IList index0List, System.Collections.IList valList, bool listIsSorted) : base(1, size, ((index0List.Count + 0x1ffff) & -131072), SparseStorageFormat.CompressedRow)
         {
-            bool flag = false;
+            bool initialized = false;
             try
             {
                 this.colIndx = new IndexBuffer(((ulong) (((long) index0List.Count) + 0x1ffffL)) & 0xfffffffffffe0000L);
@@ -144,17 +144,17 @@ namespace Numerics.Array
                 if (listIsSorted)
                 {
                     this.InitFromSortedList(index0List, valList, typeof(bool) != typeof(object));
-                    flag = true;
+                    initialized = true;
                 }
                 else
                 {
                     this.InitFromUnsortedList(index0List, valList, typeof(bool) != typeof(object));
-                    flag = true;
+                    initialized = true;
                 }
             }
             finally
             {
-                if (!flag)
+                if (!initialized)
                 {
                     base.Dispose(true);
                 }
@@ -167,7 +167,7 @@ namespace Numerics.Array
         /// <param name="da">Dense array to take data from.</param>
         public SparseBoolMatrix2(IArray<bool> da) : base(da, SparseStorageFormat.CompressedRow)
         {
-            bool flag = false;
+            bool initialized = false;
             try
             {
                 int nCells;
@@ -184,11 +184,11 @@ namespace Numerics.Array
                 this.colIndx = new IndexBuffer(((ulong) (((long) nCells) + 0x1ffffL)) & 0xfffffffffffe0000L);
                 this.rowBegin = new int[(this.sizedim0 + 1)];
                 this.InitFromDenseMatrix(da);
-                flag = true;
+                initialized = true;
             }
             finally
             {
-                if (!flag)
+                if (!initialized)
                 {
                     base.Dispose(true);
                 }
@@ -203,18 +203,18 @@ namespace Numerics.Array
         /// <param name="capacity">Size of internal storage.</param>
         public SparseBoolMatrix2(int nRows, int nCols, int capacity) : base(nRows, nCols, capacity, SparseStorageFormat.CompressedRow)
         {
-            bool flag = false;
+            bool initialized = false;
             try
             {
                 // This capacity is used exactly as given, with no rounding, unlike the list-based
                 // constructors.
                 this.colIndx = new IndexBuffer((ulong) capacity);
                 this.rowBegin = new int[(this.sizedim0 + 1)];
-                flag = true;
+                initialized = true;
             }
             finally
             {
-                if (!flag)
+                if (!initialized)
                 {
                     base.Dispose(true);
                 }
@@ -228,16 +228,16 @@ namespace Numerics.Array
         /// <param name="capacity">Size of internal storage.</param>
         public SparseBoolMatrix2(int size, int capacity) : base(1, size, capacity, SparseStorageFormat.CompressedRow)
         {
-            bool flag = false;
+            bool initialized = false;
             try
             {
                 this.colIndx = new IndexBuffer((ulong) capacity);
                 this.rowBegin = new int[(this.sizedim0 + 1)];
-                flag = true;
+                initialized = true;
             }
             finally
             {
-                if (!flag)
+                if (!initialized)
                 {
                     base.Dispose(true);
                 }
@@ -436,7 +436,7 @@ namespace Numerics.Array
             {
                 // Build the initial COO-ordered sparse matrix
                 // Need to re-sort it in the end unfortunately.
-                IndexBuffer tmp;
+                IndexBuffer originalPositions;
 
                 if (sumDuplicates)
                 {
@@ -454,21 +454,21 @@ namespace Numerics.Array
                 }
                 else
                 {
-                    // tmp records each entry's original position, so duplicates can be resolved by
+                    // originalPositions records each entry's original position, so duplicates can be resolved by
                     // input order after sorting.
-                    tmp = new IndexBuffer((ulong)nCells);
+                    originalPositions = new IndexBuffer((ulong)nCells);
                     for (i = 0; i < nCells; i++)
                     {
-                        int foo1 = (int)(index0List[i]);
-                        int foo2 = (int)(index1List[i]);
-                        tmp.Add(i);
-                        colIndx.Add((int)((long)sizedim1 * (long)foo1 + foo2));
+                        int row = (int)(index0List[i]);
+                        int col = (int)(index1List[i]);
+                        originalPositions.Add(i);
+                        colIndx.Add((int)((long)sizedim1 * (long)row + col));
                         val.Add((bool)valList[i]);
                     }
                     IndexBuffer index1Tmp = colIndx;
                     List<bool> valTmp = val;
-                    NativeHelpers.SortByKey(index1Tmp, tmp, valTmp, 0, CountCells - 1);
-                    SparseBoolArray.CompactDuplicates(index1Tmp, valTmp, tmp);
+                    NativeHelpers.SortByKey(index1Tmp, originalPositions, valTmp, 0, CountCells - 1);
+                    SparseBoolArray.CompactDuplicates(index1Tmp, valTmp, originalPositions);
                 }
 
                 // Build the CSR-ordered sparse matrix.
@@ -644,15 +644,15 @@ namespace Numerics.Array
                 }
                 else
                 {
-                    IndexBuffer tmp = new IndexBuffer(((ulong)nCells));
+                    IndexBuffer originalPositions = new IndexBuffer(((ulong)nCells));
                     for (i = 0; i < nCells; i++)
                     {
-                        tmp[i] = i;
+                        originalPositions[i] = i;
                         colIndx.Add((int)index0List[i]);
                         val.Add((bool)valList[i]);
                     }
-                    NativeHelpers.SortByKey(colIndx, tmp, val, 0, CountCells - 1);
-                    SparseBoolArray.CompactDuplicates(colIndx, val, tmp);
+                    NativeHelpers.SortByKey(colIndx, originalPositions, val, 0, CountCells - 1);
+                    SparseBoolArray.CompactDuplicates(colIndx, val, originalPositions);
                     rowBegin[0] = 0;
                     rowBegin[1] = CountCells;
                 }
@@ -814,16 +814,16 @@ namespace Numerics.Array
                     valList.Add(null);
                     indxRadixSort[colIndx[k]]++;
                 }
-                int tmp;
+                int columnStart;
                 // The counts become exclusive prefix sums, giving each column's starting slot. For
                 // example, counts [2,0,3] become starts [0,2,2].
                 int curVal = indxRadixSort[0];
                 indxRadixSort[0] = 0;
                 for (i = 1; i < sizedim1; i++)
                 {
-                    tmp = indxRadixSort[i - 1] + curVal;
+                    columnStart = indxRadixSort[i - 1] + curVal;
                     curVal = indxRadixSort[i];
-                    indxRadixSort[i] = tmp;
+                    indxRadixSort[i] = columnStart;
                 }
                 for (i = 0; i < sizedim0; i++)
                 {
@@ -916,14 +916,14 @@ namespace Numerics.Array
                     valList.Add(false);
                     indxRadixSort[colIndx[k]]++;
                 }
-                int tmp;
+                int columnStart;
                 int curVal = indxRadixSort[0];
                 indxRadixSort[0] = 0;
                 for (i = 1; i < sizedim1; i++)
                 {
-                    tmp = indxRadixSort[i - 1] + curVal;
+                    columnStart = indxRadixSort[i - 1] + curVal;
                     curVal = indxRadixSort[i];
-                    indxRadixSort[i] = tmp;
+                    indxRadixSort[i] = columnStart;
                 }
                 for (i = 0; i < sizedim0; i++)
                 {
@@ -1193,9 +1193,9 @@ namespace Numerics.Array
                                     // twice the listed count to hold the mirrored entries.
                                     if (val == null || nnz * 2 > val.Capacity)
                                     {
-                                        int tmp = nnz * 2;
-                                        val = new List<bool>(tmp);
-                                        colIndx = new IndexBuffer((ulong)tmp);
+                                        int capacity = nnz * 2;
+                                        val = new List<bool>(capacity);
+                                        colIndx = new IndexBuffer((ulong)capacity);
                                     }
                                 }
                                 colIndx.Clear();
@@ -1708,7 +1708,7 @@ namespace Numerics.Array
             int cellIndex;
             CheckColIndex(colidx);
             ConcreteSparseBoolMatrix2 arr = new ConcreteSparseBoolMatrix2(sizedim0, 1);
-            using (SortedInsertor tmp = new SortedInsertor(arr))
+            using (SortedInsertor inserter = new SortedInsertor(arr))
             {
                 for (int rowidx = 0; rowidx < sizedim0; rowidx++) // this could be really slow if sizedim0 is large and the number of non-zeros in each row is small
                 {
@@ -1720,7 +1720,7 @@ namespace Numerics.Array
                         cellIndex = colIndx.BinarySearch(start, runLength, colidx, null);
                         if (cellIndex >= 0) // add non-zero result
                         {
-                            tmp.Insert(rowidx, 0, val[cellIndex]);
+                            inserter.Insert(rowidx, 0, val[cellIndex]);
                         }
                     }
                     else if (rowBegin[rowidx] == CountCells)
@@ -1773,7 +1773,7 @@ namespace Numerics.Array
             if (colsToGet.Count > sizedim1 || colsToGet.Count == 0)
                 throw new ArgumentException(ArrayExceptStrings.invalidSize);
             ConcreteSparseBoolMatrix2 arr = new ConcreteSparseBoolMatrix2(sizedim0, colsToGet.Count);
-            using (SortedInsertor tmp = new SortedInsertor(arr))
+            using (SortedInsertor inserter = new SortedInsertor(arr))
             {
                 // The result's columns follow the order of colsToGet. SortedInsertor needs j to
                 // rise inside each row, and it does, since j is the loop counter.
@@ -1792,7 +1792,7 @@ namespace Numerics.Array
                             cellIndex = colIndx.BinarySearch(start, runLength, colIdx, null);
                             if (cellIndex >= 0) // add non-zero result
                             {
-                                tmp.Insert(i, j, val[cellIndex]);
+                                inserter.Insert(i, j, val[cellIndex]);
                             }
                         }
                         else if (rowBegin[i] == CountCells)
@@ -1828,7 +1828,6 @@ namespace Numerics.Array
         /// </summary>
         public virtual int GetCellIndex(int i, int j)
         {
-            int tmp;
             CheckRowIndex(i);
             CheckColIndex(j);
             int start;
@@ -1876,10 +1875,10 @@ namespace Numerics.Array
                 // moves below rely on.
                 if (row1 > row2)
                 {
-                    int tmp; 
-                    tmp = row1;
+                    int largerRow; 
+                    largerRow = row1;
                     row1 = row2;
-                    row2 = tmp;
+                    row2 = largerRow;
                 }
 
                 int rowLength;
@@ -1918,33 +1917,33 @@ namespace Numerics.Array
                 diff = Math.Abs(row2RunLength - row1RunLength);
                 if (diff > 0) // Now move any remaining elements.
                 {
-                    bool[] tmp1;
-                    int[] tmp2;
-                    tmp1 = new bool[diff];
-                    tmp2 = new int[diff];
+                    bool[] movedValues;
+                    int[] movedColumns;
+                    movedValues = new bool[diff];
+                    movedColumns = new int[diff];
                     if (row1RunLength > row2RunLength)
                     {
                         // Row1 is longer: its extra tail is cut out and reinserted just before
                         // row2's end. The removal has already shifted row2 left by diff, hence
                         // curIdx2-diff.
-                        val.CopyTo(curIdx1, tmp1, 0, diff);
-                        colIndx.CopyTo(curIdx1, tmp2, 0, diff);
+                        val.CopyTo(curIdx1, movedValues, 0, diff);
+                        colIndx.CopyTo(curIdx1, movedColumns, 0, diff);
                         val.RemoveRange(curIdx1, diff);
                         colIndx.RemoveRange(curIdx1, diff);
-                        val.InsertRange(curIdx2 - diff, tmp1);
-                        colIndx.InsertRange(curIdx2 - diff, tmp2);
+                        val.InsertRange(curIdx2 - diff, movedValues);
+                        colIndx.InsertRange(curIdx2 - diff, movedColumns);
                         diff = -diff;
                     }
                     else if (row2RunLength > row1RunLength)
                     {
                         // Row2 is longer: its extra tail moves to the end of the new row1 region,
                         // right after the swapped cells.
-                        val.CopyTo(curIdx2, tmp1, 0, diff);
-                        colIndx.CopyTo(curIdx2, tmp2, 0, diff);
+                        val.CopyTo(curIdx2, movedValues, 0, diff);
+                        colIndx.CopyTo(curIdx2, movedColumns, 0, diff);
                         val.RemoveRange(curIdx2, diff);
                         colIndx.RemoveRange(curIdx2, diff);
-                        val.InsertRange(curIdx1, tmp1);
-                        colIndx.InsertRange(curIdx1, tmp2);
+                        val.InsertRange(curIdx1, movedValues);
+                        colIndx.InsertRange(curIdx1, movedColumns);
                     }
 
                     // Every row start after row1, up to and including row2, shifts by diff. That
@@ -2104,18 +2103,18 @@ namespace Numerics.Array
         public virtual IArray<bool> GetEntries(IEnumerable<IArrayEntry> entries)
         {
             IArrayEntry entry;
-            IEnumerator<IArrayEntry> tmp;
+            IEnumerator<IArrayEntry> enumerator;
             List<bool> curResult = new List<bool>();
-            tmp = entries.GetEnumerator();
+            enumerator = entries.GetEnumerator();
             try
             {
-                while (tmp.MoveNext())
+                while (enumerator.MoveNext())
                 {
 
                     int i, j;
                     int index0;
                     int index1;
-                    entry = tmp.Current;
+                    entry = enumerator.Current;
                     index0 = entry.Row;
                     CheckRowIndex(index0);
                     index1 = entry.Col;
@@ -2123,7 +2122,7 @@ namespace Numerics.Array
                     curResult.Add(this.Get(entry.Row, entry.Col));
                 }
             } finally {
-                tmp.Dispose();
+                enumerator.Dispose();
             }
             // The results come back in the order the entries were enumerated.
             return new ConcreteSparseBoolMatrix2(curResult);
@@ -2138,17 +2137,17 @@ namespace Numerics.Array
         public virtual void SetEntries(bool value, IEnumerable<IArrayEntry> entries)
         {
             IArrayEntry entry;
-            IEnumerator<IArrayEntry> tmp;
-            tmp = entries.GetEnumerator();
+            IEnumerator<IArrayEntry> enumerator;
+            enumerator = entries.GetEnumerator();
             try
             {
-                while (tmp.MoveNext())
+                while (enumerator.MoveNext())
                 {
 
                     int i, j;
                     int index0;
                     int index1;
-                    entry = tmp.Current;
+                    entry = enumerator.Current;
                     index0 = entry.Row;
                     CheckRowIndex(index0);
                     index1 = entry.Col;
@@ -2157,7 +2156,7 @@ namespace Numerics.Array
                     this.Set(entry.Row, entry.Col, value);
                 }
             } finally {
-                tmp.Dispose();
+                enumerator.Dispose();
             }
         }
 
@@ -2495,23 +2494,23 @@ namespace Numerics.Array
         {
             get
             {
-                int tmp;
-                int tmp1;
-                tmp = entry.Row;
-                tmp1 = entry.Col;
-                CheckRowIndex(tmp);
-                CheckColIndex(tmp1);
-                return this.Get(tmp, tmp1);
+                int row;
+                int col;
+                row = entry.Row;
+                col = entry.Col;
+                CheckRowIndex(row);
+                CheckColIndex(col);
+                return this.Get(row, col);
             }
             set
             {
-                int tmp;
-                int tmp1;
-                tmp = entry.Row;
-                tmp1 = entry.Col;
-                CheckRowIndex(tmp);
-                CheckColIndex(tmp1);
-                this.Set(tmp, tmp1, value);
+                int row;
+                int col;
+                row = entry.Row;
+                col = entry.Col;
+                CheckRowIndex(row);
+                CheckColIndex(col);
+                this.Set(row, col, value);
             }
         }
 
@@ -2666,7 +2665,7 @@ namespace Numerics.Array
             int numRepeatsRow = (stop0 - firstRow) / stepRow + 1;
             int numRepeatsCol = (stop1 - firstCol) / stepCol + 1;
             ConcreteSparseBoolMatrix2 ret = new ConcreteSparseBoolMatrix2(numRepeatsRow, numRepeatsCol);
-            using (SortedInsertor tmp = new SortedInsertor(ret))
+            using (SortedInsertor inserter = new SortedInsertor(ret))
             {
                 curVal = firstRow;
                 if (stepCol > 0)
@@ -2702,7 +2701,7 @@ namespace Numerics.Array
                                 if (curEle2 == curCol2)
                                 {
                                     if (!IsNull(val[curEle]))
-                                        tmp.Insert(i, j, val[curEle]);
+                                        inserter.Insert(i, j, val[curEle]);
                                 }
                                 curCol2 += stepCol;
                             }
@@ -2742,7 +2741,7 @@ namespace Numerics.Array
                                 if (curEle2 == curCol2)
                                 {
                                     if (!IsNull(val[curEle]))
-                                        tmp.Insert(i, j, val[curEle]);
+                                        inserter.Insert(i, j, val[curEle]);
                                 }
                                 curCol2 += stepCol;
                             }
@@ -2932,7 +2931,7 @@ namespace Numerics.Array
         public virtual void SetSlice(IArray<bool> arrayToCopy, int firstRow, int lastRow, int stepRow, int firstCol, int lastCol, int stepCol)
         {
             int i, j, curRow, rows = sizedim0, cols = sizedim1;
-            int radix; bool tmp;
+            int radix; bool cellValue;
             curRow = firstRow; if (firstRow < 0) firstRow = rows + firstRow;
             int stopRow = lastRow; if (lastRow < 0) stopRow = rows + lastRow;
             curRow = firstCol; if (firstCol < 0) firstCol = cols + firstCol;
@@ -2951,8 +2950,8 @@ namespace Numerics.Array
                 int left = firstCol;
                 for (j = 0; j < numRepCols; j++)
                 {
-                    tmp = arrayToCopy[i, j];
-                    AccumulateValue(curRow, left, tmp);
+                    cellValue = arrayToCopy[i, j];
+                    AccumulateValue(curRow, left, cellValue);
                     left += stepCol;
                 }
                 curRow += stepRow;
@@ -3146,12 +3145,12 @@ namespace Numerics.Array
         internal void Flatten(SparseBoolMatrix2 arr)
         {
             int j, cellIdx, linIdx;
-            SortedInsertor tmp = null;
+            SortedInsertor inserter = null;
 
             try
             {
                 this.CheckDim();
-                tmp = new SortedInsertor(arr);
+                inserter = new SortedInsertor(arr);
                 for (int rowidx = 0; rowidx < sizedim0; rowidx++)
                 {
                     int[] rowBeginLocal = this.rowBegin;
@@ -3161,14 +3160,14 @@ namespace Numerics.Array
                         linIdx = this.sizedim1 * rowidx + cellIdx;
                         // Row-major flattening. For example, cell (1,2) in 4 columns goes to index
                         // 6. The target must be freshly built, since its insertor appends.
-                        tmp.Insert(linIdx, val[j]);
+                        inserter.Insert(linIdx, val[j]);
                     }
                 }
             }
             finally
             {
-                if (tmp != null)
-                    tmp.Dispose();
+                if (inserter != null)
+                    inserter.Dispose();
             }
         }
 
@@ -3303,7 +3302,7 @@ namespace Numerics.Array
         {
             get
             {
-                SortedInsertor tmp = null;
+                SortedInsertor inserter = null;
                 if (sizedim0 != 0 && sizedim1 != 0)
                 {
                     CheckDim();
@@ -3311,15 +3310,15 @@ namespace Numerics.Array
                     ConcreteSparseBoolMatrix2 outArr = new ConcreteSparseBoolMatrix2(len = (sizedim0 < sizedim1 ? sizedim0 : sizedim1), 1);
                     try
                     {
-                        tmp = new SortedInsertor(outArr);
+                        inserter = new SortedInsertor(outArr);
                         for (i = 0; i < len; i++)
                         {
                             // Every diagonal position is inserted, false ones included, so the
                             // result holds stored false cells.
-                            tmp.Insert(i, 0, Get(i, i));
+                            inserter.Insert(i, 0, Get(i, i));
                         }
                     } finally {
-                        tmp.Dispose();
+                        inserter.Dispose();
                     }
                     return outArr;
                 }
@@ -3623,8 +3622,7 @@ namespace Numerics.Array
             {
                 get
                 {
-                    ArrayEntry<bool> temp = new ArrayEntry<bool>(row, col, sparseArray.val[indx]);
-                    return temp;
+                    return new ArrayEntry<bool>(row, col, sparseArray.val[indx]);
                 }
             }
 
@@ -3689,8 +3687,7 @@ namespace Numerics.Array
 
             private ArrayEntry<bool> GetCurrent()
             {
-                ArrayEntry<bool> temp = new ArrayEntry<bool>(row, sparseArray.colIndx[indx], sparseArray.val[indx]);
-                return temp;
+                return new ArrayEntry<bool>(row, sparseArray.colIndx[indx], sparseArray.val[indx]);
             }
 
             public SparseArrayRowEnumerator(int rowIndex, SparseBoolMatrix2 sa)
@@ -3977,8 +3974,7 @@ namespace Numerics.Array
 
             private ArrayEntry<bool> GetCurrent()
             {
-                ArrayEntry<bool> temp = new ArrayEntry<bool>(row, sparseArray.colIndx[indx], sparseArray.val[indx]);
-                return temp;
+                return new ArrayEntry<bool>(row, sparseArray.colIndx[indx], sparseArray.val[indx]);
             }
 
             public SparseArrayElementEnumerator(SparseBoolMatrix2 sa)
