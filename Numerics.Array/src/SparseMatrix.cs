@@ -776,7 +776,7 @@ namespace Numerics.Array
         public virtual void ExportToList(out IList index0List, out IList index1List,
                                  out IList valList, SortOrder outputOrder)
         {
-            int size, j, num1;
+            int size, j, nextIndex;
             int[] ii;
 
             if (outputOrder == SortOrder.SortedBy0)
@@ -814,11 +814,11 @@ namespace Numerics.Array
                 {
                     for (int jj = colBegin[ii1]; jj < colBegin[ii1 + 1]; jj++)
                     {
-                        num1 = ii[this.rowIndx[jj]];
-                        ii[this.rowIndx[jj]] = num1 + 1;
-                        index1List[num1] = ii1;
-                        index0List[num1] = this.rowIndx[jj];
-                        valList[num1] = this.val[jj];
+                        nextIndex = ii[this.rowIndx[jj]];
+                        ii[this.rowIndx[jj]] = nextIndex + 1;
+                        index1List[nextIndex] = ii1;
+                        index0List[nextIndex] = this.rowIndx[jj];
+                        valList[nextIndex] = this.val[jj];
                     }
                 }
             }
@@ -837,16 +837,16 @@ namespace Numerics.Array
                     {
                         int[] colBranch = colBegin;
                         j = colBranch[i];
-                        num1 = i + 1;
-                        if (j < colBranch[num1])
+                        nextIndex = i + 1;
+                        if (j < colBranch[nextIndex])
                         {
                             do
                             {
                                 index1List.Add(i);
                                 j++;
-                            } while (j < colBegin[num1]);
+                            } while (j < colBegin[nextIndex]);
                         }
-                        i = num1;
+                        i = nextIndex;
                         if (i >= sizedim1)
                             break;
                     }
@@ -871,7 +871,7 @@ namespace Numerics.Array
         {
             int size;
             int[] ii;
-            int j, num1;
+            int j, nextIndex;
 
             if (outputOrder == SortOrder.SortedBy0)
             {
@@ -906,7 +906,7 @@ namespace Numerics.Array
                     ii[i] = next;
                 }
 
-                num1 = 0;
+                nextIndex = 0;
                 // Columns are visited in ascending order, so within each row the entries come out
                 // by ascending column.
                 for (int ii1 = 0; ii1 < sizedim1; ii1++)
@@ -915,11 +915,11 @@ namespace Numerics.Array
                     {
                         // The row's write cursor advances after each entry it places.
                         int jjj = ii[this.rowIndx[jj]];
-                        num1 = jjj;
+                        nextIndex = jjj;
                         ii[this.rowIndx[jj]] = jjj + 1;
-                        index1List[num1] = ii1;
-                        index0List[num1] = this.rowIndx[jj];
-                        valList[num1] = this.val[jj];
+                        index1List[nextIndex] = ii1;
+                        index0List[nextIndex] = this.rowIndx[jj];
+                        valList[nextIndex] = this.val[jj];
                     }
                 }
             }
@@ -940,16 +940,16 @@ namespace Numerics.Array
                     {
                         int[] colBranch = colBegin;
                         j = colBranch[i];
-                        num1 = i + 1;
-                        if (j < colBranch[num1])
+                        nextIndex = i + 1;
+                        if (j < colBranch[nextIndex])
                         {
                             do
                             {
                                 index1List.Add(i);
                                 j++;
-                            } while (j < colBegin[num1]);
+                            } while (j < colBegin[nextIndex]);
                         }
-                        i = num1;
+                        i = nextIndex;
                         if (i >= sizedim1)
                             break;
                     }

@@ -26,8 +26,8 @@ namespace Numerics.Array
 		{
 			get
 			{
-				var num = iCurCol;
-				return curArray.GetSlice(0, maxRow, num, num);
+				var column = iCurCol;
+				return curArray.GetSlice(0, maxRow, column, column);
 			}
 		}
 
@@ -35,8 +35,8 @@ namespace Numerics.Array
 		{
 			get
 			{
-				var num = iCurCol;
-				return curArray.GetSlice(0, maxRow, num, num);
+				var column = iCurCol;
+				return curArray.GetSlice(0, maxRow, column, column);
 			}
 		}
 
@@ -70,8 +70,8 @@ namespace Numerics.Array
 
 		private IArray<object> GetCurrent()
 		{
-			var num = iCurCol;
-			return curArray.GetSlice(0, maxRow, num, num);
+			var column = iCurCol;
+			return curArray.GetSlice(0, maxRow, column, column);
 		}
 
 		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
@@ -108,12 +108,12 @@ namespace Numerics.Array
 			{
 				// The flat index maps as row = index / size1 and column = index % size1; with
 				// size1 = 4, index 9 gives row 2, column 1.
-				int num, num2, num3;
-				var num4 = index;
-				num3 = arrsize1;
-				num2 = num4 % num3;
-				num = num4 / num3;
-				var result = new ArrayEntry<object>(num, num2, arrayToEnumerate[num, num2]);
+				int row, col, cols;
+				var flatIndex = index;
+				cols = arrsize1;
+				col = flatIndex % cols;
+				row = flatIndex / cols;
+				var result = new ArrayEntry<object>(row, col, arrayToEnumerate[row, col]);
 				return result;
 			}
 		}
@@ -122,12 +122,12 @@ namespace Numerics.Array
 		{
 			get
 			{
-				int num, num2, num3;
-				var num4 = index;
-				num3 = arrsize1;
-				num2 = num4 % num3;
-				num = num4 / num3;
-				var result = new ArrayEntry<object>(num, num2, arrayToEnumerate[num, num2]);
+				int row, col, cols;
+				var flatIndex = index;
+				cols = arrsize1;
+				col = flatIndex % cols;
+				row = flatIndex / cols;
+				var result = new ArrayEntry<object>(row, col, arrayToEnumerate[row, col]);
 				return result;
 			}
 		}
@@ -165,21 +165,21 @@ namespace Numerics.Array
 
 		public virtual bool MoveNext()
 		{
-			int num;
-			int num2;
-			var num3 = index;
-			num2 = stopIndex;
+			int newIndex;
+			int stop;
+			var oldIndex = index;
+			stop = stopIndex;
 			// The index only advances while it is at or below stopIndex, so repeated calls after
 			// the end do not keep growing it.
-			if (num3 <= num2)
+			if (oldIndex <= stop)
 			{
-				index = step + num3;
+				index = step + oldIndex;
 			}
 
-			num = index;
+			newIndex = index;
 			// Valid only within the half-open range [startIndex, stopIndex); a negative step that
 			// moves below startIndex ends the enumeration.
-			return num >= startIndex && num < num2;
+			return newIndex >= startIndex && newIndex < stop;
 		}
 
 		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
