@@ -523,7 +523,7 @@ namespace Numerics.Array
 		private void InitFromUnsortedList( IList index0List, IList index1List, IList valList, [MarshalAs(UnmanagedType.U1)]bool sumDuplicates )
 		{
 			
-			Int32 len, i, c, j, k, temp, temp1;
+			Int32 len, i, c, j, k, row, col;
 			Int32 cdIndex, startIdx, endIdx;
 			Int32 thresh, prevCol;
 
@@ -553,11 +553,11 @@ namespace Numerics.Array
 				{
 					for ( j = 0 ; j < len ; j++ )
 					{
-						temp = (Int32)index0List[ j ];
-						temp1 = (Int32)index1List[ j ];
+						row = (Int32)index0List[ j ];
+						col = (Int32)index1List[ j ];
 						// Example: with 4 rows, the entry at row 2, column 3 gets key 4 * 3 + 2 =
 						// 14.
-						rowIndx.Add( (Int32)( (Int64)sizedim0 * temp1 + temp ) );
+						rowIndx.Add( (Int32)( (Int64)sizedim0 * col + row ) );
 						val.Add( (Int32)valList[ j ] ); 
 					}
 
@@ -570,13 +570,13 @@ namespace Numerics.Array
 
 					for ( j = 0 ; j < len ; j++ )
 					{
-						temp1 = (Int32)index0List[ j ];
-						temp = (Int32)index1List[ j ];
+						row = (Int32)index0List[ j ];
+						col = (Int32)index1List[ j ];
 
 						// valCopy records each entry's input position, so that duplicates can be
 						// resolved by their input order.
 						valCopy.Add( j );
-						rowIndx.Add( (Int32)( (Int64)sizedim0 * temp + temp1 ) );
+						rowIndx.Add( (Int32)( (Int64)sizedim0 * col + row ) );
 						val.Add( (Int32)valList[ j ] ); 
 					}
 
@@ -602,25 +602,25 @@ namespace Numerics.Array
 				{
 					val64 = rowIndx[ k ];
 					// Splits the key back apart: key 14 with 4 rows gives column 3 and row 2.
-					temp1 = (Int32)( val64 / this.sizedim0 );
-					temp = (Int32)( val64 % this.sizedim0 );
+					col = (Int32)( val64 / this.sizedim0 );
+					row = (Int32)( val64 % this.sizedim0 );
 
 					/* THE KEYS ARE SORTED IN COLUMN MAJOR ORDER, THEREFORE IT SUFFICES TO INITIALIZE
 					 * rowIndx AND colBegin BY A MERE FORWARD PASS, AS WE ARE DOING IN THIS LOOP. */
 
 
-					if ( temp1 > thresh )
+					if ( col > thresh )
 					{
 						// Empty columns skipped over by the keys all receive the same start k.
-						for ( i = thresh + 1 ; i <= temp1 ; i++ )
+						for ( i = thresh + 1 ; i <= col ; i++ )
 						{
 							colBegin[ i ] = k;
 						}
 
-						thresh = temp1;
+						thresh = col;
 					}
 
-					rowIndx[ k ] = temp;	/* actual row number */
+					rowIndx[ k ] = row;	/* actual row number */
 				}
 
 				// The remaining columns, including the end slot, all start at len, the number of

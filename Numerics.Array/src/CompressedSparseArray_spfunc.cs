@@ -136,18 +136,18 @@ namespace Numerics.Array
 				strt = pcolBeg[ curcol ];
 				lngth = pcolBeg[ curcol + 1 ] - strt;
 
-				IndexBuffer temp = this.rowIndx;
-				IndexBuffer sp1 = new IndexBuffer( strt, temp.pMem, lngth );
+				IndexBuffer source = this.rowIndx;
+				IndexBuffer sp1 = new IndexBuffer( strt, source.pMem, lngth );
 				( (CompressedSparseArray)retv ).rowIndx.AddRange( sp1.pMem, sp1.Count );
 
-				temp = this.val;
-				IndexBuffer sp2 = new IndexBuffer( strt, temp.pMem, lngth );
+				source = this.val;
+				IndexBuffer sp2 = new IndexBuffer( strt, source.pMem, lngth );
 				( (SparseStorageInt)retv ).val.AddRange( sp2.pMem, sp2.Count );
 
-				Int32 tmp = j + 1;
+				Int32 closingSlot = j + 1;
 				Int32[] p = retv.colBegin;
 				// Each copied column closes its own range in the result's colBegin.
-				p[ tmp ] = retv.CountCells;
+				p[ closingSlot ] = retv.CountCells;
 			}
 
 			return retv;
@@ -268,12 +268,12 @@ namespace Numerics.Array
 			IndexBuffer row = this.rowIndx;
 			ptr = this.colBegin;
 
-			Int32 temp;
+			Int32 colStart;
 
-			temp = ptr[j];
-			diff = ptr[ j + 1 ] - temp;
+			colStart = ptr[j];
+			diff = ptr[ j + 1 ] - colStart;
 
-			Int32 retval = row.BinarySearch( temp, diff, i, null );
+			Int32 retval = row.BinarySearch( colStart, diff, i, null );
 
 			return retval;
 		}
@@ -328,7 +328,7 @@ namespace Numerics.Array
 			{
 				Int32 indx1, indx2;
 
-				Int32 j, temp1, i;
+				Int32 j, heldValue, i;
 
 				for ( j = 0 ; j < sizedim1 ; j++ )
 				{
@@ -343,10 +343,10 @@ namespace Numerics.Array
 
 					if ( len > 0 )
 					{
-						IndexBuffer temp2 = this.rowIndx;
+						IndexBuffer rowIndices = this.rowIndx;
 
-						indx1 = temp2.BinarySearch( firstCol, len, row1, null );
-						indx2 = temp2.BinarySearch( firstCol, len, row2, null );
+						indx1 = rowIndices.BinarySearch( firstCol, len, row1, null );
+						indx2 = rowIndices.BinarySearch( firstCol, len, row2, null );
 
 
 						// two elements exist, swap
@@ -354,9 +354,9 @@ namespace Numerics.Array
 						{
 							if ( indx2 >= 0 )
 							{
-								temp1 = val[ indx1 ];
+								heldValue = val[ indx1 ];
 								val[ indx1 ] = val[ indx2 ];
-								val[ indx2 ] = temp1;
+								val[ indx2 ] = heldValue;
 							}
 							else
 							{
@@ -364,7 +364,7 @@ namespace Numerics.Array
 									indx2 = ~indx2;
 					
 									val.Insert( indx2, val[ indx1 ] );
-									temp2.Insert( indx2, row2 );
+									rowIndices.Insert( indx2, row2 );
 						
                      
 									// If the insert landed before the old cell, the old cell has
@@ -372,12 +372,12 @@ namespace Numerics.Array
 									if ( indx2 <= indx1 )
 									{ 
 										val.RemoveAt( indx1 + 1 );
-										temp2.RemoveAt( indx1 + 1 );
+										rowIndices.RemoveAt( indx1 + 1 );
 									}
 									else
 									{
 										val.RemoveAt( indx1 );
-										temp2.RemoveAt( indx1 );
+										rowIndices.RemoveAt( indx1 );
 									}
 							
 							}
@@ -390,19 +390,19 @@ namespace Numerics.Array
 								indx1 = ~indx1;
 					
 								val.Insert( indx1, val[ indx2 ] );
-								temp2.Insert( indx1, row1 );
+								rowIndices.Insert( indx1, row1 );
 						
                      
 								if ( indx1 <= indx2 )
 								{ 
 									i = indx2 + 1;
 									val.RemoveAt( i );
-									temp2.RemoveAt( i );
+									rowIndices.RemoveAt( i );
 								}
 								else
 								{
 									val.RemoveAt( indx2 );
-									temp2.RemoveAt( indx2 );
+									rowIndices.RemoveAt( indx2 );
 								}
 							
 						}
@@ -424,7 +424,7 @@ namespace Numerics.Array
 			// cntr counts the zeros removed so far; each later cell and column start moves down by
 			// that amount.
 			Int32 cntr = 0;
-			Int32 i, j, temp, ccntrp, moveIndx, tmp;
+			Int32 i, j, newLength, ccntrp, moveIndx, colStart;
 
 			IndexBuffer tempRow = this.rowIndx;
 
@@ -435,12 +435,12 @@ namespace Numerics.Array
 			for ( ccntrp = 0 ; ccntrp < sizedim1 ; ccntrp++ )
 			{
 				Int32[] arrcol;
-				tmp = col_begin[ ccntrp ];
-				i = tmp;
+				colStart = col_begin[ ccntrp ];
+				i = colStart;
 
 				arrcol = colBegin;
 				// A column start has to be lowered before that column's own cells are processed.
-				arrcol[ccntrp] = tmp - cntr;
+				arrcol[ccntrp] = colStart - cntr;
 				Int32[] arrcol1;
 				if ( i < ( arrcol1 = colBegin )[ ccntrp + 1 ] )
 				{
@@ -481,12 +481,12 @@ namespace Numerics.Array
 
 
 			// correct lengths
-			temp = len - cntr;
+			newLength = len - cntr;
 
 			// remove zeros..
                
-			val.RemoveRange( temp, cntr );
-			tempRow.RemoveRange( temp, cntr );
+			val.RemoveRange( newLength, cntr );
+			tempRow.RemoveRange( newLength, cntr );
 				
 
 		}
