@@ -106,15 +106,15 @@ namespace Numerics.Array
 
 			public void TestAndInsert( Int32 i, Int32 v )
 			{
-				Int32 tmp;
+				Int32 lastRow;
 
-				tmp = curRow;
+				lastRow = curRow;
 
-				if ( i > tmp )
+				if ( i > lastRow )
 				{
 					curRow = i;
 				}
-				else if ( i < tmp )
+				else if ( i < lastRow )
 				{
 					throw new ArgumentException( ArrayExceptStrings.unsortedIndexSparse );
 				}
@@ -132,12 +132,12 @@ namespace Numerics.Array
 			/// </summary>
 			public void TestAndInsert( Int32 i, Int32 j , Int32 v )
 			{
-				Int32 tmp2;
-				Int32 tmp;
+				Int32 lastRow;
+				Int32 lastCol;
 
-				tmp = curCol;
+				lastCol = curCol;
 
-				if ( j > tmp )
+				if ( j > lastCol )
 				{
 					Int32[] pfx;
 					Int32 i2;
@@ -156,18 +156,18 @@ namespace Numerics.Array
 					curCol = j;
 					curRow = 0;
 				}
-				else if ( j < tmp )
+				else if ( j < lastCol )
 				{
 					throw new ArgumentException( ArrayExceptStrings.unsortedIndexSparse );
 				}
 
-				tmp2 = curRow;
+				lastRow = curRow;
 
-				if ( i > tmp2 )
+				if ( i > lastRow )
 				{
 					curRow = i;
 				}
-				else if ( i < tmp2 )
+				else if ( i < lastRow )
 				{
 					throw new ArgumentException( ArrayExceptStrings.unsortedIndexSparse );
 				}
@@ -473,7 +473,7 @@ namespace Numerics.Array
 			/// </summary>
 			public virtual Boolean MoveNext()
 			{
-				Int32 tmp;
+				Int32 row;
 
 				// The first call starts at (0, 0); the enumeration then goes down each column,
 				// zeros included.
@@ -484,16 +484,16 @@ namespace Numerics.Array
 				}
 				else 
 				{
-					tmp = iCurRow;
+					row = iCurRow;
 					Int32 y = curArray.size0 - 1;
-					if ( tmp == y )
+					if ( row == y )
 					{
 						iCurCol = iCurCol  + 1;
 						iCurRow = 0;
 					}
 					else
 					{
-						iCurRow = tmp + 1;
+						iCurRow = row + 1;
 					}
 				}
 
@@ -508,11 +508,7 @@ namespace Numerics.Array
 			{
 				get
 				{
-					Int32 temp;
-
-					temp = curArray.Get( iCurRow, iCurCol );
-
-					return temp;
+					return curArray.Get( iCurRow, iCurCol );
 				}
 			}
 
@@ -521,11 +517,7 @@ namespace Numerics.Array
 			{
 				get
 				{
-					Int32 temp;
-
-					temp = curArray.Get( iCurRow, iCurCol );
-
-					return temp;
+					return curArray.Get( iCurRow, iCurCol );
 				}
 			}
 
@@ -813,11 +805,11 @@ namespace Numerics.Array
 			{
 				indx++;
 
-				Int32 tmp;
+				Int32 cellIndex;
 
-				tmp = indx;
+				cellIndex = indx;
 
-				if ( tmp >= sparseArray.CountCells )
+				if ( cellIndex >= sparseArray.CountCells )
 				{
 					return false;
 				}
@@ -828,7 +820,7 @@ namespace Numerics.Array
 				CompressedSparseArray sp;
 				// Skips columns whose range ends at or before the current cell, which includes
 				// empty columns.
-				if ( ( sp = sparseArray ).colBegin[curCol + 1] <= tmp )
+				if ( ( sp = sparseArray ).colBegin[curCol + 1] <= cellIndex )
 				{
 					Int32 j;
 					j = curCol;

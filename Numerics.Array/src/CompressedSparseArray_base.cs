@@ -66,14 +66,14 @@ namespace Numerics.Array
 				BuildRowString( sb, i );
 			}
 
-			Int32 tmp, tmp2;
+			Int32 rowCount, maxShown;
 
-			tmp2 = max_sz * 2;
-			tmp = sizedim0;
+			maxShown = max_sz * 2;
+			rowCount = sizedim0;
 
-			if ( tmp > tmp2 )
+			if ( rowCount > maxShown )
 			{
-				sb.Append( String.Format( " ...{0} rows...\n", tmp - tmp2 ) );
+				sb.Append( String.Format( " ...{0} rows...\n", rowCount - maxShown ) );
 			}
 
 			// When there are at most 2 * max_sz rows, this start is max_sz, so no row is printed
@@ -122,14 +122,14 @@ namespace Numerics.Array
 				sb.Append( val + " " );
 			}
 
-			Int32 tmp, tmp2;
+			Int32 colCount, maxShown;
 
-			tmp2 = max_sz * 2;
-			tmp = sizedim1;
+			maxShown = max_sz * 2;
+			colCount = sizedim1;
 
-			if ( tmp > tmp2 )
+			if ( colCount > maxShown )
 			{
-				sb.Append( String.Format( " ...{0} cols... ", tmp - tmp2 ) );
+				sb.Append( String.Format( " ...{0} cols... ", colCount - maxShown ) );
 			}
 
 			for ( i = Math.Max( max_sz, sizedim1 - max_sz ) ; i < sizedim1 ; i++ )

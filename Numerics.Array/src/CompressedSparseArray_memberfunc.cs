@@ -212,41 +212,41 @@ namespace Numerics.Array
 				// The value must be a vector with exactly min(rows, cols) elements.
 				if ( ( ( value.size0 == 1 ) || ( value.size1 == 1 ) ) && ( value.Length == newdimension ) )
 				{
-					Int32 cdIndex, tmp2, indx;
-					Int32 tmp3;
+					Int32 cdIndex, colStart, indx;
+					Int32 diagValue;
 					Int32[] col;
 
-					IndexBuffer temp;
+					IndexBuffer rowIndices;
 
 					for ( cdIndex = 0 ; cdIndex < newdimension ; cdIndex++ )
 					{
-						tmp3 = value[ cdIndex ];
+						diagValue = value[ cdIndex ];
 
 						col = colBegin;
 
-						tmp2 = col[cdIndex];
+						colStart = col[cdIndex];
 
-						temp = rowIndx;
+						rowIndices = rowIndx;
 
-						Int32 suchIP = temp.BinarySearch( tmp2, col[ cdIndex + 1 ] - tmp2, cdIndex, null );
+						Int32 suchIP = rowIndices.BinarySearch( colStart, col[ cdIndex + 1 ] - colStart, cdIndex, null );
 
 						if ( suchIP >= 0 )
 						{
-							val[ suchIP ] = tmp3;
+							val[ suchIP ] = diagValue;
 						}
-						else if ( tmp3 != 0 )
+						else if ( diagValue != 0 )
 						{
 							indx = ~suchIP;
 
-							val.Insert( indx , tmp3 );
-							temp.Insert( indx, cdIndex );
+							val.Insert( indx , diagValue );
+							rowIndices.Insert( indx, cdIndex );
 
 							// After inserting a diagonal cell, every later column start moves up
 							// by one.
-							for ( Int32 tmp = cdIndex + 1 ; tmp <= sizedim1 ; tmp++ )
+							for ( Int32 laterCol = cdIndex + 1 ; laterCol <= sizedim1 ; laterCol++ )
 							{
 								col = colBegin;
-								col[tmp] = col[tmp] + 1;
+								col[laterCol] = col[laterCol] + 1;
 							}
 						}
 					}
