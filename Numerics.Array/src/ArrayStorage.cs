@@ -2114,21 +2114,21 @@ namespace Numerics.Array
 		/// <param name="resultSize1">The second dimension of the output range</param>
 		protected void GetBroadcastSizeForSlicing(int otherSize0, int otherSize1, ref int resultSize0, ref int resultSize1) {
 			// check and assign the first dimension
-			int local1 = sizedim0;
+			int rows = sizedim0;
 			// As with N-D slicing, only the other operand may be 1. The result keeps this array's
 			// rows and columns.
-			if ((local1 != otherSize0) && (otherSize0 != 1)) {
+			if ((rows != otherSize0) && (otherSize0 != 1)) {
 				throw new ArgumentException(ArrayExceptStrings.broadcastSize);
 			} else {
-				resultSize0 = local1;
+				resultSize0 = rows;
 			}
 
 			// check and assign the second dimension
-			int local0 = sizedim1;
-			if ((local0 != otherSize1) && (otherSize1 != 1)) {
+			int cols = sizedim1;
+			if ((cols != otherSize1) && (otherSize1 != 1)) {
 				throw new ArgumentException(ArrayExceptStrings.broadcastSize);
 			} else {
-				resultSize1 = local0;
+				resultSize1 = cols;
 			}
 		}
 

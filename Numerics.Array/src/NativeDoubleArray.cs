@@ -491,15 +491,15 @@ namespace Numerics.Array
         /// </summary>
         protected unsafe void CreateFromIEnumerable(System.Collections.IEnumerable enumer)
         {
-            byte num1;
+            byte fitsIn2D;
             IArrayBase next = enumer as IArrayBase;
             if (null != next)
             {
                 // Only sources with at most two dimensions are expected here; in release builds
                 // higher dimensions are flattened into size0 by size1 without a check.
-                num1 = (byte)(next.NumDim <= 2 ? 1 : 0);
+                fitsIn2D = (byte)(next.NumDim <= 2 ? 1 : 0);
 
-                System.Diagnostics.Debug.Assert(num1 != 0);
+                System.Diagnostics.Debug.Assert(fitsIn2D != 0);
                 int size_1 = next.size0;
                 int size_2 = next.size1;
                 NativeMemoryBlock set0 = new NativeMemoryBlock(this.SizeInit2D(size_1, size_2));
@@ -512,8 +512,7 @@ namespace Numerics.Array
                     return;
                 // A false result from SetFromArray means the source element type is not handled,
                 // and that becomes an ArgumentException.
-                bool flag = this.SetFromArray(memoryPtr0, next, size_1, size_2);
-                if (flag)
+                if (this.SetFromArray(memoryPtr0, next, size_1, size_2))
                     return;
                 throw new ArgumentException(ArrayExceptStrings.notImplementedType);
             }
