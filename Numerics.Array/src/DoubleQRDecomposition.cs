@@ -90,13 +90,13 @@ namespace Numerics.Array
             // flips its sign once.
             iDetQ = 1; iDetp = 1;
             tempcol = new DenseMatrix[numcols];
-            int temp1;
-            var mytemp1 = A.size0 - 1;
+            int col;
+            var lastRow = A.size0 - 1;
 
 
-            for (temp1 = 0; temp1 < numcols; temp1++)
+            for (col = 0; col < numcols; col++)
             {
-                tempcol[temp1] = (DenseMatrix)mymat1.GetSlice(0, mytemp1, temp1, temp1);
+                tempcol[col] = (DenseMatrix)mymat1.GetSlice(0, lastRow, col, col);
             }
 
             // At each step, the remaining column with the largest norm below row i is pivoted to
@@ -252,10 +252,10 @@ namespace Numerics.Array
                     maxDim = numrows;
                 }
 
-                double temp = DoubleArrayOperations.OneNorm(A as DenseMatrix);
+                double oneNorm = DoubleArrayOperations.OneNorm(A as DenseMatrix);
                 // The tolerance is maxDim times the one-norm times double epsilon. For example, a
                 // 3x2 matrix with one-norm 10 gets 3*10*2.22e-16, about 6.7e-15.
-                def_tolerance = maxDim * temp * 2.220446049250313e-16;
+                def_tolerance = maxDim * oneNorm * 2.220446049250313e-16;
 
                 if (ArrayInternalSettings.GetFastMathEnabled())
                     DecomposeMKL(A);

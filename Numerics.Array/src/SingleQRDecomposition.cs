@@ -90,13 +90,13 @@ namespace Numerics.Array
             // flips its sign once.
             iDetQ = 1; iDetp = 1;
             tempcol = new DenseSingleArray[numcols];
-            int temp1;
-            var mytemp1 = A.size0 - 1;
+            int col;
+            var lastRow = A.size0 - 1;
 
 
-            for (temp1 = 0; temp1 < numcols; temp1++)
+            for (col = 0; col < numcols; col++)
             {
-                tempcol[temp1] = (DenseSingleArray)mymat1.GetSlice(0, mytemp1, temp1, temp1);
+                tempcol[col] = (DenseSingleArray)mymat1.GetSlice(0, lastRow, col, col);
             }
 
             // At each step, the remaining column with the largest norm below row i is pivoted to
@@ -256,10 +256,10 @@ namespace Numerics.Array
                 }
 
 
-                float temp = FloatStatisticsOps.OneNorm(A as DenseSingleArray);
+                float oneNorm = FloatStatisticsOps.OneNorm(A as DenseSingleArray);
                 // The tolerance is maxDim times the one-norm times float epsilon. For example,
                 // maxDim 3 and one-norm 10 give about 3.6e-6.
-                def_tolerance = (float)((double)maxDim * temp * 1.1920928955078125e-07);
+                def_tolerance = (float)((double)maxDim * oneNorm * 1.1920928955078125e-07);
 
                 if (ArrayInternalSettings.GetFastMathEnabled())
                     DecomposeMKL(A);
