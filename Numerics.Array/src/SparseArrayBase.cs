@@ -895,7 +895,7 @@ namespace Numerics.Array
 					bool symmetric = false;
 					bool skewSymmetric = false;
 					float value = 1f;
-					string text = null;
+					string line = null;
 					char[] separators = new char[2]
 					{
 						' ',
@@ -911,13 +911,13 @@ namespace Numerics.Array
 					{
 						if (sff == SparseFileFormat.MatrixMarket)
 						{
-							if ((text = streamReader.ReadLine()) == null)
+							if ((line = streamReader.ReadLine()) == null)
 							{
 								throw new FormatException("Error reading matrix data file");
 							}
 							// The header must read "%%MatrixMarket matrix coordinate", with a
 							// field type other than complex and a symmetry other than hermitian.
-							parts = text.Split(separators, 6, StringSplitOptions.RemoveEmptyEntries);
+							parts = line.Split(separators, 6, StringSplitOptions.RemoveEmptyEntries);
 							if (parts[0] != "%%MatrixMarket" || parts[1].ToLower() != "matrix" || parts[2].ToLower() != "coordinate" || parts[3].ToLower() == "complex" || parts[4].ToLower() == "hermitian")
 							{
 								throw new FormatException("Error reading matrix data file");
@@ -934,14 +934,14 @@ namespace Numerics.Array
 						}
 						do
 						{
-							text = streamReader.ReadLine();
-							if (text == null)
+							line = streamReader.ReadLine();
+							if (line == null)
 							{
 								throw new FormatException("Error reading matrix data file");
 							}
 						}
-						while (text[0] == '%');
-						parts = text.Split(separators, 4, StringSplitOptions.RemoveEmptyEntries);
+						while (line[0] == '%');
+						parts = line.Split(separators, 4, StringSplitOptions.RemoveEmptyEntries);
 						nRows = int.Parse(parts[0]);
 						nCols = int.Parse(parts[1]);
 						nEntries = int.Parse(parts[2]);
@@ -993,9 +993,9 @@ namespace Numerics.Array
 						sizedim0 = nRows;
 						sizedim1 = nCols;
 						rowIndices = ((!symmetric && !skewSymmetric) ? new IndexBuffer((ulong)nEntries) : new IndexBuffer((ulong)(nEntries * 2)));
-						if ((text = streamReader.ReadLine()) != null)
+						if ((line = streamReader.ReadLine()) != null)
 						{
-							parts = text.Split(separators, 4, StringSplitOptions.RemoveEmptyEntries);
+							parts = line.Split(separators, 4, StringSplitOptions.RemoveEmptyEntries);
 							// A two-field first entry marks the file as pattern-only, and every
 							// entry then takes the value 1.
 							if (parts.Length == 2)
@@ -1014,17 +1014,17 @@ namespace Numerics.Array
 						// than announced throws InvalidDataException.
 						for (int i = 1; i < nEntries; i++)
 						{
-							if ((text = streamReader.ReadLine()) == null)
+							if ((line = streamReader.ReadLine()) == null)
 							{
 								throw new InvalidDataException();
 							}
 							if (patternOnly)
 							{
-								parts = text.Split(separators, 3, StringSplitOptions.RemoveEmptyEntries);
+								parts = line.Split(separators, 3, StringSplitOptions.RemoveEmptyEntries);
 							}
 							else
 							{
-								parts = text.Split(separators, 4, StringSplitOptions.RemoveEmptyEntries);
+								parts = line.Split(separators, 4, StringSplitOptions.RemoveEmptyEntries);
 								value = (float)double.Parse(parts[2]);
 							}
 							row = int.Parse(parts[0]);
@@ -1037,7 +1037,7 @@ namespace Numerics.Array
 						// The Matlab form has no header, so the lines are counted first to size
 						// the buffers, and then the file is read again.
 						int lineCount = 0;
-						while ((text = streamReader.ReadLine()) != null)
+						while ((line = streamReader.ReadLine()) != null)
 						{
 							lineCount++;
 						}
@@ -1059,9 +1059,9 @@ namespace Numerics.Array
 							val.Clear();
 						}
 						rowIndices = new IndexBuffer((ulong)lineCount);
-						if ((text = streamReader.ReadLine()) != null)
+						if ((line = streamReader.ReadLine()) != null)
 						{
-							parts = text.Split(separators, 4, StringSplitOptions.RemoveEmptyEntries);
+							parts = line.Split(separators, 4, StringSplitOptions.RemoveEmptyEntries);
 							if (parts.Length == 2)
 							{
 								patternOnly = true;
@@ -1098,15 +1098,15 @@ namespace Numerics.Array
 							}
 							val.Add(value);
 						}
-						while ((text = streamReader.ReadLine()) != null)
+						while ((line = streamReader.ReadLine()) != null)
 						{
 							if (patternOnly)
 							{
-								parts = text.Split(separators, 3, StringSplitOptions.RemoveEmptyEntries);
+								parts = line.Split(separators, 3, StringSplitOptions.RemoveEmptyEntries);
 							}
 							else
 							{
-								parts = text.Split(separators, 4, StringSplitOptions.RemoveEmptyEntries);
+								parts = line.Split(separators, 4, StringSplitOptions.RemoveEmptyEntries);
 								value = (float)double.Parse(parts[2]);
 							}
 							row = int.Parse(parts[0]);
@@ -1263,8 +1263,8 @@ namespace Numerics.Array
 			}
 			for (int i = 0; i < Math.Min(maxLength, sizedim1); i++)
 			{
-				string text = SingleOps.FormatVal(Get(row, i));
-				sb.Append(text + " ");
+				string formatted = SingleOps.FormatVal(Get(row, i));
+				sb.Append(formatted + " ");
 			}
 			// The omitted count assumes maxLength values at each end. With 100 columns and
 			// maxLength 5, it reports "...90 cols...".
@@ -1281,8 +1281,8 @@ namespace Numerics.Array
 			{
 				for (int j = tailStart; j < sizedim1; j++)
 				{
-					string text2 = SingleOps.FormatVal(Get(row, j));
-					sb.Append(text2 + " ");
+					string formatted = SingleOps.FormatVal(Get(row, j));
+					sb.Append(formatted + " ");
 				}
 			}
 			if (row != sizedim0 - 1)
@@ -1604,9 +1604,9 @@ namespace Numerics.Array
 			// The lower row comes first so the offset arithmetic below holds.
 			if (row1 > row2)
 			{
-				int temp = row1;
+				int largerRow = row1;
 				row1 = row2;
-				row2 = temp;
+				row2 = largerRow;
 			}
 			int pos1 = rowBegin[row1];
 			int pos2 = rowBegin[row2];

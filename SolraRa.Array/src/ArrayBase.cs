@@ -177,11 +177,11 @@ namespace SolraRa.Array
                 }
                 else
                 {
-                    IArrayBase array2 = input as IArrayBase;
-                    if (array2 != null)
+                    IArrayBase inputArrayBase = input as IArrayBase;
+                    if (inputArrayBase != null)
                     {
                         arrayInterf =
-                            ArrayFactory<TYPE, IArray<TYPE>>.FromArray(array2);
+                            ArrayFactory<TYPE, IArray<TYPE>>.FromArray(inputArrayBase);
                     }
                     else
                     {
