@@ -1685,7 +1685,7 @@ namespace Numerics.Array
         {
             // This is a running count of zeros removed so far. Each kept cell moves left by that
             // amount, and each column start is shifted by the zeros removed before it.
-            int capacity = 0;
+            int removed = 0;
             int count = this.CountCells;
             for (int i = 0; i < this.sizedim1; i++)
             {
@@ -1695,32 +1695,32 @@ namespace Numerics.Array
                 // The start of column i is lowered before its cells are scanned. The loop bound
                 // still reads column i + 1's unshifted start, which matches the unshifted index,
                 // because that start is lowered only on the next pass.
-                this.colBegin[i] = start - capacity;
+                this.colBegin[i] = start - removed;
                 while (index < this.colBegin[i + 1])
                 {
                     if (this.val[index] != 0.0)
                     {
-                        if (capacity > 0)
+                        if (removed > 0)
                         {
-                            int target = index - capacity;
+                            int target = index - removed;
                             this.val[target] = this.val[index];
                             this.rowIndx[target] = this.rowIndx[index];
                         }
                     }
                     else
                     {
-                        capacity++;
+                        removed++;
                     }
                     index++;
                 }
             }
             int sizedim1 = this.sizedim1;
-            // The end marker is lowered last, and then the stale tail of length capacity is cut
+            // The end marker is lowered last, and then the stale tail of removed cells is cut
             // from both buffers.
-            this.colBegin[sizedim1] -= capacity;
-            int keptCount = count - capacity;
-            this.val.RemoveRange(keptCount, capacity);
-            this.rowIndx.RemoveRange(keptCount, capacity);
+            this.colBegin[sizedim1] -= removed;
+            int keptCount = count - removed;
+            this.val.RemoveRange(keptCount, removed);
+            this.rowIndx.RemoveRange(keptCount, removed);
         }
 
         public virtual void AccumulateValue(int i, int j, double val)
