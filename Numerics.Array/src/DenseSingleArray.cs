@@ -2107,7 +2107,6 @@ namespace Numerics.Array
             INumArray<int> bothR;
             INumArray<float> bothS;
             INumArray<double> bothT;
-            System.Type intype;
             int a1 = this.sizedim0;
             int b1 = this.sizedim1;
             if( ( a1 != arrb.size0 ) || ( b1 != arrb.size1 ) )
@@ -2115,47 +2114,22 @@ namespace Numerics.Array
                 throw new System.ArgumentException( ArrayExceptStrings.arrayMismatch );
             }
             bret = new IndicatorMatrix( a1, b1, true );
-            float a = 0;
-            intype = a.GetType();
             bothT = arrb as INumArray<double>;
             if( null != bothT )
             {
-                // The check compares a Type with a boxed value, so it evaluates to false and the
-                // second routine runs.
-                if( intype.Equals( (double)0 ) )
-                {
-                    this.CompareLessThan( bothT, bret );
-                }
-                else
-                {
-                    this.CompareLessThan( bothT, bret );
-                }
+                this.CompareLessThan( bothT, bret );
                 return bret;
             }
             bothS = arrb as INumArray<float>;
             if( null != bothS )
             {
-                if( intype.Equals( (float)0 ) )
-                {
-                    this.CompareLessThan( bothS, bret );
-                }
-                else
-                {
-                    this.CompareLessThan( bothS, bret );
-                }
+                this.CompareLessThan( bothS, bret );
                 return bret;
             }
             bothR = arrb as INumArray<int>;
             if( null != bothR )
             {
-                if( intype.Equals( (int)0 ) )
-                {
-                    this.CompareLessThan( bothR, bret );
-                }
-                else
-                {
-                    this.CompareLessThan( bothR, bret );
-                }
+                this.CompareLessThan( bothR, bret );
                 return bret;
             }
             // Other element types than double, float and int are rejected.
@@ -2172,7 +2146,6 @@ namespace Numerics.Array
             INumArray<int> bothR;
             INumArray<float> bothS;
             INumArray<double> bothT;
-            System.Type intype;
             int a1 = this.sizedim0;
             int b1 = this.sizedim1;
             if( ( a1 != arrb.size0 ) || ( b1 != arrb.size1 ) )
@@ -2180,45 +2153,22 @@ namespace Numerics.Array
                 throw new System.ArgumentException( ArrayExceptStrings.arrayMismatch );
             }
             bret = new IndicatorMatrix( a1, b1, true );
-            float a = 0.0f;
-            intype = a.GetType();
             bothT = arrb as INumArray<double>;
             if( null != bothT )
             {
-                if( intype.Equals( (double)0 ) )
-                {
-                    this.CompareLessOrEqual( bothT, bret );
-                }
-                else
-                {
-                    this.CompareLessOrEqual( bothT, bret );
-                }
+                this.CompareLessOrEqual( bothT, bret );
                 return bret;
             }
             bothS = arrb as INumArray<float>;
             if( null != bothS )
             {
-                if( intype.Equals( (float)0 ) )
-                {
-                    this.CompareLessOrEqual( bothS, bret );
-                }
-                else
-                {
-                    this.CompareLessOrEqual( bothS, bret );
-                }
+                this.CompareLessOrEqual( bothS, bret );
                 return bret;
             }
             bothR = arrb as INumArray<int>;
             if( null != bothR )
             {
-                if( intype.Equals( (int)0 ) )
-                {
-                    this.CompareLessOrEqual( bothR, bret );
-                }
-                else
-                {
-                    this.CompareLessOrEqual( bothR, bret );
-                }
+                this.CompareLessOrEqual( bothR, bret );
                 return bret;
             }
             throw new System.NotImplementedException( ArrayExceptStrings.notImplementedType );
@@ -2234,7 +2184,6 @@ namespace Numerics.Array
             INumArray<int> bothR;
             INumArray<float> bothS;
             INumArray<double> bothT;
-            System.Type intype;
             int a1 = this.sizedim0;
             int b1 = this.sizedim1;
             if( ( a1 != arrb.size0 ) || ( b1 != arrb.size1 ) )
@@ -2242,45 +2191,22 @@ namespace Numerics.Array
                 throw new System.ArgumentException( ArrayExceptStrings.arrayMismatch );
             }
             bret = new IndicatorMatrix( a1, b1, true );
-            float a = 0.0f;
-            intype = a.GetType();
             bothT = arrb as INumArray<double>;
             if( null != bothT )
             {
-                if( intype.Equals( (double)0 ) )
-                {
-                    this.CompareGreaterThan( bothT, bret );
-                }
-                else
-                {
-                    this.CompareGreaterThan( bothT, bret );
-                }
+                this.CompareGreaterThan( bothT, bret );
                 return bret;
             }
             bothS = arrb as INumArray<float>;
             if( null != bothS )
             {
-                if( intype.Equals( (float)0 ) )
-                {
-                    this.CompareGreaterThan( bothS, bret );
-                }
-                else
-                {
-                    this.CompareGreaterThan( bothS, bret );
-                }
+                this.CompareGreaterThan( bothS, bret );
                 return bret;
             }
             bothR = arrb as INumArray<int>;
             if( null != bothR )
             {
-                if( intype.Equals( (int)0 ) )
-                {
-                    this.CompareGreaterThan( bothR, bret );
-                }
-                else
-                {
-                    this.CompareGreaterThan( bothR, bret );
-                }
+                this.CompareGreaterThan( bothR, bret );
                 return bret;
             }
             throw new System.NotImplementedException( ArrayExceptStrings.notImplementedType );
@@ -2296,7 +2222,6 @@ namespace Numerics.Array
             INumArray<int> bothR;
             INumArray<float> bothS;
             INumArray<double> bothT;
-            System.Type intype;
             int a1 = this.sizedim0;
             int b1 = this.sizedim1;
             if( ( a1 != arrb.size0 ) || ( b1 != arrb.size1 ) )
@@ -2304,45 +2229,22 @@ namespace Numerics.Array
                 throw new System.ArgumentException( ArrayExceptStrings.arrayMismatch );
             }
             bret = new IndicatorMatrix( a1, b1, true );
-            float a = 0.0f;
-            intype = a.GetType();
             bothT = arrb as INumArray<double>;
             if( null != bothT )
             {
-                if( intype.Equals( (double)0 ) )
-                {
-                    this.CompareGreaterOrEqual( bothT, bret );
-                }
-                else
-                {
-                    this.CompareGreaterOrEqual( bothT, bret );
-                }
+                this.CompareGreaterOrEqual( bothT, bret );
                 return bret;
             }
             bothS = arrb as INumArray<float>;
             if( null != bothS )
             {
-                if( intype.Equals( (float)0 ) )
-                {
-                    this.CompareGreaterOrEqual( bothS, bret );
-                }
-                else
-                {
-                    this.CompareGreaterOrEqual( bothS, bret );
-                }
+                this.CompareGreaterOrEqual( bothS, bret );
                 return bret;
             }
             bothR = arrb as INumArray<int>;
             if( null != bothR )
             {
-                if( intype.Equals( (int)0 ) )
-                {
-                    this.CompareGreaterOrEqual( bothR, bret );
-                }
-                else
-                {
-                    this.CompareGreaterOrEqual( bothR, bret );
-                }
+                this.CompareGreaterOrEqual( bothR, bret );
                 return bret;
             }
             throw new System.NotImplementedException( ArrayExceptStrings.notImplementedType );
@@ -2358,7 +2260,6 @@ namespace Numerics.Array
             INumArray<int> bothR;
             INumArray<float> bothS;
             INumArray<double> bothT;
-            System.Type intype;
             int a1 = this.sizedim0;
             int b1 = this.sizedim1;
             if( ( a1 != arrb.size0 ) || ( b1 != arrb.size1 ) )
@@ -2366,45 +2267,22 @@ namespace Numerics.Array
                 throw new System.ArgumentException( ArrayExceptStrings.arrayMismatch );
             }
             bret = new IndicatorMatrix( a1, b1, true );
-            float a = 0.0f;
-            intype = a.GetType();
             bothT = arrb as INumArray<double>;
             if( null != bothT )
             {
-                if( intype.Equals( (double)0 ) )
-                {
-                    this.CompareEqual( bothT, bret );
-                }
-                else
-                {
-                    this.CompareEqual( bothT, bret );
-                }
+                this.CompareEqual( bothT, bret );
                 return bret;
             }
             bothS = arrb as INumArray<float>;
             if( null != bothS )
             {
-                if( intype.Equals( (float)0 ) )
-                {
-                    this.CompareEqual( bothS, bret );
-                }
-                else
-                {
-                    this.CompareEqual( bothS, bret );
-                }
+                this.CompareEqual( bothS, bret );
                 return bret;
             }
             bothR = arrb as INumArray<int>;
             if( null != bothR )
             {
-                if( intype.Equals( (int)0 ) )
-                {
-                    this.CompareEqual( bothR, bret );
-                }
-                else
-                {
-                    this.CompareEqual( bothR, bret );
-                }
+                this.CompareEqual( bothR, bret );
                 return bret;
             }
             throw new System.NotImplementedException( ArrayExceptStrings.notImplementedType );
@@ -2420,7 +2298,6 @@ namespace Numerics.Array
             INumArray<int> bothR;
             INumArray<float> bothS;
             INumArray<double> bothT;
-            System.Type intype;
             int a1 = this.sizedim0;
             int b1 = this.sizedim1;
             if( ( a1 != arrb.size0 ) || ( b1 != arrb.size1 ) )
@@ -2428,45 +2305,22 @@ namespace Numerics.Array
                 throw new System.ArgumentException( ArrayExceptStrings.arrayMismatch );
             }
             bret = new IndicatorMatrix( a1, b1, true );
-            float a = 0.0f;
-            intype = a.GetType();
             bothT = arrb as INumArray<double>;
             if( null != bothT )
             {
-                if( intype.Equals( (double)0 ) )
-                {
-                    this.CompareNotEqual( bothT, bret );
-                }
-                else
-                {
-                    this.CompareNotEqual( bothT, bret );
-                }
+                this.CompareNotEqual( bothT, bret );
                 return bret;
             }
             bothS = arrb as INumArray<float>;
             if( null != bothS )
             {
-                if( intype.Equals( (float)0 ) )
-                {
-                    this.CompareNotEqual( bothS, bret );
-                }
-                else
-                {
-                    this.CompareNotEqual( bothS, bret );
-                }
+                this.CompareNotEqual( bothS, bret );
                 return bret;
             }
             bothR = arrb as INumArray<int>;
             if( null != bothR )
             {
-                if( intype.Equals( (int)0 ) )
-                {
-                    this.CompareNotEqual( bothR, bret );
-                }
-                else
-                {
-                    this.CompareNotEqual( bothR, bret );
-                }
+                this.CompareNotEqual( bothR, bret );
                 return bret;
             }
             throw new System.NotImplementedException( ArrayExceptStrings.notImplementedType );

@@ -642,8 +642,6 @@ namespace Numerics.Array
 		private IArray<int> CompareLT(IArrayBase arrb) {
 			int s0 = sizedim0;
 			int s1 = sizedim1;
-			double d = new double();
-			Type t = d.GetType();
 			int ls0 = arrb.size0;
 			int ls1 = arrb.size1;
 			if (s0 != ls0 || s1 != ls1)
@@ -651,26 +649,17 @@ namespace Numerics.Array
 			IndicatorMatrix retArray = new IndicatorMatrix(s0, s1, true);
 			INumArray<double> dd = arrb as INumArray<double>;
 			if (dd != null) {
-				if (t.Equals(0d))
-					CompareInto(dd, retArray, LT);
-				else
-					CompareInto(dd, retArray, LT);
+				CompareInto(dd, retArray, LT);
 			}
 			else {
 				INumArray<float> fd = arrb as INumArray<float>;
 				if (fd != null) {
-					if (t.Equals(0f))
-						CompareInto(fd, retArray, LT);
-					else
-						CompareInto(fd, retArray, LT);
+					CompareInto(fd, retArray, LT);
 				}
 				else {
 					INumArray<int> id = arrb as INumArray<int>;
 					if (id != null) {
-						if (t.Equals(0))
-							CompareInto(id, retArray, LT);
-						else
-							CompareInto(id, retArray, LT);
+						CompareInto(id, retArray, LT);
 					}
 					else
 						throw new NotImplementedException(ArrayExceptStrings.notImplementedType);
@@ -682,8 +671,6 @@ namespace Numerics.Array
 		private IArray<int> CompareLE(IArrayBase arrb) {
 			int s0 = sizedim0;
 			int s1 = sizedim1;
-			double d = new double();
-			Type t = d.GetType();
 			int ls0 = arrb.size0;
 			int ls1 = arrb.size1;
 			if (s0 != ls0 || s1 != ls1)
@@ -691,26 +678,17 @@ namespace Numerics.Array
 			IndicatorMatrix retArray = new IndicatorMatrix(s0, s1, true);
 			INumArray<double> dd = arrb as INumArray<double>;
 			if (dd != null) {
-				if (t.Equals(0d))
-					CompareInto(dd, retArray, LE);
-				else
-					CompareInto(dd, retArray, LE);
+				CompareInto(dd, retArray, LE);
 			}
 			else {
 				INumArray<float> fd = arrb as INumArray<float>;
 				if (fd != null) {
-					if (t.Equals(0f))
-						CompareInto(fd, retArray, LE);
-					else
-						CompareInto(fd, retArray, LE);
+					CompareInto(fd, retArray, LE);
 				}
 				else {
 					INumArray<int> id = arrb as INumArray<int>;
 					if (id != null) {
-						if (t.Equals(0))
-							CompareInto(id, retArray, LE);
-						else
-							CompareInto(id, retArray, LE);
+						CompareInto(id, retArray, LE);
 					}
 					else
 						throw new NotImplementedException(ArrayExceptStrings.notImplementedType);
@@ -722,8 +700,6 @@ namespace Numerics.Array
 		private IArray<int> CompareGT(IArrayBase arrb) {
 			int s0 = sizedim0;
 			int s1 = sizedim1;
-			double d = new double();
-			Type t = d.GetType();
 			int ls0 = arrb.size0;
 			int ls1 = arrb.size1;
 			if (s0 != ls0 || s1 != ls1)
@@ -731,26 +707,17 @@ namespace Numerics.Array
 			IndicatorMatrix retArray = new IndicatorMatrix(s0, s1, true);
 			INumArray<double> dd = arrb as INumArray<double>;
 			if (dd != null) {
-				if (t.Equals(0d))
-					CompareInto(dd, retArray, GT);
-				else
-					CompareInto(dd, retArray, GT);
+				CompareInto(dd, retArray, GT);
 			}
 			else {
 				INumArray<float> fd = arrb as INumArray<float>;
 				if (fd != null) {
-					if (t.Equals(0f))
-						CompareInto(fd, retArray, GT);
-					else
-						CompareInto(fd, retArray, GT);
+					CompareInto(fd, retArray, GT);
 				}
 				else {
 					INumArray<int> id = arrb as INumArray<int>;
 					if (id != null) {
-						if (t.Equals(0))
-							CompareInto(id, retArray, GT);
-						else
-							CompareInto(id, retArray, GT);
+						CompareInto(id, retArray, GT);
 					}
 					else
 						throw new NotImplementedException(ArrayExceptStrings.notImplementedType);
@@ -762,8 +729,6 @@ namespace Numerics.Array
 		private IArray<int> CompareGE(IArrayBase arrb) {
 			int s0 = sizedim0;
 			int s1 = sizedim1;
-			double d = new double();
-			Type t = d.GetType();
 			int ls0 = arrb.size0;
 			int ls1 = arrb.size1;
 			if (s0 != ls0 || s1 != ls1)
@@ -771,10 +736,7 @@ namespace Numerics.Array
 			IndicatorMatrix retArray = new IndicatorMatrix(s0, s1, true);
 			INumArray<double> dd = arrb as INumArray<double>;
 			if (dd != null) {
-				if (t.Equals(0d))
-					CompareInto(dd, retArray, GE);
-				else
-					CompareInto(dd, retArray, GE);
+				CompareInto(dd, retArray, GE);
 			}
 			else {
 				INumArray<float> fd = arrb as INumArray<float>;
@@ -782,18 +744,12 @@ namespace Numerics.Array
 					// The scalar overloads hand off to CompareXXValue helpers, while the array
 					// overloads go through the private CompareXX methods above. Both kinds return
 					// an IndicatorMatrix with the same shape as this array.
-					if (t.Equals(0f))
-						CompareInto(fd, retArray, GE);
-					else
-						CompareInto(fd, retArray, GE);
+					CompareInto(fd, retArray, GE);
 				}
 				else {
 					INumArray<int> id = arrb as INumArray<int>;
 					if (id != null) {
-						if (t.Equals(0))
-							CompareInto(id, retArray, GE);
-						else
-							CompareInto(id, retArray, GE);
+						CompareInto(id, retArray, GE);
 					}
 					else
 						throw new NotImplementedException(ArrayExceptStrings.notImplementedType);
@@ -805,8 +761,6 @@ namespace Numerics.Array
 		private IArray<int> CompareEq(IArrayBase arrb) {
 			int s0 = sizedim0;
 			int s1 = sizedim1;
-			double d = new double();
-			Type t = d.GetType();
 			int ls0 = arrb.size0;
 			int ls1 = arrb.size1;
 			if (s0 != ls0 || s1 != ls1)
@@ -814,26 +768,17 @@ namespace Numerics.Array
 			IndicatorMatrix retArray = new IndicatorMatrix(s0, s1, true);
 			INumArray<double> dd = arrb as INumArray<double>;
 			if (dd != null) {
-				if (t.Equals(0d))
-					CompareInto(dd, retArray, EQ);
-				else
-					CompareInto(dd, retArray, EQ);
+				CompareInto(dd, retArray, EQ);
 			}
 			else {
 				INumArray<float> fd = arrb as INumArray<float>;
 				if (fd != null) {
-					if (t.Equals(0f))
-						CompareInto(fd, retArray, EQ);
-					else
-						CompareInto(fd, retArray, EQ);
+					CompareInto(fd, retArray, EQ);
 				}
 				else {
 					INumArray<int> id = arrb as INumArray<int>;
 					if (id != null) {
-						if (t.Equals(0))
-							CompareInto(id, retArray, EQ);
-						else
-							CompareInto(id, retArray, EQ);
+						CompareInto(id, retArray, EQ);
 					}
 					else
 						throw new NotImplementedException(ArrayExceptStrings.notImplementedType);
@@ -845,8 +790,6 @@ namespace Numerics.Array
 		private IArray<int> CompareNe(IArrayBase arrb) {
 			int s0 = sizedim0;
 			int s1 = sizedim1;
-			double d = new double();
-			Type t = d.GetType();
 			int ls0 = arrb.size0;
 			int ls1 = arrb.size1;
 			if (s0 != ls0 || s1 != ls1)
@@ -854,26 +797,17 @@ namespace Numerics.Array
 			IndicatorMatrix retArray = new IndicatorMatrix(s0, s1, true);
 			INumArray<double> dd = arrb as INumArray<double>;
 			if (dd != null) {
-				if (t.Equals(0d))
-					CompareInto(dd, retArray, NE);
-				else
-					CompareInto(dd, retArray, NE);
+				CompareInto(dd, retArray, NE);
 			}
 			else {
 				INumArray<float> fd = arrb as INumArray<float>;
 				if (fd != null) {
-					if (t.Equals(0f))
-						CompareInto(fd, retArray, NE);
-					else
-						CompareInto(fd, retArray, NE);
+					CompareInto(fd, retArray, NE);
 				}
 				else {
 					INumArray<int> id = arrb as INumArray<int>;
 					if (id != null) {
-						if (t.Equals(0))
-							CompareInto(id, retArray, NE);
-						else
-							CompareInto(id, retArray, NE);
+						CompareInto(id, retArray, NE);
 					}
 					else
 						throw new NotImplementedException(ArrayExceptStrings.notImplementedType);
