@@ -141,8 +141,10 @@ namespace SolraRa.Tests
         [InlineData("ColumnCompressed")]
         public void SwapRows(string format)
         {
-            string output = Run(format, "a.SwapRows(1, 3)\nprint('swapped %s %s %s %s' % (a[3,2], a[1,4], a[1,2], a[3,4]))\n");
+            string output = Run(format, "a.SwapRows(1, 3)\nprint('swapped %s %s %s %s' % (a[3,2], a[1,4], a[1,2], a[3,4]))\n" +
+                "a[0,3] = 5.0\na.SwapRows(2, 0)\nprint('longer %s %s %s %s %s' % (a[0,1], a[2,0], a[2,3], a[1,4], a[0,0]))\n");
             Assert.Contains("swapped 4.0 -1.25 0.0 0.0", output);
+            Assert.Contains("longer 7.0 2.0 5.0 -1.25 0.0", output); // the first row had more cells
         }
 
         [Theory]

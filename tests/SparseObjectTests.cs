@@ -63,6 +63,20 @@ namespace SolraRa.Tests
             Assert.Contains("imp 3 r q 7 None", output);
             Assert.Contains("by0 [0, 1, 2] [3, 2, 1] ['q', 7, 'r']", output);
             Assert.Contains("vec 5 2 b c None", output);
+            // a long vector with few entries takes the path that sorts them with their positions
+            string shape = format == "CompressedRow" ? "1, 200" : "200, 1";
+            output = PythonConsole.Run(Header + "u = SparseObjArray(" + shape + ", SparseStorageFormat." + format + ")\n" +
+                "u.ImportFromList([150, 3, 150], ['a', 'b', 'c'])\nprint('long %d %s %s' % (u.CountCells, u[3], u[150]))\n");
+            Assert.Contains("long 2 b c", output);
+        }
+
+        [Theory]
+        [InlineData("CompressedRow")]
+        [InlineData("ColumnCompressed")]
+        public void SwapRowsOfUnequalLength(string format)
+        {
+            string output = Run(format, "a[0,3] = 'z'\na.SwapRows(2, 0)\nprint('swapped %s %s %s %s %s' % (a[0,3], a[2,1], a[2,3], a[1,0], a[0,1]))\n");
+            Assert.Contains("swapped y x z 2.5 None", output);
         }
 
         [Theory]

@@ -813,7 +813,7 @@ namespace Numerics.Array
 
 					for ( i = 0 ; i < len ; i++ )
 					{
-						keys[ i ] = i;
+						keys.Add( i );
 						rowIndx.Add( (Int32)index0List[ i ] );
 						val.Add( (Int32)valList[ i ] );
 					}

@@ -589,9 +589,7 @@ namespace Numerics.Array
 					IndexBuffer order = new IndexBuffer((ulong)count);
 					for (int i = 0; i < count; i++)
 					{
-						// order[i] is assigned directly rather than through Add, unlike the other
-						// paths.
-						order[i] = i;
+						order.Add(i);
 						colIndx.Add((int)index0List[i]);
 						val.Add(SingleOps.ConvertVal(valList[i]));
 					}

@@ -683,9 +683,7 @@ namespace Numerics.Array
                     var order = new IndexBuffer((ulong)sizedim);
                     for (int i = 0; i < sizedim; i++)
                     {
-                        // order is written by index here rather than appended, unlike the
-                        // two-index path.
-                        order[i] = i;
+                        order.Add(i);
                         colIndx.Add((int)index0List[i]);
                         val.Add((Tfloat)valList[i]);
                     }
@@ -2010,8 +2008,7 @@ namespace Numerics.Array
                     var tempNewVals = new Tfloat[diff];
                     var tempColIdxs = new int[diff];
                     // row1's surplus is moved to the end of row2's block. Removing it first moves
-                    // row2's block down by diff, so ebegin2 now lands right after row2's remaining
-                    // entries.
+                    // row2's block down by diff, so it goes in at ebegin2 - diff.
                     if (numToShift1 > numToShift2)
                     {
                         long index = ebegin1;
@@ -2024,8 +2021,8 @@ namespace Numerics.Array
                         colIndx.RemoveRange(ebegin1, diff);
 
                         // Now reinsert it
-                        val.InsertRange(ebegin2, tempNewVals);
-                        colIndx.InsertRange(ebegin2, tempColIdxs);
+                        val.InsertRange(ebegin2 - diff, tempNewVals);
+                        colIndx.InsertRange(ebegin2 - diff, tempColIdxs);
 
                         // Moving row1's surplus down the array lowers the start of every row after
                         // row1, up to and including row2, by diff.

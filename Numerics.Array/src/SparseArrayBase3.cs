@@ -696,7 +696,7 @@ namespace Numerics.Array {
           i = 0;          
           if(n > 0) {
             do {
-              ordering[i] = i;
+              ordering.Add(i);
               colIndx.Add((int)index0List[i]);              
               val.Add(valList[i]);
               i++;
@@ -2011,9 +2011,10 @@ namespace Numerics.Array {
             val.RemoveRange(rowStart1,diff);
             colIndx.RemoveRange(rowStart1,diff);
 
-            // The remaining entries moved towards the front, so the offsets shift backwards
-            val.InsertRange(rowStart2,(IEnumerable<object>)retGenObjArr);            
-            colIndx.InsertRange(rowStart2,retIntArr);                                            
+            // The remaining entries moved towards the front, so row2 now ends at rowStart2-diff
+            // and the offsets shift backwards
+            val.InsertRange(rowStart2-diff,(IEnumerable<object>)retGenObjArr);            
+            colIndx.InsertRange(rowStart2-diff,retIntArr);                                            
             diff = -diff;
           }
           else if(rowLen2 > rowLen1) {                                    

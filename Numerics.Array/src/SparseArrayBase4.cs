@@ -596,7 +596,7 @@ namespace Numerics.Array
                     {
                         do
                         {
-                            order[k] = k;
+                            order.Add(k);
                             this.rowIndx.Add((int)index0List[k]);
                             this.val.Add((double)valList[k]);
                             k++;

@@ -907,7 +907,7 @@ namespace Numerics.Array
                         {
                             // Records the input position of each entry; this carries order through
                             // the sort.
-                            tempindx[i] = i;
+                            tempindx.Add(i);
                             rowIndx.Add((int)index0List[i]);
                             val.Add((bool)valList[i]);
                         }

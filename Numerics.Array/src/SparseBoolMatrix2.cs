@@ -647,7 +647,7 @@ namespace Numerics.Array
                     IndexBuffer originalPositions = new IndexBuffer(((ulong)nCells));
                     for (i = 0; i < nCells; i++)
                     {
-                        originalPositions[i] = i;
+                        originalPositions.Add(i);
                         colIndx.Add((int)index0List[i]);
                         val.Add((bool)valList[i]);
                     }

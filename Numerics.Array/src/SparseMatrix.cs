@@ -627,7 +627,7 @@ namespace Numerics.Array
                     
                     for (int i = 0; i < inputSize; i++)
                     { 
-                        indx[i] = i;
+                        indx.Add(i);
                         rowIndx.Add((int)index0List[i]);
                         val.Add(valList[i]);
                     }

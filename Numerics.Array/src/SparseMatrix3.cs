@@ -1141,7 +1141,7 @@ namespace Numerics.Array
         IndexBuffer positions = new IndexBuffer((ulong)count);
         for (int j = 0; j < count; j++)
         {
-          positions[j] = j;
+          positions.Add(j);
           this.colIndx.Add((int)index0List[j]);
           this.val.Add((int)valList[j]);
         }
