@@ -53,20 +53,20 @@ namespace SolraRa.Tests
         public void ImportFromAndExportToLists(string format)
         {
             // A repeated position keeps its last value (objects are not summed); the vector comes
-            // from index and value lists.
+            // from index and value lists. A long vector with few entries takes the path that sorts
+            // them with their positions.
+            string shape = format == "CompressedRow" ? "1, 200" : "200, 1";
             string output = Run(format,
                 "a.ImportFromList([2, 0, 1, 2], [1, 3, 2, 1], ['p', 'q', 7, 'r'], SortOrder.UnSorted)\n" +
                 "print('imp %d %s %s %s %s' % (a.CountCells, a[2,1], a[0,3], a[1,2], a[0,1]))\n" +
                 "i0, i1, v = a.ExportToLists(SortOrder.SortedBy0)\nprint('by0', list(i0), list(i1), list(v))\n" +
                 "w = SparseObjArray(SparseObjArray([4, 1, 4], ['a', 'b', 'c'], False), SparseStorageFormat." + format + ")\n" +
-                "print('vec %d %d %s %s %s' % (w.Length, w.CountCells, w[1], w[4], w[0]))\n");
+                "print('vec %d %d %s %s %s' % (w.Length, w.CountCells, w[1], w[4], w[0]))\n" +
+                "u = SparseObjArray(" + shape + ", SparseStorageFormat." + format + ")\n" +
+                "u.ImportFromList([150, 3, 150], ['a', 'b', 'c'])\nprint('long %d %s %s' % (u.CountCells, u[3], u[150]))\n");
             Assert.Contains("imp 3 r q 7 None", output);
             Assert.Contains("by0 [0, 1, 2] [3, 2, 1] ['q', 7, 'r']", output);
             Assert.Contains("vec 5 2 b c None", output);
-            // a long vector with few entries takes the path that sorts them with their positions
-            string shape = format == "CompressedRow" ? "1, 200" : "200, 1";
-            output = PythonConsole.Run(Header + "u = SparseObjArray(" + shape + ", SparseStorageFormat." + format + ")\n" +
-                "u.ImportFromList([150, 3, 150], ['a', 'b', 'c'])\nprint('long %d %s %s' % (u.CountCells, u[3], u[150]))\n");
             Assert.Contains("long 2 b c", output);
         }
 
